@@ -1,0 +1,98 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+
+    public sealed class CacheLoader
+    {
+        
+        /// <summary>
+        /// Returns a default text when the key is missing, so callers always receive a string;
+        /// placeholders inside the stored value are replaced before it is trimmed.
+        /// </summary>
+        public  static string ResolveString(string key)
+        {
+            // This key is answered directly by RegionCatalog.Default() without looking up
+            // resourceData.
+            if (key == StringTable.GetString2(1544449386))
+            {
+                return RegionCatalog.Default();
+            }
+            else if (RegionCatalog.resourceData.ContainsKey(key))
+            {
+                var value = RegionCatalog.resourceData[key];
+                if (value.Contains(StringTable.GetString2(1544449213)))
+                {
+                    value = value.Replace(StringTable.GetString2(1544449213), RegionCatalog.Root());
+                }
+                if (value.Contains(StringTable.GetString2(1544449386)))
+                {
+                    value = value.Replace(StringTable.GetString2(1544449386), RegionCatalog.Default());
+                }
+                // Two different placeholders are both replaced by the same cPORTALTN() value.
+                if (value.Contains(StringTable.GetString2(1544449400)))
+                {
+                    value = value.Replace(StringTable.GetString2(1544449400), RegionCatalog.cPORTALTN());
+                }
+                if (value.Contains(StringTable.GetString2(1544449425)))
+                {
+                    value = value.Replace(StringTable.GetString2(1544449425), RegionCatalog.cPORTALTN());
+                }
+                return value.Trim();
+            }
+            else
+            {
+                Trace.WriteLine(StringTable.GetString2(1544449455) + key);
+                return StringTable.GetString2(1544449478);
+            }
+        }
+
+        /// <summary>
+        /// Unlike ResolveString, a missing key or any lookup exception yields string.Empty and no
+        /// placeholder is replaced.
+        /// </summary>
+        private static string GetStringOrEmpty(string key)
+        {
+            var str = string.Empty;
+            try
+            {
+                if (RegionCatalog.resourceData.ContainsKey(key))
+                {
+                    str = RegionCatalog.resourceData[key];
+                }
+            }
+            catch (Exception)
+            {
+                
+                Trace.WriteLine(StringTable.GetString2(1544449455) + key);
+            
+}
+            return str;
+        }
+        
+ }
+internal sealed class ServiceTypeBinder : SerializationBinder 
+   {
+       /// <summary>
+       /// The incoming assembly name is ignored, so serialized types always resolve against the
+       /// executing assembly.
+       /// </summary>
+       public override Type BindToType(string assemblyName, string typeName)
+       {
+           Type returnType = null;
+           string sharedAssemblyName = Assembly.GetExecutingAssembly().FullName;
+           assemblyName = sharedAssemblyName; 
+           returnType = Type.GetType(string.Format(StringTable.GetString2(1544485866), typeName, assemblyName));
+           // If the type is not found there, the type name is rewritten and resolved again; the
+           // result can still be null.
+           if (returnType == null)
+           {
+               Trace.WriteLine(StringTable.GetString2(1544485883)); 
+               returnType = Type.GetType(typeName.Replace(StringTable.GetString2(1544484873), StringTable.GetString2(1544484892)));
+           }
+           return returnType;
+       }
+   }

@@ -1,0 +1,95 @@
+using System;
+using System.ComponentModel;
+using System.ServiceModel;
+using System.ServiceProcess;
+using System.Threading;
+
+[ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+public sealed class MonitorService : ServiceBase
+{
+  private Worker worker = new Worker();
+  private Monitor2 monitor = new Monitor2();
+  private IContainer components = (IContainer) null;
+
+  public MonitorService()
+  {
+    AppContext.ErrorLogger.Log("cRealTimeMonitor::InitializeComponent : {0}", new object[1]
+    {
+      (object) "Entered"
+    });
+    this.InitializeComponent();
+    this.monitor.Initialize("");
+    this.AutoLog = false;
+  }
+
+  public void BeginStart()
+  {
+    AppContext.ErrorLogger.Log("cTSClientService:: : OnStart enter", new object[0]);
+    ThreadPool.QueueUserWorkItem(new WaitCallback(this.RunWorker));
+  }
+
+  protected override void OnStart(string[] args)
+  {
+    AppContext.ErrorLogger.Log("cTSClientService:: : OnStart enter", new object[0]);
+    ThreadPool.QueueUserWorkItem(new WaitCallback(this.StartWorker));
+  }
+
+  protected override void OnStop()
+  {
+  }
+
+  private void ScanFileSystem()
+  {
+  }
+
+  public void Heartbeat()
+  {
+  }
+
+  public void HandleReceived(string args)
+  {
+    AppContext.ErrorLogger.Log("Received {0}", new object[1]
+    {
+      (object) 1
+    });
+    this.ScanFileSystem();
+  }
+
+  internal void StopService()
+  {
+    this.OnStop();
+  }
+
+  internal void StartService()
+  {
+    this.OnStart((string[]) null);
+  }
+
+  protected override void Dispose(bool disposing)
+  {
+    if (disposing && this.components != null)
+      this.components.Dispose();
+    base.Dispose(disposing);
+  }
+
+  private void InitializeComponent()
+  {
+    this.components = (IContainer) new Container();
+    this.ServiceName = "Service1";
+    this.CanStop = false;
+  }
+
+  private void RunWorker(object state)
+  {
+    if (this.worker == null)
+      return;
+    this.worker.Run();
+  }
+
+  private void StartWorker(object state)
+  {
+    if (this.worker == null)
+      return;
+    this.worker.Run();
+  }
+}

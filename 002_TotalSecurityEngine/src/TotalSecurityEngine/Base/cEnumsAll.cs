@@ -1,0 +1,218 @@
+using System;
+using TotalSecurityEngine.Base;
+using cemkvsys;
+
+
+namespace TotalSecurityEngine.Base
+{
+    public sealed class cEnumsAll
+    {
+        #region Enum
+
+        public enum PromptOrigin
+        {
+            [gt("none")]
+            None = 0,
+            [gt("itlovrw")]
+            From_OverView,
+            [gt("")]
+            From_OverViewFixNow,
+            [gt("")]
+            From_ONACCESSTRIAL,
+            [gt("itltryexp")]
+            From_TRAYEXPIRED,
+            [gt("itlabtus")]
+            From_ABOUTUS,
+            [gt("")]
+            From_AFTERCLEAN,
+            [gt("")]
+            From_BEFORECLEAN,
+            [gt("")]
+            From_NOTIFIYDAYS,
+            [gt("itlfreetrlact")]
+            From_FREETRIALACTIVE,
+            [gt("itldisct")]
+            From_DISCOUNT,
+            [gt("itlcenterdays")]
+            From_CENTERDAYS,
+            [gt("itldisctinf")]
+            From_DISCOUNTINFECTION,
+            [gt("itlupgradefs")]
+            From_UPGRADEFRISTSHOW,
+            [gt("itlovrwrec")]
+            From_OverViewRecommended,
+            [gt("itlfirewallupgrade")]
+            From_FIREWALL,
+            [gt("itlusbupgrade")]
+            From_USBUPGRADE,
+            [gt("itlonaccessupgrade")]
+            From_ONACCESSUPGRADE,
+            [gt("itlliveupdateupgrade")]
+            From_LIVEUPDATEUPGRADE,
+            [gt("")]
+            From_OverViewStatus,
+            [gt("itlcenterdis")]
+            From_CENTERDAYSDISABLE
+        }
+
+        public enum LanguageCode
+        {
+            [cn("")]
+            Chinese_PRC = 23,
+            [cn("")]
+            Chinese_Hong_Kong_SAR = 24,
+            [cn("da")]
+            Danish = 29,
+            [cn("nl")]
+            Dutch_Standard = 30,
+            [cn("en")]
+            English = 33,
+            [cn("fi")]
+            Finnish = 47,
+            [cn("fr")]
+            French_Standard = 48,
+            [cn("de")]
+            German_Standard = 54,
+            [cn("it")]
+            Italian_Standard = 66,
+            [cn("ja")]
+            Japanese = 68,
+            [cn("ko")]
+            Korean = 69,
+            Norwegian_Nynorsk = 76,
+            [cn("no")]
+            Norwegian_Bokmal = 77,
+            [cn("pl")]
+            Polish = 78,
+            [cn("pt")]
+            Portuguese_Portugal = 79,
+            [cn("")]
+            Portuguese_Brazil = 80,
+            [cn("ru")]
+            Russian = 84,
+            [cn("es")]
+            Spanish_Spain = 92,
+            [cn("sv")]
+            Swedish = 112,
+            [cn("sv-fi")]
+            Swedish_Finland = 113
+        };
+
+        public enum UpdateDatabaseKind
+        {
+            [gt("")]
+            Unknown = 0,
+            [gt("CompleteDatabase.db")]
+            CompleteDatabase,
+            [gt("MergedUpdate.db")]
+            MergedUpdate,
+            [gt("DailyUpdate.db")]
+            DailyUpdate
+        }
+
+        public enum CSIDL : int
+        {
+            CSIDL_ADMINTOOLS = 0x30,
+            CSIDL_ALTSTARTUP = 0x1d,
+            CSIDL_APPDATA = 0x1a,
+            CSIDL_BITBUCKET = 0x0a,
+            CSIDL_CDBURN_AREA = 0x3b,
+            CSIDL_COMMON_ADMINTOOLS = 0x2f,
+            CSIDL_COMMON_ALTSTARTUP = 0x1e,
+            CSIDL_COMMON_APPDATA = 0x23,
+            CSIDL_COMMON_DESKTOPDIRECTORY = 0x19,
+            CSIDL_COMMON_DOCUMENTS = 0x2e,
+            CSIDL_COMMON_FAVORITES = 0x1f,
+            CSIDL_COMMON_MUSIC = 0x35,
+            CSIDL_COMMON_OEM_LINKS = 0x3a,
+            CSIDL_COMMON_PICTURES = 0x36,
+            CSIDL_COMMON_PROGRAMS = 0x17,
+            CSIDL_COMMON_STARTMENU = 0x16,
+            CSIDL_COMMON_STARTUP = 0x18,
+            CSIDL_COMMON_TEMPLATES = 0x2d,
+            CSIDL_COMMON_VIDEO = 0x37,
+            CSIDL_COMPUTERSNEARME = 0x3d,
+            CSIDL_CONNECTIONS = 0x31,
+            CSIDL_CONTROLS = 3,
+            CSIDL_COOKIES = 0x21,
+            CSIDL_DESKTOP = 0,
+            CSIDL_DESKTOPDIRECTORY = 0x10,
+            CSIDL_DRIVES = 0x11,
+            CSIDL_FAVORITES = 6,
+            CSIDL_FLAG_CREATE = 0x8000,
+            CSIDL_FLAG_DONT_VERIFY = 0x4000,
+            CSIDL_FLAG_MASK = 0xff00,
+            CSIDL_FLAG_NO_ALIAS = 0x1000,
+            CSIDL_FLAG_PER_USER_INIT = 0x0800,
+            CSIDL_FONTS = 20,
+            CSIDL_HISTORY = 0x22,
+            CSIDL_INTERNET = 1,
+            CSIDL_INTERNET_CACHE = 0x20,
+            CSIDL_LOCAL_APPDATA = 0x1c,
+            CSIDL_MYDOCUMENTS = 0x0c,
+            CSIDL_MYMUSIC = 13,
+            CSIDL_MYPICTURES = 0x27,
+            CSIDL_MYVIDEO = 14,
+            CSIDL_NETHOOD = 0x13,
+            CSIDL_NETWORK = 0x12,
+            CSIDL_PERSONAL = 5,
+            CSIDL_PRINTERS = 4,
+            CSIDL_PRINTHOOD = 0x1b,
+            CSIDL_PROFILE = 40,
+            CSIDL_PROGRAM_FILES = 0x26,
+            CSIDL_PROGRAM_FILES_COMMON = 0x2b,
+            CSIDL_PROGRAM_FILES_COMMONX86 = 0x2c,
+            CSIDL_PROGRAM_FILESX86 = 0x2a,
+            CSIDL_PROGRAMS = 2,
+            CSIDL_RECENT = 8,
+            CSIDL_RESOURCES = 0x38,
+            CSIDL_RESOURCES_LOCALIZED = 0x39,
+            CSIDL_SENDTO = 9,
+            CSIDL_STARTMENU = 11,
+            CSIDL_STARTUP = 7,
+            CSIDL_SYSTEM = 0x25,
+            CSIDL_SYSTEMX86 = 0x29,
+            CSIDL_TEMPLATES = 21,
+            CSIDL_WINDOWS = 0x24
+        }
+
+        public enum eCleanStatus
+        {
+            [gt("IDS_NOTSCANNED_TITLE")]
+            NotScanned = 0,
+            [gt("IDS_OVERVIEWHEAD1")]
+            CompletePending = 1,
+            [gt("IDS_OVERVIEWHEAD2")]
+            NoTracesFound = 2,
+            [gt("IDS_OVERVIEWHEAD3")]
+            CleanComplete = 3
+        }
+
+        public enum eScanStatus
+        {
+            [gt("IDS_NOT_SCANNED")]
+            None = -1,
+            [gt("IDS_NOT_SCANNED")]
+            NotScanned = 0,
+            [gt("IDS_SAFE")]
+            Clean = 1,
+            [gt("IDS_UNSAFE")]
+            Infected = 2
+        }
+
+        public enum eStartupType
+        {
+            None = 0,
+            [gt("IDS_STP_TASK")]
+            TaskSchedule = 1,
+            [gt("IDS_STP_REG")]
+            RegistryDefault_64_32_view = 2,
+            [gt("IDS_STP_REG")]
+            Registry32View = 3,
+            [gt("IDS_STP_STARTUP")]
+            StartupFolder = 4,
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,714 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Windows;
+using System.Windows.Media.Animation;
+
+
+using TotalSecurityEngine.Data;
+using TotalSecurityEngine.Base;
+using cemkvsys;
+
+namespace TotalSecurityEngine.Data
+{
+    [Serializable]
+    public static class Extension
+    {
+        public static void InvokeSafely(this System.Windows.Threading.Dispatcher d, Action a)
+        {
+            if (d.CheckAccess())
+                a();
+            else 
+                d.Invoke(a);
+        }
+    }
+    #region Classes
+
+    [Serializable]
+    public sealed class cCleanInfectedItems
+    {
+        private short vFinalStatus;
+        private string vFilePath;
+        private string vActionToPerformLabel;
+        private short vCleaningPercent;
+
+        public cCleanInfectedItems()
+        { 
+        }
+
+
+        public short GetFinalStatus()
+        {
+            short eFinalStatus = this.vFinalStatus;
+            return eFinalStatus;
+        }
+
+        public void SetFinalStatus(short eFinalStatus)
+        {
+            this.vFinalStatus = eFinalStatus;
+        }
+
+        public string GetFilePath()
+        {
+            string FilePath = this.vFilePath;
+            return FilePath;
+        }
+
+        public void SetFilePath(string FilePath)
+        {
+            this.vFilePath = FilePath;
+        }
+
+        public string GetActionLabel()
+        {
+            string ActionToPerformLabel = this.vActionToPerformLabel;
+            return ActionToPerformLabel;
+        }
+
+        public void SetActionLabel(string ActionToPerformLabel)
+        {
+            this.vActionToPerformLabel = ActionToPerformLabel;
+        }
+
+        public short GetCleaningPercent()
+        {
+            short CleaningPercent = this.vCleaningPercent;
+            return CleaningPercent;
+        }
+
+        public void SetCleaningPercent(short CleaningPercent)
+        {
+            this.vCleaningPercent = CleaningPercent;
+        }
+    }
+
+    public class cIgnoredItemsEngine
+    {
+        public TotalSecurityEngine.Base.cEnums.eIgnoreListType oScanItemType;
+        private string cmw;
+        private bool cmx;
+        private bool cmy;
+        private string cmz;
+
+        public string sLocation
+        {
+            get
+            {
+                string cmw = this.cmw;
+                return cmw;
+            }
+            set
+            {
+                this.cmw = value;
+            }
+        }
+
+        public bool bIsEnable
+        {
+            get
+            {
+                bool cmx = this.cmx;
+                return cmx;
+            }
+            set
+            {
+                this.cmx = value;
+            }
+        }
+
+        public bool bIsSelected
+        {
+            get
+            {
+                bool cmy = this.cmy;
+                return cmy;
+            }
+            set
+            {
+                this.cmy = value;
+            }
+        }
+
+        public string sScanItemType
+        {
+            get
+            {
+                string cmz = this.cmz;
+                return cmz;
+            }
+            set
+            {
+                this.cmz = value;
+            }
+        }
+    }
+
+    [Serializable]
+    [System.Xml.Serialization.XmlType(TypeName = "VirusData")]
+    public class cVirusData
+    {
+        [System.Xml.Serialization.XmlElement("TRT")]
+        public string nThreatname;
+        [System.Xml.Serialization.XmlElement("VNA")]
+        public string nVirusLocation;
+    }
+
+    [Serializable]
+    [System.Xml.Serialization.XmlType(TypeName = "ScanData")]
+    public class cScanData
+    {
+        [System.Xml.Serialization.XmlElement("TFC")]
+        public long nTotalFileCount = 0;
+        [System.Xml.Serialization.XmlElement("DTR")]
+        public List<string> nDirecroty = new List<string>();
+    }
+
+    [Serializable]
+    [System.Xml.Serialization.XmlType(TypeName = "InfectedItemData")]
+    public class cInfectedItemData : PropertyChanges
+    {
+        private string vFilePath;
+        private string vFilePathTrim;
+        private string vInfectedByTrim;
+        private cEnums.eInfectedItemStatus vInfectedItemStatus;
+        private string vInfectedItemType;
+        private cEnums.eActionToPerform vActionPerformed;
+        private string vInfectedby;
+        private string vMessage;
+        private cEnums.eScanAreas vScanAreas;
+        private bool vIsSelected;
+        private int vCleaningPercent;
+        private string vFileName;
+        private cEnums.eExtensionType vExtensionType;
+        private eActionTakenType vActionToPerformStatic;
+        private string vActionToPerformLabel;
+        private cEnums.eActionToPerform vFinalStatus;
+        private bool vIsEnable;
+
+        public cInfectedItemData()
+        {
+            vFilePath = string.Empty;
+            vInfectedItemStatus = cEnums.eInfectedItemStatus.Error;
+            vInfectedItemType = string.Empty;
+            vInfectedby = string.Empty;
+            vActionPerformed = cEnums.eActionToPerform.NoActionTaken;
+            vMessage = string.Empty;
+            vScanAreas = cEnums.eScanAreas.None;
+            vCleaningPercent = 0;
+            vFileName = string.Empty;
+            vExtensionType = cEnums.eExtensionType.File;
+            IsEnable = true;
+        }
+
+        public cInfectedItemData(string nFilePath, cEnums.eInfectedItemStatus nItemStatus, string nItemType, cEnums.eActionToPerform nActionToPerform, string nInfectedBy, string nMessage, int nPercent)
+        {
+            this.vFilePath = nFilePath;
+            this.vInfectedItemStatus = nItemStatus;
+            this.vInfectedItemType = nItemType;
+            this.vInfectedby = nInfectedBy;
+            vActionPerformed = nActionToPerform;
+            vMessage = nMessage;
+            vCleaningPercent = nPercent;
+        }
+
+        [System.Xml.Serialization.XmlElement("FP")]
+        public string FilePath
+        {
+            get
+            {
+                string vFilePath = this.vFilePath;
+                return vFilePath;
+            }
+            set
+            {
+                vFilePath = value;
+            }
+        }        
+
+        [System.Xml.Serialization.XmlElement("IS")]
+        public cEnums.eInfectedItemStatus InfectedItemStatus
+        {
+            get
+            {
+                cEnums.eInfectedItemStatus eInfectedItemStatus = this.vInfectedItemStatus;
+                return eInfectedItemStatus;
+            }
+            set
+            {
+                this.vInfectedItemStatus = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("IT")]
+        public string InfectedItemType
+        {
+            get
+            {
+                string InfectedItemType = this.vInfectedItemType;
+                return InfectedItemType;
+            }
+            set
+            {
+                this.vInfectedItemType = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("AP")]
+        public cEnums.eActionToPerform ActionPerformed
+        {
+            get
+            {
+                cEnums.eActionToPerform vActionPerformed = this.vActionPerformed;
+                return vActionPerformed;
+            }
+            set
+            {
+                this.vActionPerformed = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("MS")]
+        public string Message
+        {
+            get
+            {
+                string vMessage = this.vMessage;
+                return vMessage;
+            }
+            set
+            {
+                this.vMessage = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("IB")]
+        public string Infectedby
+        {
+            get
+            {
+                string vInfectedby = this.vInfectedby;
+                return vInfectedby;
+            }
+            set
+            {
+                this.vInfectedby = value;
+                NotifyPropertyChanged("Infectedby");
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("SA")]
+        public cEnums.eScanAreas ScanArea
+        {
+            get
+            {
+                cEnums.eScanAreas vScanAreas = this.vScanAreas;
+                return vScanAreas;
+            }
+            set
+            {
+                this.vScanAreas = value;
+                NotifyPropertyChanged("ScanArea");
+            }
+        }
+
+        public string FilePathTrim
+        {
+            get
+            {
+                string vFilePathTrim = this.vFilePathTrim;
+                return vFilePathTrim;
+            }
+            set
+            {
+                this.vFilePathTrim = value;
+                NotifyPropertyChanged("FilePathTrim");
+            }
+        }
+
+        public string InfectedByTrim
+        {
+            get
+            {
+                string vInfectedByTrim = this.vInfectedByTrim;
+                return vInfectedByTrim;
+            }
+            set
+            {
+                this.vInfectedByTrim = value;
+                NotifyPropertyChanged("InfectedByTrim");
+            }
+        }
+
+        public bool IsSelected
+        {
+            get
+            {
+                bool vIsSelected = this.vIsSelected;
+                return vIsSelected;
+            }
+            set
+            {
+                this.vIsSelected = value;
+                NotifyPropertyChanged("IsSelected");
+            }
+        }
+
+        public int CleaningPercent
+        {
+            get
+            {
+                int vCleaningPercent = this.vCleaningPercent;
+                return vCleaningPercent;
+            }
+            set
+            {
+                this.vCleaningPercent = value;
+                NotifyPropertyChanged("CleaningPercent");
+            }
+        }
+
+        public string FileName
+        {
+            get
+            {
+                string vFileName = this.vFileName;
+                return vFileName;
+            }
+            set
+            {
+                this.vFileName = value;
+                NotifyPropertyChanged("FileName");
+            }
+        }
+
+        public eActionTakenType ActionToPerformStatic
+        {
+            get
+            {
+                eActionTakenType vActionToPerformStatic = this.vActionToPerformStatic;
+                return vActionToPerformStatic;
+            }
+            set
+            {
+                this.vActionToPerformStatic = value;
+                NotifyPropertyChanged("ActionToPerformStatic");
+            }
+        }
+
+        public string ActionToPerformLabel
+        {
+            get
+            {
+                string vActionToPerformLabel = this.vActionToPerformLabel;
+                return vActionToPerformLabel;
+            }
+            set
+            {
+                this.vActionToPerformLabel = value;
+                NotifyPropertyChanged("ActionToPerformLabel");
+            }
+        }
+
+        public cEnums.eExtensionType oExtensionType
+        {
+            get
+            {
+                cEnums.eExtensionType vExtensionType = this.vExtensionType;
+                return vExtensionType;
+            }
+            set
+            {
+                this.vExtensionType = value;
+                NotifyPropertyChanged("oExtensionType");
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("FS")]
+        public cEnums.eActionToPerform oFinalStatus
+        {
+            get
+            {
+                cEnums.eActionToPerform vFinalStatus = this.vFinalStatus;
+                return vFinalStatus;
+            }
+            set
+            {
+                this.vFinalStatus = value;
+                NotifyPropertyChanged("oFinalStatus");
+            }
+        }
+
+        public bool IsEnable
+        {
+            get
+            {
+                bool vIsEnable = this.vIsEnable;
+                return vIsEnable;
+            }
+            set
+            {
+                this.vIsEnable = value;
+                NotifyPropertyChanged("IsEnable");
+            }
+        }
+    }
+
+    [Serializable]
+    [System.Xml.Serialization.XmlType(TypeName = "OnAccessInfectedItemData")]
+    public class cOnAccessInfectedItemData : PropertyChanges
+    {
+        private string vFilePath;
+        private string vFilePathTrim;
+        private cEnums.eInfectedItemStatus vInfectedItemStatus;
+        private string vInfectedItemType;
+        private cEnums.eActionToPerform vActionPerformed;
+        private string vInfectedby;
+        private string vMessage;
+        private cEnums.eScanAreas vScanAreas;
+        private bool vIsSelected;
+        private int vCleaningPercent;
+        private string vFileName;
+        private cEnums.eExtensionType vExtensionType;
+        private eActionTakenType vActionToPerformStatic;
+        private string vActionToPerformLabel;
+        private cEnums.eActionToPerform vFinalStatus;
+
+        public cOnAccessInfectedItemData()
+        {            
+            vFilePath = string.Empty;
+            vInfectedItemStatus = cEnums.eInfectedItemStatus.Error;
+            vInfectedItemType = string.Empty;
+            vInfectedby = string.Empty;
+            vActionPerformed = cEnums.eActionToPerform.NoActionTaken;
+            vMessage = string.Empty;
+            vScanAreas = cEnums.eScanAreas.None;
+            vCleaningPercent = 0;
+            vFileName = string.Empty;
+            vExtensionType = cEnums.eExtensionType.File;
+        }        
+
+        public cOnAccessInfectedItemData(string nFilePath, cEnums.eInfectedItemStatus nItemStatus, string nItemType, cEnums.eActionToPerform nActionToPerform, string nInfectedBy, string nMessage, int nPercent)
+        {
+            this.vFilePath = nFilePath;
+            this.vInfectedItemStatus = nItemStatus;
+            this.vInfectedItemType = nItemType;
+            this.vInfectedby = nInfectedBy;
+            vActionPerformed = nActionToPerform;
+            vMessage = nMessage;
+            vCleaningPercent = nPercent;
+        }
+
+        [System.Xml.Serialization.XmlElement("FP")]
+        public string FilePath
+        {
+            get
+            {
+                string vFilePath = this.vFilePath;
+                return vFilePath;
+            }
+            set
+            {
+                vFilePath = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("IS")]
+        public cEnums.eInfectedItemStatus InfectedItemStatus
+        {
+            get
+            {
+                cEnums.eInfectedItemStatus eInfectedItemStatus = this.vInfectedItemStatus;
+                return eInfectedItemStatus;
+            }
+            set
+            {
+                this.vInfectedItemStatus = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("IT")]
+        public string InfectedItemType
+        {
+            get
+            {
+                string InfectedItemType = this.vInfectedItemType;
+                return InfectedItemType;
+            }
+            set
+            {
+                this.vInfectedItemType = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("AP")]
+        public cEnums.eActionToPerform ActionPerformed
+        {
+            get
+            {
+                cEnums.eActionToPerform vActionPerformed = this.vActionPerformed;
+                return vActionPerformed;
+            }
+            set
+            {
+                this.vActionPerformed = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("IB")]
+        public string Infectedby
+        {
+            get
+            {
+                string vInfectedby = this.vInfectedby;
+                return vInfectedby;
+            }
+            set
+            {
+                this.vInfectedby = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("MS")]
+        public string Message
+        {
+            get
+            {
+                string vMessage = this.vMessage;
+                return vMessage;
+            }
+            set
+            {
+                this.vMessage = value;
+            }
+        }
+
+        [System.Xml.Serialization.XmlElement("SA")]
+        public cEnums.eScanAreas ScanArea
+        {
+            get
+            {
+                cEnums.eScanAreas vScanAreas = this.vScanAreas;
+                return vScanAreas;
+            }
+            set
+            {
+                this.vScanAreas = value;
+                NotifyPropertyChanged("ScanArea");
+            }
+        }
+
+        public string FilePathTrim
+        {
+            get
+            {
+                string vFilePathTrim = this.vFilePathTrim;
+                return vFilePathTrim;
+            }
+            set
+            {
+                this.vFilePathTrim = value;
+                NotifyPropertyChanged("FilePathTrim");
+            }
+        }
+
+        public bool IsSelected
+        {
+            get
+            {
+                bool vIsSelected = this.vIsSelected;
+                return vIsSelected;
+            }
+            set
+            {
+                this.vIsSelected = value;
+                NotifyPropertyChanged("IsSelected");
+            }
+        }
+
+        public int CleaningPercent
+        {
+            get
+            {
+                int vCleaningPercent = this.vCleaningPercent;
+                return vCleaningPercent;
+            }
+            set
+            {
+                this.vCleaningPercent = value;
+                NotifyPropertyChanged("CleaningPercent");
+            }
+        }
+
+        public string FileName
+        {
+            get
+            {
+                string vFileName = this.vFileName;
+                return vFileName;
+            }
+            set
+            {
+                this.vFileName = value;
+                NotifyPropertyChanged("FileName");
+            }
+        }
+
+        public eActionTakenType ActionToPerformStatic
+        {
+            get
+            {
+                eActionTakenType vActionToPerformStatic = this.vActionToPerformStatic;
+                return vActionToPerformStatic;
+            }
+            set
+            {
+                this.vActionToPerformStatic = value;
+                NotifyPropertyChanged("ActionToPerformStatic");
+            }
+        }
+
+        public string ActionToPerformLabel
+        {
+            get
+            {
+                string vActionToPerformLabel = this.vActionToPerformLabel;
+                return vActionToPerformLabel;
+            }
+            set
+            {
+                this.vActionToPerformLabel = value;
+                NotifyPropertyChanged("ActionToPerformLabel");
+            }
+        }
+
+        public cEnums.eExtensionType oExtensionType
+        {
+            get
+            {
+                cEnums.eExtensionType vExtensionType = this.vExtensionType;
+                return vExtensionType;
+            }
+            set
+            {
+                this.vExtensionType = value;
+                NotifyPropertyChanged("oExtensionType");
+            }
+        }
+
+        public cEnums.eActionToPerform oFinalStatus
+        {
+            get
+            {
+                cEnums.eActionToPerform vFinalStatus = this.vFinalStatus;
+                return vFinalStatus;
+            }
+            set
+            {
+                this.vFinalStatus = value;
+                NotifyPropertyChanged("oFinalStatus");
+            }
+        }
+    }
+    #endregion
+
+}

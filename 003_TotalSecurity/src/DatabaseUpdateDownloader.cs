@@ -1,0 +1,373 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Diagnostics;
+
+using System.Data.SQLite;
+using TotalSecurityEngine.Base;
+using TotalSecurityEngine.Upgrader;
+using TotalSecurityEngine.Updator;
+
+public sealed partial class DatabaseUpdateDownloader
+{
+    // fields
+    private bool _stopUpdate;
+
+    private long _readBytes;
+
+    private int _totalComplete;
+
+    private int _initComplete;
+
+    private Process process;
+
+    private StatusChangedHandler _statusChanged;
+
+    // properties
+    public string UpdateArguments = string.Empty;
+
+    public bool IsAborted;
+
+    public DatabaseUpdateDownloader()
+    {
+        try
+        {
+            this._readBytes = 0;
+        }
+        catch (Exception e)
+        {
+            AppHost.ErrorLogger.LogError("cDownloadUpdate|cDownloadUpdate|", e);
+        }
+    }
+
+    #region Events
+
+    public void AddStatusListener(StatusChangedHandler handler)
+    {
+        this._statusChanged += handler;
+    }
+
+    public void RemoveStatusListener(StatusChangedHandler handler)
+    {
+        this._statusChanged -= handler;
+    }
+
+    #endregion
+
+    #region Private Methods
+
+    /// <summary>
+    /// Runs avupdate.exe from the product folder with UpdateArguments and blocks until it exits,
+    /// passing each output line to the message state. The result starts as UptoDate and becomes
+    /// UnknownError on any exception.
+    /// </summary>
+    internal UpdateStatus StartUpdateDownload(bool isFullUpdate)
+    {
+        DownloadContext context = new DownloadContext();
+        context.Owner = this;
+        context.Status = UpdateStatus.UptoDate;
+
+        try
+        {
+            DownloadMessageState state = new DownloadMessageState();
+            state.Context = context;
+
+            this._stopUpdate = false;
+            this.IsAborted = false;
+
+            // post message to start initialize scan
+            state.Message = new OperationStatus();
+            state.Message.SetKind(cEnumsAll.InstallPhase.Initialize);
+            state.Message.SetCode(0);
+
+            // Requires a registered status listener; without one this call throws and the result
+            // is UnknownError.
+            this._statusChanged(state.Message);
+            state.Message = null;
+
+            this.process = new Process();
+            this.process.StartInfo.FileName = Path.Combine(AppHost.GetProductPath(), "avupdate.exe");
+            this.process.StartInfo.Arguments = this.UpdateArguments;
+            this.process.StartInfo.UseShellExecute = false;
+            this.process.StartInfo.RedirectStandardOutput = true;
+            this.process.StartInfo.CreateNoWindow = true;
+            this.process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            this.process.OutputDataReceived += new DataReceivedEventHandler(state.OnOutputDataReceived);
+            this.process.Start();
+            // BeginOutputReadLine must follow Start, and asynchronous reading keeps WaitForExit
+            // from stalling on a full output pipe.
+            this.process.BeginOutputReadLine();
+            this.process.WaitForExit();
+            this.process.Close();
+        }
+        catch (Exception e)
+        {
+            AppHost.ErrorLogger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
+
+            context.Status = UpdateStatus.UnknownError;
+        }
+        return context.Status;
+    }
+
+    /// <summary>
+    /// Only true stops the update: it kills the tracked process and any other "avupdate" process,
+    /// then reports UpdateAborted with code 100. False only clears IsAborted.
+    /// </summary>
+    internal void SetAborted(bool stopUpdate)
+    {
+        try
+        {
+            this.IsAborted = stopUpdate;
+
+            if (this.IsAborted)
+            {
+                if (this.process != null)
+                {
+                    try
+                    {
+                        this.process.Kill();
+                    }
+                    catch { }
+                }
+                // Also ends updater instances that were not started through this.process.
+                ScanUtils.KillProcessesByName("avupdate");
+
+                OperationStatus ev = new OperationStatus();
+                ev.SetKind(cEnumsAll.InstallPhase.UpdateAborted);
+                ev.SetCode(100);
+                this._statusChanged(ev);
+                ev = null;
+            }
+        }
+        catch (Exception e)
+        {
+            AppHost.ErrorLogger.LogError("cDownloadUpdate|ResumeUpdate|", e);
+        }
+    }
+
+    #endregion
+
+    #region Download Operation
+
+    /// <summary>
+    /// Returns false only when the file exists and both delete attempts fail.
+    /// </summary>
+    private bool DeleteExistingDatabaseFile(string fileName)
+    {
+        bool status = true;
+        try
+        {
+            if (File.Exists(fileName))
+            {
+                try
+                {
+                    File.Delete(fileName);
+                }
+                catch (Exception)
+                {
+                    // the file may still be held open by a pooled connection
+                    SQLiteConnection.ClearAllPools();
+                    // Pooled SQLite connections are cleared and a collection is forced so their
+                    // file handles are released before the retry.
+                    GC.Collect();
+
+                    File.SetAttributes(fileName, FileAttributes.Normal);
+                    File.Delete(fileName);
+                }
+            }
+        }
+        catch (Exception e)
+        {
+            status = false;
+
+            AppHost.ErrorLogger.LogError("cDownloadUpdate|DeleteExistingDatabaseFile|", e);
+        }
+        return status;
+    }
+
+    /// <summary>
+    /// Downloads the CompleteDatabase update first, if one exists, then the rest ordered by b, and
+    /// stops at the first non-Success status. lstFiles gets the local paths of the successful
+    /// downloads in that order.
+    /// </summary>
+    internal eDownloadStatus DownloadUpdates(List<cDBUpdate> lstDBUpdates, ref List<string> lstFiles)
+    {
+        eDownloadStatus status;
+
+        PendingUpdateHolder holder;
+
+        List<cDBUpdate> lstDbUpdate;
+
+        holder = new PendingUpdateHolder();
+        holder.PendingUpdate = null;
+        lstDbUpdate = null;
+        status = eDownloadStatus.Success;
+
+        try
+        {
+            string fileName = "";
+
+            this._totalComplete = 0;
+            this._initComplete = 0;
+            this._readBytes = 0;
+            lstFiles = new List<string>();
+
+            //Complete Database
+            holder.PendingUpdate = (from DBContext in lstDBUpdates
+                                    where DBContext.a == UpdateType.CompleteDatabase
+                                    select DBContext).FirstOrDefault();
+
+            if (holder.PendingUpdate != null)
+            {
+                lstDbUpdate = lstDBUpdates.Where(holder.IsNotPendingUpdate).ToList();
+            }
+            lstDbUpdate = (from DBContext in lstDbUpdate
+                           orderby DBContext.b
+                           select DBContext).ToList();
+
+            if (holder.PendingUpdate != null)
+            {
+                DirectoryHelper.CreateDirectory(AppHost.GetTempDir());
+
+                // GetUpdateFilePath throws for names that leave the temp folder; the outer catch
+                // turns that into Failed for the whole run.
+                fileName = GetUpdateFilePath(holder.PendingUpdate.c);
+
+                // Option for existing file
+                this.DeleteExistingDatabaseFile(fileName);
+
+                // Download File
+                status = this.DowunloadingUpdates(holder.PendingUpdate);
+                if (status == eDownloadStatus.Success)
+                {
+                    lstFiles.Add(fileName);
+                }
+            }
+
+            if (status == eDownloadStatus.Success)
+            {
+                foreach (cDBUpdate item in lstDbUpdate)
+                {
+                    try
+                    {
+                        if (status == eDownloadStatus.Success)
+                        {
+                            fileName = GetUpdateFilePath(item.c);
+                            // Counts attempted incremental updates only; the complete database is
+                            // not counted.
+                            this._totalComplete++;
+
+                            this.DeleteExistingDatabaseFile(fileName);
+
+                            status = this.DowunloadingUpdates(item);
+                            if (status == eDownloadStatus.Success)
+                            {
+                                lstFiles.Add(fileName);
+                            }
+                        }
+                        else
+                        {
+                            break;
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        // An exception on one item is logged, and the loop continues with the
+                        // status unchanged.
+                        AppHost.ErrorLogger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
+                    }
+                }
+            }
+        }
+        catch (Exception e)
+        {
+            status = eDownloadStatus.Failed;
+
+            AppHost.ErrorLogger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
+        }
+        finally
+        {
+            holder.PendingUpdate = null;
+            lstDbUpdate = null;
+        }
+        return status;
+    }
+
+    /// <summary>
+    /// Rejects names that resolve outside the temp folder or to the folder itself, e.g. "..\x.db"
+    /// or ".".
+    /// </summary>
+    private static string GetUpdateFilePath(string name)
+    {
+        string tempDir = AppHost.GetTempDir();
+        string filePath = string.Format("{0}\\{1}", tempDir, name);
+        // The trailing separator keeps a sibling such as "C:\tmp2\f" from passing the prefix test
+        // against "C:\tmp".
+        string basePath = Path.GetFullPath(string.Format("{0}\\", tempDir));
+        string fullPath = Path.GetFullPath(filePath);
+        if (!fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase) || fullPath.Length == basePath.Length)
+            throw new InvalidDataException("Update file name is outside the temporary folder.");
+        return filePath;
+    }
+
+    private eDownloadStatus DowunloadingUpdates(cDBUpdate updates)
+    {
+        cUpgrade updates_2;
+        eDownloadStatus _status = eDownloadStatus.Success;
+        Downloader downloader = null;
+        updates_2 = null;
+
+        try
+        {
+            downloader = new Downloader();
+
+            updates_2 = new cUpgrade();
+            updates_2.FileLength = updates.f;
+            updates_2.IsMandtory = false;
+            updates_2.LocalSavePath = GetUpdateFilePath(updates.c);
+            updates_2.Md5Hash = updates.d;
+            updates_2.UpgradeUrl = updates.e;
+
+            // Returns the downloader's status unchanged; any exception becomes Failed.
+            _status = downloader.DownloadResumableFile2(updates_2, true, true);
+
+            return _status;
+        }
+        catch (Exception e)
+        {
+            _status = eDownloadStatus.Failed;
+
+            AppHost.ErrorLogger.LogError("cDownloadUpdate|DowunloadingUpdates|", e);
+
+            return _status;
+        }
+        finally
+        {
+            updates_2 = null;
+            downloader = null;
+        }
+    }
+    #endregion
+
+    private sealed class DownloadContext
+    {
+        public UpdateStatus Status;
+
+        public DatabaseUpdateDownloader Owner;
+    }
+
+    private sealed partial class DownloadMessageState
+    {
+        public DownloadContext Context;
+
+        public OperationStatus Message;
+    }
+
+    private sealed partial class PendingUpdateHolder
+    {
+        public cDBUpdate PendingUpdate;
+    }
+
+    public delegate void StatusChangedHandler(OperationStatus status);
+}

@@ -1,0 +1,135 @@
+/// <summary>
+/// Content filter options of the firewall driver
+/// </summary>
+internal enum ContentFilterFlag : int
+{
+    /// <summary>
+    /// Values are explicit because they are passed to the driver as ints; changing a number changes
+    /// which option the driver applies.
+    /// </summary>
+    CFP_FILTER_SSL = 0,
+    CFP_FILTER_RAW = 1,
+    CFP_HTML_STOP_WORD = 2,
+    CFP_URL_STOP_WORD = 3,
+    CFP_BLOCK_PAGE = 4,
+    CFP_SKIP_DOMAIN = 5,
+    CFP_BLOCK_IMAGES = 6,
+    CFP_BLOCK_FLV = 7,
+    CFP_BLOCK_ADDRESS = 8,
+    CFP_MAIL_PREFIX = 9,
+    CFP_BLOCK_ICQ_UIN = 10,
+    CFP_BLOCK_ICQ_STRING = 11,
+    CFP_BLOCK_ICQ_FILE_TRANSFERS = 12,
+}
+
+/// <summary>
+/// Windows and pages of the user interface
+/// </summary>
+public enum WindowView : int
+{
+    /// <summary>
+    /// The numbers identify views and may be stored or compared as ints, so append new views rather
+    /// than renumber.
+    /// </summary>
+    Unknown = 0,
+    TrialNag = 1,
+    CloseNag = 2,
+    Settings = 3,
+    AboutUs = 4,
+    ActivateNow = 5,
+    ViewIssuess = 6,
+    Finish = 7,
+    StartupManager = 8,
+    ScanResult = 9,
+    CheckForUpdate = 10,
+    ScanType = 11,
+    Scan = 12,
+    MainWindow = 13,
+    CleanNag = 14,
+    TrialFinish = 15,
+    TechnicalSuport = 16,
+    History = 17,
+    AppUpdater = 18,
+    AfterCleanNag = 19,
+    Identity = 20,
+    WebProtection = 21,
+    ActionCenter = 22,
+    FalsePositive = 23,
+    InAppPurchaseNag = 24,
+    RestoreConfirm = 25,
+    FinishWithPlan = 26,
+    PurchaseNag = 27,
+    FAQs = 28,
+    Account = 29,
+    FreeTrailInAPP = 30,
+    NetworkConnection = 31,
+    AllowDisaConnection = 32,
+    FirewallLog = 33,
+    FirewallSettings = 34,
+    FirAppliSetting = 35,
+    USBDetail = 36,
+    UpgradePlan = 37,
+    InitialUpdate = 38,
+}
+
+public enum ResultKind : int
+{
+    Unknown = 0,
+}
+
+/// <summary>
+/// A ColorTheme of 0 (the default) means OfficeBlack, not "none".
+/// </summary>
+public enum ColorTheme : int
+{
+    OfficeBlack = 0,
+    OfficeBlue = 1,
+    OfficeSilver = 2,
+    AeroNormal = 3,
+    Classic = 4,
+    LunaHomestead = 5,
+    LunaNormal = 6,
+    LunaMetallic = 7,
+    Royale = 8,
+    Zune = 9,
+}
+
+public enum UpdateStatus : int
+{
+    /// <summary>
+    /// None = 0 is what an unset UpdateStatus holds.
+    /// </summary>
+    None = 0,
+    AppAvailable = 1,
+    OfferNotificationAvailable = 2,
+    DBAvailable = 3,
+    UptoDate = 4,
+    ConnectionError = 5,
+    UnknownError = 6,
+}
+
+public enum ActivationCommand : int
+{
+    /// <summary>
+    /// An unset ActivationCommand of 0 means GetActivationStatus2, so a default value still runs a
+    /// command.
+    /// </summary>
+    GetActivationStatus2 = 0,
+    GetActivationStatus = 1,
+    InstallKey = 2,
+    InstallKey2 = 3,
+    ExpireKey = 4,
+    updateactivation = 5,
+    UserActivateSync = 6,
+}
+
+public enum ConnectionResult : int
+{
+    /// <summary>
+    /// Numbering starts at 1, so default(ConnectionResult) is 0, which is not a defined member and
+    /// fails Enum.IsDefined.
+    /// </summary>
+    Success = 1,
+    Error = 2,
+    NoInternet = 3,
+}

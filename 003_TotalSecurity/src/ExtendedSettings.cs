@@ -1,0 +1,6 @@
+public sealed class ExtendedSettings : PurchaseDialogModel
+{
+    public ExtendedSettings()
+    {
+    }
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using TotalSecurityEngine.Base;
+
+/// <summary>
+///     Install Update Class
+/// </summary>
+public sealed class InstallUpdate
+{
+    /// <summary>
+    ///     Main database
+    /// </summary>
+    private DatabaseConnection m_Main_Db;
+
+    /// <summary>
+    ///     Custom database currently being merged
+    /// </summary>
+    private DatabaseConnection m_Custom_Database;
+
+    private ProgressHandler m_Progress;
+
+    private FileProgressHandler m_FileProgress;
+
+    private UpdateCompletedHandler m_Completed;
+
+    /// <summary>
+    /// </summary>
+    public InstallUpdate()
+    {
+        // If the connection cannot be created, the error is only logged and m_Main_Db stays null.
+        // A later UpdateCompleteDatabase call then fails inside its outer catch and returns false
+        // without raising the completed event.
+        try
+        {
+            m_Main_Db = new DatabaseConnection();
+        }
+        catch (Exception ex)
+        {
+            AppHost.ErrorLogger.Log("cInstallUpdate|cInstallUpdate|", ex);
+        }
+    }
+
+    #region Event Functions
+
+    /// <summary>
+    ///     Progress Event
+    /// </summary>
+    /// <param name="value"></param>
+    /// <param name="value1"></param>
+    public delegate void ProgressHandler(int value, int value1);
+
+    /// <summary>
+    ///     Database File Progress Event
+    /// </summary>
+    /// <param name="value"></param>
+    /// <param name="value1"></param>
+    public delegate void FileProgressHandler(int value, int value1);
+
+    /// <summary>
+    ///     On Update Complete Event
+    /// </summary>
+    /// <param name="status"></param>
+    public delegate void UpdateCompletedHandler(UpdateStatus2 status);
+
+    /// <summary>
+    /// Handlers are combined with delegate +=, so adding the same handler twice makes it run twice.
+    /// Removing a handler that was never added does nothing.
+    /// </summary>
+    public void AddProgress(ProgressHandler handler)
+    {
+        m_Progress += handler;
+    }
+
+    public void RemoveProgress(ProgressHandler handler)
+    {
+        m_Progress -= handler;
+    }
+
+    public void AddFileProgress(FileProgressHandler handler)
+    {
+        m_FileProgress += handler;
+    }
+
+    public void RemoveFileProgress(FileProgressHandler handler)
+    {
+        m_FileProgress -= handler;
+    }
+
+    public void AddCompleted(UpdateCompletedHandler handler)
+    {
+        m_Completed += handler;
+    }
+
+    public void RemoveCompleted(UpdateCompletedHandler handler)
+    {
+        m_Completed -= handler;
+    }
+
+    #endregion
+
+    #region Custom Database Functions
+
+    /// <summary>
+    /// </summary>
+    /// <param name="sDbList">database file paths</param>
+    /// <returns></returns>
+    internal bool UpdateCompleteDatabase(List<string> sDbList)
+    {
+        // This flag becomes false only when a listed file is missing or the outer block throws. An
+        // exception while merging one file is logged, and the loop goes on with the flag
+        // unchanged.
+        var bSuccess = true;
+        try
+        {
+            var databaseStatus = 0;
+            // Overall progress is reported once as 0 of N before anything is opened. With three
+            // files, m_Progress gets (0,3) and m_FileProgress then gets (1,3), (2,3), (3,3). An
+            // empty list reports (0,0) and completes as success.
+            m_Progress?.Invoke(databaseStatus, sDbList.Count);
+            // The main database is opened once, before the loop, with the same flags that are used
+            // for every package.
+            m_Main_Db.OpenDatabase(AppHost.GetDatabasePath(), false, true, true, "", "");
+            foreach (var dbZipPath in sDbList)
+            {
+                DataSet dataSet = null;
+                try
+                {
+                    // After the first missing file, the remaining entries are still iterated but
+                    // skipped, and no file progress is reported for them.
+                    if (bSuccess)
+                    {
+                        // The counter is increased before the existence check, so numbering is
+                        // 1-based and a missing file still takes its number.
+                        databaseStatus++;
+                        m_FileProgress?.Invoke(databaseStatus, sDbList.Count);
+                        if (File.Exists(dbZipPath))
+                        {
+                            // A new connection is created for each package. After the loop,
+                            // m_Custom_Database refers to the last package that was opened.
+                            m_Custom_Database = new DatabaseConnection();
+                            m_Custom_Database.OpenDatabase(dbZipPath, false, true, true, "", "");
+                            // Only the first DetailRow is read. If the table is empty, Rows[0]
+                            // throws, the file is logged by the inner catch, and the loop moves
+                            // on.
+                            dataSet = m_Custom_Database.ExecuteQuery("SELECT CAST(DatabaseDate AS VARCHAR) AS DatabaseDate, Version FROM DatabaseDetail");
+                            // copy entry from custom db meta to DatabaseDetail table
+                            m_Main_Db.ExecuteNonQuery($"INSERT INTO DatabaseDetail VALUES ('{Convert.ToString(dataSet.Tables[0].Rows[0]["DatabaseDate"]).Replace("'", "''")}','{Convert.ToInt32(dataSet.Tables[0].Rows[0]["Version"])}')");
+                            foreach (cEnums.eCustomDBType enumCustomDBType in Enum.GetValues(typeof(cEnums.eCustomDBType)))
+                            {
+                                if (!bSuccess)
+                                {
+                                    break;
+                                }
+                                switch (enumCustomDBType)
+                                {
+                                    case cEnums.eCustomDBType.URL:
+                                        break;
+                                    case cEnums.eCustomDBType.Application:
+                                        break;
+                                    case cEnums.eCustomDBType.WhiteListDS:
+                                        break;
+                                    case cEnums.eCustomDBType.SSL:
+                                        break;
+                                    case cEnums.eCustomDBType.SSLEXE:
+                                        break;
+                                    case cEnums.eCustomDBType.DatabaseDetail:
+                                        break;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            // A missing package marks the whole run as failed and stops merging of
+                            // the packages after it.
+                            bSuccess = false;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    AppHost.ErrorLogger.Log($"cInstallUpdate|UpdateCompleteDatabase|{dbZipPath}|", ex);
+                }
+                finally
+                {
+                    dataSet = null;
+                }
+            }
+            // This is raised once, after all files. True maps to QueNoYesOK and false to
+            // QueNoCancelError.
+            m_Completed?.Invoke(bSuccess ? UpdateStatus2.QueNoYesOK : UpdateStatus2.QueNoCancelError);
+        }
+        catch (Exception ex)
+        {
+            bSuccess = false;
+            AppHost.ErrorLogger.Log("cInstallUpdate|UpdateCompleteDatabase|", ex);
+        }
+        return bSuccess;
+    }
+
+    #endregion
+}

@@ -1,0 +1,30 @@
+public sealed class MemberCollectionSection : KeyLookupBase
+{
+    private System.ComponentModel.BindingList<ConfigMember> m_cBaseSection;
+
+    public MemberCollectionSection()
+    {
+        this.Members = new System.ComponentModel.BindingList<ConfigMember>();
+        this.Members.ListChanged += new System.ComponentModel.ListChangedEventHandler(Members_ListChanged);
+    }
+
+    void Members_ListChanged(object sender, System.ComponentModel.ListChangedEventArgs e)
+    {
+        if (this.Members != null)
+        {
+            this.NotifyPropertyChanged("ParentBaseSectionState");
+        }
+    }
+
+    public System.ComponentModel.BindingList<ConfigMember> Members
+    {
+        get
+        {
+            return m_cBaseSection;
+        }
+        set
+        {
+            m_cBaseSection = value;
+        }
+    }
+}

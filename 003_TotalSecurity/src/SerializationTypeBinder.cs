@@ -1,0 +1,8 @@
+using System.Runtime.Serialization;
+
+internal sealed partial class SerializationTypeBinder : SerializationBinder
+{
+    public SerializationTypeBinder()
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System.IO;
+
+public sealed class StreamHolder
+{
+    public FileStream Stream;
+
+    public StreamHolder()
+    {
+    }
+}

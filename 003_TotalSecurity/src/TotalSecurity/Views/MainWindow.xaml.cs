@@ -1,0 +1,1128 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.ServiceProcess;
+using System.Threading;
+using System.Windows;
+using TotalSecurity.ViewModel.NG;
+using Application = System.Windows.Application;
+using Forms = System.Windows.Forms;
+
+namespace TotalSecurity.Views
+{
+    /// <summary>
+    /// Handles the main window - containing code is executed when the main window is launched.  
+    /// </summary>
+    public sealed partial class MainWindowViewModel : ViewModelBase
+    {
+        #region events
+        /// <summary>
+        /// Adds a handler without a lock. The loop reads the current list, builds a new combined
+        /// delegate and swaps it in only if the field still holds the list that was read. If
+        /// another thread changed the field in between, CompareExchange returns that newer list and
+        /// the loop retries on it. Delegates are immutable, so a list being invoked elsewhere is
+        /// never altered in place. When the field is null, Combine returns the new handler alone.
+        /// </summary>
+        public void AddFirstStateHandler(MainWindowViewModel.FirstStateHandler e)
+        {
+            MainWindowViewModel.FirstStateHandler f = firstHandlers;
+            MainWindowViewModel.FirstStateHandler x;
+            do
+            {
+                x = f;
+                MainWindowViewModel.FirstStateHandler y = (MainWindowViewModel.FirstStateHandler)Delegate.Combine(x, e);
+                f = Interlocked.CompareExchange(ref this.firstHandlers, y, x);
+            } while ((object)f != (object)x);
+        }
+
+        /// <summary>
+        /// Same compare-and-swap loop as the add method. Delegate.Remove drops the last matching
+        /// entry. Removing a handler that was never added leaves the list unchanged and still ends
+        /// the loop on the first pass.
+        /// </summary>
+        public void RemoveFirstStateHandler(MainWindowViewModel.FirstStateHandler e)
+        {
+            MainWindowViewModel.FirstStateHandler f = firstHandlers;
+            MainWindowViewModel.FirstStateHandler x;
+            do
+            {
+                x = f;
+                MainWindowViewModel.FirstStateHandler y = (MainWindowViewModel.FirstStateHandler)Delegate.Remove(x, e);
+                f = Interlocked.CompareExchange(ref this.firstHandlers, y, x);
+            } while ((object)f != (object)x);
+        }
+
+        /// <summary>
+        /// Same lock-free add loop, for the second handler list.
+        /// </summary>
+        public void AddSecondStateHandler(MainWindowViewModel.SecondStateHandler e)
+        {
+            MainWindowViewModel.SecondStateHandler f = secondHandlers;
+            MainWindowViewModel.SecondStateHandler x;
+            do
+            {
+                x = f;
+                MainWindowViewModel.SecondStateHandler y = (MainWindowViewModel.SecondStateHandler)Delegate.Combine(x, e);
+                f = Interlocked.CompareExchange(ref this.secondHandlers, y, x);
+            } while ((object)f != (object)x);
+        }
+
+        /// <summary>
+        /// Same lock-free remove loop, for the second handler list.
+        /// </summary>
+        public void RemoveSecondStateHandler(MainWindowViewModel.SecondStateHandler e)
+        {
+            MainWindowViewModel.SecondStateHandler f = secondHandlers;
+            MainWindowViewModel.SecondStateHandler x;
+            do
+            {
+                x = f;
+                MainWindowViewModel.SecondStateHandler y = (MainWindowViewModel.SecondStateHandler)Delegate.Remove(x, e);
+                f = Interlocked.CompareExchange(ref this.secondHandlers, y, x);
+            } while ((object)f != (object)x);
+        }
+
+        /// <summary>
+        /// Same lock-free add loop, for the third handler list.
+        /// </summary>
+        public void AddThirdStateHandler(MainWindowViewModel.ThirdStateHandler e)
+        {
+            MainWindowViewModel.ThirdStateHandler f = thirdHandlers;
+            MainWindowViewModel.ThirdStateHandler x;
+            do
+            {
+                x = f;
+                MainWindowViewModel.ThirdStateHandler y = (MainWindowViewModel.ThirdStateHandler)Delegate.Combine(x, e);
+                f = Interlocked.CompareExchange(ref this.thirdHandlers, y, x);
+            } while ((object)f != (object)x);
+        }
+
+        /// <summary>
+        /// Same lock-free remove loop, for the third handler list.
+        /// </summary>
+        public void RemoveThirdStateHandler(MainWindowViewModel.ThirdStateHandler e)
+        {
+            MainWindowViewModel.ThirdStateHandler f = thirdHandlers;
+            MainWindowViewModel.ThirdStateHandler x;
+            do
+            {
+                x = f;
+                MainWindowViewModel.ThirdStateHandler y = (MainWindowViewModel.ThirdStateHandler)Delegate.Remove(x, e);
+                f = Interlocked.CompareExchange(ref this.thirdHandlers, y, x);
+            } while ((object)f != (object)x);
+        }
+        #endregion
+
+        #region Properties
+        private bool GetIsBusy()
+        {
+            return isBusy;
+        }
+
+        private void SetIsBusy(bool value)
+        {
+            isBusy = value;
+        }
+
+        public bool IsTrialVersion { get { return isTrialVersion; } set { isTrialVersion = value; edu("IsTrialVersion"); } }
+
+        public bool IsFreeTrialFooter { get { return isFreeTrialFooter; } set { isFreeTrialFooter = value; edu("IsFreeTrialFooter"); } }
+
+        public string FreeTrialAmount { get { return freeTrialAmount; } set { freeTrialAmount = value; edu("FreeTrialAmount"); } }
+
+        /// <summary>
+        /// Backed by isLicenseChecked, not by a field of its own name. A change notice is raised
+        /// only under IsShowSupportIcon.
+        /// </summary>
+        public bool IsShowSupportIcon { get { return isLicenseChecked; } set { isLicenseChecked = value; edu("IsShowSupportIcon"); } }
+
+        public System.ComponentModel.BindingList<AppEntry> lstNetworkConnectionName { get { return networkConnectionNames; } set { networkConnectionNames = value; edu("lstNetworkConnectionName"); } }
+
+        /// <summary>
+        /// Every get of this and the command properties below builds a new DelegateCommand. A
+        /// binding that reads the property twice gets two different instances.
+        /// </summary>
+        public System.Windows.Input.ICommand OpenCheckMarkCommand { get { return new DelegateCommand(new System.Action<object>(OpenCheckMarkPdf)); } }
+
+        public System.Windows.Input.ICommand StartScanCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(StartScan));
+            }
+        }
+
+        public System.Windows.Input.ICommand PauseScanCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(ContinueScanCommand));
+            }
+        }
+
+        public System.Windows.Input.ICommand ResumeScanCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(StopScan));
+            }
+        }
+
+        public System.Windows.Input.ICommand MinimizeCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(Minimize));
+            }
+        }
+
+        public System.Windows.Input.ICommand MenuCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(ShowScreen), new System.Predicate<object>(CanRunCommandKdb));
+            }
+        }
+
+        public System.Windows.Input.ICommand StartQuickScans
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(StartCompleteScan), new System.Predicate<object>(CanRunCommandKdf));
+            }
+        }
+
+        public System.Windows.Input.ICommand ShowPlansCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(ShowPlansClick), new System.Predicate<object>(CanRunCommandKdg));
+            }
+        }
+
+        public System.Windows.Input.ICommand CloseCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(HandleClose));
+            }
+        }
+
+        public System.Windows.Input.ICommand ShowSettingsCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(HideSettingsOnUiThread), new System.Predicate<object>(CanRunCommandKdh));
+            }
+        }
+
+        public System.Windows.Input.ICommand EnterLicenseCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(ActivateNow));
+            }
+        }
+
+        public System.Windows.Input.ICommand OverviewTabCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(OpenOverviewTab), new System.Predicate<object>(CanRunCommandKdk));
+            }
+        }
+
+        public System.Windows.Input.ICommand IdentityTabCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(OpenIdentityTab), new System.Predicate<object>(CanRunCommandKdl));
+            }
+        }
+
+        public System.Windows.Input.ICommand WebProtectionTabCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(OpenWebProtectionTab), new System.Predicate<object>(CanRunCommandKdq));
+            }
+        }
+
+        public System.Windows.Input.ICommand FirewallTabCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(OpenFirewallTab), new System.Predicate<object>(CanRunCommandKeb));
+            }
+        }
+
+        public System.Windows.Input.ICommand ActionCenterTabCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(OpenActionCenterTab), new System.Predicate<object>(CanRunCommandKec));
+            }
+        }
+
+        public System.Windows.Input.ICommand StartUpTabCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(OpenStartupManagerTab), new System.Predicate<object>(CanRunCommandKed));
+            }
+        }
+
+        public System.Windows.Input.ICommand HideSettingOnMouseClickCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(RunOnUiThread), new System.Predicate<object>(CanRunCommandKee));
+            }
+        }
+
+        public System.Windows.Input.ICommand OpenActivationNagCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(OpenActivationNag), new System.Predicate<object>(CanRunCommandKel));
+            }
+        }
+
+        public System.Windows.Input.ICommand BuyNowFSliderCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(this.BuyNowFromSlider), new System.Predicate<object>(CanRunCommandKem));
+            }
+        }
+
+        public System.Windows.Input.ICommand OpenMyAccountCommand
+        {
+            get
+            {
+                return new DelegateCommand(new System.Action<object>(this.OpenMyAccountPage), new System.Predicate<object>(CanRunCommandKen));
+            }
+        }
+
+        public System.Windows.Input.ICommand AccountWindowsCommand
+        {
+            get { return new DelegateCommand(new System.Action<object>(this.ShowAccountWindows), new System.Predicate<object>(CanRunCommandKeo)); }
+        }
+        #endregion
+
+        #region Commands
+
+        /// <summary>
+        /// Does nothing unless IsEligibleForUpgrade is true. The tray icon is hidden while the two
+        /// screen changes run and is shown again only after both return.
+        /// </summary>
+        public void ShowUpgradeScreen(bool e)
+        {
+            try
+            {
+                if (IsEligibleForUpgrade())
+                {
+                    trayIcon.Visible = false;
+                    WindowUtils.ShowMainWindow();
+                    AppHost.cur = false;
+                    // Overview is switched to first and UpgradePlan second, so UpgradePlan is the
+                    // last screen requested.
+                    this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Overview, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                    this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.UpgradePlan, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                    trayIcon.Visible = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|UpgradeScreen", ex);
+            }
+        }
+
+        /// <summary>
+        /// Returns true in two cases. The first is when e is false, the registration is Registered,
+        /// iwk() is 2 and jpr() is false. The second is when the "isdbdownloaded" value reads 0,
+        /// which is also its default when absent. Otherwise the user's AutoUpdate setting decides.
+        /// An exception here yields false.
+        /// </summary>
+        private bool IsAllowAutoUpdate(bool e)
+        {
+            bool ret = false;
+
+            try
+            {
+                if (!e && AppHost.css.jzl().kjq() == TotalSecurityEngine.Base.eRegStats.Registered && (AppHost.css.jzl().iwk() == 2) && !AppHost.jpr())
+                {
+                    ret = true;
+                }
+                else if (AppHost.cxk<int>("isdbdownloaded", 0) == 0)
+                {
+                    ret = true;
+                }
+                else
+                {
+                    ret = AppHost.csv.oUpdateSettings.AutoUpdate;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|isAllowAutoUpdate", ex);
+            }
+
+            return ret;
+        }
+
+        private void UpdateProtectedText(bool e, string f, int x)
+        {
+            try
+            {
+                if (e)
+                {
+                    // Centres the text in a 28-character field. For a 10-character text, restPad
+                    // is 18, leftPad is 9 + 10 = 19 and rightPad is 9 + 19 = 28. With an odd
+                    // remainder the result is one short: 11 characters give restPad 17, leftPad 19
+                    // and rightPad 27. Text longer than 28 gives widths below its length, and
+                    // PadLeft and PadRight then return it unchanged.
+                    string txt = Localizer.ffj("IDS_PROTECTED_YOU");
+                    int restPad = 28 - txt.Length;
+                    int leftPad = restPad / 2 + txt.Length;
+                    int rightPad = (restPad / 2) + leftPad;
+
+                    this.statusLabel.Text = txt.PadLeft(leftPad).PadRight(rightPad);
+
+                    // In the protected case cuo is always 4; otherwise it takes the caller's x
+                    // together with the caller's text f.
+                    AppHost.cuo = 4;
+                }
+                else
+                {
+                    this.statusLabel.Text = f;
+                    AppHost.cuo = x;
+
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|UpdateProtectedText", ex);
+            }
+        }
+
+        private void OnServiceStartDoWork(object e, System.ComponentModel.DoWorkEventArgs f)
+        {
+            try
+            {
+                StartServices();
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|bgServiceStart_DoWork", ex);
+            }
+        }
+
+        /// <summary>
+        /// Blocking sequence, meant for the background worker rather than the UI thread. The
+        /// firewall block sleeps and each start call may wait up to 5000 ms.
+        /// </summary>
+        private void StartServices()
+        {
+            try
+            {
+                AppHost.cxt(AppHost.cty);
+                AppHost.cxt(AppHost.ctz);
+
+                AppHost.cxt(AppHost.cua);
+
+                #region Firewall
+                // The firewall is touched only when it is not already running and
+                // CheckServicePack1Installed passes. The dll and key values it fills are not used
+                // afterwards.
+                ServiceControllerStatus fwstatus = AppHost.jqb("itlfirewall");
+                if (fwstatus != ServiceControllerStatus.Running)
+                {
+                    string dll = string.Empty;
+                    string key = string.Empty;
+                    if (firewallInstaller.CheckServicePack1Installed(ref dll, ref key))
+                    {
+                        if (!AppHost.cxp("itlfirewall"))
+                        {
+                            // The service is installed through nfregdrv.exe only when cxp reports
+                            // it absent. The fixed 2000 ms pause gives the new service time to
+                            // register before its status is read again.
+                            AppHost.cxj("nfregdrv.exe", "itlfirewall", false, true, true, false);
+                            System.Threading.Thread.Sleep(2000);
+                        }
+
+                        fwstatus = AppHost.jqb("itlfirewall");
+                        if (fwstatus != ServiceControllerStatus.Running)
+                        {
+                            // Started with a 5000 ms wait only if the fresh status read is still
+                            // not Running.
+                            AppHost.cxj("itlfirewall", 5000, false);
+                        }
+                    }
+                }
+                #endregion
+
+                // cwl is checked and started before cwn. If cwl cannot be started the method
+                // returns, so cwn is never attempted in that run.
+                if (!AppHost.cxr(AppHost.cwl))
+                {
+                    if (AppHost.cxj(AppHost.cwl, 5000, true))
+                    {
+                        AppHost.ErrorLogger.bbh("Timer Service Started: {0}", "Started");
+                    }
+                    else
+                    {
+                        AppHost.ErrorLogger.bbh("Protection Service Not Found");
+                        return;
+                    }
+                }
+                else
+                {
+                    AppHost.ErrorLogger.bbh("Timer Service Already Running");
+                }
+
+
+                if (!AppHost.cxr(AppHost.cwn))
+                {
+                    if (AppHost.cxj(AppHost.cwn, 5000, true))
+                    {
+                        AppHost.ErrorLogger.bbh("F Timer Service Started: {0}", "Started");
+                    }
+                    else
+                    {
+                        AppHost.ErrorLogger.bbh("Firewall Service Not Found");
+                        return;
+                    }
+                }
+                else
+                {
+                    AppHost.ErrorLogger.bbh("F Timer Service Already Running");
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|StartServiceThread", ex);
+            }
+        }
+
+        internal void StartAllShields(bool e)
+        {
+            try
+            {
+                // RunWorkerAsync throws InvalidOperationException while the worker is busy. A
+                // second request during a run is therefore dropped rather than queued.
+                if (!AccessSettings.StartWorker.IsBusy)
+                {
+                    AccessSettings.StartWorker.RunWorkerAsync(e);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|StartALLShields", ex);
+            }
+        }
+
+        private void ShowAccountWindows(object e)
+        {
+            try
+            {
+                // When jpc() is true the account dialog is not shown, and the tray notifier
+                // windows are left open as well.
+                if (!AppHost.jpc())
+                {
+                    WindowUtils.CloseTrayNotifierWindows();
+                    WindowUtils.ShowMainWindow();
+                    DialogNotifier.ShowAppDialog(WindowView.Account, true, null, ProtectionEnums.PageFlags.Account, false);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|AccountWindows", ex);
+            }
+        }
+
+        public void RunEmulator()
+        {
+            try
+            {
+                mi.ckb();
+                // ckc runs only when this second ckb() result is not po.eNotRunning. The result of
+                // the call just above is discarded.
+                if (mi.ckb() != po.eNotRunning)
+                {
+                    mi.ckc();
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|RunEmulator", ex);
+            }
+        }
+
+        private void OpenCheckMarkPdf(object e)
+        {
+            try
+            {
+                Process.Start("https://downloads.example/doc/certified.pdf");
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|OpenCheckMark", ex);
+            }
+        }
+
+        private void OpenMyAccountPage(object e)
+        {
+            try
+            {
+                AccountLinkBuilder tmpJx = new AccountLinkBuilder();
+                TotalSecurity.Model.Common.ResponseDetails Resdetail = new TotalSecurity.Model.Common.ResponseDetails();
+                tmpJx.cbr(ref Resdetail);
+                // The account page opens only when the response carries a non-empty eml. Otherwise
+                // the click does nothing visible and nothing is logged.
+                if (!string.IsNullOrEmpty(Resdetail.eml))
+                {
+                    string val = tmpJx.cbr(Resdetail.eml, false);
+                    Process.Start(AppHost.jqe(val));
+                }
+                tmpJx = null;
+                Resdetail = null;
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|OpenMyAccount", ex);
+            }
+        }
+
+        public void BuyNowFromSlider(object e)
+        {
+            try
+            {
+                WindowUtils.CloseTrayNotifierWindows();
+                // The source is set before BuyNowCommon runs, so anything it triggers sees the
+                // overview slider as the origin.
+                AppHost.cvw = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource.From_OverView;
+                this.BuyNowCommon();
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|BuyNowFromSlider", ex);
+            }
+        }
+
+        /// <summary>
+        /// fae(null) always runs. The ActivateNow screen follows only when jpi() is true.
+        /// </summary>
+        public void BuyNowCommon()
+        {
+            try
+            {
+                fae(null);
+
+                if (AppHost.jpi())
+                {
+                    this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.ActivateNow, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|BuyNowCommon", ex);
+            }
+        }
+
+        private void OpenTechnicalSupport(object e)
+        {
+            try
+            {
+                Process.Start(AppHost.dbo());
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|TechnicalSupportClicked", ex);
+            }
+        }
+
+        private void OpenFaqs(object e)
+        {
+            try
+            {
+                Process.Start(AppHost.cxk());
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|FAQsClicked", ex);
+            }
+        }
+
+        private void GetIeVersion()
+        {
+            try
+            {
+                // A Windows Forms WebBrowser reports the installed Internet Explorer engine
+                // version. Only its major part is stored, as a string, under "iever", and the
+                // control is disposed right after.
+                using (var wb = new Forms.WebBrowser())
+                {
+                    AppHost.csu = wb.Version;
+                    AppHost.cxm("iever", Convert.ToString(AppHost.csu.Major), Microsoft.Win32.RegistryValueKind.String);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|GetIEVersion|", ex);
+            }
+        }
+
+        public void ReloadPurchaseNag()
+        {
+            try
+            {
+                // Each call builds a new nag view and view model. The event hook is attached to
+                // that new instance only, and any earlier instance keeps its own.
+                purchaseNagView = new TotalSecurity.Views.NG.ucPurchaseNag();
+                // The DataContext must be a WindowPurchaseNagViewModel. Any other type throws
+                // InvalidCastException, which is logged, and purchaseNagViewModel keeps its
+                // previous value.
+                purchaseNagViewModel = (WindowPurchaseNagViewModel)purchaseNagView.DataContext;
+                purchaseNagViewModel.edu(new EventHandler(OnMainWindowEvent));
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|ReloadPurchaseNag|", ex);
+            }
+        }
+
+        /// <summary>
+        /// Personal, Team and Corporate map to themselves. Any other mode, or an exception from
+        /// jpb(), yields Team.
+        /// </summary>
+        private TotalSecurityEngine.Base.cEnumsAll.DeploymentMode GetActivationPlan()
+        {
+            TotalSecurityEngine.Base.cEnumsAll.DeploymentMode planslidertype = TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Team;
+
+            try
+            {
+                switch (AppHost.jpb())
+                {
+                    case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Personal:
+                        {
+                            planslidertype = TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Personal;
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Team:
+                        {
+                            planslidertype = TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Team;
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Corporate:
+                        {
+                            planslidertype = TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Corporate;
+                            break;
+                        }
+                    default:
+                        {
+                            planslidertype = TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Team;
+                            break;
+                        }
+                }
+
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|GetActivationPlan|", ex);
+            }
+
+            return planslidertype;
+        }
+   
+        public void ShowPlansClick(object e)
+        {
+            try
+            {
+                // Personal and Corporate both go to dsy and Team goes to dsz. Any other cxb value
+                // skips this step but still reaches the jpi() check below.
+                switch (AppHost.cxb)
+                {
+                    case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Personal:
+                        {
+                            LegalDocuments.dsy("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown, ii1i1i1IIlll.None);
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Team:
+                        {
+                            LegalDocuments.dsz("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown, ii1i1i1IIlll.None);
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Corporate:
+                        {
+                            LegalDocuments.dsy("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown, ii1i1i1IIlll.None);
+                            break;
+                        }
+                }
+
+                if (AppHost.jpi())
+                {
+                    this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.ActivateNow, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowPlansClick|", ex);
+            }
+        }
+
+        #endregion
+
+        #region Language
+
+        /// <summary>
+        /// Each call adds one more dictionary to the merged dictionaries and never removes earlier
+        /// ones. WPF resolves a key from the last merged dictionary that holds it, so the most
+        /// recent call wins.
+        /// </summary>
+        internal void ChangeThemeByLanguage()
+        {
+            System.Windows.ResourceDictionary dict = null;
+            try
+            {
+                dict = new System.Windows.ResourceDictionary();
+
+                switch (AppHost.csv.CurrentLanguage.jvp())
+                {
+                    // Both Chinese variants, Korean and Polish share the English theme, as does
+                    // any unlisted language. Only French, German, Japanese and Russian have themes
+                    // of their own.
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Chinese_PRC:
+                        {
+                            dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Chinese_Hong_Kong_SAR:
+                        {
+                            dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.English:
+                        {
+                            dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.French_Standard:
+                        {
+                            dict.Source = new Uri("/Views/Themes/French.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.German_Standard:
+                        {
+                            dict.Source = new Uri("/Views/Themes/German.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Japanese:
+                        {
+                            dict.Source = new Uri("/Views/Themes/Japanese.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Korean:
+                        {
+                            dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Polish:
+                        {
+                            dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Russian:
+                        {
+                            dict.Source = new Uri("/Views/Themes/Russian.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+                    default:
+                        {
+                            dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
+                            Application.Current.Resources.MergedDictionaries.Add(dict);
+                            break;
+                        }
+                }
+
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|ChangeThemeAccordingToLanguage|", ex);
+            }
+        }
+
+
+        #endregion
+
+        #region Menu Commands
+        
+        public void ShowGeneralSettings()
+        {
+            try
+            {
+                // The settings screen is opened only when jpc() is false; otherwise the call has
+                // no effect.
+                if (!AppHost.jpc())
+                {
+                    this.ShowMainWindow();
+                    this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Settings, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowGeneralSettings|", ex);
+            }
+        }
+
+        private void LoadStartUpItems()
+        {
+            StartupScanner wsc = null;
+            var holder = new StartupItemsHolder();
+            holder.startupItems = null;
+            try
+            {
+                wsc = new StartupScanner(true);
+                holder.startupItems = new List<TotalSecurityEngine.Base.StartupManager.cStartupItem>();
+                wsc.GetStartupDetails(true);
+
+                if (wsc.eof != null)
+                {
+                    // Enumerable.All stops at the first element for which gpp returns false. Items
+                    // after that point are never passed to the holder.
+                    wsc.eof.All(holder.gpp);
+
+                    // Stored only when at least one item was collected. An empty scan leaves the
+                    // previously stored startup items as they were.
+                    if (holder.startupItems != null && holder.startupItems.Count() > 0)
+                    {
+                        AppHost.csv.SetStartUpItems(holder.startupItems);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|LoadStartUpForService", ex);
+            }
+            finally
+            {
+                if (wsc != null)
+                    wsc = null;
+
+                if (holder.startupItems != null)
+                    holder.startupItems = null;
+            }
+        }
+
+        /// <summary>
+        /// A non-Registered install is reported to the security center as wscUnknown with 3 before
+        /// any check. The retry timer starts only when Config is missing or did(5) does not return
+        /// SUCCESS.
+        /// </summary>
+        private void StartWscTimer()
+        {
+            try
+            {
+                if (AppHost.css.jzl().kjq() != TotalSecurityEngine.Base.eRegStats.Registered)
+                {
+                    AppHost.csv.SetWSCStatus(fb.SecurityCommand.wscUnknown, 3);
+                }
+
+                if (AppGlobals.Config == null || AppGlobals.Config.did(5) != TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS)
+                {
+                    this.wscTimer.Enabled = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|StartWSCTimer|", ex);
+            }
+        }
+
+        private void OnWscTimerTick(object e, EventArgs f)
+        {
+            try
+            {
+                // Once the count reaches 10 the timer is disabled, but the rest of this tick still
+                // runs. That allows one last status push and did(5) check.
+                if (wscRetryCount >= 10)
+                {
+                    AppHost.ErrorLogger.bbj("TimerCheckForWSC_Tick :: all retry failed");
+                    this.wscTimer.Enabled = false;
+                }
+
+                wscRetryCount++;
+
+                // Repeated on every tick so that a non-Registered state keeps being reported while
+                // the timer runs.
+                if (AppHost.css.jzl().kjq() != TotalSecurityEngine.Base.eRegStats.Registered)
+                {
+                    AppHost.csv.SetWSCStatus(fb.SecurityCommand.wscUnknown, 3);
+                }
+
+                // A successful did(5) stops the timer before the retry limit is reached.
+                if (AppGlobals.Config != null && AppGlobals.Config.did(5) == TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS)
+                {
+                    this.wscTimer.Enabled = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerCheckForWSC_Tick()", ex);
+            }
+        }
+        #endregion
+
+        #region Activate Now Events
+
+        /// <summary>
+        /// Has no effect when settings are not visible, so it can be called on any state change.
+        /// </summary>
+        internal void HideSettingsIfVisible()
+        {
+            if (IsSettingsVisible) HideSettingsOnUiThread(null);
+        }
+
+        /// <summary>
+        /// The argument and this instance are captured in a state object so that gqo can run with
+        /// them on the UI dispatcher.
+        /// </summary>
+        private void HideSettingsOnUiThread(object e)
+        {
+            SettingsDispatchState state = new SettingsDispatchState();
+            state.gqn = e;
+            state.gqm = this;
+            DispatcherHelper.byz(Application.Current.Dispatcher, new System.Action(state.gqo));
+        }
+
+        private void RunOnUiThread(object e)
+        {
+            DispatcherHelper.byz(Application.Current.Dispatcher, new System.Action(HideSettingOnMouseClick));
+        }
+
+        public void OpenActivationNag(object e)
+        {
+            try
+            {
+                this.ShowActivationNag(e, TotalSecurityEngine.Base.cEnumsAll.ShieldType.NONE);
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|OpenActivationNag|", ex);
+            }
+        }
+
+        public void ShowActivationNag(object e, TotalSecurityEngine.Base.cEnumsAll.ShieldType f)
+        {
+            try
+            {
+                bool openactivation = true;
+                // Only a boolean argument can turn openactivation off. Null or any other type,
+                // such as a command parameter string, counts as true.
+                if (e is bool)
+                {
+                    openactivation = (bool)e;
+                }
+
+                // Tray notifier windows are closed even when the early return below follows.
+                WindowUtils.CloseTrayNotifierWindows();
+
+                if (openactivation && AppHost.jpc())
+                {
+                    return;
+                }
+
+                // Only the registration states listed here show anything. Any other state closes
+                // the tray windows and returns silently.
+                switch (AppHost.css.jzl().kjq())
+                {
+                    case TotalSecurityEngine.Base.eRegStats.Registered:
+                        {
+                            if (AppHost.css.jzl().iwk() == 2)
+                            {
+                                // jzq is called before fep is read, so the check below sees
+                                // whatever jzq leaves in fep. A null fep leads to the
+                                // AfterCleanNag dialog, not AboutUs.
+                                AppHost.css.jzq();
+                                if (AppHost.css.fep != null && !AppHost.css.fep.kjl())
+                                {
+                                    this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.AboutUs, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                                }
+                                else
+                                {
+                                    DialogNotifier.ShowAppDialog(WindowView.AfterCleanNag, true, f, 0, true);
+                                }
+                            }
+                            else
+                            {
+                                this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.AboutUs, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                            }
+                            break;
+                        }
+                    case TotalSecurityEngine.Base.eRegStats.Trial:
+                    case TotalSecurityEngine.Base.eRegStats.TrialExpired:
+                    case TotalSecurityEngine.Base.eRegStats.SubscriptionExpired:
+                        {
+                            DialogNotifier.ShowAppDialog(WindowView.TrialNag, true, f, 0, true);
+                            break;
+                        }
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|OpenActivationNag|", ex);
+            }
+        }
+
+        private void ShowScreen(object e)
+        {
+            try
+            {
+                // On the free-trial screen the argument is ignored. The window either completes
+                // its load, when screenHistory exists and cxj() holds "firstshow" or "insdb", or
+                // falls back to Overview.
+                if (this.currentScreen == TotalSecurityEngine.Base.cEnumsAll.ScreenAction.FreeTrailInAppScreen)
+                {
+                    if (screenHistory != null && (AppHost.cxj().Contains("firstshow") || AppHost.cxj().Contains("insdb") || AppHost.cxj().Contains("insdb")))
+                    {
+                        WindowLoadAfterComplete(false);
+                        AppHost.ErrorLogger.bbh("FreeTrailInAppScreen : oCurrentMainScreen | {0}", "Close");
+                    }
+                    else
+                    {
+                        this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Overview, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                    }
+                }
+                else
+                {
+                    // Any other screen is chosen by the argument's string form. A null argument
+                    // becomes an empty string through Convert.ToString. Whatever ddl does with a
+                    // value that names no ScreenAction, an exception it throws is logged here and
+                    // the screen stays as it was.
+                    TotalSecurityEngine.Base.cEnumsAll.ScreenAction objtemp = LockHelper.ddl<TotalSecurityEngine.Base.cEnumsAll.ScreenAction>(Convert.ToString(e));
+                    this.ChangeScreen(objtemp, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("frmMain|ShowScreen|error", ex);
+            }
+        }
+        #endregion
+
+    }
+}

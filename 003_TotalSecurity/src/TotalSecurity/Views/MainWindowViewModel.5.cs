@@ -1,0 +1,1140 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization.Json;
+using System.Security.Policy;
+using System.Security.Principal;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using System.Xml.Serialization;
+using Microsoft.Win32;
+using Microsoft.Win32.TaskScheduler;
+using TotalSecurity;
+using TotalSecurity.ActService;
+using TotalSecurity.ViewModel;
+using TotalSecurity.ViewModel.NG;
+using TotalSecurity.Views;
+using TotalSecurity.Views.CommonPages;
+using TotalSecurity.Views.DashBoard;
+using TotalSecurityEngine;
+using TotalSecurityEngine.Action;
+using TotalSecurityEngine.Base;
+using TotalSecurityEngine.Data;
+using TotalSecurityEngine.Delegates;
+using WPFToolkit.Utilities;
+using System.Diagnostics.Eventing.Reader;
+using System.Windows.Forms;
+using TotalSecurity.Hyperlinq;
+using TotalSecurity.MethodArgs;
+using System.Windows.Documents;
+using System.Windows.Controls.Primitives;
+using Microsoft.VisualBasic;
+using Application = System.Windows.Application;
+using MessageBox = System.Windows.MessageBox;
+using Path = System.IO.Path;
+using TotalSecurityEngine.Helpers;
+using TotalSecurityEngine.Upgrader;
+using TotalSecurity.HelperClasses;
+using TAFactory.IconPack;
+using TotalSecurity.ViewModel.DashBoard;
+using System.Windows.Interop;
+using SavapiSDK;
+using TotalSecurity.ShellTray;
+using System.Timers;
+using System.Data.SQLite;
+using System.Management;
+using System.Runtime.Remoting.Messaging;
+using Newtonsoft.Json;
+using IWshRuntimeLibrary;
+using System.Web;
+using TotalSecurity.PageHandlers;
+using TotalSecurityEngine.Action.URLScanner;
+using TotalSecurityEngine.VirusScanner;
+using TotalSecurityEngine.ZipEngineFactory;
+using TotalSecurityEngine.ZipEngineFactory.SharpEngine;
+using TotalSecurity.ViewModel.InAppMarket;
+using TotalSecurity.Controls;
+using TotalSecurity.ViewModel.SystemOptimizer;
+using static TotalSecurity.ActService.OnlineActivationCall;
+using TotalSecurity.Services;
+using TotalSecurity.AppUpdaterOld;
+using ScreenAction = TotalSecurityEngine.Base.cEnumsAll.ScreenAction;
+using ScreenId = TotalSecurityEngine.Base.cEnumsAll.ScreenId;
+using EditionKind = TotalSecurityEngine.Base.cEnumsAll.EditionKind;
+using DiscountLevel = TotalSecurityEngine.Base.cEnums.DiscountLevel;
+
+namespace TotalSecurity.Views
+{
+	public sealed partial class MainWindowViewModel : ViewModelBase
+	{
+        internal void CloseApp()
+		{
+			try
+			{
+				// A nonzero closeonexit shuts down. Otherwise any open slider is closed and the
+				// window goes to the tray. The shutdown delegate is created once and then reused.
+				if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+				{
+                    Dispatcher dispatcher = Application.Current.Dispatcher;
+                    System.Action action = closeAppAction;
+					if (action == null)
+					{
+						action = (closeAppAction = new System.Action(ShutdownApplication));
+					}
+					UiDispatcher.byz(dispatcher, action);
+				}
+				else
+				{
+					if (SliderUtils.IsSliderInWindow)
+					{
+						CloseOpenSlider(false);
+					}
+					MinimizeToTray(true);
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|CloseApp|", ex);
+			}
+		}
+        private void StartDatabaseUpdate(bool isUserInitiated, bool showProgress, bool isForced)
+        {
+            try
+            {
+                this.IsDatabaseUpdateForced = isForced;
+                // RunWorkerAsync throws if an update is already running. The exception is caught
+                // and logged, so the second request is dropped.
+                this.databaseUpdateWorker.RunWorkerAsync();
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh(string.Format("MainWindowViewModel|StartDatabaseUpdator|", new object[0]), ex);
+            }
+        }
+        public void ShowOnAccessNotification<T>(T item)
+        {
+            try
+            {
+                // Matching is by exact type, so subclasses of cInfectedItemData and other list
+                // types are ignored.
+                if (typeof(T) == typeof(cInfectedItemData))
+                {
+                    MainWindowViewModel.aeq<T> notifier = new MainWindowViewModel.aeq<T>();
+                    notifier.grf = this;
+                    notifier.gre = new cInfectedItemData();
+                    notifier.gre = (cInfectedItemData)Convert.ChangeType(item, typeof(T));
+                    UiDispatcher.byz(Application.Current.Dispatcher, new System.Action(notifier.grg));
+                    notifier.gre = null;
+                }
+                else if (typeof(T) == typeof(List<cInfectedItemData>))
+                {
+                    MainWindowViewModel.CleanedItemsReporter<T> reporter = new MainWindowViewModel.CleanedItemsReporter<T>();
+                    reporter.owner = this;
+                    reporter.cleanedItems = new List<cInfectedItemData>();
+                    reporter.cleanedItems = (List<cInfectedItemData>)Convert.ChangeType(item, typeof(T));
+                    // A null or empty list shows nothing.
+                    if (reporter.cleanedItems == null || reporter.cleanedItems.Count<cInfectedItemData>() == 0)
+                    {
+                        return;
+                    }
+                    UiDispatcher.byz(Application.Current.Dispatcher, new System.Action(reporter.ReportCleanedItems));
+                    reporter.cleanedItems = null;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowOnAccessNotification|", ex);
+                // Any failure clears both pending notifications, not only the one this call
+                // handles.
+                this.pendingItemNotification = null;
+                this.pendingFirewallNotification = null;
+            }
+        }
+        public void ShowFirewallNotification(cs app)
+        {
+            System.Action action = null;
+            MainWindowViewModel.ManagedAppAdder adder = new MainWindowViewModel.ManagedAppAdder();
+            adder.app = app;
+            adder.owner = this;
+            try
+            {
+                Dispatcher dispatcher = Application.Current.Dispatcher;
+                System.Action action2 = action;
+                if (action2 == null)
+                {
+                    action2 = (action = new System.Action(adder.AddManagedApp));
+                }
+                UiDispatcher.byz(dispatcher, action2);
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowFirewallNotification|", ex);
+                this.pendingItemNotification = null;
+                this.pendingFirewallNotification = null;
+            }
+        }
+        public void InitializeShellTrayForAnimation()
+        {
+            try
+            {
+                // Starting at frame 1 makes icon two the first frame shown once the timer is
+                // enabled.
+                this.refreshIntervalMinutes = 1;
+                // At 298 ms per frame, one pass through all four icons takes about 1.2 seconds.
+                this.animationTimer.Interval = 298.0;
+                this.animationTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.OnShellTrayAnimationElapsed);
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|InitializeShellTrayForAnimation|", ex);
+            }
+        }
+        /// <summary>
+        /// The frame number kept in refreshIntervalMinutes drives a four-frame cycle. Frame 1 shows
+        /// icon two and moves to 3, 3 shows icon three and moves to 2, 2 shows icon one and moves
+        /// to 4, and 4 shows icon four and moves back to 1. Any value outside 1–4 leaves the icon
+        /// as it is, and the cycle never advances.
+        /// </summary>
+        private void OnShellTrayAnimationElapsed(object sender, System.Timers.ElapsedEventArgs args)
+        {
+            try
+            {
+                int frame = this.refreshIntervalMinutes;
+                if (frame != 1)
+                {
+                    if (frame != 2)
+                    {
+                        if (frame != 3)
+                        {
+                            if (frame == 4)
+                            {
+                                this.trayIcon.Icon = Resources2.GetIconFour();
+                                this.refreshIntervalMinutes = 1;
+                            }
+                        }
+                        else
+                        {
+                            this.trayIcon.Icon = Resources2.GetIconThree();
+                            this.refreshIntervalMinutes = 2;
+                        }
+                    }
+                    else
+                    {
+                        this.trayIcon.Icon = Resources2.GetIconOne();
+                        this.refreshIntervalMinutes = 4;
+                    }
+                }
+                else
+                {
+                    this.trayIcon.Icon = Resources2.GetIconTwo();
+                    this.refreshIntervalMinutes = 3;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("MainWindowViewModel|oShellTrayAnimaton_Timer_Elapsed|", ex);
+            }
+        }
+		public void AnimateShellTray(string message)
+		{
+			try
+			{
+				if (!AppHost.cuz)
+				{
+					// This runs only when cuz is false. A message over 65 characters becomes its
+					// first 62 plus "..", 64 in all, and shorter ones pass unchanged. The tray
+					// text below takes the same value, trimmed or not.
+					if (!string.IsNullOrEmpty(message) && message.Length > 65)
+					{
+						message = message.Substring(0, 62) + "..";
+					}
+					this.ShowShellTrayIcon(3, AppHost.cyw(), message, ToolTipIcon.Info, "");
+				}
+                this.trayIcon.Text = message;
+                this.trayIcon.Visible = true;
+                this.animationTimer.Enabled = true;
+            }
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|AnimateShellTray|", ex);
+			}
+		}
+		public void StopShellTrayAnimation()
+		{
+			try
+			{
+                this.animationTimer.Enabled = false;
+                this.trayIcon.Text = ((!AppHost.cur) ? AppHost.cyw() : ResourceStrings.ffj("IDS_NOTIFY_TITLE1"));
+                this.trayIcon.Icon = Resources2.GetApplicationIcon();
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|StopShellTrayAnimation|", ex);
+			}
+		}
+		private void ActivateNow(object parameter)
+		{
+			try
+			{
+				this.ChangeScreen(ScreenAction.ActivateNow, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), ScreenId.PlanScreen, DiscountLevel.Unknown);
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|ActivateNow|", ex);
+			}
+		}
+		private void CreateWeeklySchedular()
+		{
+			try
+			{
+				int value = 0;
+				DateTime now = DateTime.Now;
+				// Today's weekday maps to its single DaysOfTheWeek flag: Sunday 1, Monday 2,
+				// doubling up to Saturday 64. The weekly scan therefore repeats on the weekday
+				// this runs. Run on a Wednesday, value is 8 and the scan runs every Wednesday.
+				switch (now.DayOfWeek)
+				{
+					case DayOfWeek.Monday:
+						value = 2;
+						break;
+					case DayOfWeek.Tuesday:
+						value = 4;
+						break;
+					case DayOfWeek.Wednesday:
+						value = 8;
+						break;
+					case DayOfWeek.Thursday:
+						value = 16;
+						break;
+					case DayOfWeek.Friday:
+						value = 32;
+						break;
+					case DayOfWeek.Saturday:
+						value = 64;
+						break;
+					case DayOfWeek.Sunday:
+						value = 1;
+						break;
+				}
+				ScanScheduleConfig scheduleConfig = new ScanScheduleConfig();
+				scheduleConfig.SetTaskArguments(AppHost.cxo());
+				scheduleConfig.SetTaskName(AppHost.cze());
+				scheduleConfig.SetTaskDescription("scnq");
+				scheduleConfig.SetTriggerType(TaskTriggerType.Weekly);
+				// A StartBoundary of now also fixes the time of day of every weekly run to the
+				// moment this was called.
+				scheduleConfig.SetWeeklyTrigger(new WeeklyTrigger
+				{
+					DaysOfWeek = (DaysOfTheWeek)Convert.ToInt16(value),
+					StartBoundary = DateTime.Now
+				});
+				AppHost.cta.SetSchedule(scheduleConfig);
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|CreateWeeklySchedular|", ex);
+			}
+		}
+		private void EnableDisableSSL(bool enable)
+		{
+			try
+			{
+				// Enabling follows the firewall's IsAllowHTTPS setting rather than forcing it on.
+				// Disabling always passes false.
+				if (enable)
+				{
+					AppGlobals.Session.amy(AppHost.csv.GetFireWallSettings().IsAllowHTTPS);
+				}
+				else
+				{
+					AppGlobals.Session.amy(enable);
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|EnableDisableSSL|", ex);
+			}
+		}
+		private void ToastNotificationDoWork(object sender, DoWorkEventArgs args)
+		{
+			try
+			{
+				// Any argument that is not a string is ignored.
+				if (args.Argument is string)
+				{
+					string message = (string)args.Argument;
+					this.ShowToastNotification(message);
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgToastNotification_DoWork|", ex);
+			}
+		}
+		private void ShowToastNotification(string message)
+		{
+			Process process = null;
+			try
+			{
+				string toastPath = Path.Combine(AppHost.cyo(), "ToastNotification.exe");
+				// When the helper file is missing, no toast appears and nothing is logged.
+				if (System.IO.File.Exists(toastPath))
+				{
+					process = new Process();
+					process.StartInfo.FileName = toastPath;
+					// The helper gets this executable's file name minus its last four characters,
+					// so "App.exe" becomes "App".
+					string fileName = Process.GetCurrentProcess().MainModule.FileVersionInfo.FileName;
+					fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
+					fileName = fileName.Substring(0, fileName.Length - 4);
+					process.StartInfo.Arguments = fileName + " " + message;
+					process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+					process.StartInfo.RedirectStandardOutput = true;
+					process.StartInfo.RedirectStandardError = true;
+					process.StartInfo.UseShellExecute = false;
+					process.StartInfo.CreateNoWindow = true;
+					process.Start();
+					// Blocks until the helper exits. The DoWork handler above runs this on the
+					// worker thread, not the UI thread.
+					process.WaitForExit();
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowToastNotification|", ex);
+			}
+		}
+		/// <summary>
+		/// Returns true only when all of these hold: css is present, jqh(true) is us, uk or au, the
+		/// status is Trial with kjs() at most 5, the order file deserializes to a non-null value,
+		/// and its OrderDate is at least one hour before the current UTC time. An order 45 minutes
+		/// old gives false; one 90 minutes old gives true.
+		/// </summary>
+		public bool CheckActReminder2(out cCdnOrderParam orderParam)
+		{
+			bool result = false;
+			orderParam = null;
+			UpgradeManager upgradeManager = null;
+			cCdnOrderParam cCdnOrderParam = null;
+			try
+			{
+				orderParam = cCdnOrderParam;
+				upgradeManager = new UpgradeManager();
+				if (AppHost.css == null)
+				{
+					return result;
+				}
+				AppHost.css.jzm();
+				if ((AppHost.jqh(true).ToLower() != "us" && AppHost.jqh(true).ToLower() != "uk" && AppHost.jqh(true).ToLower() != "au") || (AppHost.css.jzl().kjq() != eRegStats.Trial || AppHost.css.jzl().kjs() > 5))
+				{
+					return result;
+				}
+				string s = string.Empty;
+				if (upgradeManager.cel.brs(AppHost.dbu(), out s))
+				{
+					// A successful call that leaves s empty ends the check with false. A non-empty
+					// s is logged and the check goes on.
+					if (string.IsNullOrEmpty(s))
+					{
+						return result;
+					}
+					AppHost.ErrorLogger.bbh(s, AppHost.dag(), false);
+				}
+				if (!AppHost.ctc.cko<cCdnOrderParam>(ref cCdnOrderParam, AppHost.dag()))
+				{
+					AppHost.ErrorLogger.bbh("CheckActReminder()|curropt file downloaded unable to Deserialize skipping", new object[0]);
+					return result;
+				}
+				if (cCdnOrderParam != null)
+				{
+					result = (DateTime.UtcNow.Subtract(cCdnOrderParam.OrderDate).TotalHours >= 1.0);
+					return result;
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh(string.Format("{0}|CheckActReminder()|exception:", this), ex);
+			}
+			finally
+			{
+				// orderParam always receives whatever was deserialized, even when the result is
+				// false or an exception was logged.
+				orderParam = cCdnOrderParam;
+			}
+			return false;
+		}
+		/// <summary>
+		/// Tag 0 marks the first pass and 1 the follow-up pass. Registered with iwk() 1 stops the
+		/// timer for good.
+		/// </summary>
+		private void OnResultToasterTick(object sender, System.EventArgs args)
+		{
+			cCdnOrderParam cCdnOrderParam = null;
+			try
+			{
+				if (AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 1)
+				{
+					this.resultToastTimer.Enabled = false;
+					return;
+				}
+				// On the first pass nothing is shown when cxj() contains "firstshow". Later passes
+				// always reach the notifiers.
+				if (!AppHost.cxj().Contains("firstshow") || Convert.ToInt32(this.resultToastTimer.Tag) != 0)
+				{
+					AppHost.css.jzq();
+					int viewCount = 1;
+					int nFoundItem = AppHost.csz.jfp().nFoundItem;
+					if (Convert.ToInt32(this.resultToastTimer.Tag) == 0 && !AppHost.jpc() && AppHost.css.jzl().kjq() == eRegStats.SubscriptionExpired && AppHost.css.jzl().iwk() == 2)
+					{
+						LicenseManager.dsw.ShowStartupNotifier(false);
+					}
+					else if (!AppHost.jpc())
+					{
+						if (AppHost.cxd != (EditionKind)3 && !AppHost.jps() && AppHost.cxk<int>("dntshowact", 0) == 0)
+						{
+							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.TrayAccountNotActivate, DiscountLevel.Unknown, null, null);
+						}
+						else if (Convert.ToInt32(this.resultToastTimer.Tag) == 0 && this.CheckActReminder2(out cCdnOrderParam))
+						{
+							// aroview counts how many times the activation reminder has been
+							// shown.
+							viewCount = AppHost.cxk<int>("aroview", 0);
+							AppHost.cxm<int>("aroview", ++viewCount, RegistryValueKind.DWord);
+							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.activationreminder, DiscountLevel.Unknown, null, null);
+						}
+						else
+						{
+							LicenseManager.dsw.ShowStartupNotifier(Convert.ToInt32(this.resultToastTimer.Tag) == 0 && AppHost.cuz);
+						}
+					}
+				}
+				// Only the first pass reschedules, and only while the days since kjy() are at most
+				// cth. Convert.ToInt32 rounds the day count to the nearest whole number. The
+				// 13,800,000 ms (230 minutes) is replaced by the "tosstnext" minutes when that
+				// value is positive. The second pass always turns the timer off.
+				if (Convert.ToInt32(DateTime.Now.Subtract(AppHost.css.jzl().kjy()).TotalDays) <= AppHost.cth && Convert.ToInt32(this.resultToastTimer.Tag) == 0)
+				{
+                    this.resultToastTimer.Enabled = true;
+                    this.resultToastTimer.Interval = 13800000;
+					this.SetTimersRuntime(ref this.resultToastTimer, "tosstnext");
+					this.resultToastTimer.Tag = 1;
+				}
+				else
+				{
+                    this.resultToastTimer.Enabled = false;
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerResToaster_Tick|", ex);
+			}
+		}
+		/// <summary>
+		/// The key's value is in minutes, and only a positive value replaces the interval. For
+		/// example, 5 gives 300,000 ms, while 0 or a negative value keeps the timer's current
+		/// interval. Values above 35,791 overflow the int product of 60,000 and the minutes.
+		/// </summary>
+		private void SetTimersRuntime(ref System.Windows.Forms.Timer timer, string key)
+		{
+			try
+			{
+				int minutes = LicenseManager.dsy<int>(key);
+				if (minutes > 0)
+				{
+					timer.Interval = 60000 * minutes;
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|SetTimersRuntime|", ex);
+			}
+		}
+		public void FirePixelInWeb2(string url, bool openInBrowser)
+		{
+			MainWindowViewModel.PixelFirer pixelFirer = new MainWindowViewModel.PixelFirer();
+			pixelFirer.url = url;
+			try
+			{
+				if (openInBrowser)
+				{
+					Process.Start(pixelFirer.url);
+				}
+				else
+				{
+					// Without openInBrowser, the request is queued to the thread pool and this
+					// returns at once. Errors inside FirePixel are not caught by this try.
+					ThreadPool.QueueUserWorkItem(new WaitCallback(pixelFirer.FirePixel));
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh(string.Format("FirePixelInWeb()|url:{0}", pixelFirer.url), ex);
+			}
+		}
+		private void OnWebBrowserDocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs args)
+		{
+		}
+		private void OnAllUpgradeCheckDoWork(object sender, DoWorkEventArgs args)
+		{
+			try
+			{
+				this.UpgradeAllUrl();
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckForALLUpgrade_DoWork|", ex);
+			}
+		}
+		private void OnAllUpgradeCheckCompleted(object sender, RunWorkerCompletedEventArgs args)
+		{
+			try
+			{
+				this.SetNotificationSettings();
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckForALLUpgrade_RunWorkerCompleted|", ex);
+			}
+		}
+		private void UpgradeAllUrl()
+		{
+			try
+			{
+				// Skips the check when there is no upgrade checker, because CheckPhoneAndAppUpdate
+				// uses it without testing for null.
+				if (this.upgradeChecker != null)
+				{
+					this.CheckPhoneAndAppUpdate();
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|UpgradeALLURL|", ex);
+			}
+		}
+		private void CheckPhoneAndAppUpdate()
+		{
+			try
+			{
+				// User-initiated checks close other windows and report a missing network or an
+				// up-to-date app in dialogs. Timer-driven checks stay silent.
+				if (this.isUserInitiated)
+				{
+					WindowUtils.CloseOtherWindows("MainWindowWindow", true);
+					if (!NetworkChecker.cgi())
+					{
+						DialogNotifier.ShowDialog(AppHost.cyw(), ResourceStrings.ffj("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
+						return;
+					}
+				}
+				UpgradeCheckResult upgradeResult = this.upgradeChecker.cep(false, true);
+				string inAppPhone = ne.cnk();
+				// TELNO_INAPP is written even when empty, while TELNO keeps its old value when
+				// none is returned.
+				AppHost.cxm<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
+				AppHost.cxn<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
+				bool isTELNO_Server = false;
+				string phoneNumber = this.upgradeChecker.cep(out isTELNO_Server);
+				if (!string.IsNullOrEmpty(phoneNumber))
+				{
+                    AppHost.cxm<string>("TELNO", phoneNumber, RegistryValueKind.String);
+					AppHost.cxn<string>("TELNO", phoneNumber, RegistryValueKind.String);
+				}
+				AppHost.cxm<int>("ISTELNO", isTELNO_Server ? 1 : 0, RegistryValueKind.DWord);
+				this.SetScreenByActivation();
+				// Upgrade prompts are skipped while jpc() is true, but the phone values above are
+				// still saved.
+				if (!AppHost.jpc())
+				{
+					switch (upgradeResult)
+					{
+						case UpgradeCheckResult.AppAvailable:
+							{
+								MainWindowViewModel.aej upgradePrompt = new MainWindowViewModel.aej();
+								upgradePrompt.gqk = this;
+								upgradePrompt.gqj = false;
+								// First throws on an empty list, and the outer catch logs it. A
+								// mandatory upgrade skips the prompt and goes straight to the URL
+								// or the Update screen.
+								bool isMandtory = this.upgradeChecker.cek.First<cUpgrade>().IsMandtory;
+								if (isMandtory)
+								{
+									upgradePrompt.gqj = true;
+								}
+								else
+								{
+									Dispatcher dispatcher = Application.Current.Dispatcher;
+									UiDispatcher.byz(dispatcher, new System.Action(upgradePrompt.gql));
+								}
+								if (upgradePrompt.gqj)
+								{
+									eUpgradeType updateType = this.upgradeChecker.cek.First<cUpgrade>().UpdateType;
+									if (updateType == eUpgradeType.AppOpenInUrl)
+									{
+										this.upgradeChecker.cer();
+									}
+									else
+									{
+										this.ChangeScreen(ScreenAction.Update, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), ScreenId.PlanScreen, DiscountLevel.Unknown);
+									}
+								}
+								return;
+							}
+						case UpgradeCheckResult.None:
+							return;
+						case UpgradeCheckResult.UptoDate:
+							{
+								if (this.isUserInitiated)
+								{
+									DialogNotifier.ShowDialog(AppHost.cyw(), ResourceStrings.ffj("IDS_APPUPTODATE"), MessageButtons.OK, false, false);
+								}
+								return;
+							}
+						case UpgradeCheckResult.ConnectionError:
+							return;
+						case UpgradeCheckResult.UnknownError:
+							return;
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|CheckPhoneandAppUpdate|", ex);
+			}
+		}
+		private void OnUpdateCheckDoWork(object sender, DoWorkEventArgs args)
+		{
+			try
+			{
+				this.CheckPhoneAndAppUpdate();
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckForUpdate_DoWork|", ex);
+			}
+		}
+		private void CloseShell(object sender, RunWorkerCompletedEventArgs args)
+		{
+			try
+			{
+				// Each completed update check re-arms the database timer and then the notification
+				// timer before dik() runs.
+				this.UpdateDbUpdateTimer();
+				this.SetNotificationSettings();
+				AppGlobals.Config.dik();
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckForUpdate_RunWorkerCompleted|", ex);
+			}
+		}
+		internal void UpdateDbUpdateTimer()
+		{
+			try
+			{
+				this.SetTimersRuntime(ref this.databaseUpdateTimer, "dbupdt");
+                this.databaseUpdateTimer.Enabled = this.kcx(false);
+				this.databaseUpdateTimer.Start();
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|UpdateDbUpdateTimer|", ex);
+			}
+		}
+		internal void SetNotificationSettings()
+		{
+			try
+			{
+				cNotifyInfo cNotifyInfo = null;
+				bool useDefault = true;
+				if (AppHost.ctc.cko<cNotifyInfo>(ref cNotifyInfo, AppHost.czv()))
+				{
+					List<cDateRangeConfig> dateRangeConfig = cNotifyInfo.DateRangeConfig;
+					int installedDays = AppHost.css.jzl().kjs();
+                    // The first range wins where StartInstalleDays ≤ installed days ≤
+                    // EndInstalleDays, and an end of 0 means open-ended. With ranges 0–7 and 8–0,
+                    // day 10 matches the second. A null DateRangeConfig throws here and is logged,
+                    // and the timer is not re-enabled.
+                    this.currentDateRangeConfig = dateRangeConfig.FirstOrDefault(delegate(cDateRangeConfig range)
+					{
+						int startInstalleDays = range.StartInstalleDays;
+						int endInstalleDays = range.EndInstalleDays;
+						return startInstalleDays <= installedDays && (endInstalleDays >= installedDays || endInstalleDays == 0);
+					});
+                    if (this.currentDateRangeConfig != null)
+					{
+                        // FirstShowTime is in minutes, so 15 gives 900,000 ms.
+                        this.notificationTimer.Interval = 60000 * this.currentDateRangeConfig.FirstShowTime;
+						this.impressionCount = this.currentDateRangeConfig.Impressions;
+						useDefault = false;
+					}
+					else
+					{
+						AppHost.ErrorLogger.bbh("MainWindowViewModel|SetNotificationSettings|no LsConfig for current daterange found| current install days :" + installedDays, new object[0]);
+					}
+				}
+				// Falls back to the "tosoff" runtime value when the file cannot be read or no
+				// range matches the install days.
+				if (useDefault)
+				{
+					this.SetTimersRuntime(ref this.notificationTimer, "tosoff");
+				}
+                this.notificationTimer.Enabled = true;
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|SetNotificationSettings|", ex);
+			}
+		}
+		private void OnNotificationTimerTick(object sender, System.EventArgs args)
+		{
+			try
+			{
+                // Disabled first so the timer stays off unless one of the branches below turns it
+                // back on.
+                this.notificationTimer.Enabled = false;
+                this.RunShowNotificationWorker(sender, null);
+                // Tag counts the ticks handled so far and starts from 0 when unset. With
+                // Impressions 3, the notification shows on ticks 1, 2 and 3 and then the timer
+                // stays off. Impressions 0 or 1 gives a single showing.
+                this.notificationTimer.Tag = this.notificationTimer.Tag ?? 0;
+                this.notificationTimer.Tag = (int)this.notificationTimer.Tag + 1;
+                if (this.currentDateRangeConfig != null)
+				{
+                    if (Convert.ToInt32(this.notificationTimer.Tag) < this.currentDateRangeConfig.Impressions)
+					{
+                        this.notificationTimer.Interval = 60000 * this.currentDateRangeConfig.NextShowTime;
+                        this.notificationTimer.Enabled = true;
+                        AppHost.ErrorLogger.bbh("next TimerShowNotification_Tick timer set at minutes :" + this.currentDateRangeConfig.NextShowTime, new object[0]);
+					}
+					else
+					{
+						AppHost.ErrorLogger.bbh("next TimerShowNotification_Tick timer impressions exceeded stopping", new object[0]);
+					}
+				}
+				else
+				{
+					// Without a matching range, the notification repeats indefinitely at the
+					// "tosoff" interval.
+					this.SetTimersRuntime(ref this.notificationTimer, "tosoff");
+                    this.notificationTimer.Enabled = true;
+					AppHost.ErrorLogger.bbh("next TimerShowNotification_Tick timer check failed oFoundRange is null enabling timer to default settings", new object[0]);
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerShowNotification_Tick|", ex);
+			}
+		}
+		public void CheckActivation()
+		{
+			try
+			{
+				LicenseManager.dsx.jmv();
+				string productDetails = new ServiceManager().GetProductDetails();
+				AppHost.css.fer(productDetails);
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|CheckActivation|", ex);
+			}
+		}
+		private void OnActivationCheckDoWork(object sender, DoWorkEventArgs args)
+		{
+			try
+			{
+				this.CheckActivation();
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckActivation_DoWork|", ex);
+			}
+		}
+		private void ActivationCheckCompleted(object sender, RunWorkerCompletedEventArgs args)
+		{
+			try
+			{
+				AppHost.css.jzm();
+				this.UpdateBottomStatus();
+				// did receives true for every status other than Registered.
+				AppGlobals.Config.did(AppHost.css.jzl().kjq() != eRegStats.Registered);
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckActivation_RunWorkerCompleted|", ex);
+			}
+		}
+		/// <summary>
+		/// While jpc() is true, closeonexit shows a busy dialog instead of exiting; without it, the
+		/// window goes to the tray. When Registered, the user confirms exit or the window
+		/// minimises. When unregistered with the slider open, the app shuts down without the Yes/No
+		/// question. Otherwise the user confirms or the window minimises.
+		/// </summary>
+		private void HandleClose(object parameter)
+		{
+			try
+			{
+				if (AppHost.jpc())
+				{
+					if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+					{
+						DialogNotifier.ShowDialog(AppHost.cyw(), ResourceStrings.ffj("IDS_CLOSEAPPBUSY"), MessageButtons.OK, false, false);
+					}
+					else
+					{
+						this.MinimizeToTray(false);
+					}
+				}
+				else if (AppHost.css.jzl().kjq() == eRegStats.Registered)
+				{
+					if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+					{
+						this.ConfirmExit();
+					}
+					else
+					{
+						this.MinimizeToTray(true);
+					}
+				}
+				else if (SliderUtils.IsSliderInWindow)
+				{
+					if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+					{
+						Dispatcher dispatcher = Application.Current.Dispatcher;
+                        System.Action action = closeAfterDialogAction;
+						if (action == null)
+						{
+							action = (closeAfterDialogAction = new System.Action(ShutdownApplicationG));
+						}
+						UiDispatcher.byz(dispatcher, action);
+					}
+					else
+					{
+						this.MinimizeToTray(true);
+					}
+				}
+				else if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+				{
+					this.ConfirmExit();
+				}
+				else
+				{
+					this.MinimizeToTray(false);
+				}
+				// Runs after every branch, including those that leave the app running.
+				MemoryTrimmer.TrimMemory();
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|Close|", ex);
+			}
+		}
+		public void ConfirmExit()
+		{
+			try
+			{
+				DialogResult result = DialogNotifier.ShowDialog(ResourceStrings.ffj("IDS_APPNAME"), ResourceStrings.ffj("IDS_EXIT_APP"), MessageButtons.YesNo, true, false);
+				// The purchase nag is closed before shutdown, and only after a Yes answer.
+				if (result == DialogResult.Yes)
+				{
+					WindowPurchaseNagViewModel windowPurchaseNagViewModel = this.purchaseNagViewModel;
+					if (windowPurchaseNagViewModel != null)
+					{
+                        windowPurchaseNagViewModel.InAppClose(null);
+					}
+                    Dispatcher dispatcher = Application.Current.Dispatcher;
+                    System.Action action = exitAppAction;
+					if (action == null)
+					{
+						action = (exitAppAction = new System.Action(ShutdownApplicationH));
+					}
+					UiDispatcher.byz(dispatcher, action);
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|Close|", ex);
+			}
+		}
+		private void OnUpdateCheckTimerTick(object sender, System.EventArgs args)
+		{
+			try
+			{
+                // Every tick after the first uses 10,800,000 ms (three hours). Each tick is marked
+                // as not user-initiated, so the check shows no dialogs.
+                this.mainTimer.Interval = 10800000;
+                this.isUserInitiated = false;
+				// RunWorkerAsync throws while the worker is busy, so an overlapping tick is
+				// skipped.
+				if (!this.cardDetailWorker.IsBusy)
+				{
+                    this.cardDetailWorker.RunWorkerAsync();
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerCheckForUpdate_Tick", ex);
+			}
+		}
+		private void OnDatabaseUpdateTimerTick(object sender, System.EventArgs args)
+		{
+			try
+			{
+                this.databaseUpdateTimer.Enabled = this.kcx(true);
+                // The next check comes in 7,200,000 ms (two hours).
+                this.databaseUpdateTimer.Interval = 7200000;
+				if (!AppHost.jpc())
+				{
+					// No update starts while one of these screens is current or jpc() is true. A
+					// skipped tick waits for the next interval.
+					if (this.currentScreen == ScreenAction.AboutUs || this.currentScreen == ScreenAction.ActivateNow || this.currentScreen == ScreenAction.CloseNag || this.currentScreen == ScreenAction.MessageDialog || this.currentScreen == ScreenAction.RestoreConfirm || this.currentScreen == ScreenAction.Scan || this.currentScreen == ScreenAction.TrialFinish || this.currentScreen == ScreenAction.TrialNag || this.currentScreen == ScreenAction.OverviewWithPurchaseNag || this.currentScreen == ScreenAction.InAppScreen)
+					{
+						return;
+					}
+					AppHost.ErrorLogger.bbh("Call Database update timer", new object[0]);
+					this.StartDatabaseUpdate(false, false, true);
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerCheckForDatabaseUpdate_Tick|", ex);
+			}
+		}
+		internal void ClearPendingState()
+		{
+		}
+		private void OnTrialToasterTick(object sender, System.EventArgs args)
+		{
+			try
+			{
+				// Acts only when the status is Registered with iwk() 2 and kjw() false, or
+				// SubscriptionExpired. Any other status stops the timer.
+				if ((AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 2 && !AppHost.css.jzl().kjw()) || AppHost.css.jzl().kjq() == eRegStats.SubscriptionExpired)
+				{
+					if (!AppHost.jpc())
+					{
+						WindowUtils.CloseMessageDialogs();
+						if (AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 2)
+						{
+							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.DaysRemaning, DiscountLevel.Unknown, null, null);
+						}
+						this.SetTimersRuntime(ref this.trayTimer, "tossttnext");
+						// Tag must already hold an int. It counts handled ticks, and the timer
+						// stops at 2. While jpc() is true, ticks count only when cur is set and
+						// PurchaseNag is the active control.
+						this.trayTimer.Tag = (int)this.trayTimer.Tag + 1;
+						if ((int)this.trayTimer.Tag >= 2)
+						{
+							this.trayTimer.Enabled = false;
+						}
+					}
+					else if (AppHost.cur && this.ActiveUserControl != null && ((FrameworkElement)this.ActiveUserControl).Name == "PurchaseNag")
+					{
+						this.SetTimersRuntime(ref this.trayTimer, "tossttnext");
+						this.trayTimer.Tag = (int)this.trayTimer.Tag + 1;
+						if ((int)this.trayTimer.Tag >= 2)
+						{
+							this.trayTimer.Enabled = false;
+						}
+						WindowUtils.ShowMainWindow();
+					}
+				}
+				else
+				{
+					this.trayTimer.Enabled = false;
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerTrialToaster_Tick|", ex);
+			}
+		}
+		public void SaveResultInRegistry()
+		{
+			long sequenceNumber = 0L;
+			try
+			{
+				if (ed.bcd())
+				{
+					Dispatcher dispatcher = Application.Current.Dispatcher;
+					UiDispatcher.byz(dispatcher, new System.Action(this.ShowCreateRestorePoint));
+					if (ed.bce())
+					{
+                        ed.bcd(AppHost.cyw(), ed.ef.Normal, out sequenceNumber);
+					}
+					MemoryTrimmer.TrimMemory();
+				}
+				else
+				{
+					Thread.Sleep(1000);
+				}
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("cScanningEngine|SaveResultinRegistry|", ex);
+			}
+		}
+		public bool ShowHideHeaderForFreeSubscription(bool show)
+		{
+			try
+			{
+				// Hiding clears IsShowBackButton; showing leaves it as it is.
+				if (!show)
+				{
+                    this.IsShowBackButton = show;
+				}
+				AppHost.css.jzq();
+				// The red icon shows only when show is true, fep is null or kjl() is true, and the
+				// state is not Registered with iwk() 1.
+				if (AppHost.css.fep != null && !AppHost.css.fep.kjl())
+				{
+                    this.IsStartupManager_RedIconMove = false;
+                }
+				else if (AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 1)
+				{
+					this.IsStartupManager_RedIconMove = false;
+                }
+				else
+				{
+					this.IsStartupManager_RedIconMove = show;
+                }
+                this.IsShowSetting = show;
+                AppHost.cuy = !show;
+            }
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowHideHeaderForFreeSubscription|", ex);
+			}
+			// Always returns true, even after a logged exception.
+			return true;
+		}
+		public bool TryActivateNow(bool showMessage)
+		{
+			// Returns false only when there is no network. It returns true when iwk() is 1 and no
+			// activation runs, and true regardless of how ActivateKey ends.
+			bool result;
+			if (!NetworkChecker.cgi())
+			{
+				result = false;
+			}
+			else if (AppHost.css.jzl().iwk() == 1)
+			{
+				result = true;
+			}
+			else
+			{
+                this.ActivateKey(AppHost.ctg, true, false, showMessage, false);
+				result = true;
+			}
+			return result;
+		}
+
+	}
+}

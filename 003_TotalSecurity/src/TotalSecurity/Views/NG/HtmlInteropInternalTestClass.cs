@@ -1,0 +1,25 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace TotalSecurity.Views.NG
+{
+    [ComVisible(true)]
+    public class HtmlInteropInternalTestClass
+    {
+        public delegate void InAppDataHandler(string sJsonData);
+        public event InAppDataHandler delsendInAppDataEve;
+
+        public void sendInAppData(string sJsonData)
+        {
+            try
+            {
+                AppHost.ErrorLogger.bbh("sJsonData : {0}", sJsonData);
+                delsendInAppDataEve(sJsonData);
+            }
+            catch (Exception ex)
+            {
+                AppHost.ErrorLogger.bbh("WindowPurchaseNagViewModel|sendInAppData|", ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms;
+
+using mshtml;
+
+namespace TotalSecurity.Views.NG
+{
+  /// <summary>
+  /// Interaction logic for ucPurchaseNag.xaml
+  /// </summary>
+  public partial class ucPurchaseNag : System.Windows.Controls.UserControl
+  {
+    #region Private
+    System.Windows.Forms.Timer TimerCheckReadyState;
+    private Boolean bFlag;
+    public int internetExplorerMajorVersion = 10;
+    public delegate void InAppLoadedHandler(bool bLoadStatus);
+    public event InAppLoadedHandler InAppLoaded;
+    public delegate void InAppSubmitHandler(bool isSubmit);
+    public event InAppSubmitHandler InAppSubmit;
+
+    public HtmlInteropInternalTestClass cHtmlInteropInternalTestClass = new HtmlInteropInternalTestClass();
+    #endregion
+    #region Constructor
+    public ucPurchaseNag()
+    {
+      try
+      {
+        this.InitializeComponent();
+        TimerCheckReadyState = new System.Windows.Forms.Timer();
+        TimerCheckReadyState.Tick += TimerCheckReadyState_Tick;
+        TimerCheckReadyState.Enabled = false;
+        TimerCheckReadyState.Interval = 3000;
+      }
+      catch (Exception ex)
+      {
+        AppHost.ErrorLogger.bbh("ucPurchaseNag|ucPurchaseNag", ex);
+      }
+    }
+    #endregion
+    #region WebBroser
+
+    private void setupObjectForScripting(object sender, RoutedEventArgs e)
+    {
+      winHostFree.ObjectForScripting = cHtmlInteropInternalTestClass;
+    }
+    
+    private bool submit_onclick(IHTMLEventObj pEvtObj)
+    {
+      return true;
+    }
+    #endregion
+
+    #region LoadInApp
+
+    public void RunEmulator()
+    {
+      try
+      {
+        #region Detect IE version.
+        mi.ckb(); 
+        #endregion
+
+
+
+        if (mi.ckb() != (po)internetExplorerMajorVersion)
+          mi.ckc();
+      }
+      catch (Exception ex)
+      {
+        AppHost.ErrorLogger.bbh("ucPurchaseNag|RunEmulator", ex);
+      }
+    }
+
+    public void LoadInAPP(string url)
+    {
+      try
+      {
+        RunEmulator();
+
+        po browserVersion = mi.ckb();
+        UpdatePreview(browserVersion, url, true);
+
+        TimerCheckReadyState.Enabled = true;
+      }
+      catch (Exception ex)
+      {
+        AppHost.ErrorLogger.bbh("ucPurchaseNag|LoadInAPP", ex);
+      }
+    }
+
+    private void UpdatePreview(po version, string sCheckoutUrl, bool isFree)
+    {
+      try
+      {
+
+        if (!String.IsNullOrEmpty(sCheckoutUrl))
+        {
+          this.winHostFree.Visible = true;
+          this.winHostFree.Navigate(new Uri(sCheckoutUrl));
+        }
+      }
+      catch (Exception ex)
+      {
+        AppHost.ErrorLogger.bbh("WindowPurchaseNagViewModel|UpdatePreview|", ex);
+      }
+    }
+    #endregion
+
+    #region Navigating
+    private void winHostFree_Navigating(object sender, WebBrowserNavigatingEventArgs e)
+    {
+      HideScriptErrors(winHostFree, true);
+    }
+    #region Hide Script
+    public void HideScriptErrors(System.Windows.Forms.WebBrowser wb, bool Hide)
+    {
+      FieldInfo fiComWebBrowser = typeof(System.Windows.Forms.WebBrowser).GetField("_axIWebBrowser2", BindingFlags.Instance | BindingFlags.NonPublic);
+      if (fiComWebBrowser == null) return;
+      object objComWebBrowser = fiComWebBrowser.GetValue(wb);
+      if (objComWebBrowser == null) return;
+      objComWebBrowser.GetType().InvokeMember("Silent", BindingFlags.SetProperty, null, objComWebBrowser, new object[] { Hide });
+    }
+    #endregion
+
+
+    private void Hyperlink_Click(object sender, System.Windows.RoutedEventArgs e)
+    {
+      try
+      {
+        System.Windows.Controls.Validation.ClearInvalid(FirstName.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty));
+        System.Windows.Controls.Validation.ClearInvalid(LastName.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty));
+        System.Windows.Controls.Validation.ClearInvalid(EmailAddress.GetBindingExpression(System.Windows.Controls.TextBox.TextProperty));
+      }
+      catch (Exception ex)
+      {
+        AppHost.ErrorLogger.bbh("WindowPurchaseNagViewModel|Hyperlink_Click|", ex);
+      }
+    }
+
+    #endregion
+
+  }
+}

@@ -1,0 +1,222 @@
+namespace TotalSecurity.Views
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Forms;
+    using System.Windows.Input;
+    using System.Windows.Threading;
+    using TotalSecurity;
+    using DiscountLevel = TotalSecurityEngine.Base.cEnums.DiscountLevel;
+    using ScreenAction = TotalSecurityEngine.Base.cEnumsAll.ScreenAction;
+    using ScreenId = TotalSecurityEngine.Base.cEnumsAll.ScreenId;
+    using UpgradeFirstShowSource = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource;
+
+    /// <summary>
+    /// View model for the expired-licence tray pop-up. All texts are chosen once in the
+    /// constructor, so later licence changes do not update an existing instance.
+    /// </summary>
+    public sealed class TrayNotifierDaysViewModel : ViewModelBase
+    {
+        private Timer timer;
+        private string recommended;
+        private bool isExpired;
+        private string dayCount;
+        private string licenseExpireText;
+        private string expiredTitle;
+
+        public TrayNotifierDaysViewModel()
+        {
+            // Any failure is only logged. Properties not reached yet stay null, and IsExpired
+            // stays false.
+            try
+            {
+                this.sRecommended = string.Format("{0} {1}", ResourceStrings.ffj("IDS_RECOMM"), ResourceStrings.ffj("IDS_UPGREADENOW"));
+                // iwk() is read only after iwi() has run on the jzl() object. Keep this order.
+                AppServices.css.jzl().iwi();
+                // iwk() equal to 2 selects the trial texts. Any other value selects the
+                // subscription texts. The same test is repeated below.
+                if (AppServices.css.jzl().iwk() == 2)
+                {
+                    this.LicenseExpireText = ResourceStrings.ffj("IDS_TRIALEXPIRED");
+                }
+                else
+                {
+                    this.LicenseExpireText = ResourceStrings.ffj("IDS_SUBSCRIPTION_EXPIRED");
+                }
+                // cvt above 0 sets IsExpired and puts the count in the title. A value of 1 uses
+                // the INFECTION_ keys, and above 1 the INFECTIONS_ keys. For example, cvt 3 with
+                // iwk() 2 formats IDS_INFECTIONS_FREETRIALACT with 3. Zero or below shows the
+                // fixed days description instead.
+                if (AppServices.cvt > 0)
+                {
+                    if (AppServices.cvt == 1)
+                    {
+                        if (AppServices.css.jzl().iwk() == 2)
+                        {
+                            this.ExpiredTitle = string.Format(ResourceStrings.ffj("IDS_INFECTION_FREETRIALACT"), AppServices.cvt);
+                        }
+                        else
+                        {
+                            this.ExpiredTitle = string.Format(ResourceStrings.ffj("IDS_INFECTION_SUBTRIALACT"), AppServices.cvt);
+                        }
+                    }
+                    else if (AppServices.css.jzl().iwk() == 2)
+                    {
+                        this.ExpiredTitle = string.Format(ResourceStrings.ffj("IDS_INFECTIONS_FREETRIALACT"), AppServices.cvt);
+                    }
+                    else
+                    {
+                        this.ExpiredTitle = string.Format(ResourceStrings.ffj("IDS_INFECTIONS_SUBTRIALACT"), AppServices.cvt);
+                    }
+                    this.IsExpired = true;
+                }
+                else
+                {
+                    this.IsExpired = false;
+                    this.ExpiredTitle = ResourceStrings.ffj("IDS_TRIALEXPIRED_DAYS_DESC");
+                }
+            }
+            catch (Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayNotifierDaysViewModel|WindowTrayNotifierDaysViewModel|", ex);
+            }
+        }
+
+        public string sRecommended
+        {
+            get
+            {
+                return this.recommended;
+            }
+            set
+            {
+                this.recommended = value;
+                base.edu("sRecommended");
+            }
+        }
+
+        public bool IsExpired
+        {
+            get
+            {
+                return this.isExpired;
+            }
+            set
+            {
+                this.isExpired = value;
+                base.edu("IsExpired");
+            }
+        }
+
+        public string DayCount
+        {
+            get
+            {
+                return this.dayCount;
+            }
+            set
+            {
+                this.dayCount = value;
+                base.edu("DayCount");
+            }
+        }
+
+        public string LicenseExpireText
+        {
+            get
+            {
+                return this.licenseExpireText;
+            }
+            set
+            {
+                this.licenseExpireText = value;
+                base.edu("LicenseExpireText");
+            }
+        }
+
+        public string ExpiredTitle
+        {
+            get
+            {
+                return this.expiredTitle;
+            }
+            set
+            {
+                this.expiredTitle = value;
+                base.edu("ExpiredTitle");
+            }
+        }
+
+        /// <summary>
+        /// Each read returns a new RelayCommand instance.
+        /// </summary>
+        public ICommand BuyNowWithLicenseCommand
+        {
+            get
+            {
+                return new RelayCommand(new Action<object>(this.BuyNowWithLicense));
+            }
+        }
+
+        public ICommand OpenLicenseCommand
+        {
+            get
+            {
+                return new RelayCommand(new Action<object>(this.Openlicense));
+            }
+        }
+
+        internal void BuyNow()
+        {
+
+        }
+
+        /// <summary>
+        /// cvw is set to From_TRAYEXPIRED before ash(null) runs. The main window is shown and moved
+        /// to the activation screen only when jpi() is true.
+        /// </summary>
+        private void BuyNowWithLicense(object parameter)
+        {
+            try
+            {
+                AppServices.cvw = UpgradeFirstShowSource.From_TRAYEXPIRED;
+                this.ash(null);
+                UiDispatcher.byz(System.Windows.Application.Current.Dispatcher, new Action(delegate
+                {
+                }));
+                if (AppServices.jpi())
+                {
+                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
+                    ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(ScreenAction.ActivateNow, false, null, 0, 0, ScreenId.PlanScreen, DiscountLevel.Unknown);
+                }
+            }
+            catch (Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayNotifierDaysViewModel|BuyNowWithLicense|", ex);
+            }
+        }
+
+        /// <summary>
+        /// The main window is always shown first. It switches to the activation screen only when
+        /// jpc() is false.
+        /// </summary>
+        private void Openlicense(object obj)
+        {
+            try
+            {
+                ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
+                if (!AppServices.jpc())
+                {
+                    ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(ScreenAction.ActivateNow, false, null, 0, 0, ScreenId.PlanScreen, DiscountLevel.Unknown);
+                }
+                UiDispatcher.byz(System.Windows.Application.Current.Dispatcher, new Action(delegate
+                {
+                }));
+            }
+            catch (Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayNotifierDaysViewModel|OpenLicense|", ex);
+            }
+        }
+    }
+}

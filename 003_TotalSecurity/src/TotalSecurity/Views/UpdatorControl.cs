@@ -1,0 +1,162 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using System.Windows.Threading;
+using TotalSecurityEngine.Base;
+
+
+namespace TotalSecurity.Views
+{
+	public sealed partial class UpdatorControl : UserControl, IComponentConnector
+	{
+		internal UpdatorControl rootControl;
+
+		internal Grid rootGrid;
+
+		internal Grid contentGrid;
+
+		internal Canvas animationCanvas;
+
+		internal Grid footerGrid;
+
+		internal Border statusBorder;
+
+		internal Button scanButton;
+
+		internal Button stopButton;
+
+		private bool contentLoaded;
+
+        public UpdatorControl() : base()
+		{
+			this.InitializeComponent();
+		}
+
+		internal void OnScanStateChanged(ProtectionEnums.ScanAction e)
+		{
+			UpdatorAnimationState state = new UpdatorAnimationState();
+			state.owner = this;
+			state.activeStoryboard = null;
+			try
+			{
+				ProtectionEnums.ScanAction cn = e;
+				switch (cn)
+				{
+				case ProtectionEnums.ScanAction.Scan:
+				{
+					base.Dispatcher.Invoke(new Action(state.RunScanAnimation), new object[0]);
+					return;
+				}
+				case ProtectionEnums.ScanAction.Scan_InfectionFound:
+				{
+					state.activeStoryboard = (Storyboard)this.FindResource("Animation_Scan_Infection_Found");
+					state.activeStoryboard.Begin(this);
+					return;
+				}
+				case ProtectionEnums.ScanAction.StopScan:
+				{
+					base.Dispatcher.Invoke(new Action(state.RunStopScanAnimation), new object[0]);
+					return;
+				}
+				case ProtectionEnums.ScanAction.Cleaning:
+				{
+					state.activeStoryboard = (Storyboard)this.FindResource("Animation_Start_Cleaning");
+					state.activeStoryboard.Begin(this);
+					return;
+				}
+				case ProtectionEnums.ScanAction.CleaningStop:
+				{
+					state.activeStoryboard = (Storyboard)this.FindResource("AnimationStartCleaningStop");
+					state.activeStoryboard.Begin(this);
+					return;
+				}
+				case ProtectionEnums.ScanAction.RemoveFiles:
+				{
+					Dispatcher dispatcher = Application.Current.Dispatcher;
+					DispatcherHelper.BeginInvoke(dispatcher, new Action(state.RunRemoveFilesAnimation));
+					return;
+				}
+				default:
+					return;
+				}
+			}
+			catch (Exception ex)
+			{
+				Exception ex2 = ex;
+				AppHost.ErrorLogger.Log("MainWindowViewModel|AnimationStartStop", ex2);
+			}
+			finally
+			{
+				state.activeStoryboard = null;
+			}
+		}
+
+		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+		[DebuggerNonUserCode]
+		public void InitializeComponent()
+		{
+			if (!this.contentLoaded)
+			{
+				this.contentLoaded = true;
+				Application.LoadComponent(this, new Uri("/TotalSecurity;component/views/uc/ucupdator.xaml", UriKind.Relative));
+			}
+		}
+
+		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
+		internal Delegate CreateEventDelegate(Type e, string f)
+		{
+			return Delegate.CreateDelegate(e, this, f);
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
+		void System.Windows.Markup.IComponentConnector.Connect(int e, object f)
+		{
+			int x = e;
+			switch (x)
+			{
+			case 1:
+				this.rootControl = (UpdatorControl)f;
+				return;
+			case 2:
+				this.rootGrid = (Grid)f;
+				return;
+			case 3:
+				this.contentGrid = (Grid)f;
+				return;
+			case 4:
+				this.animationCanvas = (Canvas)f;
+				return;
+			case 5:
+				this.footerGrid = (Grid)f;
+				return;
+			case 6:
+				this.statusBorder = (Border)f;
+				return;
+			case 7:
+				this.scanButton = (Button)f;
+				return;
+			case 8:
+				this.stopButton = (Button)f;
+				return;
+			default:
+				this.contentLoaded = true;
+				return;
+			}
+		}
+
+		private sealed partial class UpdatorAnimationState
+		{
+			public Storyboard activeStoryboard;
+
+			public UpdatorControl owner;
+		}
+	}
+}

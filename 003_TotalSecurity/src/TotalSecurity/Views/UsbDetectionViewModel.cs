@@ -1,0 +1,424 @@
+namespace TotalSecurity.Views
+{
+    using System;
+    using System.ComponentModel;
+    using System.Linq;
+    using System.Windows;
+    using System.Windows.Input;
+    using System.Windows.Threading;
+    using TotalSecurityEngine.Base;
+    using TotalSecurityEngine.IPC;
+    using DiscountLevel = TotalSecurityEngine.Base.cEnums.DiscountLevel;
+    using eErrorCodes = TotalSecurityEngine.Base.cEnums.eErrorCodes;
+    using eScanCategory = TotalSecurityEngine.Base.cEnums.eScanCategory;
+    using eUSBScanStatus = TotalSecurityEngine.Base.cEnums.eUSBScanStatus;
+    using ScreenAction = TotalSecurityEngine.Base.cEnumsAll.ScreenAction;
+    using ScreenId = TotalSecurityEngine.Base.cEnumsAll.ScreenId;
+
+    /// <summary>
+    /// View model for the USB-detected tray pop-up. Every property setter passes its own property
+    /// name to base.edu, so each set raises a change notification even when the value is unchanged.
+    /// </summary>
+    public sealed class UsbDetectionViewModel : ViewModelBase
+    {
+        private bool usbScanStarted;
+        public System.ComponentModel.BackgroundWorker ScanWorker;
+        private ScanTarget tag;
+        private string driverName;
+        private string usbDetectHeading;
+        private string driveName;
+        private bool isUsbDetected;
+        private string progressValueText;
+        private string itemFoundText;
+        private double progressValue;
+        private double totalProgressValue;
+        private string durationValue;
+        private string finishedValue;
+        private bool isShowRemoveButton;
+
+        /// <summary>
+        /// No try/catch here. App.mainWindow must already exist and carry a MainWindowViewModel
+        /// when this is created, or the constructor throws. BindData is handed over as a
+        /// ThirdStateHandler.
+        /// </summary>
+        public UsbDetectionViewModel()
+        {
+            this.isUsbDetected = true;
+            this.usbScanStarted = false;
+            this.IsShowRemoveButton = false;
+            ((MainWindowViewModel)App.mainWindow.DataContext).AddThirdStateHandler(new MainWindowViewModel.ThirdStateHandler(this.BindData));
+        }
+
+        /// <summary>
+        /// Needs a non-null Tag. The Tag setter only calls it in that case, but any other caller
+        /// with a null Tag ends in the catch, which only logs.
+        /// </summary>
+        internal void BindData()
+        {
+            try
+            {
+                // Both texts format the same Tag.arn() value into their resource string.
+                this.sUsbDetectHeading = string.Format(ResourceStrings.ffj("IDS_USB_DETECT_HEADING"), this.Tag.arn());
+                this.sDriveName = string.Format(ResourceStrings.ffj("IDS_SCAN_DRIVE"), this.Tag.arn());
+                this.DriverName = this.Tag.arm();
+                this.IsUsbDetected = true;
+            }
+            catch (System.Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|BindData|", ex);
+            }
+        }
+
+        /// <summary>
+        /// Both branches run AccessControl2.doe and StartMainScan, but in opposite order. When
+        /// jpc() is true, the scan is handed to UiDispatcher.byz first and doe follows. Otherwise
+        /// doe runs first and the scan is started directly. Keep the per-branch order when editing
+        /// either one.
+        /// </summary>
+        private void Scanbtn(object parameter)
+        {
+            try
+            {
+                if (AppServices.jpc())
+                {
+                    UiDispatcher.byz(Application.Current.Dispatcher, new Action(delegate
+                    {
+                        this.StartMainScan(parameter);
+                    }));
+                    AccessControl2.doe();
+                }
+                else
+                {
+                    AccessControl2.doe();
+                    this.StartMainScan(parameter);
+                }
+            }
+            catch (System.Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|ScanUSB|", ex);
+            }
+        }
+
+        /// <summary>
+        /// parameter must be the WindowTrayUSBDetection pop-up. The cast happens inside the
+        /// delegate given to byz, not directly in this method's body.
+        /// </summary>
+        private void StartMainScan(object parameter)
+        {
+            System.Collections.Generic.List<string> drives;
+            drives = new System.Collections.Generic.List<string>();
+            try
+            {
+                // With a null or empty drive text nothing happens, and the pop-up call below is
+                // skipped too.
+                if (!string.IsNullOrEmpty(this.Tag.arn()))
+                {
+                    drives.Add(this.Tag.arn());
+                    // The scan setup and screen switch run only when SetCustomScanSettings accepts
+                    // the list. The pop-up call below runs either way.
+                    if (drives.Count<string>() > 0 && AppServices.csv.SetCustomScanSettings(drives) == true)
+                    {
+                        // The scan type must be set before the main window starts the scan, so
+                        // that the scan uses it.
+                        AppServices.csv.oScanSettings.ScanType = eScanCategory.External_DeviceScan;
+                        var vm = (MainWindowViewModel)App.mainWindow.DataContext;
+                        // Switch to the scan screen first, then start the scan with the settings
+                        // prepared above.
+                        vm.ChangeScreen(ScreenAction.Scan, false, null, 0, 0, ScreenId.PlanScreen, DiscountLevel.Unknown);
+                        vm.StartCompleteScan(null);
+                    }
+                    UiDispatcher.byz(Application.Current.Dispatcher, new Action(delegate
+                    {
+                        ((WindowTrayUSBDetection)parameter).l1ilill11Ii();
+                    }));
+                }
+            }
+            catch (System.Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|StartMainScan|", ex);
+            }
+            drives = null;
+        }
+
+        /// <summary>
+        /// First pushes a starting snapshot into the view. The run request is sent only if cxj
+        /// succeeds with 5000 and RestartServiceIfRequired returns true.
+        /// </summary>
+        private void StartUSBScan()
+        {
+            wcfUSBProgress progress;
+            eErrorCodes result = eErrorCodes.SUCCESS;
+            try
+            {
+                bool flag = false;
+                progress = new wcfUSBProgress();
+                progress.oScanAreas = eUSBScanStatus.Start;
+                progress.ScanAreaProgress = 0;
+                // UpdateValue reads ScanAreaProgress, not TotalScanProgress, so the bar starts at
+                // 0.
+                progress.TotalScanProgress = 10;
+                progress.CurrentFileName = ResourceStrings.ffj("IDS_INITIAL_SCANSEC");
+                this.UpdateValue(progress);
+                progress = null;
+                if (AppServices.cxj(AppServices.cwl, 5000, ref flag))
+                {
+                    // A false result returns without logging, and usbScanStarted stays false.
+                    if (!((MainWindowViewModel)App.mainWindow.DataContext).RestartServiceIfRequired())
+                    {
+                        return;
+                    }
+                    result = Bootstrapper.ejs.did("D:\\");
+                    if (result == eErrorCodes.SUCCESS)
+                    {
+                        AppServices.csq.bbh("Successfully Sent USbScanRunRequest", new object[0]);
+                        // usbScanStarted becomes true only after a SUCCESS reply.
+                        this.usbScanStarted = true;
+                    }
+                    else
+                    {
+                        AppServices.csq.bbh("StartUSBScan : Error {0}", new object[]
+                        {
+                        result.ToString()
+                        });
+                    }
+                }
+                else
+                {
+                    AppServices.csq.bbh("USB Service not Started. Scan Aborted", new object[0]);
+                }
+            }
+            catch (System.Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|StartUSBScan|", ex);
+            }
+        }
+
+        /// <summary>
+        /// Maps one progress snapshot onto the bound texts. A Stop status shows the stopped text
+        /// instead of the file name. Duration and finished are always reset to 00:00:00.
+        /// TotalFilesCount and TotalInfectedFiles are the first and second format arguments, e.g.
+        /// 120 and 2.
+        /// </summary>
+        private void UpdateValue(wcfUSBProgress progress)
+        {
+            try
+            {
+                if (progress.oScanAreas == eUSBScanStatus.Stop)
+                {
+                    this.ProgressValueText = ResourceStrings.ffj("IDS_SCANNING_STOPPED");
+                }
+                else
+                {
+                    this.ProgressValueText = progress.CurrentFileName;
+                }
+                this.ProgressValue = (double)progress.ScanAreaProgress;
+                this.DurationValue = "00:00:00";
+                this.FinishedValue = "00:00:00";
+                this.ItemFoundText = string.Format(ResourceStrings.ffj("IDS_USB_PROCESS"), progress.TotalFilesCount, progress.TotalInfectedFiles);
+            }
+            catch (System.Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|UpdateValue|", ex);
+            }
+        }
+
+        /// <summary>
+        /// Exceptions are only logged. No view state changes here.
+        /// </summary>
+        private void StopUSBScan(object parameter)
+        {
+            try
+            {
+                Bootstrapper.ejs.dip();
+            }
+            catch (System.Exception ex)
+            {
+                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|StopUSBScan|", ex);
+            }
+
+        }
+
+        /// <summary>
+        /// A non-null value rebinds the texts at once. Null only clears the field, so the previous
+        /// texts stay on screen. The notification is raised in both cases.
+        /// </summary>
+        public ScanTarget Tag
+        {
+            get
+            {
+                return this.tag;
+            }
+            set
+            {
+                this.tag = value;
+                if (this.tag != null)
+                {
+                    BindData();
+                }
+                base.edu("Tag");
+            }
+        }
+
+        public string DriverName
+        {
+            get
+            {
+                return this.driverName;
+            }
+            set
+            {
+                this.driverName = value;
+                base.edu("DriverName");
+            }
+        }
+
+        public string sUsbDetectHeading
+        {
+            get
+            {
+                return this.usbDetectHeading;
+            }
+            set
+            {
+                this.usbDetectHeading = value;
+                base.edu("sUsbDetectHeading");
+            }
+        }
+
+        public string sDriveName
+        {
+            get
+            {
+                return this.driveName;
+            }
+            set
+            {
+                this.driveName = value;
+                base.edu("sDriveName");
+            }
+        }
+
+        public bool IsUsbDetected
+        {
+            get
+            {
+                return this.isUsbDetected;
+            }
+            set
+            {
+                this.isUsbDetected = value;
+                base.edu("IsUsbDetected");
+            }
+        }
+
+        public string ProgressValueText
+        {
+            get
+            {
+                return this.progressValueText;
+            }
+            set
+            {
+                this.progressValueText = value;
+                base.edu("ProgressValueText");
+            }
+        }
+
+        public string ItemFoundText
+        {
+            get
+            {
+                return this.itemFoundText;
+            }
+            set
+            {
+                this.itemFoundText = value;
+                base.edu("ItemFoundText");
+            }
+        }
+
+        public double ProgressValue
+        {
+            get
+            {
+                return this.progressValue;
+            }
+            set
+            {
+                this.progressValue = value;
+                base.edu("ProgressValue");
+            }
+        }
+
+        public double TotalProgressValue
+        {
+            get
+            {
+                return this.totalProgressValue;
+            }
+            set
+            {
+                this.totalProgressValue = value;
+                base.edu("TotalProgressValue");
+            }
+        }
+
+        public string DurationValue
+        {
+            get
+            {
+                return this.durationValue;
+            }
+            set
+            {
+                this.durationValue = value;
+                base.edu("DurationValue");
+            }
+        }
+
+        public string FinishedValue
+        {
+            get
+            {
+                return this.finishedValue;
+            }
+            set
+            {
+                this.finishedValue = value;
+                base.edu("FinishedValue");
+            }
+        }
+
+        public bool IsShowRemoveButton
+        {
+            get
+            {
+                return this.isShowRemoveButton;
+            }
+            set
+            {
+                this.isShowRemoveButton = value;
+                base.edu("IsShowRemoveButton");
+            }
+        }
+
+        /// <summary>
+        /// Each read returns a new RelayCommand instance.
+        /// </summary>
+        public ICommand ScanUsbCommand
+        {
+            get
+            {
+                return new RelayCommand(new Action<object>(this.Scanbtn));
+            }
+        }
+
+        public ICommand StopUSBScanCommand
+        {
+            get
+            {
+                return new RelayCommand(new Action<object>(this.StopUSBScan));
+            }
+        }
+    }
+}

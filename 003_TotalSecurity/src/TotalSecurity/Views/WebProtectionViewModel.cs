@@ -1,0 +1,604 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using TotalSecurityEngine.Base;
+using TotalSecurityEngine.WebBase;
+
+namespace TotalSecurity.Views
+{
+	public sealed partial class WebProtectionViewModel : ViewModelBase
+	{
+		/// <summary>
+		/// Public field rather than a property, so replacing it raises no change notification; the
+		/// refresh reads Results from it after the scan.
+		/// </summary>
+		public WebScanner GeneralSettings;
+
+		/// <summary>
+		/// Cached per-browser results; WebProtectionButton and InstallExtension read the cWebItem
+		/// held in l1lilliIililI of each.
+		/// </summary>
+		private TotalSecurityEngine.WebBase.WebScanResult webGCResultDetail;
+
+		private TotalSecurityEngine.WebBase.WebScanResult webFFResultDetail;
+
+		private TotalSecurityEngine.WebBase.WebScanResult webIEResultDetail;
+
+		private ProtectionEnums.WebProtectionState webProtectionStatus;
+
+		private System.String browsingStatus;
+
+		public WebProtectionViewModel()
+		{
+			this.GeneralSettings = new WebScanner();
+		}
+		public TotalSecurityEngine.WebBase.WebScanResult WebGCResultDetail
+		{
+			get
+			{
+				return this.webGCResultDetail;
+			}
+			set
+			{
+				this.webGCResultDetail = value;
+				this.edu("WebGCResultDetail");
+			}
+		}
+		public TotalSecurityEngine.WebBase.WebScanResult WebFFResultDetail
+		{
+			get
+			{
+				return this.webFFResultDetail;
+			}
+			set
+			{
+				this.webFFResultDetail = value;
+				this.edu("WebFFResultDetail");
+			}
+		}
+		public TotalSecurityEngine.WebBase.WebScanResult WebIEResultDetail
+		{
+			get
+			{
+				return this.webIEResultDetail;
+			}
+			set
+			{
+				this.webIEResultDetail = value;
+				this.edu("WebIEResultDetail");
+			}
+		}
+		/// <summary>
+		/// The backing field starts at 0, which matches no named WebProtectionState member, until
+		/// something assigns it.
+		/// </summary>
+		public ProtectionEnums.WebProtectionState eWebProtectionStatus
+		{
+			get
+			{
+				return this.webProtectionStatus;
+			}
+			set
+			{
+				this.webProtectionStatus = value;
+				this.edu("eWebProtectionStatus");
+			}
+		}
+		public System.String BrowsingStatus
+		{
+			get
+			{
+				return this.browsingStatus;
+			}
+			set
+			{
+				this.browsingStatus = value;
+				this.edu("BrowsingStatus");
+			}
+		}
+		/// <summary>
+		/// Each get builds a new DelegateCommand; whether it can run is read from CanExecute when
+		/// the predicate is queried.
+		/// </summary>
+		public System.Windows.Input.ICommand WebProtectionRefreshCommand
+		{
+			get
+			{
+				return new DelegateCommand(new System.Action<System.Object>(this.RefreshWebProtection), new System.Predicate<System.Object>(delegate(System.Object parameter) {
+				return this.CanExecute;
+			}));
+			}
+		}
+		public System.Windows.Input.ICommand WebProtectionCommand
+		{
+			get
+			{
+				return new DelegateCommand(new System.Action<System.Object>(this.WebProtectionButton), new System.Predicate<System.Object>(delegate(System.Object parameter) {
+				return this.CanExecute;
+			}));
+			}
+		}
+		public System.Windows.Input.ICommand OpenAdBlockerWebsiteCommand
+		{
+			get
+			{
+				// No predicate is given, so unlike the other commands this one does not depend on
+				// CanExecute.
+				return new DelegateCommand(new System.Action<System.Object>(this.OpenAdBlockerWebsite));
+			}
+		}
+		public System.Windows.Input.ICommand WebProtection_CollapesVisable_Command
+		{
+			get
+			{
+				return new DelegateCommand(new System.Action<System.Object>(this.WebProtectionCollapseVisible), new System.Predicate<System.Object>(delegate(System.Object parameter) {
+				return this.CanExecute;
+			}));
+			}
+		}
+
+		/// <summary>
+		/// Rebuilds the screen without a new scan; null is passed as the result list.
+		/// </summary>
+		internal void LoadWebResults()
+		{
+			try
+			{
+				this.SetWebResultScreen(null);
+			}
+			catch (System.Exception Ex)
+			{
+				AppHost.ErrorLogger.bbh("WebProtectionViewModel|LoadWebResult|", Ex);
+			}
+		}
+
+		private void OpenAdBlockerWebsite(System.Object data)
+		{
+			try
+			{
+				// The target comes from AppHost.cxn(); a failed launch is logged, not shown to the
+				// user.
+				System.Diagnostics.Process.Start(AppHost.cxn());
+			}
+			catch (System.Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("WebProtectionViewModel|OpenAdBlockerWebsite|", ex);
+			}
+		}
+
+		/// <summary>
+		/// Shows the loader, rescans on a pool thread, waits, then stores results and rebuilds the
+		/// screen.
+		/// </summary>
+		private void RefreshWebProtection(object obj)
+		{
+			try
+			{
+				// Set before any work starts; the final continuation or one of the catch blocks
+				// sets it back to false.
+				AppHost.cuy = true;
+				// The loader is shown before the task starts so it covers the whole scan.
+				DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate
+				{
+					((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, Localizer.ffj("IDS_WAIT_FOR_ISSUES"));
+				}));
+				IsHitVisableButton = false;
+				Task.Factory.StartNew(delegate
+				{
+					try
+					{
+						// Exceptions are caught here so the task still completes and the
+						// continuations below still run after a failed scan.
+						BackgroundWorker worker = null;
+						GeneralSettings.StartWebScan(ref worker, true);
+					}
+					catch (Exception ex)
+					{
+						AppHost.ErrorLogger.bbh("GeneralSettingsViewModel|Task.Factory.StartNew|RefreshWebResults", ex);
+					}
+				}).ContinueWith(delegate
+				{
+					// Blocks a pool thread for 3000 ms, so the loader stays up at least 3 s after
+					// the scan returns.
+					Thread.Sleep(3000);
+				}).ContinueWith(delegate(Task modifyResult)
+				{
+					try
+					{
+						// The stored results, screen, loader, buttons and flag are updated only
+						// when the scan produced Results.
+						if (GeneralSettings.Results != null)
+						{
+							AppHost.csv.SetWebProtection(GeneralSettings.Results);
+							// SetWebResultScreen sends its own UI work to the dispatcher, so it
+							// can be called from this pool thread.
+							this.SetWebResultScreen(null);
+							DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate
+							{
+								((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, Localizer.ffj("IDS_WAIT_FOR_ISSUES"));
+							}));
+							IsHitVisableButton = true;
+							AppHost.cuy = false;
+						}
+					}
+					catch (Exception ex)
+					{
+						AppHost.ErrorLogger.bbh("WebProtectionViewModel|ContinueWith|RefreshWebResults|", ex);
+						AppHost.cuy = false;
+					}
+				});
+			}
+			catch (Exception ex)
+			{
+				AppHost.ErrorLogger.bbh("WebProtectionViewModel|WebProtectionRefresh|", ex);
+				AppHost.cuy = false;
+			}
+		}
+
+		/// <summary>
+		/// Builds a stand-alone result for one browser: installed maps to InstalledEnable, not
+		/// installed to None, and BtnStatus is left null.
+		/// </summary>
+		private TotalSecurityEngine.WebBase.WebScanResult SetBrowserStatus(TotalSecurityEngine.WebBase.eBrowserType browserTYpe, System.Boolean IsInstalled)
+		{
+			TotalSecurityEngine.WebBase.WebScanResult webScanResult = null;
+			try
+			{
+				webScanResult = new TotalSecurityEngine.WebBase.WebScanResult();
+				// An enum value not listed here leaves the sub type unset.
+				switch (browserTYpe)
+				{
+				case TotalSecurityEngine.WebBase.eBrowserType.Unknown:
+						webScanResult.jbe(TotalSecurityEngine.Base.cEnums.eSubTypes.None);
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer:
+						webScanResult.jbe(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonIE);
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.Firefox:
+						webScanResult.jbe(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonFF);
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome:
+						webScanResult.jbe(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonGC);
+						break;
+				}
+				webScanResult.l1lilliIililI = new TotalSecurityEngine.WebBase.cWebItem();
+				webScanResult.l1lilliIililI.ExtensionType = browserTYpe;
+				webScanResult.l1lilliIililI.BrowserStatus = IsInstalled;
+				webScanResult.l1lilliIililI.Status = (!IsInstalled) ? TotalSecurityEngine.WebBase.eExtensionStatus.None : TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable;
+				webScanResult.l1lilliIililI.BtnStatus = null;
+
+				return webScanResult;
+			}
+			catch (Exception Ex)
+			{
+				AppHost.ErrorLogger.bbh("WebProtectionViewModel|SetBrowserStatus|", Ex);
+				// Returns null if the result object could not be created, otherwise a partly
+				// filled result.
+				return webScanResult;
+			}
+			finally
+			{
+				// Clearing the local here does not change the value the return statement already
+				// chose.
+				webScanResult = null;
+			}
+		}
+
+		/// <summary>
+		/// Reads the extension list on the calling thread and draws on the dispatcher thread;
+		/// webProtectionResults is passed through unchanged, null included.
+		/// </summary>
+		public void SetWebResultScreen(System.Collections.Generic.List<TotalSecurityEngine.WebBase.WebScanResult> webProtectionResults)
+		{
+			ResultRegistry resultRegistry = null;
+			System.Collections.Generic.List<ExtensionItem> scanItems = null;
+			try
+			{
+				resultRegistry = new ResultRegistry();
+
+				scanItems = resultRegistry.jfy();
+
+				DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate
+				{
+					this.DisplayWebResults(webProtectionResults, scanItems);
+				}));
+			}
+			catch (Exception Ex)
+			{
+				AppHost.ErrorLogger.bbh("WebProtectionViewModel|SetWebResultScreen|", Ex);
+			}
+			finally
+			{
+				resultRegistry = null;
+				scanItems = null;
+			}
+		}
+
+		private void InstallExtension(TotalSecurityEngine.WebBase.eBrowserType browserStatus)
+		{
+			try
+			{
+				// A null Internet Explorer result stops the install for every browser, Firefox and
+				// Chrome included.
+				if (WebIEResultDetail == null)
+				{
+					return;
+				}
+				// The cast result is discarded; a DataContext of another type throws here and the
+				// catch logs it.
+				_ = (MainWindowViewModel)App.mainWindow.DataContext;
+				// Every install asks for InstalledEnable as the target state.
+				TotalSecurityEngine.WebBase.eExtensionStatus webExtensionStatus = TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable;
+				Action<TotalSecurityEngine.WebBase.cWebItem> installExtension = delegate(TotalSecurityEngine.WebBase.cWebItem webItem)
+				{
+					this.InstallWebExtension(browserStatus, webExtensionStatus, webItem);
+				};
+
+				switch (browserStatus)
+				{
+				case TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer:
+						if (this.WebIEResultDetail.l1lilliIililI != null)
+						{
+							installExtension(this.WebIEResultDetail.l1lilliIililI);
+						}
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.Firefox:
+						if (this.WebFFResultDetail.l1lilliIililI != null)
+						{
+							installExtension(this.WebFFResultDetail.l1lilliIililI);
+						}
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome:
+						if (this.WebGCResultDetail.l1lilliIililI != null)
+						{
+							installExtension(this.WebGCResultDetail.l1lilliIililI);
+						}
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.Unknown:
+						break;
+				}
+			}
+			catch (Exception Ex)
+			{
+				AppHost.ErrorLogger.bbh("WebProtectionViewModel|InstallExtension|", Ex);
+			}
+		}
+
+		/// <summary>
+		/// Enabling only launches the browser: Firefox opens its add-ons page, the other two start
+		/// with no arguments.
+		/// </summary>
+		private void EnableExtension(TotalSecurityEngine.WebBase.eBrowserType extType)
+		{
+			try
+			{
+				switch (extType)
+				{
+				case TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer:
+						AppHost.FileHelper.dzx("iexplore.exe", string.Empty, false, true, true);
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.Firefox:
+						AppHost.FileHelper.dzx("firefox.exe", "about:addons", false, true, true);
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome:
+						AppHost.FileHelper.dzx("chrome.exe", string.Empty, false, true, true);
+						break;
+				case TotalSecurityEngine.WebBase.eBrowserType.Unknown:
+					break;
+				}
+			}
+			catch (Exception Ex)
+			{
+				AppHost.ErrorLogger.bbh("WebProtectionViewModel|EnableExtension|", Ex);
+			}
+		}
+
+		/// <summary>
+		/// The string form of the command parameter selects the browser, then BrowserStatus and
+		/// Status pick a single dialog. Only NotInstalled and InstalledDisable ask Yes/No and act;
+		/// the other statuses only inform.
+		/// </summary>
+		private void WebProtectionButton(object obj)
+		{
+			try
+			{
+				UiEnums.BrowserKind browserKind = LockHelper.ddl<UiEnums.BrowserKind>(System.Convert.ToString(obj));
+				string text = string.Empty;
+				switch (browserKind)
+				{
+				case UiEnums.BrowserKind.InternetExplorer:
+						// BrowserStatus false means the browser itself is absent; the extension
+						// Status is not consulted then.
+						if (this.WebIEResultDetail.l1lilliIililI.BrowserStatus)
+						{
+							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_INSTALL"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
+								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								{
+									InstallExtension(TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer);
+								}
+								// This break leaves the switch, so each click shows at most one
+								// dialog.
+								break;
+							}
+							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_ENABLE"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
+								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								{
+									EnableExtension(TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer);
+								}
+								break;
+							}
+							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
+							{
+								text = string.Format(Localizer.ffj("IDS_ALREADY_BROWSER_INSTALL"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_FRAMEWORK_REQ"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							// None gets the same outdated message as BrowserNotCompatible; a
+							// status not tested here shows no dialog at all.
+							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+						}
+						else
+						{
+							text = string.Format(Localizer.ffj("IDS_BROWSER_NOT_AVAILABLE"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
+							DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+						}
+						break;
+				// The Firefox and Chrome branches repeat the Internet Explorer rules with their
+				// own result and display name.
+				case UiEnums.BrowserKind.Firefox:
+						if (this.WebFFResultDetail.l1lilliIililI.BrowserStatus)
+						{
+							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_INSTALL"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
+								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								{
+									InstallExtension(TotalSecurityEngine.WebBase.eBrowserType.Firefox);
+								}
+								break;
+							}
+							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_ENABLE"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
+								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								{
+									EnableExtension(TotalSecurityEngine.WebBase.eBrowserType.Firefox);
+								}
+								break;
+							}
+							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
+							{
+								text = string.Format(Localizer.ffj("IDS_ALREADY_BROWSER_INSTALL"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_FRAMEWORK_REQ"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+						}
+						else
+						{
+							text = string.Format(Localizer.ffj("IDS_BROWSER_NOT_AVAILABLE"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
+							DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+						}
+						break;
+				case UiEnums.BrowserKind.Chrome:
+						if (this.WebGCResultDetail.l1lilliIililI.BrowserStatus)
+						{
+							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_INSTALL"), Localizer.ffj("IDS_GOOGLE_CHROME"));
+								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								{
+									InstallExtension(TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome);
+								}
+								break;
+							}
+							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_ENABLE"), Localizer.ffj("IDS_GOOGLE_CHROME"));
+								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								{
+									EnableExtension(TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome);
+								}
+								break;
+							}
+							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_GOOGLE_CHROME"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
+							{
+								text = string.Format(Localizer.ffj("IDS_ALREADY_BROWSER_INSTALL"), Localizer.ffj("IDS_GOOGLE_CHROME"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_FRAMEWORK_REQ"), Localizer.ffj("IDS_GOOGLE_CHROME"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
+							{
+								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_GOOGLE_CHROME"));
+								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								break;
+							}
+						}
+						else
+						{
+							text = string.Format(Localizer.ffj("IDS_BROWSER_NOT_AVAILABLE"), Localizer.ffj("IDS_GOOGLE_CHROME"));
+							DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+						}
+						break;
+				}
+			}
+			catch (Exception Ex)
+			{
+				// A null result or item in the chosen branch throws and ends up here, so the click
+				// shows nothing.
+				AppHost.ErrorLogger.bbh("MainWindowViewModel|WebProtectionButton|", Ex);
+			}
+		}
+
+		private void WebProtectionCollapseVisible(object obj)
+		{
+			try
+			{
+				// The string form of the parameter selects the panel state, which the main window
+				// applies through the dispatcher.
+				ProtectionEnums.PanelVisibility visibility = LockHelper.ddl<ProtectionEnums.PanelVisibility>(System.Convert.ToString(obj));
+				DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate
+				{
+					((MainWindowViewModel)App.mainWindow.DataContext).SetWebProtectionVisibility(visibility);
+				}));
+			}
+			catch (Exception Ex)
+			{
+				AppHost.ErrorLogger.bbh("WebProtectionViewModel|WebProtection_CollapesVisable", Ex);
+			}
+		}
+	}
+}

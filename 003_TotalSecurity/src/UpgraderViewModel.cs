@@ -1,0 +1,588 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
+using TotalSecurity.Views;
+using TotalSecurityEngine.Upgrader;
+
+public sealed partial class UpgraderViewModel : ViewModelBase
+{
+	private string title;
+
+	private double minProgressValue;
+
+	private CustomDbStore upgradeManager;
+
+	public bool ForceUpgrade;
+
+	private BackgroundWorker bgUpgrader;
+
+	private int screenNo;
+
+	private double progressValue;
+
+	private double maxProgressValue;
+
+	private string downloadName;
+
+	private string cancel;
+
+	private bool isIndeterminate;
+
+	private ScanStatistics downloadStats;
+
+	private string downloadPercentage;
+
+	/// <summary>
+	/// These delegates are static, so each is created on first use and then shared by every
+	/// UpgraderViewModel instance.
+	/// </summary>
+	private static Action totalProgressAction;
+
+	private static Action internetErrorAction;
+
+	private static Action upToDateAction;
+
+	private static Action minimizeAction;
+
+    /// <summary>
+    /// The bar uses a fixed 0 to 100 scale, which RefreshProgress relies on when it caps the
+    /// percentage. The worker handlers are attached here, so StartUpgradeAsync needs no further
+    /// setup.
+    /// </summary>
+    public UpgraderViewModel()
+	{
+		ScreenNO = 1;
+		Title = Localizer.ffj("IDS_UPDATER_TITLE");
+		Cancel = Localizer.ffj("IDS_CANCEL");
+		downloadStats = new ScanStatistics();
+		bIsIndeterminate = false;
+		MinProgressValue = 0.0;
+		MaxProgressValue = 100.0;
+		ProgressValue = 0.0;
+		bgUpgrader = new BackgroundWorker();
+		bgUpgrader.DoWork += OnUpgraderDoWork;
+		bgUpgrader.RunWorkerCompleted += OnUpgraderCompleted;
+		upgradeManager = new CustomDbStore();
+		InitializeUpgrader(upgradeManager);
+	}
+
+    public int ScreenNO
+	{
+		get
+		{
+			return screenNo;
+		}
+		set
+		{
+			screenNo = value;
+			edu("ScreenNO");
+		}
+	}
+
+    public double ProgressValue
+	{
+		get
+		{
+			return progressValue;
+		}
+		set
+		{
+			progressValue = value;
+			edu("ProgressValue");
+		}
+	}
+
+    public double MinProgressValue
+	{
+		get
+		{
+			return minProgressValue;
+		}
+		set
+		{
+			minProgressValue = value;
+			edu("MinProgressValue");
+		}
+	}
+
+    public double MaxProgressValue
+	{
+		get
+		{
+			return maxProgressValue;
+		}
+		set
+		{
+			maxProgressValue = value;
+			edu("MaxProgressValue");
+		}
+	}
+
+    public string DownloadName
+	{
+		get
+		{
+			return downloadName;
+		}
+		set
+		{
+			downloadName = value;
+			edu("DownloadName");
+		}
+	}
+
+    public string Title
+	{
+		get
+		{
+			return title;
+		}
+		set
+		{
+			title = value;
+			edu("Title");
+		}
+	}
+
+    public string Cancel
+	{
+		get
+		{
+			return cancel;
+		}
+		set
+		{
+			cancel = value;
+			edu("Cancel");
+		}
+	}
+
+    public bool bIsIndeterminate
+	{
+		get
+		{
+			return isIndeterminate;
+		}
+		set
+		{
+			isIndeterminate = value;
+			edu("bIsIndeterminate");
+		}
+	}
+
+    public string DownloadPercentage
+	{
+		get
+		{
+			return downloadPercentage;
+		}
+		set
+		{
+			downloadPercentage = value;
+			edu("DownloadPercentage");
+		}
+	}
+
+    /// <summary>
+    /// Each read builds a new DelegateCommand, so separate bindings never share one command
+    /// instance.
+    /// </summary>
+    public ICommand MinimizeCommand
+	{
+		get
+		{
+			return new DelegateCommand(Minimize);
+		}
+	}
+
+    public ICommand CancelCommand
+	{
+		get
+		{
+			return new DelegateCommand(CancelClicked, CanCancel);
+		}
+	}
+
+    /// <summary>
+    /// The OnUpgradeEvent overload used for each registration is chosen by the delegate type's
+    /// signature. If one registration throws, the earlier ones stay in place and the error is only
+    /// logged.
+    /// </summary>
+    internal void InitializeUpgrader(CustomDbStore manager)
+	{
+		try
+		{
+			upgradeManager = manager;
+			upgradeManager.cep(new CustomDbStore.TotalProgressHandler(OnTotalDownloadProgress));
+			upgradeManager.cep(new CustomDbStore.DownloadInitiatedHandler(OnDownloadInitiated));
+			upgradeManager.cep(new CustomDbStore.DownloadProgressHandler(OnUpgradeEvent));
+			upgradeManager.cep(new Downloader.DownloadStartedHandler(OnUpgradeEvent));
+			upgradeManager.cep(new Downloader.DownloadProgressHandler(OnUpgradeEvent));
+			upgradeManager.cep(new Downloader.DownloadCompletedHandler(OnDownloadCompleted));
+			upgradeManager.cep(new CustomDbStore.UpgradeStatusHandler(OnUpgradeEvent));
+			upgradeManager.cep(new CustomDbStore.DisplayUIHandler(DisplayUI));
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|InitializeUpgrader|", ex);
+		}
+	}
+
+    private void OnUpgradeEvent(int value)
+	{
+	}
+
+    private void OnTotalDownloadProgress(ScanStatistics statistics)
+	{
+		try
+		{
+			Dispatcher dispatcher = Application.Current.Dispatcher;
+			if (totalProgressAction == null)
+			{
+				totalProgressAction = TotalProgressNoop;
+			}
+			DispatcherHelper.byz(dispatcher, totalProgressAction);
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_TotalDownloadProgress|", ex);
+		}
+	}
+
+    private void OnUpgradeEvent(bool value)
+	{
+	}
+
+    private void OnDownloadInitiated(cUpgrade upgrade)
+	{
+		Action action = null;
+		UpgradeContext context = new UpgradeContext();
+		context.Upgrade = upgrade;
+		context.Owner = this;
+		try
+		{
+			// Done is reset to 0 before the new total and label are set, so the statistics start
+			// from zero for each upgrade.
+			downloadStats.SetDone(0L);
+			downloadStats.SetTotal(context.Upgrade.FileLength);
+			downloadStats.SetLabel(context.Upgrade.UpgradeName);
+			Dispatcher dispatcher = Application.Current.Dispatcher;
+			if (action == null)
+			{
+				action = context.dxk;
+			}
+			DispatcherHelper.byz(dispatcher, action);
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_DownloadInitiated|", ex);
+		}
+	}
+
+    /// <summary>
+    /// Only the statistics are changed here. The bound properties are set later by RefreshProgress,
+    /// which DisplayUI queues on the application dispatcher.
+    /// </summary>
+    private void OnUpgradeEvent(long total, long done)
+	{
+		try
+		{
+			downloadStats.SetTotal(total);
+			downloadStats.SetDone(done);
+			DisplayUI();
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_DownloadProgress|", ex);
+		}
+	}
+
+    /// <summary>
+    /// Success forces done to equal total, so the final refresh shows the full size before
+    /// upgradeManager.jnd runs. Failed and PartialDownload show a message and then close.
+    /// DownloadAborted closes without a message, and NotStarted leaves the window open.
+    /// </summary>
+    private void OnDownloadCompleted(cUpgrade upgrade, eDownloadStatus status)
+	{
+		try
+		{
+			eDownloadStatus currentStatus = status;
+			switch (currentStatus)
+			{
+			case eDownloadStatus.Success:
+				downloadStats.SetTotal(upgrade.FileLength);
+				downloadStats.SetDone(upgrade.FileLength);
+				DisplayUI();
+				// Blocks the calling thread for one second between the final refresh and
+				// upgradeManager.jnd.
+				System.Threading.Thread.Sleep(1000);
+				upgradeManager.jnd(upgrade);
+				break;
+			case eDownloadStatus.Failed:
+				// The key with the _M suffix is used when AppHost.jpk() returns false.
+				DialogNotifier.ShowDialog(AppHost.cyw(), Localizer.ffj(AppHost.jpk() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
+				CloseThis();
+				break;
+			case eDownloadStatus.PartialDownload:
+				DialogNotifier.ShowDialog(AppHost.cyw(), Localizer.ffj(AppHost.jpk() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
+				CloseThis();
+				break;
+			case eDownloadStatus.DownloadAborted:
+				CloseThis();
+				break;
+			case eDownloadStatus.NotStarted:
+				break;
+			}
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_DownloadCompleted|", ex);
+		}
+	}
+
+    /// <summary>
+    /// Switches the bar to indeterminate mode on the UI thread.
+    /// </summary>
+    private void OnUpgradeEvent()
+	{
+		Action action = null;
+		try
+		{
+			Dispatcher dispatcher = Application.Current.Dispatcher;
+			if (action == null)
+			{
+				action = SetIndeterminate;
+			}
+			DispatcherHelper.byz(dispatcher, action);
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_InstallInitiated|", ex);
+		}
+	}
+
+    /// <summary>
+    /// The window closes whatever the value of installed.
+    /// </summary>
+    private void DisplayUI(bool installed)
+	{
+		try
+		{
+			CloseThis();
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_InstallComplete|", ex);
+		}
+	}
+
+    private void DisplayUI()
+	{
+		Action action = null;
+		try
+		{
+			Dispatcher dispatcher = Application.Current.Dispatcher;
+			if (action == null)
+			{
+				action = RefreshProgress;
+			}
+			DispatcherHelper.byz(dispatcher, action);
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|DislpayUI|", ex);
+		}
+	}
+
+    /// <summary>
+    /// Runs on the BackgroundWorker thread. Dialogs are queued to the application dispatcher, while
+    /// ScreenNO is set directly from this thread.
+    /// </summary>
+    private void OnUpgraderDoWork(object sender, DoWorkEventArgs e)
+	{
+		try
+		{
+			ScreenNO = 1;
+			// When this returns false, the error dialog is queued and no status query is made.
+			if (!SizeFormatter.cgi())
+			{
+				Dispatcher dispatcher = Application.Current.Dispatcher;
+				if (internetErrorAction == null)
+				{
+					internetErrorAction = ShowInternetError;
+				}
+				DispatcherHelper.byz(dispatcher, internetErrorAction);
+				return;
+			}
+			UpdateStatus status = upgradeManager.cep(false, true);
+			// When AppHost.jpc() is true, the status result is ignored and the cancellation check
+			// below is skipped.
+			if (AppHost.jpc())
+			{
+				return;
+			}
+			switch (status)
+			{
+			case UpdateStatus.AppAvailable:
+				ScreenNO = 2;
+				// First() throws on an empty cek. That exception lands in the catch below and is
+				// only logged, with ScreenNO already at 2.
+				if (upgradeManager.cek.First().UpdateType == eUpgradeType.AppOpenInUrl)
+				{
+					upgradeManager.cer();
+				}
+				else
+				{
+					upgradeManager.jna(ForceUpgrade);
+				}
+				break;
+			case UpdateStatus.UptoDate:
+				{
+					Dispatcher dispatcher = Application.Current.Dispatcher;
+					if (upToDateAction == null)
+					{
+						upToDateAction = ShowUpToDate;
+					}
+					DispatcherHelper.byz(dispatcher, upToDateAction);
+					CloseThis();
+					break;
+				}
+			case UpdateStatus.None:
+				break;
+			}
+			// Cancellation is checked only after the whole status flow has returned.
+			if (bgUpgrader.CancellationPending)
+			{
+				e.Cancel = true;
+			}
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|bgUpgrader_DoWork|", ex);
+		}
+	}
+
+    private void OnUpgraderCompleted(object sender, RunWorkerCompletedEventArgs e)
+	{
+	}
+
+    private void CloseThis()
+	{
+		try
+		{
+			WindowUtils.CloseWindowByName("AppUpdater");
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|CloseThis|", ex);
+		}
+	}
+
+    internal void StartUpgradeAsync()
+	{
+		try
+		{
+			bgUpgrader.RunWorkerAsync();
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpgraderViewModel|StartUpgradeAsync|", ex);
+		}
+	}
+
+    private void Minimize(object parameter)
+	{
+		try
+		{
+			Dispatcher dispatcher = Application.Current.Dispatcher;
+			if (minimizeAction == null)
+			{
+				minimizeAction = MinimizeMainWindow;
+			}
+			DispatcherHelper.byz(dispatcher, minimizeAction);
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("MainWindowViewModel|Minimize|", ex);
+		}
+	}
+
+    /// <summary>
+    /// The Yes/No prompt is shown only while the worker is busy. ceq(true) is set before the prompt
+    /// and ceq(false) after it, whatever the answer. If anything throws in between, ceq(false) is
+    /// skipped.
+    /// </summary>
+    private void CancelClicked(object parameter)
+	{
+		try
+		{
+			upgradeManager.ceq(true);
+			if (bgUpgrader.IsBusy && DialogNotifier.ShowDialog(Localizer.ffj("IDS_ABORT_UPDATER"), Localizer.ffj("IDS_STOP_UPDATE"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
+			{
+				upgradeManager.cep(true);
+			}
+			upgradeManager.ceq(false);
+		}
+		catch (Exception ex)
+		{
+			AppHost.ErrorLogger.bbh("UpdaterDialogViewModel|CancelClicked|", ex);
+		}
+	}
+
+    private bool CanCancel(object parameter)
+	{
+		return CanExecute;
+	}
+
+    private static void TotalProgressNoop()
+	{
+	}
+
+    private void SetIndeterminate()
+	{
+		bIsIndeterminate = true;
+	}
+
+    /// <summary>
+    /// Values above 100 are capped at 100; values below 0 pass through unchanged.
+    /// </summary>
+    private void RefreshProgress()
+	{
+		int percentage = Convert.ToInt32(downloadStats.GetPercentage());
+		if (percentage > 100)
+		{
+			percentage = 100;
+		}
+		ProgressValue = percentage;
+		DownloadName = downloadStats.GetLabel();
+		DownloadPercentage = string.Format(Localizer.ffj("IDS_DOWNLOADPRG"), SizeFormatter.cgi(downloadStats.GetDone()), SizeFormatter.cgi(downloadStats.GetTotal()));
+	}
+
+    private static void ShowInternetError()
+	{
+		DialogNotifier.ShowDialog(AppHost.cyw(), Localizer.ffj("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
+	}
+
+    private static void ShowUpToDate()
+	{
+		DialogNotifier.ShowDialog(AppHost.cyw(), Localizer.ffj("IDS_APPUPTODATE"), MessageButtons.OK, false, false);
+	}
+
+    /// <summary>
+    /// Throws InvalidCastException unless the main window's DataContext is a MainWindowViewModel.
+    /// </summary>
+    private static void MinimizeMainWindow()
+	{
+		((MainWindowViewModel)((FrameworkElement)App.mainWindow).DataContext).MinimizeToTray(true);
+	}
+
+    private sealed partial class UpgradeContext
+	{
+		public UpgraderViewModel Owner;
+
+		public cUpgrade Upgrade;
+	}
+}
