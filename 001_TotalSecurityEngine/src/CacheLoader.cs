@@ -13,14 +13,14 @@ public sealed class CacheLoader
 		{
 			// 기본 프로시져 세팅
 			DatabaseClient bmDataModule = new DatabaseClient();
-			bmDataModule.SetConfig(RegionCatalog.GetSerGblDll(), true, true, true, string.Empty, string.Empty);
+			bmDataModule.SetConfig(RegionCatalog.GetStringsDbPath(), true, true, true, string.Empty, string.Empty);
 
-			if (RegionCatalog.BizMobjects.GetAPIInfo() != null)
+			if (RegionCatalog.Settings.GetAPIInfo() != null)
 			{
-				RegionCatalog.BizMobjects.GetAPIInfo().SetBearerToken();
+				RegionCatalog.Settings.GetAPIInfo().SetBearerToken();
 			}
 
-			pnlDS = bmDataModule.OpenQueryString(StringTable.GetString2(1544449194) + RegionCatalog.BizMobjects.GetAPIInfo().SetBearerToken());
+			pnlDS = bmDataModule.OpenQueryString(StringTable.GetString2(1544449194) + RegionCatalog.Settings.GetAPIInfo().SetBearerToken());
 
 			// Rows are grouped by key and only the first row per key is kept, so repeated keys do
 			// not make ToDictionary throw. Grouping happens before upper-casing, so two keys that
@@ -29,19 +29,19 @@ public sealed class CacheLoader
 
 			// The shared lookup is replaced as a whole, with upper-case keys; callers must look up
 			// with upper-case keys.
-			RegionCatalog.LicenseInfo = firstRows.ToDictionary(c => c.Field<string>(StringTable.GetString2(1544449484)).ToUpper(), s => s.Field<string>(StringTable.GetString2(1544449498)));
+			RegionCatalog.resourceData = firstRows.ToDictionary(c => c.Field<string>(StringTable.GetString2(1544449484)).ToUpper(), s => s.Field<string>(StringTable.GetString2(1544449498)));
 
 			if (IsEdition == true)
 			{
-				string payNo = RegionCatalog.GetPayNo();
+				string payNo = RegionCatalog.GetSupportPhoneNumber();
 
 				// The payment number is applied only when it is non-empty and the first key
 				// already exists. The second key is then written whether or not it existed before,
 				// so it is added or overwritten.
-				if (!string.IsNullOrEmpty(payNo) && RegionCatalog.LicenseInfo.ContainsKey(StringTable.GetString2(1544449213)))
+				if (!string.IsNullOrEmpty(payNo) && RegionCatalog.resourceData.ContainsKey(StringTable.GetString2(1544449213)))
 				{
-					RegionCatalog.LicenseInfo[StringTable.GetString2(1544449213)] = payNo;
-					RegionCatalog.LicenseInfo[StringTable.GetString2(1544449238)] = StringTable.GetString2(1544449260) + payNo;
+					RegionCatalog.resourceData[StringTable.GetString2(1544449213)] = payNo;
+					RegionCatalog.resourceData[StringTable.GetString2(1544449238)] = StringTable.GetString2(1544449260) + payNo;
 				}
 			}
 

@@ -80,11 +80,11 @@ public sealed class CacheStore
 						TotalSecurityEngine.Data.cInfectedItemData item = enumerator.Current;
 						// Blocks here while paused. Cancellation is checked only between items, so
 						// an item already in progress finishes.
-						if (RegionCatalog.IsPaused)
+						if (RegionCatalog.IsScanPaused)
 						{
-							RegionCatalog.PauseEvent.WaitOne();
+							RegionCatalog.ScanPauseEvent.WaitOne();
 						}
-						if (RegionCatalog.IsCancelled)
+						if (RegionCatalog.IsScanStopped)
 						{
 							break;
 						}
@@ -93,7 +93,7 @@ public sealed class CacheStore
 							if (item.ActionToPerformStatic == TotalSecurityEngine.Base.eActionTakenType.EXCLUSION)
 							{
 								bool added = true;
-								RegionCatalog.IgnoreList.AddEntry(item.FilePath, TotalSecurityEngine.Base.cEnums.eIgnoreListType.Files, true, out added);
+								RegionCatalog.ScanHistory.AddEntry(item.FilePath, TotalSecurityEngine.Base.cEnums.eIgnoreListType.Files, true, out added);
 								item.ActionPerformed = TotalSecurityEngine.Base.cEnums.eActionToPerform.Exclude;
 								item.oFinalStatus = TotalSecurityEngine.Base.cEnums.eActionToPerform.Exclude;
 							}
@@ -166,7 +166,7 @@ public sealed class CacheStore
 							{
 								// Zipping removes the plain copy, leaving only the
 								// password-protected archive in the cache folder.
-								FileArchiver.ZipFileAndDeleteSource(copyPath, archivePath, RegionCatalog.ArchivePassword);
+								FileArchiver.ZipFileAndDeleteSource(copyPath, archivePath, RegionCatalog.QuarantinePassword);
 								try
 								{
 									// Clears read-only and similar attributes so the later deletes
@@ -478,8 +478,8 @@ public sealed class CacheStore
 					{
 						// Extraction goes into a new temporary folder beside the archive. That
 						// folder is deleted afterwards whether or not the restore succeeded.
-						string extractDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(item.Location), RegionCatalog.CreateTempFolderName());
-						if (FileArchiver.ExtractZipAndFlagAccessFailure(item.Location, extractDirectory, RegionCatalog.ArchivePassword, ref accessDenied) && !accessDenied)
+						string extractDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(item.Location), RegionCatalog.GetRandomName());
+						if (FileArchiver.ExtractZipAndFlagAccessFailure(item.Location, extractDirectory, RegionCatalog.QuarantinePassword, ref accessDenied) && !accessDenied)
 						{
 							try
 							{
@@ -559,8 +559,8 @@ public sealed class CacheStore
 					}
 					if (System.IO.File.Exists(item.Location))
 					{
-						extractDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(item.Location), RegionCatalog.CreateTempFolderName());
-						if (FileArchiver.ExtractZipAndFlagAccessFailure(item.Location, extractDirectory, RegionCatalog.ArchivePassword, ref accessDenied) && !accessDenied)
+						extractDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(item.Location), RegionCatalog.GetRandomName());
+						if (FileArchiver.ExtractZipAndFlagAccessFailure(item.Location, extractDirectory, RegionCatalog.QuarantinePassword, ref accessDenied) && !accessDenied)
 						{
 							try
 							{

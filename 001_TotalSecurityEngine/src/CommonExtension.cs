@@ -15,31 +15,31 @@ using System.Xml.Serialization;
         /// </summary>
         public  static string ResolveString(string key)
         {
-            // This key is answered directly by RegionCatalog.Default() without looking up
+            // This key is answered directly by RegionCatalog.GetProductName() without looking up
             // resourceData.
             if (key == StringTable.GetString2(1544449386))
             {
-                return RegionCatalog.Default();
+                return RegionCatalog.GetProductName();
             }
             else if (RegionCatalog.resourceData.ContainsKey(key))
             {
                 var value = RegionCatalog.resourceData[key];
                 if (value.Contains(StringTable.GetString2(1544449213)))
                 {
-                    value = value.Replace(StringTable.GetString2(1544449213), RegionCatalog.Root());
+                    value = value.Replace(StringTable.GetString2(1544449213), RegionCatalog.GetSupportPhoneNumber());
                 }
                 if (value.Contains(StringTable.GetString2(1544449386)))
                 {
-                    value = value.Replace(StringTable.GetString2(1544449386), RegionCatalog.Default());
+                    value = value.Replace(StringTable.GetString2(1544449386), RegionCatalog.GetProductName());
                 }
                 // Two different placeholders are both replaced by the same cPORTALTN() value.
                 if (value.Contains(StringTable.GetString2(1544449400)))
                 {
-                    value = value.Replace(StringTable.GetString2(1544449400), RegionCatalog.cPORTALTN());
+                    value = value.Replace(StringTable.GetString2(1544449400), RegionCatalog.GetSupportEmail());
                 }
                 if (value.Contains(StringTable.GetString2(1544449425)))
                 {
-                    value = value.Replace(StringTable.GetString2(1544449425), RegionCatalog.cPORTALTN());
+                    value = value.Replace(StringTable.GetString2(1544449425), RegionCatalog.GetSupportEmail());
                 }
                 return value.Trim();
             }

@@ -25,7 +25,7 @@ public sealed class DriveScanHelper
 		} finally {
 			// Clearing the local does not affect the list already handed back to the caller.
 			files = null;
-			MemoryCleaner.FreeMemory ();
+			MemoryTrimmer.TrimMemory();
 		}
 	}
 
@@ -42,7 +42,7 @@ public sealed class DriveScanHelper
 			return files;
 		} finally {
 			files = null;
-			MemoryCleaner.FreeMemory ();
+			MemoryTrimmer.TrimMemory();
 		}
 	}
 
@@ -63,7 +63,7 @@ public sealed class DriveScanHelper
 		} finally {
 			fileMap = null;
 			fileIndexer = null;
-			MemoryCleaner.FreeMemory ();
+			MemoryTrimmer.TrimMemory();
 		}
 	}
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using TotalSecurityEngine.Base.cEnums;
+using static TotalSecurityEngine.Base.cEnums;
 using TotalSecurityEngine.WebBase;
 
 /// <summary>

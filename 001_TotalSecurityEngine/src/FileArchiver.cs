@@ -173,7 +173,7 @@ public sealed class FileArchiver
             zipOutFile.Write(BitConverter.GetBytes(ch), 0, 2);
         }
 
-        byte[] byteData = RegionCatalog.CFileUtitly.ReadFile(Path.Combine(destFile, zipFile));
+        byte[] byteData = RegionCatalog.Helper.ReadFile(Path.Combine(destFile, zipFile));
         zipOutFile.Write(BitConverter.GetBytes(byteData.Length), 0, 4);
         zipOutFile.Write(byteData, 0, byteData.Length);
     }
@@ -274,7 +274,7 @@ public sealed class FileArchiver
 
                         stream.PutNextEntry(entry);
 
-                        byte[] bt = RegionCatalog.CFileUtitly.ReadFile(fileName);
+                        byte[] bt = RegionCatalog.Helper.ReadFile(fileName);
                         stream.Write(bt, 0, bt.Length);
                     }
                     stream.Finish();

@@ -859,7 +859,7 @@ public sealed partial class FirewallDatabase
             PathFilterContext context = new PathFilterContext();
             context.Owner = this;
             context.ResolvedPath = objEnvironment.GetHostFromUrl(ip, isAllowed);
-            List<AddressRule> rules = RegionCatalog.AddressRuleStore.GetAddressRules()
+            List<AddressRule> rules = RegionCatalog.Settings.GetAddressRules()
                 .Where(context.MatchesRule).ToList();
             foreach (AddressRule rule in rules)
             {

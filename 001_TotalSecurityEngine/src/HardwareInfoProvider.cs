@@ -51,7 +51,7 @@ public sealed partial class HardwareInfoProvider
                 created.ctm(GetComputerModel());
                 created.ctn(string.Empty);
                 created.ctq(GetDriveSerial());
-                created.ctp(RegionCatalog.cik());
+                created.ctp(RegionCatalog.GetOsName());
                 created.ctf(GetProcessorFamilyName());
                 // This second ctf overload takes a bool: whether the lowercased model contains the
                 // marker string. The lowercasing makes the test case-insensitive only if the
@@ -101,7 +101,7 @@ public sealed partial class HardwareInfoProvider
         TotalSecurityEngine.Utility.cHardwareDetails details = null;
         // This is null when nothing is stored yet. That sends the caller down the fresh-build
         // path.
-        byte[] data = RegionCatalog.cdr<byte[]>(StringTable.GetString2(1544459237), null);
+        byte[] data = RegionCatalog.GetRegistryValue<byte[]>(StringTable.GetString2(1544459237), null);
         if ((data != null))
         {
             try
@@ -130,7 +130,7 @@ public sealed partial class HardwareInfoProvider
         {
             return saved;
         }
-        RegionCatalog.cdt<byte[]>(StringTable.GetString2(1544459237), BinarySerializer.bpl(details), Microsoft.Win32.RegistryValueKind.Binary);
+        RegionCatalog.SetRegistryValue<byte[]>(StringTable.GetString2(1544459237), BinarySerializer.bpl(details), Microsoft.Win32.RegistryValueKind.Binary);
         return true;
     }
     
@@ -461,7 +461,7 @@ public sealed partial class HardwareInfoProvider
             }
             if (formatted)
             {
-                result = NativeMethods.boa(total);
+                result = new ScanUtils().FormatBytes(total);
             }
             else
             {

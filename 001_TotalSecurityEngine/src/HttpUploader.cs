@@ -31,7 +31,7 @@ public sealed class HttpUploader
          var type = pErpDataIn.GetType();
          using (UploadWebClient webClient = new UploadWebClient())
          {
-            webClient.Proxy = RegionCatalog.ProxyProvider.GetProxy();
+            webClient.Proxy = RegionCatalog.Settings.GetProxy();
 
             var policy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
             webClient.CachePolicy = policy;
@@ -108,7 +108,7 @@ public sealed class HttpUploader
       {
          using (UploadWebClient webClient = new UploadWebClient())
          {
-            webClient.Proxy = RegionCatalog.ProxyProvider.GetProxy();
+            webClient.Proxy = RegionCatalog.Settings.GetProxy();
             var policy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
             webClient.CachePolicy = policy;
             // Ten minutes (600000 ms), longer than the JSON post, since whole files are sent.

@@ -12,7 +12,7 @@ public interface IFirewallResponse
     [OperationContract(Name="FirewallStartResponse")]
 	cEnums.eErrorCodes FirewallStartResponse();
     [OperationContract(Name="SendAppStatusResponse")]
-    cEnums.eErrorCodes SendAppStatusResponse(AppRule oFileDetils);
+    cEnums.eErrorCodes SendAppStatusResponse(ConnectionInfo oFileDetils);
     [OperationContract(Name="CloseTCPStatusResponse")]
 	cEnums.eErrorCodes CloseTCPStatusResponse(ulong id);
     /// <summary>

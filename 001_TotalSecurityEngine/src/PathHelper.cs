@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-public static class PathHelper
+public static partial class PathHelper
 {
     /// <summary>
     /// Null from GetDirectoryName, such as for a root path, becomes an empty string.

@@ -53,13 +53,13 @@ public sealed partial class ProtectionController
                     // succeeded earlier. Until then the call does nothing and returns false.
                     if (RegionCatalog.IsAuthenticated && RegionCatalog.IsRemediationRegistered)
                     {
-                        if (RegionCatalog.IsWscSupported())
+                        if (RegionCatalog.IsWin8OrAbove())
                         {
                             // The caller's flag is ignored here. It is recomputed from the
                             // real-time setting, and snoozing forces it to 0 even while real-time
                             // protection is on.
-                            flag = RegionCatalog.IsRealTimeEnabled() ? 1 : 0;
-                            if (RegionCatalog.IsSnoozed())
+                            flag = RegionCatalog.GetLicenseStatus() ? 1 : 0;
+                            if (RegionCatalog.IsTrialUser())
                             {
                                 flag = 0;
                             }
@@ -158,7 +158,7 @@ public sealed partial class ProtectionController
         }
         catch (Exception ex)
         {
-            RegionCatalog.Logger.LogException(StringTable.GetString2(1544453629), ex);
+            RegionCatalog.Logger.LogError(StringTable.GetString2(1544453629), ex);
         }
         finally
         {
@@ -180,7 +180,7 @@ public sealed partial class ProtectionController
         int res = -1;
         try
         {
-            if (RegionCatalog.IsWscSupported())
+            if (RegionCatalog.IsWin8OrAbove())
             {
                 string remediationPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2(1544421924));
                 string argumentsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2(1544421955));
@@ -206,7 +206,7 @@ public sealed partial class ProtectionController
         }
         catch (Exception ex)
         {
-            RegionCatalog.Logger.LogException(StringTable.GetString2(1544422067), ex);
+            RegionCatalog.Logger.LogError(StringTable.GetString2(1544422067), ex);
         }
         return res;
     }
@@ -220,7 +220,7 @@ public sealed partial class ProtectionController
         int res = -1;
         try
         {
-            if (RegionCatalog.IsWscSupported())
+            if (RegionCatalog.IsWin8OrAbove())
             {
                 AuthRequest request = new AuthRequest();
                 request.LibraryPath = Path.Combine(RegionCatalog.EngineFolder, StringTable.GetString2(1544422097));
@@ -246,7 +246,7 @@ public sealed partial class ProtectionController
         }
         catch (Exception ex)
         {
-            RegionCatalog.Logger.LogException(StringTable.GetString2(1544422168), ex);
+            RegionCatalog.Logger.LogError(StringTable.GetString2(1544422168), ex);
         }
         return res;
     }
@@ -268,7 +268,7 @@ public sealed partial class ProtectionController
         }
         catch (Exception ex)
         {
-            RegionCatalog.Logger.LogException(StringTable.GetString2(1544422228), ex);
+            RegionCatalog.Logger.LogError(StringTable.GetString2(1544422228), ex);
         }
         return true;
     }
@@ -293,7 +293,7 @@ public sealed partial class ProtectionController
                 Thread.Sleep(2000);
             }
             isExec = true;
-            cWscStatus whsStatus = RegionCatalog.WscService.GetWscStatus();
+            cWscStatus whsStatus = RegionCatalog.Settings.GetWscStatus();
             if (whsStatus != null)
             {
                 // Sub-statuses are sent only after the on-access status was accepted, and only
@@ -301,7 +301,7 @@ public sealed partial class ProtectionController
                 if (ApplyProtectionAction(ProtectionAction.UpdateStatus, whsStatus.nOnAccessStatus, 1))
                 {
                     Thread.Sleep(2000);
-                    if (RegionCatalog.IsWscSupported())
+                    if (RegionCatalog.IsWin8OrAbove())
                     {
                         ApplyProtectionAction(ProtectionAction.UpdateScan, whsStatus.nScanSubStatus, 1);
                         Thread.Sleep(1000);
@@ -319,7 +319,7 @@ public sealed partial class ProtectionController
         }
         catch (Exception ex)
         {
-            RegionCatalog.Logger.LogException(StringTable.GetString2(1544422353), ex);
+            RegionCatalog.Logger.LogError(StringTable.GetString2(1544422353), ex);
         }
         finally
         {

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Collections.Generic;
 
-public static partial class RegistryHelper
+public sealed partial class RegistryHelper
 {
 	[DllImport("advapi32.dll", CharSet=CharSet.Auto)]
 	public static extern int RegOpenKeyEx(UIntPtr hKey, string subKey, uint options, uint sam, out IntPtr phkResult);
@@ -25,12 +25,33 @@ public static partial class RegistryHelper
 	};
 
 	/// <summary>
+	/// Which registry view a hive is opened in.
+	/// </summary>
+	public enum RegistryViewKind
+	{
+		Default,
+		Registry32,
+		Registry64
+	}
+
+	/// <summary>
+	/// Access rights asked for when a key is opened, with the WOW64 view bits.
+	/// </summary>
+	[Flags]
+	public enum Wow64AccessFlags
+	{
+		Query = 0x0001,
+		Wow64_64Key = 0x0100,
+		Wow64_32Key = 0x0200
+	}
+
+	/// <summary>
 	/// Supported Registry Rights
 	/// </summary>
 	private static Dictionary<RegistryViewKind, Wow64AccessFlags> m_Options = new Dictionary<RegistryViewKind, Wow64AccessFlags>()
 	{
-		{ RegistryViewKind.KEY_WOW64_64KEY, Wow64AccessFlags.Wow64_64Key },
-		{ RegistryViewKind.KEY_WOW64_32KEY, Wow64AccessFlags.Wow64_32Key },
+		{ RegistryViewKind.Registry64, Wow64AccessFlags.Wow64_64Key },
+		{ RegistryViewKind.Registry32, Wow64AccessFlags.Wow64_32Key },
 	};
 	/// <summary>
 	/// Opens a RegistryKey that represents the requested hive with options for WOW64.
@@ -42,7 +63,7 @@ public static partial class RegistryHelper
 	{
 		// With no view requested, the process's default predefined keys are returned and no native
 		// handle is opened.
-		if (options == RegistryViewKind.None) {
+		if (options == RegistryViewKind.Default) {
 			switch (hKey) {
 				case RegistryHive.ClassesRoot:
 					return Registry.ClassesRoot;
@@ -65,7 +86,7 @@ public static partial class RegistryHelper
 		// None, so None combined with an unmatched hive throws at the lookup below.
 		UIntPtr pHKey = m_Hives[hKey];
 
-		if (ScanEnvironment.IsWindows2000OrLater()) {
+		if (ScanUtils.IsXpOrLater()) {
 			Wow64AccessFlags rights = Wow64AccessFlags.Query | m_Options[options];
 			IntPtr ptr = IntPtr.Zero;
 			// An empty subkey opens the hive root itself in the requested 32- or 64-bit view.

@@ -8,7 +8,7 @@ public sealed class RegistryHelper3 {
         RegistryHive hive = RegistryHive.LocalMachine;
         string key;
         if ((key = name) != null) {
-            if (LookupTables.SignatureIndexMap == null) {
+            if (LookupTables.LookupTable1 == null) {
                 Dictionary<string, int> map = new Dictionary<string, int>(8);
                 map.Add(StringTable.GetString2(1544452027), 0);
                 map.Add(StringTable.GetString2(1544452056), 1);
@@ -18,10 +18,10 @@ public sealed class RegistryHelper3 {
                 map.Add(StringTable.GetString2(1544452080), 5);
                 map.Add(StringTable.GetString2(1544451092), 6);
                 map.Add(StringTable.GetString2(1544451105), 7);
-                LookupTables.SignatureIndexMap = map;
+                LookupTables.LookupTable1 = map;
             }
             int index;
-            if (LookupTables.SignatureIndexMap.TryGetValue(key, out index)) {
+            if (LookupTables.LookupTable1.TryGetValue(key, out index)) {
                 switch (index) {
                     case 0:
                         hive = RegistryHive.ClassesRoot;
@@ -59,7 +59,7 @@ public sealed class RegistryHelper3 {
         RegistryKey rootKey = null;
         string key;
         if ((key = name) != null) {
-            if (LookupTables.TextIndexMap == null) {
+            if (LookupTables.LookupTable2 == null) {
                 Dictionary<string, int> map = new Dictionary<string, int>(8);
                 map.Add(StringTable.GetString2(1544452027), 0);
                 map.Add(StringTable.GetString2(1544452056), 1);
@@ -69,10 +69,10 @@ public sealed class RegistryHelper3 {
                 map.Add(StringTable.GetString2(1544452080), 5);
                 map.Add(StringTable.GetString2(1544451092), 6);
                 map.Add(StringTable.GetString2(1544451105), 7);
-                LookupTables.TextIndexMap = map;
+                LookupTables.LookupTable2 = map;
             }
             int index;
-            if (LookupTables.TextIndexMap.TryGetValue(key, out index)) {
+            if (LookupTables.LookupTable2.TryGetValue(key, out index)) {
                 switch (index) {
                     case 0:
                         rootKey = Registry.ClassesRoot;

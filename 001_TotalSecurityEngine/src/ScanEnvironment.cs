@@ -205,11 +205,11 @@ public sealed class ScanEnvironment
             {
                 // While paused, this polls every 200 ms. Once the close button is clicked, no more
                 // processes are examined and the partial list is returned.
-                while (RegionCatalog.IsPause)
+                while (RegionCatalog.IsScanPaused)
                 {
                     System.Threading.Thread.Sleep(200);
                 }
-                if (RegionCatalog.IsCloseButtonClicked)
+                if (RegionCatalog.IsScanStopped)
                 {
                     break;
                 }
@@ -402,7 +402,7 @@ public sealed class ScanEnvironment
             // INSERT HISTORY ELEMENT
             strmWriter.WriteStartElement(StringTable.GetString2(1544462802));
             strmWriter.WriteElementString(StringTable.GetString2(1544462816), RegionCatalog.ProductName);
-            strmWriter.WriteElementString(StringTable.GetString2(1544462838), RegionCatalog.GetYourPCWorthScore());
+            strmWriter.WriteElementString(StringTable.GetString2(1544462838), RegionCatalog.GetCopyright());
             strmWriter.WriteEndElement();
 
             foreach (cLastScanSettings lastScanSettings in lastScanSettingsTempList)
@@ -772,10 +772,10 @@ public sealed class ScanEnvironment
         HttpUploader rsHelper = null;
         try
         {
-            string lastScanFile = string.Format(StringTable.GetString2(1544463713), RegionCatalog.GetTempDirectory(), Guid.NewGuid().ToString().Replace("-", string.Empty));
+            string lastScanFile = string.Format(StringTable.GetString2(1544463713), RegionCatalog.GetTempFolder(), Guid.NewGuid().ToString().Replace("-", string.Empty));
             // The temporary file name is a GUID without dashes, so concurrent saves do not
             // collide.
-            RegionCatalog.Serializer.SerializeModel(scanResultData, lastScanFile, RegionCatalog.GetDefaultEncoding());
+            RegionCatalog.Serializer.SerializeModel(scanResultData, lastScanFile, RegionCatalog.GetScanLogStylesheet());
 
             rsHelper = new HttpUploader();
 
@@ -786,7 +786,7 @@ public sealed class ScanEnvironment
             // The file is deleted and LastAutoScan set only after the upload call returns. If an
             // earlier step throws, both are skipped.
             DirectoryChecks.DeleteFile(lastScanFile);
-            RegionCatalog.WriteRegistryValue("LastAutoScan", 1, RegistryValueKind.DWord);
+            RegionCatalog.SetRegistryValue("LastAutoScan", 1, RegistryValueKind.DWord);
         }
         catch (Exception ex)
         {
@@ -847,13 +847,13 @@ public sealed class ScanEnvironment
         try
         {
 
-            if (RegionCatalog.FirewallProcessList != null && RegionCatalog.FirewallProcessList.Count > 0)
+            if (RegionCatalog.ProcessList != null && RegionCatalog.ProcessList.Count > 0)
             {
-                if (RegionCatalog.FirewallExtInfoList != null && RegionCatalog.FirewallExtInfoList.Count() > 0)
+                if (RegionCatalog.ActiveConnections != null && RegionCatalog.ActiveConnections.Count() > 0)
                 {
                     // Entries are matched on ProcessNumber. When no entry matches, the method
                     // returns the default, allow.
-                    ScanOffsets extinfo = RegionCatalog.FirewallExtInfoList.Where(ext => ext.ProcessNumber == hHadle).FirstOrDefault();
+                    ScanOffsets extinfo = RegionCatalog.ActiveConnections.Where(ext => ext.ProcessNumber == hHadle).FirstOrDefault();
                     if (extinfo == null)
                         return allow;
                     string fullpath = ImageHelper.GetDosPath(extinfo.GetSmallOffset());
@@ -864,7 +864,7 @@ public sealed class ScanEnvironment
                         {
                             // Names are compared after trimming and upper-casing, so case and
                             // surrounding spaces do not matter.
-                            var processinfo = RegionCatalog.FirewallProcessList.Where(p => p.ProcessName.ToUpperInvariant().Trim().Equals(fileName.ToUpperInvariant().Trim())).FirstOrDefault();
+                            var processinfo = RegionCatalog.ProcessList.Where(p => p.ProcessName.ToUpperInvariant().Trim().Equals(fileName.ToUpperInvariant().Trim())).FirstOrDefault();
 
                             if (processinfo == null)
                                 return allow;
@@ -1219,7 +1219,7 @@ public sealed class ScanEnvironment
             {
                 // Internet Explorer is skipped only when its exclusion setting is on. Otherwise
                 // the exclude list is checked.
-                if (appPath.IndexOf(@"iExplorer.exe", StringComparison.OrdinalIgnoreCase) >= 0 && RegionCatalog.IsInternetExplorerExclusion)
+                if (appPath.IndexOf(@"iExplorer.exe", StringComparison.OrdinalIgnoreCase) >= 0 && RegionCatalog.IgnoreCertificates)
                 {
                     isBlock = false;
                 }
@@ -1275,7 +1275,7 @@ public sealed class ScanEnvironment
                 {
                     // The failure flag is written only when a check fails. It is never cleared
                     // here.
-                    RegionCatalog.WriteRegistryValue("WindowsOSCheckFailed", true, RegistryValueKind.DWord);
+                    RegionCatalog.SetRegistryValue("WindowsOSCheckFailed", true, RegistryValueKind.DWord);
                 }
             }
         }

@@ -20,7 +20,7 @@ public sealed class ScanRepository
 		private bool _scheduledScan;
 		private int _maxLogEntries;
 		private SqliteDatabase m_tsDBCon_Setting = new SqliteDatabase();
-		private ScanEnvironment paths = new ScanEnvironment();
+		private ScanUtils paths = new ScanUtils();
 
 				/// <summary>
 				/// Creates the database file when it is missing, then checks five tables in turn
@@ -31,15 +31,15 @@ public sealed class ScanRepository
 				public ScanRepository()
 				{
 						try {
-								string DBloc = Path.Combine (paths.GetAppDataDirectory(), RegionCatalog.EngineDBName);
+								string DBloc = Path.Combine (paths.GetLogDirectory(), RegionCatalog.EngineDBName);
 								if (System.IO.File.Exists (DBloc) == false) {
 										SQLiteConnection.CreateFile (DBloc);
 								}
 
-								m_tsDBCon_Setting.setDBLocation (DBloc);
-                                if (m_tsDBCon_Setting.getConnection().State == ConnectionState.Closed)
+								m_tsDBCon_Setting.ConnectDatabaseFile(DBloc);
+                                if (m_tsDBCon_Setting.GetConnection().State == ConnectionState.Closed)
                                 {
-                                    m_tsDBCon_Setting.getConnection().Open();
+                                    m_tsDBCon_Setting.GetConnection().Open();
 
                                 }
 
@@ -47,82 +47,82 @@ public sealed class ScanRepository
                                     // GetSchema("TABLES") returns one row per table. An empty
                                     // Select result means the table is absent, so its create
                                     // statement runs.
-                                    if ((m_tsDBCon_Setting.getConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544431057)).Length == 0)
+                                    if ((m_tsDBCon_Setting.GetConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544431057)).Length == 0)
                                     {
-                                        m_tsDBCon_Setting.ExecuteSQL(StringTable.GetString2(1544431088));
+                                        m_tsDBCon_Setting.ExecuteNonQuery2(StringTable.GetString2(1544431088));
 
                                     }
 
-                                    if (( m_tsDBCon_Setting.getConnection()).State == ConnectionState.Open)
+                                    if (( m_tsDBCon_Setting.GetConnection()).State == ConnectionState.Open)
                                     {
-                                        ( m_tsDBCon_Setting.getConnection()).Close();
+                                        ( m_tsDBCon_Setting.GetConnection()).Close();
                                     }
-                                    if (m_tsDBCon_Setting.getConnection().State == ConnectionState.Closed)
+                                    if (m_tsDBCon_Setting.GetConnection().State == ConnectionState.Closed)
                                     {
-                                        m_tsDBCon_Setting.getConnection().Open();
-
-                                    }
-
-                                    if ((m_tsDBCon_Setting.getConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544432450)).Length == 0)
-                                    {
-                                        m_tsDBCon_Setting.ExecuteSQL(StringTable.GetString2(1544432476));
+                                        m_tsDBCon_Setting.GetConnection().Open();
 
                                     }
 
-                                    if ((m_tsDBCon_Setting.getConnection()).State == ConnectionState.Open)
+                                    if ((m_tsDBCon_Setting.GetConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544432450)).Length == 0)
                                     {
-                                        (m_tsDBCon_Setting.getConnection()).Close();
-                                    }
-                                    if (m_tsDBCon_Setting.getConnection().State == ConnectionState.Closed)
-                                    {
-                                        m_tsDBCon_Setting.getConnection().Open();
-
-                                    }
-                                    if ((m_tsDBCon_Setting.getConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544432639)).Length == 0)
-                                    {
-                                        m_tsDBCon_Setting.ExecuteSQL(StringTable.GetString2(1544431654));
+                                        m_tsDBCon_Setting.ExecuteNonQuery2(StringTable.GetString2(1544432476));
 
                                     }
 
-                                    if ((m_tsDBCon_Setting.getConnection()).State == ConnectionState.Open)
+                                    if ((m_tsDBCon_Setting.GetConnection()).State == ConnectionState.Open)
                                     {
-                                        (m_tsDBCon_Setting.getConnection()).Close();
+                                        (m_tsDBCon_Setting.GetConnection()).Close();
                                     }
-                                    if (m_tsDBCon_Setting.getConnection().State == ConnectionState.Closed)
+                                    if (m_tsDBCon_Setting.GetConnection().State == ConnectionState.Closed)
                                     {
-                                        m_tsDBCon_Setting.getConnection().Open();
+                                        m_tsDBCon_Setting.GetConnection().Open();
 
                                     }
-                                    if ((m_tsDBCon_Setting.getConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544431849)).Length == 0)
+                                    if ((m_tsDBCon_Setting.GetConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544432639)).Length == 0)
                                     {
-                                        m_tsDBCon_Setting.ExecuteSQL(StringTable.GetString2(1544431884));
-
-                                    }
-
-                                    if ((m_tsDBCon_Setting.getConnection()).State == ConnectionState.Open)
-                                    {
-                                        (m_tsDBCon_Setting.getConnection()).Close();
-                                    }
-                                    if (m_tsDBCon_Setting.getConnection().State == ConnectionState.Closed)
-                                    {
-                                        m_tsDBCon_Setting.getConnection().Open();
-
-                                    }
-                                    if (m_tsDBCon_Setting.getConnection().State == ConnectionState.Closed)
-                                    {
-                                        m_tsDBCon_Setting.getConnection().Open();
+                                        m_tsDBCon_Setting.ExecuteNonQuery2(StringTable.GetString2(1544431654));
 
                                     }
 
-                                    if ((m_tsDBCon_Setting.getConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544432049)).Length == 0)
+                                    if ((m_tsDBCon_Setting.GetConnection()).State == ConnectionState.Open)
                                     {
-                                        m_tsDBCon_Setting.ExecuteSQL(StringTable.GetString2(1544432086));
+                                        (m_tsDBCon_Setting.GetConnection()).Close();
+                                    }
+                                    if (m_tsDBCon_Setting.GetConnection().State == ConnectionState.Closed)
+                                    {
+                                        m_tsDBCon_Setting.GetConnection().Open();
+
+                                    }
+                                    if ((m_tsDBCon_Setting.GetConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544431849)).Length == 0)
+                                    {
+                                        m_tsDBCon_Setting.ExecuteNonQuery2(StringTable.GetString2(1544431884));
 
                                     }
 
-                                    if ((m_tsDBCon_Setting.getConnection()).State == ConnectionState.Open)
+                                    if ((m_tsDBCon_Setting.GetConnection()).State == ConnectionState.Open)
                                     {
-                                        (m_tsDBCon_Setting.getConnection()).Close();
+                                        (m_tsDBCon_Setting.GetConnection()).Close();
+                                    }
+                                    if (m_tsDBCon_Setting.GetConnection().State == ConnectionState.Closed)
+                                    {
+                                        m_tsDBCon_Setting.GetConnection().Open();
+
+                                    }
+                                    if (m_tsDBCon_Setting.GetConnection().State == ConnectionState.Closed)
+                                    {
+                                        m_tsDBCon_Setting.GetConnection().Open();
+
+                                    }
+
+                                    if ((m_tsDBCon_Setting.GetConnection()).GetSchema("TABLES").Select(StringTable.GetString2(1544432049)).Length == 0)
+                                    {
+                                        m_tsDBCon_Setting.ExecuteNonQuery2(StringTable.GetString2(1544432086));
+
+                                    }
+
+                                    if ((m_tsDBCon_Setting.GetConnection()).State == ConnectionState.Open)
+                                    {
+                                        (m_tsDBCon_Setting.GetConnection()).Close();
                                     }
 
                         
@@ -205,13 +205,13 @@ public sealed class ScanRepository
 				SqliteDatabase Db = null;
 				try {
 
-						Db = new SqliteDatabase (m_tsDBCon_Setting.getDBLocation());
-						if (Db.TableExist (StringTable.GetString2 (1544433500))) {
+						Db = new SqliteDatabase (m_tsDBCon_Setting.GetConnectionString());
+						if (Db.DoesTableExist(StringTable.GetString2 (1544433500))) {
 								// Only the row with the highest CategoryID is updated. An empty
 								// table leaves lastId at 0, and the method returns false.
-								uint lastId = Db.GetLastId (StringTable.GetString2 (1544433500), "CategoryID");
+								uint lastId = Db.GetMax(StringTable.GetString2 (1544433500), "CategoryID");
 								if (lastId > 0) {
-										Db.ExecuteSQL (string.Format (StringTable.GetString2 (1544433533), EscapeSql (Convert.ToString (scanCount)), lastId));
+										Db.ExecuteNonQuery2(string.Format (StringTable.GetString2 (1544433533), EscapeSql (Convert.ToString (scanCount)), lastId));
 										result = true;
 								} else {
 										result = false;
@@ -233,7 +233,7 @@ public sealed class ScanRepository
             DateTime currentDate = DateTime.Now;
             try
             {
-                currentDate = RegionCatalog.TSController.GetService().ScanDate;
+                currentDate = RegionCatalog.Settings.GetLastScanDetails().ScanDate;
             }
             catch (Exception ex)
             {
@@ -252,7 +252,7 @@ public sealed class ScanRepository
 				SqliteDatabase Db = null;
 				try {
 
-						Db = new SqliteDatabase (m_tsDBCon_Setting.getDBLocation());
+						Db = new SqliteDatabase (m_tsDBCon_Setting.GetConnectionString());
 						// The invariant culture and the fixed "yyyy-MM-dd HH:mm:ss.fff" pattern
 						// keep stored dates sortable as text, whatever the machine locale is.
 						string newTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
@@ -267,7 +267,7 @@ public sealed class ScanRepository
 						// directory. A value that already contains a path separator is kept as it
 						// is.
 						if (!dPath.Contains ("\\")) {
-								dPath = Path.Combine (paths.GetAppDataDirectory(), string.Format ("{0}", dPath));
+								dPath = Path.Combine (paths.GetLogDirectory(), string.Format ("{0}", dPath));
 						}
 						// A path without an extension gets ".fsd", so "scan1" becomes
 						// "<appdata>\scan1.fsd" before it is stored or looked up.
@@ -278,12 +278,12 @@ public sealed class ScanRepository
 						DataSet ds;
                         // The lookup uses the lower-cased full log path, so two paths that differ
                         // only in case count as the same scan record.
-                        uint count = Db.DataTableRecordCount(string.Format(StringTable.GetString2(1544432684), EscapeSql((dPath).ToLower())));
+                        uint count = Db.GetScalarUInt(string.Format(StringTable.GetString2(1544432684), EscapeSql((dPath).ToLower())));
                         // When no row matches, a new row is inserted. Otherwise the existing row
                         // is rewritten, and the count found here is passed into the update
                         // statement.
                         if (count == 0) {//new item
-								Db.ExecuteInsertScript (StringTable.GetString2 (1544433500), new string[] {
+								Db.InsertData(StringTable.GetString2 (1544433500), new string[] {
 										"ScanDate",
 										"FoundItem",
 										"TotalFixedCount",
@@ -318,7 +318,7 @@ public sealed class ScanRepository
 								});
 						} else {//modify item
 
-								Db.ExecuteSQL(string.Format(StringTable.GetString2(1544432923),
+								Db.ExecuteNonQuery2(string.Format(StringTable.GetString2(1544432923),
                                             totalFileScanned,
 										newTimeStamp,
 										count,
@@ -338,7 +338,7 @@ public sealed class ScanRepository
 						// Trimming has its own try block, so a failure while pruning old entries
 						// is logged and does not undo the insert or update above.
 						try {
-								totalTSResultRecord = Db.RecordCount (StringTable.GetString2 (1544433500), "CategoryID");
+								totalTSResultRecord = Db.CountRecords(StringTable.GetString2 (1544433500), "CategoryID");
 								if (totalTSResultRecord > 20) {
                                     // Only the surplus beyond 20 rows is trimmed. With 23 rows
                                     // needtodeleteCount is 3, so three rows are selected for
@@ -349,7 +349,7 @@ public sealed class ScanRepository
 									// The row count is appended straight onto the query text, so
 									// the stored fragment has to end where a row limit is
 									// expected.
-									ds = Db.ExecuteDataSet(StringTable.GetString2(1544433138) + needtodeleteCount + "");
+									ds = Db.SelectData2(StringTable.GetString2(1544433138) + needtodeleteCount + "");
 									for (int i = 0; i < ds.Tables[0].Rows.Count; i++) {
 										string fileToDelete= ds.Tables[0].Rows[i]["LogPath"].ToString();
 											// The row ids are collected before any log file is
@@ -368,7 +368,7 @@ public sealed class ScanRepository
                                     // comma-separated id list closed by ")". The guard on Count
                                     // keeps an empty list from producing an empty parenthesised
                                     // list.
-                                    Db.ExecuteSQL (StringTable.GetString2 (1544434228) + string.Join(",", recordSplitTimeStampID.Select(i => i.ToString()).ToArray()) + ")");
+                                    Db.ExecuteNonQuery2(StringTable.GetString2 (1544434228) + string.Join(",", recordSplitTimeStampID.Select(i => i.ToString()).ToArray()) + ")");
                                 }
 								recordSplitTimeStampID.Clear ();
 								recordSplitTimeStampID = null;
@@ -394,7 +394,7 @@ public sealed class ScanRepository
 				// On failure this returns an empty list, never null.
 				List<ScanRecord> result = new List<ScanRecord> ();
 				try {
-						DataSet ds = m_tsDBCon_Setting.ExecuteDataSet (StringTable.GetString2 (1544434456));
+						DataSet ds = m_tsDBCon_Setting.SelectData2(StringTable.GetString2 (1544434456));
 						if (ds != null && ds.Tables.Count > 0) {
 								result = (from DataRow row in ds.Tables [0].Rows
 								          select new ScanRecord {
@@ -427,7 +427,7 @@ public sealed class ScanRepository
 								// already had.
 								if (!string.IsNullOrEmpty(ds.sLogPath.Trim()))
 								{
-										m_tsDBCon_Setting.ExecuteSQL (string.Format (StringTable.GetString2 (1544433666), EscapeSql (ds.sLogPath.Trim())));
+										m_tsDBCon_Setting.ExecuteNonQuery2(string.Format (StringTable.GetString2 (1544433666), EscapeSql (ds.sLogPath.Trim())));
 								}
 								// Set for every record reached, even one skipped for having a
 								// blank path, so an empty list is the only case that returns false
@@ -447,7 +447,7 @@ public sealed class ScanRepository
 						// The path is lower-cased to match the case LogPath values are stored in.
 						// RemoveScanRecords does not lower-case, so a mixed-case path may match no
 						// row there.
-						m_tsDBCon_Setting.ExecuteSQL (string.Format (StringTable.GetString2 (1544433666), EscapeSql (logPath.ToLower ().Trim ())));
+						m_tsDBCon_Setting.ExecuteNonQuery2(string.Format (StringTable.GetString2 (1544433666), EscapeSql (logPath.ToLower ().Trim ())));
 						result = true;
 				} catch (Exception e) {
 						RegionCatalog.Logger.LogError (StringTable.GetString2 (1544433757), e);
@@ -493,7 +493,7 @@ public sealed class ScanRepository
 						// The returned object is never null after this point. If no row matches,
 						// its fields keep their defaults.
 						scanSummary = new ScanRecord ();
-						DataSet ds = m_tsDBCon_Setting.ExecuteDataSet (StringTable.GetString2 (1544433846) + EscapeSql (scanDateTime.ToLower ()) + StringTable.GetString2 (1544452177));
+						DataSet ds = m_tsDBCon_Setting.SelectData2(StringTable.GetString2 (1544433846) + EscapeSql (scanDateTime.ToLower ()) + StringTable.GetString2 (1544452177));
 						if (ds.Tables.Count > 0 && ds.Tables [0].Rows.Count > 0) {
 								scanSummary.sTimeElapsed = Convert.ToString (ds.Tables [0].Rows [0][StringTable.GetString2 (1544433933)]);
 								scanSummary.nTotalFileScanned = Convert.ToInt32 (ds.Tables [0].Rows [0]["ScanTime"]);
@@ -536,8 +536,8 @@ public sealed class ScanRepository
 
 						// A query is made only when the table holds at least one row with a
 						// FoundItem value.
-						if (m_tsDBCon_Setting.RecordCount (StringTable.GetString2 (1544433500), "FoundItem") > 0) {
-								DataSet ds = m_tsDBCon_Setting.ExecuteDataSet (StringTable.GetString2 (1544434062) + sLastScanDateTime);
+						if (m_tsDBCon_Setting.CountRecords(StringTable.GetString2 (1544433500), "FoundItem") > 0) {
+								DataSet ds = m_tsDBCon_Setting.SelectData2(StringTable.GetString2 (1544434062) + sLastScanDateTime);
 								if (ds.Tables.Count > 0 && ds.Tables [0].Rows.Count > 0) {
                                         scanSummary.nFoundItem = Convert.ToInt32(ds.Tables [0].Rows [0]["FoundItem"]);
 										scanSummary.sLastScanDate = Convert.ToString (ds.Tables [0].Rows [0]["ScanDate"]);
@@ -575,14 +575,14 @@ public sealed class ScanRepository
 				SqliteDatabase Db = null;
 				try {
 						
-						Db = new SqliteDatabase (m_tsDBCon_Setting.getDBLocation());
+						Db = new SqliteDatabase (m_tsDBCon_Setting.GetConnectionString());
 						// The statement runs before the loop, and then one row is inserted for
 						// each CSIDL value with its resolved path.
-						Db.ExecuteSQL (StringTable.GetString2 (1544435359));
+						Db.ExecuteNonQuery2(StringTable.GetString2 (1544435359));
 						foreach (cEnumsAll.CSIDL en in Enum.GetValues(typeof(cEnumsAll.CSIDL))) {
-								string path = NativeMethods.GetLocationFrom (en);
+								string path = NativeMethods.GetFolderPath (en);
 						
-								Db.ExecuteInsertScript (StringTable.GetString2 (1544435380), new string[] { "Ignore_ListItem",
+								Db.InsertData(StringTable.GetString2 (1544435380), new string[] { "Ignore_ListItem",
 											"Ignore_ListValue"
 										}, new byte[] { 1, 1 }, new string[] { en.ToString(), path });
 
@@ -603,7 +603,7 @@ public sealed class ScanRepository
 				Dictionary<string, string> keyvalue=null;
 				try {
                         keyvalue = new Dictionary<string, string>();
-					ds = m_tsDBCon_Setting.ExecuteDataSet (StringTable.GetString2 (1544435478));
+					ds = m_tsDBCon_Setting.SelectData2(StringTable.GetString2 (1544435478));
 						if (ds.Tables.Count > 0 && ds.Tables [0].Rows.Count > 0) {
 								foreach (DataRow dr in ds.Tables[0].Rows) {
 										// Dictionary.Add throws on a duplicate key. The catch then
@@ -633,8 +633,8 @@ public sealed class ScanRepository
                 SqliteDatabase Db = null;
 				isExist = false;
 				try {
-                        Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
-                        Db.ExecuteSQL(StringTable.GetString2(1544435569));
+                        Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
+                        Db.ExecuteNonQuery2(StringTable.GetString2(1544435569));
 						// Several paths can be passed in one string, separated by ';'. Each one is
 						// validated and stored on its own.
 						string[] pathArray = path.Split (';');
@@ -665,7 +665,7 @@ public sealed class ScanRepository
 
 								}
 
-                                DataSet dsExisting = m_tsDBCon_Setting.ExecuteSelectScript(StringTable.GetString2(1544435705), StringTable.GetString2(1544434718),
+                                DataSet dsExisting = m_tsDBCon_Setting.SelectDataWithParameters(StringTable.GetString2(1544435705), StringTable.GetString2(1544434718),
                                     new string[] { "Path", "ListType" },
                                     new byte[] { 1, 2 },
                                     new string[] { pathArray[i].ToLower(), ((int)ignoreType).ToString() });
@@ -673,7 +673,7 @@ public sealed class ScanRepository
                                 // again. isExist only reports that at least one duplicate was met.
                                 if(dsExisting.Tables[0].Rows.Count ==0)
                                 {
-                                    m_tsDBCon_Setting.ExecuteInsertScript("TS_ScanCustomIgnoreList", new string[] { "Path", "ListType" },
+                                    m_tsDBCon_Setting.InsertData("TS_ScanCustomIgnoreList", new string[] { "Path", "ListType" },
                                         new byte[] { 1, 2, 1 },
                                         new string[] { pathArray[i].ToLower(), ((int)ignoreType).ToString() });
 
@@ -702,8 +702,8 @@ public sealed class ScanRepository
 		{
 				SqliteDatabase Db = null;
 				try {
-						Db = new SqliteDatabase (m_tsDBCon_Setting.getDBLocation());
-						Db.ExecuteSQL (StringTable.GetString2 (1544434842));
+						Db = new SqliteDatabase (m_tsDBCon_Setting.GetConnectionString());
+						Db.ExecuteNonQuery2(StringTable.GetString2 (1544434842));
 				} catch (Exception e) {
 						RegionCatalog.Logger.LogError (StringTable.GetString2 (1544434869), e);
 				}
@@ -725,7 +725,7 @@ public sealed class ScanRepository
                 Type typename = list.GetType().GetGenericArguments()[0];
                 try
 				{
-                    Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
+                    Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
                         strwhere = string.Empty;
                         // ALL adds no filter. Any other value filters on its integer code.
                         if (ignoreType != cEnums.eIgnoreListType.ALL)
@@ -733,9 +733,9 @@ public sealed class ScanRepository
                             strwhere = "where Ignore_ListValue=" + (int)ignoreType;
                         }
 
-                        if (Db.TableExist("TS_ScanCustomIgnoreList"))
+                        if (Db.DoesTableExist("TS_ScanCustomIgnoreList"))
                         {
-                            DataSet dsMain = Db.ExecuteDataSet(StringTable.GetString2(1544434938) + strwhere);
+                            DataSet dsMain = Db.SelectData2(StringTable.GetString2(1544434938) + strwhere);
                             for (int i = 0; i < dsMain.Tables[0].Rows.Count; i++)
                             {
                                 if (typename.Name.Equals("cIgnoredItemsEngine"))
@@ -771,10 +771,10 @@ public sealed class ScanRepository
             StringBuilder result = new StringBuilder();
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
-                if (Db.TableExist("TS_ScanCustomIgnoreList"))
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
+                if (Db.DoesTableExist("TS_ScanCustomIgnoreList"))
                 {
-                    DataSet Ds = Db.ExecuteDataSet("Select Path from TS_IgnoreListEngine");
+                    DataSet Ds = Db.SelectData2("Select Path from TS_IgnoreListEngine");
                     for (int i = 0; i < Ds.Tables[0].Rows.Count; i++)
                     {
                         result.Append(string.Format(" '{0}' , ", Ds.Tables[0].Rows[i]["Path"].ToString().ToLower()));
@@ -802,12 +802,12 @@ public sealed class ScanRepository
             SqliteDatabase Db = null;
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
                 foreach (var item in liInfectedItem)
                 {
                     string path = item.FilePath;
                     string infectedby = item.Infectedby;
-                    Db.ExecuteInsertScript("TS_ScanInfectedItem", new string[]{
+                    Db.InsertData("TS_ScanInfectedItem", new string[]{
                         
 										StringTable.GetString2(1544435117),
 										StringTable.GetString2(1544435134),
@@ -842,15 +842,15 @@ public sealed class ScanRepository
             SqliteDatabase Db = null;
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
                 // Inserts only when no row holds the same lower-cased, trimmed path, so repeated
                 // detections of one file leave a single row.
-                if (Db.ExecuteScalar("TS_ScanInfectedItem", StringTable.GetString2(1544435117), StringTable.GetString2(1544436228) + EscapeSql(takeinfeceditem.FilePath.ToLower().Trim()) + StringTable.GetString2(1544452177))==0)
+                if (Db.CountRecordsWhere("TS_ScanInfectedItem", StringTable.GetString2(1544435117), StringTable.GetString2(1544436228) + EscapeSql(takeinfeceditem.FilePath.ToLower().Trim()) + StringTable.GetString2(1544452177))==0)
                 {
                     
                     string path = takeinfeceditem.FilePath;
                     string infectedby = takeinfeceditem.Infectedby;
-                    Db.ExecuteInsertScript("TS_ScanInfectedItem", new string[]{
+                    Db.InsertData("TS_ScanInfectedItem", new string[]{
                         
 										StringTable.GetString2(1544435117),
 										StringTable.GetString2(1544435134),
@@ -887,8 +887,8 @@ public sealed class ScanRepository
             SqliteDatabase Db = null;
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
-                Db.ExecuteSQL(string.Format(StringTable.GetString2(1544436271), EscapeSql(path)));
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
+                Db.ExecuteNonQuery2(string.Format(StringTable.GetString2(1544436271), EscapeSql(path)));
               
             }
             catch (Exception exc)
@@ -905,12 +905,12 @@ public sealed class ScanRepository
             List<cInfectedItemData> listInfected = new List<cInfectedItemData>();
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
 
                 string strwhere = string.Empty;
-                if (Db.TableExist("TS_ScanInfectedItem"))
+                if (Db.DoesTableExist("TS_ScanInfectedItem"))
                 {
-                    ds = Db.ExecuteDataSet(StringTable.GetString2(1544436386) + strwhere);
+                    ds = Db.SelectData2(StringTable.GetString2(1544436386) + strwhere);
 
                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                     {
@@ -941,16 +941,16 @@ public sealed class ScanRepository
             Boolean result = false;
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
-                if (Db.TableExist("TS_ScanSetting"))
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
+                if (Db.DoesTableExist("TS_ScanSetting"))
                 {
                 						// With an existing row, only the newest settings row is
                 						// updated. Booleans are written as 0 or 1 there, while the
                 						// insert branch writes them as True or False.
-                						uint a1 = Db.GetLastId("TS_ScanSetting", StringTable.GetString2(1544436551));
+                						uint a1 = Db.GetMax("TS_ScanSetting", StringTable.GetString2(1544436551));
                 						if (a1 > 0)
                                         {
-                                            Db.ExecuteSQL(string.Format(StringTable.GetString2(1544436567),
+                                            Db.ExecuteNonQuery2(string.Format(StringTable.GetString2(1544436567),
                                                    Convert.ToInt32(isProductEnabled),
                                                    Convert.ToInt32(isProcessScanning),
                                                    Convert.ToInt32(isGuardEnabled),
@@ -962,7 +962,7 @@ public sealed class ScanRepository
 
                 						} else {
 
-                							Db.ExecuteInsertScript("TS_ScanSetting", new string[] { StringTable.GetString2(1544436721),
+                							Db.InsertData("TS_ScanSetting", new string[] { StringTable.GetString2(1544436721),
                 										StringTable.GetString2(1544435714),
                 										StringTable.GetString2(1544435729),
                 										StringTable.GetString2(1544435744),
@@ -1011,17 +1011,17 @@ public sealed class ScanRepository
             isExist = false;
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
-                Db.ExecuteSQL(StringTable.GetString2(1544435850));
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
+                Db.ExecuteNonQuery2(StringTable.GetString2(1544435850));
                 // The duplicate check and the insert go through the shared connection, not the Db
                 // instance created above.
-                DataSet dsExisting = m_tsDBCon_Setting.ExecuteSelectScript(StringTable.GetString2(1544436005), StringTable.GetString2(1544436047),
+                DataSet dsExisting = m_tsDBCon_Setting.SelectDataWithParameters(StringTable.GetString2(1544436005), StringTable.GetString2(1544436047),
                     new string[] { "Path", StringTable.GetString2(1544436090) },
                     new byte[] { 1, 1 },
                     new string[] { location.ToLower(), itemType.ToLower() });
                 if (dsExisting.Tables[0].Rows.Count == 0)
                 {
-                    m_tsDBCon_Setting.ExecuteInsertScript(StringTable.GetString2(1544436105), new string[] { StringTable.GetString2(1544436125), StringTable.GetString2(1544436090) },
+                    m_tsDBCon_Setting.InsertData(StringTable.GetString2(1544436105), new string[] { StringTable.GetString2(1544436125), StringTable.GetString2(1544436090) },
                         new byte[] { 1, 1, 1 },
                         new string[] { location.ToLower(), itemType.ToLower() });
                 }
@@ -1050,12 +1050,12 @@ public sealed class ScanRepository
             List<cIgnoredItemsEngine> listIgnored = new List<cIgnoredItemsEngine>();
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
 
                 string strwhere = string.Empty;
-                if (Db.TableExist(StringTable.GetString2(1544436105)))
+                if (Db.DoesTableExist(StringTable.GetString2(1544436105)))
                 {
-                    ds = Db.ExecuteDataSet(StringTable.GetString2(1544436197) + strwhere + StringTable.GetString2(1544437256));
+                    ds = Db.SelectData2(StringTable.GetString2(1544436197) + strwhere + StringTable.GetString2(1544437256));
 
                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                     {
@@ -1083,8 +1083,8 @@ public sealed class ScanRepository
             SqliteDatabase Db = null;
             try
             {
-                Db = new SqliteDatabase(m_tsDBCon_Setting.getDBLocation());
-                Db.ExecuteSQL(StringTable.GetString2(1544437345));
+                Db = new SqliteDatabase(m_tsDBCon_Setting.GetConnectionString());
+                Db.ExecuteNonQuery2(StringTable.GetString2(1544437345));
             }
             catch (Exception exc)
             {

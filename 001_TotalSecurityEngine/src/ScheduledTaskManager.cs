@@ -44,7 +44,7 @@ public sealed class ScheduledTaskManager
                 }
             };
 
-            if (allowRegistryFallback && RegionCatalog.byy.anj())
+            if (allowRegistryFallback && RegionCatalog.Helper.anj())
             {
                 DeleteRunRegistryValue(folderPath);
                 return;
@@ -179,11 +179,11 @@ public sealed class ScheduledTaskManager
         try
         {
             // Without an explicit name, logon tasks use cdw() and all other triggers use cdv().
-            string tn = builder.bjv() ?? RegionCatalog.cdv();
+            string tn = builder.bjv() ?? RegionCatalog.GetScanTaskName();
 
             if (ScanEnvironment.IsLegacyWindows() && builder.bjr() == TaskTriggerType.Logon)
             {
-                tn = builder.bjv() ?? RegionCatalog.cdw();
+                tn = builder.bjv() ?? RegionCatalog.GetStartupTaskName();
                 b = SetRegistryRunValues(builder, tn);
             }
             else
@@ -204,7 +204,7 @@ public sealed class ScheduledTaskManager
                             td.Triggers.Add(builder.dfw());
                             break;
                         case TaskTriggerType.Logon:
-                            tn = builder.bjv() ?? RegionCatalog.cdw();
+                            tn = builder.bjv() ?? RegionCatalog.GetStartupTaskName();
 
                             if (!ScanEnvironment.IsLegacyWindows())
                             {
@@ -348,7 +348,7 @@ public sealed class ScheduledTaskManager
             {
                 // Exact, case-sensitive name match, unlike the lower-cased match used when
                 // deleting.
-                Task td = ts.RootFolder.GetTasks().FirstOrDefault(x => x.Name == RegionCatalog.cdv());
+                Task td = ts.RootFolder.GetTasks().FirstOrDefault(x => x.Name == RegionCatalog.GetScanTaskName());
 
                 if (td != null)
                 {
@@ -376,7 +376,7 @@ public sealed class ScheduledTaskManager
         {
             using (TaskService ts = new TaskService())
             {
-                Task td = ts.RootFolder.GetTasks().FirstOrDefault(x => x.Name == RegionCatalog.cdv());
+                Task td = ts.RootFolder.GetTasks().FirstOrDefault(x => x.Name == RegionCatalog.GetScanTaskName());
 
                 if (td != null)
                 {
@@ -491,26 +491,26 @@ public sealed class ScheduledTaskManager
 
         try
         {
-            string st = System.IO.Path.Combine(RegionCatalog.cev(), string.Format(StringTable.GetString2(1544447968), RegionCatalog.cdc));
+            string st = System.IO.Path.Combine(RegionCatalog.GetInstallPath(), string.Format(StringTable.GetString2(1544447968), RegionCatalog.UiProcessName));
 
             TaskDefinitionBuilder tm = new TaskDefinitionBuilder();
             tm.bjr(st);
             tm.bjs(StringTable.GetString2(1544447986));
 
-            DateTime sd = BinarySerializer.dhg(DateTime.Now.ToString(StringTable.GetString2(1544446979), RegionCatalog.bza));
-            DateTime soe = BinarySerializer.dhh(DateTime.Now.AddSeconds(delaySeconds).ToString(StringTable.GetString2(1544446995), RegionCatalog.bza));
+            DateTime sd = BinarySerializer.dhg(DateTime.Now.ToString(StringTable.GetString2(1544446979), RegionCatalog.DateCulture));
+            DateTime soe = BinarySerializer.dhh(DateTime.Now.AddSeconds(delaySeconds).ToString(StringTable.GetString2(1544446995), RegionCatalog.DateCulture));
             // Date comes from now and time from now+delay, so a delay past midnight yields a time
             // earlier today: at 23:59:30 with 60 s, the start is 00:00:30 on the current day,
             // already past.
             DateTime nt = new DateTime(sd.Year, sd.Month, sd.Day, soe.Hour, soe.Minute, soe.Second);
 
-            tm.bjv(RegionCatalog.ceb());
+            tm.bjv(RegionCatalog.GetOneTimeScanTaskName());
             tm.bjr(TaskTriggerType.Time);
             tm.bjr(new TimeTrigger { Enabled = true, StartBoundary = nt });
             tm.bju(tm.dfw().ToString());
 
             // Goes through the shared instance bzh rather than this one.
-            if (RegionCatalog.bzh.CreateTask(tm))
+            if (RegionCatalog.TaskManager.CreateTask(tm))
             {
                 RegionCatalog.Logger.LogError(StringTable.GetString2(1544447023), StringTable.GetString2(1544447061));
             }

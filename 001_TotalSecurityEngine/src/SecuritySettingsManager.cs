@@ -566,11 +566,11 @@ public sealed class SecuritySettingsManager
         try
         {
             store = new XmlFileStore();
-            if (File.Exists(RegionCatalog.GetStringMapPath()))
+            if (File.Exists(RegionCatalog.GetDbversionLocation()))
             {
-                File.Delete(RegionCatalog.GetStringMapPath());
+                File.Delete(RegionCatalog.GetDbversionLocation());
             }
-            store.SaveDictionary(map, RegionCatalog.GetStringMapPath());
+            store.SaveDictionary(map, RegionCatalog.GetDbversionLocation());
             flag = true;
         }
         catch (Exception ex)
@@ -595,9 +595,9 @@ public sealed class SecuritySettingsManager
         {
             dictionary = new Dictionary<string, string>();
             XmlFileStore store = new XmlFileStore();
-            if (RegionCatalog.IsStringMapEnabled() && File.Exists(RegionCatalog.GetStringMapPath()))
+            if (RegionCatalog.IsProtectionInstalled() && File.Exists(RegionCatalog.GetDbversionLocation()))
             {
-                store.LoadDictionary(ref dictionary, RegionCatalog.GetStringMapPath());
+                store.LoadDictionary(ref dictionary, RegionCatalog.GetDbversionLocation());
             }
             store = null;
         }
@@ -1197,7 +1197,7 @@ public sealed class SecuritySettingsManager
         string empty = string.Empty;
         try
         {
-            if (!RegionCatalog.SettingsManager.GetFirewallRules().IsLoggingEnabled())
+            if (!RegionCatalog.Settings.GetFirewallRules().IsLoggingEnabled())
             {
                 return;
             }
@@ -1392,7 +1392,7 @@ public sealed class SecuritySettingsManager
                 {
                     File.Delete(RegionCatalog.GetStartupItemsPath());
                 }
-                result = RegionCatalog.XmlStore.SaveXmlFileIndented(items, RegionCatalog.GetStartupItemsPath(), true);
+                result = RegionCatalog.Serializer.SaveXmlFileIndented(items, RegionCatalog.GetStartupItemsPath(), true);
                 result = true;
             }
         }
@@ -1412,7 +1412,7 @@ public sealed class SecuritySettingsManager
         List<cStartupItem> result = new List<cStartupItem>();
         try
         {
-            RegionCatalog.XmlStore.TryLoadXmlFromPath(ref result, RegionCatalog.GetStartupItemsPath());
+            RegionCatalog.Serializer.TryLoadXmlFromPath(ref result, RegionCatalog.GetStartupItemsPath());
         }
         catch (Exception ex)
         {
@@ -1514,7 +1514,7 @@ public sealed class SecuritySettingsManager
         }
         catch (Exception ex)
         {
-            RegionCatalog.Logger.LogException("hv.SaveStatus(eWscCategories eSSOStatus, int nStatus)", ex);
+            RegionCatalog.Logger.LogError("hv.SaveStatus(eWscCategories eSSOStatus, int nStatus)", ex);
         }
         finally
         {

@@ -422,7 +422,7 @@ public sealed class StartupScanner
    {
       try
       {
-         DeleteFilesInFolder(RegionCatalog.GetBackupFolder());
+         DeleteFilesInFolder(RegionCatalog.GetStartupItemsTempFolder());
 
          if (mCollectionStartUpItems == null)
          {
@@ -667,7 +667,7 @@ public sealed class StartupScanner
             switch (pItem.StartupType)
             {
                case TotalSecurityEngine.Base.cEnumsAll.eStartupType.TaskSchedule:
-                  RegionCatalog.Tasks.SetTaskEnabled(pItem.Name, false);
+                  RegionCatalog.TaskManager.SetTaskEnabled(pItem.Name, false);
                   break;                  
                case TotalSecurityEngine.Base.cEnumsAll.eStartupType.RegistryDefault_64_32_view:
                case TotalSecurityEngine.Base.cEnumsAll.eStartupType.Registry32View:
@@ -698,7 +698,7 @@ public sealed class StartupScanner
             switch (pItem.StartupType)
             {
                case TotalSecurityEngine.Base.cEnumsAll.eStartupType.TaskSchedule:
-                  RegionCatalog.Tasks.SetTaskEnabled(pItem.Name, false);
+                  RegionCatalog.TaskManager.SetTaskEnabled(pItem.Name, false);
                   break;
 
                case TotalSecurityEngine.Base.cEnumsAll.eStartupType.RegistryDefault_64_32_view:
@@ -814,7 +814,7 @@ public sealed class StartupScanner
          taskToAdd.SetTrigger(TaskTriggerType.Logon);
          taskToAdd.SetArguments(pItem.Args);
          var item = taskToAdd;
-         RegionCatalog.Tasks.AddTask(item);
+         RegionCatalog.TaskManager.AddTask(item);
       }
       catch (Exception ex)
       {

@@ -9,8 +9,8 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using TotalSecurityEngine.Base;
-using TotalSecurityEngine.Base.cEnums;
-using TotalSecurityEngine.Base.cEnumsAll;
+using static TotalSecurityEngine.Base.cEnums;
+using static TotalSecurityEngine.Base.cEnumsAll;
 
 public sealed class SystemHelper
 {
@@ -122,30 +122,30 @@ public sealed class SystemHelper
         return hive;
     }
 
-    public RegistryKey GetRegistryKeyByRoot(RegistryHelper2.HiveKind root)
+    public RegistryKey GetRegistryKeyByRoot(RegistryAccessor.RegistryHiveKind root)
     {
         RegistryKey key = null;
         switch (root)
         {
-            case RegistryHelper2.HiveKind.ClassesRoot:
+            case RegistryAccessor.RegistryHiveKind.ClassesRoot:
                 key = Registry.ClassesRoot;
                 break;
-            case RegistryHelper2.HiveKind.CurrentUser:
+            case RegistryAccessor.RegistryHiveKind.CurrentUser:
                 key = Registry.CurrentUser;
                 break;
-            case RegistryHelper2.HiveKind.LocalMachine:
+            case RegistryAccessor.RegistryHiveKind.LocalMachine:
                 key = Registry.LocalMachine;
                 break;
-            case RegistryHelper2.HiveKind.Users:
+            case RegistryAccessor.RegistryHiveKind.Users:
                 key = Registry.Users;
                 break;
-            case RegistryHelper2.HiveKind.PerformanceData:
+            case RegistryAccessor.RegistryHiveKind.PerformanceData:
                 key = Registry.PerformanceData;
                 break;
-            case RegistryHelper2.HiveKind.CurrentConfig:
+            case RegistryAccessor.RegistryHiveKind.CurrentConfig:
                 key = Registry.CurrentConfig;
                 break;
-            case RegistryHelper2.HiveKind.DynData:
+            case RegistryAccessor.RegistryHiveKind.DynData:
                 key = Registry.DynData;
                 break;
             default:
@@ -158,30 +158,30 @@ public sealed class SystemHelper
     /// <summary>
     /// Unmatched kinds fall back to LocalMachine.
     /// </summary>
-    public RegistryHive GetRegistryHiveByRoot(RegistryHelper2.HiveKind root)
+    public RegistryHive GetRegistryHiveByRoot(RegistryAccessor.RegistryHiveKind root)
     {
         RegistryHive hive = RegistryHive.LocalMachine;
         switch (root)
         {
-            case RegistryHelper2.HiveKind.ClassesRoot:
+            case RegistryAccessor.RegistryHiveKind.ClassesRoot:
                 hive = RegistryHive.ClassesRoot;
                 break;
-            case RegistryHelper2.HiveKind.CurrentUser:
+            case RegistryAccessor.RegistryHiveKind.CurrentUser:
                 hive = RegistryHive.CurrentUser;
                 break;
-            case RegistryHelper2.HiveKind.LocalMachine:
+            case RegistryAccessor.RegistryHiveKind.LocalMachine:
                 hive = RegistryHive.LocalMachine;
                 break;
-            case RegistryHelper2.HiveKind.Users:
+            case RegistryAccessor.RegistryHiveKind.Users:
                 hive = RegistryHive.Users;
                 break;
-            case RegistryHelper2.HiveKind.PerformanceData:
+            case RegistryAccessor.RegistryHiveKind.PerformanceData:
                 hive = RegistryHive.PerformanceData;
                 break;
-            case RegistryHelper2.HiveKind.CurrentConfig:
+            case RegistryAccessor.RegistryHiveKind.CurrentConfig:
                 hive = RegistryHive.CurrentConfig;
                 break;
-            case RegistryHelper2.HiveKind.DynData:
+            case RegistryAccessor.RegistryHiveKind.DynData:
                 hive = RegistryHive.DynData;
                 break;
             default:
@@ -242,7 +242,7 @@ public sealed class SystemHelper
         {
             if (exitOnFailure)
             {
-                MessageBox.Show(string.Format(CacheLoader.ResolveString("SYSLIN_03"), requiredSpace.ToString()), RegionCatalog.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(string.Format(StringResources.GetString("SYSLIN_03"), requiredSpace.ToString()), RegionCatalog.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 // Environment.Exit follows Application.Exit so the process ends even when no
                 // message loop is running. With exitOnFailure set, the false return is never
                 // reached.
@@ -251,7 +251,7 @@ public sealed class SystemHelper
             }
             else
             {
-                MessageBox.Show(string.Format(CacheLoader.ResolveString(StringTable.GetString2(1544461119)), requiredSpace.ToString()), RegionCatalog.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(string.Format(StringResources.GetString(StringTable.GetString2(1544461119)), requiredSpace.ToString()), RegionCatalog.GetProductName(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             return false;
         }
@@ -370,7 +370,7 @@ public sealed class SystemHelper
             string path = NativeMethods.GetFolderPath(CSIDL.CSIDL_PROGRAM_FILES);
             // On 64-bit Windows the engine DLL is looked for under the 32-bit Program Files
             // folder.
-            if (NativeMethods.GetOsArchitecture() == OsArchitecture.X64)
+            if (NativeMethods.GetOsArchitecture() == OsBitness.x64)
             {
                 path = NativeMethods.GetFolderPath(CSIDL.CSIDL_PROGRAM_FILESX86);
             }
@@ -391,7 +391,7 @@ public sealed class SystemHelper
     /// </summary>
     public InstallState GetInstallState(bool strict)
     {
-        if (RegionCatalog.Settings.GetLicense().GetRegistrationStatus() != eRegStats.Registered)
+        if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
         {
             if (strict)
             {
@@ -444,7 +444,7 @@ public sealed class SystemHelper
             // A registered product with shortcut option 1 keeps its Start Menu shortcut in the
             // application folder. If a copy is already there, the Start Menu one is deleted
             // instead of moved.
-            if (RegionCatalog.Settings.GetLicense().GetRegistrationStatus() == eRegStats.Registered && RegionCatalog.Settings.GetLicense().GetShortcutOption() == 1)
+            if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetShortcutOption() == 1)
             {
                 if (File.Exists(shortcut))
                 {
@@ -534,7 +534,7 @@ public sealed class SystemHelper
             // When two names overlap, the one listed earlier wins at a given position. Any failure
             // returns an empty string.
             Regex pattern = new Regex(string.Join("|", report.GetReportFields().Keys.ToArray<string>()));
-            result = pattern.Replace(text, (match) => { return report.GetReportFields()[match.Value]; });
+            result = pattern.Replace(text, (match) => { return Convert.ToString(report.GetReportFields()[match.Value]); });
         }
         catch (Exception ex)
         {
@@ -558,7 +558,7 @@ public sealed class SystemHelper
         bool found = false;
         try
         {
-            RegistryHelper2 registry = new RegistryHelper2();
+            RegistryAccessor registry = new RegistryAccessor();
             bool negate = invert;
             if (kind == 1)
             {
@@ -567,18 +567,18 @@ public sealed class SystemHelper
 
                 if (!negate)
                 {
-                    found = registry.KeyExists(RegistryHelper2.ParseHive(root), subKey);
+                    found = registry.KeyExists(RegistryAccessor.ParseHive(root), subKey);
                     // If the default lookup fails on 64-bit Windows, the 64-bit registry view is
                     // checked too.
-                    if (!found && NativeMethods.GetOsArchitecture() == OsArchitecture.X64)
+                    if (!found && NativeMethods.GetOsArchitecture() == OsBitness.x64)
                     {
                         found = RegistryHelper.OpenHiveKey(RegionCatalog.Helper.GetRegistryHiveByName(root), RegistryHelper.RegistryViewKind.Registry64).OpenSubKey(subKey, false) != null ? true : false;
                     }
                 }
                 else
                 {
-                    found = !registry.KeyExists(RegistryHelper2.ParseHive(root), subKey);
-                    if (!found && NativeMethods.GetOsArchitecture() == OsArchitecture.X64)
+                    found = !registry.KeyExists(RegistryAccessor.ParseHive(root), subKey);
+                    if (!found && NativeMethods.GetOsArchitecture() == OsBitness.x64)
                     {
                         found = RegistryHelper.OpenHiveKey(RegionCatalog.Helper.GetRegistryHiveByName(root), RegistryHelper.RegistryViewKind.Registry64).OpenSubKey(subKey, false) == null ? true : false;
                     }
@@ -586,7 +586,7 @@ public sealed class SystemHelper
                 return found;
             }
 
-            if (NativeMethods.GetOsArchitecture() == OsArchitecture.X64)
+            if (NativeMethods.GetOsArchitecture() == OsBitness.x64)
             {
                 if (path.LastIndexOf(@"\") > -1)
                 {
@@ -599,17 +599,17 @@ public sealed class SystemHelper
                     {
                         string x86Path = Path.Combine(NativeMethods.GetFolderPath(CSIDL.CSIDL_PROGRAM_FILESX86), relativePath);
                         string nativePath = Path.Combine(NativeMethods.GetFolderPath(CSIDL.CSIDL_PROGRAM_FILES), relativePath);
-                        found = DirectoryChecks.PathExists(x86Path);
-                        if (!found) { found = DirectoryChecks.PathExists(nativePath); }
+                        found = FileExistenceChecker.PathExists(x86Path);
+                        if (!found) { found = FileExistenceChecker.PathExists(nativePath); }
                     }
                 }
 
                 // The path with environment variables expanded is the last fallback.
-                if (!found) { found = DirectoryChecks.PathExists(Environment.ExpandEnvironmentVariables(path)); }
+                if (!found) { found = FileExistenceChecker.PathExists(Environment.ExpandEnvironmentVariables(path)); }
             }
             else
             {
-                found = DirectoryChecks.PathExists(Environment.ExpandEnvironmentVariables(path));
+                found = FileExistenceChecker.PathExists(Environment.ExpandEnvironmentVariables(path));
             }
 
             if (!negate) { return found; }
@@ -677,37 +677,37 @@ public sealed class SystemHelper
             days = age;
             if (age < 0)
             {
-                text = CacheLoader.ResolveString(compactFormat ? "ASIGNFILTERDB_27" : "ASIGNFILTERDB_12");
+                text = StringResources.GetString(compactFormat ? "ASIGNFILTERDB_27" : "ASIGNFILTERDB_12");
             }
             else if (age == 0)
             {
                 isToday = true;
-                text = CacheLoader.ResolveString(compactFormat ? "ASIGNFILTERDB_28" : "ASIGNFILTERDB_13");
+                text = StringResources.GetString(compactFormat ? "ASIGNFILTERDB_28" : "ASIGNFILTERDB_13");
             }
             else if (age >= 0 && age <= limit)
             {
                 if (age == 1)
                 {
-                    text = string.Format(CacheLoader.ResolveString(compactFormat ? "ASIGNFILTERDB_29" : "ASIGNFILTERDB_14"), age.ToString());
+                    text = string.Format(StringResources.GetString(compactFormat ? "ASIGNFILTERDB_29" : "ASIGNFILTERDB_14"), age.ToString());
                 }
                 else
                 {
-                    text = string.Format(CacheLoader.ResolveString(compactFormat ? "ASIGNFILTERDB_30" : "ASIGNFILTERDB_15"), age.ToString());
+                    text = string.Format(StringResources.GetString(compactFormat ? "ASIGNFILTERDB_30" : "ASIGNFILTERDB_15"), age.ToString());
                 }
             }
             else if (age > limit)
             {
-                text = CacheLoader.ResolveString(compactFormat ? "ASIGNFILTERDB_27" : "ASIGNFILTERDB_12");
+                text = StringResources.GetString(compactFormat ? "ASIGNFILTERDB_27" : "ASIGNFILTERDB_12");
             }
             else
             {
                 if (age <= 1)
                 {
-                    text = string.Format(CacheLoader.ResolveString(compactFormat ? "ASIGNFILTERDB_29" : "ASIGNFILTERDB_14"), age.ToString());
+                    text = string.Format(StringResources.GetString(compactFormat ? "ASIGNFILTERDB_29" : "ASIGNFILTERDB_14"), age.ToString());
                 }
                 else
                 {
-                    text = string.Format(CacheLoader.ResolveString(compactFormat ? "ASIGNFILTERDB_30" : "ASIGNFILTERDB_15"), age.ToString());
+                    text = string.Format(StringResources.GetString(compactFormat ? "ASIGNFILTERDB_30" : "ASIGNFILTERDB_15"), age.ToString());
                 }
             }
         }
@@ -813,5 +813,19 @@ public sealed class SystemHelper
         {
             return GetFirst().GetHashCode();
         }
+    }
+
+    /// <summary>The kind of system restore point asked for.</summary>
+    public enum RestorePointType
+    {
+    }
+
+    /// <summary>How the product is installed and licensed.</summary>
+    public enum InstallState
+    {
+        Trial,
+        Licensed,
+        Managed,
+        EngineMissing
     }
 }

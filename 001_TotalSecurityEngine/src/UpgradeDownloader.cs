@@ -60,7 +60,7 @@ public sealed class UpgradeDownloader
 
     public WebResponse FetchResponse(Uri uri, int timeout) {
         WebRequest request = WebRequest.Create(uri);
-        request.Proxy = RegionCatalog.bzc.deb();
+        request.Proxy = RegionCatalog.Settings.deb();
         if (timeout > 0) {
             request.Timeout = timeout;
         }

@@ -10,7 +10,7 @@ using System.Text;
 using System.Threading;
 using System.Web;
 using nfapinet;
-using TotalSecurityEngine.Base.cEnums;
+using static TotalSecurityEngine.Base.cEnums;
 using TotalSecurityEngine.Firewall;
 
 public sealed partial class WebFilter : FilterBase
@@ -216,18 +216,18 @@ public sealed partial class WebFilter : FilterBase
 			AddConnectionClosedHandler(RaisePortEvent);
 			AddDataReceivedHandler(RaiseConnectEvent);
 			AddDataTransferHandler(RaiseDisconnectEvent);
-			if (RegionCatalog.cdx(StringTable.GetString2(1544422389)))
+			if (RegionCatalog.IsProgramInstalled(StringTable.GetString2(1544422389)))
 			{
-				RegionCatalog.cak = true;
+				RegionCatalog.IgnoreCertificates = true;
 				RegionCatalog.Logger.LogError(StringTable.GetString2(1544421383));
 			}
 			if (Initialize())
 			{
 				eErrorCodes = eErrorCodes.SUCCESS;
 				commandNames = BuildCommandNames();
-				RegionCatalog.bzc.ded();
-				RegionCatalog.bzc.dee();
-				RegionCatalog.bzc.dej();
+				RegionCatalog.Settings.ded();
+				RegionCatalog.Settings.dee();
+				RegionCatalog.Settings.dej();
 				LoadLists();
 			}
 		}
@@ -246,7 +246,7 @@ public sealed partial class WebFilter : FilterBase
 
 	private void RaiseProcessEvent(AppRule rule)
 	{
-		if (RegionCatalog.bzf.IsActive)
+		if (RegionCatalog.Filter.IsActive)
 		{
 			processHandler(rule);
 		}
@@ -254,7 +254,7 @@ public sealed partial class WebFilter : FilterBase
 
 	private void RaisePortEvent(ulong id)
 	{
-		if (RegionCatalog.bzf.IsActive)
+		if (RegionCatalog.Filter.IsActive)
 		{
 			portHandler(id);
 		}
@@ -262,7 +262,7 @@ public sealed partial class WebFilter : FilterBase
 
 	private void RaiseConnectEvent(ulong id, int value)
 	{
-		if (RegionCatalog.bzf.IsActive)
+		if (RegionCatalog.Filter.IsActive)
 		{
 			connectHandler(id, value);
 		}
@@ -270,7 +270,7 @@ public sealed partial class WebFilter : FilterBase
 
 	private void RaiseDisconnectEvent(ulong id, int value)
 	{
-		if (RegionCatalog.bzf.IsActive)
+		if (RegionCatalog.Filter.IsActive)
 		{
 			disconnectHandler(id, value);
 		}
@@ -492,7 +492,7 @@ public sealed partial class WebFilter : FilterBase
 			if (!environment.IsProcessAllowed(id, ref iI))
 			{
 				flag = true;
-				RegionCatalog.bzc.bcp(iI, LogEventType.BLOCK_APP);
+				RegionCatalog.Settings.bcp(iI, LogEventType.BLOCK_APP);
 				return flag;
 			}
 			string i;
@@ -512,11 +512,11 @@ public sealed partial class WebFilter : FilterBase
 						new Uri(i);
 						text3 = environment.GetHostFromUrl(i, true);
 						iI = environment.GetUrlHost(i);
-						if (RegionCatalog.bzc.bcp(iI, true, text3))
+						if (RegionCatalog.Settings.bcp(iI, true, text3))
 						{
 							RefreshAddressRules();
 							SendConfirmationPage(id, environment.GetHostFromUrl(headers[StringTable.GetString2(1544421636)], true), false, true);
-							RegionCatalog.bzc.bcp(iI, LogEventType.ALLOW_CONNECTION);
+							RegionCatalog.Settings.bcp(iI, LogEventType.ALLOW_CONNECTION);
 						}
 					}
 				}
@@ -553,7 +553,7 @@ public sealed partial class WebFilter : FilterBase
 						continue;
 					}
 					result = true;
-					RegionCatalog.bzc.bcp(item.sAddress, LogEventType.DISALLOW_CONNECTION);
+					RegionCatalog.Settings.bcp(item.sAddress, LogEventType.DISALLOW_CONNECTION);
 					break;
 				}
 				flag = true;
@@ -565,7 +565,7 @@ public sealed partial class WebFilter : FilterBase
 				if (urlBlockList != null && (text = urlBlockList.FirstOrDefault((string entry) => entry.ToLower().Trim().Contains(iI.ToLower().Trim()))) != null)
 				{
 					result = true;
-					RegionCatalog.bzc.bcp(text, LogEventType.DISALLOW_CONNECTION);
+					RegionCatalog.Settings.bcp(text, LogEventType.DISALLOW_CONNECTION);
 				}
 			}
 		}
@@ -851,7 +851,7 @@ public sealed partial class WebFilter : FilterBase
 		{
 			return false;
 		}
-		AddressHelper.vy(RegionCatalog.bys);
+		AddressHelper.vy(RegionCatalog.RootCertificateName);
 		if (ImageHelper.apj(StringTable.GetString2(1544422983), AddressHelper.cuu()) != 0)
 		{
 			AddressHelper.vy();
@@ -914,7 +914,7 @@ public sealed partial class WebFilter : FilterBase
 	{
 		try
 		{
-			FirewallRule rule = RegionCatalog.bzc.ded();
+			FirewallRule rule = RegionCatalog.Settings.ded();
 			if (rule != null)
 			{
 				IsNotifyEnabled = rule.bna();
@@ -948,7 +948,7 @@ public sealed partial class WebFilter : FilterBase
 		try
 		{
 			addressRules = new List<AddressRule>();
-			addressRules = RegionCatalog.bzc.dee();
+			addressRules = RegionCatalog.Settings.dee();
 		}
 		catch (Exception ex)
 		{
@@ -965,7 +965,7 @@ public sealed partial class WebFilter : FilterBase
 			eWebAssistantCommand[] array = (eWebAssistantCommand[])Enum.GetValues(typeof(eWebAssistantCommand));
 			foreach (eWebAssistantCommand key in array)
 			{
-				dictionary.Add(key, string.Format(StringTable.GetString2(1544423178), RegionCatalog.chk(), RegionCatalog.cac, EnumAttributeReader.GetCode(key)));
+				dictionary.Add(key, string.Format(StringTable.GetString2(1544423178), RegionCatalog.GetServiceUrl(), RegionCatalog.WebAssistantPath, EnumAttributeReader.GetCode(key)));
 			}
 		}
 		catch (Exception ex)
@@ -1092,14 +1092,14 @@ public sealed partial class WebFilter : FilterBase
 			urlBlockList = new List<string>();
 			applicationBlockList = new List<string>();
 			sslBlockList = new List<string>();
-			RegionCatalog.cal = new List<string>();
+			RegionCatalog.FirewallExcludeAppList = new List<string>();
 			ListLoader loader = new ListLoader();
 			urlBlockList = loader.ape(eCustomDBType.URL);
 			applicationBlockList = loader.ape(eCustomDBType.Application);
 			sslBlockList = loader.ape(eCustomDBType.SSL);
-			RegionCatalog.cal = loader.ape(eCustomDBType.SSLEXE);
+			RegionCatalog.FirewallExcludeAppList = loader.ape(eCustomDBType.SSLEXE);
 			ApplyApplicationBlockList();
-			RegionCatalog.bzc.dej();
+			RegionCatalog.Settings.dej();
 			if (urlBlockList != null)
 			{
 				RegionCatalog.Logger.LogError(StringTable.GetString2(1544422444), urlBlockList.Count());
@@ -1112,9 +1112,9 @@ public sealed partial class WebFilter : FilterBase
 			{
 				RegionCatalog.Logger.LogError(StringTable.GetString2(1544422532), sslBlockList.Count());
 			}
-			if (RegionCatalog.cal != null)
+			if (RegionCatalog.FirewallExcludeAppList != null)
 			{
-				RegionCatalog.Logger.LogError(StringTable.GetString2(1544422580), RegionCatalog.cal.Count());
+				RegionCatalog.Logger.LogError(StringTable.GetString2(1544422580), RegionCatalog.FirewallExcludeAppList.Count());
 			}
 		}
 		catch (Exception ex)
@@ -1135,7 +1135,7 @@ public sealed partial class WebFilter : FilterBase
 			}
 			foreach (string path in applicationBlockList)
 			{
-				cProcessDetails cProcessDetails = RegionCatalog.caq.FirstOrDefault((cProcessDetails details) => details.sProcessPath == path);
+				cProcessDetails cProcessDetails = RegionCatalog.ProcessList.FirstOrDefault((cProcessDetails details) => details.sProcessPath == path);
 				if (cProcessDetails != null && !cProcessDetails.IsAllowedbyUser)
 				{
 					database.SaveAddressRule(false, cProcessDetails.sProcessName);

@@ -154,7 +154,7 @@ public sealed class SecurityMonitor
                     description += SocketAddressHelper.ToEndPointString(remoteAddress);
                     description += StringTable.GetString2(1544439461) + connection.Size + StringTable.GetString2(1544439472) + AddressHelper.GetProcessName(connection.Size) + StringTable.GetString2(1544439490) + ImageHelper.GetImagePath(connection.Size);
                     string imagePath = ImageHelper.GetImagePath(connection.Size);
-                    AppRule rule = new AppRule();
+                    ConnectionInfo rule = new ConnectionInfo();
                     rule.ProcessId = connection.Size;
                     rule.ConnectionId = id;
                     rule.RemoteAddress = SocketAddressHelper.ToEndPointString(remoteAddress);
@@ -172,12 +172,12 @@ public sealed class SecurityMonitor
                     bool allowed = RegionCatalog.Filter.IsApplicationAllowed(rule.ImagePath);
                     if (!String.IsNullOrEmpty((imagePath)))
                     {
-                        if (System.IO.File.Exists(imagePath) && RegionCatalog.Filter.IsPageInjectionEnabled && RegionCatalog.ProcessDetails != null)
+                        if (System.IO.File.Exists(imagePath) && RegionCatalog.Filter.IsPageInjectionEnabled && RegionCatalog.ProcessList != null)
                         {
                             // A path is reported only when no known process has it as either its
                             // file path or its executable path, and the database accepts the
                             // registration. This keeps an application from being announced twice.
-                            if (RegionCatalog.ProcessDetails.FirstOrDefault(details => details.FilePath == imagePath || details.ExecutablePath == imagePath) == null && this.database.RegisterProcess(imagePath, allowed))
+                            if (RegionCatalog.ProcessList.FirstOrDefault(details => details.FilePath == imagePath || details.ExecutablePath == imagePath) == null && this.database.RegisterProcess(imagePath, allowed))
                             {
                                 SecurityMonitor.firewall.SendText(imagePath);
                                 RegionCatalog.Settings.LogFirewallEvent(imagePath, cEnums.LogEventType.APP_ATTACHED);
@@ -281,7 +281,7 @@ public sealed class SecurityMonitor
             RegionCatalog.Logger.LogError(StringTable.GetString2(1544439668), ex);
         }
     }
-    private void SendRule(AppRule rule)
+    private void SendRule(ConnectionInfo rule)
     {
         try
         {

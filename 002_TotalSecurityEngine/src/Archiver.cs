@@ -34,7 +34,7 @@ public sealed class Archiver
         foreach (var c in encoding)
             archive.Write(BitConverter.GetBytes(c), 0, 2);
 
-        var bytes = AppContext.FileReader.deg(Path.Combine(directoryPath, fileName));
+        var bytes = RegionCatalog.Helper.ReadFileBytes(Path.Combine(directoryPath, fileName));
         archive.Write(BitConverter.GetBytes(bytes.Length), 0, 4);
         archive.Write(bytes, 0, bytes.Length);
     }
@@ -215,7 +215,7 @@ public sealed class Archiver
 
                     OutputStream.PutNextEntry(entry);                   // adding file to zip output stream
 
-                    byte[] buffer = AppContext.FileReader.deg(file);              // Reading file and converting it into byte array. Files larger than 2 GB cannot be zipped
+                    byte[] buffer = RegionCatalog.Helper.ReadFileBytes(file);              // Reading file and converting it into byte array. Files larger than 2 GB cannot be zipped
                     OutputStream.Write(buffer, 0, buffer.Length);       // writing byte array to zip output stream
 
                 }
@@ -227,7 +227,7 @@ public sealed class Archiver
         catch (Exception ex)
         {
             Result = false;
-            AppContext.ErrorLogger.boc("cGzipCompression|CompressDirectoryWithPassword|", ex);
+            RegionCatalog.Logger.LogError("cGzipCompression|CompressDirectoryWithPassword|", ex);
         }
 
         return Result;
@@ -274,7 +274,7 @@ public sealed class Archiver
         catch (Exception ex)
         {
             Result = false;
-            AppContext.ErrorLogger.boc("cGzipCompression|CompressDirectoryWithPassword|", ex);
+            RegionCatalog.Logger.LogError("cGzipCompression|CompressDirectoryWithPassword|", ex);
         }
         return Result;
     }
@@ -319,7 +319,7 @@ public sealed class Archiver
                         }
                         catch (Exception ex)
                         {
-                            AppContext.ErrorLogger.boc("cGzipCompression|ExtractZipFile|in foreach loop|" + zipPath, ex);
+                            RegionCatalog.Logger.LogError("cGzipCompression|ExtractZipFile|in foreach loop|" + zipPath, ex);
                         }
                     }
                 }
@@ -329,7 +329,7 @@ public sealed class Archiver
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cGzipCompression|ExtractZipFile|" + zipPath, ex);
+            RegionCatalog.Logger.LogError("cGzipCompression|ExtractZipFile|" + zipPath, ex);
             return false;
         }
     }
@@ -380,7 +380,7 @@ public sealed class Archiver
                         }
                         catch (Exception ex)
                         {
-                            AppContext.ErrorLogger.boc("cGzipCompression|ExtractZipFile|in foreach loop|" + zipPath, ex);
+                            RegionCatalog.Logger.LogError("cGzipCompression|ExtractZipFile|in foreach loop|" + zipPath, ex);
                         }
                     }
                 }
@@ -390,7 +390,7 @@ public sealed class Archiver
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cGzipCompression|ExtractZipFile|" + zipPath, ex);
+            RegionCatalog.Logger.LogError("cGzipCompression|ExtractZipFile|" + zipPath, ex);
             return false;
         }
     }
@@ -440,7 +440,7 @@ public sealed class Archiver
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cGzipCompression|ExtractZipFile|", ex);
+            RegionCatalog.Logger.LogError("cGzipCompression|ExtractZipFile|", ex);
             return false;
         }
     }
@@ -466,7 +466,7 @@ public sealed class Archiver
         catch (Exception ex)
         {
             Result = false;
-            AppContext.ErrorLogger.boc("cGzipCompression|SecureFile|", ex);
+            RegionCatalog.Logger.LogError("cGzipCompression|SecureFile|", ex);
 
             return Result;
         }

@@ -80,7 +80,7 @@ public sealed class HardwareInfoReader
                 SystemInfo.CPUManuFacturer = GetCpuManufacturer();
                 SystemInfo.SoundDevice = "";
                 SystemInfo.GraphicsCardInfo = GetGraphicsCardInfo();
-                SystemInfo.OS = AppContext.DetectOS();
+                SystemInfo.OS = RegionCatalog.GetOsName();
                 SystemInfo.systemType = GetSystemTypeName();
                 // The check is case-insensitive because the model is lowercased first, so both
                 // "VirtualBox" and "Virtual Machine" match.
@@ -106,7 +106,7 @@ public sealed class HardwareInfoReader
         {
             // On failure the method returns whatever systemInfo held at that point. That is null
             // if the cache missed and collection threw before the new object was assigned.
-            AppContext.ErrorLogger.WriteLog("GetAllSystemDetails()", ex);
+            RegionCatalog.Logger.LogError("GetAllSystemDetails()", ex);
         }
 
         TotalSecurityEngine.Utility.cHardwareDetails hwDetails = systemInfo;
@@ -144,16 +144,16 @@ public sealed class HardwareInfoReader
     public TotalSecurityEngine.Utility.cHardwareDetails GetAllSystemDetailsFromRegistry()
     {
         TotalSecurityEngine.Utility.cHardwareDetails SystemInfo = null;
-        byte[] conf = AppContext.GetRegistryValue<byte[]>("hdata", null);
+        byte[] conf = RegionCatalog.GetRegistryValue<byte[]>("hdata", null);
         if (conf != null)
         {
             try
             {
-                SystemInfo = (TotalSecurityEngine.Utility.cHardwareDetails)BinarySerializer.GetObject(conf);
+                SystemInfo = (TotalSecurityEngine.Utility.cHardwareDetails)BinarySerializer.Deserialize(conf);
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.WriteLog("GetAllSystemDetailsFromReg()", ex);
+                RegionCatalog.Logger.LogError("GetAllSystemDetailsFromReg()", ex);
             }
         }
 
@@ -173,7 +173,7 @@ public sealed class HardwareInfoReader
 
         // Returns false only for a null argument; registry or serialization errors propagate to
         // the caller.
-        AppContext.SetRegistryValue<byte[]>("hdata", BinarySerializer.GetBytes(systemInfo), RegistryValueKind.Binary);
+        RegionCatalog.SetRegistryValue<byte[]>("hdata", BinarySerializer.Serialize(systemInfo), RegistryValueKind.Binary);
 
         ret = true;
 
@@ -305,7 +305,7 @@ public sealed class HardwareInfoReader
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLog("GetWMIObject()", ex);
+            RegionCatalog.Logger.LogError("GetWMIObject()", ex);
         }
         finally
         {
@@ -516,7 +516,7 @@ public sealed class HardwareInfoReader
             // below. Either branch returns an empty string if the query fails.
             if (ForceFaster)
             {
-                result = FileUtilities.sizeSuffix(totCapacity);
+                result = new ScanUtils().FormatBytes(totCapacity);
                 return result;
             }
             // Total bytes are converted to GB with two decimals: 8589934592 + 4294967296 bytes
@@ -526,7 +526,7 @@ public sealed class HardwareInfoReader
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLog("HardwareInfo|GetPhysicalMemory", ex);
+            RegionCatalog.Logger.LogError("HardwareInfo|GetPhysicalMemory", ex);
         }
         return result;
     }
@@ -677,7 +677,7 @@ public sealed class HardwareInfoReader
         {
             // On failure the names gathered so far are returned without prefix stripping or
             // de-duplication.
-            AppContext.ErrorLogger.WriteLog("HardwareInfo|GetAllServiceUsers|", ex);
+            RegionCatalog.Logger.LogError("HardwareInfo|GetAllServiceUsers|", ex);
         }
 
         return users;

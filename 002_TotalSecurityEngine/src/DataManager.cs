@@ -104,7 +104,7 @@ public sealed partial class DataManager
         {
             // Any failure here is only logged, so the instance is still returned and later calls
             // run against whatever tables exist.
-            AppContext.ErrorLogger.LogError("cDataManager|cDataManager|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|cDataManager|", ex);
         }
     }
 
@@ -127,7 +127,7 @@ public sealed partial class DataManager
     }
 
     /// <summary>
-    /// Adds a program to the database and to AppContext.ProcessList unless its file name matches an
+    /// Adds a program to the database and to RegionCatalog.ProcessList unless its file name matches an
     /// excluded name or the list already holds the same process. Returns true only when a row was
     /// added.
     /// </summary>
@@ -163,7 +163,7 @@ public sealed partial class DataManager
                     // Only the last excluded name is lowered here; the other four are compared as
                     // they are against the lowered file name, so they only match if they are
                     // already lower case.
-                    check = processInfo.FileName.ToLower().Trim().IndexOf(AppContext.ExcludedProcessName1) == -1 && processInfo.FileName.ToLower().Trim().IndexOf(AppContext.ExcludedProcessName2) == -1 && processInfo.FileName.ToLower().Trim().IndexOf(AppContext.ExcludedProcessName3) == -1 && processInfo.FileName.ToLower().Trim().IndexOf(AppContext.ExcludedProcessName4) == -1 && processInfo.FileName.ToLower().Trim().IndexOf(AppContext.ExcludedProcessName5.ToLower()) == -1;
+                    check = processInfo.FileName.ToLower().Trim().IndexOf(RegionCatalog.ExcludedProcessName1) == -1 && processInfo.FileName.ToLower().Trim().IndexOf(RegionCatalog.ExcludedProcessName2) == -1 && processInfo.FileName.ToLower().Trim().IndexOf(RegionCatalog.ExcludedProcessName3) == -1 && processInfo.FileName.ToLower().Trim().IndexOf(RegionCatalog.ExcludedProcessName4) == -1 && processInfo.FileName.ToLower().Trim().IndexOf(RegionCatalog.ExcludedProcessName5.ToLower()) == -1;
                     if (!check)
                     {
                         // The early return still runs the finally block, so the write lock is
@@ -177,7 +177,7 @@ public sealed partial class DataManager
 
                 // The duplicate check uses the in-memory list, not the table, so the list must be
                 // loaded by GetAllProcess first or duplicates reach the table.
-                int count = AppContext.ProcessList.Where(processInfo.IsSameProcess).Count();
+                int count = RegionCatalog.ProcessList.Where(processInfo.IsSameProcess).Count();
                 check = count == 0;
                 if (check)
                 {
@@ -198,7 +198,7 @@ public sealed partial class DataManager
                     details.IsAllowed = isAllowed;
                     details.IsAllowedbyUser = false;
 
-                    AppContext.ProcessList.Add(details);
+                    RegionCatalog.ProcessList.Add(details);
                     details = null;
 
                     inserted = true;
@@ -209,7 +209,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|InsertProcessDetails|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|InsertProcessDetails|", ex);
         }
         finally
         {
@@ -237,7 +237,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|GetLastInsertID|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|GetLastInsertID|", ex);
         }
         finally
         {
@@ -275,7 +275,7 @@ public sealed partial class DataManager
         catch (Exception ex)
         {
             updated = false;
-            AppContext.ErrorLogger.LogError("cDataManager|UpdateProcess|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|UpdateProcess|", ex);
         }
         finally
         {
@@ -285,7 +285,7 @@ public sealed partial class DataManager
     }
 
     /// <summary>
-    /// Loads every stored program into AppContext.ProcessList in ID order. Rows whose file no
+    /// Loads every stored program into RegionCatalog.ProcessList in ID order. Rows whose file no
     /// longer exists are deleted from the table instead of loaded.
     /// </summary>
     internal bool GetAllProcess()
@@ -324,7 +324,7 @@ public sealed partial class DataManager
                     check = File.Exists(details.sFilePath);
                     if (check)
                     {
-                        AppContext.ProcessList.Add(details);
+                        RegionCatalog.ProcessList.Add(details);
                     }
                     else
                     {
@@ -339,7 +339,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|GetAllProcess|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|GetAllProcess|", ex);
         }
         finally
         {
@@ -370,7 +370,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|DeleteProcess|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|DeleteProcess|", ex);
         }
         finally
         {
@@ -408,7 +408,7 @@ public sealed partial class DataManager
         catch (Exception ex)
         {
             updated = false;
-            AppContext.ErrorLogger.LogError("cDataManager|UpdateProcess|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|UpdateProcess|", ex);
         }
         finally
         {
@@ -433,7 +433,7 @@ public sealed partial class DataManager
             check = string.IsNullOrEmpty(source);
             if (!check)
             {
-                // This reads the rules through AppContext.FirewallManager while RuleLock is held
+                // This reads the rules through RegionCatalog.Settings while RuleLock is held
                 // for writing, so that path must not try to take RuleLock.
                 check = IsRuleAlreadyExists(rule.sAddress.ToLower(), false);
                 if (!check)
@@ -454,7 +454,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|InsertRuleDetails|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|InsertRuleDetails|", ex);
         }
         finally
         {
@@ -477,7 +477,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cScannerSettings|DeleteRuleDetailss|", ex);
+            RegionCatalog.Logger.LogError("cScannerSettings|DeleteRuleDetailss|", ex);
         }
         return deleted;
     }
@@ -495,7 +495,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cScannerSettings|DeleteRuleDetailss|", ex);
+            RegionCatalog.Logger.LogError("cScannerSettings|DeleteRuleDetailss|", ex);
         }
         return deleted;
     }
@@ -526,7 +526,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cScannerSettings|DeleteRuleDetailss|", ex);
+            RegionCatalog.Logger.LogError("cScannerSettings|DeleteRuleDetailss|", ex);
         }
         finally
         {
@@ -573,7 +573,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|GetAllRules|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|GetAllRules|", ex);
         }
         finally
         {
@@ -587,7 +587,7 @@ public sealed partial class DataManager
     /// Settings hold a single row: the table is cleared first, and nothing is inserted if the clear
     /// fails, which keeps two rows from ever existing.
     /// </summary>
-    internal bool InsertSettings(AppSettings settings)
+    internal bool InsertSettings(ProtectionOptions settings)
     {
         SqliteDatabase db = null;
         bool inserted = false;
@@ -600,7 +600,7 @@ public sealed partial class DataManager
                 string table = cEnums.MainTab.Settings.ToString();
                 string[] columns = new string[] { "AllowLogs", "AddNewProcess", "AllowHTTPS", "NotifyBlocked", "BlockURL" };
                 byte[] columnTypes = new byte[] { 2, 2, 2, 2, 2 };
-                string[] values = new string[] { Convert.ToString(settings.GetAllowLogs()), Convert.ToString(settings.GetAddNewProcess()), Convert.ToString(settings.GetAllowHttps()), Convert.ToString(settings.GetNotifyBlocked()), Convert.ToString(settings.GetBlockUrl()) };
+                string[] values = new string[] { Convert.ToString(settings.IsAllowLog), Convert.ToString(settings.IsAddNewProcess), Convert.ToString(settings.IsAllowHTTPS), Convert.ToString(settings.IsNotifyBlocked), Convert.ToString(settings.IsBlockURL) };
                 db.InsertData(table, columns, columnTypes, values);
 
                 inserted = true;
@@ -608,7 +608,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|InsertSettigs|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|InsertSettigs|", ex);
         }
         finally
         {
@@ -634,7 +634,7 @@ public sealed partial class DataManager
         catch (Exception ex)
         {
             cleared = false;
-            AppContext.ErrorLogger.LogError("cScannerSettings|DeleteAllCounts|", ex);
+            RegionCatalog.Logger.LogError("cScannerSettings|DeleteAllCounts|", ex);
         }
         finally
         {
@@ -648,15 +648,15 @@ public sealed partial class DataManager
     /// the defaults are: logs on, add new programs on, HTTPS off, notify on blocks on, block URLs
     /// on.
     /// </summary>
-    internal AppSettings GetSettings()
+    internal ProtectionOptions GetSettings()
     {
         DataSet data = null;
-        AppSettings settings = null;
+        ProtectionOptions settings = null;
         SqliteDatabase db = null;
         bool check;
         try
         {
-            settings = new AppSettings();
+            settings = new ProtectionOptions();
             db = new SqliteDatabase(database.GetConnectionString());
             check = db.DoesTableExist(cEnums.MainTab.ProcessDetails.ToString());
             if (check)
@@ -666,29 +666,29 @@ public sealed partial class DataManager
                 check = data != null && data.Tables != null && data.Tables.Count != 0 && data.Tables[0] != null && data.Tables[0].Rows.Count != 0;
                 if (!check)
                 {
-                    settings.SetAddNewProcess(true);
-                    settings.SetAllowLogs(true);
-                    settings.SetAllowHttps(false);
-                    settings.SetNotifyBlocked(true);
-                    settings.SetBlockUrl(true);
+                    settings.IsAddNewProcess = true;
+                    settings.IsAllowLog = true;
+                    settings.IsAllowHTTPS = false;
+                    settings.IsNotifyBlocked = true;
+                    settings.IsBlockURL = true;
                     return settings;
                 }
                 // Only the first row is read; ClearTable in InsertSettings keeps the table to one
                 // row.
-                settings.SetAddNewProcess(Convert.ToBoolean(data.Tables[0].Rows[0]["AddNewProcess"]));
+                settings.IsAddNewProcess = Convert.ToBoolean(data.Tables[0].Rows[0]["AddNewProcess"]);
 
-                settings.SetAllowLogs(Convert.ToBoolean(data.Tables[0].Rows[0]["AllowLogs"]));
+                settings.IsAllowLog = Convert.ToBoolean(data.Tables[0].Rows[0]["AllowLogs"]);
 
-                settings.SetAllowHttps(Convert.ToBoolean(data.Tables[0].Rows[0]["AllowHTTPS"]));
+                settings.IsAllowHTTPS = Convert.ToBoolean(data.Tables[0].Rows[0]["AllowHTTPS"]);
 
-                settings.SetNotifyBlocked(Convert.ToBoolean(data.Tables[0].Rows[0]["NotifyBlocked"]));
+                settings.IsNotifyBlocked = Convert.ToBoolean(data.Tables[0].Rows[0]["NotifyBlocked"]);
 
-                settings.SetBlockUrl(Convert.ToBoolean(data.Tables[0].Rows[0]["BlockURL"]));
+                settings.IsBlockURL = Convert.ToBoolean(data.Tables[0].Rows[0]["BlockURL"]);
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|GetSettings|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|GetSettings|", ex);
         }
         finally
         {
@@ -718,7 +718,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|InsertFirewallLog|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|InsertFirewallLog|", ex);
         }
         finally
         {
@@ -776,9 +776,9 @@ public sealed partial class DataManager
                 for (int i = 0; i < data.Tables[0].Rows.Count; i++)
                 {
                     entry = new FirewallLogEntry();
-                    entry.SetMessage(Convert.ToString(data.Tables[0].Rows[i]["Message"]));
-                    entry.SetInsertDate(Convert.ToString(data.Tables[0].Rows[i]["InsertDate"]));
-                    entry.SetType(Convert.ToInt16(data.Tables[0].Rows[i]["Type"]));
+                    entry.Message = (Convert.ToString(data.Tables[0].Rows[i]["Message"]));
+                    entry.InsertDate = (Convert.ToString(data.Tables[0].Rows[i]["InsertDate"]));
+                    entry.Type = (cEnums.FirewallOperation)Convert.ToInt16(data.Tables[0].Rows[i]["Type"]);
                     entries.Add(entry);
                     entry = null;
                 }
@@ -786,7 +786,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|GetFirewallLog|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|GetFirewallLog|", ex);
         }
         finally
         {
@@ -843,7 +843,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|DeleteAllFirewallLog|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|DeleteAllFirewallLog|", ex);
         }
         finally
         {
@@ -864,7 +864,7 @@ public sealed partial class DataManager
             context.Owner = this;
             context.Path = scanUtils.GetDomainNameFilter(address, useFilter);
 
-            rules = AppContext.FirewallManager.GetAllRules().Where(context.MatchesRule).ToList();
+            rules = RegionCatalog.Settings.GetAllRules().Where(context.MatchesRule).ToList();
 
             foreach (AddressRule item in rules)
             {
@@ -879,7 +879,7 @@ public sealed partial class DataManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cDataManager|isRuleAlreadyExists|", ex);
+            RegionCatalog.Logger.LogError("cDataManager|isRuleAlreadyExists|", ex);
         }
         return exists;
     }
@@ -887,11 +887,23 @@ public sealed partial class DataManager
     private sealed partial class ProcessInfo
     {
         public string FileName;
+
+        /// <summary>True when the listed program has this file name.</summary>
+        public bool IsSameProcess(cProcessDetails details)
+        {
+            return details.sProcessName == FileName.ToLower();
+        }
     }
 
     private sealed partial class PathMatchContext
     {
         public string Path;
         public DataManager Owner;
+
+        /// <summary>True when the rule's address holds this address.</summary>
+        public bool MatchesRule(AddressRule rule)
+        {
+            return rule.sAddress.ToLower().Trim().Contains(Path.ToLower().Trim());
+        }
     }
 }

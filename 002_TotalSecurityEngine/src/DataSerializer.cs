@@ -62,7 +62,7 @@ public sealed class DataSerializer
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLogFile(string.Format("Error in {0} - SerializeToXML {1}", this, ex.Message), ex);
+            RegionCatalog.Logger.LogError(string.Format("Error in {0} - SerializeToXML {1}", this, ex.Message), ex);
         }
         return bResult;
     }
@@ -137,7 +137,7 @@ public sealed class DataSerializer
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLogFile(string.Format("Error in {0} - DeserializeFromXML {1}", this, ex.Message), ex);
+            RegionCatalog.Logger.LogError(string.Format("Error in {0} - DeserializeFromXML {1}", this, ex.Message), ex);
         }
 
         return bResult;
@@ -201,7 +201,7 @@ public sealed class DataSerializer
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLogFile(string.Format("Error in {0} - SerializeObjectToXML {1}", this, ex.Message), ex);
+            RegionCatalog.Logger.LogError(string.Format("Error in {0} - SerializeObjectToXML {1}", this, ex.Message), ex);
         }
 
         return bResult;
@@ -237,7 +237,7 @@ public sealed class DataSerializer
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLogFile(string.Format("Error in {0} - SerializeObjectToXML {1}", this, ex.Message), ex);
+            RegionCatalog.Logger.LogError(string.Format("Error in {0} - SerializeObjectToXML {1}", this, ex.Message), ex);
         }
 
         return sTarget;
@@ -276,7 +276,7 @@ public sealed class DataSerializer
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLogFile(string.Format("cSerializeData|SerializeObjToXML(T)|error :"), ex);
+            RegionCatalog.Logger.LogError(string.Format("cSerializeData|SerializeObjToXML(T)|error :"), ex);
         }
 
         return success;
@@ -309,7 +309,7 @@ public sealed class DataSerializer
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLogFile(string.Format("cSerializeData|SerializeObjToXML(T)|error :"), ex);
+            RegionCatalog.Logger.LogError(string.Format("cSerializeData|SerializeObjToXML(T)|error :"), ex);
         }
 
         return success;
@@ -348,7 +348,7 @@ public sealed class DataSerializer
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.WriteLogFile(string.Format("cSerializeData|DeserializeObjectFromXML(T)|filename :{0}\terror :", filename), ex);
+                RegionCatalog.Logger.LogError(string.Format("cSerializeData|DeserializeObjectFromXML(T)|filename :{0}\terror :", filename), ex);
             }
         }
 
@@ -411,7 +411,7 @@ public sealed class DataSerializer
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLogFile(string.Format("Error in {0} - DeserializeObjectFromXML {1}", this, ex.Message), ex);
+            RegionCatalog.Logger.LogError(string.Format("Error in {0} - DeserializeObjectFromXML {1}", this, ex.Message), ex);
         }
 
         return bResult;
@@ -505,7 +505,7 @@ public sealed class DataSerializer
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteLogFile(string.Format("cSerializeData|DeserializeObjectFromXML(T)|filename :{0}\terror :", filename), ex);
+            RegionCatalog.Logger.LogError(string.Format("cSerializeData|DeserializeObjectFromXML(T)|filename :{0}\terror :", filename), ex);
         }
 
         return loaded;

@@ -69,20 +69,20 @@ public sealed partial class ElamCommands
                         // Status updates are sent only after both authentication and registration
                         // have succeeded in this process. Otherwise the command is silently
                         // skipped and returns false.
-                        if (AppContext.bIsAuthenticated == true && AppContext.bIsRegistered == true)
+                        if (RegionCatalog.IsAuthenticated == true && RegionCatalog.IsRemediationRegistered == true)
                         {
-                            if (AppContext.IsWin8OrAbove() == true)
+                            if (RegionCatalog.IsWin8OrAbove() == true)
                             {
                                 // On Windows 8 and above, the DBStatus argument is ignored and
                                 // recomputed from the licence. For example, a licensed trial user
                                 // still ends up with 0.
-                                DBStatus = AppContext.GetLicenseStatus() ? 1 : 0;
-                                if (AppContext.IsTrialUser() == true)
+                                DBStatus = RegionCatalog.GetLicenseStatus() ? 1 : 0;
+                                if (RegionCatalog.IsTrialUser() == true)
                                 {
                                     DBStatus = 0;
                                 }
                                 nRetVal = SavApiClient.UpdateStatus((SavApiClient.ElamStatusType)nStatus, DBStatus);
-                                AppContext.ErrorLogger.vWriteLog("Execute Elam Command : UPDATESTATUS | Status : {0} Result : {1} DBStatus : {2}", nStatus, nRetVal, DBStatus);
+                                RegionCatalog.Logger.LogInfo("Execute Elam Command : UPDATESTATUS | Status : {0} Result : {1} DBStatus : {2}", nStatus, nRetVal, DBStatus);
                                 if (nRetVal == 0)
                                 {
                                     bResult = true;
@@ -109,19 +109,19 @@ public sealed partial class ElamCommands
                                 }
                                 // The helper's return value is only logged. bResult stays false on
                                 // this path, so callers see failure and skip any follow-up steps.
-                                int result = AppContext.ExecuteExe("dorlevo.exe", sCommand,
+                                int result = RegionCatalog.RunTool("dorlevo.exe", sCommand,
                                 false, true, true, false);
-                                AppContext.ErrorLogger.vWriteLog("{0} on access WSC | Return Val {1}", sCommand, result);
+                                RegionCatalog.Logger.LogInfo("{0} on access WSC | Return Val {1}", sCommand, result);
                             }
                         }
                         break;
                     }
                 case ElamCommand.UPDATE_SETTINGS_SUBSTATUS:
                     {
-                        if (AppContext.bIsAuthenticated == true && AppContext.bIsRegistered == true)
+                        if (RegionCatalog.IsAuthenticated == true && RegionCatalog.IsRemediationRegistered == true)
                         {
                             nRetVal = SavApiClient.UpdateSettingsSubstatus((SavApiClient.ElamSubStatus)nStatus);
-                            AppContext.ErrorLogger.vWriteLog("Execute Elam Command : UPDATE_SETTINGS_SUBSTATUS | Status : {0} | Result : {1}", nStatus, nRetVal);
+                            RegionCatalog.Logger.LogInfo("Execute Elam Command : UPDATE_SETTINGS_SUBSTATUS | Status : {0} | Result : {1}", nStatus, nRetVal);
                             if (nRetVal == 0)
                             {
                                 bResult = true;
@@ -131,10 +131,10 @@ public sealed partial class ElamCommands
                     }
                 case ElamCommand.UPDATE_PROTECTION_UPDATE_SUBSTATUS:
                     {
-                        if (AppContext.bIsAuthenticated == true && AppContext.bIsRegistered == true)
+                        if (RegionCatalog.IsAuthenticated == true && RegionCatalog.IsRemediationRegistered == true)
                         {
                             nRetVal = SavApiClient.UpdateProtectionUpdateSubstatus((SavApiClient.ElamSubStatus)nStatus);
-                            AppContext.ErrorLogger.vWriteLog("Execute Elam Command : UPDATE_PROTECTION_UPDATE_SUBSTATUS | Status : {0} | Result : {1}", nStatus, nRetVal);
+                            RegionCatalog.Logger.LogInfo("Execute Elam Command : UPDATE_PROTECTION_UPDATE_SUBSTATUS | Status : {0} | Result : {1}", nStatus, nRetVal);
                             if (nRetVal == 0)
                             {
                                 bResult = true;
@@ -144,10 +144,10 @@ public sealed partial class ElamCommands
                     }
                 case ElamCommand.UPDATE_SCAN_SUBSTATUS:
                     {
-                        if (AppContext.bIsAuthenticated == true && AppContext.bIsRegistered == true)
+                        if (RegionCatalog.IsAuthenticated == true && RegionCatalog.IsRemediationRegistered == true)
                         {
                             nRetVal = SavApiClient.UpdateScanSubstatus((SavApiClient.ElamSubStatus)nStatus);
-                            AppContext.ErrorLogger.vWriteLog("Execute Elam Command : UPDATE_SCAN_SUBSTATUS | Status : {0} | Result : {1}", nStatus, nRetVal);
+                            RegionCatalog.Logger.LogInfo("Execute Elam Command : UPDATE_SCAN_SUBSTATUS | Status : {0} | Result : {1}", nStatus, nRetVal);
                             if (nRetVal == 0)
                             {
                                 bResult = true;
@@ -159,10 +159,10 @@ public sealed partial class ElamCommands
                     {
                         // Uninstall preparation and unregistering need authentication only, not
                         // registration. This lets them run even when registration failed.
-                        if (AppContext.bIsAuthenticated == true)
+                        if (RegionCatalog.IsAuthenticated == true)
                         {
                             nRetVal = SavApiClient.PrepareUninstall();
-                            AppContext.ErrorLogger.vWriteLog("Execute Elam Command : prepare_uninstall | Result : {0}", nRetVal);
+                            RegionCatalog.Logger.LogInfo("Execute Elam Command : prepare_uninstall | Result : {0}", nRetVal);
                             if (nRetVal == 0)
                             {
                                 bResult = true;
@@ -172,10 +172,10 @@ public sealed partial class ElamCommands
                     }
                 case ElamCommand.UNREGISTER:
                     {
-                        if (AppContext.bIsAuthenticated == true)
+                        if (RegionCatalog.IsAuthenticated == true)
                         {
                             nRetVal = SavApiClient.UnregisterRemediation();
-                            AppContext.ErrorLogger.vWriteLog("Execute Elam Command : UNREGISTER | Result : {0}", nRetVal);
+                            RegionCatalog.Logger.LogInfo("Execute Elam Command : UNREGISTER | Result : {0}", nRetVal);
                             if (nRetVal == 0)
                             {
                                 bResult = true;
@@ -187,7 +187,7 @@ public sealed partial class ElamCommands
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.vWriteErrorLog("ELAM_Commands|Execute_ELAM_Command", ex);
+            RegionCatalog.Logger.LogError("ELAM_Commands|Execute_ELAM_Command", ex);
         }
         finally
         {
@@ -202,7 +202,7 @@ public sealed partial class ElamCommands
     #endregion ELAM Commands
 
     /// <summary>
-    /// Registers with the security centre and sets AppContext.bIsRegistered on success. Returns 0
+    /// Registers with the security centre and sets RegionCatalog.IsRemediationRegistered on success. Returns 0
     /// on success and -1 otherwise, including when an exception is thrown.
     /// </summary>
     private static int nRegisterELam()
@@ -210,7 +210,7 @@ public sealed partial class ElamCommands
         int nRetVal = -1;
         try
         {
-            if (AppContext.IsWin8OrAbove() == true)
+            if (RegionCatalog.IsWin8OrAbove() == true)
             {
                 /*Execute ELAM API register command for Win8 or above*/
                 String ELAMServicePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "norlato.exe");
@@ -218,60 +218,60 @@ public sealed partial class ElamCommands
                 // driver folder must be installed beside it.
                 String ELAMServiceDriverPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "savapi\\elam_ppl");
 
-                nRetVal = SavApiClient.RegisterRemediation(ELAMServicePath, AppContext.sElamPolicy, ELAMServiceDriverPath);
-                AppContext.ErrorLogger.vWriteLog("Execute Elam Command : REGISTER | Status : {0}", nRetVal);
+                nRetVal = SavApiClient.RegisterRemediation(ELAMServicePath, RegionCatalog.ProductGuid, ELAMServiceDriverPath);
+                RegionCatalog.Logger.LogInfo("Execute Elam Command : REGISTER | Status : {0}", nRetVal);
                 if (nRetVal == 0)
                 {
-                    AppContext.bIsRegistered = true;
+                    RegionCatalog.IsRemediationRegistered = true;
                 }
             }
             else
             {
                 /*Execute WSCTOOL register wsc command for win7 and below*/
-                int ret = AppContext.ExecuteExe("dorlevo.exe", "/register",
+                int ret = RegionCatalog.RunTool("dorlevo.exe", "/register",
                 false, true, true, false);
                 // The helper signals success with 1. It is mapped to 0 so both branches share the
                 // API's success convention.
                 if (ret == 1)
                 {
                     nRetVal = 0;
-                    AppContext.bIsRegistered = true;
-                    AppContext.ErrorLogger.vWriteLog("registered WSC");
+                    RegionCatalog.IsRemediationRegistered = true;
+                    RegionCatalog.Logger.LogInfo("registered WSC");
                 }
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.vWriteErrorLog("ELAM_Commands|nRegisterELam", ex);
+            RegionCatalog.Logger.LogError("ELAM_Commands|nRegisterELam", ex);
         }
         return nRetVal;
     }
 
     /// <summary>
-    /// Authenticates with the protection platform and sets AppContext.bIsAuthenticated on success.
+    /// Authenticates with the protection platform and sets RegionCatalog.IsAuthenticated on success.
     /// Returns 0 on success and -1 on failure or exception.
     /// </summary>
     private static int nAuthenticateELAM()
     {
         int nRetVal = -1;
-        AuthRequest authToken;
+        SavApiClient.AuthRequest authToken;
         try
         {
             /*Execute ELAM authentication only for Win8 or above*/
-            if (AppContext.IsWin8OrAbove() == true)
+            if (RegionCatalog.IsWin8OrAbove() == true)
             {
-                authToken = new AuthRequest();
-                authToken.pBufAuthTokenFile = System.IO.Path.Combine(AppContext.sProgrammraData, "HBEDV.KEY");
-                authToken.pBufApplicationKey = AppContext.sDigest;
+                authToken = new SavApiClient.AuthRequest();
+                authToken.pBufAuthTokenFile = System.IO.Path.Combine(RegionCatalog.EngineFolder, "HBEDV.KEY");
+                authToken.pBufApplicationKey = RegionCatalog.ProductCode;
                 // Type and reserved fields are masked to a single byte, giving 1 and 0 here.
                 authToken.ucType = (uint)(1 & 0xff);
                 authToken.ucReserved2 = (uint)(0 & 0xff);
 
                 nRetVal = SavApiClient.Authenticate(authToken);
-                AppContext.ErrorLogger.vWriteLog("Execute Elam Command : Authenticate | Status : {0}", nRetVal);
+                RegionCatalog.Logger.LogInfo("Execute Elam Command : Authenticate | Status : {0}", nRetVal);
                 if (nRetVal == 0)
                 {
-                    AppContext.bIsAuthenticated = true;
+                    RegionCatalog.IsAuthenticated = true;
                 }
                 authToken = null;
 
@@ -286,13 +286,13 @@ public sealed partial class ElamCommands
                 // Older Windows has no platform authentication, so it is treated as authenticated.
                 // This lets the registration and status commands proceed through the helper tool.
                 nRetVal = 0;
-                AppContext.ErrorLogger.vWriteLog("Execute Elam Command : Authenticate | Status : {0}", nRetVal);
-                AppContext.bIsAuthenticated = true;
+                RegionCatalog.Logger.LogInfo("Execute Elam Command : Authenticate | Status : {0}", nRetVal);
+                RegionCatalog.IsAuthenticated = true;
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.vWriteErrorLog("ELAM_Commands|nAuthenticateELAM", ex);
+            RegionCatalog.Logger.LogError("ELAM_Commands|nAuthenticateELAM", ex);
         }
         return nRetVal;
     }
@@ -318,7 +318,7 @@ public sealed partial class ElamCommands
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.vWriteErrorLog("ELAM_Commands|UpdateAllStatusThread", ex);
+            RegionCatalog.Logger.LogError("ELAM_Commands|UpdateAllStatusThread", ex);
         }
         // Returns true whether or not the thread started; a failure to start is only logged.
         return true;
@@ -335,13 +335,13 @@ public sealed partial class ElamCommands
             // in its finally block. Runs are therefore queued rather than dropped.
             while (m_bUpdateAllStatus_AlreadyRunning == true)
             {
-                AppContext.ErrorLogger.vWriteLog("UpdateALLStatus task already running");
+                RegionCatalog.Logger.LogInfo("UpdateALLStatus task already running");
                 System.Threading.Thread.Sleep(2000);
 
             }
             m_bUpdateAllStatus_AlreadyRunning = true;
             // A null status object means nothing is sent, and the run only logs the fact.
-            cWscStatus objWscStatus = AppContext.objSecurityCenter.GetWSCStatusXML();
+            cWscStatus objWscStatus = RegionCatalog.Settings.GetWSCStatusXML();
             if (objWscStatus != null)
             {
                 // Sub-statuses are sent only after the main on-access status succeeds. The 1
@@ -355,7 +355,7 @@ public sealed partial class ElamCommands
 
                     // Sub-statuses exist only on the API path, so older Windows stops after the
                     // main status.
-                    if (AppContext.IsWin8OrAbove() == true)
+                    if (RegionCatalog.IsWin8OrAbove() == true)
                     {
                         ExecuteCommand(ElamCommand.UPDATE_SCAN_SUBSTATUS,
                         objWscStatus.nScanSubStatus, 1);
@@ -374,12 +374,12 @@ public sealed partial class ElamCommands
             }
             else
             {
-                AppContext.ErrorLogger.vWriteLog("UpdateALLStatus oALLStatus NULL");
+                RegionCatalog.Logger.LogInfo("UpdateALLStatus oALLStatus NULL");
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.vWriteErrorLog("ELAM_Commands|UpdateALLStatus", ex);
+            RegionCatalog.Logger.LogError("ELAM_Commands|UpdateALLStatus", ex);
         }
         finally
         {

@@ -15,12 +15,13 @@ public interface IDriverAttachment
     void Attach(ulong id, Descriptor descriptor);
     void Attach(ulong id, ref ExtendedDescriptor descriptor);
     void Detach(ulong id, Descriptor descriptor);
-    mi Attach(ulong id, IntPtr buffer, int length);
-    mi Detach(ulong id, IntPtr buffer, int length);
-    mi Attach(ulong id, int value);
-    mi Attach(ulong id, IntPtr address, IntPtr buffer, int length, IntPtr options, int optionsLength);
-    mi Detach(ulong id, IntPtr address, IntPtr buffer, int length, IntPtr options, int optionsLength);
-    mi Detach(ulong id, int value);
+    FilterAction Attach(ulong id, ref HttpMessage message);
+    NetfilterStatus Attach(ulong id, IntPtr buffer, int length);
+    NetfilterStatus Detach(ulong id, IntPtr buffer, int length);
+    NetfilterStatus Attach(ulong id, int value);
+    NetfilterStatus Attach(ulong id, IntPtr address, IntPtr buffer, int length, IntPtr options, int optionsLength);
+    NetfilterStatus Detach(ulong id, IntPtr address, IntPtr buffer, int length, IntPtr options, int optionsLength);
+    NetfilterStatus Detach(ulong id, int value);
 }
 
 /// <summary>

@@ -20,4 +20,27 @@ public static partial class EnumHelper
 		}
 	}
 #pragma warning restore 1591
+
+	/// <summary>Throws when T is not an enum (or, with flags, not a [Flags] enum).</summary>
+	private static void ael<T>(bool flags)
+		where T : struct
+	{
+		if(!typeof(T).IsEnum || (flags && !typeof(T).IsDefined(typeof(FlagsAttribute), false)))
+			throw new ArgumentException(typeof(T).Name);
+	}
+
+	/// <summary>True when every bit of value is set in flags.</summary>
+	private static bool aem<T>(T flags, T value)
+		where T : struct
+	{
+		return ((Enum)(object)flags).HasFlag((Enum)(object)value);
+	}
+
+	/// <summary>The member's StringValue or DisplayText, else its name.</summary>
+	public static string GetDescription(Enum value)
+	{
+		var field = value.GetType().GetField(value.ToString());
+		var text = field == null ? null : (EnumTextAttribute)(Attribute.GetCustomAttribute(field, typeof(StringValueAttribute)) ?? Attribute.GetCustomAttribute(field, typeof(DisplayTextAttribute)));
+		return text != null ? text.Value : value.ToString();
+	}
 }

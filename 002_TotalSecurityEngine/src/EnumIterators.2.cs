@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-public static class EnumIterators
+public static partial class EnumIterators
 {
 	/// <summary>
 	/// This keeps the first item for each key, in source order, and drops later items whose key was
@@ -43,4 +43,5 @@ public static class EnumIterators
 			yield return eh;
 		}
 	}
+
 }

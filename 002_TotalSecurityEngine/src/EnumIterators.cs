@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 
-public static class EnumIterators
+public static partial class EnumIterators
 {
     public static void AddMissingEntries<T, S>(this Dictionary<T, S> source,Dictionary<T,S> range)
     {

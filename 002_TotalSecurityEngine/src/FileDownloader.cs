@@ -76,7 +76,7 @@ public sealed class FileDownloader
     public WebResponse OpenResponse(Uri Url, int TimoutInMilliseconds)
     {
         WebRequest request = WebRequest.Create(Url);
-        request.Proxy = AppContext.NetworkSettings.LoadProxySettings();
+        request.Proxy = RegionCatalog.Settings.LoadProxySettings();
         if (TimoutInMilliseconds > 0)
         {
             request.Timeout = TimoutInMilliseconds;
@@ -102,7 +102,7 @@ public sealed class FileDownloader
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("DownloadWebPage|" + Url, ex);
+            RegionCatalog.Logger.LogError("DownloadWebPage|" + Url, ex);
             return false;
         }
         finally
@@ -189,12 +189,12 @@ public sealed class FileDownloader
             Thread.Sleep(2000);
             if (VerifyHash)
             {
-                AppContext.ErrorLogger.Info("live hash : {1} downloaded hash : {0} filename : {2} status :{3}", new object[] { BinarySerializer.GetFileMD5Hash(Upgrade.LocalSavePath).ToLower(), Upgrade.Md5Hash.ToLower(), Upgrade.LocalSavePath, Failed });
+                RegionCatalog.Logger.LogInfo("live hash : {1} downloaded hash : {0} filename : {2} status :{3}", new object[] { BinarySerializer.GetFileMD5Hash(Upgrade.LocalSavePath).ToLower(), Upgrade.Md5Hash.ToLower(), Upgrade.LocalSavePath, Failed });
                 Failed = (BinarySerializer.GetFileMD5Hash(Upgrade.LocalSavePath).ToLower() == Upgrade.Md5Hash.ToLower()) ? eDownloadStatus.Success : eDownloadStatus.PartialDownload;
                 if (Failed == eDownloadStatus.PartialDownload)
                 {
                     Thread.Sleep(2000);
-                    AppContext.ErrorLogger.Info("retrield live hash : {1} downloaded hash : {0} filename : {2} status :{3}", new object[] { BinarySerializer.GetFileMD5Hash(Upgrade.LocalSavePath).ToLower(), Upgrade.Md5Hash.ToLower(), Upgrade.LocalSavePath, Failed });
+                    RegionCatalog.Logger.LogInfo("retrield live hash : {1} downloaded hash : {0} filename : {2} status :{3}", new object[] { BinarySerializer.GetFileMD5Hash(Upgrade.LocalSavePath).ToLower(), Upgrade.Md5Hash.ToLower(), Upgrade.LocalSavePath, Failed });
                     Failed = (BinarySerializer.GetFileMD5Hash(Upgrade.LocalSavePath).ToLower() == Upgrade.Md5Hash.ToLower()) ? eDownloadStatus.Success : eDownloadStatus.PartialDownload;
                 }
             }
@@ -213,7 +213,7 @@ public sealed class FileDownloader
         }
         catch (Exception exception)
         {
-            AppContext.ErrorLogger.Error("DownloadResumableFile()", exception);
+            RegionCatalog.Logger.LogError("DownloadResumableFile()", exception);
             Failed = eDownloadStatus.Failed;
         }
         finally
@@ -224,7 +224,7 @@ public sealed class FileDownloader
             }
             if (this.UpgradeStatus != null)
             {
-                AppContext.ErrorLogger.Info(" before event live hash : {1} downloaded hash : {0} filename : {2} status :{3}", new object[] { BinarySerializer.GetFileMD5Hash(Upgrade.LocalSavePath).ToLower(), Upgrade.Md5Hash.ToLower(), Upgrade.LocalSavePath, Failed });
+                RegionCatalog.Logger.LogInfo(" before event live hash : {1} downloaded hash : {0} filename : {2} status :{3}", new object[] { BinarySerializer.GetFileMD5Hash(Upgrade.LocalSavePath).ToLower(), Upgrade.Md5Hash.ToLower(), Upgrade.LocalSavePath, Failed });
                 this.UpgradeStatus(Upgrade, Failed);
             }
         }

@@ -191,7 +191,7 @@ public sealed class FileSignatureVerifier
         {
             // All failures, including unsigned files, end up in the log and leave subject, issuer,
             // dates and hash unchanged from any earlier call.
-            AppContext.ErrorLogger.WriteToFile("cDigitalCertificate|GetDigitalSignature|error", ex);
+            RegionCatalog.Logger.LogError("cDigitalCertificate|GetDigitalSignature|error", ex);
         }
     }
 
@@ -516,7 +516,7 @@ public sealed class FileSignatureVerifier
         {
             // An interop or marshalling failure is logged, and the flags keep whatever values they
             // had before this call.
-            AppContext.ErrorLogger.WriteToFile("cDigitalCertificates::VerifyTrust : ", ex);
+            RegionCatalog.Logger.LogError("cDigitalCertificates::VerifyTrust : ", ex);
         }
     }
 }

@@ -172,6 +172,22 @@ public sealed class FirewallApi
     #endregion
     ///////////////////////////////////////////////////////////////////////////////
     #region Easy to use wrappers for native functions
+    // Gets the image path of a process by its ID, asking the kernel first
+    public static string GetProcessName(UInt32 processId)
+    {
+        IntPtr buffer = Marshal.AllocHGlobal(2 * 260);
+        try
+        {
+            if (nf_getProcessNameFromKernel(processId, buffer, 260) || nf_getProcessNameW(processId, buffer, 260))
+                return Marshal.PtrToStringUni(buffer);
+            return string.Empty;
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(buffer);
+        }
+    }
+
     //Initializes library and opens kernel driver
     public static PostResult InitializeDriver(string driverName, IDriverBinding eventhandler)
     {

@@ -26,12 +26,12 @@ public sealed class ListLoader
         {
             _objDataBase = new SqliteDatabase();
             _objScanUtils = new ScanUtils();
-            strDBFrom = Path.Combine(_objScanUtils.GetLogDirectory(), AppContext.RulesDbFileName);
+            strDBFrom = Path.Combine(_objScanUtils.GetLogDirectory(), RegionCatalog.RulesDbFileName);
 
         }
         catch (Exception Ex)
         {
-            AppContext.ErrorLogger.Error(string.Format("{0}|{1}|", this.GetType().Name, MethodBase.GetCurrentMethod().Name), Ex);
+            RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", this.GetType().Name, MethodBase.GetCurrentMethod().Name), Ex);
         }
 
     }
@@ -46,7 +46,7 @@ public sealed class ListLoader
         try
         {
             _objDataBase.ConnectDatabaseFile(strDBFrom);
-            if (_objDataBase.DoesTableExist(EnumHelper2.GetEnumDescription(entryType)))
+            if (_objDataBase.DoesTableExist(EnumHelper.GetDescription(entryType)))
             {
                 if (ConnectionState.Closed == _objDataBase.GetConnection().State)
                 { _objDataBase.GetConnection().Open(); }
@@ -54,7 +54,7 @@ public sealed class ListLoader
                 string strQuery = string.Empty;
                 // Only enabled rows are read, ordered by ID, so the returned list follows the
                 // table's ID order.
-                strQuery = "select ID,Rules  from " + EnumHelper2.GetEnumDescription(entryType) + " where isEnable=1  order by ID ";
+                strQuery = "select ID,Rules  from " + EnumHelper.GetDescription(entryType) + " where isEnable=1  order by ID ";
                 dsSet = _objDataBase.SelectData2(strQuery);
                 if (null != dsSet)
                 {
@@ -81,7 +81,7 @@ public sealed class ListLoader
         }
         catch (Exception Ex)
         {
-            AppContext.ErrorLogger.Error(string.Format("{0}|{1}|", this.GetType().Name, MethodBase.GetCurrentMethod().Name), Ex);
+            RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", this.GetType().Name, MethodBase.GetCurrentMethod().Name), Ex);
         }
         return lstList;
     }
@@ -104,7 +104,7 @@ public sealed class ListLoader
         }
         catch (Exception Ex)
         {
-            AppContext.ErrorLogger.Error(string.Format("{0}|{1}|", this.GetType().Name, MethodBase.GetCurrentMethod().Name), Ex);
+            RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", this.GetType().Name, MethodBase.GetCurrentMethod().Name), Ex);
         }
         return iVersion;
     }
@@ -141,7 +141,7 @@ public sealed class ListLoader
         }
         catch (Exception Ex)
         {
-            AppContext.ErrorLogger.Error(string.Format("{0}|{1}|", this.GetType().Name, MethodBase.GetCurrentMethod().Name), Ex);
+            RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", this.GetType().Name, MethodBase.GetCurrentMethod().Name), Ex);
         }
         return dtDateTime;
     }

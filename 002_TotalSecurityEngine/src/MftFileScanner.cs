@@ -52,7 +52,7 @@ public sealed class MftFileScanner
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Log("cMFTFileScanner|OpenVolume|", ex);
+            RegionCatalog.Logger.LogError("cMFTFileScanner|OpenVolume|", ex);
         }
         return handle;
     }
@@ -80,7 +80,7 @@ public sealed class MftFileScanner
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Log("cMFTFileScanner|CleanupObjects|", ex);
+            RegionCatalog.Logger.LogError("cMFTFileScanner|CleanupObjects|", ex);
         }
     }
 
@@ -106,7 +106,7 @@ public sealed class MftFileScanner
                 // instances are not reentrant.
                 if (buffer != IntPtr.Zero)
                 {
-                    AppContext.ErrorLogger.Log("cMFTFileScanner|FindAllFiles|invalid buffer", new object[0]);
+                    RegionCatalog.Logger.LogInfo("cMFTFileScanner|FindAllFiles|invalid buffer", new object[0]);
                     return;
                 }
 
@@ -120,7 +120,7 @@ public sealed class MftFileScanner
                 // to DeviceIoControl, which then fails and ends the loop.
                 if (volumeHandle == (IntPtr)(-1))
                 {
-                    AppContext.ErrorLogger.Log("cMFTFileScanner|FindAllFiles|Couldn't open handle to the volume.", new object[0]);
+                    RegionCatalog.Logger.LogInfo("cMFTFileScanner|FindAllFiles|Couldn't open handle to the volume.", new object[0]);
                     CleanupObjects();
                     return;
                 }
@@ -167,7 +167,7 @@ public sealed class MftFileScanner
                         }
                         catch (Exception ex)
                         {
-                            AppContext.ErrorLogger.Log("cMFTFileScanner|FindAllFiles|in while loop|", ex);
+                            RegionCatalog.Logger.LogError("cMFTFileScanner|FindAllFiles|in while loop|", ex);
                         }
                     }
                     // The reference for the next call is the first 8 bytes the driver returned.
@@ -231,13 +231,13 @@ public sealed class MftFileScanner
                     }
                     catch (Exception ex)
                     {
-                        AppContext.ErrorLogger.Log("cMFTFileScanner|FindAllFiles|in foreach loop|", ex);
+                        RegionCatalog.Logger.LogError("cMFTFileScanner|FindAllFiles|in foreach loop|", ex);
                     }
                 }
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.Log("cMFTFileScanner|FindAllFiles|", ex);
+                RegionCatalog.Logger.LogError("cMFTFileScanner|FindAllFiles|", ex);
             }
         }
         finally

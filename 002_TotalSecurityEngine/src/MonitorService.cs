@@ -13,7 +13,7 @@ public sealed class MonitorService : ServiceBase
 
   public MonitorService()
   {
-    AppContext.ErrorLogger.Log("cRealTimeMonitor::InitializeComponent : {0}", new object[1]
+    RegionCatalog.Logger.LogInfo("cRealTimeMonitor::InitializeComponent : {0}", new object[1]
     {
       (object) "Entered"
     });
@@ -24,13 +24,13 @@ public sealed class MonitorService : ServiceBase
 
   public void BeginStart()
   {
-    AppContext.ErrorLogger.Log("cTSClientService:: : OnStart enter", new object[0]);
+    RegionCatalog.Logger.LogInfo("cTSClientService:: : OnStart enter", new object[0]);
     ThreadPool.QueueUserWorkItem(new WaitCallback(this.RunWorker));
   }
 
   protected override void OnStart(string[] args)
   {
-    AppContext.ErrorLogger.Log("cTSClientService:: : OnStart enter", new object[0]);
+    RegionCatalog.Logger.LogInfo("cTSClientService:: : OnStart enter", new object[0]);
     ThreadPool.QueueUserWorkItem(new WaitCallback(this.StartWorker));
   }
 
@@ -48,7 +48,7 @@ public sealed class MonitorService : ServiceBase
 
   public void HandleReceived(string args)
   {
-    AppContext.ErrorLogger.Log("Received {0}", new object[1]
+    RegionCatalog.Logger.LogInfo("Received {0}", new object[1]
     {
       (object) 1
     });

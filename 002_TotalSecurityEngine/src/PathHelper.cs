@@ -245,7 +245,7 @@ public static partial class PathHelper
             fileNameSize++;
 
             //if the string yields an invalid path, return right now
-            if (FileUtilities.IsInvalidChar(guest.ToString()))
+            if (NativeMethods.IsInvalidChar(guest.ToString()))
                 return false;
 
             if (File.Exists(guest.ToString()))
@@ -357,6 +357,25 @@ public static partial class PathHelper
         void SetRelativePath([MarshalAs(UnmanagedType.LPWStr)] string relativePath, int reserved);
         void Resolve(IntPtr hwnd, ResolveFlags flags);
         void SetPath([MarshalAs(UnmanagedType.LPWStr)] string file);
+    }
+
+    private enum DriveCheckResult
+    {
+        Valid,
+        Invalid,
+        Removable
+    }
+
+    /// <summary>IShellLink.GetPath flags (SLGP_*).</summary>
+    [Flags]
+    private enum GetPathFlags
+    {
+    }
+
+    /// <summary>IShellLink.Resolve flags (SLR_*).</summary>
+    [Flags]
+    private enum ResolveFlags
+    {
     }
 
     /// <summary>

@@ -71,7 +71,7 @@ public sealed class QuarantineManager
         {
             // Any setup failure is only logged, so the manager can still be constructed with no
             // usable dataset, and later inserts then fail inside their own catch.
-            AppContext.ErrorLogger.Write("cQuarantineItems|cQuarantineItems|error", _mX);
+            RegionCatalog.Logger.LogError("cQuarantineItems|cQuarantineItems|error", _mX);
         }
     }
 
@@ -81,7 +81,7 @@ public sealed class QuarantineManager
         // wins; passing null or empty there falls back to the default again.
         if (string.IsNullOrEmpty(quarantineFolder))
         {
-            quarantineFolder = System.IO.Path.Combine(scanUtils.GetLogDirectory(), AppContext.QuarantineFolderName);
+            quarantineFolder = System.IO.Path.Combine(scanUtils.GetLogDirectory(), RegionCatalog.QuarantineFolderName);
         }
         return quarantineFolder;
     }
@@ -107,10 +107,10 @@ public sealed class QuarantineManager
                 {
                     // Each item waits here while the scan is paused and stops the loop when it is
                     // stopped, so items after the stop keep their previous status.
-                    if (AppContext.IsScanPaused)
-                        AppContext.ScanPauseEvent.WaitOne();
+                    if (RegionCatalog.IsScanPaused)
+                        RegionCatalog.ScanPauseEvent.WaitOne();
 
-                    if (AppContext.IsScanStopped)
+                    if (RegionCatalog.IsScanStopped)
                         break;
 
                     // Items already cleaned, excluded, skipped or ignored are passed over, so
@@ -126,7 +126,7 @@ public sealed class QuarantineManager
                     if (file.ActionToPerformStatic == eActionTakenType.EXCLUSION)
                     {
                         bool _mAddedSuccively = true;
-                        AppContext.IgnoreList.AddItem(file.FilePath, cEnums.eIgnoreListType.Files, true, out _mAddedSuccively);
+                        RegionCatalog.ScanHistory.AddIgnoreEntries(file.FilePath, cEnums.eIgnoreListType.Files, true, out _mAddedSuccively);
                         file.ActionPerformed = cEnums.eActionToPerform.Exclude;
                         file.oFinalStatus = cEnums.eActionToPerform.Exclude;
                     }
@@ -154,7 +154,7 @@ public sealed class QuarantineManager
         }
         catch (Exception _mX)
         {
-            AppContext.ErrorLogger.Write("cQuarantineItems|QuarantineItem|error", _mX);
+            RegionCatalog.Logger.LogError("cQuarantineItems|QuarantineItem|error", _mX);
         }
     }
 
@@ -180,15 +180,15 @@ public sealed class QuarantineManager
             // created shows up only as a failed copy.
             result = CreateBackupDir(ref orgFileName);
             encryptedname = System.IO.Path.Combine(GetQuarantineFolder(), orgFileName);
-            orFileNameWithExtension = System.IO.Path.Combine(GetQuarantineFolder(), orgFileName + AppContext.QuarantineExtension);
-            qtFileName = string.Format("{0}{1}", orgFileName, AppContext.QuarantineExtension);
+            orFileNameWithExtension = System.IO.Path.Combine(GetQuarantineFolder(), orgFileName + RegionCatalog.QuarantineExtension);
+            qtFileName = string.Format("{0}{1}", orgFileName, RegionCatalog.QuarantineExtension);
             // A path that is not found directly may live under a redirected system folder;
             // redirection is turned off only in that case and turned back on before returning.
             if (!File.Exists(infectedTaskItem.FilePath))
             {
                 if (scanUtils.RequiresFsRedirection(infectedTaskItem.FilePath))
                 {
-                    FileUtilities.DisableFsRedirection();
+                    NativeMethods.DisableFsRedirection();
                     redirectionDisabled = true;
                 }
             }
@@ -214,7 +214,7 @@ public sealed class QuarantineManager
                             if (File.Exists(encryptedname))
                             {
                                 //Encrypt and write qt file at .QT path 
-                                Archiver.ZipFileWithPassword(encryptedname, orFileNameWithExtension, AppContext.QuarantinePassword);
+                                Archiver.ZipFileWithPassword(encryptedname, orFileNameWithExtension, RegionCatalog.QuarantinePassword);
                                 try
                                 {
                                     // Attributes are cleared so a read-only or system flag does
@@ -225,7 +225,7 @@ public sealed class QuarantineManager
                                 catch (Exception _mX1)
                                 {
                                     _mX = _mX1;
-                                    AppContext.ErrorLogger.Write("cQuarantineItems:unable to set arrtibutes : {0}", infectedTaskItem.FilePath);
+                                    RegionCatalog.Logger.LogInfo("cQuarantineItems:unable to set arrtibutes : {0}", infectedTaskItem.FilePath);
                                 }
                                 // When deleteFile is false the source file stays, but the item is
                                 // still recorded as quarantined.
@@ -238,7 +238,7 @@ public sealed class QuarantineManager
                             }
                             else
                             {
-                                AppContext.ErrorLogger.Write("cQuarantineItems:Failed to copy file : {0}", infectedTaskItem.FilePath);
+                                RegionCatalog.Logger.LogInfo("cQuarantineItems:Failed to copy file : {0}", infectedTaskItem.FilePath);
                             }
                         }
                     }
@@ -256,7 +256,7 @@ public sealed class QuarantineManager
                         catch (Exception _mX2)
                         {
                             _mX = _mX2;
-                            AppContext.ErrorLogger.Write("cQuarantineItems:unable to set arrtibutes : {0}", infectedTaskItem.FilePath);
+                            RegionCatalog.Logger.LogInfo("cQuarantineItems:unable to set arrtibutes : {0}", infectedTaskItem.FilePath);
                         }
                         orgFile.Delete();
                     }
@@ -266,7 +266,7 @@ public sealed class QuarantineManager
                 {
                     // On a copy, zip or delete failure, the file's protection is removed and an
                     // allowed entry is added for Administrators, then the delete is tried again.
-                    AppContext.ErrorLogger.Write("cQuarantineItems:Failed to delete file, again try and set addition permission: {0}", infectedTaskItem.FilePath);
+                    RegionCatalog.Logger.LogInfo("cQuarantineItems:Failed to delete file, again try and set addition permission: {0}", infectedTaskItem.FilePath);
                     SecurityDescriptor descriptor = null;
                     AclEditor aclEditor = null;
                     try
@@ -281,7 +281,7 @@ public sealed class QuarantineManager
                         }
                         catch (Exception _mX4)
                         {
-                            AppContext.ErrorLogger.Write("QuarantineFolderItem()|error c.InsertAllowedAce(3, 268435456, Administrators):" + _mX4.Message);
+                            RegionCatalog.Logger.LogInfo("QuarantineFolderItem()|error c.InsertAllowedAce(3, 268435456, Administrators):" + _mX4.Message);
                         }
                         aclEditor.ApplyTo(infectedTaskItem.FilePath, 2);
 
@@ -294,7 +294,7 @@ public sealed class QuarantineManager
                     {
                         // If this retry also fails, result is set to false here, but the database
                         // insert below can still set it back to true.
-                        AppContext.ErrorLogger.Write("cQuarantineItems()|file traces found before removing folders, delete file failed|error:" + _mX5.Message);
+                        RegionCatalog.Logger.LogInfo("cQuarantineItems()|file traces found before removing folders, delete file failed|error:" + _mX5.Message);
                         result = false;
                     }
                     finally
@@ -321,13 +321,13 @@ public sealed class QuarantineManager
             // turned off skips this revert.
             if (redirectionDisabled)
             {
-                FileUtilities.RevertFsRedirection();
+                NativeMethods.RevertFsRedirection();
             }
         }
         catch (Exception _mX6)
         {
             _mX = _mX6;
-            AppContext.ErrorLogger.Write("cQuarantineItems|QuarantineFiles|error", _mX.Message);
+            RegionCatalog.Logger.LogInfo("cQuarantineItems|QuarantineFiles|error", _mX.Message);
         }
         return result;
     }
@@ -348,7 +348,7 @@ public sealed class QuarantineManager
         }
         catch (Exception _mX)
         {
-            AppContext.ErrorLogger.Write("cQuarantineItems|CreateBackupDir|error", _mX);
+            RegionCatalog.Logger.LogError("cQuarantineItems|CreateBackupDir|error", _mX);
             result = false;
         }
         return result;
@@ -388,7 +388,7 @@ public sealed class QuarantineManager
         catch (Exception _mX)
         {
             flag = false;
-            AppContext.ErrorLogger.Write("cQuarantineItems|InsertItemsInDB|error", _mX);
+            RegionCatalog.Logger.LogError("cQuarantineItems|InsertItemsInDB|error", _mX);
 
         }
         return flag;
@@ -419,7 +419,7 @@ public sealed class QuarantineManager
         }
         catch (Exception _mX)
         {
-            AppContext.ErrorLogger.Write("cQuarantineItems|ShowQuarantineDetails|", _mX);
+            RegionCatalog.Logger.LogError("cQuarantineItems|ShowQuarantineDetails|", _mX);
         }
         return listQtDetails;
     }
@@ -435,7 +435,7 @@ public sealed class QuarantineManager
         }
         catch (Exception _mX)
         {
-            AppContext.ErrorLogger.Write("cQuarantine|DeleteQuarantine|", _mX);
+            RegionCatalog.Logger.LogError("cQuarantine|DeleteQuarantine|", _mX);
         }
     }
 
@@ -488,7 +488,7 @@ public sealed class QuarantineManager
                     }
                     catch (Exception _mX)
                     {
-                        AppContext.ErrorLogger.Write("cQuarantineItems|DeleteQuarantine|in data row loop|", _mX);
+                        RegionCatalog.Logger.LogError("cQuarantineItems|DeleteQuarantine|in data row loop|", _mX);
                     }
                     finally
                     {
@@ -499,7 +499,7 @@ public sealed class QuarantineManager
         }
         catch (Exception _mX)
         {
-            AppContext.ErrorLogger.Write("cQuarantineItems|DeleteQuarantine|", _mX);
+            RegionCatalog.Logger.LogError("cQuarantineItems|DeleteQuarantine|", _mX);
         }
         finally
         {
@@ -546,8 +546,8 @@ public sealed class QuarantineManager
 
                         // The archive is extracted into a randomly named folder next to it, and
                         // that folder is removed recursively once the restore is done.
-                        string filepath = System.IO.Path.Combine(Path.GetDirectoryName(sQID.Location), AppContext.GetRandomName());
-                        errorOccured = Archiver.ExtractZipFileReportingFull(sQID.Location, filepath, AppContext.QuarantinePassword, ref extractFailed);
+                        string filepath = System.IO.Path.Combine(Path.GetDirectoryName(sQID.Location), RegionCatalog.GetRandomName());
+                        errorOccured = Archiver.ExtractZipFileReportingFull(sQID.Location, filepath, RegionCatalog.QuarantinePassword, ref extractFailed);
                         if (errorOccured)
                         {
                             // extractFailed is set by the archiver and is expected to signal a
@@ -569,7 +569,7 @@ public sealed class QuarantineManager
                                         {
                                             // The entry inside the archive is QName with the
                                             // quarantine extension removed.
-                                            RestoreFile(filepath, sQID.sQname.Replace(AppContext.QuarantineExtension, string.Empty), sQID);
+                                            RestoreFile(filepath, sQID.sQname.Replace(RegionCatalog.QuarantineExtension, string.Empty), sQID);
                                         }
                                         else
                                         {
@@ -580,13 +580,13 @@ public sealed class QuarantineManager
                                     {
                                         string fname = Path.GetFileName(sQID.sQResotePath);
                                         sQID.sQResotePath = System.IO.Path.Combine(restoreFolder, fname);
-                                        RestoreFile(filepath, sQID.sQname.Replace(AppContext.QuarantineExtension, string.Empty), sQID);
+                                        RestoreFile(filepath, sQID.sQname.Replace(RegionCatalog.QuarantineExtension, string.Empty), sQID);
                                     }
                                 }
                                 catch (Exception _mX1)
                                 {
                                     _mX = _mX1;
-                                    AppContext.ErrorLogger.Write("cQuarantine|RestoreQuarantine| in lstQtDetails loop|", _mX);
+                                    RegionCatalog.Logger.LogError("cQuarantine|RestoreQuarantine| in lstQtDetails loop|", _mX);
                                 }
                             }
                         }
@@ -599,7 +599,7 @@ public sealed class QuarantineManager
             catch (Exception _mX1)
             {
                 _mX = _mX1;
-                AppContext.ErrorLogger.Write("cQuarantine|RestoreQuarantine|", _mX);
+                RegionCatalog.Logger.LogError("cQuarantine|RestoreQuarantine|", _mX);
             }
             finally
             {
@@ -610,7 +610,7 @@ public sealed class QuarantineManager
         catch (Exception _mX1)
         {
             _mX = _mX1;
-            AppContext.ErrorLogger.Write("cQuarantineItems|RestoreQuarantine|", _mX);
+            RegionCatalog.Logger.LogError("cQuarantineItems|RestoreQuarantine|", _mX);
         }
     }
 
@@ -651,8 +651,8 @@ public sealed class QuarantineManager
                 if (errorOccured)
                 {
 
-                    string filepath = System.IO.Path.Combine(Path.GetDirectoryName(sQID.Location), AppContext.GetRandomName());
-                    errorOccured = Archiver.ExtractZipFileReportingFull(sQID.Location, filepath, AppContext.QuarantinePassword, ref invalidZipPass);
+                    string filepath = System.IO.Path.Combine(Path.GetDirectoryName(sQID.Location), RegionCatalog.GetRandomName());
+                    errorOccured = Archiver.ExtractZipFileReportingFull(sQID.Location, filepath, RegionCatalog.QuarantinePassword, ref invalidZipPass);
                     if (errorOccured)
                     {
                         errorOccured = invalidZipPass;
@@ -660,12 +660,12 @@ public sealed class QuarantineManager
                         {
                             try
                             {
-                                RestoreFile(filepath, sQID.sQname.Replace(AppContext.QuarantineExtension, string.Empty), sQID);
+                                RestoreFile(filepath, sQID.sQname.Replace(RegionCatalog.QuarantineExtension, string.Empty), sQID);
                             }
                             catch (Exception _mX1)
                             {
                                 _mX = _mX1;
-                                AppContext.ErrorLogger.Write("cQuarantine|RestoreQuarantine| in lstQtDetails loop|", _mX);
+                                RegionCatalog.Logger.LogError("cQuarantine|RestoreQuarantine| in lstQtDetails loop|", _mX);
                             }
                         }
                     }
@@ -677,7 +677,7 @@ public sealed class QuarantineManager
         catch (Exception _mX1)
         {
             _mX = _mX1;
-            AppContext.ErrorLogger.Write("cQuarantine|RestoreQuarantine|", _mX);
+            RegionCatalog.Logger.LogError("cQuarantine|RestoreQuarantine|", _mX);
         }
         finally
         {
@@ -716,12 +716,12 @@ public sealed class QuarantineManager
         }
         catch (UnauthorizedAccessException _mX1)
         {
-            AppContext.ErrorLogger.Write("cQuarantineItems|RestoreQuarantine|File|UnauthorizedAccessException|" + sQID.sQResotePath, _mX1);
+            RegionCatalog.Logger.LogError("cQuarantineItems|RestoreQuarantine|File|UnauthorizedAccessException|" + sQID.sQResotePath, _mX1);
         }
         catch (Exception _mX3)
         {
             _mX = _mX3;
-            AppContext.ErrorLogger.Write("cQuarantineItems|RestoreQuarantine|File|" + sQID.sQResotePath, _mX);
+            RegionCatalog.Logger.LogError("cQuarantineItems|RestoreQuarantine|File|" + sQID.sQResotePath, _mX);
         }
     }
 }

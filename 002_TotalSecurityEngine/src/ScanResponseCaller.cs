@@ -7,7 +7,7 @@ using TotalSecurityEngine.IPC;
 
 public sealed class ScanResponseCaller
 {
-	private ServiceFactory<IScanResponseService> mGSiteScannerResponse = null;
+	private NamedPipeChannelFactory<IScanResponseService> mGSiteScannerResponse = null;
 
 	public ResultSlot<cEnums.eErrorCodes> ProgressGate = null;
 
@@ -19,11 +19,11 @@ public sealed class ScanResponseCaller
 		{
 			this.ProgressGate = new ResultSlot<cEnums.eErrorCodes>(false);
 			this.ItemGate = new ResultSlot<cEnums.eErrorCodes>(false);
-			this.mGSiteScannerResponse = new ServiceFactory<IScanResponseService>(AppContext.bvx);
+			this.mGSiteScannerResponse = new NamedPipeChannelFactory<IScanResponseService>(RegionCatalog.UiCallbackAddress);
 		}
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.boc("cScannerResponseCaller::cScannerResponseCaller : ", ex);
+			RegionCatalog.Logger.LogError("cScannerResponseCaller::cScannerResponseCaller : ", ex);
 		}
 	}
 
@@ -58,11 +58,11 @@ public sealed class ScanResponseCaller
 			catch (CommunicationObjectFaultedException communicationException)
 			{
 				eErrorCodes = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-				AppContext.ErrorLogger.boc("UI Service Communication not running:" + communicationException.Message, new object[0]);
+				RegionCatalog.Logger.LogInfo("UI Service Communication not running:" + communicationException.Message, new object[0]);
 			}
 			catch (Exception ex)
 			{
-				AppContext.ErrorLogger.boc("cScannerResponseCaller::BaseFn : ", ex);
+				RegionCatalog.Logger.LogError("cScannerResponseCaller::BaseFn : ", ex);
 			}
 			finally
 			{
@@ -80,7 +80,7 @@ public sealed class ScanResponseCaller
 		{
 			result = this.RunGuarded<wcfCommunicationProgress, cEnums.eErrorCodes>(progress, ref this.ProgressGate, (wcfCommunicationProgress input) =>
 			{
-				IScanResponseService service = this.mGSiteScannerResponse.bcu();
+				IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 				using (service as IDisposable)
 				{
 					return service.ScannerProgressResponse(input);
@@ -89,7 +89,7 @@ public sealed class ScanResponseCaller
 		}
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.boc("ScannerProgressResponse", ex);
+			RegionCatalog.Logger.LogError("ScannerProgressResponse", ex);
 		}
 		return result;
 	}
@@ -98,7 +98,7 @@ public sealed class ScanResponseCaller
 	{
 		cEnums.eErrorCodes result = this.RunGuarded<cInfectedItemData, cEnums.eErrorCodes>(sample_data, ref this.ItemGate, (cInfectedItemData input) =>
 		{
-			IScanResponseService service = this.mGSiteScannerResponse.bcu();
+			IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 			using (service as IDisposable)
 			{
 				return service.InfectedOnAccessFoundResponse(input);
@@ -117,7 +117,7 @@ public sealed class ScanResponseCaller
 	{
 		cEnums.eErrorCodes result = this.RunGuarded<cInfectedItemData, cEnums.eErrorCodes>(sample_data, ref this.ItemGate, (cInfectedItemData input) =>
 		{
-			IScanResponseService service = this.mGSiteScannerResponse.bcu();
+			IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 			using (service as IDisposable)
 			{
 				return service.InfectedItemFoundResponse(input, db_id);
@@ -130,7 +130,7 @@ public sealed class ScanResponseCaller
 	{
 		cEnums.eErrorCodes result = this.RunGuarded<cCleanInfectedItems, cEnums.eErrorCodes>(sample_data, ref this.ItemGate, (cCleanInfectedItems input) =>
 		{
-			IScanResponseService service = this.mGSiteScannerResponse.bcu();
+			IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 			using (service as IDisposable)
 			{
 				return service.FileDeleteResponse(input);
@@ -149,7 +149,7 @@ public sealed class ScanResponseCaller
 	{
 		cEnums.eErrorCodes result = this.RunGuarded<cInfectedItemData, cEnums.eErrorCodes>(null, ref this.ItemGate, (cInfectedItemData input) =>
 		{
-			IScanResponseService service = this.mGSiteScannerResponse.bcu();
+			IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 			using (service as IDisposable)
 			{
 				return service.InfectedOnAccessDeleteResponse(setup);
@@ -177,7 +177,7 @@ public sealed class ScanResponseCaller
 		{
 			result = this.RunGuarded<wcfUSBProgress, cEnums.eErrorCodes>(progress, ref this.ProgressGate, (wcfUSBProgress input) =>
 			{
-				IScanResponseService service = this.mGSiteScannerResponse.bcu();
+				IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 				using (service as IDisposable)
 				{
 					return service.USBScannerProgressResponse(input);
@@ -186,14 +186,14 @@ public sealed class ScanResponseCaller
 		}
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.boc("ScannerProgressResponse", ex);
+			RegionCatalog.Logger.LogError("ScannerProgressResponse", ex);
 		}
 		return result;
 	}
 
 	private cEnums.eErrorCodes SendStopScan(cInfectedItemData sample_data)
 	{
-		IScanResponseService service = this.mGSiteScannerResponse.bcu();
+		IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 		cEnums.eErrorCodes result;
 		IDisposable disposable = service as IDisposable;
 		try
@@ -213,12 +213,12 @@ public sealed class ScanResponseCaller
 
 	private cEnums.eErrorCodes SendItemOperation(cInfectedItemData sample_data)
 	{
-		IScanResponseService service = this.mGSiteScannerResponse.bcu();
+		IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 		cEnums.eErrorCodes result;
 		IDisposable disposable = service as IDisposable;
 		try
 		{
-			result = service.__nc718e688f1657fabb28cf85f();
+			result = service.FinishScanResponse();
 		}
 		finally
 		{
@@ -233,7 +233,7 @@ public sealed class ScanResponseCaller
 
 	private cEnums.eErrorCodes SendFinishClean(cInfectedItemData sample_data)
 	{
-		IScanResponseService service = this.mGSiteScannerResponse.bcu();
+		IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 		cEnums.eErrorCodes result;
 		IDisposable disposable = service as IDisposable;
 		try
@@ -253,7 +253,7 @@ public sealed class ScanResponseCaller
 
 	private cEnums.eErrorCodes SendOnAccessStart(cInfectedItemData sample_data)
 	{
-		IScanResponseService service = this.mGSiteScannerResponse.bcu();
+		IScanResponseService service = this.mGSiteScannerResponse.CreateChannel();
 		cEnums.eErrorCodes result;
 		IDisposable disposable = service as IDisposable;
 		try

@@ -90,7 +90,7 @@ public sealed class ScanUtils
             // Only the first address is used, and addresses[0].Address is an IPv4-only property,
             // so an IPv6 first entry throws and ends in the catch below. The buffer holds exactly
             // six bytes.
-            FileUtilities.cbu((int)addresses[0].Address, 0, macAddress, ref macLength);
+            NativeMethods.SendARP((int)addresses[0].Address, 0, macAddress, ref macLength);
             // Always formats all six bytes as hyphenated hex, e.g. "00-1A-2B-3C-4D-5E", whether or
             // not the call filled them.
             macText = BitConverter.ToString(macAddress, 0, 6);
@@ -100,16 +100,16 @@ public sealed class ScanUtils
         catch (System.Exception ex)
         {
             error = ex;
-            AppContext.ErrorLogger.boc("cUtils|getNodeInfo()|Error : {0}", error);
+            RegionCatalog.Logger.LogError("cUtils|getNodeInfo()|Error : {0}", error);
             result = string.Empty;
         }
         return result;
     }
     public string GetLogDirectory()
     {
-        // Builds CommonApplicationData\<bya()>\<brn> and creates it when missing, so callers can
-        // write there straight away.
-        string directory = string.Format("{0}\\{1}\\{2}", System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), AppContext.bya(), AppContext.brn);
+        // The data folder, CommonApplicationData\<company>\<product>, created when missing, so
+        // callers can write there straight away.
+        string directory = RegionCatalog.GetDataFolder();
         string result;
         bool exists = Directory.Exists(directory);
         if (!exists)
@@ -138,16 +138,16 @@ public sealed class ScanUtils
             paths.Add(Path.GetTempPath());
             // The x86 Program Files folder is added only on 64-bit systems, where it is a separate
             // folder.
-            skip = !object.Equals(FileUtilities.dna(), cEnumsAll.OsBitness.x64);
+            skip = !object.Equals(NativeMethods.GetOsArchitecture(), cEnumsAll.OsBitness.x64);
             if (!skip)
             {
                 paths.Add(this.GetCsidlPath(cEnumsAll.CSIDL.CSIDL_PROGRAM_FILESX86));
             }
-            Logger logger = AppContext.ErrorLogger;
+            Logger logger = RegionCatalog.Logger;
             string format = "Quick Scan Path : {0}";
             // GetCsidlPath can return null, which string.Join writes as an empty entry.
             object[] args = new object[] { string.Join(",", paths.ToArray()) };
-            logger.boc(format, args);
+            logger.LogInfo(format, args);
         }
     }
     /// <summary>
@@ -187,7 +187,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|GetScanExtensionList()|Error : {0}", ex);
+            RegionCatalog.Logger.LogError("cUtils|GetScanExtensionList()|Error : {0}", ex);
         }
         List<string> result = extensions;
         return result;
@@ -214,11 +214,11 @@ public sealed class ScanUtils
                     Process process = processes[index];
                     // Polls every 200 ms until bus clears, so the walk can be paused from
                     // elsewhere.
-                    while (AppContext.bus)
+                    while (RegionCatalog.IsScanPaused)
                     {
                         Thread.Sleep(200);
                     }
-                    flag = AppContext.but;
+                    flag = RegionCatalog.IsScanStopped;
                     if (flag)
                     {
                         break;
@@ -262,7 +262,7 @@ public sealed class ScanUtils
             }
             catch (System.Exception ex)
             {
-                AppContext.ErrorLogger.boc(string.Format("ScanSystemMemory()|Exception : ", new object[0]), ex);
+                RegionCatalog.Logger.LogError(string.Format("ScanSystemMemory()|Exception : ", new object[0]), ex);
             }
         }
         finally
@@ -297,14 +297,14 @@ public sealed class ScanUtils
             failed = System.Environment.OSVersion.Version.Major < 6;
             if (!failed)
             {
-                queryHandle = FileUtilities.cbu(1040u, 0, (uint)process.Id);
+                queryHandle = NativeMethods.OpenProcess(1040u, 0, (uint)process.Id);
                 failed = object.Equals(queryHandle, IntPtr.Zero);
                 if (!failed)
                 {
                     try
                     {
                         int capacity = buffer.Capacity;
-                        failed = !FileUtilities.cbu(queryHandle, 0, buffer, ref capacity);
+                        failed = !NativeMethods.QueryFullProcessImageName(queryHandle, 0, buffer, ref capacity);
                         if (!failed)
                         {
                             path = buffer.ToString();
@@ -315,19 +315,19 @@ public sealed class ScanUtils
                     {
                         // Each handle is closed in its own finally block, so an early return true
                         // does not leak it.
-                        FileUtilities.cby(queryHandle);
+                        NativeMethods.CloseHandle(queryHandle);
                         queryHandle = IntPtr.Zero;
                     }
                 }
             }
 
-            moduleHandle = FileUtilities.cbu(1040u, 0, (uint)process.Id);
+            moduleHandle = NativeMethods.OpenProcess(1040u, 0, (uint)process.Id);
             failed = object.Equals(moduleHandle, IntPtr.Zero);
             if (!failed)
             {
                 try
                 {
-                    failed = FileUtilities.cbu(moduleHandle, IntPtr.Zero, buffer, buffer.Capacity) == 0u;
+                    failed = NativeMethods.GetModuleFileNameEx(moduleHandle, IntPtr.Zero, buffer, buffer.Capacity) == 0u;
                     if (!failed)
                     {
                         path = buffer.ToString();
@@ -336,18 +336,18 @@ public sealed class ScanUtils
                 }
                 finally
                 {
-                    FileUtilities.cby(moduleHandle);
+                    NativeMethods.CloseHandle(moduleHandle);
                     moduleHandle = IntPtr.Zero;
                 }
             }
 
-            imageHandle = FileUtilities.cbu(1024u, 0, (uint)process.Id);
+            imageHandle = NativeMethods.OpenProcess(1024u, 0, (uint)process.Id);
             failed = object.Equals(imageHandle, IntPtr.Zero);
             if (!failed)
             {
                 try
                 {
-                    failed = FileUtilities.dnj(imageHandle, buffer, buffer.Capacity) == 0u;
+                    failed = NativeMethods.GetProcessImageFileName(imageHandle, buffer, buffer.Capacity) == 0u;
                     if (!failed)
                     {
                         string devicePath = buffer.ToString();
@@ -361,7 +361,7 @@ public sealed class ScanUtils
                             // Each drive letter without its backslash ("C:") is mapped to its
                             // device prefix; a matching prefix is swapped for the letter, e.g.
                             // "\Device\HarddiskVolume2\x.exe" becomes "C:\x.exe".
-                            failed = FileUtilities.dmx(drive.TrimEnd(new char[] { '\\' }), buffer, buffer.Capacity) == 0u;
+                            failed = NativeMethods.QueryDosDevice(drive.TrimEnd(new char[] { '\\' }), buffer, buffer.Capacity) == 0u;
                             if (!failed)
                             {
                                 failed = !devicePath.StartsWith(buffer.ToString());
@@ -380,14 +380,14 @@ public sealed class ScanUtils
                     // The buffer is nulled here, so a later use of buffer in this method would
                     // throw.
                     buffer = null;
-                    FileUtilities.cby(imageHandle);
+                    NativeMethods.CloseHandle(imageHandle);
                     imageHandle = IntPtr.Zero;
                 }
             }
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|GetExecutablePath", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|GetExecutablePath", ex);
         }
         finally
         {
@@ -407,7 +407,7 @@ public sealed class ScanUtils
         bool isNull;
         cLastScanSettings settings;
         XmlDocument logDocument;
-        md scanStatistics;
+        ScanRecord scanStatistics;
         IEnumerator<XmlNode> nodeEnumerator;
         bool result = false;
         XmlNode node;
@@ -431,7 +431,7 @@ public sealed class ScanUtils
                 writer.WriteElementString("string20", string.Empty);
             }
             writer.WriteEndElement();
-            scanStatistics = AppContext.bsb.dfm();
+            scanStatistics = RegionCatalog.ScanHistory.GetLatestScanRecord();
             writer.WriteStartElement("loginfo");
             {
                 writer.WriteElementString("date", DateTime.Now.ToString());
@@ -439,7 +439,7 @@ public sealed class ScanUtils
                 writer.WriteElementString("istrial", "Yes");
                 writer.WriteElementString("system", systemInfo);
                 writer.WriteElementString("scantype", "Quick");
-                writer.WriteElementString("os", string.Format("{0} {1} Bit, Version : {2}", cs.afl(), FileUtilities.dna() == cEnumsAll.OsBitness.x64 ? "64" : "32", System.Environment.OSVersion.VersionString));
+                writer.WriteElementString("os", string.Format("{0} {1} Bit, Version : {2}", OS_Info.GetFullOSName(), NativeMethods.GetOsArchitecture() == cEnumsAll.OsBitness.x64 ? "64" : "32", System.Environment.OSVersion.VersionString));
                 writer.WriteElementString("time", scanStatistics.sTimeElapsed);
                 count = scanStatistics.nTotalFileScanned;
                 writer.WriteElementString("objectscanned", count.ToString());
@@ -451,8 +451,8 @@ public sealed class ScanUtils
             writer.WriteEndElement();
             writer.WriteStartElement("companyinfo");
             {
-                writer.WriteElementString("productname", AppContext.brn);
-                writer.WriteElementString("copyright", AppContext.byb());
+                writer.WriteElementString("productname", RegionCatalog.ProductName);
+                writer.WriteElementString("copyright", RegionCatalog.GetCopyright());
             }
             writer.WriteEndElement();
             using (List<cLastScanSettings>.Enumerator enumerator = scanSettings.GetEnumerator())
@@ -513,7 +513,7 @@ public sealed class ScanUtils
         catch (System.Exception ex)
         {
             error = ex;
-            AppContext.ErrorLogger.boc("cUtils|GenerateFinalLogXML()|Error : {0}", error);
+            RegionCatalog.Logger.LogError("cUtils|GenerateFinalLogXML()|Error : {0}", error);
         }
         return result;
     }
@@ -583,7 +583,7 @@ public sealed class ScanUtils
                 }
                 catch (System.Exception ex)
                 {
-                    AppContext.ErrorLogger.boc(string.Format("cUtils|KillProcessSystemItem()|:{0}| exception : ", processName), ex);
+                    RegionCatalog.Logger.LogError(string.Format("cUtils|KillProcessSystemItem()|:{0}| exception : ", processName), ex);
                 }
                 index++;
             }
@@ -591,7 +591,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|KillProcessSystemItem()|Error : {0}", ex);
+            RegionCatalog.Logger.LogError("cUtils|KillProcessSystemItem()|Error : {0}", ex);
         }
     }
     /// <summary>
@@ -616,7 +616,7 @@ public sealed class ScanUtils
     /// </summary>
     public string GetCsidlPath(cEnumsAll.CSIDL folder)
     {
-        string path = (from q in AppContext.bsd
+        string path = (from q in RegionCatalog.SpecialFolders
                        where q.Key == folder.ToString()
                        select q).Select<KeyValuePair<string, string>, string>((KeyValuePair<string, string> q) => q.Value).FirstOrDefault<string>();
         return path;
@@ -704,7 +704,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|FillClientExclusionList()|Error : {0}", ex);
+            RegionCatalog.Logger.LogError("cUtils|FillClientExclusionList()|Error : {0}", ex);
         }
     }
     /// <summary>
@@ -744,7 +744,7 @@ public sealed class ScanUtils
         }
         catch (Exception exception)
         {
-            AppContext.ErrorLogger.boc("cUtils|CheckIfFsRedirectionIsRequired", exception);
+            RegionCatalog.Logger.LogError("cUtils|CheckIfFsRedirectionIsRequired", exception);
             result = false;
         }
         return result;
@@ -800,7 +800,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|GetServiceName", ex);
+            RegionCatalog.Logger.LogError("cUtils|GetServiceName", ex);
         }
         serviceName = result.ToLower();
         return serviceName;
@@ -843,7 +843,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|MergeProcessNService", ex);
+            RegionCatalog.Logger.LogError("cUtils|MergeProcessNService", ex);
         }
         result = names;
         return result;
@@ -860,20 +860,20 @@ public sealed class ScanUtils
             try
             {
                 string format = "{0}\\{1}.xml";
-                string directory = AppContext.bzx();
+                string directory = RegionCatalog.GetTempFolder();
                 string filePath;
                 Guid fileId = Guid.NewGuid();
                 filePath = string.Format(format, directory, fileId.ToString().Replace("-", string.Empty));
-                AppContext.bse.zo<ScanResultData>(scanResult, filePath, AppContext.bzy());
+                RegionCatalog.Serializer.SaveObjectWithStylesheet<ScanResultData>(scanResult, filePath, RegionCatalog.GetScanLogStylesheet());
                 client = new ServiceClient();
                 UpdateResult uploadResult;
                 client.UploadFileAsText("http://logs.example/api/Files", filePath, out uploadResult);
-                FileExistenceChecker.doa(filePath);
-                AppContext.bwp<int>("slts", 1, RegistryValueKind.DWord);
+                FileExistenceChecker.DeleteFile(filePath);
+                RegionCatalog.SetRegistryValue<int>("slts", 1, RegistryValueKind.DWord);
             }
             catch (System.Exception ex)
             {
-                AppContext.ErrorLogger.boc("cUtils|UploadScanLog|", ex);
+                RegionCatalog.Logger.LogError("cUtils|UploadScanLog|", ex);
             }
         }
         finally
@@ -923,7 +923,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|FormatBytes|", ex);
+            RegionCatalog.Logger.LogError("cUtils|FormatBytes|", ex);
             result = bytes.ToString("0 Bytes");
         }
         return result;
@@ -937,25 +937,25 @@ public sealed class ScanUtils
     {
         bool skip, isAllowed;
         string path;
-        ho connection;
+        ScanOffsets connection;
         TotalSecurityEngine.Firewall.cProcessDetails details;
 
         isAllowed = true;
         try
         {
-            skip = object.ReferenceEquals(AppContext.btl, null) || AppContext.btl.Count <= 0;
+            skip = object.ReferenceEquals(RegionCatalog.ProcessList, null) || RegionCatalog.ProcessList.Count <= 0;
             if (!skip)
             {
-                skip = object.ReferenceEquals(AppContext.btm, null) || AppContext.btm.Count<ho>() <= 0;
+                skip = object.ReferenceEquals(RegionCatalog.ActiveConnections, null) || RegionCatalog.ActiveConnections.Count<ScanOffsets>() <= 0;
                 if (!skip)
                 {
-                    connection = AppContext.btm.FirstOrDefault<ho>((ho q) => q.axx == sessionId);
+                    connection = RegionCatalog.ActiveConnections.FirstOrDefault<ScanOffsets>((ScanOffsets q) => q.GetLargeOffset() == sessionId);
                     skip = !object.ReferenceEquals(connection, null);
                     if (!skip)
                     {
                         return isAllowed;
                     }
-                    path = FirewallApi.aws(connection.axr());
+                    path = FirewallApi.GetProcessName(connection.GetSmallOffset());
                     skip = string.IsNullOrEmpty(path);
                     if (!skip)
                     {
@@ -965,8 +965,8 @@ public sealed class ScanUtils
                         skip = string.IsNullOrEmpty(applicationPath);
                         if (!skip)
                         {
-                            List<TotalSecurityEngine.Firewall.cProcessDetails> processDetails = AppContext.btl;
-                            details = processDetails.FirstOrDefault<TotalSecurityEngine.Firewall.cProcessDetails>((TotalSecurityEngine.Firewall.cProcessDetails q) => q.axx == sessionId && q.axq == applicationPath);
+                            List<TotalSecurityEngine.Firewall.cProcessDetails> processDetails = RegionCatalog.ProcessList;
+                            details = processDetails.FirstOrDefault<TotalSecurityEngine.Firewall.cProcessDetails>((TotalSecurityEngine.Firewall.cProcessDetails q) => q.nProcessID == (int)sessionId && q.sProcessName == applicationPath);
                             skip = !object.ReferenceEquals(details, null);
                             if (!skip)
                             {
@@ -984,7 +984,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception exception)
         {
-            AppContext.ErrorLogger.boc("cUtils|IsProcessAllowForBlock(ulong nSessionID, ref bool isApplication)", exception);
+            RegionCatalog.Logger.LogError("cUtils|IsProcessAllowForBlock(ulong nSessionID, ref bool isApplication)", exception);
         }
         return isAllowed;
     }
@@ -1003,7 +1003,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|sGetFileOrginalName", ex);
+            RegionCatalog.Logger.LogError("cUtils|sGetFileOrginalName", ex);
         }
         return fileName;
     }
@@ -1058,7 +1058,7 @@ public sealed class ScanUtils
         catch (System.Exception ex)
         {
             domain = url;
-            AppContext.ErrorLogger.boc("cUtils|GetDomainNameFilter", ex);
+            RegionCatalog.Logger.LogError("cUtils|GetDomainNameFilter", ex);
         }
         result = domain;
         return result;
@@ -1094,7 +1094,7 @@ public sealed class ScanUtils
         catch (System.Exception ex)
         {
             domain = url;
-            AppContext.ErrorLogger.boc("cUtils|GetDomainNameFilter", ex);
+            RegionCatalog.Logger.LogError("cUtils|GetDomainNameFilter", ex);
         }
         string result = domain;
         return result;
@@ -1162,7 +1162,7 @@ public sealed class ScanUtils
         catch (System.Exception ex)
         {
             filter = url;
-            AppContext.ErrorLogger.boc("cUtils|GetFirewallDomainNameFilter", ex);
+            RegionCatalog.Logger.LogError("cUtils|GetFirewallDomainNameFilter", ex);
         }
         result = filter;
         return result;
@@ -1195,7 +1195,7 @@ public sealed class ScanUtils
         catch (System.Exception ex)
         {
             host = url;
-            AppContext.ErrorLogger.boc("cUtils|GetDomainNameFilter", ex);
+            RegionCatalog.Logger.LogError("cUtils|GetDomainNameFilter", ex);
         }
         string result = host;
         return result;
@@ -1211,7 +1211,7 @@ public sealed class ScanUtils
         catch (System.Exception ex)
         {
             filter = url;
-            AppContext.ErrorLogger.boc("cUtils|GetFilterWhiteList", ex);
+            RegionCatalog.Logger.LogError("cUtils|GetFilterWhiteList", ex);
         }
         string result = filter;
         return result;
@@ -1236,7 +1236,7 @@ public sealed class ScanUtils
         catch (System.Exception ex)
         {
             trimmed = text;
-            AppContext.ErrorLogger.boc("cUtils|GetFilterWhiteList", ex);
+            RegionCatalog.Logger.LogError("cUtils|GetFilterWhiteList", ex);
         }
         result = trimmed;
         return result;
@@ -1261,7 +1261,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|IsValidIP|", ex);
+            RegionCatalog.Logger.LogError("cUtils|IsValidIP|", ex);
         }
         result = isValid;
         return result;
@@ -1366,7 +1366,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|IsExternalDisk|", ex);
+            RegionCatalog.Logger.LogError("cUtils|IsExternalDisk|", ex);
         }
         return isExternal;
     }
@@ -1381,21 +1381,21 @@ public sealed class ScanUtils
         bool isAllowed = true;
         try
         {
-            processPath = FirewallApi.aws(certificate.Flags);
+            processPath = FirewallApi.GetProcessName(certificate.Flags);
             skip = string.IsNullOrEmpty(processPath);
             if (!skip)
             {
-                skip = processPath.IndexOf("firefox", StringComparison.OrdinalIgnoreCase) < 0 || !AppContext.btf;
+                skip = processPath.IndexOf("firefox", StringComparison.OrdinalIgnoreCase) < 0 || !RegionCatalog.IgnoreCertificates;
                 if (!skip)
                 {
                     isAllowed = false;
                 }
                 else
                 {
-                    skip = object.ReferenceEquals(AppContext.btg, null);
+                    skip = object.ReferenceEquals(RegionCatalog.FirewallExcludeAppList, null);
                     if (!skip)
                     {
-                        List<string> blockedProcesses = AppContext.btg;
+                        List<string> blockedProcesses = RegionCatalog.FirewallExcludeAppList;
                         skip = object.Equals(blockedProcesses.FirstOrDefault<string>((string q) => processPath.IndexOf(q, StringComparison.OrdinalIgnoreCase) >= 0), null);
                         if (!skip)
                         {
@@ -1408,7 +1408,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|IsAllowSSl", ex);
+            RegionCatalog.Logger.LogError("cUtils|IsAllowSSl", ex);
         }
         bool result = isAllowed;
         return result;
@@ -1438,7 +1438,7 @@ public sealed class ScanUtils
                 {
                     message = StringResources.GetString("IDS_SP1");
                     isInstalled = false;
-                    skip = FileUtilities.dna() != cEnumsAll.OsBitness.x64;
+                    skip = NativeMethods.GetOsArchitecture() != cEnumsAll.OsBitness.x64;
                     if (!skip)
                     {
                         downloadUrl = string.Format("{0}{1}", baseUrl, "win764sp");
@@ -1450,7 +1450,7 @@ public sealed class ScanUtils
                 }
                 else
                 {
-                    skip = FileUtilities.dna() != cEnumsAll.OsBitness.x64 || this.IsSecurityUpdateInstalled();
+                    skip = NativeMethods.GetOsArchitecture() != cEnumsAll.OsBitness.x64 || this.IsSecurityUpdateInstalled();
                     if (!skip)
                     {
                         message = StringResources.GetString("IDS_SECURITYPDATE");
@@ -1461,13 +1461,13 @@ public sealed class ScanUtils
                 skip = isInstalled;
                 if (!skip)
                 {
-                    AppContext.bwp<bool>("firewallauto", true, RegistryValueKind.DWord);
+                    RegionCatalog.SetRegistryValue<bool>("firewallauto", true, RegistryValueKind.DWord);
                 }
             }
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|IsServicePack1Installed", ex);
+            RegionCatalog.Logger.LogError("cUtils|IsServicePack1Installed", ex);
         }
         bool result = isInstalled;
         return result;
@@ -1504,11 +1504,11 @@ public sealed class ScanUtils
                         if (!skip)
                         {
                             found = true;
-                            Logger logger = AppContext.ErrorLogger;
+                            Logger logger = RegionCatalog.Logger;
                             string format = "Security Update found: {0}";
                             args = new object[1];
                             args[0] = hotFixNumber;
-                            logger.boc(format, args);
+                            logger.LogInfo(format, args);
                             break;
                         }
                     }
@@ -1525,7 +1525,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|SecurityKBUpdated", ex);
+            RegionCatalog.Logger.LogError("cUtils|SecurityKBUpdated", ex);
         }
         bool result = found;
         return result;
@@ -1585,7 +1585,7 @@ public sealed class ScanUtils
         }
         catch (System.Exception ex)
         {
-            AppContext.ErrorLogger.boc("cUtils|isRestartPending", ex);
+            RegionCatalog.Logger.LogError("cUtils|isRestartPending", ex);
         }
         bool result = isPending;
         return result;

@@ -322,7 +322,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|cScanningEngine|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|cScanningEngine|Error", ex);
         }
     }
 
@@ -572,7 +572,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|AddFoundItemsInResultArray|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|AddFoundItemsInResultArray|Error", ex);
         }
 
         bool returnvalue = functionreturnvalue;
@@ -592,7 +592,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|AddFileScanResults|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|AddFileScanResults|Error", ex);
         }
 
         cInfectedItemData returnValue = oReturn;
@@ -631,14 +631,14 @@ public sealed class ScanningEngine
                 }
 
                 SaveResultInRegistry(infectedCount, filesScanned, string.Empty, ScanCategory(), logList, 0, 0, false);
-                AppContext.bsb.axf(logList, infectedCount, 0, false, filesScanned, string.Empty, ScanCategory(), 0, AppContext.but ? 0 : 1, false);
+                RegionCatalog.ScanHistory.SaveScanResult(logList, infectedCount, 0, false, filesScanned, string.Empty, ScanCategory(), 0, RegionCatalog.IsScanStopped ? 0 : 1, false);
             }
 
             UpdateScanStatus(infectedCount);
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|LoadFinalResult", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|LoadFinalResult", ex);
         }
     }
 
@@ -651,14 +651,14 @@ public sealed class ScanningEngine
         {
             if (nUpdateTotal > 0)
             {
-                if (AppContext.brx.SetWSCStatus(ElamCommands.ElamCommand.InfectedScan, 3))
+                if (RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.scansubstauts, 3))
                 {
                     CheckWscService();
                 }
             }
             else
             {
-                if (AppContext.brx.SetWSCStatus(ElamCommands.ElamCommand.InfectedScan, 1))
+                if (RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.scansubstauts, 1))
                 {
                     CheckWscService();
                 }
@@ -666,7 +666,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|UpdateScanStatus", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|UpdateScanStatus", ex);
         }
     }
 
@@ -701,7 +701,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|CreateFinalList", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|CreateFinalList", ex);
         }
     }
 
@@ -729,7 +729,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|CleanAllResults|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|CleanAllResults|Error", ex);
         }
     }
 
@@ -760,7 +760,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|IsContainDirectory|", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|IsContainDirectory|", ex);
             return bRetValue;
         }
 
@@ -779,21 +779,21 @@ public sealed class ScanningEngine
         var useDirectory = true;
         try
         {
-            if (FileExistenceChecker.cep(Directory))
+            if (FileExistenceChecker.DirectoryExists(Directory))
             {
-                if (AppContext.bsh.bqm().Count(t => IsContainDirectory(Directory, t)) > 0)
+                if (RegionCatalog.Exclusions.GetFolderIgnoreList().Count(t => IsContainDirectory(Directory, t)) > 0)
                 {
                     useDirectory = false;
                 }
             }
-            else if (FileExistenceChecker.ceq(Directory))
+            else if (FileExistenceChecker.FileExists(Directory))
             {
                 useDirectory = true;
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|IsDirectoryForScan|", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|IsDirectoryForScan|", ex);
         }
 
         return useDirectory;
@@ -811,13 +811,13 @@ public sealed class ScanningEngine
         bool useFile = true;
         try
         {
-            if (FileExistenceChecker.cep(sFile))
+            if (FileExistenceChecker.DirectoryExists(sFile))
             {
-                if (AppContext.bsh.bqo().Count(t => IsContainDirectory(sFile, t)) > 0)
+                if (RegionCatalog.Exclusions.GetExpandedExclusions().Count(t => IsContainDirectory(sFile, t)) > 0)
                 {
                     useFile = false;
                 }
-                else if (AppContext.bsh.bqp().Count(t => sFile.Contains(t)) > 0)
+                else if (RegionCatalog.Exclusions.GetExcludedNameFragments().Count(t => sFile.Contains(t)) > 0)
                 {
                     useFile = false;
                 }
@@ -829,7 +829,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|IsDirectoryForScan|", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|IsDirectoryForScan|", ex);
         }
 
         return useFile;
@@ -852,7 +852,7 @@ public sealed class ScanningEngine
         {
             ScannedOn = System.DateTime.Now.ToString();
             lastDetectedFile = string.Empty;
-            AppContext.ErrorLogger.boc("StartScan : Scanning Strated");
+            RegionCatalog.Logger.LogInfo("StartScan : Scanning Strated");
             if (((progressHandler != null)))
             {
                 oCommutationObj = new wcfCommunicationProgress();
@@ -863,31 +863,31 @@ public sealed class ScanningEngine
 
             try
             {
-                scanLogPath = Path.Combine(AppContext.bxp(),
+                scanLogPath = Path.Combine(RegionCatalog.GetLogFolder(),
                     string.Format("scan_clean_{0}.log", DateTime.Now.ToString("yyyymmdd-hhmm")));
-                AppContext.ErrorLogger.boc(scanLogPath, "***********************Scan Started***********************", new object[0]);
-                AppContext.ErrorLogger.boc(scanLogPath, "Scan Type : {0}", ScanCategory());
-                AppContext.ErrorLogger.boc(scanLogPath, "Scan Start Time : {0}", new object[] { ScannedOn });
-                AppContext.ErrorLogger.boc(scanLogPath, "Savapi Version: {0}", scanner.Options.SavapiVersion.ToString());
-                AppContext.ErrorLogger.boc(scanLogPath, "Savapi Engine Version: {0}", scanner.Options.SavapiEngineVersion.ToString());
-                AppContext.ErrorLogger.boc(scanLogPath, "Vdf Version: {0}", scanner.Options.VdfVersion.ToString());
-                AppContext.ErrorLogger.boc(scanLogPath, "Vdf No Of Signature: {0}", scanner.Options.VdfNumberOfSignatures.ToString());
-                AppContext.ErrorLogger.boc(scanLogPath, "OS : {0}", AppContext.cbg());
-                AppContext.ErrorLogger.boc(scanLogPath, "**********************************************************", new object[0]);
+                RegionCatalog.Logger.LogToFile(scanLogPath, "***********************Scan Started***********************", new object[0]);
+                RegionCatalog.Logger.LogToFile(scanLogPath, "Scan Type : {0}", ScanCategory());
+                RegionCatalog.Logger.LogToFile(scanLogPath, "Scan Start Time : {0}", new object[] { ScannedOn });
+                RegionCatalog.Logger.LogToFile(scanLogPath, "Savapi Version: {0}", scanner.Options.SavapiVersion.ToString());
+                RegionCatalog.Logger.LogToFile(scanLogPath, "Savapi Engine Version: {0}", scanner.Options.SavapiEngineVersion.ToString());
+                RegionCatalog.Logger.LogToFile(scanLogPath, "Vdf Version: {0}", scanner.Options.VdfVersion.ToString());
+                RegionCatalog.Logger.LogToFile(scanLogPath, "Vdf No Of Signature: {0}", scanner.Options.VdfNumberOfSignatures.ToString());
+                RegionCatalog.Logger.LogToFile(scanLogPath, "OS : {0}", RegionCatalog.GetOsName());
+                RegionCatalog.Logger.LogToFile(scanLogPath, "**********************************************************", new object[0]);
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.boc("cScanningEngine|StartScan|inner Error", ex);
+                RegionCatalog.Logger.LogError("cScanningEngine|StartScan|inner Error", ex);
             }
 
             if (ApplyScanSettings())
             {
-                while (AppContext.bus)
+                while (RegionCatalog.IsScanPaused)
                 {
-                    AppContext.buv.WaitOne();
+                    RegionCatalog.ScanPauseEvent.WaitOne();
                 }
 
-                if (AppContext.but)
+                if (RegionCatalog.IsScanStopped)
                 {
                     functionreturnvalue = cEnums.eErrorCodes.SCAN_ABORTED_BY_USER;
                     oCommutationObj = new wcfCommunicationProgress();
@@ -900,7 +900,7 @@ public sealed class ScanningEngine
                     return functionreturnvalue;
                 }
 
-                if (!AppContext.but)
+                if (!RegionCatalog.IsScanStopped)
                 {
                     if (memorySelected)  // memory scanning
                     {
@@ -910,7 +910,7 @@ public sealed class ScanningEngine
                     }
                 }
 
-                if (!AppContext.but)
+                if (!RegionCatalog.IsScanStopped)
                 {
                     if (startupSelected)   // start-up items scanning
                     {
@@ -920,7 +920,7 @@ public sealed class ScanningEngine
                     }
                 }
 
-                if (!AppContext.but)
+                if (!RegionCatalog.IsScanStopped)
                 {
                     if (fileSystemSelected) //file scanning
                     {
@@ -938,11 +938,11 @@ public sealed class ScanningEngine
                 progressHandler(oCommutationObj);
                 oCommutationObj = null;
 
-                AppContext.ErrorLogger.boc("StartScan : BeforeScanningSetting {0}", new object[] { "Error" });
+                RegionCatalog.Logger.LogInfo("StartScan : BeforeScanningSetting {0}", new object[] { "Error" });
                 functionreturnvalue = cEnums.eErrorCodes.FAILED;
             }
 
-            if (AppContext.but)
+            if (RegionCatalog.IsScanStopped)
             {
                 functionreturnvalue = cEnums.eErrorCodes.SCAN_ABORTED_BY_USER;
                 oCommutationObj = new wcfCommunicationProgress();
@@ -968,7 +968,7 @@ public sealed class ScanningEngine
             if (((progressHandler != null)))
             {
                 oCommutationObj = new wcfCommunicationProgress();
-                if (AppContext.but)
+                if (RegionCatalog.IsScanStopped)
                 {
                     oCommutationObj.oProgressType = eProgressType.ProgressStop;
                 }
@@ -991,15 +991,15 @@ public sealed class ScanningEngine
                 {
                     scanEndTime = System.DateTime.Now.ToString();
                     TimeDifference = Convert.ToDateTime(scanEndTime) - Convert.ToDateTime(ScannedOn);
-                    AppContext.ErrorLogger.boc(scanLogPath, "********************************************************", new object[0]);
-                    AppContext.ErrorLogger.boc(scanLogPath, "Total Scanned Time: {0}", new object[] { TimeDifference.ToString() });
-                    AppContext.ErrorLogger.boc(scanLogPath, "Total Files Scanned: {0}", filesScanned);
-                    AppContext.ErrorLogger.boc(scanLogPath, "Total Infected Found : {0}", infectedCount);
-                    AppContext.ErrorLogger.boc(scanLogPath, "***********************Scan Ended***********************", new object[0]);
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "********************************************************", new object[0]);
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "Total Scanned Time: {0}", new object[] { TimeDifference.ToString() });
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "Total Files Scanned: {0}", filesScanned);
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "Total Infected Found : {0}", infectedCount);
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "***********************Scan Ended***********************", new object[0]);
                 }
                 catch (Exception ex)
                 {
-                    AppContext.ErrorLogger.boc("cScanningEngine|StartScan|Inner Scan End Error", ex);
+                    RegionCatalog.Logger.LogError("cScanningEngine|StartScan|Inner Scan End Error", ex);
                 }
 
                 CleanAllResults();
@@ -1007,7 +1007,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|StartScan|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|StartScan|Error", ex);
         }
 
         return functionreturnvalue;
@@ -1025,7 +1025,7 @@ public sealed class ScanningEngine
         GC.Collect();
 
         currentScanArea = cEnums.eScanAreas.Memory;
-        if (!AppContext.but)
+        if (!RegionCatalog.IsScanStopped)
         {
             ScanSystemMemory();
         }
@@ -1042,7 +1042,7 @@ public sealed class ScanningEngine
     /// </summary>
     public List<string> CollectScanFiles(List<string> aPath)
     {
-        List<iy> lsItems = null;
+        List<ScanEntry> lsItems = null;
 
         //Dictionary contains all ntfs volume path
         Dictionary<string, List<string>> dOrganizeFile = null;
@@ -1052,21 +1052,21 @@ public sealed class ScanningEngine
 
         try
         {
-            lsItems = new List<iy>();
+            lsItems = new List<ScanEntry>();
             oMftReader = new MftFileScanner();
             dOrganizeFile = new Dictionary<string, List<string>>();
             lsFolderFoundPath = new List<string>();
 
             if (aPath.Count > 0)
             {
-                iy DriveEntry = null;
+                ScanEntry DriveEntry = null;
                 foreach (string disk in aPath)
                 {
-                    if (AppContext.bus)
+                    if (RegionCatalog.IsScanPaused)
                     {
-                        AppContext.buv.WaitOne();
+                        RegionCatalog.ScanPauseEvent.WaitOne();
                     }
-                    if (AppContext.but)
+                    if (RegionCatalog.IsScanStopped)
                     {
                         break;
                     }
@@ -1075,19 +1075,19 @@ public sealed class ScanningEngine
                     {
                         DriveInfo basicParticipantDainfo = new DriveInfo(disk);
 
-                        DriveEntry = new iy();
-                        DriveEntry.bbi(false);
-                        DriveEntry.bbi(disk);
-                        DriveEntry.bbj(basicParticipantDainfo.Name);
+                        DriveEntry = new ScanEntry();
+                        DriveEntry.IsFile = false;
+                        DriveEntry.Path = disk;
+                        DriveEntry.DrivePath = basicParticipantDainfo.Name;
                         lsItems.Add(DriveEntry);
                         DriveEntry = null;
                         basicParticipantDainfo = null;
                     }
                     else
                     {
-                        DriveEntry = new iy();
-                        DriveEntry.bbi(true);
-                        DriveEntry.bbi(disk);
+                        DriveEntry = new ScanEntry();
+                        DriveEntry.IsFile = true;
+                        DriveEntry.Path = disk;
                         lsItems.Add(DriveEntry);
                         DriveEntry = null;
                     }
@@ -1101,7 +1101,7 @@ public sealed class ScanningEngine
                     {
                         foreach (var drive in BasicDiskDriveList)
                         {
-                            var ntfs = lsItems.Where(t => t.bbi()).Select(t => t.dgw()).ToList();
+                            var ntfs = lsItems.Where(t => t.IsFile).Select(t => t.Path).ToList();
 
                             if (ntfs.Count > 0)
                             {
@@ -1112,11 +1112,11 @@ public sealed class ScanningEngine
 
                                     foreach (var item in dOrganizeFile)
                                     {
-                                        if (AppContext.bus)
+                                        if (RegionCatalog.IsScanPaused)
                                         {
-                                            AppContext.buv.WaitOne();
+                                            RegionCatalog.ScanPauseEvent.WaitOne();
                                         }
-                                        if (AppContext.but)
+                                        if (RegionCatalog.IsScanStopped)
                                         {
                                             break;
                                         }
@@ -1145,8 +1145,8 @@ public sealed class ScanningEngine
                             }
                         }
 
-                        lsFolderFoundPath.AddRange(lsItems.Where(t => t.bbi())
-                            .Select(t => t.dgw()));
+                        lsFolderFoundPath.AddRange(lsItems.Where(t => t.IsFile)
+                            .Select(t => t.Path));
                     }
                 }
 
@@ -1155,7 +1155,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|SortFilenFolder|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|SortFilenFolder|Error", ex);
         }
         finally
         {
@@ -1191,9 +1191,9 @@ public sealed class ScanningEngine
             }
 
             lsStartUpItemList = new List<cStartupItem>();
-            lsStartUpItemList = AppContext.brx.GetStartUpItems();
+            lsStartUpItemList = RegionCatalog.Settings.GetStartUpItems();
 
-            AppContext.ErrorLogger.boc("Total Start up Items : {0}", new object[] { Convert.ToString(lsStartUpItemList.Count()) });
+            RegionCatalog.Logger.LogInfo("Total Start up Items : {0}", new object[] { Convert.ToString(lsStartUpItemList.Count()) });
 
             float nPerSection = GetPercentValue2(lsStartUpItemList.Count());
             var nPerValue = GetTotalPercentValue2(lsStartUpItemList.Count(), 10);
@@ -1209,7 +1209,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|PreparingStartupScan|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|PreparingStartupScan|Error", ex);
         }
 
         return true;
@@ -1235,7 +1235,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|PreparingStartupScanAlone|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|PreparingStartupScanAlone|Error", ex);
         }
 
         return true;
@@ -1263,7 +1263,7 @@ public sealed class ScanningEngine
             lsModules.Clear();
             oProcess.Clear();
 
-            AppContext.ErrorLogger.boc("Total Process Cnt : {0}", sProcessList.Count());
+            RegionCatalog.Logger.LogInfo("Total Process Cnt : {0}", sProcessList.Count());
 
             if (progressHandler != null)
             {
@@ -1284,19 +1284,19 @@ public sealed class ScanningEngine
                 areaProgress += nPerSection;
                 totalProgress += nPerValue;
 
-                if (AppContext.bus)
+                if (RegionCatalog.IsScanPaused)
                 {
-                    AppContext.buv.WaitOne();
+                    RegionCatalog.ScanPauseEvent.WaitOne();
                 }
 
-                if (AppContext.but)
+                if (RegionCatalog.IsScanStopped)
                 {
                     break;
                 }
 
                 if (!string.IsNullOrEmpty(sProcess))
                 {
-                    if (AppContext.but)
+                    if (RegionCatalog.IsScanStopped)
                     {
                         return;
                     }
@@ -1308,7 +1308,7 @@ public sealed class ScanningEngine
                     }
                     catch (Exception Inner_ex)
                     {
-                        AppContext.ErrorLogger.boc("ScanSystemMemory|Inner|", Inner_ex);
+                        RegionCatalog.Logger.LogError("ScanSystemMemory|Inner|", Inner_ex);
                     }
                 }
             }
@@ -1320,7 +1320,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|ScanSystemMemory|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|ScanSystemMemory|Error", ex);
         }
     }
 
@@ -1343,7 +1343,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|SendHudredPercent|Error", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|SendHudredPercent|Error", ex);
         }
     }
 
@@ -1367,8 +1367,8 @@ public sealed class ScanningEngine
             IsCleaningRunning(false);
             FoundItems().Clear();
             PendingInfections().Clear();
-            AppContext.but = false;
-            AppContext.bus = false;
+            RegionCatalog.IsScanStopped = false;
+            RegionCatalog.IsScanPaused = false;
             filesScanned = 0;
             infectedCount = 0;
             totalProgress = 0; // avoid scan showing 100% at the starting
@@ -1378,14 +1378,14 @@ public sealed class ScanningEngine
 
             if (ScanCategory() != cEnums.eScanCategory.ContextMenuScan)
             {
-                AppContext.brx.GetScanSettings();
+                RegionCatalog.Settings.GetScanSettings();
             }
 
             customScanPaths = new List<string>();
 
-            AppContext.bsd.Clear();
+            RegionCatalog.SpecialFolders.Clear();
 
-            AppContext.bsd = AppContext.bsb.dfn();
+            RegionCatalog.SpecialFolders = RegionCatalog.ScanHistory.GetSettingsMap();
 
             SetScannerOptions();
 
@@ -1393,23 +1393,23 @@ public sealed class ScanningEngine
 
             if (ScanCategory() == cEnums.eScanCategory.CustomScan)
             {
-                lsTotalScanList = AppContext.brx.oScanSettings.CustomScanLocations
+                lsTotalScanList = RegionCatalog.Settings.oScanSettings.CustomScanLocations
                     .Where(t => t.bIsSelected)
                     .Select(t => t.sLocation)
                     .ToList();
 
-                fileSystemSelected = AppContext.brx.oScanSettings.AllScanArea
+                fileSystemSelected = RegionCatalog.Settings.oScanSettings.AllScanArea
                     .Count(s => s.ScanSection == cEnums.eScanAreas.FileSystem && s.IsSected) > 0;
-                memorySelected = AppContext.brx.oScanSettings.AllScanArea
+                memorySelected = RegionCatalog.Settings.oScanSettings.AllScanArea
                     .Count(s => s.ScanSection == cEnums.eScanAreas.Memory && s.IsSected) > 0;
-                startupSelected = AppContext.brx.oScanSettings.AllScanArea
+                startupSelected = RegionCatalog.Settings.oScanSettings.AllScanArea
                     .Count(s => s.ScanSection == cEnums.eScanAreas.StartUpItems && s.IsSected) > 0;
             }
             else
             {
                 if (ScanCategory() == cEnums.eScanCategory.DeepScan)
                 {
-                    lsTotalScanList = AppContext.brx.oScanSettings.DeepScanLocations
+                    lsTotalScanList = RegionCatalog.Settings.oScanSettings.DeepScanLocations
                         .Where(t => t.bIsSelected)
                         .Select(t => t.sLocation)
                         .ToList();
@@ -1426,7 +1426,7 @@ public sealed class ScanningEngine
 
                         scanUtils.FillQuickScanPaths(ref scanPaths, ScanCategory());
 
-                        lsTotalScanList = AppContext.brx.oScanSettings.QuickScanLocations
+                        lsTotalScanList = RegionCatalog.Settings.oScanSettings.QuickScanLocations
                             .Where(t => t.bIsSelected)
                             .Select(t => t.sLocation)
                             .ToList();
@@ -1440,9 +1440,9 @@ public sealed class ScanningEngine
                     {
                         scanPaths = new List<string>();
 
-                        AppContext.brx.GetContextScanSettings();
+                        RegionCatalog.Settings.GetContextScanSettings();
 
-                        lsTotalScanList = AppContext.brx.oScanSettings.CustomScanLocations
+                        lsTotalScanList = RegionCatalog.Settings.oScanSettings.CustomScanLocations
                             .Where(t => t.bIsSelected)
                             .Select(t => t.sLocation)
                             .ToList();
@@ -1467,14 +1467,14 @@ public sealed class ScanningEngine
                 return false;
             }
 
-            if (!FileUtilities.cbu("", 750ul))
+            if (!NativeMethods.HasEnoughFreeSpace("", 750ul))
             {
                 return false;
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|BeforeScanningSetting", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|BeforeScanningSetting", ex);
             return false;
         }
         finally
@@ -1503,7 +1503,7 @@ public sealed class ScanningEngine
         {
             oMftReader = new MftFileScanner();
             dicl = new Dictionary<string, List<string>>();
-            AppContext.ErrorLogger.boc("Checking Total Files");
+            RegionCatalog.Logger.LogInfo("Checking Total Files");
             foreach (var disk in customScanPaths)
             {
                 var basicParticipantDainfo = new DriveInfo(disk);
@@ -1518,13 +1518,13 @@ public sealed class ScanningEngine
                 basicParticipantDainfo = null;
             }
 
-            AppContext.ErrorLogger.boc("Total Files : {0}", new object[] { Convert.ToString(dicl.Count()) });
+            RegionCatalog.Logger.LogInfo("Total Files : {0}", new object[] { Convert.ToString(dicl.Count()) });
 
-            if (AppContext.bus)
+            if (RegionCatalog.IsScanPaused)
             {
-                AppContext.buv.WaitOne();
+                RegionCatalog.ScanPauseEvent.WaitOne();
             }
-            if (AppContext.but)
+            if (RegionCatalog.IsScanStopped)
             {
                 return;
             }
@@ -1539,7 +1539,7 @@ public sealed class ScanningEngine
                 return true;
             });
 
-            AppContext.ErrorLogger.boc("Total Files After Filter : {0}", new object[] { Convert.ToString(lsFilePath.Count()) });
+            RegionCatalog.Logger.LogInfo("Total Files After Filter : {0}", new object[] { Convert.ToString(lsFilePath.Count()) });
 
             dicl.Clear();
             if (lsFilePath.Count() > 0)
@@ -1553,11 +1553,11 @@ public sealed class ScanningEngine
                 {
                     areaProgress += nPerSection;
                     totalProgress += nPerValue;
-                    if (AppContext.bus)
+                    if (RegionCatalog.IsScanPaused)
                     {
-                        AppContext.buv.WaitOne();
+                        RegionCatalog.ScanPauseEvent.WaitOne();
                     }
-                    if (AppContext.but)
+                    if (RegionCatalog.IsScanStopped)
                     {
                         break;
                     }
@@ -1571,7 +1571,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|StartFileMFTSCAN", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|StartFileMFTSCAN", ex);
         }
         finally
         {
@@ -1605,12 +1605,12 @@ public sealed class ScanningEngine
                 var sEntry = subDirectories[i];
                 try
                 {
-                    if (AppContext.bus)
+                    if (RegionCatalog.IsScanPaused)
                     {
-                        AppContext.buv.WaitOne();
+                        RegionCatalog.ScanPauseEvent.WaitOne();
                     }
 
-                    if (AppContext.but)
+                    if (RegionCatalog.IsScanStopped)
                     {
                         return;
                     }
@@ -1619,13 +1619,13 @@ public sealed class ScanningEngine
                 }
                 catch (Exception inner_ex)
                 {
-                    AppContext.ErrorLogger.boc("cFileSystemScanner|RecursiveDirectorySearch|in dire loop|", inner_ex);
+                    RegionCatalog.Logger.LogError("cFileSystemScanner|RecursiveDirectorySearch|in dire loop|", inner_ex);
                 }
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|RecursiveDirectorySearch|", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|RecursiveDirectorySearch|", ex);
         }
     }
 
@@ -1647,7 +1647,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cFileSystemScanner|GetAllFileFromDirectory|", ex);
+            RegionCatalog.Logger.LogError("cFileSystemScanner|GetAllFileFromDirectory|", ex);
             return dat;
         }
 
@@ -1676,7 +1676,7 @@ public sealed class ScanningEngine
 
         Thread.Sleep(1000);
 
-        if (AppContext.but)
+        if (RegionCatalog.IsScanStopped)
         {
             return true;
         }
@@ -1685,18 +1685,18 @@ public sealed class ScanningEngine
             if ((ScanCategory() == cEnums.eScanCategory.QuickScan) ||
                 (ScanCategory() == cEnums.eScanCategory.DeepScan))
             {
-                if (AppContext.bus)
+                if (RegionCatalog.IsScanPaused)
                 {
-                    AppContext.buv.WaitOne();
+                    RegionCatalog.ScanPauseEvent.WaitOne();
                 }
 
-                if (AppContext.but)
+                if (RegionCatalog.IsScanStopped)
                 {
                     return true;
                 }
 
                 PrepareAllFileForScan(ScanCategory());
-                AppContext.ErrorLogger.boc("Completed : StartFileMFTSCAN");
+                RegionCatalog.Logger.LogInfo("Completed : StartFileMFTSCAN");
             }
             else if ((ScanCategory() == cEnums.eScanCategory.ContextMenuScan) ||
                      (ScanCategory() == cEnums.eScanCategory.CustomScan) ||
@@ -1704,7 +1704,7 @@ public sealed class ScanningEngine
             {
                 {
                     var withBlock = CollectScanFiles(customScanPaths);
-                    AppContext.ErrorLogger.boc("Total Files : {0}", new object[] { Convert.ToString(withBlock.Count()) });
+                    RegionCatalog.Logger.LogInfo("Total Files : {0}", new object[] { Convert.ToString(withBlock.Count()) });
 
                     float nPerSection = GetPercentValue2(withBlock.Count());
                     float nPerValue = GetTotalPercentValue2(withBlock.Count(), 70);
@@ -1713,11 +1713,11 @@ public sealed class ScanningEngine
                     {
                         areaProgress += nPerSection;
                         totalProgress += nPerValue;
-                        if (AppContext.bus)
+                        if (RegionCatalog.IsScanPaused)
                         {
-                            AppContext.buv.WaitOne();
+                            RegionCatalog.ScanPauseEvent.WaitOne();
                         }
-                        if (AppContext.but)
+                        if (RegionCatalog.IsScanStopped)
                         {
                             break;
                         }
@@ -1733,7 +1733,7 @@ public sealed class ScanningEngine
 
         SendHundredPercent(currentScanArea);
 
-        lt.bok();
+        MemoryTrimmer.TrimMemory();
 
         return true;
     }
@@ -1754,18 +1754,18 @@ public sealed class ScanningEngine
         {
             if (args.ErrorData.Code == 66)
             {
-                AppContext.ErrorLogger.boc("Error : {0}",
+                RegionCatalog.Logger.LogInfo("Error : {0}",
                     new object[] { "Please make sure you entered the correct product ID. See ReadMe.txt for details." });
             }
             else
             {
-                AppContext.ErrorLogger.boc(scanLogPath, "ERROR :  {0} | Code : {1}",
+                RegionCatalog.Logger.LogToFile(scanLogPath, "ERROR :  {0} | Code : {1}",
                     args.ErrorData.FileDetails.Name, (Status) args.ErrorData.Code);
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|OnReportError|", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|OnReportError|", ex);
         }
     }
 
@@ -1773,9 +1773,9 @@ public sealed class ScanningEngine
     {
         try
         {
-            if (AppContext.bus)
+            if (RegionCatalog.IsScanPaused)
             {
-                AppContext.buv.WaitOne();
+                RegionCatalog.ScanPauseEvent.WaitOne();
             }
 
             var fileName = args.FileStatusData.FileDetails.Name;
@@ -1785,24 +1785,24 @@ public sealed class ScanningEngine
             if ((args.FileStatusData.ScanAnswer == ScanStatus.Infected) ||
                 (args.FileStatusData.ScanAnswer == ScanStatus.Suspicious))
             {
-                if (AppContext.bsh.bqo().Any(t => fileName.ToLower().Trim().Contains(t.ToLower().Trim())))
+                if (RegionCatalog.Exclusions.GetExpandedExclusions().Any(t => fileName.ToLower().Trim().Contains(t.ToLower().Trim())))
                 {
                     return;
                 }
 
-                if (AppContext.bsh.bqm().Any(t => fileName.ToLower().Trim().Contains(t.ToLower().Trim())))
+                if (RegionCatalog.Exclusions.GetFolderIgnoreList().Any(t => fileName.ToLower().Trim().Contains(t.ToLower().Trim())))
                 {
                     return;
                 }
 
-                if (AppContext.bsh.bqn().Where(t => t.ToLower().Trim() == fileName.ToLower().Trim()).Count() > 0)
+                if (RegionCatalog.Exclusions.GetIgnoredPaths().Where(t => t.ToLower().Trim() == fileName.ToLower().Trim()).Count() > 0)
                 {
                     return;
                 }
 
                 if (isEmbeddedObject)
                 {
-                    if (AppContext.bsh.bqn()
+                    if (RegionCatalog.Exclusions.GetIgnoredPaths()
                             .Where(s => s.ToLower().Trim() == ProtectedFileName().ToLower().Trim()).Count() > 0)
                     {
                         return;
@@ -1825,7 +1825,7 @@ public sealed class ScanningEngine
                             item.ActionPerformed = cEnums.eActionToPerform.NoActionTaken;
                             item.FilePath = filePath;
                             item.Infectedby = args.FileStatusData.MalwareInfo.Name;
-                            item.InfectedItemStatus = args.FileStatusData.ScanAnswer;
+                            item.InfectedItemStatus = (cEnums.eInfectedItemStatus)args.FileStatusData.ScanAnswer;
                             item.InfectedItemType = args.FileStatusData.MalwareInfo.Type;
                             item.Message = args.FileStatusData.MalwareInfo.Message;
                             item.ScanArea = currentScanArea;
@@ -1835,7 +1835,7 @@ public sealed class ScanningEngine
                             if (lastDetectedFile.Trim() != filePath)
                             {
                                 lastDetectedFile = filePath;
-                                AppContext.ErrorLogger.boc(scanLogPath, "DETECTION : {0} | detection name : {1} | type : {2}",
+                                RegionCatalog.Logger.LogToFile(scanLogPath, "DETECTION : {0} | detection name : {1} | type : {2}",
                                     fileName, args.FileStatusData.MalwareInfo.Name, item.InfectedItemType);
                             }
 
@@ -1846,7 +1846,7 @@ public sealed class ScanningEngine
             }
             else
             {
-                AppContext.ErrorLogger.boc(scanLogPath, "{0}", new object[] { fileName });
+                RegionCatalog.Logger.LogToFile(scanLogPath, "{0}", new object[] { fileName });
             }
 
             if (args.FileStatusData.ScanAnswer == ScanStatus.Clean)
@@ -1894,7 +1894,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cFileSystemScanner|scanner_OnReportFileStatus|", ex);
+            RegionCatalog.Logger.LogError("cFileSystemScanner|scanner_OnReportFileStatus|", ex);
         }
     }
 
@@ -1934,7 +1934,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|GetTotalPerCount : Error ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|GetTotalPerCount : Error ", ex);
         }
 
         return nReturn;
@@ -1951,17 +1951,17 @@ public sealed class ScanningEngine
             DestroyInstance();
             IsSavapiInitialized(false);
             Savapi.Uninitialize();
-            AppContext.ErrorLogger.boc("Engine Unload :{0}", new object[] { "Complete" });
+            RegionCatalog.Logger.LogInfo("Engine Unload :{0}", new object[] { "Complete" });
             InitializeSavapi();
             CreateNewScanner();
             InsertDbDetails();
-            AppContext.ErrorLogger.boc("Engine Load :{0}", new object[] { "Complete" });
+            RegionCatalog.Logger.LogInfo("Engine Load :{0}", new object[] { "Complete" });
             returnValue = true;
         }
         catch (Exception ex)
         {
             returnValue = false;
-            AppContext.ErrorLogger.boc("cScanningEngine|ReloadEngine : Error ", ex.Message);
+            RegionCatalog.Logger.LogInfo("cScanningEngine|ReloadEngine : Error ", ex.Message);
         }
 
         return returnValue;
@@ -1981,7 +1981,7 @@ public sealed class ScanningEngine
             return;
         }
 
-        AppContext.ErrorLogger.boc("AbortScan :{0}", new object[] { "AbortScan" });
+        RegionCatalog.Logger.LogInfo("AbortScan :{0}", new object[] { "AbortScan" });
         scanner.AbortScan();
     }
 
@@ -2022,20 +2022,20 @@ public sealed class ScanningEngine
             {
                 settings.CleanDate = new DateTime?(System.DateTime.Now);
                 settings.CleanTotalCount = CleanTotalcount;
-                settings.ScanDate = AppContext.bsb.dfk();
+                settings.ScanDate = RegionCatalog.ScanHistory.GetLastScanDate();
             }
             else
             {
                 settings.ScanDate = System.DateTime.Now;
             }
 
-            AppContext.brx.SetLastScanDetails(settings);
+            RegionCatalog.Settings.SetLastScanDetails(settings);
 
             settings = null;
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("SaveResultinRegistry() : ", ex);
+            RegionCatalog.Logger.LogError("SaveResultinRegistry() : ", ex);
         }
     }
 
@@ -2048,7 +2048,7 @@ public sealed class ScanningEngine
             DateTime lastAccess = fileInfo.LastAccessTime;
             DateTime currentTime = System.DateTime.Now;
             int differece = Convert.ToInt32((currentTime - lastAccess).TotalSeconds);
-            if (differece <= 20 || AppContext.bru.dbo().dpp() != eRegStats.Registered)
+            if (differece <= 20 || RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
             {
                 value = cEnums.pr.OutSideDB;
             }
@@ -2062,7 +2062,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("GetTotalSecondDiff() : ", ex.Message);
+            RegionCatalog.Logger.LogInfo("GetTotalSecondDiff() : ", ex.Message);
             value = cEnums.pr.OutSideDB;
         }
 
@@ -2076,9 +2076,9 @@ public sealed class ScanningEngine
     {
         try
         {
-            AppContext.bru.dbo().clr(bIsRegistered ? eRegStats.Registered : eRegStats.TrailMode);
+            RegionCatalog.Registration.GetDetails().SetRegStatus(bIsRegistered ? eRegStats.Registered : eRegStats.Trial);
 
-            if (AppContext.bru.dbo().dpp() == eRegStats.Registered)
+            if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
             {
                 StartOnAccess();
             }
@@ -2087,11 +2087,11 @@ public sealed class ScanningEngine
                 StopOnAccess(true);
             }
 
-            AppContext.ErrorLogger.boc("UpdateTrailStatus : {0}", AppContext.bru.dbo().dpp());
+            RegionCatalog.Logger.LogInfo("UpdateTrailStatus : {0}", RegionCatalog.Registration.GetDetails().GetRegStatus());
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("UpdateTrailStatus() : ", ex.Message);
+            RegionCatalog.Logger.LogInfo("UpdateTrailStatus() : ", ex.Message);
         }
     }
 
@@ -2107,7 +2107,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine :: StartWSCTimer() : ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine :: StartWSCTimer() : ", ex);
         }
     }
 
@@ -2122,7 +2122,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.bod("cMainWorker::nCheckWSC_ServiceTimer : ", ex);
+            RegionCatalog.Logger.LogError("cMainWorker::nCheckWSC_ServiceTimer : ", ex);
         }
     }
 
@@ -2132,14 +2132,14 @@ public sealed class ScanningEngine
         {
             if (wscRetryCount >= 60)
             {
-                AppContext.ErrorLogger.boe("WSCServices_Checker_Tick :: Issues during update of Windows Security Center :: all retry failed");
+                RegionCatalog.Logger.LogInfo("WSCServices_Checker_Tick :: Issues during update of Windows Security Center :: all retry failed");
                 wscServiceTimer.Stop();
                 wscServiceTimer.Dispose();
-                AppContext.btk = true;
+                RegionCatalog.IsWscCheckAbandoned = true;
             }
-            AppContext.ErrorLogger.boe("WSCServices_Checker_Tick :: IN");
+            RegionCatalog.Logger.LogInfo("WSCServices_Checker_Tick :: IN");
 
-            if (AppContext.bti == false)
+            if (RegionCatalog.IsAuthenticated == false)
             {
                 CheckWscService();
                 wscRetryCount++;
@@ -2148,13 +2148,13 @@ public sealed class ScanningEngine
             {
                 wscServiceTimer.Stop();
                 wscServiceTimer.Dispose();
-                AppContext.ErrorLogger.boe("WSCServices_Checker_Tick :: Stopped");
+                RegionCatalog.Logger.LogInfo("WSCServices_Checker_Tick :: Stopped");
             }
         }
         catch (Exception ex)
         {
             wscRetryCount++;
-            AppContext.ErrorLogger.bod("cScanningEngine|WSCServices_Checker_Tick : Error ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|WSCServices_Checker_Tick : Error ", ex);
         }
     }
 
@@ -2162,22 +2162,22 @@ public sealed class ScanningEngine
     {
         try
         {
-            if (AppContext.dmm("") == System.ServiceProcess.ServiceControllerStatus.Running)
+            if (RegionCatalog.GetServiceStatus("") == System.ServiceProcess.ServiceControllerStatus.Running)
             {
-                AppContext.ErrorLogger.boe("nCheckWSC_Service :: WSC Service is running");
-                if ((AppContext.bti == false))
+                RegionCatalog.Logger.LogInfo("nCheckWSC_Service :: WSC Service is running");
+                if ((RegionCatalog.IsAuthenticated == false))
                 {
-                    ElamCommands.ExecuteCommand(ElamCommands.ElamCommand.Componenet, 0, 1);
+                    ElamCommands.ExecuteCommand(ElamCommands.ElamCommand.AUTHENTICATE, 0, 1);
                 }
 
-                if ((AppContext.bti == true))
+                if ((RegionCatalog.IsAuthenticated == true))
                 {
-                    if ((AppContext.btj == false))
+                    if ((RegionCatalog.IsRemediationRegistered == false))
                     {
-                        ElamCommands.ExecuteCommand(ElamCommands.ElamCommand.AV, 0, 1);
+                        ElamCommands.ExecuteCommand(ElamCommands.ElamCommand.REGISTER, 0, 1);
                     }
 
-                    if ((AppContext.btj == true))
+                    if ((RegionCatalog.IsRemediationRegistered == true))
                     {
                         ElamCommands.StartUpdateAllStatus();
                     }
@@ -2185,12 +2185,12 @@ public sealed class ScanningEngine
             }
             else
             {
-                AppContext.ErrorLogger.boe("nCheckWSC_Service:: WSC Service is not running");
+                RegionCatalog.Logger.LogInfo("nCheckWSC_Service:: WSC Service is not running");
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.bod("cMainWorker::nCheckWSC_Service : ", ex);
+            RegionCatalog.Logger.LogError("cMainWorker::nCheckWSC_Service : ", ex);
         }
     }
 
@@ -2208,7 +2208,7 @@ public sealed class ScanningEngine
 
         try
         {
-            if (AppContext.dme())
+            if (RegionCatalog.IsEngineAvailable())
             {
                 if (InitializeSavapi())
                 {
@@ -2224,7 +2224,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("StartUSBScan() : ", ex);
+            RegionCatalog.Logger.LogError("StartUSBScan() : ", ex);
         }
 
         return functionreturnvalue;
@@ -2241,7 +2241,7 @@ public sealed class ScanningEngine
         MftFileScanner MftReader = null;
         try
         {
-            if (AppContext.buu)
+            if (RegionCatalog.IsUsbScanStopped)
             {
                 return;
             }
@@ -2259,12 +2259,12 @@ public sealed class ScanningEngine
                 RecursiveDirectorySearch(sDriveLetter, ref listfiles);
             }
 
-            if (AppContext.buu)
+            if (RegionCatalog.IsUsbScanStopped)
             {
                 return;
             }
 
-            AppContext.ErrorLogger.boc("Total USB Files : {0}", new object[] { Convert.ToString(listfiles.Count()) });
+            RegionCatalog.Logger.LogInfo("Total USB Files : {0}", new object[] { Convert.ToString(listfiles.Count()) });
 
             listUSbfiles = new List<string>();
             listfiles.All(s =>
@@ -2281,7 +2281,7 @@ public sealed class ScanningEngine
 
                 for (int i = 0; i < listUSbfiles.Count(); i++)
                 {
-                    if (AppContext.buu)
+                    if (RegionCatalog.IsUsbScanStopped)
                     {
                         break;
                     }
@@ -2304,13 +2304,13 @@ public sealed class ScanningEngine
                 withBlock.ScanAreaProgress = (int) Math.Round(usbAreaProgress, MidpointRounding.AwayFromZero);
                 withBlock.TotalScanProgress = (int) Math.Round(usbTotalProgress, MidpointRounding.AwayFromZero);
                 withBlock.TotalInfectedFiles = usbInfectedCount;
-                if (AppContext.buu)
+                if (RegionCatalog.IsUsbScanStopped)
                 {
-                    withBlock.oScanAreas = cEnums.eUSBScanStatus.Manual_Cancled;
+                    withBlock.oScanAreas = cEnums.eUSBScanStatus.Stop;
                 }
                 else
                 {
-                    withBlock.oScanAreas = cEnums.eUSBScanStatus.Completed;
+                    withBlock.oScanAreas = cEnums.eUSBScanStatus.Finished;
                 }
             }
 
@@ -2319,7 +2319,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("StartUSBFileMFTSCAN() : ", ex);
+            RegionCatalog.Logger.LogError("StartUSBFileMFTSCAN() : ", ex);
         }
         finally
         {
@@ -2354,7 +2354,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("CreateNewUsbScanner() : ", ex);
+            RegionCatalog.Logger.LogError("CreateNewUsbScanner() : ", ex);
         }
     }
 
@@ -2367,7 +2367,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("CreateNewUsbScanner() : ", ex);
+            RegionCatalog.Logger.LogError("CreateNewUsbScanner() : ", ex);
         }
     }
 
@@ -2386,7 +2386,7 @@ public sealed class ScanningEngine
         try
         {
             // [ Handling of archives ]
-            var compressFile = AppContext.brx.GetGeneralSettingsXML().ScanCompressFile;
+            var compressFile = RegionCatalog.Settings.GetGeneralSettingsXML().ScanCompressFile;
             usbScanner.Options.ScanArchive = compressFile;
 
             usbScanner.Options.ScanProgress = true;
@@ -2397,7 +2397,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("SetUsbScannerOptions() : ", ex);
+            RegionCatalog.Logger.LogError("SetUsbScannerOptions() : ", ex);
         }
     }
 
@@ -2451,7 +2451,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("SetUsbScannerOptions() : ", ex);
+            RegionCatalog.Logger.LogError("SetUsbScannerOptions() : ", ex);
         }
     }
 
@@ -2468,27 +2468,27 @@ public sealed class ScanningEngine
         SavapiGlobalInitProperties properties;
         try
         {
-            AppContext.bsc.ast(20); // Each log file will be of max 20M 
-            AppContext.bsc.ast(AppContext.bwx(), false); // LogSize, IsMaximumValue
+            RegionCatalog.TaskManager.SetOneTimeScheduleFromService(20);
+            RegionCatalog.TaskManager.DeleteSchedule(RegionCatalog.GetOneTimeScanTaskName(), false);
 
             if (IsSavapiInitialized())
             {
                 return true;
             }
 
-            onAccessLogPath = Path.Combine(AppContext.bxp(),
+            onAccessLogPath = Path.Combine(RegionCatalog.GetLogFolder(),
                 string.Format("onaccess_{0}.log", DateTime.Now.ToString("yyyymmdd-hhmm")));
             try
             {
                 properties = new SavapiGlobalInitProperties();
-                properties.ProductId = AppContext.bry;
+                properties.ProductId = RegionCatalog.ProductId;
                 Savapi.Initialize(properties,
                     Avira.SavapiNET.ProtectionCloud.PROTECTIONCLOUD_USE_OPTIONS_INI_SETTING,
                     Avira.SavapiNET.OnAccessScan.ENABLE_ONACCESS_COMPONENT_WITH_OPTIONS_INI,
                     Avira.SavapiNET.EngineReloadHandling.CREATE_SCANNER_ON_RELOAD);
 
                 IsSavapiInitialized(true);
-                AppContext.ErrorLogger.boc("SavapiInitialized  : {0}", new object[] { Convert.ToString(IsSavapiInitialized()) });
+                RegionCatalog.Logger.LogInfo("SavapiInitialized  : {0}", new object[] { Convert.ToString(IsSavapiInitialized()) });
             }
             catch (SavapiException ex)
             {
@@ -2499,7 +2499,7 @@ public sealed class ScanningEngine
             }
             catch (Exception inner_ex)
             {
-                AppContext.ErrorLogger.boc("Inner : InitializeSavapi :", inner_ex);
+                RegionCatalog.Logger.LogError("Inner : InitializeSavapi :", inner_ex);
                 IsSavapiInitialized(false);
             }
 
@@ -2519,8 +2519,8 @@ public sealed class ScanningEngine
                 Savapi.onAccess.ScanTimeout = 5;
                 Savapi.onAccess.ScanNetworkDrives = false;
                 Savapi.onAccess.ExceptedFiles = string.Format("{0};{1};{2};{3}", "csrss.exe", "devenv.exe",
-                    AppContext.cbr(),
-                    AppContext.cbs());
+                    RegionCatalog.GetServiceExeName(),
+                    RegionCatalog.GetUiExeName());
 
                 if (isStartOnAccess())
                 {
@@ -2529,14 +2529,14 @@ public sealed class ScanningEngine
             }
             catch (Exception inner_ex)
             {
-                AppContext.ErrorLogger.boc("cScanningEngine|Inner :InitializeSavapi : On Access : Error ", inner_ex.Message);
+                RegionCatalog.Logger.LogInfo("cScanningEngine|Inner :InitializeSavapi : On Access : Error ", inner_ex.Message);
             }
 
             functionReturnValue = IsSavapiInitialized();
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|InitializeSavapi : Error ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|InitializeSavapi : Error ", ex);
         }
 
         return functionReturnValue;
@@ -2551,11 +2551,11 @@ public sealed class ScanningEngine
 
         try
         {
-            if (AppContext.dly())
+            if (RegionCatalog.IsOnAccessConfigured())
             {
-                AppContext.dma();
-                AppContext.brx.GetActiveProtectionSettings();
-                if (AppContext.brx.OnAccessOn)
+                RegionCatalog.PrepareOnAccessSettings();
+                RegionCatalog.Settings.GetActiveProtectionSettings();
+                if (RegionCatalog.Settings.OnAccessOn)
                 {
                     functionreturnvalue = true;
                 }
@@ -2567,7 +2567,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|isStartOnAccess : Error ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|isStartOnAccess : Error ", ex);
         }
 
         return functionreturnvalue;
@@ -2585,7 +2585,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|TimerOnAccessStart_Tick : Error ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|TimerOnAccessStart_Tick : Error ", ex);
         }
     }
 
@@ -2596,7 +2596,7 @@ public sealed class ScanningEngine
     {
         try
         {
-            bool compressFile = AppContext.bwm("scncomprs64", "1") == "1";
+            bool compressFile = RegionCatalog.GetRegistryValue("scncomprs64", "1") == "1";
             scanner.Options.ScanArchive = compressFile;
             scanner.Options.ArchiveMaxSize = 1073741824; // 1GB
             scanner.Options.ArchiveMaxCount = 1073741824;
@@ -2613,7 +2613,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|SetScannerOptions : Error ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|SetScannerOptions : Error ", ex);
         }
     }
 
@@ -2624,14 +2624,14 @@ public sealed class ScanningEngine
     {
         try
         {
-            if (AppContext.bsh != null)
+            if (RegionCatalog.Exclusions != null)
             {
-                AppContext.bsh.dli();
+                RegionCatalog.Exclusions.LoadAllWhiteList();
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|ReloadExceptedFiles : Error ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|ReloadExceptedFiles : Error ", ex);
         }
 
         return true;
@@ -2695,28 +2695,28 @@ public sealed class ScanningEngine
             onAccessInstance = (Scanner) sender;
             if ((onAccessInstance.userData.malwareFound))
             {
-                if (AppContext.bsh.bqo().Any(t => args.OnAccessFileResult.Filename.ToLower().Trim().Contains(t.ToLower().Trim())))
+                if (RegionCatalog.Exclusions.GetExpandedExclusions().Any(t => args.OnAccessFileResult.Filename.ToLower().Trim().Contains(t.ToLower().Trim())))
                 {
                     return;
                 }
 
-                if (AppContext.bsh.bqm().Any(t => args.OnAccessFileResult.Filename.ToLower().Trim().Contains(t.ToLower().Trim())))
+                if (RegionCatalog.Exclusions.GetFolderIgnoreList().Any(t => args.OnAccessFileResult.Filename.ToLower().Trim().Contains(t.ToLower().Trim())))
                 {
                     return;
                 }
 
-                if (AppContext.bsh.bqn().Where(x => x.ToLower().Trim() ==
+                if (RegionCatalog.Exclusions.GetIgnoredPaths().Where(x => x.ToLower().Trim() ==
                                                     args.OnAccessFileResult.Filename.ToLower().Trim()).Count() > 0)
                 {
                     return;
                 }
 
-                if (AppContext.bsh.bqm(args.OnAccessFileResult.Filename.ToLower().Trim()))
+                if (RegionCatalog.Exclusions.IsDigitalWhiteListed(args.OnAccessFileResult.Filename.ToLower().Trim()))
                 {
                     return;
                 }
 
-                FileUtilities.cbw();
+                NativeMethods.DisableFsRedirection();
                 List<cInfectedItemData> list = new List<cInfectedItemData>();
                 cInfectedItemData item = new cInfectedItemData();
 
@@ -2727,26 +2727,26 @@ public sealed class ScanningEngine
 
                 if (!string.IsNullOrEmpty(item.FilePath))
                 {
-                    if (!AppContext.dmb())
+                    if (!RegionCatalog.OnAccessCleanupPending)
                     {
-                        if (!AppContext.bsc.asu(AppContext.bwx()))
+                        if (!RegionCatalog.TaskManager.IsScheduleTaskExists(RegionCatalog.GetOneTimeScanTaskName()))
                         {
-                            AppContext.dmt(true);
+                            RegionCatalog.OnAccessCleanupPending = true;
                         }
                     }
 
-                    if (AppContext.bru.dbo().dpp() == eRegStats.Registered)
+                    if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
                     {
                         list.Add(item);
                         onAccessDetections.Add(item);
 
                         RemoveRealTimeInfection2(list, bIsRestore);
-                        AppContext.ErrorLogger.boc(onAccessLogPath, "ONACCESS DETECTION :  {0} | detection name : {1}",
+                        RegionCatalog.Logger.LogToFile(onAccessLogPath, "ONACCESS DETECTION :  {0} | detection name : {1}",
                             args.OnAccessFileResult.Filename, onAccessInstance.userData.malwareName);
                     }
                 }
 
-                if (AppContext.bru.dbo().dpp() == eRegStats.Registered)
+                if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
                 {
                     args.OnAccessScanAction = OnAccessScanAction.INFECTED_OBJECT_MOVE_TO_QUARANTINE;
                 }
@@ -2761,7 +2761,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|ScannerOnAccessFileResult : Error ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|ScannerOnAccessFileResult : Error ", ex);
         }
     }
 
@@ -2773,7 +2773,7 @@ public sealed class ScanningEngine
         var returnValue = false;
         try
         {
-            if (AppContext.bru.dbo().dpp() != eRegStats.Registered)
+            if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
             {
                 return returnValue;
             }
@@ -2788,7 +2788,7 @@ public sealed class ScanningEngine
                     }
                     else
                     {
-                        AppContext.ErrorLogger.boc("cScanningEngine|Inner StartonAccess : ", new object[] { "In Progress" });
+                        RegionCatalog.Logger.LogInfo("cScanningEngine|Inner StartonAccess : ", new object[] { "In Progress" });
                     }
                 }
                 catch (Exception Inner_ex)
@@ -2798,37 +2798,37 @@ public sealed class ScanningEngine
                         returnValue = true;
                     }
 
-                    AppContext.ErrorLogger.boc("cScanningEngine|Inner StartonAccess : Error ", Inner_ex.Message);
+                    RegionCatalog.Logger.LogInfo("cScanningEngine|Inner StartonAccess : Error ", Inner_ex.Message);
                 }
 
                 returnValue = true;
-                AppContext.ErrorLogger.boc("On Access Start : {0}", new object[] { "True" });
+                RegionCatalog.Logger.LogInfo("On Access Start : {0}", new object[] { "True" });
 
-                AppContext.brx.GetActiveProtectionSettings();
-                if (!AppContext.brx.IsAllowAllExtension)
+                RegionCatalog.Settings.GetActiveProtectionSettings();
+                if (!RegionCatalog.Settings.IsAllowAllExtension)
                 {
-                    AppContext.ErrorLogger.boc("Extension Only");
+                    RegionCatalog.Logger.LogInfo("Extension Only");
                     Savapi.onAccess.ExtensionsList =
                         ".386;.htm;.html;.hta;.ani;.apk;.bas;.bat;.bin;.chm;.class;.cmd;.cpl;.cpx;.crt;.csh;.dll;.dlo;.doc;.docx;.flt;.fot;.jar;.job;.js;.lnk;.lsp;.mdb;.mpp;.mpt;.ocx;.olb;.osd;.pcd;.pdf;.pif;.pkg;.pl;.pot;.pps;.pptx;.ppt;.prg;.ps1;.psh;.pwz;.reg;.rpl;.rtf;.scr;.script;.sys;.shtm;.shtml;.swf;.sys;.tsp;.ttf;.vb;.vir;.vbs;.vxd;.vxo;.xls;.xlsx;.xxx;.exe";
                 }
 
-                AppContext.brx.OnAccessOn = true;
-                AppContext.brx.SetActiveProtectionSettings();
+                RegionCatalog.Settings.OnAccessOn = true;
+                RegionCatalog.Settings.SetActiveProtectionSettings();
 
-                if (AppContext.brx.SetWSCStatus(ElamCommands.ElamCommand.OnAccessScan, 0))
+                if (RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.onaccessstauts, 0))
                 {
-                    AppContext.ErrorLogger.boc("StartonAccess|SetWSCStatus : {0}", new object[] { "True" });
+                    RegionCatalog.Logger.LogInfo("StartonAccess|SetWSCStatus : {0}", new object[] { "True" });
                     CheckWscService();
                 }
                 else
                 {
-                    AppContext.ErrorLogger.boc("StartonAccess|SetWSCStatus : {0}", new object[] { "False" });
+                    RegionCatalog.Logger.LogInfo("StartonAccess|SetWSCStatus : {0}", new object[] { "False" });
                 }
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|StartonAccess : Error ", ex.Message);
+            RegionCatalog.Logger.LogInfo("cScanningEngine|StartonAccess : Error ", ex.Message);
         }
 
         return returnValue;
@@ -2847,29 +2847,29 @@ public sealed class ScanningEngine
                 Savapi.OnAccessStopScan();
                 if ((bFromUI))
                 {
-                    if (AppContext.brx.SetWSCStatus(ElamCommands.ElamCommand.OnAccessScan, 2) == true)
+                    if (RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.onaccessstauts, 2) == true)
                     {
                         CheckWscService();
                     }
                 }
 
-                AppContext.ErrorLogger.boc("On Access Start : {0}", new object[] { "False" });
+                RegionCatalog.Logger.LogInfo("On Access Start : {0}", new object[] { "False" });
             }
         }
         catch (SavapiException inner_ex)
         {
             if ((int) inner_ex.Code == 2004)
             {
-                AppContext.ErrorLogger.boc("On Access Already Off");
+                RegionCatalog.Logger.LogInfo("On Access Already Off");
             }
             else
             {
-                AppContext.ErrorLogger.boc("cScanningEngine|SavapiException | StoponAccess", (Exception) inner_ex);
+                RegionCatalog.Logger.LogInfo("cScanningEngine|SavapiException | StoponAccess", (Exception) inner_ex);
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|StoponAccess", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|StoponAccess", ex);
         }
 
         return true;
@@ -2923,7 +2923,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|CreateNewScanner", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|CreateNewScanner", ex);
         }
     }
 
@@ -2949,13 +2949,13 @@ public sealed class ScanningEngine
         var bRetValue = false;
         try
         {
-            if ((AppContext.dme()))
+            if ((RegionCatalog.IsEngineAvailable()))
             {
                 bRetValue = InitializeSavapi();
                 CreateNewScanner();
                 SetScannerOptions();
 
-                AppContext.ErrorLogger.boc("InitializeSavapi");
+                RegionCatalog.Logger.LogInfo("InitializeSavapi");
                 if (bRetValue)
                 {
                     InsertDbDetails();
@@ -2963,16 +2963,16 @@ public sealed class ScanningEngine
             }
             else
             {
-                AppContext.ErrorLogger.boc("Database not found, Initialization failed");
+                RegionCatalog.Logger.LogInfo("Database not found, Initialization failed");
 
-                AppContext.brx.OnAccessOn = false;
-                AppContext.brx.SetActiveProtectionSettings();
+                RegionCatalog.Settings.OnAccessOn = false;
+                RegionCatalog.Settings.SetActiveProtectionSettings();
             }
         }
         catch (Exception ex)
         {
             bRetValue = false;
-            AppContext.ErrorLogger.boc("cScanningEngine|InitializeSavaipSKD", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|InitializeSavaipSKD", ex);
         }
 
         return bRetValue;
@@ -2991,11 +2991,11 @@ public sealed class ScanningEngine
             Info.Add("SE", scanner.Options.SavapiEngineVersion.ToString());
             Info.Add("VV", scanner.Options.VdfVersion.ToString());
             Info.Add("NS", scanner.Options.VdfNumberOfSignatures.ToString("n"));
-            AppContext.brx.SetDbVersion(Info);
+            RegionCatalog.Settings.SetDbVersion(Info);
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|InsertDbDetails", ex.Message);
+            RegionCatalog.Logger.LogInfo("cScanningEngine|InsertDbDetails", ex.Message);
         }
         finally
         {
@@ -3018,17 +3018,17 @@ public sealed class ScanningEngine
 
             if (!string.IsNullOrEmpty(nLangCode))
             {
-                AppContext.brx.LangAbv = nLangCode;
-                AppContext.ErrorLogger.boc("Service Lang Code is : {0}", new object[] { nLangCode });
+                RegionCatalog.Settings.LangAbv = nLangCode;
+                RegionCatalog.Logger.LogInfo("Service Lang Code is : {0}", new object[] { nLangCode });
             }
 
-            if (!string.IsNullOrEmpty(AppContext.brx.LangAbv))
+            if (!string.IsNullOrEmpty(RegionCatalog.Settings.LangAbv))
             {
-                AppContext.brx.CurrentLanguage = AppContext.brx.LsLanguageSettings.FirstOrDefault(s => s.GetTitle() == AppContext.brx.LangAbv);
+                RegionCatalog.Settings.CurrentLanguage = RegionCatalog.Settings.LsLanguageSettings.FirstOrDefault(s => s.GetTitle() == RegionCatalog.Settings.LangAbv);
             }
             else
             {
-                AppContext.brx.CurrentLanguage = AppContext.brx.LsLanguageSettings.FirstOrDefault(s => s.GetTitle() == "en");
+                RegionCatalog.Settings.CurrentLanguage = RegionCatalog.Settings.LsLanguageSettings.FirstOrDefault(s => s.GetTitle() == "en");
             }
 
             StringResources l_obj_UC = new StringResources();
@@ -3036,7 +3036,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|LoadLanguages|", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|LoadLanguages|", ex);
         }
     }
 
@@ -3056,16 +3056,16 @@ public sealed class ScanningEngine
             returnlist = new List<cInfectedItemData>();
             DataSerializer oSerializeObj;
             oSerializeObj = new DataSerializer();
-            if (File.Exists(AppContext.byv()))
+            if (File.Exists(RegionCatalog.GetInfectedItemsPath()))
             {
-                oSerializeObj.LoadObjectFromXml(ref returnlist, AppContext.byv());
-                File.Delete(AppContext.byv());
+                oSerializeObj.LoadObjectFromXml(ref returnlist, RegionCatalog.GetInfectedItemsPath());
+                File.Delete(RegionCatalog.GetInfectedItemsPath());
             }
             oSerializeObj = null;
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("GetInfectedData() : ", ex);
+            RegionCatalog.Logger.LogError("GetInfectedData() : ", ex);
         }
 
         return returnlist;
@@ -3091,7 +3091,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("SendResponseToClient() : ", ex.Message);
+            RegionCatalog.Logger.LogInfo("SendResponseToClient() : ", ex.Message);
         }
     }
 
@@ -3108,8 +3108,8 @@ public sealed class ScanningEngine
         {
             if (bFlagStart)
             {
-                AppContext.brx.GetActiveProtectionSettings();
-                if (AppContext.brx.OnAccessOn)
+                RegionCatalog.Settings.GetActiveProtectionSettings();
+                if (RegionCatalog.Settings.OnAccessOn)
                 {
                     StartOnAccess();
                 }
@@ -3125,7 +3125,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cScanningEngine|StartStopOnAccessONCleaning() : ", ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|StartStopOnAccessONCleaning() : ", ex);
         }
     }
 
@@ -3142,13 +3142,13 @@ public sealed class ScanningEngine
 
         if (IsCleaningRunning())
         {
-            AppContext.ErrorLogger.boc("Cleaning Already Running");
+            RegionCatalog.Logger.LogInfo("Cleaning Already Running");
             return true;
         }
 
         try
         {
-            AppContext.ErrorLogger.boc("Before Cleaning Start RemoveInfFile");
+            RegionCatalog.Logger.LogInfo("Before Cleaning Start RemoveInfFile");
             IsCleaningRunning(true);
             LoadLanguages();
 
@@ -3169,14 +3169,14 @@ public sealed class ScanningEngine
                     string sScanStartTime = oScanStartTime.ToString();
                     if (String.IsNullOrEmpty(scanLogPath))
                     {
-                        scanLogPath = Path.Combine(AppContext.bxp(), string.Format("scan_clean_{0}.log", DateTime.Now.ToString("yyyymmdd-hhmm")));
+                        scanLogPath = Path.Combine(RegionCatalog.GetLogFolder(), string.Format("scan_clean_{0}.log", DateTime.Now.ToString("yyyymmdd-hhmm")));
                     }
 
-                    AppContext.ErrorLogger.boc(scanLogPath,
+                    RegionCatalog.Logger.LogToFile(scanLogPath,
                         "***********************Cleaning Started***********************", new object[0]);
-                    AppContext.ErrorLogger.boc(scanLogPath, "Total Detection : {0}", nCount);
-                    AppContext.ErrorLogger.boc(scanLogPath, "Cleaning Start Time : {0}", new object[] { sScanStartTime });
-                    AppContext.ErrorLogger.boc(scanLogPath,
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "Total Detection : {0}", nCount);
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "Cleaning Start Time : {0}", new object[] { sScanStartTime });
+                    RegionCatalog.Logger.LogToFile(scanLogPath,
                         "**************************************************************", new object[0]);
 
                     int nTotalLock = 0;
@@ -3210,16 +3210,16 @@ public sealed class ScanningEngine
                         {
                             if (scanUtils.RequiresFsRedirection(oItem.FilePath))
                             {
-                                FileUtilities.cbw();
+                                NativeMethods.DisableFsRedirection();
                                 IsBdLocked = true;
                             }
 
-                            if (AppContext.bus)
+                            if (RegionCatalog.IsScanPaused)
                             {
-                                AppContext.buv.WaitOne();
+                                RegionCatalog.ScanPauseEvent.WaitOne();
                             }
 
-                            if (AppContext.but)
+                            if (RegionCatalog.IsScanStopped)
                             {
                                 break;
                             }
@@ -3240,11 +3240,11 @@ public sealed class ScanningEngine
                                  eActionTakenType.EXCLUSION))
                             {
                                 bool isAddedSQLite = true;
-                                AppContext.bsb.axf(oItem.FilePath, oItem.Infectedby, out isAddedSQLite);
+                                RegionCatalog.ScanHistory.EnsureIgnoredItem(oItem.FilePath, oItem.Infectedby, out isAddedSQLite);
                                 oItem.ActionPerformed = cEnums.eActionToPerform.Exclude;
                                 oItem.oFinalStatus = cEnums.eActionToPerform.Exclude;
                                 SendResponseToClient(oItem);
-                                AppContext.ErrorLogger.boc(scanLogPath, "EXCLUDED : {0}", new object[] { oItem.FilePath });
+                                RegionCatalog.Logger.LogToFile(scanLogPath, "EXCLUDED : {0}", new object[] { oItem.FilePath });
                                 continue;
                             }
 
@@ -3263,7 +3263,7 @@ public sealed class ScanningEngine
                                     oItem.ActionPerformed = cEnums.eActionToPerform.QuarantineFailed;
                                 }
 
-                                AppContext.ErrorLogger.boc(scanLogPath, "QUARANTINED : {0}", new object[] { oItem.FilePath });
+                                RegionCatalog.Logger.LogToFile(scanLogPath, "QUARANTINED : {0}", new object[] { oItem.FilePath });
                             }
                             else
                             {
@@ -3275,15 +3275,15 @@ public sealed class ScanningEngine
                                 }
                                 catch (Exception)
                                 {
-                                    AppContext.ErrorLogger.boc("unable to set arrtibutes : {0}", new object[] { oItem.FilePath });
+                                    RegionCatalog.Logger.LogInfo("unable to set arrtibutes : {0}", new object[] { oItem.FilePath });
                                 }
 
-                                AppContext.ErrorLogger.boc("Path :{0} ", new object[] { oItem.FilePath });
+                                RegionCatalog.Logger.LogInfo("Path :{0} ", new object[] { oItem.FilePath });
 
                                 File.Delete(oItem.FilePath);
                                 oItem.ActionPerformed = cEnums.eActionToPerform.Cleaned;
                                 oItem.oFinalStatus = cEnums.eActionToPerform.Cleaned;
-                                AppContext.ErrorLogger.boc(scanLogPath, "DELETED : {0}", new object[] { oItem.FilePath });
+                                RegionCatalog.Logger.LogToFile(scanLogPath, "DELETED : {0}", new object[] { oItem.FilePath });
 
                                 #endregion
                             }
@@ -3295,21 +3295,21 @@ public sealed class ScanningEngine
                         catch (Exception ex)
                         {
                             oItem.ActionPerformed = cEnums.eActionToPerform.CleanFailed;
-                            AppContext.ErrorLogger.boc("File Delete : ", ex);
+                            RegionCatalog.Logger.LogError("File Delete : ", ex);
                         }
                         finally
                         {
                             if (IsBdLocked)
                             {
-                                FileUtilities.cbx();
+                                NativeMethods.RevertFsRedirection();
                             }
                         }
 
                         SendResponseToClient(oItem);
                     }
 
-                    quarantineManager.database.zf();
-                    AppContext.ErrorLogger.boc("Loading Result after item removed");
+                    quarantineManager.database.UpdateDataSet();
+                    RegionCatalog.Logger.LogInfo("Loading Result after item removed");
                     processedTotal = lsInfectedFileReceived
                         .Where(s => s.oFinalStatus == cEnums.eActionToPerform.Exclude)
                         .ToList().Count();
@@ -3344,29 +3344,29 @@ public sealed class ScanningEngine
                         logpath_temp = string.Empty;
                     }
 
-                    var LogReport = AppContext.bsb.dfm();
+                    var LogReport = RegionCatalog.ScanHistory.GetLatestScanRecord();
                     SaveResultInRegistry(infectedCount, LogReport.nTotalFileScanned, LogReport.sTimeElapsed,
                         (cEnums.eScanCategory) Enum.Parse(typeof(cEnums.eScanCategory), LogReport.sScanType),
                         log, cleanedTotal, processedTotal, true);
 
                     int nFinalCount = infectedCount - (cleanedTotal + processedTotal);
                     UpdateScanStatus(nFinalCount);
-                    AppContext.bsb.axg(LogReport.sLogPath);
+                    RegionCatalog.ScanHistory.RemoveScanRecord(LogReport.sLogPath);
 
-                    AppContext.bsb.axf(log, infectedCount, cleanedTotal, false, LogReport.nTotalFileScanned, LogReport.sTimeElapsed,
+                    RegionCatalog.ScanHistory.SaveScanResult(log, infectedCount, cleanedTotal, false, LogReport.nTotalFileScanned, LogReport.sTimeElapsed,
                         (cEnums.eScanCategory) Enum.Parse(typeof(cEnums.eScanCategory), LogReport.sScanType),
-                        processedTotal, AppContext.but ? 0 : 1, true);
+                        processedTotal, RegionCatalog.IsScanStopped ? 0 : 1, true);
 
                     DateTime scanEndTime = System.DateTime.Now;
                     string scanEndTimeformat = scanEndTime.ToString();
                     TimeSpan TimeDifference = Convert.ToDateTime(scanEndTimeformat) - Convert.ToDateTime(sScanStartTime);
 
-                    AppContext.ErrorLogger.boc(scanLogPath,
+                    RegionCatalog.Logger.LogToFile(scanLogPath,
                         "********************************************************", new object[0]);
-                    AppContext.ErrorLogger.boc(scanLogPath, "Total Cleaned Items: {0}", cleanedTotal);
-                    AppContext.ErrorLogger.boc(scanLogPath, "Total Excluded Items: {0}", processedTotal);
-                    AppContext.ErrorLogger.boc(scanLogPath, "Total Time Taken : {0}", new object[] { TimeDifference.ToString() });
-                    AppContext.ErrorLogger.boc(scanLogPath,
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "Total Cleaned Items: {0}", cleanedTotal);
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "Total Excluded Items: {0}", processedTotal);
+                    RegionCatalog.Logger.LogToFile(scanLogPath, "Total Time Taken : {0}", new object[] { TimeDifference.ToString() });
+                    RegionCatalog.Logger.LogToFile(scanLogPath,
                         "***********************Cleaning Ended***********************", new object[0]);
 
                     ReloadExceptedFiles();
@@ -3374,13 +3374,13 @@ public sealed class ScanningEngine
                     log = string.Empty;
                     LogReport = null;
                     cleanedTotal = 0;
-                    lt.bok();
+                    MemoryTrimmer.TrimMemory();
                 }
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("RemoveInfFile() : ", ex);
+            RegionCatalog.Logger.LogError("RemoveInfFile() : ", ex);
         }
         finally
         {
@@ -3388,7 +3388,7 @@ public sealed class ScanningEngine
             IsCleaningRunning(false);
 
             StartStopOnAccessONCleaning(true);
-            AppContext.ErrorLogger.boc("Before oCleanResponse");
+            RegionCatalog.Logger.LogInfo("Before oCleanResponse");
             cleanCompletedHandler();
         }
 
@@ -3439,7 +3439,7 @@ public sealed class ScanningEngine
                                 }
 
                                 item.Message = bFailedRsa ? "IDS_ONACCESSRECOVERNOT" : "IDS_ONACCESSRECOVER";
-                                AppContext.bsb.axf(item);
+                                RegionCatalog.ScanHistory.SaveInfectedItem(item);
                             }
                             else
                             {
@@ -3450,7 +3450,7 @@ public sealed class ScanningEngine
                                 }
                                 catch (Exception)
                                 {
-                                    AppContext.ErrorLogger.boc(
+                                    RegionCatalog.Logger.LogInfo(
                                         "RemoveRealTimeInfection : unable to set arrtibutes : {0}", new object[] { item.FilePath });
                                 }
 
@@ -3464,18 +3464,18 @@ public sealed class ScanningEngine
                         catch (Exception inner_ex)
                         {
                             item.ActionPerformed = cEnums.eActionToPerform.CleanFailed;
-                            AppContext.ErrorLogger.boc("RemoveRealTimeInfection :: Inner Error ", inner_ex);
+                            RegionCatalog.Logger.LogError("RemoveRealTimeInfection :: Inner Error ", inner_ex);
                         }
                     }
 
-                    oCleanClass.database.zf();
+                    oCleanClass.database.UpdateDataSet();
                     System.Threading.Thread.Sleep(500);
                 }
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("RemoveRealTimeInfection() : ", ex);
+            RegionCatalog.Logger.LogError("RemoveRealTimeInfection() : ", ex);
         }
         finally
         {
@@ -3483,7 +3483,7 @@ public sealed class ScanningEngine
             ReloadExceptedFiles();
         }
 
-        lt.bok();
+        MemoryTrimmer.TrimMemory();
         return true;
     }
 
@@ -3507,7 +3507,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("GetPercentValue() : ", ex);
+            RegionCatalog.Logger.LogError("GetPercentValue() : ", ex);
         }
 
         return dPercent;
@@ -3529,7 +3529,7 @@ public sealed class ScanningEngine
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("GetTotalPercentValue() : ", ex);
+            RegionCatalog.Logger.LogError("GetTotalPercentValue() : ", ex);
         }
 
         return dPersenTotal;
@@ -3542,14 +3542,14 @@ public sealed class ScanningEngine
     {
         try
         {
-            AppContext.but = true;
-            AppContext.bus = false; // Continue if scan is paused 
-            AppContext.buv.Set(); // Set the Events again if running by resuming
-            AppContext.brz.AbortScan();
+            RegionCatalog.IsScanStopped = true;
+            RegionCatalog.IsScanPaused = false; // Continue if scan is paused 
+            RegionCatalog.ScanPauseEvent.Set(); // Set the Events again if running by resuming
+            RegionCatalog.ScanEngine.AbortScan();
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("StopScanifRunning() : ", ex);
+            RegionCatalog.Logger.LogError("StopScanifRunning() : ", ex);
         }
     }
 

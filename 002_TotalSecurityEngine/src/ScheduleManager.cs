@@ -48,7 +48,7 @@ public sealed class ScheduleManager
         };
         try
         {
-            if (checkLegacy && AppContext.FileReader.aur())
+            if (checkLegacy && RegionCatalog.Helper.aur())
             {
                 DeleteStartupEntryOnXP(scheduleName);
                 return;
@@ -69,7 +69,7 @@ public sealed class ScheduleManager
                         }
                         catch (Exception ex)
                         {
-                            AppContext.ErrorLogger.boc("cTaskScheduler|DeleteSchedule|in TaskFolder loop|", ex);
+                            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteSchedule|in TaskFolder loop|", ex);
                         }
                     }
                 }
@@ -77,7 +77,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|DeleteSchedule", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteSchedule", ex);
         }
     }
 
@@ -121,7 +121,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|DeleteRegistrySchedule", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteRegistrySchedule", ex);
         }
     }
 
@@ -139,7 +139,7 @@ public sealed class ScheduleManager
                 }
                 catch (Exception ex)
                 {
-                    AppContext.ErrorLogger.boc("cTaskScheduler|DeleteRegistrySchedule", ex);
+                    RegionCatalog.Logger.LogError("cTaskScheduler|DeleteRegistrySchedule", ex);
                 }
             }
             // A folder is deleted here only when it has no subfolders. When it has some, only its
@@ -158,7 +158,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|DeleteRegistrySchedule", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteRegistrySchedule", ex);
         }
     }
 
@@ -167,12 +167,12 @@ public sealed class ScheduleManager
         bool result = false;
         try
         {
-            string taskName = info.beu() ?? AppContext.bwr();
+            string taskName = info.beu() ?? RegionCatalog.GetScanTaskName();
             // On legacy Windows, a logon trigger becomes a registry Run entry instead of a task,
             // named from bws rather than bwr.
             if (ScanUtils.IsLegacyWindows() && info.beq() == TaskTriggerType.Logon)
             {
-                taskName = info.beu() ?? AppContext.bws();
+                taskName = info.beu() ?? RegionCatalog.GetStartupTaskName();
                 return CreateStartupEntryOnXP(info, taskName);
             }
             using (TaskService service = new TaskService())
@@ -183,7 +183,7 @@ public sealed class ScheduleManager
                     case TaskTriggerType.Logon:
                         // Logon schedules use the bws name, while the other trigger types keep the
                         // bwr name.
-                        taskName = info.beu() ?? AppContext.bws();
+                        taskName = info.beu() ?? RegionCatalog.GetStartupTaskName();
                         if (ScanUtils.IsLegacyWindows())
                         {
                             return CreateStartupEntryOnXP(info, taskName);
@@ -235,7 +235,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|SetSchedule", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|SetSchedule", ex);
         }
         return result;
     }
@@ -251,7 +251,7 @@ public sealed class ScheduleManager
         bool result = false;
         try
         {
-            AppContext.ErrorLogger.boc("inside CreateStartupEntryOnXP");
+            RegionCatalog.Logger.LogInfo("inside CreateStartupEntryOnXP");
             // The same value goes to both the machine and the user Run keys, as the quoted
             // executable path followed by the arguments, e.g. "C:\app.exe" scnq. Both writes share
             // one try, so if the machine key write fails, the user key write is skipped.
@@ -260,7 +260,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|CreateStartupEntryOnXP|", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|CreateStartupEntryOnXP|", ex);
         }
         return result;
     }
@@ -288,7 +288,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|DeleteStartupEntryOnXP|", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteStartupEntryOnXP|", ex);
         }
         return result;
     }
@@ -302,7 +302,7 @@ public sealed class ScheduleManager
             {
                 // Only the root folder is searched, for the bwr name. Null is returned when the
                 // task is absent or the lookup fails.
-                Task task = service.RootFolder.GetTasks(null).FirstOrDefault(t => t.Name == AppContext.bwr());
+                Task task = service.RootFolder.GetTasks(null).FirstOrDefault(t => t.Name == RegionCatalog.GetScanTaskName());
                 if (task != null)
                 {
                     // ToLongDateString keeps the date only. The time of day is dropped.
@@ -312,7 +312,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|GetNextScheduleRun|", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|GetNextScheduleRun|", ex);
         }
         return nextRun;
     }
@@ -324,7 +324,7 @@ public sealed class ScheduleManager
         {
             using (TaskService service = new TaskService())
             {
-                Task task = service.RootFolder.GetTasks(null).FirstOrDefault(t => t.Name == AppContext.bwr());
+                Task task = service.RootFolder.GetTasks(null).FirstOrDefault(t => t.Name == RegionCatalog.GetScanTaskName());
                 if (task != null)
                 {
                     // Only the first trigger is read. The scan type is set even when the task has
@@ -354,7 +354,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|GetScheduleDetails|", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|GetScheduleDetails|", ex);
         }
         return details;
     }
@@ -383,7 +383,7 @@ public sealed class ScheduleManager
                     }
                     catch (Exception ex)
                     {
-                        AppContext.ErrorLogger.boc("cTaskScheduler|GetScanType| in Microsoft.Win32.TaskScheduler.Action|", ex);
+                        RegionCatalog.Logger.LogError("cTaskScheduler|GetScanType| in Microsoft.Win32.TaskScheduler.Action|", ex);
                     }
                 }
                 if (execAction != null)
@@ -407,7 +407,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|GetScanType|", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|GetScanType|", ex);
         }
         return scanType;
     }
@@ -417,35 +417,35 @@ public sealed class ScheduleManager
         bool result = false;
         try
         {
-            string exePath = Path.Combine(AppContext.bxr(), string.Format("{0}.exe", AppContext.bvy));
+            string exePath = Path.Combine(RegionCatalog.GetInstallPath(), string.Format("{0}.exe", RegionCatalog.UiProcessName));
             ScheduleInfo info = new ScheduleInfo();
             info.beq(exePath);
             info.ber("minimize");
-            DateTime startDate = BinarySerializer.dnq(DateTime.Now.ToString("MM/dd/yyy", AppContext.brv));
-            DateTime startTime = BinarySerializer.dnr(DateTime.Now.AddSeconds(delaySeconds).ToString("MM/dd/yyy hh:mm:ss tt", AppContext.brv));
+            DateTime startDate = BinarySerializer.dnq(DateTime.Now.ToString("MM/dd/yyy", RegionCatalog.DateCulture));
+            DateTime startTime = BinarySerializer.dnr(DateTime.Now.AddSeconds(delaySeconds).ToString("MM/dd/yyy hh:mm:ss tt", RegionCatalog.DateCulture));
             // The date always comes from the current day, and only the hour, minute and second
             // come from the delayed moment. Example: at 10:00:00 with a delay of 90, the boundary
             // is today at 10:01:30.
             DateTime startBoundary = new DateTime(startDate.Year, startDate.Month, startDate.Day, startTime.Hour, startTime.Minute, startTime.Second);
-            info.beu(AppContext.bwx());
+            info.beu(RegionCatalog.GetOneTimeScanTaskName());
             info.beq(TaskTriggerType.Time);
             TimeTrigger trigger = new TimeTrigger();
             trigger.Enabled = true;
             trigger.StartBoundary = startBoundary;
             info.beq(trigger);
             info.bet(info.dhq().ToString());
-            if (AppContext.bsc.SetSchedule(info))
+            if (RegionCatalog.TaskManager.SetSchedule(info))
             {
-                AppContext.ErrorLogger.boc("SetoneTimeScheduleFromService : {0}", "created successfully");
+                RegionCatalog.Logger.LogInfo("SetoneTimeScheduleFromService : {0}", "created successfully");
             }
             else
             {
-                AppContext.ErrorLogger.boc("SetoneTimeScheduleFromService : SetSchedule {0}", "Error");
+                RegionCatalog.Logger.LogInfo("SetoneTimeScheduleFromService : SetSchedule {0}", "Error");
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|SetoneTimeScheduleFromService|", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|SetoneTimeScheduleFromService|", ex);
         }
         return result;
     }
@@ -468,7 +468,7 @@ public sealed class ScheduleManager
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("cTaskScheduler|isScheduleTaskExists|", ex);
+            RegionCatalog.Logger.LogError("cTaskScheduler|isScheduleTaskExists|", ex);
         }
         return exists;
     }

@@ -30,7 +30,7 @@ public sealed class ServiceClient
             {
                 try
                 {
-                    mwebcli.Proxy = AppContext.brx.LoadProxySettings();
+                    mwebcli.Proxy = RegionCatalog.Settings.LoadProxySettings();
                     HttpRequestCachePolicy policy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
                     mwebcli.CachePolicy = policy;
                     mwebcli.Headers["Content-type"] = "application/json";
@@ -42,7 +42,7 @@ public sealed class ServiceClient
                     serializer.WriteObject(requestStream, input);
                     // The whole request body is logged on every call, so anything it carries ends
                     // up in the log.
-                    AppContext.ErrorLogger.boc("call input: {0}", System.Text.Encoding.ASCII.GetString(requestStream.ToArray()));
+                    RegionCatalog.Logger.LogInfo("call input: {0}", System.Text.Encoding.ASCII.GetString(requestStream.ToArray()));
                     byte[] response = mwebcli.UploadData(serviceUri, "POST", requestStream.ToArray());
                     System.IO.MemoryStream buf = null;
                     // An empty response body still counts as Success with a null result.
@@ -69,20 +69,20 @@ public sealed class ServiceClient
                     status = UpdateResult.NoInternet;
                     if (wex.Status == WebExceptionStatus.ProtocolError)
                     {
-                        AppContext.ErrorLogger.boc("Exception:{0}, WebExceptionStatus:", wex);
+                        RegionCatalog.Logger.LogError("Exception:{0}, WebExceptionStatus:", wex);
                     }
-                    AppContext.ErrorLogger.boc("Exception:{0}, WebExceptionStatus:{1}", wex.ToString(), wex.Status);
+                    RegionCatalog.Logger.LogInfo("Exception:{0}, WebExceptionStatus:{1}", wex.ToString(), wex.Status);
                 }
                 catch (Exception e)
                 {
-                    AppContext.ErrorLogger.boc(string.Empty, e);
+                    RegionCatalog.Logger.LogError(string.Empty, e);
                 }
             }
         }
         finally
         {
             // Runs on every outcome, so each call logs its address and final status.
-            AppContext.ErrorLogger.boc("PostDataToService:Exit-Called:" + serviceUri + ", With Error Code:" + status.ToString());
+            RegionCatalog.Logger.LogInfo("PostDataToService:Exit-Called:" + serviceUri + ", With Error Code:" + status.ToString());
         }
         return result;
     }
@@ -98,7 +98,7 @@ public sealed class ServiceClient
         {
             using (TimeoutWebClient mwebcli = new TimeoutWebClient())
             {
-                mwebcli.Proxy = AppContext.brx.LoadProxySettings();
+                mwebcli.Proxy = RegionCatalog.Settings.LoadProxySettings();
                 HttpRequestCachePolicy policy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
                 mwebcli.CachePolicy = policy;
                 // 600000 ms, ten minutes, longer than for JSON posts to allow for file size.
@@ -122,17 +122,17 @@ public sealed class ServiceClient
             avrStatus = UpdateResult.NoInternet;
             if (wex.Status == WebExceptionStatus.ProtocolError)
             {
-                AppContext.ErrorLogger.boc("Exception:{0}, WebExceptionStatus:", wex);
+                RegionCatalog.Logger.LogError("Exception:{0}, WebExceptionStatus:", wex);
             }
-            AppContext.ErrorLogger.boc("Exception:{0}, WebExceptionStatus:{1}", wex.ToString(), wex.Status);
+            RegionCatalog.Logger.LogInfo("Exception:{0}, WebExceptionStatus:{1}", wex.ToString(), wex.Status);
         }
         catch (Exception e)
         {
-            AppContext.ErrorLogger.boc(string.Empty, e);
+            RegionCatalog.Logger.LogError(string.Empty, e);
         }
         finally
         {
-            AppContext.ErrorLogger.boc("PostDataToService:Exit-Called:" + serviceURI + ", With Error Code:" + avrStatus.ToString());
+            RegionCatalog.Logger.LogInfo("PostDataToService:Exit-Called:" + serviceURI + ", With Error Code:" + avrStatus.ToString());
         }
         return result;
     }

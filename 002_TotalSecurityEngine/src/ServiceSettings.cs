@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-using TotalSecurityEngine.Base.cEnumsAll;
+using static TotalSecurityEngine.Base.cEnumsAll;
 
 /// <summary>
 /// Holds a set of settings values.

@@ -33,7 +33,8 @@ public sealed class SqliteDatabase
 	public SqliteDatabase()
 	{
 		_sqlliteDefaultUser = "Admin";
-		_sqlliteDefaultpwd = "<db-password>";
+		// No password: the SQLite library served here has no encryption, and opening with one fails.
+		_sqlliteDefaultpwd = string.Empty;
 		_CreateDB = true;
 		_CompressDB = true;
 		_SqliteConn = new SQLiteConnection("");
@@ -110,7 +111,12 @@ public sealed class SqliteDatabase
 	public void ApplyConnection(string ADB , string dbname, bool CompressDB, bool CreateDB, string sqlliteDefaultUser, string sqlliteDefaultpwd)
 	{
 		string ConnString = string.Format(@"Data Source={0};Version=3;New={1};Compress={2};synchronous=ON;username={3};password={4}",
-			Path.Combine(ADB, dbname), CreateDB, CompressDB, sqlliteDefaultUser, sqlliteDefaultpwd);
+			Path.Combine(ADB, dbname).Replace('\\', Path.DirectorySeparatorChar), CreateDB, CompressDB, sqlliteDefaultUser, sqlliteDefaultpwd);
+		// An empty password is left out: given at all, the library tries to set it and fails.
+		if (string.IsNullOrEmpty(sqlliteDefaultpwd))
+		{
+			ConnString = ConnString.Substring(0, ConnString.LastIndexOf(";password="));
+		}
 		if (_SqliteConn == null)
 		{
 			_SqliteConn = new SQLiteConnection(ConnString);
@@ -154,7 +160,7 @@ public sealed class SqliteDatabase
 
 	public string BuildConnectionStringCore(string ADB, string dbname, bool CompressDB, bool CreateDB, string sqlliteDefaultUser, string sqlliteDefaultpwd)
 	{
-		string ConnString = string.Format("Data Source={0};Version=3;New={1};Compress={2};synchronous=OFF;",Path.Combine(ADB, dbname),CreateDB,CompressDB);
+		string ConnString = string.Format("Data Source={0};Version=3;New={1};Compress={2};synchronous=OFF;",Path.Combine(ADB, dbname).Replace('\\', Path.DirectorySeparatorChar),CreateDB,CompressDB);
 		
 		return ConnString;
 	}
@@ -170,7 +176,7 @@ public sealed class SqliteDatabase
 		}
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.WriteLog("cSQliteFunction|FillBlankDataSet|", ex);
+			RegionCatalog.Logger.LogError("cSQliteFunction|FillBlankDataSet|", ex);
 		}
 		
 
@@ -205,7 +211,7 @@ public sealed class SqliteDatabase
 	  
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.WriteLog("cSqLiteFunction|UpdateViaDataSet()|exception:",ex);
+			RegionCatalog.Logger.LogError("cSqLiteFunction|UpdateViaDataSet()|exception:",ex);
 		}
 		return ret;
 	}
@@ -232,7 +238,7 @@ public sealed class SqliteDatabase
 		}
 		catch(Exception ex)
 		{
-			AppContext.ErrorLogger.WriteLog(String.Format("cSqliteFunction|SelectData({0})",SQLQry),ex);
+			RegionCatalog.Logger.LogError(String.Format("cSqliteFunction|SelectData({0})",SQLQry),ex);
 			return ResultSet;
 		}
 	}
@@ -251,7 +257,7 @@ public sealed class SqliteDatabase
 		}
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.WriteLog(String.Format("cSqliteFunction|SelectDataReader({0})", SQLQry), ex);
+			RegionCatalog.Logger.LogError(String.Format("cSqliteFunction|SelectDataReader({0})", SQLQry), ex);
 			return dr;
 		}
 		
@@ -315,7 +321,7 @@ public sealed class SqliteDatabase
 		}
 		catch(Exception ex)
 		{
-			AppContext.ErrorLogger.WriteLog(String.Format("cSqliteFunction|SelectData({0},{1})",SQLQry,fieldName),ex);
+			RegionCatalog.Logger.LogError(String.Format("cSqliteFunction|SelectData({0},{1})",SQLQry,fieldName),ex);
 			return ResultSet;
 		}
 	}
@@ -399,7 +405,7 @@ public sealed class SqliteDatabase
 		}
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.WriteLog(String.Format("getScalar({0})", qry), ex);
+			RegionCatalog.Logger.LogError(String.Format("getScalar({0})", qry), ex);
 			if (_SqliteConn.State == ConnectionState.Open)
 			{
 				_SqliteConn.Close();
@@ -435,7 +441,7 @@ public sealed class SqliteDatabase
 			{
 				_SqliteConn.Close();
 			}
-			AppContext.ErrorLogger.WriteLog(String.Format("getScalar({0})", qry), ex);
+			RegionCatalog.Logger.LogError(String.Format("getScalar({0})", qry), ex);
 			return res;
 
 		}
@@ -474,7 +480,7 @@ public sealed class SqliteDatabase
 				_SqliteConn.Close();
 			}
 
-			AppContext.ErrorLogger.WriteLog(String.Format("getMax({0})",tblName), ex);
+			RegionCatalog.Logger.LogError(String.Format("getMax({0})",tblName), ex);
 			return ret;
 
 		}
@@ -632,7 +638,7 @@ public sealed class SqliteDatabase
 		}
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.WriteLog(String.Format("insertData({0})|error:", TableName), ex);
+			RegionCatalog.Logger.LogError(String.Format("insertData({0})|error:", TableName), ex);
 			_SqliteConn.Close();
 			if (this.cmd != null)
 			{
@@ -689,7 +695,7 @@ public sealed class SqliteDatabase
 		}
 		catch (Exception ex)
 		{
-			AppContext.ErrorLogger.WriteLog(String.Format("doesTableExist({0})|error:",tableName),ex);
+			RegionCatalog.Logger.LogError(String.Format("doesTableExist({0})|error:",tableName),ex);
 			ret = false;
 		}
 

@@ -98,14 +98,14 @@ public sealed class StartupManager2
             // Folders and paths that don't resolve to an existing file after environment expansion
             // get no version data or icon and are marked NotScanned. Only existing files are
             // marked Clean.
-            if (!FileUtilities.IsFolderType(binPath) && File.Exists(System.Environment.ExpandEnvironmentVariables(binPath)))
+            if (!NativeMethods.IsFolderType(binPath) && File.Exists(System.Environment.ExpandEnvironmentVariables(binPath)))
             {
                 FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(System.Environment.ExpandEnvironmentVariables(binPath));
                 fileCompany = versionInfo.CompanyName;
                 fileDescription = versionInfo.FileDescription;
                 if (m_virusDB)
                 {
-                    strBase64Icon = IconEncoder.GetFileIconString(binPath);
+                    strBase64Icon = IconEncoder.EncodeFileIcon(binPath);
                 }
                 action = eScanStatus.Clean;
                 versionInfo = null;
@@ -154,7 +154,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|AddFoundItem|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|AddFoundItem|", ex);
         }
     }
     /// <summary>
@@ -167,30 +167,30 @@ public sealed class StartupManager2
         {
             foreach (string path in RegistryPaths.RegCheckSoftware32)
             {
-                GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.HKEY_LOCAL_MACHINE, path);
+                GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path);
             }
             foreach (string path in RegistryPaths.RegCheckSoftware64)
             {
-                GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.HKEY_CURRENT_USER, path);
+                GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.CurrentUser, path);
             }
             // On a 64-bit OS each of these keys is read twice: once through the explicit view
             // chosen by the flag, and once more through the default view below. A value seen in
             // both passes is added twice, and the second copy is flagged as a duplicate.
             foreach (var path in RegistryPaths.RegcheckProductionSoftware)
             {
-                if (FileUtilities.GetOsBitness() == OsBitness.X64)
+                if (NativeMethods.GetOsArchitecture() == OsBitness.x64)
                 {
                     if (is_operatingSystem_32bit)
-                        GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.HKEY_LOCAL_MACHINE, path, RegistryViewOptions.RegistryView.Registry64);
+                        GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path, RegistryViewOptions.RegistryView.Registry64);
                     else
-                        GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.HKEY_LOCAL_MACHINE, path, RegistryViewOptions.RegistryView.Registry32);
+                        GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path, RegistryViewOptions.RegistryView.Registry32);
                 }
-                GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.HKEY_LOCAL_MACHINE, path);
+                GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path);
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|GetStatupItemsFromReg32_64|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|GetStatupItemsFromReg32_64|", ex);
         }
     }
     /// <summary>
@@ -206,7 +206,7 @@ public sealed class StartupManager2
             if (!string.IsNullOrEmpty(strRegLocation))
             {
                 // HKEY_LOCAL_MACHINE
-                if (strlocation == RegistryAccessor.RegistryHiveKind.HKEY_LOCAL_MACHINE)
+                if (strlocation == RegistryAccessor.RegistryHiveKind.LocalMachine)
                 {
                     try
                     {
@@ -238,14 +238,14 @@ public sealed class StartupManager2
                     }
                     catch (Exception ex)
                     {
-                        AppContext.ErrorLogger.LogError("cStartupManager|GetStatupItemFromSpecifiedView| inner|", ex);
+                        RegionCatalog.Logger.LogError("cStartupManager|GetStatupItemFromSpecifiedView| inner|", ex);
                     }
                 }
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|GetStatupItemFromSpecifiedView|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|GetStatupItemFromSpecifiedView|", ex);
         }
     }
     /// <summary>
@@ -261,11 +261,11 @@ public sealed class StartupManager2
             {
                 RegistryKey key = null;
                 // HKEY_LOCAL_MACHINE
-                if (strlocation == RegistryAccessor.RegistryHiveKind.HKEY_LOCAL_MACHINE)
+                if (strlocation == RegistryAccessor.RegistryHiveKind.LocalMachine)
                 {
                     key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strRegLocation, RegistryKeyPermissionCheck.Default);
                 }
-                else if (strlocation == RegistryAccessor.RegistryHiveKind.HKEY_CURRENT_USER)
+                else if (strlocation == RegistryAccessor.RegistryHiveKind.CurrentUser)
                 {
                     key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(strRegLocation, RegistryKeyPermissionCheck.Default);
                 }
@@ -296,7 +296,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|GetStatupItemFromDefaultView|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|GetStatupItemFromDefaultView|", ex);
         }
     }
 
@@ -328,7 +328,7 @@ public sealed class StartupManager2
         catch (Exception ex)
         {
             strTrimmedPath = strArgs = string.Empty;
-            AppContext.ErrorLogger.LogError("cStartupManager|CleanPath|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|CleanPath|", ex);
         }
     }
     /// <summary>
@@ -375,7 +375,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|DeleteFilesFromFolder|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|DeleteFilesFromFolder|", ex);
         }
         return bIsDeleted;
     }
@@ -388,7 +388,7 @@ public sealed class StartupManager2
         try
         {
             // The temp folder for startup items is emptied before each reload.
-            DeleteFilesFromFolder(AppContext.GetStartupItemsTempFolder());
+            DeleteFilesFromFolder(RegionCatalog.GetStartupItemsTempFolder());
             // Both lists are reused and emptied so that a reload never mixes in items from an
             // earlier scan.
             if (m_Suspicious == null)
@@ -414,7 +414,7 @@ public sealed class StartupManager2
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.LogError("cStartupManager|GetStartup()-->AddStartupFolder() 1|", ex);
+                RegionCatalog.Logger.LogError("cStartupManager|GetStartup()-->AddStartupFolder() 1|", ex);
             }
             try
             {
@@ -422,7 +422,7 @@ public sealed class StartupManager2
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.LogError("cStartupManager|GetStartup()-->AddStartupFolder() 2|", ex);
+                RegionCatalog.Logger.LogError("cStartupManager|GetStartup()-->AddStartupFolder() 2|", ex);
             }
             LoadOtherTasks();
             // After all sources are read, the public list keeps one item per Name. Later sources
@@ -431,7 +431,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|Get_StartManagerDetails|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|Get_StartManagerDetails|", ex);
         }
     }
     /// <summary>
@@ -466,7 +466,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|AddStartupFolder|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|AddStartupFolder|", ex);
         }
     }
     /// <summary>
@@ -480,7 +480,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|getOtherTask|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|getOtherTask|", ex);
         }
     }
 
@@ -514,7 +514,7 @@ public sealed class StartupManager2
         catch (Exception ex)
         {
             
-            AppContext.ErrorLogger.LogError("cStartupManager|GetUserGroups()| ", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|GetUserGroups()| ", ex);
         }
         finally
         {
@@ -551,7 +551,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|GetStartupItemsFromTaskSchedule|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|GetStartupItemsFromTaskSchedule|", ex);
         }
         return false;
     }
@@ -609,7 +609,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|AddTaskDetailsStartupItem|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|AddTaskDetailsStartupItem|", ex);
         }
     }
 
@@ -635,7 +635,7 @@ public sealed class StartupManager2
                     switch (item.StartupType)
                     {
                         case eStartupType.TaskSchedule:
-                            AppContext.TaskManager.DeleteTask(item.Name, false);
+                            RegionCatalog.TaskManager.DeleteTask(item.Name, false);
                             break;
                         case eStartupType.RegistryDefault_64_32_view:
                         case eStartupType.Registry32View:
@@ -653,7 +653,7 @@ public sealed class StartupManager2
                 switch (item.StartupType)
                 {
                     case eStartupType.TaskSchedule:
-                        AppContext.TaskManager.DeleteTask(item.Name, false);
+                        RegionCatalog.TaskManager.DeleteTask(item.Name, false);
                         break;
                     case eStartupType.RegistryDefault_64_32_view:
                     case eStartupType.Registry32View:
@@ -668,7 +668,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|RemoveStartupItem|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|RemoveStartupItem|", ex);
         }
         return bRet;
     }
@@ -689,7 +689,7 @@ public sealed class StartupManager2
                 switch (item.StartupType)
                 {
                     case eStartupType.TaskSchedule:
-                        AppContext.TaskManager.DeleteTask(item.Name, false);
+                        RegionCatalog.TaskManager.DeleteTask(item.Name, false);
                         break;
                     case eStartupType.RegistryDefault_64_32_view:
                     case eStartupType.Registry32View:
@@ -704,7 +704,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|CleanStartupItem|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|CleanStartupItem|", ex);
         }
         return bRet;
     }
@@ -730,7 +730,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|RemoveStartupFolderItem", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|RemoveStartupFolderItem", ex);
         }
         return isremoved;
     }
@@ -780,7 +780,7 @@ public sealed class StartupManager2
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|RemoveRegistryStartupItem|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|RemoveRegistryStartupItem|", ex);
         }
         return RetStatus;
     }
@@ -798,11 +798,11 @@ public sealed class StartupManager2
             schedule.SetDescription(item.Name);
             schedule.SetTriggerType(TaskTriggerType.Logon);
             schedule.SetStartBoundary(item.Args);
-            AppContext.TaskManager.AddNewTask(schedule);
+            RegionCatalog.TaskManager.AddNewTask(schedule);
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.LogError("cStartupManager|AddNewStartupItem|", ex);
+            RegionCatalog.Logger.LogError("cStartupManager|AddNewStartupItem|", ex);
         }
     }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 
-using TotalSecurityEngine.Base.cEnumsAll;
+using static TotalSecurityEngine.Base.cEnumsAll;
 
 public sealed class StringResources
 {
@@ -23,36 +23,36 @@ public sealed class StringResources
         string subscribedPhoneNo;
         try
         {
-            DatabaseHelper dbModule = new DatabaseHelper();
-            dbModule.cfg(AppContext.bxq(), true, true, true, "", "");
-            if (AppContext.brx.CurrentLanguage != null)
+            SqliteDatabase dbModule = new SqliteDatabase();
+            dbModule.ConnectDatabaseFile(RegionCatalog.GetStringsDbPath());
+            if (RegionCatalog.Settings.CurrentLanguage != null)
             {
-                AppContext.brx.CurrentLanguage.GetVersion();
+                RegionCatalog.Settings.CurrentLanguage.GetVersion();
             }
             // The table name comes from this value, so a null CurrentLanguage throws here and the
             // load fails.
-            string tableName = AppContext.brx.CurrentLanguage.GetVersion();
+            string tableName = RegionCatalog.Settings.CurrentLanguage.GetVersion();
             // Double quotes inside the name are doubled so it stays one quoted identifier; a null
             // name becomes an empty one.
-            avrDSet = dbModule.dog("select * from \"" + (tableName ?? string.Empty).Replace("\"", "\"\"") + "\"");
+            avrDSet = dbModule.SelectData2("select * from \"" + (tableName ?? string.Empty).Replace("\"", "\"\"") + "\"");
 
             // For duplicate sId rows only the first is kept; keys are upper-cased, so ids
             // differing only by case collide and ToDictionary throws.
-            AppContext.bts = avrDSet.Tables[0].AsEnumerable()
+            RegionCatalog.resourceData = avrDSet.Tables[0].AsEnumerable()
                                     .GroupBy(tRow => tRow.Field<string>("sId")).Select(grp => grp.First())
                                     .ToDictionary(dRow => dRow.Field<string>("sId").ToUpper(), dRow => dRow.Field<string>("sVal"));
             if (replacePhoneNumber)
             {
-                subscribedPhoneNo = AppContext.bwp();
+                subscribedPhoneNo = RegionCatalog.GetSupportPhoneNumber();
                 if (string.IsNullOrEmpty(subscribedPhoneNo) == false)
                 {
                     // The phone number is replaced only when the table already has that entry, and
                     // the international entry is written with a +1 prefix, e.g. 5551234 becomes
                     // +15551234.
-                    if (AppContext.bts.ContainsKey("IDS_TELEPHONE_NO"))
+                    if (RegionCatalog.resourceData.ContainsKey("IDS_TELEPHONE_NO"))
                     {
-                        AppContext.bts["IDS_TELEPHONE_NO"] = subscribedPhoneNo;
-                        AppContext.bts["IDS_LIVE_INTL_PHONE"] = "+1" + subscribedPhoneNo;
+                        RegionCatalog.resourceData["IDS_TELEPHONE_NO"] = subscribedPhoneNo;
+                        RegionCatalog.resourceData["IDS_LIVE_INTL_PHONE"] = "+1" + subscribedPhoneNo;
                     }
                 }
             }
@@ -61,7 +61,7 @@ public sealed class StringResources
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("GetStringsFromDb()", ex);
+            RegionCatalog.Logger.LogError("GetStringsFromDb()", ex);
         }
         finally
         {
@@ -93,13 +93,13 @@ public sealed class StringResources
                 }
                 catch (Exception ex)
                 {
-                    AppContext.ErrorLogger.boc("FetchStringsFromINIOther()|inner ex : section : " + s, ex);
+                    RegionCatalog.Logger.LogError("FetchStringsFromINIOther()|inner ex : section : " + s, ex);
                 }
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.boc("FetchStringsFromINIOther()", ex);
+            RegionCatalog.Logger.LogError("FetchStringsFromINIOther()", ex);
         }
 
 
@@ -121,7 +121,7 @@ public sealed class StringResources
         }
         catch (Exception e)
         {
-            AppContext.ErrorLogger.boc("FetchStringsFromINIOther()", e);
+            RegionCatalog.Logger.LogError("FetchStringsFromINIOther()", e);
         }
         return mydicTem;
     }
@@ -138,30 +138,30 @@ public sealed class StringResources
         // it.
         if (sId == "IDS_APPNAME")
         {
-            result = AppContext.bxz();
+            result = RegionCatalog.GetProductName();
         }
         else
         {
-            if (AppContext.bts.ContainsKey(sId))
+            if (RegionCatalog.resourceData.ContainsKey(sId))
             {
-                str = AppContext.bts[sId];
+                str = RegionCatalog.resourceData[sId];
                 if (str.Contains("IDS_TELEPHONE_NO"))
                 {
                     // Placeholders are replaced in this order; a value inserted earlier is scanned
                     // again by later checks.
-                    str = str.Replace("IDS_TELEPHONE_NO", AppContext.bwp());
+                    str = str.Replace("IDS_TELEPHONE_NO", RegionCatalog.GetSupportPhoneNumber());
                 }
                 if (str.Contains("IDS_APPNAME"))
                 {
-                    str = str.Replace("IDS_APPNAME", AppContext.bxz());
+                    str = str.Replace("IDS_APPNAME", RegionCatalog.GetProductName());
                 }
                 if (str.Contains("IDS_SUPPORT_MAIL"))
                 {
-                    str = str.Replace("IDS_SUPPORT_MAIL", AppContext.dln());
+                    str = str.Replace("IDS_SUPPORT_MAIL", RegionCatalog.GetSupportEmail());
                 }
                 if (str.Contains("IDS_SUPPORT_EMAILTO"))
                 {
-                    str = str.Replace("IDS_SUPPORT_EMAILTO", AppContext.dln());
+                    str = str.Replace("IDS_SUPPORT_EMAILTO", RegionCatalog.GetSupportEmail());
                 }
                 // Trimming happens after the substitutions, so padding inside inserted values at
                 // either end is removed too.

@@ -213,7 +213,7 @@ public sealed partial class RegistryHelper
         return dictionaryReturnPaths;
     }
 
-    public static RegistryKey OpenRegistryKey(RegistryKey key, string subkey, bool writable, RegistryAccess flags)
+    public static RegistryKey OpenRegistryKey(RegistryKey key, string subkey, bool writable, RegistryHelper.Wow64AccessFlags flags)
     {
         // The caller-supplied flags are ORed into the access mask, so any WOW64 view bit passed
         // here overrides the default view.
@@ -381,7 +381,7 @@ public sealed class AppEntry : TotalSecurityEngine.Data.PropertyChanges
         set
         {
             _sAppName = value;
-            OnProgressChanged("sAppName");
+            OnPropertyChanged("sAppName");
         }
     }
     public string sAppPath
@@ -390,7 +390,7 @@ public sealed class AppEntry : TotalSecurityEngine.Data.PropertyChanges
         set
         {
             _sAppPath = value;
-            OnProgressChanged("sAppPath");
+            OnPropertyChanged("sAppPath");
         }
     }
     public string sStatus
@@ -399,7 +399,7 @@ public sealed class AppEntry : TotalSecurityEngine.Data.PropertyChanges
         set
         {
             _sStatus = value;
-            OnProgressChanged("sStatus");
+            OnPropertyChanged("sStatus");
         }
     }
     public bool IsAllowed
@@ -408,7 +408,7 @@ public sealed class AppEntry : TotalSecurityEngine.Data.PropertyChanges
         set
         {
             _isAllowed = value;
-            OnProgressChanged("IsAllowed");
+            OnPropertyChanged("IsAllowed");
         }
     }
     public string sCompanyName
@@ -417,7 +417,7 @@ public sealed class AppEntry : TotalSecurityEngine.Data.PropertyChanges
         set
         {
             _sCompanyName = value;
-            OnProgressChanged("sCompanyName");
+            OnPropertyChanged("sCompanyName");
         }
     }
     public bool IsSelected
@@ -426,7 +426,7 @@ public sealed class AppEntry : TotalSecurityEngine.Data.PropertyChanges
         set
         {
             _isSelected = value;
-            OnProgressChanged("IsSelected");
+            OnPropertyChanged("IsSelected");
         }
     }
 }

@@ -187,10 +187,10 @@ public sealed partial class WebFilter : FilterBase
             AddConnectionProgress(new ConnectionProgressHandler(OnBytesSent));
             #endregion
 
-            if (AppContext.IsProgramInstalled("firefox")) // ignore certificates for firefox
+            if (RegionCatalog.IsProgramInstalled("firefox")) // ignore certificates for firefox
             {
-                AppContext.IgnoreCertificates = true;
-                AppContext.ErrorLogger.Info("firefox Excluded.. not override certs", new object[0]);
+                RegionCatalog.IgnoreCertificates = true;
+                RegionCatalog.Logger.LogInfo("firefox Excluded.. not override certs", new object[0]);
             }
 
             if (InstallFirewallRules())
@@ -199,17 +199,17 @@ public sealed partial class WebFilter : FilterBase
 
                 mWebAssistantURL = BuildCommandUrls();
 
-                AppContext.DataAccess.GetFireWallSettings();
-                AppContext.DataAccess.GetAllRules();
+                RegionCatalog.Settings.GetFireWallSettings();
+                RegionCatalog.Settings.GetAllRules();
 
-                AppContext.DataAccess.GetProcessDetails();
+                RegionCatalog.Settings.GetProcessDetails();
 
                 LoadCustomLists();
             }
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("Filter|StartFireWall|", ex);
+            RegionCatalog.Logger.LogError("Filter|StartFireWall|", ex);
             eRetError = eErrorCodes.FAILED;
         }
 
@@ -225,7 +225,7 @@ public sealed partial class WebFilter : FilterBase
 
     private void OnUrlBlocked(ConnectionInfo connectionInfo)
     {
-        if (AppContext.ActiveFilter.IsEnabled == false)
+        if (RegionCatalog.Filter.IsEnabled == false)
             return;
 
         urlBlocked(connectionInfo);
@@ -233,7 +233,7 @@ public sealed partial class WebFilter : FilterBase
 
     private void OnConnectionClosed(ulong id)
     {
-        if (AppContext.ActiveFilter.IsEnabled == false)
+        if (RegionCatalog.Filter.IsEnabled == false)
             return;
 
         connectionClosed(id);
@@ -243,7 +243,7 @@ public sealed partial class WebFilter : FilterBase
 
     private void OnBytesReceived(ulong id, int dataSize)
     {
-        if (AppContext.ActiveFilter.IsEnabled == false)
+        if (RegionCatalog.Filter.IsEnabled == false)
             return;
 
         bytesReceived(id, dataSize);
@@ -251,7 +251,7 @@ public sealed partial class WebFilter : FilterBase
 
     private void OnBytesSent(ulong id, int dataSize)
     {
-        if (AppContext.ActiveFilter.IsEnabled == false)
+        if (RegionCatalog.Filter.IsEnabled == false)
             return;
 
         bytesSent(id, dataSize);
@@ -429,7 +429,7 @@ public sealed partial class WebFilter : FilterBase
             if (!_gUtility.IsProcessAllowedForBlock(id, ref strResponse))
             {
                 IsBlockedbyUser = true;
-                AppContext.DataAccess.InsertFirewallLog(strResponse, FirewallOperation.BLOCK_APP);
+                RegionCatalog.Settings.InsertFirewallLog(strResponse, FirewallOperation.BLOCK_APP);
                 return IsBlockedbyUser;
             }
 
@@ -443,7 +443,7 @@ public sealed partial class WebFilter : FilterBase
 
             if (!(eCommandResult == eWebAssistantCommand.NONE || string.IsNullOrEmpty(strHostPath)))
             {
-                if (eCommandResult == eWebAssistantCommand.USERACTION && strHostPath.IndexOf(EnumHelper2.GetDescription(WebsiteUnlockFlag.WEBSITEON)) >= 0)
+                if (eCommandResult == eWebAssistantCommand.USERACTION && strHostPath.IndexOf(EnumHelper.GetDescription(WebsiteUnlockFlag.WEBSITEON)) >= 0)
                 {
                     Uri actionURI = new Uri(strHostPath, UriKind.RelativeOrAbsolute);
                     string strWebSiteURL = string.Empty;
@@ -455,11 +455,11 @@ public sealed partial class WebFilter : FilterBase
 
                         strWebSiteURL = _gUtility.GetDomainNameFilter(strWalmostUnlockToken, true);
                         URl = _gUtility.GetDomainName(strWalmostUnlockToken);
-                        if (AppContext.DataAccess.UpdateRuleDetails(URl, true, strWebSiteURL))
+                        if (RegionCatalog.Settings.UpdateRuleDetails(URl, true, strWebSiteURL))
                         {
                             LoadAllRules();
                             SendsuccessPage(id, _gUtility.GetDomainNameFilter(stream_2_http_header["Referer"], true), false, true);
-                            AppContext.DataAccess.InsertFirewallLog(URl, FirewallOperation.ALLOW_CONNECTION);
+                            RegionCatalog.Settings.InsertFirewallLog(URl, FirewallOperation.ALLOW_CONNECTION);
                         }
                     }
                     actionURI = null;
@@ -481,7 +481,7 @@ public sealed partial class WebFilter : FilterBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+            RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
         }
 
         return IsBlockedbyUser;
@@ -504,7 +504,7 @@ public sealed partial class WebFilter : FilterBase
                     if (strHostByUser.ToLower().Trim().Contains(_gUtility.GetDomainName(_ruleInfo.sAddress.ToLower().Trim())))
                     {
                         bIsBlockedbyUser = true;
-                        AppContext.DataAccess.InsertFirewallLog(_ruleInfo.sAddress, FirewallOperation.DISALLOW_CONNECTION);
+                        RegionCatalog.Settings.InsertFirewallLog(_ruleInfo.sAddress, FirewallOperation.DISALLOW_CONNECTION);
                         break;
                     }
                 }
@@ -523,7 +523,7 @@ public sealed partial class WebFilter : FilterBase
                     if (strMatchedURL != null)
                     {
                         bIsBlockedbyUser = true;
-                        AppContext.DataAccess.InsertFirewallLog(strMatchedURL, FirewallOperation.DISALLOW_CONNECTION);
+                        RegionCatalog.Settings.InsertFirewallLog(strMatchedURL, FirewallOperation.DISALLOW_CONNECTION);
                         strMatchedURL = string.Empty;
                     }
                 }
@@ -531,7 +531,7 @@ public sealed partial class WebFilter : FilterBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+            RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
         }
 
         return bIsBlockedbyUser;
@@ -739,7 +739,7 @@ public sealed partial class WebFilter : FilterBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("cFilter|isByPassSSL", ex);
+            RegionCatalog.Logger.LogError("cFilter|isByPassSSL", ex);
         }
         return bIsBypass;
     }
@@ -770,7 +770,7 @@ public sealed partial class WebFilter : FilterBase
                             }
                             catch (Exception ex)
                             {
-                                AppContext.ErrorLogger.Error("cFilter: Inner : OT_SSL_HANDSHAKE_OUTGOING|dataPartAvailable", ex);
+                                RegionCatalog.Logger.LogError("cFilter: Inner : OT_SSL_HANDSHAKE_OUTGOING|dataPartAvailable", ex);
                             }
                         }
                         return eRet;
@@ -837,7 +837,7 @@ public sealed partial class WebFilter : FilterBase
         if (!FilterUtils.Initialize(this, _gUtility.GetLogDirectory()))
             return false;
 
-        FilterUtils.SetRootCertificate(AppContext.RootCertificateName);
+        FilterUtils.SetRootCertificate(RegionCatalog.RootCertificateName);
 
         if (FirewallApi.Init("qualetra", FilterUtils.GetEventHandler()) != ApiStatus.Success)
         {
@@ -913,7 +913,7 @@ public sealed partial class WebFilter : FilterBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error($"Filter|UpdateCountersResponse", ex);
+            RegionCatalog.Logger.LogError($"Filter|UpdateCountersResponse", ex);
         }
     }
     #endregion
@@ -924,7 +924,7 @@ public sealed partial class WebFilter : FilterBase
         try
         {
 
-            AppSettings objFirewallSettings = AppContext.DataAccess.GetFireWallSettings();
+            AppSettings objFirewallSettings = RegionCatalog.Settings.GetFireWallSettings();
 
             if (objFirewallSettings != null)
             {
@@ -938,7 +938,7 @@ public sealed partial class WebFilter : FilterBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("cMainWorker::GetFirewallSettings : ", ex);
+            RegionCatalog.Logger.LogError("cMainWorker::GetFirewallSettings : ", ex);
         }
     }
     internal void SetSslEnabled(bool bFlag)
@@ -946,11 +946,11 @@ public sealed partial class WebFilter : FilterBase
         try
         {
             SslEnabled = bFlag;
-            AppContext.ErrorLogger.Info("FirewallSSL::SSL : {0}", new object[] { SslEnabled });
+            RegionCatalog.Logger.LogInfo("FirewallSSL::SSL : {0}", new object[] { SslEnabled });
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("cMainWorker::FirewallSSL : ", ex);
+            RegionCatalog.Logger.LogError("cMainWorker::FirewallSSL : ", ex);
         }
     }
     internal void LoadAllRules()
@@ -958,11 +958,11 @@ public sealed partial class WebFilter : FilterBase
         try
         {
             Rules = new List<AddressRule>();
-            Rules = AppContext.DataAccess.GetAllRules();
+            Rules = RegionCatalog.Settings.GetAllRules();
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("cMainWorker::GetFirewallSettings : ", ex);
+            RegionCatalog.Logger.LogError("cMainWorker::GetFirewallSettings : ", ex);
         }
     }
     public Dictionary<eWebAssistantCommand, string> BuildCommandUrls()
@@ -974,11 +974,11 @@ public sealed partial class WebFilter : FilterBase
             WebAssistantURLDictionary = new Dictionary<eWebAssistantCommand, string>();
             eWebAssistantCommand[] eAllowedCommand = (eWebAssistantCommand[])Enum.GetValues(typeof(eWebAssistantCommand));
             for (nIDX = 0; nIDX < eAllowedCommand.Length; nIDX++)
-                WebAssistantURLDictionary.Add(eAllowedCommand[nIDX], string.Format(@"{0}{1}/{2}", AppContext.GetServiceUrl(), AppContext.WebAssistantPath, EnumHelper2.GetDescription(eAllowedCommand[nIDX])));
+                WebAssistantURLDictionary.Add(eAllowedCommand[nIDX], string.Format(@"{0}{1}/{2}", RegionCatalog.GetServiceUrl(), RegionCatalog.WebAssistantPath, EnumHelper.GetDescription(eAllowedCommand[nIDX])));
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("cUtils|IsAppURL", ex);
+            RegionCatalog.Logger.LogError("cUtils|IsAppURL", ex);
         }
         return (WebAssistantURLDictionary);
     }
@@ -995,7 +995,7 @@ public sealed partial class WebFilter : FilterBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("Filter|GetWebAssistanctEvent", ex);
+            RegionCatalog.Logger.LogError("Filter|GetWebAssistanctEvent", ex);
         }
         return (eEvent);
     }
@@ -1054,27 +1054,27 @@ public sealed partial class WebFilter : FilterBase
             UrlWhiteList = new List<string>();
             AppWhiteList = new List<string>();
             SslWhiteList = new List<string>();
-            AppContext.ListBlockFileName = new List<String>();
+            RegionCatalog.FirewallExcludeAppList = new List<String>();
             objXmlData = new ListLoader();
             UrlWhiteList = objXmlData.GetCustomValues(WhitelistEntryType.URL);
             AppWhiteList = objXmlData.GetCustomValues(WhitelistEntryType.Application);
             SslWhiteList = objXmlData.GetCustomValues(WhitelistEntryType.SSL);
-            AppContext.ListBlockFileName = objXmlData.GetCustomValues(WhitelistEntryType.SSLEXE);
+            RegionCatalog.FirewallExcludeAppList = objXmlData.GetCustomValues(WhitelistEntryType.SSLEXE);
             UpdateProcessfromDB();
-            AppContext.DataAccess.GetProcessDetails();
+            RegionCatalog.Settings.GetProcessDetails();
             if (UrlWhiteList != null)
-                AppContext.ErrorLogger.Info("White List URL Loaded Custom DB : {0}", new object[] { UrlWhiteList.Count() });
+                RegionCatalog.Logger.LogInfo("White List URL Loaded Custom DB : {0}", new object[] { UrlWhiteList.Count() });
             if (AppWhiteList != null)
-                AppContext.ErrorLogger.Info("White List App Loaded Custom DB : {0}", new object[] { AppWhiteList.Count() });
+                RegionCatalog.Logger.LogInfo("White List App Loaded Custom DB : {0}", new object[] { AppWhiteList.Count() });
             if (SslWhiteList != null)
-                AppContext.ErrorLogger.Info("White List SSL URL Loaded Custom DB : {0}", new object[] { SslWhiteList.Count() });
+                RegionCatalog.Logger.LogInfo("White List SSL URL Loaded Custom DB : {0}", new object[] { SslWhiteList.Count() });
 
-            if (AppContext.ListBlockFileName != null)
-                AppContext.ErrorLogger.Info("White List SSL EXE APP Loaded Custom DB : {0}", new object[] { AppContext.ListBlockFileName.Count() });
+            if (RegionCatalog.FirewallExcludeAppList != null)
+                RegionCatalog.Logger.LogInfo("White List SSL EXE APP Loaded Custom DB : {0}", new object[] { RegionCatalog.FirewallExcludeAppList.Count() });
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("Filter|LoadCustomDB", ex);
+            RegionCatalog.Logger.LogError("Filter|LoadCustomDB", ex);
         }
         finally
         {
@@ -1097,7 +1097,7 @@ public sealed partial class WebFilter : FilterBase
 
             foreach (var appname in AppWhiteList)
             {
-                cProcessDetails processdetails = AppContext.ProcessDetails.FirstOrDefault(s => s.sProcessName == appname);
+                cProcessDetails processdetails = RegionCatalog.ProcessList.FirstOrDefault(s => s.sProcessName == appname);
                 if (processdetails != null)
                 {
                     if (!processdetails.IsAllowedbyUser)
@@ -1109,7 +1109,7 @@ public sealed partial class WebFilter : FilterBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("Filter|UpdateProcessfromDB", ex);
+            RegionCatalog.Logger.LogError("Filter|UpdateProcessfromDB", ex);
         }
     }
 
@@ -1139,7 +1139,7 @@ public sealed partial class WebFilter : FilterBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.Error("Filter|IsAllowedApp", ex);
+            RegionCatalog.Logger.LogError("Filter|IsAllowedApp", ex);
         }
 
         return (bRet);

@@ -219,7 +219,7 @@ public sealed class WebScanner : cBase
             {
                 this.ScanResults.Clear();
             }
-            if (!File.Exists(AppContext.GetCoreFilePath()))
+            if (!File.Exists(RegionCatalog.GetToolPath()))
             {
                 return;
             }
@@ -229,8 +229,8 @@ public sealed class WebScanner : cBase
                 // here runs when no browser is enabled or the core file is missing, but
                 // ScanStarted has already fired and ScanCompleted still fires from the finally
                 // block.
-                string datas = this.AddonScanner.RunProcessCaptureOutput(AppContext.GetCoreFilePath(), "addonstate all", true, false, true);
-                AppContext.ErrorLogger.WriteToLog("addonstate all={0}", new object[] { datas });
+                string datas = this.AddonScanner.RunProcessCaptureOutput(RegionCatalog.GetToolPath(), "addonstate all", true, false, true);
+                RegionCatalog.Logger.LogInfo("addonstate all={0}", new object[] { datas });
                 if (!string.IsNullOrEmpty(datas))
                 {
                     // The core's output is expected to be a JSON object whose "data" field holds a
@@ -267,7 +267,7 @@ public sealed class WebScanner : cBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteToLog("cWebScanner|StartWebScan", ex);
+            RegionCatalog.Logger.LogError("cWebScanner|StartWebScan", ex);
         }
         finally
         {
@@ -310,7 +310,7 @@ public sealed class WebScanner : cBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteToLog("cWebScanner|GetExtensionActionStat", ex);
+            RegionCatalog.Logger.LogError("cWebScanner|GetExtensionActionStat", ex);
         }
         return none;
     }
@@ -334,7 +334,7 @@ public sealed class WebScanner : cBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteToLog("cWebScanner|ParseJson|input" + scanResult, ex);
+            RegionCatalog.Logger.LogError("cWebScanner|ParseJson|input" + scanResult, ex);
         }
         return default(T);
     }
@@ -343,7 +343,7 @@ public sealed class WebScanner : cBase
     {
         try
         {
-            string datas = this.AddonScanner.RunProcessCaptureOutput(AppContext.GetCoreFilePath(), "addonstate " + btype.ToString(), true, false, true);
+            string datas = this.AddonScanner.RunProcessCaptureOutput(RegionCatalog.GetToolPath(), "addonstate " + btype.ToString(), true, false, true);
             if (!string.IsNullOrEmpty(datas))
             {
                 // If the "data" field does not parse, ParseJsonField returns null and the .State
@@ -353,7 +353,7 @@ public sealed class WebScanner : cBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteToLog("cWebScanner|GetSingleExtensionStatus", ex);
+            RegionCatalog.Logger.LogError("cWebScanner|GetSingleExtensionStatus", ex);
         }
         return eExtensionStatus.None;
     }
@@ -367,12 +367,12 @@ public sealed class WebScanner : cBase
             // its opposite. The toggled value is what gets returned, and it stays None if an
             // exception is thrown.
             none = this.GetToggledExtensionStatus(estat, btype == eBrowserType.GoogleChrome);
-            AppContext.ErrorLogger.WriteToLog("addon {0} {1}", new object[] { btype.ToString(), (int) none });
-            this.AddonScanner.RunProcessGetExitCode(AppContext.GetCoreFilePath(), string.Format("addon {0} {1}", btype.ToString(), (int) none), isGPO, true, false);
+            RegionCatalog.Logger.LogInfo("addon {0} {1}", new object[] { btype.ToString(), (int) none });
+            this.AddonScanner.RunProcessGetExitCode(RegionCatalog.GetToolPath(), string.Format("addon {0} {1}", btype.ToString(), (int) none), isGPO, true, false);
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteToLog("cWebScanner|SetSingleExtensionStatus", ex);
+            RegionCatalog.Logger.LogError("cWebScanner|SetSingleExtensionStatus", ex);
         }
         return none;
     }
@@ -381,8 +381,8 @@ public sealed class WebScanner : cBase
     {
         try
         {
-            string datas = this.AddonScanner.RunProcessCaptureOutput(AppContext.GetCoreFilePath(), string.Format("addonstate {0}", btype.ToString()), isGPO, false, true);
-            AppContext.ErrorLogger.WriteToLog("addonstate {0}={1}", new object[] { btype.ToString(), datas });
+            string datas = this.AddonScanner.RunProcessCaptureOutput(RegionCatalog.GetToolPath(), string.Format("addonstate {0}", btype.ToString()), isGPO, false, true);
+            RegionCatalog.Logger.LogInfo("addonstate {0}={1}", new object[] { btype.ToString(), datas });
             if (!string.IsNullOrEmpty(datas))
             {
                 WebProperties properties = this.ParseJsonField<WebProperties>(datas, "data");
@@ -397,7 +397,7 @@ public sealed class WebScanner : cBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteToLog("GeneralSettingsViewModel|GetSingleExtensionStatus", ex);
+            RegionCatalog.Logger.LogError("GeneralSettingsViewModel|GetSingleExtensionStatus", ex);
         }
         return estat;
     }
@@ -418,11 +418,11 @@ public sealed class WebScanner : cBase
                 // All is used only to walk every entry. The delegate always returns true, so
                 // iteration never stops early and the result is discarded.
                 lstResults.All<WebScanResult>(delegate(WebScanResult sd) {
-                    AppContext.ErrorLogger.WriteToLog("addon {0} 3", new object[] { sd.wbType.ToString() });
+                    RegionCatalog.Logger.LogInfo("addon {0} 3", new object[] { sd.wbType.ToString() });
                     // Each entry's Status is sent as the numeric target state, so the list is
                     // expected to hold statuses already toggled by StartWebScan. The log line
                     // always records "3" regardless of the value actually sent.
-                    this.AddonScanner.RunProcessGetExitCode(AppContext.GetCoreFilePath(), string.Format("addon {0} {1}", sd.wbType.ToString(), (int) sd.Status), false, true, false);
+                    this.AddonScanner.RunProcessGetExitCode(RegionCatalog.GetToolPath(), string.Format("addon {0} {1}", sd.wbType.ToString(), (int) sd.Status), false, true, false);
                     fixedCount++;
                     if (this.IndexedResult != null)
                     {
@@ -438,7 +438,7 @@ public sealed class WebScanner : cBase
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteToLog("cWebScanner|FixAllExtensionIssues", ex);
+            RegionCatalog.Logger.LogError("cWebScanner|FixAllExtensionIssues", ex);
         }
         // Always returns false, whether the fixes succeed or an exception is caught.
         return false;
@@ -512,12 +512,12 @@ public sealed class WebScanner : cBase
         {
             // The core's output is ignored. The method reports failure only when launching or
             // running the process throws.
-            this.AddonScanner.RunProcessCaptureOutput(AppContext.GetCoreFilePath(), "addonuninstall all", isGPO, false, true);
+            this.AddonScanner.RunProcessCaptureOutput(RegionCatalog.GetToolPath(), "addonuninstall all", isGPO, false, true);
         }
         catch (Exception ex)
         {
             success = false;
-            AppContext.ErrorLogger.WriteToLog("cWebScanner|UninstallAllAddon", ex);
+            RegionCatalog.Logger.LogError("cWebScanner|UninstallAllAddon", ex);
         }
         return success;
     }
@@ -528,12 +528,12 @@ public sealed class WebScanner : cBase
         {
             // Always requests state 3 for the browser, regardless of its current state.
             string str = string.Format("addon {0} 3", browser.ToString());
-            AppContext.ErrorLogger.WriteToLog(str, new object[0]);
-            this.AddonScanner.RunProcessGetExitCode(AppContext.GetCoreFilePath(), str, false, true, false);
+            RegionCatalog.Logger.LogInfo(str, new object[0]);
+            this.AddonScanner.RunProcessGetExitCode(RegionCatalog.GetToolPath(), str, false, true, false);
         }
         catch (Exception ex)
         {
-            AppContext.ErrorLogger.WriteToLog("cWebScanner|InstallExtensionByBrowser", ex);
+            RegionCatalog.Logger.LogError("cWebScanner|InstallExtensionByBrowser", ex);
         }
     }
 

@@ -188,7 +188,7 @@ public sealed class DigitalCertificate
             X509Certificate ReceivedDigitalCert = X509Certificate.CreateFromSignedFile(FilePath);
             X509Certificate2 bcc = new X509Certificate2(ReceivedDigitalCert);
             Byte[] dd = bcc.GetPublicKey();
-            UInt64 ui = PublicKeyHasher.Hash(0, dd);
+            UInt64 ui = Crc64Hash.ComputeCrc(0, dd);
             _ReservedDigitalCertificateKey = ui;
             _Subject = bcc.Subject;
             _Issuer = bcc.Issuer;
@@ -198,7 +198,7 @@ public sealed class DigitalCertificate
             ReceivedDigitalCert = null;
             dd = null;
         }
-        catch (Exception ex) { AppHost.ErrorLogger.LogMessage("cDigitalCertificate|GetDigitalSignature|error", ex); }
+        catch (Exception ex) { RegionCatalog.Logger.LogError("cDigitalCertificate|GetDigitalSignature|error", ex); }
     }
 
     /// <summary>
@@ -611,6 +611,6 @@ public sealed class DigitalCertificate
             }
 
         }
-        catch (Exception err) { AppHost.ErrorLogger.LogMessage("cDigitalCertificates::VerifyTrust : ", err); }
+        catch (Exception err) { RegionCatalog.Logger.LogError("cDigitalCertificates::VerifyTrust : ", err); }
     }
 }

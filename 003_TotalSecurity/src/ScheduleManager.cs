@@ -4,7 +4,7 @@ using System;
 using System.Linq;
 using System.Security.Principal;
 using System.ServiceProcess;
-using DorveNiaEngine.Base;
+using TotalSecurityEngine.Base;
 
 #region Agent Task Scheduler
 public sealed class ScheduleManager
@@ -34,8 +34,8 @@ public sealed class ScheduleManager
         Action<TaskFolder> FolderActionDeleteScheduleItem = (oFolder) =>
          {
              var oDeleteTasks = (from task in oFolder.GetTasks() where task.Name == folderName select task).ToList();
-             //Delete each line
-             for (int i = 0; i <= oDeleteTasks.Count; i++)
+             //Delete each line (once per match: DeleteTask throws when the name is gone)
+             for (int i = 0; i < oDeleteTasks.Count; i++)
              {
                  try
                  {
@@ -43,13 +43,13 @@ public sealed class ScheduleManager
                  }
                  catch (Exception lException)
                  {
-                     AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|DeleteSchedule|in TaskFolder loop|", lException);
+                     RegionCatalog.Logger.LogError("cTaskScheduler|DeleteSchedule|in TaskFolder loop|", lException);
                  }
              }
          };
         try
         {
-            if (bForceXp && AppHost.FileHelper.IsXpOperatingSystem())
+            if (bForceXp && RegionCatalog.Helper.IsLegacyWindows())
             {
                 DeleteStartupEntryOnXP(folderName);
                 return;
@@ -67,14 +67,14 @@ public sealed class ScheduleManager
                     }
                     catch (Exception lException)
                     {
-                        AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|DeleteSchedule|in TaskFolder loop|", lException);
+                        RegionCatalog.Logger.LogError("cTaskScheduler|DeleteSchedule|in TaskFolder loop|", lException);
                     }
                 }
             }
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|DeleteSchedule", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteSchedule", lException);
         }
         finally
         {
@@ -93,7 +93,7 @@ public sealed class ScheduleManager
         TaskService tasksService = null;            
         try
         {
-            if (bForceXp && ScanUtils.IsWindowsXpOrOlder())
+            if (bForceXp && ScanUtils.IsLegacyWindows())
             {
                 DeleteStartupEntryOnXP(taskName);
                 return;
@@ -133,7 +133,7 @@ public sealed class ScheduleManager
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|DeleteRegistrySchedule", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteRegistrySchedule", lException);
         }
         finally
         {
@@ -161,7 +161,7 @@ public sealed class ScheduleManager
                 }
                 catch (Exception lException)
                 {
-                    AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|DeleteRegistrySchedule", lException);
+                    RegionCatalog.Logger.LogError("cTaskScheduler|DeleteRegistrySchedule", lException);
                 }
             }
             if (subTaskFolder.SubFolders.Count() > 0)
@@ -178,7 +178,7 @@ public sealed class ScheduleManager
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|DeleteRegistrySchedule", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteRegistrySchedule", lException);
         }
     }
 
@@ -187,15 +187,15 @@ public sealed class ScheduleManager
     /// </summary>
     /// <param name="taskDetails">The task details.</param>
     /// <returns><c>true</c> if success <c>false</c> otherwise.</returns>
-    public bool SetSchedule(ScanScheduleConfig taskDetails)
+    public bool SetSchedule(ScheduleInfo taskDetails)
     {
         bool bIsSucceeded = false;
         try
         {
-            string TaskName = taskDetails.GetTaskArguments() ?? AppHost.GetServiceDisplayName();
-            if (ScanUtils.IsWindowsXpOrOlder() && taskDetails.GetTriggerType() == TaskTriggerType.Logon)
+            string TaskName = taskDetails.GetTaskName() ?? RegionCatalog.GetScanTaskName();
+            if (ScanUtils.IsLegacyWindows() && taskDetails.GetTriggerType() == TaskTriggerType.Logon)
             {
-                TaskName = taskDetails.GetTaskArguments() ?? AppHost.GetTrayDisplayName();
+                TaskName = taskDetails.GetTaskName() ?? RegionCatalog.GetStartupTaskName();
                 bIsSucceeded = CreateStartupEntryOnXP(taskDetails, TaskName);
                 return bIsSucceeded;
             }
@@ -217,8 +217,8 @@ public sealed class ScheduleManager
                         break;
                     case TaskTriggerType.Logon:
                         {
-                            TaskName = taskDetails.GetTaskArguments() ?? AppHost.GetTrayDisplayName();
-                            if (ScanUtils.IsWindowsXpOrOlder())
+                            TaskName = taskDetails.GetTaskName() ?? RegionCatalog.GetStartupTaskName();
+                            if (ScanUtils.IsLegacyWindows())
                             {
                                 bIsSucceeded = CreateStartupEntryOnXP(taskDetails, TaskName);
                                 return bIsSucceeded;
@@ -233,7 +233,7 @@ public sealed class ScheduleManager
 
                 if (Environment.OSVersion.Version.Major > 5)
                 {
-                    taskDefinintion.RegistrationInfo.Description = taskDetails.GetTaskAuthor();
+                    taskDefinintion.RegistrationInfo.Description = taskDetails.GetDescription();
                     taskDefinintion.Settings.Priority = System.Diagnostics.ProcessPriorityClass.Normal;
                     taskDefinintion.Settings.DisallowStartIfOnBatteries = false;
                     taskDefinintion.Settings.StopIfGoingOnBatteries = false;
@@ -243,7 +243,7 @@ public sealed class ScheduleManager
                     taskDefinintion.Principal.RunLevel = TaskRunLevel.Highest;
 
                 }
-                taskDefinintion.Actions.Add(new ExecAction(taskDetails.GetTaskName(), taskDetails.GetTaskDescription(), null));
+                taskDefinintion.Actions.Add(new ExecAction(taskDetails.GetProgramPath(), taskDetails.GetArguments(), null));
                 
                 tasksService.RootFolder.RegisterTaskDefinition(TaskName, taskDefinintion);
                 bIsSucceeded = true;
@@ -252,7 +252,7 @@ public sealed class ScheduleManager
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|SetSchedule", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|SetSchedule", lException);
         }
 
         return bIsSucceeded;
@@ -267,21 +267,21 @@ public sealed class ScheduleManager
     /// </summary>
     /// <param name="taskDetails">The task details.</param>
     /// <returns>true if startup entry created</returns>
-    public bool CreateStartupEntryOnXP(ScanScheduleConfig taskDetails, string taskName)
+    public bool CreateStartupEntryOnXP(ScheduleInfo taskDetails, string taskName)
     {
         bool bIsSucceeded = false;
         try
         {
-            AppHost.ErrorLogger.WriteExceptionLog("inside CreateStartupEntryOnXP");
+            RegionCatalog.Logger.LogInfo("inside CreateStartupEntryOnXP");
             Registry.SetValue(@"hkey_local_machine\Software\Microsoft\Windows\CurrentVersion\Run", taskName,
-                       @"""" + taskDetails.GetTaskName() + @""" " + taskDetails.GetTaskDescription());
+                       @"""" + taskDetails.GetProgramPath() + @""" " + taskDetails.GetArguments());
             Registry.SetValue(@"hkey_current_user\Software\Microsoft\Windows\CurrentVersion\Run", taskName,
-                       @"""" + taskDetails.GetTaskName() + @""" " + taskDetails.GetTaskDescription());
+                       @"""" + taskDetails.GetProgramPath() + @""" " + taskDetails.GetArguments());
             return bIsSucceeded;
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|CreateStartupEntryOnXP|", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|CreateStartupEntryOnXP|", lException);
         }
         return bIsSucceeded;
     }
@@ -313,7 +313,7 @@ public sealed class ScheduleManager
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|DeleteStartupEntryOnXP|", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|DeleteStartupEntryOnXP|", lException);
         }
         return bIsSucceeded;
     }
@@ -330,7 +330,7 @@ public sealed class ScheduleManager
             using (TaskService ts = new TaskService())
             {
                 TaskCollection lstTasks = ts.RootFolder.GetTasks();
-                Task oTask = lstTasks.Where(info => info.Name == AppHost.GetServiceDisplayName()).FirstOrDefault();
+                Task oTask = lstTasks.Where(info => info.Name == RegionCatalog.GetScanTaskName()).FirstOrDefault();
                 if (oTask != null)
                 {
                     szNextRuntime = oTask.NextRunTime.ToLongDateString();
@@ -339,7 +339,7 @@ public sealed class ScheduleManager
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|GetNextScheduleRun|", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|GetNextScheduleRun|", lException);
         }
         return szNextRuntime;
     }
@@ -347,24 +347,24 @@ public sealed class ScheduleManager
     /// Gets the schedule run time if any.
     /// </summary>
     /// <returns>scanType, trigger type, repeat pattern and trigger</returns>
-    public ScanScheduleConfig GetScheduleDetails()
+    public ScheduleInfo GetScheduleDetails()
     {
-        ScanScheduleConfig oCalandarDetail = null;
+        ScheduleInfo oCalandarDetail = null;
         try
         {
             using (TaskService ts = new TaskService())
             {
                 TaskCollection lstTasks = ts.RootFolder.GetTasks();
-                Task oTask = lstTasks.Where(info => info.Name == AppHost.GetServiceDisplayName()).FirstOrDefault();
+                Task oTask = lstTasks.Where(info => info.Name == RegionCatalog.GetScanTaskName()).FirstOrDefault();
                 if (oTask != null)
                 {
                     Trigger oTrigger = oTask.Definition.Triggers.FirstOrDefault();
-                    oCalandarDetail = new ScanScheduleConfig();
-                    oCalandarDetail.oScanType = GetScanType(oTask.Definition);
+                    oCalandarDetail = new ScheduleInfo();
+                    oCalandarDetail.SetScanType(GetScanType(oTask.Definition));
                     if (oTrigger != null)
                     {
                         oCalandarDetail.SetTriggerType(oTrigger.TriggerType);
-                        oCalandarDetail.SetTaskPath(oTrigger.ToString());
+                        oCalandarDetail.SetTriggerText(oTrigger.ToString());
                         switch (oTrigger.TriggerType)
                         {
                             case TaskTriggerType.Logon:
@@ -389,7 +389,7 @@ public sealed class ScheduleManager
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|GetScheduleDetails|", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|GetScheduleDetails|", lException);
         }
         return oCalandarDetail;
     }
@@ -399,7 +399,7 @@ public sealed class ScheduleManager
     /// </summary>
     /// <param name="taskDefinition">The task definition.</param>
     /// <returns>scan category matching the arguments if found, otherwise QuickScan</returns>
-    private DorveNiaEngine.Base.cEnums.eScanCategory GetScanType(TaskDefinition taskDefinition)
+    private cEnums.eScanCategory GetScanType(TaskDefinition taskDefinition)
     {
         ExecAction oAction = null;
         cEnums.eScanCategory oScanType = cEnums.eScanCategory.QuickScan;
@@ -420,7 +420,7 @@ public sealed class ScheduleManager
                     }
                     catch (Exception lException)
                     {
-                        AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|GetScanType| in Microsoft.Win32.TaskScheduler.Action|", lException);
+                        RegionCatalog.Logger.LogError("cTaskScheduler|GetScanType| in Microsoft.Win32.TaskScheduler.Action|", lException);
                     }
                 }
                 if (oAction != null)
@@ -443,7 +443,7 @@ public sealed class ScheduleManager
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|GetScanType|", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|GetScanType|", lException);
         }
         return oScanType;
     }
@@ -454,18 +454,18 @@ public sealed class ScheduleManager
     /// </summary>
     public bool SetOneTimeScheduleFromService(int iNoOfSeconds)
     {
-        ScanScheduleConfig taskDetails = null;
+        ScheduleInfo taskDetails = null;
         bool bOutPut = false;
         try
         {
-            string szTrayApp = System.IO.Path.Combine(AppHost.GetInstallationDir(), string.Format("{0}.exe", AppHost.STR_PROGRAM_NAME));
-            taskDetails = new ScanScheduleConfig();
-            taskDetails.SetTaskName(szTrayApp);
-            taskDetails.SetTaskDescription("minimize");
-            DateTime dateOnly = Serializer.StringToDate(DateTime.Now.ToString("MM/dd/yyy", AppHost.DateCulture));
-            DateTime timeToRun = Serializer.StringTo12HrTime(DateTime.Now.AddSeconds(iNoOfSeconds).ToString("MM/dd/yyy hh:mm:ss tt", AppHost.DateCulture));
+            string szTrayApp = System.IO.Path.Combine(RegionCatalog.GetInstallPath(), string.Format("{0}.exe", RegionCatalog.UiProcessName));
+            taskDetails = new ScheduleInfo();
+            taskDetails.SetProgramPath(szTrayApp);
+            taskDetails.SetArguments("minimize");
+            DateTime dateOnly = BinarySerializer.StringToDate(DateTime.Now.ToString("MM/dd/yyy", RegionCatalog.DateCulture));
+            DateTime timeToRun = BinarySerializer.StringTo12HrTime(DateTime.Now.AddSeconds(iNoOfSeconds).ToString("MM/dd/yyy hh:mm:ss tt", RegionCatalog.DateCulture));
             DateTime uTime = new DateTime(dateOnly.Year, dateOnly.Month, dateOnly.Day, timeToRun.Hour, timeToRun.Minute, timeToRun.Second);
-            taskDetails.SetTaskArguments(AppHost.GetMakeTrayDescription());
+            taskDetails.SetTaskName(RegionCatalog.GetOneTimeScanTaskName());
             taskDetails.SetTriggerType(TaskTriggerType.Time);
             taskDetails.SetTimeTrigger(new TimeTrigger
             {
@@ -473,20 +473,21 @@ public sealed class ScheduleManager
                 StartBoundary = uTime,
             });
             
-            taskDetails.SetTaskPath(taskDetails.GetTimeTrigger().ToString());
+            taskDetails.SetTriggerText(taskDetails.GetTimeTrigger().ToString());
 
-            if (AppHost.oAgentTaskScheduler.SetSchedule(taskDetails))
+            bOutPut = RegionCatalog.TaskManager.SetSchedule(taskDetails);
+            if (bOutPut)
             {
-                AppHost.ErrorLogger.WriteExceptionLog("SetoneTimeScheduleFromService : {0}", "created successfully");
+                RegionCatalog.Logger.LogInfo("SetoneTimeScheduleFromService : {0}", "created successfully");
             }
             else
             {
-                AppHost.ErrorLogger.WriteExceptionLog("SetoneTimeScheduleFromService : SetSchedule {0}", "Error");
+                RegionCatalog.Logger.LogError("SetoneTimeScheduleFromService : SetSchedule {0}", "Error");
             }
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|SetoneTimeScheduleFromService|", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|SetoneTimeScheduleFromService|", lException);
         }
         return bOutPut;
     }
@@ -513,7 +514,7 @@ public sealed class ScheduleManager
         }
         catch (Exception lException)
         {
-            AppHost.ErrorLogger.WriteExceptionLog("cTaskScheduler|isScheduleTaskExists|", lException);
+            RegionCatalog.Logger.LogError("cTaskScheduler|isScheduleTaskExists|", lException);
         }
 
         return foundTask;

@@ -796,13 +796,12 @@ public sealed class StartupScanner
     {
         try
         {
-            var ti = new ScanScheduleConfig();
-            // Fields are repurposed: Path becomes the task name, Name the task arguments, and Args
-            // the description.
-            ti.SetTaskName(itemToRemove.Path);
-            ti.SetTaskArguments(itemToRemove.Name);
+            var ti = new ScheduleInfo();
+            // The task is named after the item and starts its program with its arguments.
+            ti.SetProgramPath(itemToRemove.Path);
+            ti.SetTaskName(itemToRemove.Name);
             ti.SetTriggerType(TaskTriggerType.Logon);
-            ti.SetTaskDescription(itemToRemove.Args);
+            ti.SetArguments(itemToRemove.Args);
 
             AppHost.TaskHelper.AddNewStartUpTask(ti);
         }

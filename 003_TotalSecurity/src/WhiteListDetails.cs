@@ -31,7 +31,7 @@ public sealed class WhiteListDetails
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cWhiteListDetails|cWhiteListDetails|" ,ex.Message);
+            RegionCatalog.Logger.LogError("cWhiteListDetails|cWhiteListDetails|" ,ex.Message);
         }
     }
 
@@ -84,8 +84,8 @@ public sealed class WhiteListDetails
             _FilesWhiteList = new List<string>();
             _FoldersWhiteList = new List<string>();
 
-            _FoldersWhiteList = AppHost.CommonEngine.FetchLocationFromIgnoredItems<string>(cEnums.eIgnoreListType.Folder);
-            AppHost.CommonEngine.FetchAllExclusions().ForEach(x => _FilesWhiteList.Add(x.sLocation));
+            _FoldersWhiteList = RegionCatalog.ScanHistory.GetIgnoreList<string>(cEnums.eIgnoreListType.Folder);
+            RegionCatalog.ScanHistory.GetIgnoredItems().ForEach(x => _FilesWhiteList.Add(x.sLocation));
 
 
             // Both loaders catch their own errors, so a failure in either still lets the sorts
@@ -99,7 +99,7 @@ public sealed class WhiteListDetails
         }
         catch (Exception ex)
         {
-             AppHost.ErrorLogger.Error("cWhiteListDetails|LoadAllWhiteList|" , ex.Message);
+             RegionCatalog.Logger.LogError("cWhiteListDetails|LoadAllWhiteList|" , ex.Message);
         }
     }
 
@@ -116,8 +116,8 @@ public sealed class WhiteListDetails
 
             // The engine path and the product's ProgramData folder are lowered here and again
             // after expansion below.
-            objlstDefaultExclusions.Add(AppHost.GetMainEnginePath().ToLower());
-            objlstDefaultExclusions.Add((string.Format(@"{0}\{1}\{2}", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AppHost.GetAssemblyName(), AppHost.ProductName)).ToLower());
+            objlstDefaultExclusions.Add(RegionCatalog.GetInstallPath().ToLower());
+            objlstDefaultExclusions.Add((string.Format(@"{0}\{1}\{2}", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), RegionCatalog.GetCompanyFolder(), RegionCatalog.ProductName)).ToLower());
             objlstDefaultExclusions.Add(@"%ProgramW6432%\Microsoft SQL Server");
             objlstDefaultExclusions.Add(@"%ProgramW6432%\Microsoft Visual Studio 9.0");
             objlstDefaultExclusions.Add(@"%ProgramW6432%\Microsoft Visual Studio 10.0");
@@ -129,7 +129,7 @@ public sealed class WhiteListDetails
             objlstDefaultExclusions.Add(@"%ProgramW6432%\dotnet");
 
             // The x86 folders are added only on 64-bit Windows.
-            if (SizeFormatter.GetOsBitness() == OsBitness.Bit64)
+            if (NativeMethods.GetOsArchitecture() == cEnumsAll.OsBitness.x64)
             {
                 objlstDefaultExclusions.Add(@"%PROGRAMFILES(X86)%\Microsoft SQL Server");
                 objlstDefaultExclusions.Add(@"%PROGRAMFILES(X86)%\Microsoft Visual Studio 9.0");
@@ -166,7 +166,7 @@ public sealed class WhiteListDetails
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cWhiteListDetails|GetDefaultExclusionList|" , ex);
+            RegionCatalog.Logger.LogError("cWhiteListDetails|GetDefaultExclusionList|" , ex);
         }
         finally
         {
@@ -179,35 +179,34 @@ public sealed class WhiteListDetails
     public string LoadCustomWhiteList()
     {
         List<String> strList;
-        CustomDatabase objCustomDB;
+        ListLoader objCustomDB;
 
         String strRet = String.Empty;
 
         objCustomDB = null;
         try
         {
-            objCustomDB = new CustomDatabase();
+            objCustomDB = new ListLoader();
             // Reset before the read, so a later failure leaves the list empty or partly filled,
             // not holding earlier hashes.
             _UlCNHashList = new List<ulong>();
             strList = null;
 
-            new CustomDbStore();
-            strList = objCustomDB.FetchCustomDbDetails(cEnums.eCustomDBType.WhiteListDS);
+            strList = objCustomDB.GetRules(cEnums.WhitelistEntryType.WhiteListDS);
 
             if (strList != null)
             {
                 if ((strList.Where<String>(x => true)).Count() > 0)
                     strList.ForEach(x => _UlCNHashList.Add(Convert.ToUInt64(x)));
 
-                AppHost.ErrorLogger.Error("White List Loaded Custom DB : {0}", (_UlCNHashList.Where<ulong>(x => true)).Count());
+                RegionCatalog.Logger.LogError("White List Loaded Custom DB : {0}", (_UlCNHashList.Where<ulong>(x => true)).Count());
             }
             strList = null;
             objCustomDB = null;
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cWhiteListDetails|GetWhiteList : Error " , ex);
+            RegionCatalog.Logger.LogError("cWhiteListDetails|GetWhiteList : Error " , ex);
         }
         return strRet;
     }
@@ -246,7 +245,7 @@ public sealed class WhiteListDetails
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cScanningEngine|IsDigitalWhiteList|" , ex);
+            RegionCatalog.Logger.LogError("cScanningEngine|IsDigitalWhiteList|" , ex);
         }
         return blnisDigitalWhiteList;
     }

@@ -41,20 +41,7 @@ public enum eProgressType : int {
 
 }
 
-namespace TotalSecurityEngine.Updator {
-// Types
-public enum UpdateType : int {
 
-	// Fields
-	CompleteDatabase = 0,
-	/// <summary>
-	/// These numbers may be stored in update data, so existing values must keep their numbers.
-	/// </summary>
-	MergeUpdate = 1,
-	DailyUpdate = 2
-}
-
-}
 
 namespace TotalSecurityEngine.Upgrader {
 // Types

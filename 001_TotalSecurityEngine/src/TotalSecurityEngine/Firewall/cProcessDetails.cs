@@ -10,10 +10,7 @@ using TotalSecurityEngine.Data;
 using TotalSecurityEngine.Engine;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Settings;
-using TotalSecurityEngine.View;
-using TotalSecurityEngine.Module;
 using TotalSecurityEngine.Updator;
-using TotalSecurityEngine.Threatdb;
 using TotalSecurityEngine.IPC;
 
 namespace TotalSecurityEngine.Firewall

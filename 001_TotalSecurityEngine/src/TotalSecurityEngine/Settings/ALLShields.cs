@@ -8,10 +8,7 @@ using System.Windows.Threading;
 using TotalSecurityEngine.Data;
 using TotalSecurityEngine.Engine;
 using TotalSecurityEngine.Base;
-using TotalSecurityEngine.View;
-using TotalSecurityEngine.Module;
 using TotalSecurityEngine.Updator;
-using TotalSecurityEngine.Threatdb;
 using TotalSecurityEngine.IPC;
 namespace TotalSecurityEngine.Settings
 {

@@ -12,8 +12,6 @@ using TotalSecurityEngine.Data;
 using TotalSecurityEngine.Engine;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Settings;
-using TotalSecurityEngine.View;
-using TotalSecurityEngine.Module;
 using TotalSecurityEngine.IPC;
 
 namespace TotalSecurityEngine.Updator
@@ -115,4 +113,19 @@ namespace TotalSecurityEngine.Updator
             }
         }
     }
+}
+
+namespace TotalSecurityEngine.Updator {
+// Types
+public enum UpdateType : int {
+
+	// Fields
+	CompleteDatabase = 0,
+	/// <summary>
+	/// These numbers may be stored in update data, so existing values must keep their numbers.
+	/// </summary>
+	MergeUpdate = 1,
+	DailyUpdate = 2
+}
+
 }

@@ -12,8 +12,6 @@ using TotalSecurityEngine.Data;
 using TotalSecurityEngine.Engine;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Settings;
-using TotalSecurityEngine.View;
-using TotalSecurityEngine.Module;
 using TotalSecurityEngine.Updator;
 using TotalSecurityEngine.Upgrader;
 namespace TotalSecurityEngine.Upgrader

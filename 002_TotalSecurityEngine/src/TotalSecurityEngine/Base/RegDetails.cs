@@ -26,6 +26,8 @@ namespace TotalSecurityEngine.Base
         private string _MachineId;
         private DateTime _LastUpdateDate;
 
+        private int _ShortcutOption;
+
         public RegDetails()
         {
         }
@@ -266,6 +268,12 @@ namespace TotalSecurityEngine.Base
         public void SetLastUpdateDate(DateTime value)
         {
             this._LastUpdateDate = value;
+        }
+
+        /// <summary>Where the licence puts the program's shortcut (1: the program folder).</summary>
+        public int GetShortcutOption()
+        {
+            return this._ShortcutOption;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace TotalSecurityEngine.Base
     /// <summary>
     /// The values are implicit, so MOVETOQUARANTINE is 0 and EXCLUSION is 1.
     /// </summary>
-    [TypeConverter(typeof(ActionTakenTypeConverter))]
+    [TypeConverter(typeof(EnumDescriptionConverter))]
     public enum eActionTakenType : int
     {
         [DisplayText("Move to Quarantine")]MOVETOQUARANTINE,

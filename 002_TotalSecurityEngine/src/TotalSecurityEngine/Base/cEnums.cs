@@ -170,6 +170,13 @@ namespace TotalSecurityEngine.Base
             Finished
         }
 
+        /// <summary>Whether a file was accessed inside the window the scan compares against.</summary>
+        public enum pr
+        {
+            OutSideDB,
+            InsideDB
+        }
+
         public enum eWebAssistantCommand
         {
             NONE,

@@ -213,6 +213,18 @@ namespace TotalSecurityEngine.Base
             StartupFolder = 4,
         }
 
+        /// <summary>
+        /// Bitness of the operating system (not of the process), as NativeMethods.GetOsBitness
+        /// reports it. 64-bit is 0: callers that compare with 0 (001 NativeMethods.GetOsArchitecture,
+        /// 003 SizeFormatter) take that branch for the 64-bit case, as the 002 copies of the same
+        /// code do with x64.
+        /// </summary>
+        public enum OsBitness
+        {
+            x64 = 0,
+            x86 = 1
+        }
+
         #endregion
     }
 }

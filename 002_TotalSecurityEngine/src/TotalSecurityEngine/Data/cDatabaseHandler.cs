@@ -292,7 +292,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vInfectedby = value;
-                NotifyPropertyChanged("Infectedby");
+                OnPropertyChanged("Infectedby");
             }
         }
 
@@ -307,7 +307,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vScanAreas = value;
-                NotifyPropertyChanged("ScanArea");
+                OnPropertyChanged("ScanArea");
             }
         }
 
@@ -321,7 +321,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vFilePathTrim = value;
-                NotifyPropertyChanged("FilePathTrim");
+                OnPropertyChanged("FilePathTrim");
             }
         }
 
@@ -335,7 +335,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vInfectedByTrim = value;
-                NotifyPropertyChanged("InfectedByTrim");
+                OnPropertyChanged("InfectedByTrim");
             }
         }
 
@@ -349,7 +349,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vIsSelected = value;
-                NotifyPropertyChanged("IsSelected");
+                OnPropertyChanged("IsSelected");
             }
         }
 
@@ -363,7 +363,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vCleaningPercent = value;
-                NotifyPropertyChanged("CleaningPercent");
+                OnPropertyChanged("CleaningPercent");
             }
         }
 
@@ -377,7 +377,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vFileName = value;
-                NotifyPropertyChanged("FileName");
+                OnPropertyChanged("FileName");
             }
         }
 
@@ -391,7 +391,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vActionToPerformStatic = value;
-                NotifyPropertyChanged("ActionToPerformStatic");
+                OnPropertyChanged("ActionToPerformStatic");
             }
         }
 
@@ -405,7 +405,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vActionToPerformLabel = value;
-                NotifyPropertyChanged("ActionToPerformLabel");
+                OnPropertyChanged("ActionToPerformLabel");
             }
         }
 
@@ -419,7 +419,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vExtensionType = value;
-                NotifyPropertyChanged("oExtensionType");
+                OnPropertyChanged("oExtensionType");
             }
         }
 
@@ -434,7 +434,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vFinalStatus = value;
-                NotifyPropertyChanged("oFinalStatus");
+                OnPropertyChanged("oFinalStatus");
             }
         }
 
@@ -448,7 +448,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vIsEnable = value;
-                NotifyPropertyChanged("IsEnable");
+                OnPropertyChanged("IsEnable");
             }
         }
     }
@@ -593,7 +593,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vScanAreas = value;
-                NotifyPropertyChanged("ScanArea");
+                OnPropertyChanged("ScanArea");
             }
         }
 
@@ -607,7 +607,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vFilePathTrim = value;
-                NotifyPropertyChanged("FilePathTrim");
+                OnPropertyChanged("FilePathTrim");
             }
         }
 
@@ -621,7 +621,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vIsSelected = value;
-                NotifyPropertyChanged("IsSelected");
+                OnPropertyChanged("IsSelected");
             }
         }
 
@@ -635,7 +635,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vCleaningPercent = value;
-                NotifyPropertyChanged("CleaningPercent");
+                OnPropertyChanged("CleaningPercent");
             }
         }
 
@@ -649,7 +649,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vFileName = value;
-                NotifyPropertyChanged("FileName");
+                OnPropertyChanged("FileName");
             }
         }
 
@@ -663,7 +663,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vActionToPerformStatic = value;
-                NotifyPropertyChanged("ActionToPerformStatic");
+                OnPropertyChanged("ActionToPerformStatic");
             }
         }
 
@@ -677,7 +677,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vActionToPerformLabel = value;
-                NotifyPropertyChanged("ActionToPerformLabel");
+                OnPropertyChanged("ActionToPerformLabel");
             }
         }
 
@@ -691,7 +691,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vExtensionType = value;
-                NotifyPropertyChanged("oExtensionType");
+                OnPropertyChanged("oExtensionType");
             }
         }
 
@@ -705,7 +705,7 @@ namespace TotalSecurityEngine.Data
             set
             {
                 this.vFinalStatus = value;
-                NotifyPropertyChanged("oFinalStatus");
+                OnPropertyChanged("oFinalStatus");
             }
         }
     }

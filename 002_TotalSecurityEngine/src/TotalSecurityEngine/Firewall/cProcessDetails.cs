@@ -24,13 +24,13 @@ namespace TotalSecurityEngine.Firewall
         /// Each setter raises a change notice with the property's own name, even when the value is
         /// unchanged, so bound views refresh on every assignment.
         /// </summary>
-        public int nProcessID { get { int _tmp = _nProcessID; return _tmp; } set { _nProcessID = value; NotifyPropertyChanged("nProcessID"); } }
-        public string sProcessName { get { string _tmp = _sProcessName; return _tmp; } set { _sProcessName = value; NotifyPropertyChanged("sProcessName"); } }
-        public string sProductName { get { string _tmp = _sProductName; return _tmp; } set { _sProductName = value; NotifyPropertyChanged("sProductName"); } }
-        public string sIcon { get { string _tmp = _sIcon; return _tmp; } set { _sIcon = value; NotifyPropertyChanged("sIcon"); } }
-        public string sFilePath { get { string _tmp = _sFilePath; return _tmp; } set { _sFilePath = value; NotifyPropertyChanged("sFilePath"); } }
-        public bool IsAllowed { get { bool _tmp = _IsAllowed; return _tmp; } set { _IsAllowed = value; NotifyPropertyChanged("IsAllowed"); } }
-        public bool IsAllowedbyUser { get { bool _tmp = _IsAllowedbyUser; return _tmp; } set { _IsAllowedbyUser = value; NotifyPropertyChanged("IsAllowedbyUser"); } }
+        public int nProcessID { get { int _tmp = _nProcessID; return _tmp; } set { _nProcessID = value; OnPropertyChanged("nProcessID"); } }
+        public string sProcessName { get { string _tmp = _sProcessName; return _tmp; } set { _sProcessName = value; OnPropertyChanged("sProcessName"); } }
+        public string sProductName { get { string _tmp = _sProductName; return _tmp; } set { _sProductName = value; OnPropertyChanged("sProductName"); } }
+        public string sIcon { get { string _tmp = _sIcon; return _tmp; } set { _sIcon = value; OnPropertyChanged("sIcon"); } }
+        public string sFilePath { get { string _tmp = _sFilePath; return _tmp; } set { _sFilePath = value; OnPropertyChanged("sFilePath"); } }
+        public bool IsAllowed { get { bool _tmp = _IsAllowed; return _tmp; } set { _IsAllowed = value; OnPropertyChanged("IsAllowed"); } }
+        public bool IsAllowedbyUser { get { bool _tmp = _IsAllowedbyUser; return _tmp; } set { _IsAllowedbyUser = value; OnPropertyChanged("IsAllowedbyUser"); } }
 
         public cProcessDetails()
         {

@@ -87,7 +87,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GeneralSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GeneralSettings|", ex);
             }
         }
 
@@ -268,7 +268,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch(Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetAllSettings|",ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetAllSettings|",ex);
             }
         }
 
@@ -285,7 +285,7 @@ namespace TotalSecurityEngine.Settings
             bool _bReturn = false;
             try
             {
-                byte[] bytes = AppContext.GetKeyValue<byte[]>("updtsett", null);
+                byte[] bytes = RegionCatalog.GetRegistryValue<byte[]>("updtsett", null);
                 if (!(bytes == null))
                 {
                     oUpdateSettings =(cUpdateSettings) BinarySerializer.Deserialize(bytes);
@@ -303,7 +303,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetInternetSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetInternetSettings|", ex);
             }
             return _bReturn;
         }
@@ -323,12 +323,12 @@ namespace TotalSecurityEngine.Settings
                     return _bReturn;
                 }
                 byte[] bytes = BinarySerializer.Serialize(oUpdateSettings);
-                AppContext.SetKeyValue<byte[]>("updtsett", bytes, RegistryValueKind.Binary);
+                RegionCatalog.SetRegistryValue<byte[]>("updtsett", bytes, RegistryValueKind.Binary);
                 _bReturn = true;
             }
             catch(Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetUpdateSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetUpdateSettings|", ex);
             }
             return _bReturn;
         }
@@ -349,16 +349,16 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetXMLSettingsLocation()))
+                if (System.IO.File.Exists(RegionCatalog.GetScanSettingsPath()))
                 {
-                    System.IO.File.Delete(AppContext.GetXMLSettingsLocation());
+                    System.IO.File.Delete(RegionCatalog.GetScanSettingsPath());
                 }
-                _FileManager.SaveObjectToXml<cScanSettings>(oScanSetting, AppContext.GetXMLSettingsLocation());
+                _FileManager.SaveObjectToXml<cScanSettings>(oScanSetting, RegionCatalog.GetScanSettingsPath());
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetScanSettings|",ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetScanSettings|",ex);
             }
             finally
             {
@@ -377,16 +377,16 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetGeneralSettingsXML()))
+                if (System.IO.File.Exists(RegionCatalog.GetGeneralSettingsPath()))
                 {
-                    System.IO.File.Delete(AppContext.GetGeneralSettingsXML());
+                    System.IO.File.Delete(RegionCatalog.GetGeneralSettingsPath());
                 }
-                _FileManager.SaveObjectToXml<GeneralSettingGeneric>(oGeneralSettingGeneric, AppContext.GetGeneralSettingsXML());
+                _FileManager.SaveObjectToXml<GeneralSettingGeneric>(oGeneralSettingGeneric, RegionCatalog.GetGeneralSettingsPath());
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetGeneralSettingsXML|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetGeneralSettingsXML|", ex);
             }
             finally
             {
@@ -404,9 +404,9 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 DataSerializer _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetGeneralSettingsXML()))
+                if (System.IO.File.Exists(RegionCatalog.GetGeneralSettingsPath()))
                 {
-                    _FileManager.LoadObjectFromXml<GeneralSettingGeneric>(ref _GeneralSettingGeneric, AppContext.GetGeneralSettingsXML());
+                    _FileManager.LoadObjectFromXml<GeneralSettingGeneric>(ref _GeneralSettingGeneric, RegionCatalog.GetGeneralSettingsPath());
                     if (_GeneralSettingGeneric == null)
                     {
                         //We have to make default, these values are causing some lag in scan.
@@ -424,7 +424,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetGeneralSettingsXML|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetGeneralSettingsXML|", ex);
             }
             return _GeneralSettingGeneric;
         }
@@ -436,16 +436,16 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetCustomScanLocations()))
+                if (System.IO.File.Exists(RegionCatalog.GetCustomScanFilePath()))
                 {
-                    System.IO.File.Delete(AppContext.GetCustomScanLocations());
+                    System.IO.File.Delete(RegionCatalog.GetCustomScanFilePath());
                 }
-                _FileManager.SaveObjectToXml<List<string>>(oPath, AppContext.GetCustomScanLocations());
+                _FileManager.SaveObjectToXml<List<string>>(oPath, RegionCatalog.GetCustomScanFilePath());
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetCustomScanSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetCustomScanSettings|", ex);
             }
             finally
             {
@@ -472,12 +472,12 @@ namespace TotalSecurityEngine.Settings
                     return _bReturn;
                 }
                 byte[] bytes = BinarySerializer.Serialize(lstIgnoreList);
-                AppContext.SetKeyValue<byte[]>("ignorelst", bytes, RegistryValueKind.Binary);
+                RegionCatalog.SetRegistryValue<byte[]>("ignorelst", bytes, RegistryValueKind.Binary);
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetIgnoreList|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetIgnoreList|", ex);
             }
             return _bReturn;
         }
@@ -497,15 +497,15 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetLastScanDetails()))
+                if (System.IO.File.Exists(RegionCatalog.GetLastScanSettingsPath()))
                 {
-                    _FileManager.LoadObjectFromXml<cLastScanSettings>(ref _cLastScanDetails, AppContext.GetLastScanDetails());
+                    _FileManager.LoadObjectFromXml<cLastScanSettings>(ref _cLastScanDetails, RegionCatalog.GetLastScanSettingsPath());
                 }
                 _FileManager = null;
             }
             catch(Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetLastScanDetails|",ex.Message);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetLastScanDetails|",ex.Message);
             }
             return _cLastScanDetails;
         }
@@ -523,17 +523,17 @@ namespace TotalSecurityEngine.Settings
             {
                 
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetLastScanDetails()))
+                if (System.IO.File.Exists(RegionCatalog.GetLastScanSettingsPath()))
                 {
-                    System.IO.File.Delete(AppContext.GetLastScanDetails());
+                    System.IO.File.Delete(RegionCatalog.GetLastScanSettingsPath());
                 }
-                _FileManager.SaveObjectToXml<cLastScanSettings>(oLastScanDetails, AppContext.GetLastScanDetails());
+                _FileManager.SaveObjectToXml<cLastScanSettings>(oLastScanDetails, RegionCatalog.GetLastScanSettingsPath());
                 _FileManager = null;
                 
             }
             catch(Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetLastScanDetails|",ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetLastScanDetails|",ex);
             }
             return _bReturn;
         }
@@ -549,16 +549,16 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetDbversionLocation()))
+                if (System.IO.File.Exists(RegionCatalog.GetDbversionLocation()))
                 {
-                    System.IO.File.Delete(AppContext.GetDbversionLocation());
+                    System.IO.File.Delete(RegionCatalog.GetDbversionLocation());
                 }
-                _FileManager.SaveDictionary<string, string>(oPath, AppContext.GetDbversionLocation());
+                _FileManager.SaveDictionary<string, string>(oPath, RegionCatalog.GetDbversionLocation());
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetDbVersion|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetDbVersion|", ex);
             }
             finally
             {
@@ -575,15 +575,15 @@ namespace TotalSecurityEngine.Settings
             {
                 _dbVersion = new Dictionary<string, string>();
                 _FileManager = new DataSerializer();
-                if (AppContext.IsProtectionInstalled() && System.IO.File.Exists(AppContext.GetDbversionLocation()))
+                if (RegionCatalog.IsProtectionInstalled() && System.IO.File.Exists(RegionCatalog.GetDbversionLocation()))
                 {
-                    _FileManager.LoadDictionary<string, string>(ref _dbVersion, AppContext.GetDbversionLocation());
+                    _FileManager.LoadDictionary<string, string>(ref _dbVersion, RegionCatalog.GetDbversionLocation());
                 }
                 _FileManager = null;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetDbVersion|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetDbVersion|", ex);
             }
             return _dbVersion;
         }
@@ -606,7 +606,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetTotalIssuesFound|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetTotalIssuesFound|", ex);
             }
             finally
             {
@@ -627,20 +627,20 @@ namespace TotalSecurityEngine.Settings
             bool _bReturn = false;
             try
             {               
-                AutoLaunch = System.Convert.ToBoolean(AppContext.GetKeyValue<int>("autolaunch", 1));
-                AutoScan = System.Convert.ToBoolean(AppContext.GetKeyValue<int>("autoscan", 0));
-                CloseOnExist = System.Convert.ToBoolean(AppContext.GetKeyValue<int>("closeonexit", 0));
-                ScanCompressFile = System.Convert.ToBoolean(AppContext.GetKeyValue<int>("scncomprs", 1));
-                UnknownFileType = System.Convert.ToBoolean(AppContext.GetKeyValue<int>("unkfiletype", 0));
-                PlaySound = System.Convert.ToBoolean(AppContext.GetKeyValue<int>("playsound", 1));
+                AutoLaunch = System.Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("autolaunch", 1));
+                AutoScan = System.Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("autoscan", 0));
+                CloseOnExist = System.Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("closeonexit", 0));
+                ScanCompressFile = System.Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("scncomprs", 1));
+                UnknownFileType = System.Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("unkfiletype", 0));
+                PlaySound = System.Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("playsound", 1));
                 
-                LangID = AppContext.GetKeyValue<int>("langid", 33);
-                LangAbv = AppContext.GetKeyValue<string>("langcode", "en");
-                TurnOffNotification = System.Convert.ToBoolean(AppContext.GetKeyValue<int>("offnotify", 0));
+                LangID = RegionCatalog.GetRegistryValue<int>("langid", 33);
+                LangAbv = RegionCatalog.GetRegistryValue<string>("langcode", "en");
+                TurnOffNotification = System.Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("offnotify", 0));
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetGeneralSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetGeneralSettings|", ex);
             }
             return _bReturn;
         }
@@ -654,25 +654,25 @@ namespace TotalSecurityEngine.Settings
             bool _bReturn = false;
             try
             {
-                AppContext.SetKeyValue<int>("autolaunch", System.Convert.ToInt32(AutoLaunch), RegistryValueKind.DWord);
-                AppContext.SetKeyValue<int>("autoscan", System.Convert.ToInt32(AutoScan), RegistryValueKind.DWord);
-                AppContext.SetKeyValue<int>("closeonexit", System.Convert.ToInt32(CloseOnExist), RegistryValueKind.DWord);
-                AppContext.SetKeyValue<int>("scncomprs", System.Convert.ToInt32(ScanCompressFile), RegistryValueKind.DWord);
-                AppContext.SetKeyValue<string>("scncomprs64", System.Convert.ToString((ScanCompressFile ? "1" : "0")), RegistryValueKind.String);
-                AppContext.SetKeyValue<int>("unkfiletype", System.Convert.ToInt32(UnknownFileType), RegistryValueKind.DWord);
-                AppContext.SetKeyValue<int>("offnotify", System.Convert.ToInt32(TurnOffNotification), RegistryValueKind.DWord);
-                AppContext.SetKeyValue<int>("playsound", System.Convert.ToInt32(PlaySound), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<int>("autolaunch", System.Convert.ToInt32(AutoLaunch), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<int>("autoscan", System.Convert.ToInt32(AutoScan), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<int>("closeonexit", System.Convert.ToInt32(CloseOnExist), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<int>("scncomprs", System.Convert.ToInt32(ScanCompressFile), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<string>("scncomprs64", System.Convert.ToString((ScanCompressFile ? "1" : "0")), RegistryValueKind.String);
+                RegionCatalog.SetRegistryValue<int>("unkfiletype", System.Convert.ToInt32(UnknownFileType), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<int>("offnotify", System.Convert.ToInt32(TurnOffNotification), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<int>("playsound", System.Convert.ToInt32(PlaySound), RegistryValueKind.DWord);
 
-                AppContext.SetKeyValue<string>("langcode", CurrentLanguage.GetTitle(), RegistryValueKind.String);
-                AppContext.SetKeyValue<int>("langid", Convert.ToInt32((object)CurrentLanguage.GetKind()), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<string>("langcode", CurrentLanguage.GetTitle(), RegistryValueKind.String);
+                RegionCatalog.SetRegistryValue<int>("langid", Convert.ToInt32((object)CurrentLanguage.GetKind()), RegistryValueKind.DWord);
 
-                Registry.SetValue(AppContext.GetTSRegKeyPath(), "langcode", CurrentLanguage.GetTitle(), RegistryValueKind.String);
+                Registry.SetValue(RegionCatalog.GetRegistryKeyPath(), "langcode", CurrentLanguage.GetTitle(), RegistryValueKind.String);
 
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetGeneralSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetGeneralSettings|", ex);
             }
             return _bReturn;
         }
@@ -692,10 +692,10 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetCustomScanLocations()))
+                if (System.IO.File.Exists(RegionCatalog.GetCustomScanFilePath()))
                 {
                     List<string> _lstString = new List<string>();
-                    _FileManager.LoadObjectFromXml<List<string>>(ref _lstString, AppContext.GetCustomScanLocations());
+                    _FileManager.LoadObjectFromXml<List<string>>(ref _lstString, RegionCatalog.GetCustomScanFilePath());
                     if (_lstString.Count > 0)
                     {
                         oScanSettings.CustomScanLocations = new List<cLocations>();
@@ -715,7 +715,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetContextScanSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetContextScanSettings|", ex);
             }
             finally
             {
@@ -739,9 +739,9 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetXMLSettingsLocation()))
+                if (System.IO.File.Exists(RegionCatalog.GetScanSettingsPath()))
                 {
-                    _FileManager.LoadObjectFromXml<cScanSettings>(ref oScanSettings, AppContext.GetXMLSettingsLocation());
+                    _FileManager.LoadObjectFromXml<cScanSettings>(ref oScanSettings, RegionCatalog.GetScanSettingsPath());
 
                     List<string> _oEligibleLocations = null;
                     try
@@ -764,7 +764,7 @@ namespace TotalSecurityEngine.Settings
                             }
                             catch (Exception ex)
                             {
-                                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetInternetSettings|in drive info loop|", ex);
+                                RegionCatalog.Logger.LogError("GeneralSettings|GetInternetSettings|in drive info loop|", ex);
                             }
                         }
 
@@ -772,7 +772,7 @@ namespace TotalSecurityEngine.Settings
                     }
                     catch (Exception ex)
                     {
-                        AppContext.ErrorLogger.SaveLog("GeneralSettings|GetInternetSettings| validate drives|", ex);
+                        RegionCatalog.Logger.LogError("GeneralSettings|GetInternetSettings| validate drives|", ex);
                     }
                     finally
                     {
@@ -803,7 +803,7 @@ namespace TotalSecurityEngine.Settings
                         }
                         catch (Exception ex)
                         {
-                            AppContext.ErrorLogger.SaveLog("GeneralSettings|GetInternetSettings|in drive info loop|", ex);
+                            RegionCatalog.Logger.LogError("GeneralSettings|GetInternetSettings|in drive info loop|", ex);
                         }
                     }
 
@@ -815,7 +815,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetInternetSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetInternetSettings|", ex);
             }
             finally
             {
@@ -838,12 +838,12 @@ namespace TotalSecurityEngine.Settings
                     return _bReturn;
                 }
                 byte[] bytes = BinarySerializer.Serialize(oWebScanResult);
-                AppContext.SetKeyValue<byte[]>("webprotect", bytes, RegistryValueKind.Binary);
+                RegionCatalog.SetRegistryValue<byte[]>("webprotect", bytes, RegistryValueKind.Binary);
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetIgnoreList|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetIgnoreList|", ex);
             }
             return _bReturn;
         }
@@ -853,7 +853,7 @@ namespace TotalSecurityEngine.Settings
             List<WebScanResult> _oWebScanResult = null;
             try
             {
-                byte[] bytes = AppContext.GetKeyValue<byte[]>("webprotect", null);
+                byte[] bytes = RegionCatalog.GetRegistryValue<byte[]>("webprotect", null);
                 if (!(bytes == null))
                 {
                     _oWebScanResult = (List<WebScanResult>)BinarySerializer.Deserialize(bytes);
@@ -861,7 +861,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetWebProtection|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetWebProtection|", ex);
             }
             return _oWebScanResult;
         }
@@ -905,7 +905,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|LoadProxySettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|LoadProxySettings|", ex);
             }
             return _IWP;
         }
@@ -928,17 +928,17 @@ namespace TotalSecurityEngine.Settings
                 _ActiveProtection.OnAccessOn = this.OnAccessOn;
 
                 _FileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetActiveProtectionJson()))
+                if (System.IO.File.Exists(RegionCatalog.GetActiveProtectionPath()))
                 {
-                    System.IO.File.Delete(AppContext.GetActiveProtectionJson());
+                    System.IO.File.Delete(RegionCatalog.GetActiveProtectionPath());
                 }
-                _FileManager.SaveObjectToXml<ActiveProtection>(_ActiveProtection, AppContext.GetActiveProtectionJson());
+                _FileManager.SaveObjectToXml<ActiveProtection>(_ActiveProtection, RegionCatalog.GetActiveProtectionPath());
                 _bReturn = true;
                 _ActiveProtection = null;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetActiveProtectionSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetActiveProtectionSettings|", ex);
             }
             finally
             {
@@ -953,10 +953,10 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 oFileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetActiveProtectionJson()))
+                if (System.IO.File.Exists(RegionCatalog.GetActiveProtectionPath()))
                 {
                     ActiveProtection _ActiveProtection = new ActiveProtection();
-                    oFileManager.LoadObjectFromXml<ActiveProtection>(ref _ActiveProtection, AppContext.GetActiveProtectionJson());
+                    oFileManager.LoadObjectFromXml<ActiveProtection>(ref _ActiveProtection, RegionCatalog.GetActiveProtectionPath());
                     if (_ActiveProtection != null)
                     {
                         this.OnAccessOn = _ActiveProtection.OnAccessOn;
@@ -972,7 +972,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetActiveProtectionSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetActiveProtectionSettings|", ex);
             }
             finally{
                 oFileManager = null;
@@ -998,12 +998,12 @@ namespace TotalSecurityEngine.Settings
                     return _bReturn;
                 }
                 byte[] bytes = BinarySerializer.Serialize(oStartUpResult);
-                AppContext.SetKeyValue<byte[]>("startup", bytes, RegistryValueKind.Binary);
+                RegionCatalog.SetRegistryValue<byte[]>("startup", bytes, RegistryValueKind.Binary);
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetStartUpData|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetStartUpData|", ex);
             }
             return _bReturn;
         }
@@ -1017,7 +1017,7 @@ namespace TotalSecurityEngine.Settings
             List<cStartupItem> _StartUpItemsResult = null;
             try
             {
-                byte[] bytes = AppContext.GetKeyValue<byte[]>("startup", null);
+                byte[] bytes = RegionCatalog.GetRegistryValue<byte[]>("startup", null);
                 if (!(bytes == null))
                 {
                     _StartUpItemsResult = (List<cStartupItem>)BinarySerializer.Deserialize(bytes);
@@ -1025,7 +1025,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetStartUpData|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetStartUpData|", ex);
             }
             return _StartUpItemsResult;
         }
@@ -1048,17 +1048,17 @@ namespace TotalSecurityEngine.Settings
                 _ALLShields.FireWallOn = this.FireWallOn;
 
                 oFileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetShieldsSettings()))
+                if (System.IO.File.Exists(RegionCatalog.GetAllShieldsPath()))
                 {
-                    System.IO.File.Delete(AppContext.GetShieldsSettings());
+                    System.IO.File.Delete(RegionCatalog.GetAllShieldsPath());
                 }
-                oFileManager.SaveObjectToXml<ALLShields>(_ALLShields, AppContext.GetShieldsSettings());
+                oFileManager.SaveObjectToXml<ALLShields>(_ALLShields, RegionCatalog.GetAllShieldsPath());
                 _bReturn = true;
                 _ALLShields = null;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetAllShieldSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetAllShieldSettings|", ex);
             }
             finally
             {
@@ -1073,10 +1073,10 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 oFileManager = new DataSerializer();
-                if (System.IO.File.Exists(AppContext.GetShieldsSettings()))
+                if (System.IO.File.Exists(RegionCatalog.GetAllShieldsPath()))
                 {
                     ALLShields _ALLShields = new ALLShields();
-                    oFileManager.LoadObjectFromXml<ALLShields>(ref _ALLShields, AppContext.GetShieldsSettings());
+                    oFileManager.LoadObjectFromXml<ALLShields>(ref _ALLShields, RegionCatalog.GetAllShieldsPath());
                     if (_ALLShields != null)
                     {
                         this.OnAccessOn = _ALLShields.OnAccessOn;
@@ -1105,7 +1105,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetAllShieldSettings|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetAllShieldSettings|", ex);
             }
             finally
             {
@@ -1121,12 +1121,12 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _DatabaseLayer = new DataManager();
-                AppContext.AllProcess = new List<cProcessDetails>();
+                RegionCatalog.ProcessList = new List<cProcessDetails>();
                 _DatabaseLayer.GetAllProcess();
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetProcessDetails|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetProcessDetails|", ex);
             }
             finally
             {
@@ -1134,19 +1134,19 @@ namespace TotalSecurityEngine.Settings
             }
         }
 
-        internal AppSettings GetFireWallSettings()
+        internal ProtectionOptions GetFireWallSettings()
         {
-            AppSettings _cFireWallSetting = null;
+            ProtectionOptions _cFireWallSetting = null;
             DataManager _DatabaseLayer = null;
             try
             {
-                _cFireWallSetting = new AppSettings();
+                _cFireWallSetting = new ProtectionOptions();
                 _DatabaseLayer = new DataManager();
                 _cFireWallSetting = _DatabaseLayer.GetSettings();
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetProcessDetails|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetProcessDetails|", ex);
             }
             finally
             {
@@ -1163,7 +1163,7 @@ namespace TotalSecurityEngine.Settings
             string _sLogDescription = string.Empty;
             try
             {
-                bool _blog = AppContext.AEEngine.GetFireWallSettings().bLog;
+                bool _blog = RegionCatalog.Settings.GetFireWallSettings().IsAllowLog;
                 if (_blog == false)
                 {
                     return;
@@ -1194,7 +1194,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|InsertFirewallLog|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|InsertFirewallLog|", ex);
             }
             finally
             {
@@ -1215,7 +1215,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetFirewallLog|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetFirewallLog|", ex);
             }
             finally
             {
@@ -1240,7 +1240,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetAllRules|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetAllRules|", ex);
             }
             return _lt_cRuleDetails;
         }
@@ -1251,12 +1251,12 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _DatabaseLayer = new DataManager();
-                AppContext.AllProcess = new List<cProcessDetails>();
+                RegionCatalog.ProcessList = new List<cProcessDetails>();
                 _DatabaseLayer.ClearTable(oTableName);
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetProcessDetails|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetProcessDetails|", ex);
             }
             finally
             {
@@ -1275,7 +1275,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|DeleteRuleDetails|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|DeleteRuleDetails|", ex);
             }
             finally
             {
@@ -1295,7 +1295,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|UpdateRuleDetails|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|UpdateRuleDetails|", ex);
             }
             finally
             {
@@ -1304,20 +1304,20 @@ namespace TotalSecurityEngine.Settings
             return _bReturn;
         }
 
-        internal bool InsertFirewallSetting(AppSettings oSetting)
+        internal bool InsertFirewallSetting(ProtectionOptions oSetting)
         {
             DataManager _DatabaseLayer = null;
-            AppSettings _cFireWallSetting = null;
+            ProtectionOptions _cFireWallSetting = null;
             bool _bReturn = false;
             try
             {
                 _DatabaseLayer = new DataManager();
-                _cFireWallSetting = new AppSettings();
-                _cFireWallSetting.bStealth = oSetting.bStealth;
-                _cFireWallSetting.bFileApp = oSetting.bFileApp;
-                _cFireWallSetting.bLog = oSetting.bLog;
-                _cFireWallSetting.bSVHostMonitor = oSetting.bSVHostMonitor;
-                _cFireWallSetting.bWindowsApp = oSetting.bWindowsApp;
+                _cFireWallSetting = new ProtectionOptions();
+                _cFireWallSetting.IsAllowHTTPS = oSetting.IsAllowHTTPS;
+                _cFireWallSetting.IsAddNewProcess = oSetting.IsAddNewProcess;
+                _cFireWallSetting.IsAllowLog = oSetting.IsAllowLog;
+                _cFireWallSetting.IsNotifyBlocked = oSetting.IsNotifyBlocked;
+                _cFireWallSetting.IsBlockURL = oSetting.IsBlockURL;
                 if (_DatabaseLayer.InsertSettings(_cFireWallSetting) == true)
                 {
                     _bReturn = true;
@@ -1325,7 +1325,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|InsertFirewallSetting|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|InsertFirewallSetting|", ex);
             }
             finally
             {
@@ -1350,16 +1350,16 @@ namespace TotalSecurityEngine.Settings
                     return _bReturn;
                 }
                 //Check for previous instances of the startupitems...
-                if (System.IO.File.Exists(AppContext.GetStartupItemsPath()))
+                if (System.IO.File.Exists(RegionCatalog.GetStartupItemsPath()))
                 {
-                    System.IO.File.Delete(AppContext.GetStartupItemsPath());
+                    System.IO.File.Delete(RegionCatalog.GetStartupItemsPath());
                 }
-                _bReturn = AppContext.CSU.SaveObjectToXmlFile<List<cStartupItem>>(lstStartUpItems, AppContext.GetStartupItemsPath(), true);
+                _bReturn = RegionCatalog.Serializer.SaveObjectToXmlFile<List<cStartupItem>>(lstStartUpItems, RegionCatalog.GetStartupItemsPath(), true);
                 _bReturn = true;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|SetStartUpItems|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetStartUpItems|", ex);
             }
             return _bReturn;
         }
@@ -1369,11 +1369,11 @@ namespace TotalSecurityEngine.Settings
             List<cStartupItem> _StartUpItemsResult = new List<cStartupItem>();
             try
             {
-                AppContext.CSU.LoadObjectFromXml<List<cStartupItem>>(ref _StartUpItemsResult, AppContext.GetStartupItemsPath());
+                RegionCatalog.Serializer.LoadObjectFromXml<List<cStartupItem>>(ref _StartUpItemsResult, RegionCatalog.GetStartupItemsPath());
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetStartUpItems|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetStartUpItems|", ex);
             }
             return _StartUpItemsResult;
         }
@@ -1388,9 +1388,9 @@ namespace TotalSecurityEngine.Settings
             try
             {
                 _FileManager = new DataSerializer();
-                if (File.Exists(AppContext.GetwscStatusFilePath()))
+                if (File.Exists(RegionCatalog.GetWscStatusPath()))
                 {
-                    _FileManager.LoadObjectFromXml<cWscStatus>(ref _oWscStatus, AppContext.GetwscStatusFilePath());
+                    _FileManager.LoadObjectFromXml<cWscStatus>(ref _oWscStatus, RegionCatalog.GetWscStatusPath());
                     if (_oWscStatus == null) //if access is denied then also we'll get null.
                     {
                         _oWscStatus = new cWscStatus
@@ -1418,7 +1418,7 @@ namespace TotalSecurityEngine.Settings
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.SaveLog("GeneralSettings|GetWSCStatusXML|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|GetWSCStatusXML|", ex);
             }
             return _oWscStatus;
         }
@@ -1432,9 +1432,9 @@ namespace TotalSecurityEngine.Settings
             {
                 _FileManager = new DataSerializer();
                 _oWscStatus = GetWSCStatusXML();
-                if (System.IO.File.Exists(AppContext.GetwscStatusFilePath()))
+                if (System.IO.File.Exists(RegionCatalog.GetWscStatusPath()))
                 {
-                    System.IO.File.Delete(AppContext.GetwscStatusFilePath());
+                    System.IO.File.Delete(RegionCatalog.GetWscStatusPath());
                 }
                 switch (oCommands)
                 {
@@ -1442,7 +1442,7 @@ namespace TotalSecurityEngine.Settings
                     case ElamCommands.ElamCommand.onaccessstauts:
                         if (_oWscStatus.nOnAccessStatus == 3 && nStatus == 2)
                         {
-                            AppContext.ErrorLogger.WriteX("Status expired, then no need to snooze");
+                            RegionCatalog.Logger.LogInfo("Status expired, then no need to snooze");
                             return false;
                         }
                         _oWscStatus.nSettingSubStatus = (nStatus == 0 ? 1 : 2);
@@ -1458,13 +1458,13 @@ namespace TotalSecurityEngine.Settings
                         _oWscStatus.nDBStatus = nStatus;
                         break;
                 }
-                _FileManager.SaveObjectToXml<cWscStatus>(_oWscStatus, AppContext.GetwscStatusFilePath());
+                _FileManager.SaveObjectToXml<cWscStatus>(_oWscStatus, RegionCatalog.GetWscStatusPath());
                 _bRet = true;
                 _oWscStatus = null;
             }
             catch (Exception ex)
             {
-                AppContext.ErrorLogger.WriteException("GeneralSettings|SetWSCStatus|", ex);
+                RegionCatalog.Logger.LogError("GeneralSettings|SetWSCStatus|", ex);
             }
             finally
             {

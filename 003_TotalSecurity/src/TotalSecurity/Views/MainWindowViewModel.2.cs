@@ -468,9 +468,9 @@ namespace TotalSecurity.Views
 					// deletes it.
 					if (!AppHost.Scheduler.IsScheduleTaskExists(AppHost.GetLaunchTaskName()))
 					{
-						ScanScheduleConfig launchConfig = new ScanScheduleConfig();
-						launchConfig.SetTaskName(AppHost.GetLaunchTaskTitle());
-						launchConfig.SetTaskDescription("stplaunch");
+						ScheduleInfo launchConfig = new ScheduleInfo();
+						launchConfig.SetProgramPath(AppHost.GetLaunchTaskTitle());
+						launchConfig.SetArguments("stplaunch");
 						launchConfig.SetTriggerType(TaskTriggerType.Logon);
 						AppHost.Scheduler.SetSchedule(launchConfig);
 					}

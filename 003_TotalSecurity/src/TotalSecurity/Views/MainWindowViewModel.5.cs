@@ -323,10 +323,10 @@ namespace TotalSecurity.Views
 						value = 1;
 						break;
 				}
-				ScanScheduleConfig scheduleConfig = new ScanScheduleConfig();
-				scheduleConfig.SetTaskArguments(AppHost.cxo());
-				scheduleConfig.SetTaskName(AppHost.cze());
-				scheduleConfig.SetTaskDescription("scnq");
+				ScheduleInfo scheduleConfig = new ScheduleInfo();
+				scheduleConfig.SetTaskName(AppHost.cxo());
+				scheduleConfig.SetProgramPath(AppHost.cze());
+				scheduleConfig.SetArguments("scnq");
 				scheduleConfig.SetTriggerType(TaskTriggerType.Weekly);
 				// A StartBoundary of now also fixes the time of day of every weekly run to the
 				// moment this was called.

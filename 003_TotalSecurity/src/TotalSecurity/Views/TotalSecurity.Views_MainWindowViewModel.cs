@@ -1043,9 +1043,9 @@ namespace TotalSecurity.Views
                         NetworkChecker.DeleteFileOrFolder(Path.Combine(Path.GetTempPath(), "appsecurity_aftupdt"));
                         if (!AppServices.Scheduler.IsScheduleTaskExists(AppServices.GetStartupTaskName()))
                         {
-                            ScheduledTaskBuilder oStartup = new ScheduledTaskBuilder();
-                            oStartup.SetTaskName(AppServices.GetStartupTaskTitle());
-                            oStartup.SetTaskDescription("stplaunch");
+                            ScheduleInfo oStartup = new ScheduleInfo();
+                            oStartup.SetProgramPath(AppServices.GetStartupTaskTitle());
+                            oStartup.SetArguments("stplaunch");
                             oStartup.SetTriggerType(Microsoft.Win32.TaskScheduler.TaskTriggerType.Logon);
                             AppServices.Scheduler.SetSchedule(oStartup);
                         }

@@ -69,7 +69,7 @@ namespace TotalSecurityEngine.Base.StartupManager
             set
             {
                 this._StartupType = value;
-                this.NotifyPropertyChanged("StartupType");
+                this.OnPropertyChanged("StartupType");
             }
         }
 
@@ -87,7 +87,7 @@ namespace TotalSecurityEngine.Base.StartupManager
             set
             {
                 this._IconBase64 = value;
-                this.NotifyPropertyChanged("IconBase64");
+                this.OnPropertyChanged("IconBase64");
             }
         }
 

@@ -1,0 +1,33 @@
+using System.Threading;
+
+/// <summary>
+/// Guards one request at a time: the write lock is taken with TryEnterWriteLock(0) while a request
+/// runs, and the answer is kept here and signalled through the wait handle.
+/// </summary>
+public sealed class ResultSlot<T>
+{
+    public ReaderWriterLockSlim adn = new ReaderWriterLockSlim();
+
+    private readonly ManualResetEvent signal;
+
+    public T Result;
+
+    public ResultSlot(bool signalled)
+    {
+        this.signal = new ManualResetEvent(signalled);
+    }
+
+    /// <summary>Clears the answer and the signal before a request is sent.</summary>
+    public void adq()
+    {
+        this.Result = default(T);
+        this.signal.Reset();
+    }
+
+    /// <summary>Keeps the answer and wakes whoever waits for it.</summary>
+    public void adq(T result)
+    {
+        this.Result = result;
+        this.signal.Set();
+    }
+}

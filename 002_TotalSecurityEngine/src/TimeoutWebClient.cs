@@ -1,0 +1,23 @@
+using System;
+using System.Net;
+
+/// <summary>
+/// A WebClient whose requests give up after the timeout set through bat (milliseconds).
+/// </summary>
+public sealed class TimeoutWebClient : WebClient
+{
+    private int timeout = 100000;
+
+    /// <summary>Sets the request timeout in milliseconds.</summary>
+    public void bat(int milliseconds)
+    {
+        this.timeout = milliseconds;
+    }
+
+    protected override WebRequest GetWebRequest(Uri address)
+    {
+        WebRequest request = base.GetWebRequest(address);
+        request.Timeout = this.timeout;
+        return request;
+    }
+}
