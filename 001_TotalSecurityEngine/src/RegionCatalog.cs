@@ -129,7 +129,7 @@ public static partial class RegionCatalog
     /// <summary>Folder of the running programs.</summary>
     public static string GetInstallPath()
     {
-        return AppDomain.CurrentDomain.BaseDirectory;
+        return Path.GetDirectoryName(typeof(RegionCatalog).Assembly.Location) + Path.DirectorySeparatorChar;
     }
 
     /// <summary>Folder of the scanning engine and its key file.</summary>

@@ -864,7 +864,7 @@ public sealed class ScanningEngine
             try
             {
                 scanLogPath = Path.Combine(RegionCatalog.GetLogFolder(),
-                    string.Format("scan_clean_{0}.log", DateTime.Now.ToString("yyyymmdd-hhmm")));
+                    string.Format("scan_clean_{0}.log", DateTime.Now.ToString("yyyyMMdd-hhmm")));
                 RegionCatalog.Logger.LogToFile(scanLogPath, "***********************Scan Started***********************", new object[0]);
                 RegionCatalog.Logger.LogToFile(scanLogPath, "Scan Type : {0}", ScanCategory());
                 RegionCatalog.Logger.LogToFile(scanLogPath, "Scan Start Time : {0}", new object[] { ScannedOn });
@@ -1101,7 +1101,7 @@ public sealed class ScanningEngine
                     {
                         foreach (var drive in BasicDiskDriveList)
                         {
-                            var ntfs = lsItems.Where(t => t.IsFile).Select(t => t.Path).ToList();
+                            var ntfs = lsItems.Where(t => !t.IsFile).Select(t => t.Path).ToList();
 
                             if (ntfs.Count > 0)
                             {
@@ -1122,7 +1122,7 @@ public sealed class ScanningEngine
                                         }
                                         if (IsFileForScan(item.Key))
                                         {
-                                            item.Value.ForEach(d => lsFolderFoundPath.Add(d));
+                                            item.Value.ForEach(d => lsFolderFoundPath.Add(Path.Combine(item.Key, d)));
                                         }
                                     }
                                 }
@@ -1134,7 +1134,7 @@ public sealed class ScanningEngine
                                         dOrganizeFile.All(t =>
                                         {
                                             t.Value.Where(x => !x.Contains("$Recycle.Bin")).ToList()
-                                                .ForEach(x => lsFolderFoundPath.Add(x));
+                                                .ForEach(x => lsFolderFoundPath.Add(Path.Combine(t.Key, x)));
                                             return true;
                                         });
                                     }
@@ -1534,7 +1534,7 @@ public sealed class ScanningEngine
             {
                 if (IsFileForScan(s.Key))
                 {
-                    s.Value.Where(x => !x.Contains("$Recycle.Bin")).ToList().ForEach(x => lsFilePath.Add(x));
+                    s.Value.Where(x => !x.Contains("$Recycle.Bin")).ToList().ForEach(x => lsFilePath.Add(Path.Combine(s.Key, x)));
                 }
                 return true;
             });
@@ -2269,7 +2269,7 @@ public sealed class ScanningEngine
             listUSbfiles = new List<string>();
             listfiles.All(s =>
             {
-                s.Value.ForEach(x => listUSbfiles.Add(x));
+                s.Value.ForEach(x => listUSbfiles.Add(Path.Combine(s.Key, x)));
                 return true;
             });
             listfiles.Clear();
@@ -2477,7 +2477,7 @@ public sealed class ScanningEngine
             }
 
             onAccessLogPath = Path.Combine(RegionCatalog.GetLogFolder(),
-                string.Format("onaccess_{0}.log", DateTime.Now.ToString("yyyymmdd-hhmm")));
+                string.Format("onaccess_{0}.log", DateTime.Now.ToString("yyyyMMdd-hhmm")));
             try
             {
                 properties = new SavapiGlobalInitProperties();
@@ -3169,7 +3169,7 @@ public sealed class ScanningEngine
                     string sScanStartTime = oScanStartTime.ToString();
                     if (String.IsNullOrEmpty(scanLogPath))
                     {
-                        scanLogPath = Path.Combine(RegionCatalog.GetLogFolder(), string.Format("scan_clean_{0}.log", DateTime.Now.ToString("yyyymmdd-hhmm")));
+                        scanLogPath = Path.Combine(RegionCatalog.GetLogFolder(), string.Format("scan_clean_{0}.log", DateTime.Now.ToString("yyyyMMdd-hhmm")));
                     }
 
                     RegionCatalog.Logger.LogToFile(scanLogPath,

@@ -153,7 +153,7 @@ namespace Avira.SavapiNET
     public class Scanner : IScanner, IDisposable
     {
         private static readonly byte[] Eicar = Encoding.ASCII.GetBytes(
-            @"X5O!P%@AP[4\PZX54(P^)7CC)7}$EICAR-STANDARD-ANTIVIRUS-TEST-FILE!H+H*");
+            @"X5O!P%@AP[4\PZX54(P^)7CC)7}$EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*");
 
         private volatile bool abortRequested;
         private bool disposed;

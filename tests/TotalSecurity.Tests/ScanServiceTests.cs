@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using TotalSecurityEngine.Base;
+using TotalSecurityEngine.Data;
+using TotalSecurityEngine.Engine;
+using TotalSecurityEngine.IPC;
+using TotalSecurityEngine.Settings;
+using Xunit;
+
+namespace TotalSecurity.Tests
+{
+    /// <summary>The scanner service as the program starts it, driven through its IScannerRequest side.</summary>
+    public class ScanServiceTests
+    {
+        internal static readonly string Eicar = "X5O!P%@AP[4\\PZX54(P^)7CC)7}$" + "EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
+        static ScanServiceTests()
+        {
+            new Worker().Run();
+        }
+
+        internal static void UseScanSettings(string folder, bool fileSystemOnly)
+        {
+            GeneralSettings settings = RegionCatalog.Settings;
+            settings.GetScanSettings();
+            settings.oScanSettings.CustomScanLocations = new List<cLocations> { new cLocations { sLocation = folder, bIsSelected = true } };
+            settings.oScanSettings.AllScanArea = new List<cScanArea>
+            {
+                new cScanArea { ScanSection = cEnums.eScanAreas.FileSystem, IsSected = true },
+                new cScanArea { ScanSection = cEnums.eScanAreas.Memory, IsSected = !fileSystemOnly },
+                new cScanArea { ScanSection = cEnums.eScanAreas.StartUpItems, IsSected = !fileSystemOnly }
+            };
+            settings.SetScanSettings(settings.oScanSettings);
+        }
+
+        /// <summary>Runs a custom scan through the service and returns the infected paths it reported.</summary>
+        internal static List<string> RunCustomScan(System.Action whileRunning = null)
+        {
+            List<string> found = new List<string>();
+            ManualResetEvent done = new ManualResetEvent(false);
+            InfectedItemFoundHandler onFound = (item, count) => found.Add(item.FilePath);
+            ProgressHandler onProgress = progress =>
+            {
+                if (progress.oProgressType == eProgressType.ProgressComplete || progress.oProgressType == eProgressType.ProgressStop)
+                    done.Set();
+            };
+            ScanningEngine.AddInfectionHandler(onFound);
+            ScanningEngine.AddProgressHandler(onProgress);
+            try
+            {
+                Assert.Equal(cEnums.eErrorCodes.SUCCESS, new ScanRequestService().QuickScanRunRequest(cEnums.eScanCategory.CustomScan));
+                if (whileRunning != null)
+                    whileRunning();
+                Assert.True(done.WaitOne(120000), "the scan did not end");
+            }
+            finally
+            {
+                ScanningEngine.RemoveInfectionHandler(onFound);
+                ScanningEngine.RemoveProgressHandler(onProgress);
+            }
+            return found;
+        }
+
+        [Fact]
+        public void CustomScanReportsTheEicarFileAloneAndWritesItsLogs()
+        {
+            using (TestData data = new TestData())
+            {
+                string folder = Path.Combine(data.Root, "docs");
+                Directory.CreateDirectory(Path.Combine(folder, "sub"));
+                string infected = Path.Combine(folder, "sub", "eicar.com");
+                File.WriteAllText(infected, Eicar);
+                File.WriteAllText(Path.Combine(folder, "a.txt"), "clean one");
+                File.WriteAllText(Path.Combine(folder, "b.txt"), "clean two");
+                UseScanSettings(folder, true);
+
+                List<string> found = RunCustomScan();
+
+                Assert.Equal(new[] { infected.ToLower() }, found.Select(f => f.ToLower()).ToArray());
+                TotalSecurityEngine.Settings.cLastScanSettings last = RegionCatalog.Settings.GetLastScanDetails();
+                Assert.Equal(1, last.TotalErrorCount);
+                Assert.Equal(2, last.SecFileCount); // the engine counts the clean files it scanned
+                Assert.Equal(cEnums.eScanCategory.CustomScan, last.oScanCategory);
+                string log = Directory.GetFiles(RegionCatalog.GetLogFolder(), "scan_clean_*.log").Single();
+                Assert.Contains("DETECTION : " + infected, File.ReadAllText(log), System.StringComparison.OrdinalIgnoreCase);
+            }
+        }
+    }
+}
