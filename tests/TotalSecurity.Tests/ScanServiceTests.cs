@@ -34,14 +34,20 @@ namespace TotalSecurity.Tests
             settings.SetScanSettings(settings.oScanSettings);
         }
 
-        /// <summary>Runs a custom scan through the service and returns the infected paths it reported.</summary>
-        internal static List<string> RunCustomScan(System.Action whileRunning = null)
+        /// <summary>
+        /// Runs a custom scan through the service and returns the infected paths it reported; the
+        /// progress kinds it sent are added to progressKinds.
+        /// </summary>
+        internal static List<string> RunCustomScan(System.Action<List<eProgressType>> whileRunning = null, List<eProgressType> progressKinds = null)
         {
             List<string> found = new List<string>();
+            List<eProgressType> kinds = progressKinds ?? new List<eProgressType>();
             ManualResetEvent done = new ManualResetEvent(false);
             InfectedItemFoundHandler onFound = (item, count) => found.Add(item.FilePath);
             ProgressHandler onProgress = progress =>
             {
+                lock (kinds)
+                    kinds.Add(progress.oProgressType);
                 if (progress.oProgressType == eProgressType.ProgressComplete || progress.oProgressType == eProgressType.ProgressStop)
                     done.Set();
             };
@@ -51,7 +57,7 @@ namespace TotalSecurity.Tests
             {
                 Assert.Equal(cEnums.eErrorCodes.SUCCESS, new ScanRequestService().QuickScanRunRequest(cEnums.eScanCategory.CustomScan));
                 if (whileRunning != null)
-                    whileRunning();
+                    whileRunning(kinds);
                 Assert.True(done.WaitOne(120000), "the scan did not end");
             }
             finally
@@ -84,6 +90,71 @@ namespace TotalSecurity.Tests
                 Assert.Equal(cEnums.eScanCategory.CustomScan, last.oScanCategory);
                 string log = Directory.GetFiles(RegionCatalog.GetLogFolder(), "scan_clean_*.log").Single();
                 Assert.Contains("DETECTION : " + infected, File.ReadAllText(log), System.StringComparison.OrdinalIgnoreCase);
+            }
+        }
+    
+        [Fact]
+        public void StopEndsARunningScan()
+        {
+            using (TestData data = new TestData())
+            {
+                string folder = Path.Combine(data.Root, "docs");
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "eicar.com"), Eicar);
+                UseScanSettings(folder, true);
+                List<eProgressType> kinds = new List<eProgressType>();
+
+                List<string> found = RunCustomScan(seen =>
+                {
+                    // The file-system pass announces itself, then waits a second before it starts.
+                    SpinWait.SpinUntil(() => { lock (seen) return seen.Contains(eProgressType.ProgressInitialize); }, 30000);
+                    Assert.Equal(cEnums.eErrorCodes.SUCCESS, new ScanRequestService().QuickScanStopRequest());
+                }, kinds);
+
+                Assert.Empty(found);
+                Assert.Contains(eProgressType.ProgressStop, kinds);
+                Assert.DoesNotContain(eProgressType.ProgressComplete, kinds);
+            }
+        }
+
+        [Fact]
+        public void FilesUnderAnExcludedFolderAreSkippedAfterTheExclusionsAreReloaded()
+        {
+            using (new TestData())
+            {
+                // The program's own folder is one of the default exclusions.
+                string folder = Path.Combine(RegionCatalog.GetInstallPath(), "scan-exclusion-test");
+                Directory.CreateDirectory(folder);
+                try
+                {
+                    File.WriteAllText(Path.Combine(folder, "eicar.com"), Eicar);
+                    UseScanSettings(folder, true);
+                    Assert.Equal(cEnums.eErrorCodes.SUCCESS, new ScanRequestService().ReloadExcludeFiles());
+
+                    Assert.Empty(RunCustomScan());
+                }
+                finally
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void CustomScanOfAMissingPathEndsWithNothingFound()
+        {
+            using (TestData data = new TestData())
+            {
+                string missing = Path.Combine(data.Root, "no-such-folder");
+                UseScanSettings(missing, true);
+                List<eProgressType> kinds = new List<eProgressType>();
+
+                Assert.Empty(RunCustomScan(null, kinds));
+
+                Assert.Contains(eProgressType.ProgressComplete, kinds);
+                Assert.Null(RegionCatalog.Settings.GetLastScanDetails());
+                string log = Directory.GetFiles(RegionCatalog.GetLogFolder(), "scan_clean_*.log").Single();
+                Assert.Contains("ERROR :  " + missing, File.ReadAllText(log), System.StringComparison.OrdinalIgnoreCase);
             }
         }
     }
