@@ -81,6 +81,9 @@ public static partial class RegionCatalog
     /// <summary>The scanning engine instance, set by Worker.Run.</summary>
     public static ScanningEngine ScanEngine;
 
+    /// <summary>The web filter, set by the firewall service's start (SecurityMonitor.Run).</summary>
+    public static WebFilter Filter;
+
     // ------------------------------------------------------------------------------------------
     // Paths (all data files live under one data folder that a test can move)
     // ------------------------------------------------------------------------------------------
@@ -365,6 +368,16 @@ public static partial class RegionCatalog
     public const string ScanRequestAddress = "net.pipe://localhost/TotalSecurity/ScannerRequest";
     /// <summary></summary>
     public const string UiCallbackAddress = "net.pipe://localhost/TotalSecurity/ScannerResponse";
+
+    /// <summary>The firewall service's request address and the UI's address for its answers.</summary>
+    public const string FirewallRequestAddress = "net.pipe://localhost/TotalSecurity/FirewallRequest";
+    public const string FirewallCallbackAddress = "net.pipe://localhost/TotalSecurity/FirewallResponse";
+
+    /// <summary>
+    /// The licence server the firewall service asks at start ("host:port"); registry value
+    /// licenseserver, this machine by default.
+    /// </summary>
+    public static string GetLicenseServer() { return GetRegistryValue<string>("licenseserver", "127.0.0.1:5353"); }
 
     /// <summary>Web filter root certificate.</summary>
     public const string RootCertificateName = "TotalSecurity Web Filter Root";

@@ -15,7 +15,7 @@ public sealed class SecurityMonitor
     public static ServiceCaller firewall;
     private Thread workerThread;
     private static System.Threading.ReaderWriterLockSlim eventLock = null, startLock = null;
-    private FirewallDatabase database;
+    private DataManager database;
     /// <summary>
     /// The locks are static but are created again by every instance, so the most recently
     /// constructed monitor replaces them.
@@ -26,7 +26,7 @@ public sealed class SecurityMonitor
         {
             startLock = new ReaderWriterLockSlim();
             eventLock = new ReaderWriterLockSlim();
-            database = new FirewallDatabase();
+            database = new DataManager();
         }
         catch (Exception ex)
         {
@@ -49,18 +49,22 @@ public sealed class SecurityMonitor
         try
         {
             RegionCatalog.Registration.SetDetails(new RegDetails());
-            // The status is set to Registered first, so it stays Registered when the lookup
-            // returns null or empty. Only a non-empty response downgrades it.
-            RegionCatalog.Registration.GetDetails().SetStatus(eRegStats.Registered);
+            // Registered only when the lookup returns null or empty; a non-empty response
+            // downgrades it. The status is set once the answer is known, because the scanner
+            // service in this process reads the same status meanwhile.
             string query = string.Format(StringTable.GetString2(1544438266), RegionCatalog.GetMachineId(),
                 RegionCatalog.GetProductVersion());
             string response = RemoteLookup.Query(RemoteLookup.ServiceAddress, query, RemoteLookup.LookupFlags.NONE, StringTable.GetString2(1544439315));
             if (!string.IsNullOrEmpty(response))
             {
-                // Any non-empty response that does not match the expected text counts as
-                // NotRegistered, not only a specific refusal.
-                RegionCatalog.Registration.GetDetails().SetStatus(response == StringTable.GetString2(1544439334) ? eRegStats.Expired : eRegStats.NotRegistered);
-                RegionCatalog.Logger.LogError(StringTable.GetString2(1544439342), RegionCatalog.Registration.GetDetails().GetStatusMessage());
+                // Any non-empty response that does not match the expected text counts as not
+                // registered (Trial), not only a specific refusal.
+                RegionCatalog.Registration.GetDetails().SetRegStatus(response == StringTable.GetString2(1544439334) ? eRegStats.SubscriptionExpired : eRegStats.Trial);
+                RegionCatalog.Logger.LogError(StringTable.GetString2(1544439342), RegionCatalog.Registration.GetDetails().GetRegStatus());
+            }
+            else
+            {
+                RegionCatalog.Registration.GetDetails().SetRegStatus(eRegStats.Registered);
             }
             LoadProcessList();
             // The write lock is held while the engine, service caller and filter are built. It is
@@ -69,25 +73,25 @@ public sealed class SecurityMonitor
             engine = new FirewallEngine();
             engine.Start();
             // Engine settings are applied after Start, and LoadProcessList has already added its
-            // entry. The engine lookup depends on that entry being in EngineInfoList.
+            // entry. The engine lookup depends on that entry being in LsLanguageSettings.
             ApplyEngineSettings();
             // The service caller must exist before the handlers below are added. Handler tasks use
             // the static firewall field to send data.
             firewall = new ServiceCaller();
             RegionCatalog.Filter = new WebFilter();
-            RegionCatalog.Filter.AddProcessHandler(new WebFilter.ProcessEventHandler(QueueConnection));
-            RegionCatalog.Filter.AddPortHandler(new WebFilter.PortEventHandler(QueueConnection));
-            RegionCatalog.Filter.AddDisconnectHandler(new WebFilter.DisconnectEventHandler(QueueConnection));
+            RegionCatalog.Filter.AddDataReceived(new WebFilter.DataReceivedHandler(QueueConnection));
+            RegionCatalog.Filter.AddConnectionClosed(new WebFilter.ConnectionClosedHandler(ReleaseConnection));
+            RegionCatalog.Filter.AddUrlBlocked(new WebFilter.UrlBlockedHandler(SendRule));
             // Connect events go straight to ProcessConnection on the filter's thread. Process,
             // port and disconnect events are queued to tasks instead.
-            RegionCatalog.Filter.AddConnectHandler(new WebFilter.ConnectEventHandler(ProcessConnection));
-            RegionCatalog.Filter.AddRequestHandler(new WebFilter.RequestEventHandler(QueueEvent));
-            RegionCatalog.Filter.AddHttpHandler(new WebFilter.HttpEventHandler(QueueEvent));
+            RegionCatalog.Filter.AddBytesSent(new WebFilter.BytesSentHandler(ReportValue));
+            RegionCatalog.Filter.AddBytesReceived(new WebFilter.BytesReceivedHandler(ReportCount));
+            RegionCatalog.Filter.AddResponseReady(new WebFilter.ResponseHandler(QueueEvent));
             // Process details are reset before LoadSettings, so settings loaded next start from an
             // empty state.
-            RegionCatalog.Settings.ResetProcessDetails();
-            RegionCatalog.Filter.LoadSettings();
-            RegionCatalog.Filter.RefreshAddressRules();
+            RegionCatalog.Settings.GetProcessDetails();
+            RegionCatalog.Filter.LoadFirewallSettings();
+            RegionCatalog.Filter.LoadAllRules();
         }
         catch (Exception ex)
         {
@@ -95,20 +99,20 @@ public sealed class SecurityMonitor
         }
         finally
         {
-            LockHelper.ReleaseWriteLock(startLock);
+            EnumIterators.ReleaseWriteLockIfHeld(startLock);
         }
     }
     
     
-    private void TrackConnection(ulong id, FileDescriptor connection)
+    private void TrackConnection(ulong id, CertificateInfo connection)
     {
         ScanOffsets entry = null;
         try
         {
             entry = new ScanOffsets();
-            // Size holds the process id here, the same value used as ProcessId in
+            // Flags holds the process id here, the same value used as ProcessId in
             // ProcessConnection. LargeOffset keeps the connection id, which removal matches on.
-            entry.SetSmallOffset(connection.Size);
+            entry.SetSmallOffset(connection.Flags);
             entry.SetLargeOffset(id);
             RegionCatalog.ActiveConnections.Add(entry);
         }
@@ -118,12 +122,12 @@ public sealed class SecurityMonitor
         }
     }
 
-    public delegate void SocketEventHandler(ulong id, FileDescriptor connection, bool connected);
-    public void QueueConnection(ulong id, FileDescriptor connection, bool connected)
+    public delegate void SocketEventHandler(ulong id, CertificateInfo connection, bool connected);
+    public void QueueConnection(ulong id, CertificateInfo connection, bool connected)
     {
         // Socket events are dropped while the filter is inactive. Connections opened during that
         // time are never tracked, so their later disconnects find nothing to remove.
-        if (!RegionCatalog.Filter.IsActive)
+        if (!RegionCatalog.Filter.IsEnabled)
             return;
 
         // Each event runs on a thread-pool task, so connect and disconnect for one id can finish
@@ -137,7 +141,7 @@ public sealed class SecurityMonitor
     /// release the id, then drops every tracked entry with that id. Exceptions are swallowed so
     /// that one bad event never stops the filter callback.
     /// </summary>
-    private void ProcessConnection(ulong id, FileDescriptor connection, bool connected)
+    private void ProcessConnection(ulong id, CertificateInfo connection, bool connected)
     {
         try
         {
@@ -147,20 +151,20 @@ public sealed class SecurityMonitor
                 try
                 {
                     this.TrackConnection(id, connection);
-                    System.Net.SocketAddress localAddress = SocketAddressHelper.ToSocketAddress(connection.Hash);
-                    description += SocketAddressHelper.ToEndPointString(localAddress);
+                    System.Net.SocketAddress localAddress = SocketAddressConverter.ToSocketAddress(connection.Hash);
+                    description += SocketAddressConverter.ToEndPointString(localAddress);
                     description += StringTable.GetString2(1544439455);
-                    System.Net.SocketAddress remoteAddress = SocketAddressHelper.ToSocketAddress(connection.Signature);
-                    description += SocketAddressHelper.ToEndPointString(remoteAddress);
-                    description += StringTable.GetString2(1544439461) + connection.Size + StringTable.GetString2(1544439472) + AddressHelper.GetProcessName(connection.Size) + StringTable.GetString2(1544439490) + ImageHelper.GetImagePath(connection.Size);
-                    string imagePath = ImageHelper.GetImagePath(connection.Size);
+                    System.Net.SocketAddress remoteAddress = SocketAddressConverter.ToSocketAddress(connection.Signature);
+                    description += SocketAddressConverter.ToEndPointString(remoteAddress);
+                    description += StringTable.GetString2(1544439461) + connection.Flags + StringTable.GetString2(1544439472) + FirewallApi.GetProcessName(connection.Flags) + StringTable.GetString2(1544439490) + FirewallApi.GetProcessName(connection.Flags);
+                    string imagePath = FirewallApi.GetProcessName(connection.Flags);
                     ConnectionInfo rule = new ConnectionInfo();
-                    rule.ProcessId = connection.Size;
+                    rule.ProcessId = connection.Flags;
                     rule.ConnectionId = id;
-                    rule.RemoteAddress = SocketAddressHelper.ToEndPointString(remoteAddress);
-                    rule.LocalAddress = SocketAddressHelper.ToEndPointString(localAddress);
+                    rule.RemoteAddress = SocketAddressConverter.ToEndPointString(remoteAddress);
+                    rule.LocalAddress = SocketAddressConverter.ToEndPointString(localAddress);
                     rule.ProcessName = string.Empty;
-                    rule.ImagePath = ImageHelper.GetImagePath(connection.Size);
+                    rule.ImagePath = FirewallApi.GetProcessName(connection.Flags);
                     // Only IPv4 connections are sent to the service as rules. Other families are
                     // still tracked and still checked for new applications.
                     if (localAddress.Family == AddressFamily.InterNetwork)
@@ -169,18 +173,18 @@ public sealed class SecurityMonitor
                     }
                     // Allowed status is looked up before registration, so the database records the
                     // filter's current decision for this image.
-                    bool allowed = RegionCatalog.Filter.IsApplicationAllowed(rule.ImagePath);
+                    bool allowed = RegionCatalog.Filter.IsAllowedApp(rule.ImagePath);
                     if (!String.IsNullOrEmpty((imagePath)))
                     {
-                        if (System.IO.File.Exists(imagePath) && RegionCatalog.Filter.IsPageInjectionEnabled && RegionCatalog.ProcessList != null)
+                        if (System.IO.File.Exists(imagePath) && RegionCatalog.Filter.SslFilterEnabled && RegionCatalog.ProcessList != null)
                         {
-                            // A path is reported only when no known process has it as either its
-                            // file path or its executable path, and the database accepts the
-                            // registration. This keeps an application from being announced twice.
-                            if (RegionCatalog.ProcessList.FirstOrDefault(details => details.FilePath == imagePath || details.ExecutablePath == imagePath) == null && this.database.RegisterProcess(imagePath, allowed))
+                            // A path is reported only when no known process has it as its file path,
+                            // and the database accepts the registration. This keeps an application
+                            // from being announced twice.
+                            if (RegionCatalog.ProcessList.FirstOrDefault(details => details.sFilePath == imagePath) == null && this.database.InsertProcessDetails(imagePath, allowed))
                             {
                                 SecurityMonitor.firewall.SendText(imagePath);
-                                RegionCatalog.Settings.LogFirewallEvent(imagePath, cEnums.LogEventType.APP_ATTACHED);
+                                RegionCatalog.Settings.InsertFirewallLog(imagePath, cEnums.FirewallOperation.APP_ATTACHED);
                             }
                         }
                     }
@@ -196,7 +200,7 @@ public sealed class SecurityMonitor
                 // entries for one id are all removed together.
                 if (RegionCatalog.ActiveConnections != null && RegionCatalog.ActiveConnections.Count() > 0)
                 {
-                    RegionCatalog.ActiveConnections.RemoveAll(entry => entry.LargeOffset == id);
+                    RegionCatalog.ActiveConnections.RemoveAll(entry => entry.GetLargeOffset() == id);
                 }
             }
         }
@@ -205,8 +209,8 @@ public sealed class SecurityMonitor
         }
     }
 
-    private delegate void ConnectionEventHandler(ulong id, EventInfo eventInfo, bool outgoing);
-    public void QueueEvent(ulong id, EventInfo eventInfo, bool outgoing)
+    private delegate void ConnectionEventHandler(ulong id, HttpMessage eventInfo, bool outgoing);
+    public void QueueEvent(ulong id, HttpMessage eventInfo, bool outgoing)
     {
         Task.Factory.StartNew(() => {
             ProcessEvent(id, eventInfo, outgoing);
@@ -215,24 +219,24 @@ public sealed class SecurityMonitor
     /// <summary>
     /// Only Sent and Received events are handled. Every other kind is ignored.
     /// </summary>
-    private void ProcessEvent(ulong id, EventInfo eventInfo, bool outgoing)
+    private void ProcessEvent(ulong id, HttpMessage eventInfo, bool outgoing)
     {
-        switch (eventInfo.GetKind())
+        switch (eventInfo.GetOpType())
         {
-            case EventKind.Sent:
-            case EventKind.Received:
+            case HttpStatus.Sent:
+            case HttpStatus.Received:
                 this.HandleTransfer(id, eventInfo, outgoing);
                 break;
         }
     }
-    private void HandleTransfer(ulong id, EventInfo eventInfo, bool outgoing)
+    private void HandleTransfer(ulong id, HttpMessage eventInfo, bool outgoing)
     {
         // Field 2 must hold decimal text that fits an int. Anything else throws inside the task
         // and is not caught here.
-        if (eventInfo.GetKind() == EventKind.Sent)
-            this.ReportValue(id, Convert.ToInt32(eventInfo.GetField(2).ReadText()));
+        if (eventInfo.GetOpType() == HttpStatus.Sent)
+            this.ReportValue(id, Convert.ToInt32(eventInfo.GetStream(2).ReadText()));
         else
-            this.ReportCount(id, Convert.ToInt32(eventInfo.GetField(2).ReadText()));
+            this.ReportCount(id, Convert.ToInt32(eventInfo.GetStream(2).ReadText()));
     }
     /// <summary>
     /// Appends a default English engine entry to the settings list on every call. Calling this
@@ -242,16 +246,16 @@ public sealed class SecurityMonitor
     {
         try
         {
-            var engines = RegionCatalog.Settings.EngineInfoList;
-            EngineInfo info = new EngineInfo();
-            info.Language = cEnumsAll.LanguageType.English;
-            info.IsDefault = true;
-            info.Name = StringTable.GetString2(1544439497);
-            info.Folder = StringTable.GetString2(1544439512);
+            var engines = RegionCatalog.Settings.LsLanguageSettings;
+            ServiceSettings info = new ServiceSettings();
+            info.SetKind(cEnumsAll.LanguageCode.English);
+            info.SetEnabled(true);
+            info.SetTitle(StringTable.GetString2(1544439497));
+            info.SetPath(StringTable.GetString2(1544439512));
 
-            info.Version = StringTable.GetString2(1544439530);
-            info.DataFolder = StringTable.GetString2(1544439512);
-            info.Description = StringTable.GetString2(1544439537);
+            info.SetVersion(StringTable.GetString2(1544439530));
+            info.SetPath(StringTable.GetString2(1544439512));
+            info.SetDescription(StringTable.GetString2(1544439537));
             engines.Add(info);
         }
         catch (Exception ex)
@@ -313,26 +317,26 @@ public sealed class SecurityMonitor
             string query = string.Format(StringTable.GetString2(1544438266), RegionCatalog.GetMachineId(),
                 RegionCatalog.GetProductVersion());
             var version = StringTable.GetString2(1544439530);
-            // The version is stored only when it is non-empty, so an earlier EngineVersion2 value
+            // The version is stored only when it is non-empty, so an earlier LangAbv value
             // survives an empty one.
             if (!String.IsNullOrEmpty(version))
             {
-                RegionCatalog.Settings.EngineVersion2 = version;
+                RegionCatalog.Settings.LangAbv = version;
                 RegionCatalog.Logger.LogError(StringTable.GetString2(1544439771), version);
             }
-            if (!String.IsNullOrEmpty(RegionCatalog.Settings.EngineVersion2))
+            if (!String.IsNullOrEmpty(RegionCatalog.Settings.LangAbv))
             {
-                // When EngineVersion2 is set, the entry whose version matches it is chosen. If no
-                // entry matches, EngineInfo becomes null.
-                RegionCatalog.Settings.EngineInfo = RegionCatalog.Settings.EngineInfoList.FirstOrDefault(info => info.Version == RegionCatalog.Settings.EngineVersion2);
+                // When LangAbv is set, the entry whose version matches it is chosen. If no
+                // entry matches, CurrentLanguage becomes null.
+                RegionCatalog.Settings.CurrentLanguage = RegionCatalog.Settings.LsLanguageSettings.FirstOrDefault(info => info.GetVersion() == RegionCatalog.Settings.LangAbv);
             }
             else
             {
-                RegionCatalog.Settings.EngineInfo = RegionCatalog.Settings.EngineInfoList.FirstOrDefault(info => info.Version == version);
+                RegionCatalog.Settings.CurrentLanguage = RegionCatalog.Settings.LsLanguageSettings.FirstOrDefault(info => info.GetVersion() == version);
             }
-            CacheLoader loader = new CacheLoader();
-            // The cache is refreshed after EngineInfo is chosen, so it reads the selected engine.
-            loader.Refresh(false);
+            StringResources loader = new StringResources();
+            // The strings are loaded after the language is chosen, so they come from its table.
+            loader.LoadStringsFromDb(false);
         }
         catch (Exception ex)
         {

@@ -160,6 +160,7 @@ public sealed class FileDownloader
                 BUF = 0L;
             }
             var request = (HttpWebRequest)WebRequest.Create(Upgrade.UpgradeUrl);
+            request.Proxy = RegionCatalog.Settings.LoadProxySettings();
             request.AddRange((int)BUF);
             var response = (HttpWebResponse)request.GetResponse();
             var responseStream = response.GetResponseStream();

@@ -28,7 +28,7 @@ public sealed class FirewallApi
 
     // Initializes library and opens kernel driver
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_init(string driverName, IntPtr eventHandlerConfig);
+    public static extern NetfilterStatus nf_init(string driverName, IntPtr eventHandlerConfig);
 
     // Closes kernel driver and cleans library
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
@@ -36,62 +36,62 @@ public sealed class FirewallApi
 
     // Registers driver
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_registerDriver(string driverName);
+    public static extern NetfilterStatus nf_registerDriver(string driverName);
 
     // Unregisters driver
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_unRegisterDriver(string driverName);
+    public static extern NetfilterStatus nf_unRegisterDriver(string driverName);
 
     // Sets TCP connection state
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_tcpSetConnectionState(ulong id, int state);
+    public static extern NetfilterStatus nf_tcpSetConnectionState(ulong id, int state);
 
     // Sends data over TCP connection
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_tcpPostSend(ulong id, IntPtr buffer, int len);
+    public static extern NetfilterStatus nf_tcpPostSend(ulong id, IntPtr buffer, int len);
 
     // Emulates receive of data over TCP connection
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_tcpPostReceive(ulong id, IntPtr buffer, int len);
+    public static extern NetfilterStatus nf_tcpPostReceive(ulong id, IntPtr buffer, int len);
 
     // Closes TCP connection
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_tcpClose(ulong id);
+    public static extern NetfilterStatus nf_tcpClose(ulong id);
 
 
     // Sets UDP connection state
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_udpSetConnectionState(ulong id, int state);
+    public static extern NetfilterStatus nf_udpSetConnectionState(ulong id, int state);
 
     // Sends data over UDP connection
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_udpPostSend(ulong id, IntPtr remoteAddress, IntPtr buffer, int len, IntPtr options);
+    public static extern NetfilterStatus nf_udpPostSend(ulong id, IntPtr remoteAddress, IntPtr buffer, int len, IntPtr options);
 
     // Emulates receive of data over UDP connection
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_udpPostReceive(ulong id, IntPtr remoteAddress, IntPtr buffer, int len, IntPtr options);
+    public static extern NetfilterStatus nf_udpPostReceive(ulong id, IntPtr remoteAddress, IntPtr buffer, int len, IntPtr options);
 
     // Emulates receive of data over RAW IP connection
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_ipPostReceive(IntPtr buffer, int len, ref RecordHeader remoteAddress);
+    public static extern NetfilterStatus nf_ipPostReceive(IntPtr buffer, int len, ref RecordHeader remoteAddress);
 
     // Emulates send of data over RAW IP connection
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_ipPostSend(IntPtr buffer, int len, ref RecordHeader remoteAddress);
+    public static extern NetfilterStatus nf_ipPostSend(IntPtr buffer, int len, ref RecordHeader remoteAddress);
 
 
     // Adds filtering rules
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    static extern PostResult nf_addRule(ref nfapinet.NF_RULE rule, int append);
+    static extern NetfilterStatus nf_addRule(ref nfapinet.NF_RULE rule, int append);
 
 
     // Adds filtering rules
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    static extern PostResult nf_setRules(IntPtr rules, int count);
+    static extern NetfilterStatus nf_setRules(IntPtr rules, int count);
 
     // Removes filtering rules
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_deleteRules();
+    public static extern NetfilterStatus nf_deleteRules();
 
     // Sets TCP connection timeout value
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
@@ -99,11 +99,11 @@ public sealed class FirewallApi
 
     // Disables TCP filtering on socket
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_tcpDisableFiltering(ulong id);
+    public static extern NetfilterStatus nf_tcpDisableFiltering(ulong id);
 
     // Disables UDP filtering on socket
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_udpDisableFiltering(ulong id);
+    public static extern NetfilterStatus nf_udpDisableFiltering(ulong id);
 
     // Checks if TCP socket is opened by proxy service
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
@@ -115,19 +115,19 @@ public sealed class FirewallApi
 
     // Completes TCP connect request with response
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_completeTCPConnectRequest(ulong id, ref CertificateInfo info);
+    public static extern NetfilterStatus nf_completeTCPConnectRequest(ulong id, ref CertificateInfo info);
 
     // Completes UDP connect request with response
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_completeUDPConnectRequest(ulong id, ref ExtendedDescriptor info);
+    public static extern NetfilterStatus nf_completeUDPConnectRequest(ulong id, ref ExtendedDescriptor info);
 
     //For getting tcpinfo for migrationn
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_getTCPConnInfo(ulong id, ref CertificateInfo info);
+    public static extern NetfilterStatus nf_getTCPConnInfo(ulong id, ref CertificateInfo info);
 
     // For getting udpinfo for  migration
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_getUDPConnInfo(ulong id, ref Descriptor info);
+    public static extern NetfilterStatus nf_getUDPConnInfo(ulong id, ref Descriptor info);
 
     // Gets name of a process by its ID
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
@@ -147,28 +147,28 @@ public sealed class FirewallApi
 
     //Add FlowController
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_addFlowCtl(ref Extent fltCTL, ref UInt32 outId);
+    public static extern NetfilterStatus nf_addFlowCtl(ref Extent fltCTL, ref UInt32 outId);
     //Delete FlowController
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_deleteFlowCtl(UInt32 id);
+    public static extern NetfilterStatus nf_deleteFlowCtl(UInt32 id);
     //Set TCP FlowCtl 
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_setTCPFlowCtl(ulong cLId, UInt32 flowCtlId);
+    public static extern NetfilterStatus nf_setTCPFlowCtl(ulong cLId, UInt32 flowCtlId);
     //Set UDP FlowCtl
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_setUDPFlowCtl(ulong cLId, UInt32 flowCtlId);
+    public static extern NetfilterStatus nf_setUDPFlowCtl(ulong cLId, UInt32 flowCtlId);
     //Modify Flow Ctl
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_modifyFlowCtl(UInt32 flowCtlId, ref Extent fltCTL);
+    public static extern NetfilterStatus nf_modifyFlowCtl(UInt32 flowCtlId, ref Extent fltCTL);
     //Get Flow Ctl Stat
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_getFlowCtlStat(UInt32 flowCtlId, ref Identifier128 fltCtlStat);
+    public static extern NetfilterStatus nf_getFlowCtlStat(UInt32 flowCtlId, ref Identifier128 fltCtlStat);
     //Get TCP Stat
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_getTCPStat(UInt64 id, ref Identifier128 conStat);
+    public static extern NetfilterStatus nf_getTCPStat(UInt64 id, ref Identifier128 conStat);
     //Get UDP Stat
     [DllImport("nfapi", CallingConvention = CallingConvention.Cdecl)]
-    public static extern PostResult nf_getUDPStat(UInt64 id, ref Identifier128 conStat);
+    public static extern NetfilterStatus nf_getUDPStat(UInt64 id, ref Identifier128 conStat);
     #endregion
     ///////////////////////////////////////////////////////////////////////////////
     #region Easy to use wrappers for native functions
@@ -189,7 +189,7 @@ public sealed class FirewallApi
     }
 
     //Initializes library and opens kernel driver
-    public static PostResult InitializeDriver(string driverName, IDriverBinding eventhandler)
+    public static NetfilterStatus InitializeDriver(string driverName, IDriverBinding eventhandler)
     {
         // Set before nf_init because the driver may start calling the dispatcher handlers as soon
         // as it is opened.
@@ -218,7 +218,7 @@ public sealed class FirewallApi
         driverConfigPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ComponentTable)));
         Marshal.StructureToPtr(eventTable, driverConfigPtr, true);
 
-        PostResult status = nf_init(driverName, driverConfigPtr);
+        NetfilterStatus status = nf_init(driverName, driverConfigPtr);
 
         return status;
     }
@@ -235,7 +235,7 @@ public sealed class FirewallApi
         }
     }
     //Simplifies structure layout for rule
-    public static PostResult AddRule(nfapinet.NF_RULE rule, int append)
+    public static NetfilterStatus AddRule(nfapinet.NF_RULE rule, int append)
     {
         // All four address and mask arrays are brought to at least 16 bytes before the rule is
         // marshalled for the driver.
@@ -246,7 +246,7 @@ public sealed class FirewallApi
         return nf_addRule(ref rule, append);
     }
     //Simplifies structure layout for rule
-    public static PostResult AddRules(nfapinet.NF_RULE[] rules)
+    public static NetfilterStatus AddRules(nfapinet.NF_RULE[] rules)
     {
         // One contiguous native array. Rule i is written at buffer + i * SizeOf(NF_RULE), so with
         // three rules the third starts at twice the struct size from the start.
@@ -266,7 +266,7 @@ public sealed class FirewallApi
             Marshal.StructureToPtr(rule, new IntPtr(offset), false);
             offset += Marshal.SizeOf(typeof(nfapinet.NF_RULE));
         }
-        PostResult status = nf_setRules(buffer, rules.Length);
+        NetfilterStatus status = nf_setRules(buffer, rules.Length);
         // The block is freed as soon as nf_setRules returns, so it is valid only for the duration
         // of that call.
         Marshal.FreeHGlobal(buffer);

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>
 /// These also use Cdecl, but they all return void, so none can stand in for a pfapinet delegate
-/// that returns a PostResult or FilterAction.
+/// that returns a NetfilterStatus or FilterAction.
 /// </summary>
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 internal delegate void DataCallback(UInt64 id, IntPtr buf, int len);

@@ -337,7 +337,7 @@ public static partial class PathHelper
     [ComImport]
     [Guid("000214F9-0000-0000-C000-000000000046")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    private interface IShellLink
+    internal interface IShellLink
     {
         void GetPath([Out, MarshalAs(UnmanagedType.LPWStr)] StringBuilder file, int maxPath, out FindData findData, GetPathFlags flags);
         void GetIdList(out IntPtr idList);
@@ -368,13 +368,13 @@ public static partial class PathHelper
 
     /// <summary>IShellLink.GetPath flags (SLGP_*).</summary>
     [Flags]
-    private enum GetPathFlags
+    internal enum GetPathFlags
     {
     }
 
     /// <summary>IShellLink.Resolve flags (SLR_*).</summary>
     [Flags]
-    private enum ResolveFlags
+    internal enum ResolveFlags
     {
     }
 
@@ -383,7 +383,7 @@ public static partial class PathHelper
     /// short 8.3 name field.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
-    private struct FindData
+    internal struct FindData
     {
         public uint FileAttributes;
         public long CreationTime;

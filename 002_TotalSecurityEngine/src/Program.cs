@@ -11,12 +11,14 @@ public static class Program
     public static void Main()
     {
         MonitorService scanner = new MonitorService();
+        UpdateService firewall = new UpdateService();
         if (Environment.OSVersion.Platform == PlatformID.Win32NT && !Environment.UserInteractive)
         {
-            ServiceBase.Run(new ServiceBase[] { scanner });
+            ServiceBase.Run(new ServiceBase[] { scanner, firewall });
             return;
         }
         scanner.StartService();
+        firewall.StartService();
         Thread.Sleep(Timeout.Infinite);
     }
 }

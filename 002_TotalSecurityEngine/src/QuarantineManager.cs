@@ -7,6 +7,9 @@ using System.Linq;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Data;
 
+// The tests restore and delete quarantined items through the internal members below.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TotalSecurity.Tests")]
+
 /// <summary>
 /// Moves infected files into a password-protected store under the quarantine folder and keeps one
 /// QDetails row per quarantined source path, used to list, delete and restore items.

@@ -96,7 +96,7 @@ public sealed class ScanRequestService : IScanRequestService
     public cEnums.eErrorCodes RemoveOnAccessInfectedFiles(List<cOnAccessInfectedItemData> nItems)
     {
         List<cInfectedItemData> items = nItems.Select(item => new cInfectedItemData(item.FilePath, item.InfectedItemStatus, item.InfectedItemType, item.ActionPerformed, item.Infectedby, item.Message, item.CleaningPercent)).ToList();
-        return ScanningEngine.RemoveRealTimeInfection2(items, false) ? cEnums.eErrorCodes.SUCCESS : cEnums.eErrorCodes.FAILED;
+        return ScanningEngine.RemoveRealTimeInfection2(items, true) ? cEnums.eErrorCodes.SUCCESS : cEnums.eErrorCodes.FAILED;
     }
 
     public cEnums.eErrorCodes DatabaseUpdateRequest()

@@ -622,8 +622,8 @@ public sealed class ScanUtils
         return path;
     }
     /// <summary>
-    /// The operator chain ~-~-~c equals c + 2 for each character, e.g. 'a' becomes 'c'. The result
-    /// is cast back to char.
+    /// The operator chain ~-~-~c equals -(c + 3), so each character c becomes 65533 - c (as a char):
+    /// applied twice it gives the text back.
     /// </summary>
     public string ShiftCharacters(string text)
     {
@@ -867,7 +867,7 @@ public sealed class ScanUtils
                 RegionCatalog.Serializer.SaveObjectWithStylesheet<ScanResultData>(scanResult, filePath, RegionCatalog.GetScanLogStylesheet());
                 client = new ServiceClient();
                 UpdateResult uploadResult;
-                client.UploadFileAsText("http://logs.example/api/Files", filePath, out uploadResult);
+                client.UploadFileAsText(RegionCatalog.GetServiceUrl() + "api/Files", filePath, out uploadResult);
                 FileExistenceChecker.DeleteFile(filePath);
                 RegionCatalog.SetRegistryValue<int>("slts", 1, RegistryValueKind.DWord);
             }
@@ -930,8 +930,8 @@ public sealed class ScanUtils
     }
     /// <summary>
     /// Defaults to allowing the process. It returns a stored decision only when both lists exist, a
-    /// connection matches the session, its file exists and a details entry matches both the session
-    /// and the file name; only then is processPath set.
+    /// connection matches the session, its file exists and a details entry matches the file name;
+    /// only then is processPath set.
     /// </summary>
     public bool IsProcessAllowedForBlock(ulong sessionId, ref string processPath)
     {
@@ -966,7 +966,7 @@ public sealed class ScanUtils
                         if (!skip)
                         {
                             List<TotalSecurityEngine.Firewall.cProcessDetails> processDetails = RegionCatalog.ProcessList;
-                            details = processDetails.FirstOrDefault<TotalSecurityEngine.Firewall.cProcessDetails>((TotalSecurityEngine.Firewall.cProcessDetails q) => q.nProcessID == (int)sessionId && q.sProcessName == applicationPath);
+                            details = processDetails.FirstOrDefault<TotalSecurityEngine.Firewall.cProcessDetails>((TotalSecurityEngine.Firewall.cProcessDetails q) => q.sProcessName == applicationPath);
                             skip = !object.ReferenceEquals(details, null);
                             if (!skip)
                             {

@@ -3150,6 +3150,8 @@ public sealed class ScanningEngine
         {
             RegionCatalog.Logger.LogInfo("Before Cleaning Start RemoveInfFile");
             IsCleaningRunning(true);
+            RegionCatalog.IsScanStopped = false;
+            RegionCatalog.IsScanPaused = false;
             LoadLanguages();
 
             StartStopOnAccessONCleaning(false);

@@ -655,12 +655,12 @@ public sealed class SqliteDatabase
 		bool ret = false;
 		try
 		{
-			string conString = _SqliteConn.ConnectionString.ToLower();
+			string conString = _SqliteConn.ConnectionString;
 
 			//Check 1
-			if (conString.IndexOf("data source=") != -1)
+			if (conString.IndexOf("data source=", StringComparison.OrdinalIgnoreCase) != -1)
 			{
-				conString = conString.Substring(conString.IndexOf("data source=")+12);
+				conString = conString.Substring(conString.IndexOf("data source=", StringComparison.OrdinalIgnoreCase)+12);
 				conString = conString.Substring(0, conString.IndexOf(";"));
 				if (File.Exists(conString) == false)
 				{

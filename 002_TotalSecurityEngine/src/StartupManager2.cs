@@ -181,9 +181,9 @@ public sealed class StartupManager2
                 if (NativeMethods.GetOsArchitecture() == OsBitness.x64)
                 {
                     if (is_operatingSystem_32bit)
-                        GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path, RegistryViewOptions.RegistryView.Registry64);
+                        GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path, RegistryHelper.RegistryViewKind.Registry64);
                     else
-                        GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path, RegistryViewOptions.RegistryView.Registry32);
+                        GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path, RegistryHelper.RegistryViewKind.Registry32);
                 }
                 GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind.LocalMachine, path);
             }
@@ -199,7 +199,7 @@ public sealed class StartupManager2
     /// <param name="strlocation"></param>
     /// <param name="strRegLocation"></param>
     /// <param name="rv"></param>
-    private void GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind strlocation, string strRegLocation, RegistryViewOptions.RegistryView rv)
+    private void GetStatupItemFromSpecifiedView(RegistryAccessor.RegistryHiveKind strlocation, string strRegLocation, RegistryHelper.RegistryViewKind rv)
     {
         try
         {
@@ -210,8 +210,8 @@ public sealed class StartupManager2
                 {
                     try
                     {
-                        RegistryKey key = RegistryAccess.OpenBaseKey(RegistryHive.LocalMachine,
-                            rv == RegistryViewOptions.RegistryView.Registry32 ? RegistryAccess.RegistryViewOption.Registry32 : RegistryAccess.RegistryViewOption.Registry64).OpenSubKey(strRegLocation, false);
+                        RegistryKey key = RegistryHelper.OpenHiveKey(RegistryHive.LocalMachine,
+                            rv == RegistryHelper.RegistryViewKind.Registry32 ? RegistryHelper.RegistryViewKind.Registry32 : RegistryHelper.RegistryViewKind.Registry64).OpenSubKey(strRegLocation, false);
                         if (key != null)
                         {
                             string[] keyvalue = key.GetValueNames();
@@ -635,7 +635,7 @@ public sealed class StartupManager2
                     switch (item.StartupType)
                     {
                         case eStartupType.TaskSchedule:
-                            RegionCatalog.TaskManager.DeleteTask(item.Name, false);
+                            RegionCatalog.TaskManager.DeleteRegistrySchedule(item.Name, false);
                             break;
                         case eStartupType.RegistryDefault_64_32_view:
                         case eStartupType.Registry32View:
@@ -653,7 +653,7 @@ public sealed class StartupManager2
                 switch (item.StartupType)
                 {
                     case eStartupType.TaskSchedule:
-                        RegionCatalog.TaskManager.DeleteTask(item.Name, false);
+                        RegionCatalog.TaskManager.DeleteRegistrySchedule(item.Name, false);
                         break;
                     case eStartupType.RegistryDefault_64_32_view:
                     case eStartupType.Registry32View:
@@ -689,7 +689,7 @@ public sealed class StartupManager2
                 switch (item.StartupType)
                 {
                     case eStartupType.TaskSchedule:
-                        RegionCatalog.TaskManager.DeleteTask(item.Name, false);
+                        RegionCatalog.TaskManager.DeleteRegistrySchedule(item.Name, false);
                         break;
                     case eStartupType.RegistryDefault_64_32_view:
                     case eStartupType.Registry32View:
@@ -755,12 +755,12 @@ public sealed class StartupManager2
                 num = item.Location.IndexOf("\\");
                 string strRootKey = item.Location.Remove(num);
                 strRegSubKey = item.Location.Substring(num + 1);
-                key = RegistryViewResolver.GetRegistry(strRootKey);
+                key = RegionCatalog.Helper.GetRegistryKeyByName(strRootKey);
                 // Registry32View items were found through the 32-bit view, so they are reopened
                 // through that view. Other items use the default view of the hive.
                 if (item.StartupType == TotalSecurityEngine.Base.cEnumsAll.eStartupType.Registry32View)
                 {
-                    psub_key = RegistryAccess.OpenBaseKey(RegistryViewResolver.getViewFromString(strRootKey), RegistryAccess.RegistryViewOption.Registry32).OpenSubKey(strRegSubKey, true);
+                    psub_key = RegistryHelper.OpenHiveKey(RegionCatalog.Helper.GetRegistryHiveByName(strRootKey), RegistryHelper.RegistryViewKind.Registry32).OpenSubKey(strRegSubKey, true);
                 }
                 else
                 {
@@ -786,19 +786,18 @@ public sealed class StartupManager2
     }
 
     /// <summary>
-    /// The new logon task takes its name from item.Path, its description from item.Name and its
-    /// start boundary from item.Args, so callers must fill those fields to match.
+    /// The new logon task is named after item.Name and starts item.Path with item.Args.
     /// </summary>
     public void AddNewStartupItem(cStartupItem item)
     {
         try
         {
             ScheduleInfo schedule = new ScheduleInfo();
-            schedule.SetName(item.Path);
-            schedule.SetDescription(item.Name);
+            schedule.SetProgramPath(item.Path);
+            schedule.SetTaskName(item.Name);
             schedule.SetTriggerType(TaskTriggerType.Logon);
-            schedule.SetStartBoundary(item.Args);
-            RegionCatalog.TaskManager.AddNewTask(schedule);
+            schedule.SetArguments(item.Args);
+            RegionCatalog.TaskManager.SetSchedule(schedule);
         }
         catch (Exception ex)
         {

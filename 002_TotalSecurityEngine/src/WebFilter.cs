@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Web;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Firewall;
@@ -316,6 +317,49 @@ public sealed partial class WebFilter : FilterBase
         return nRet;
     }
 
+    unsafe byte[] readBytesfromStream(StreamReader2 stream, bool bReset_stream_head)
+    {
+        byte[] buffer = new byte[stream.GetSize()];
+        uint nRead;
+
+        if (bReset_stream_head)
+        {
+            stream.Seek(0ul, 0);
+        }
+
+        fixed (byte* pBuffer = buffer)
+        {
+            nRead = stream.Read((IntPtr)pBuffer, (uint)buffer.Length);
+        }
+        Array.Resize(ref buffer, (int)nRead);
+
+        return buffer;
+    }
+
+    public string readStringfromStream(StreamReader2 stream, bool bReset_stream_head)
+    {
+        if (stream == null || stream.GetSize() == 0ul)
+            return "";
+
+        return new string(Array.ConvertAll(readBytesfromStream(stream, bReset_stream_head), b => (char)b));
+    }
+
+    public string readStringfromUtf8(StreamReader2 stream, bool bReset_stream_head)
+    {
+        if (stream == null || stream.GetSize() == 0ul)
+            return "";
+
+        return Encoding.UTF8.GetString(readBytesfromStream(stream, bReset_stream_head));
+    }
+
+    public string readStringfromUnicode(StreamReader2 stream, bool bReset_stream_head)
+    {
+        if (stream == null || stream.GetSize() == 0ul)
+            return "";
+
+        return Encoding.Unicode.GetString(readBytesfromStream(stream, bReset_stream_head));
+    }
+
     private unsafe bool writeStringToStream(StreamReader2 stream, string strData, bool bReset)
     {
         bool bRet = stream != null;
@@ -496,7 +540,7 @@ public sealed partial class WebFilter : FilterBase
             string strHostByUser = _gUtility.GetDomainNameFilter(sTargetURL, false);
             bool bIsAllowed = false;
             string strMatchedURL;
-            foreach (AddressRule _ruleInfo in Rules.Where(p => p.IsEnabled == true).ToList())
+            foreach (AddressRule _ruleInfo in Rules.Where(p => p.sAddress.ToLower().Trim().Contains(strHostByUser.ToLower().Trim())).ToList())
             {
                 if (!_ruleInfo.IsAllowed)
                 {
@@ -670,6 +714,55 @@ public sealed partial class WebFilter : FilterBase
         return false;
     }
 
+    // Answers a blocked ICQ message with a copy of it whose byte 26 is cleared.
+    unsafe void SendFailPage(ulong id, HttpMessage stream_GotData_From_Remote)
+    {
+        HttpStatus eReplyType;
+        if (stream_GotData_From_Remote.GetOpType() == HttpStatus.OT_ICQ_REQUEST)
+            eReplyType = HttpStatus.OT_ICQ_CLIENT;
+        else if (stream_GotData_From_Remote.GetOpType() == HttpStatus.OT_ICQ_RESPONSE)
+            eReplyType = HttpStatus.OT_ICQ_SERVER;
+        else
+            return;
+
+        byte[] message = readBytesfromStream(stream_GotData_From_Remote.GetStream(0), true);
+        if (message.Length < 27)
+            return;
+
+        message[26] = 0;
+        HttpMessage stream_send_to_client = HttpMessage.Create(eReplyType, 1);
+        fixed (byte* pMessage = message)
+        {
+            stream_send_to_client.GetStream(0).Write((IntPtr)pMessage, (uint)message.Length);
+        }
+
+        FilterUtils.PostObject(id, ref stream_send_to_client);
+        stream_send_to_client.Release();
+    }
+
+    // An HTML answer holding the stop word is replaced by the block page.
+    bool IsSubmitPassBypass(ulong id, HttpMessage stream_GotData_From_Remote)
+    {
+        string strStopWord;
+        lock (htABLCToInfo)
+        {
+            strStopWord = (string)htABLCToInfo[ContentFilterFlag.CFP_HTML_STOP_WORD];
+        }
+
+        if (string.IsNullOrEmpty(strStopWord))
+            return false;
+
+        string strContentType = FilterUtils.ParseHeaders(stream_GotData_From_Remote.GetStream(1))["Content-Type"];
+        if (strContentType == null || !strContentType.Contains("text/html"))
+            return false;
+
+        if (!readStringfromStream(stream_GotData_From_Remote.GetStream(2), true).ToLower().Contains(strStopWord.ToLower()))
+            return false;
+
+        SendBlockPage(id);
+        return true;
+    }
+
     #endregion
 
     public override void OnRequestReceived(ulong id, ref HttpMessage http_request)
@@ -839,13 +932,13 @@ public sealed partial class WebFilter : FilterBase
 
         FilterUtils.SetRootCertificate(RegionCatalog.RootCertificateName);
 
-        if (FirewallApi.Init("qualetra", FilterUtils.GetEventHandler()) != ApiStatus.Success)
+        if (FirewallApi.InitializeDriver("qualetra", FilterUtils.GetEventHandler()) != NetfilterStatus.Success)
         {
             FilterUtils.Free();
             return false;
         }
 
-        FirewallApi.SetOptions(0u);
+        FirewallApi.nf_setOptions(0u, 0u);
         FirewallApi.AddRule(new NF_RULE
         {
             filteringFlag = 0,
@@ -864,7 +957,7 @@ public sealed partial class WebFilter : FilterBase
     public void DisableFirewall()
     {
         IsEnabled = false;
-        FirewallApi.Free();
+        FirewallApi.nf_free();
         FilterUtils.Free();
     }
 
@@ -924,15 +1017,15 @@ public sealed partial class WebFilter : FilterBase
         try
         {
 
-            AppSettings objFirewallSettings = RegionCatalog.Settings.GetFireWallSettings();
+            ProtectionOptions objFirewallSettings = RegionCatalog.Settings.GetFireWallSettings();
 
             if (objFirewallSettings != null)
             {
-                UrlFilterEnabled = objFirewallSettings.IsUrlFilterEnabled();
-                AppFilterEnabled = objFirewallSettings.IsAppFilterEnabled();
-                SslFilterEnabled = objFirewallSettings.IsSslFilterEnabled();
-                ExeFilterEnabled = objFirewallSettings.IsExeFilterEnabled();
-                SslEnabled = objFirewallSettings.IsSslEnabled();
+                UrlFilterEnabled = objFirewallSettings.IsAllowLog;
+                AppFilterEnabled = objFirewallSettings.IsNotifyBlocked;
+                SslFilterEnabled = objFirewallSettings.IsAddNewProcess;
+                ExeFilterEnabled = objFirewallSettings.IsBlockURL;
+                SslEnabled = objFirewallSettings.IsAllowHTTPS;
             }
             objFirewallSettings = null;
         }
@@ -991,7 +1084,7 @@ public sealed partial class WebFilter : FilterBase
                 return (eEvent);
 
             string strProtocol = strReferer.IndexOf("https") < 0 ? "http" : "https";
-            return (mWebAssistantURL.FirstOrDefault(s => string.Format("{0}://{1}", strProtocol, s.Value).Equals(strHostPath)).Key);
+            return (mWebAssistantURL.FirstOrDefault(s => strHostPath.Contains(string.Format("{0}://{1}", strProtocol, s.Value))).Key);
         }
         catch (Exception ex)
         {
@@ -1056,10 +1149,10 @@ public sealed partial class WebFilter : FilterBase
             SslWhiteList = new List<string>();
             RegionCatalog.FirewallExcludeAppList = new List<String>();
             objXmlData = new ListLoader();
-            UrlWhiteList = objXmlData.GetCustomValues(WhitelistEntryType.URL);
-            AppWhiteList = objXmlData.GetCustomValues(WhitelistEntryType.Application);
-            SslWhiteList = objXmlData.GetCustomValues(WhitelistEntryType.SSL);
-            RegionCatalog.FirewallExcludeAppList = objXmlData.GetCustomValues(WhitelistEntryType.SSLEXE);
+            UrlWhiteList = objXmlData.GetRules(WhitelistEntryType.URL);
+            AppWhiteList = objXmlData.GetRules(WhitelistEntryType.Application);
+            SslWhiteList = objXmlData.GetRules(WhitelistEntryType.SSL);
+            RegionCatalog.FirewallExcludeAppList = objXmlData.GetRules(WhitelistEntryType.SSLEXE);
             UpdateProcessfromDB();
             RegionCatalog.Settings.GetProcessDetails();
             if (UrlWhiteList != null)

@@ -11,7 +11,7 @@ using System.ServiceModel.Security;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.WebBase;
 
-public sealed class WebScanner : cBase
+public sealed class WebScanner : ScanCooldown
 {
     // Fields
     public List<WebScanResult> ScanResults = new List<WebScanResult>();
@@ -229,7 +229,7 @@ public sealed class WebScanner : cBase
                 // here runs when no browser is enabled or the core file is missing, but
                 // ScanStarted has already fired and ScanCompleted still fires from the finally
                 // block.
-                string datas = this.AddonScanner.RunProcessCaptureOutput(RegionCatalog.GetToolPath(), "addonstate all", true, false, true);
+                string datas = this.AddonScanner.RunProcessAndReadOutput(RegionCatalog.GetToolPath(), "addonstate all", true, false, true);
                 RegionCatalog.Logger.LogInfo("addonstate all={0}", new object[] { datas });
                 if (!string.IsNullOrEmpty(datas))
                 {
@@ -343,7 +343,7 @@ public sealed class WebScanner : cBase
     {
         try
         {
-            string datas = this.AddonScanner.RunProcessCaptureOutput(RegionCatalog.GetToolPath(), "addonstate " + btype.ToString(), true, false, true);
+            string datas = this.AddonScanner.RunProcessAndReadOutput(RegionCatalog.GetToolPath(), "addonstate " + btype.ToString(), true, false, true);
             if (!string.IsNullOrEmpty(datas))
             {
                 // If the "data" field does not parse, ParseJsonField returns null and the .State
@@ -368,7 +368,7 @@ public sealed class WebScanner : cBase
             // exception is thrown.
             none = this.GetToggledExtensionStatus(estat, btype == eBrowserType.GoogleChrome);
             RegionCatalog.Logger.LogInfo("addon {0} {1}", new object[] { btype.ToString(), (int) none });
-            this.AddonScanner.RunProcessGetExitCode(RegionCatalog.GetToolPath(), string.Format("addon {0} {1}", btype.ToString(), (int) none), isGPO, true, false);
+            this.AddonScanner.RunProcess(RegionCatalog.GetToolPath(), string.Format("addon {0} {1}", btype.ToString(), (int) none), isGPO, true, false);
         }
         catch (Exception ex)
         {
@@ -381,7 +381,7 @@ public sealed class WebScanner : cBase
     {
         try
         {
-            string datas = this.AddonScanner.RunProcessCaptureOutput(RegionCatalog.GetToolPath(), string.Format("addonstate {0}", btype.ToString()), isGPO, false, true);
+            string datas = this.AddonScanner.RunProcessAndReadOutput(RegionCatalog.GetToolPath(), string.Format("addonstate {0}", btype.ToString()), isGPO, false, true);
             RegionCatalog.Logger.LogInfo("addonstate {0}={1}", new object[] { btype.ToString(), datas });
             if (!string.IsNullOrEmpty(datas))
             {
@@ -422,7 +422,7 @@ public sealed class WebScanner : cBase
                     // Each entry's Status is sent as the numeric target state, so the list is
                     // expected to hold statuses already toggled by StartWebScan. The log line
                     // always records "3" regardless of the value actually sent.
-                    this.AddonScanner.RunProcessGetExitCode(RegionCatalog.GetToolPath(), string.Format("addon {0} {1}", sd.wbType.ToString(), (int) sd.Status), false, true, false);
+                    this.AddonScanner.RunProcess(RegionCatalog.GetToolPath(), string.Format("addon {0} {1}", sd.wbType.ToString(), (int) sd.Status), false, true, false);
                     fixedCount++;
                     if (this.IndexedResult != null)
                     {
@@ -512,7 +512,7 @@ public sealed class WebScanner : cBase
         {
             // The core's output is ignored. The method reports failure only when launching or
             // running the process throws.
-            this.AddonScanner.RunProcessCaptureOutput(RegionCatalog.GetToolPath(), "addonuninstall all", isGPO, false, true);
+            this.AddonScanner.RunProcessAndReadOutput(RegionCatalog.GetToolPath(), "addonuninstall all", isGPO, false, true);
         }
         catch (Exception ex)
         {
@@ -529,7 +529,7 @@ public sealed class WebScanner : cBase
             // Always requests state 3 for the browser, regardless of its current state.
             string str = string.Format("addon {0} 3", browser.ToString());
             RegionCatalog.Logger.LogInfo(str, new object[0]);
-            this.AddonScanner.RunProcessGetExitCode(RegionCatalog.GetToolPath(), str, false, true, false);
+            this.AddonScanner.RunProcess(RegionCatalog.GetToolPath(), str, false, true, false);
         }
         catch (Exception ex)
         {

@@ -18,7 +18,7 @@ public class ScanCooldown
         {
             if (bPremiumSubscribed)
             {
-                if (AppHost.css.jzl().kjq() == TotalSecurityEngine.Base.eRegStats.Registered)
+                if (RegionCatalog.Registration.GetDetails().GetRegStatus() == TotalSecurityEngine.Base.eRegStats.Registered)
                 {
                     DateTime now = DateTime.Now;
                     TimeSpan timeSpan = now.Subtract(lastScanTime);

@@ -11,13 +11,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 /// <summary>Status the driver returns from its calls; 0 is success, anything else an error.</summary>
-public enum PostResult { Success = 0 }
-
-/// <summary>The same driver status, under the name NetfilterFacade uses.</summary>
 public enum NetfilterStatus { Success = 0 }
-
-/// <summary>The same driver status, under the name WebFilter compares the init result with.</summary>
-public enum ApiStatus { Success = 0 }
 
 /// <summary>What a filter tells the library to do with a message that is still arriving.</summary>
 public enum FilterAction { Bypass = 0, Filter = 1, Block = 2, Wait = 3, WaitForMoreData = 4 }
@@ -27,7 +21,8 @@ public enum HttpStatus
 {
     OT_HTTP_REQUEST, OT_HTTP_RESPONSE, OT_SSL_CLIENT_HELLO,
     OT_SMTP_MAIL, OT_SMTP_RESPONSE, OT_POP3_MAIL, OT_NNTP_ARTICLE, OT_NNTP_POST,
-    OT_ICQ_REQUEST, OT_ICQ_RESPONSE
+    OT_ICQ_REQUEST, OT_ICQ_RESPONSE, OT_ICQ_CLIENT, OT_ICQ_SERVER,
+    Sent, Received
 }
 
 /// <summary>The protocol filters that can be put on a connection.</summary>
@@ -48,6 +43,9 @@ public sealed class StreamReader2
     public void Seek(ulong offset, int origin) => Data.Seek((long)offset, (SeekOrigin)origin);
 
     public void Reset() => Data.SetLength(0);
+
+    /// <summary>The whole stream as text, one byte per character.</summary>
+    public string ReadText() => Encoding.GetEncoding(28591).GetString(Data.ToArray());
 
     /// <summary>Copies up to count bytes from the position to dest; returns how many it copied.</summary>
     public uint Read(IntPtr dest, uint count)

@@ -15,9 +15,18 @@ namespace TotalSecurity.Tests
     public class ScanServiceTests
     {
         internal static readonly string Eicar = "X5O!P%@AP[4\\PZX54(P^)7CC)7}$" + "EICAR-STANDARD-ANTIVIRUS-TEST-FILE!$H+H*";
+        /// <summary>
+        /// The data folder the service starts in: the engine opens its quarantine database there, at
+        /// start, and keeps it for the whole run.
+        /// </summary>
+        internal static readonly TestData ServiceData;
+
         static ScanServiceTests()
         {
+            string current = System.Environment.GetEnvironmentVariable(RegionCatalog.DataFolderVariable);
+            ServiceData = new TestData();
             new Worker().Run();
+            System.Environment.SetEnvironmentVariable(RegionCatalog.DataFolderVariable, current);
         }
 
         internal static void UseScanSettings(string folder, bool fileSystemOnly)

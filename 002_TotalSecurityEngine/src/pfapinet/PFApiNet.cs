@@ -42,25 +42,25 @@ public delegate void cbd_dataAvailable(UInt64 id,IntPtr pObject);
 public delegate FilterAction cbd_dataPartAvailable(UInt64 id, IntPtr pObject);
 
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-public delegate PostResult cbd_tcpPostSend(UInt64 id, IntPtr buf, int len);
+public delegate NetfilterStatus cbd_tcpPostSend(UInt64 id, IntPtr buf, int len);
 
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-public delegate PostResult cbd_tcpPostReceive(UInt64 id, IntPtr buf, int len);
+public delegate NetfilterStatus cbd_tcpPostReceive(UInt64 id, IntPtr buf, int len);
 
 /// <summary>
 /// suspended is an int rather than a bool, so it marshals as a plain 32-bit value.
 /// </summary>
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-public delegate PostResult cbd_tcpSetConnectionState(UInt64 id, int suspended);
+public delegate NetfilterStatus cbd_tcpSetConnectionState(UInt64 id, int suspended);
 
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-public delegate PostResult cbd_udpPostSend(UInt64 id, IntPtr remoteAddress, IntPtr buf, int len, IntPtr options);
+public delegate NetfilterStatus cbd_udpPostSend(UInt64 id, IntPtr remoteAddress, IntPtr buf, int len, IntPtr options);
 
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-public delegate PostResult cbd_udpPostReceive(UInt64 id, IntPtr remoteAddress, IntPtr buf, int len, IntPtr options);
+public delegate NetfilterStatus cbd_udpPostReceive(UInt64 id, IntPtr remoteAddress, IntPtr buf, int len, IntPtr options);
 
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-public delegate PostResult cbd_udpSetConnectionState(UInt64 id, int suspended);
+public delegate NetfilterStatus cbd_udpSetConnectionState(UInt64 id, int suspended);
 
 /// <summary>
 /// The fields are marshalled as function pointers in declaration order, so that order is the native

@@ -197,7 +197,10 @@ namespace TotalSecurityEngine.Base
             [gt("IDS_SAFE")]
             Clean = 1,
             [gt("IDS_UNSAFE")]
-            Infected = 2
+            Infected = 2,
+            // Startup items known to be harmless, left running or turned off (StartupManager2).
+            NormalEnabled = 3,
+            NormalDisabled = 4
         }
 
         public enum eStartupType

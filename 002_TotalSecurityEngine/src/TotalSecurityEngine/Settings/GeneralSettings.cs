@@ -1432,10 +1432,6 @@ namespace TotalSecurityEngine.Settings
             {
                 _FileManager = new DataSerializer();
                 _oWscStatus = GetWSCStatusXML();
-                if (System.IO.File.Exists(RegionCatalog.GetWscStatusPath()))
-                {
-                    System.IO.File.Delete(RegionCatalog.GetWscStatusPath());
-                }
                 switch (oCommands)
                 {
                     case ElamCommands.ElamCommand.onaccesscontrol:
@@ -1457,6 +1453,10 @@ namespace TotalSecurityEngine.Settings
                     case ElamCommands.ElamCommand.dbupdstauts:
                         _oWscStatus.nDBStatus = nStatus;
                         break;
+                }
+                if (System.IO.File.Exists(RegionCatalog.GetWscStatusPath()))
+                {
+                    System.IO.File.Delete(RegionCatalog.GetWscStatusPath());
                 }
                 _FileManager.SaveObjectToXml<cWscStatus>(_oWscStatus, RegionCatalog.GetWscStatusPath());
                 _bRet = true;

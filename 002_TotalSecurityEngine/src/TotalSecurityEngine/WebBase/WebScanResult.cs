@@ -14,6 +14,16 @@ namespace TotalSecurityEngine.WebBase
         #region Public Properties
 
         /// <summary>
+        /// Browser scanned
+        /// </summary>
+        public eBrowserType wbType { get; set; }
+
+        /// <summary>
+        /// State to ask the core tool for (the found state, toggled)
+        /// </summary>
+        public eExtensionStatus Status { get; set; }
+
+        /// <summary>
         /// Category Being Scanned
         /// </summary>
         private Base.cEnums.eSubTypes _esubCat = Base.cEnums.eSubTypes.None;
