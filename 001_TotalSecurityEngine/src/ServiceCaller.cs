@@ -33,12 +33,20 @@ public sealed class ServiceCaller
         Call(service => service.ReceiveTCPStatusResponse(id, received));
     }
 
+    /// <summary>A failed call is logged, as ScanResponseCaller does, so the caller goes on.</summary>
     private void Call(Func<IFirewallResponse, TotalSecurityEngine.Base.cEnums.eErrorCodes> send)
     {
-        IFirewallResponse service = this.factory.CreateChannel();
-        using (service as IDisposable)
+        try
         {
-            send(service);
+            IFirewallResponse service = this.factory.CreateChannel();
+            using (service as IDisposable)
+            {
+                send(service);
+            }
+        }
+        catch (Exception ex)
+        {
+            RegionCatalog.Logger.LogError("ServiceCaller|", ex);
         }
     }
 }

@@ -19,6 +19,12 @@ namespace TotalSecurity.Tests
 
         public string Root { get; private set; }
 
+        /// <summary>Points the data folder at this one again.</summary>
+        public void Use()
+        {
+            Environment.SetEnvironmentVariable(RegionCatalog.DataFolderVariable, Root);
+        }
+
         public void Dispose()
         {
             try { Directory.Delete(Root, true); } catch (IOException) { }
