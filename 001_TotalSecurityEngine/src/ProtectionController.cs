@@ -53,7 +53,7 @@ public sealed partial class ProtectionController
                     // succeeded earlier. Until then the call does nothing and returns false.
                     if (RegionCatalog.IsAuthenticated && RegionCatalog.IsRemediationRegistered)
                     {
-                        if (RegionCatalog.IsWin8OrAbove())
+                        if (RegionCatalog.Helper.IsWindows8OrLater())
                         {
                             // The caller's flag is ignored here. It is recomputed from the
                             // real-time setting, and snoozing forces it to 0 even while real-time
@@ -180,7 +180,7 @@ public sealed partial class ProtectionController
         int res = -1;
         try
         {
-            if (RegionCatalog.IsWin8OrAbove())
+            if (RegionCatalog.Helper.IsWindows8OrLater())
             {
                 string remediationPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2(1544421924));
                 string argumentsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringTable.GetString2(1544421955));
@@ -220,7 +220,7 @@ public sealed partial class ProtectionController
         int res = -1;
         try
         {
-            if (RegionCatalog.IsWin8OrAbove())
+            if (RegionCatalog.Helper.IsWindows8OrLater())
             {
                 AuthRequest request = new AuthRequest();
                 request.LibraryPath = Path.Combine(RegionCatalog.EngineFolder, StringTable.GetString2(1544422097));
@@ -301,7 +301,7 @@ public sealed partial class ProtectionController
                 if (ApplyProtectionAction(ProtectionAction.UpdateStatus, whsStatus.nOnAccessStatus, 1))
                 {
                     Thread.Sleep(2000);
-                    if (RegionCatalog.IsWin8OrAbove())
+                    if (RegionCatalog.Helper.IsWindows8OrLater())
                     {
                         ApplyProtectionAction(ProtectionAction.UpdateScan, whsStatus.nScanSubStatus, 1);
                         Thread.Sleep(1000);

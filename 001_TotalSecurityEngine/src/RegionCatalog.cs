@@ -423,13 +423,6 @@ public static partial class RegionCatalog
     public static string GetOsArchitecture() { return Environment.Is64BitOperatingSystem ? "64-Bit" : "32-Bit"; }
     public static string GetCulture() { return CultureInfo.CurrentCulture.Name; }
 
-    /// <summary>Windows 8 or later (Security Center API usable).</summary>
-    public static bool IsWin8OrAbove()
-    {
-        Version v = Environment.OSVersion.Version;
-        return Environment.OSVersion.Platform == PlatformID.Win32NT && (v.Major > 6 || (v.Major == 6 && v.Minor >= 2));
-    }
-
     /// <summary>A program whose uninstall entry's DisplayName contains name.</summary>
     public static bool IsProgramInstalled(string name)
     {

@@ -71,7 +71,7 @@ public sealed partial class ElamCommands
                         // skipped and returns false.
                         if (RegionCatalog.IsAuthenticated == true && RegionCatalog.IsRemediationRegistered == true)
                         {
-                            if (RegionCatalog.IsWin8OrAbove() == true)
+                            if (RegionCatalog.Helper.IsWindows8OrLater() == true)
                             {
                                 // On Windows 8 and above, the DBStatus argument is ignored and
                                 // recomputed from the licence. For example, a licensed trial user
@@ -210,7 +210,7 @@ public sealed partial class ElamCommands
         int nRetVal = -1;
         try
         {
-            if (RegionCatalog.IsWin8OrAbove() == true)
+            if (RegionCatalog.Helper.IsWindows8OrLater() == true)
             {
                 /*Execute ELAM API register command for Win8 or above*/
                 String ELAMServicePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "norlato.exe");
@@ -258,7 +258,7 @@ public sealed partial class ElamCommands
         try
         {
             /*Execute ELAM authentication only for Win8 or above*/
-            if (RegionCatalog.IsWin8OrAbove() == true)
+            if (RegionCatalog.Helper.IsWindows8OrLater() == true)
             {
                 authToken = new SavApiClient.AuthRequest();
                 authToken.pBufAuthTokenFile = System.IO.Path.Combine(RegionCatalog.EngineFolder, "HBEDV.KEY");
@@ -355,7 +355,7 @@ public sealed partial class ElamCommands
 
                     // Sub-statuses exist only on the API path, so older Windows stops after the
                     // main status.
-                    if (RegionCatalog.IsWin8OrAbove() == true)
+                    if (RegionCatalog.Helper.IsWindows8OrLater() == true)
                     {
                         ExecuteCommand(ElamCommand.UPDATE_SCAN_SUBSTATUS,
                         objWscStatus.nScanSubStatus, 1);
