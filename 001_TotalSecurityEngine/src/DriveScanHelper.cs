@@ -4,7 +4,7 @@ using System.IO;
 
 public sealed class DriveScanHelper
 {
-	internal NtfsScanner fileIndexer;
+	internal MftFileScanner fileIndexer;
 
 	public DriveScanHelper ()
 	{
@@ -53,10 +53,10 @@ public sealed class DriveScanHelper
 			fileMap = new Dictionary<String, List<String>> ();
 			// The indexer is kept in a field only while enumeration runs so StopIndexer can reach
 			// it; the finally block clears it.
-			this.fileIndexer = new NtfsScanner ();
+			this.fileIndexer = new MftFileScanner ();
 			// On an exception the caller still gets whatever paths were added to the map before
 			// the failure.
-			this.fileIndexer.EnumerateNtfsPaths (drive.Name, ref fileMap);
+			this.fileIndexer.FindAllFiles (drive.Name, ref fileMap);
 			return fileMap;
 		} catch (Exception) {
 			return fileMap;

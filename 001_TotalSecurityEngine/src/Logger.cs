@@ -38,6 +38,22 @@ public sealed class Logger
         Append(logFilePath, Format(format, args));
     }
 
+    /// <summary>Plain text to a file, no timestamp (the UI keeps a downloaded page this way).</summary>
+    public void WriteToFile(string text, string path, bool append)
+    {
+        try
+        {
+            if (append)
+                File.AppendAllText(path, text);
+            else
+                File.WriteAllText(path, text);
+        }
+        catch (Exception ex)
+        {
+            Trace.WriteLine(ex.Message);
+        }
+    }
+
     private static string Format(string format, object[] args)
     {
         if (args == null || args.Length == 0)

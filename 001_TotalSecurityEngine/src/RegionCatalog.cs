@@ -272,7 +272,6 @@ public static partial class RegionCatalog
 
     /// <summary>
     /// The product's value, or defaultValue when it is missing or cannot be converted.
-    ///
     /// </summary>
     public static T GetRegistryValue<T>(string name, T defaultValue)
     {
@@ -301,8 +300,7 @@ public static partial class RegionCatalog
 
     /// <summary>
     /// Writes the product's value; a bool stored as DWord becomes 0 or 1. Errors reach the caller
-    /// (HardwareInfoProvider/CCleaner rely on that).;
-    ///;T&gt;.
+    /// (HardwareInfo relies on that).
     /// </summary>
     public static void SetRegistryValue<T>(string name, T value, RegistryValueKind kind)
     {
@@ -355,6 +353,8 @@ public static partial class RegionCatalog
     public const string UiProcessName = "TotalSecurity";
     /// <summary>Own programs left out of on-access scanning., cbs().</summary>
     public static string GetServiceExeName() { return "TotalSecurityEngine.exe"; }
+    /// <summary>The scanner service's name, by which the UI asks for it and starts it.</summary>
+    public const string ServiceName = "TotalSecurityEngine";
     public static string GetUiExeName() { return UiProcessName + ".exe"; }
 
     /// <summary>Task names.</summary>
@@ -364,7 +364,7 @@ public static partial class RegionCatalog
     /// <summary>Culture of the task date strings.</summary>
     public static readonly CultureInfo DateCulture = new CultureInfo("en-US");
 
-    /// <summary>WCF addresses; must match 003 AppHost.cwt (requests) and AppHost.cwu (callbacks).</summary>
+    /// <summary>WCF addresses of the scanner service (requests) and of the UI (callbacks).</summary>
     public const string ScanRequestAddress = "net.pipe://localhost/TotalSecurity/ScannerRequest";
     /// <summary></summary>
     public const string UiCallbackAddress = "net.pipe://localhost/TotalSecurity/ScannerResponse";

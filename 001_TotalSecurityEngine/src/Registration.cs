@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using TotalSecurityEngine.Base;
 
 /// <summary>Holds the current licence details.</summary>
@@ -13,5 +16,37 @@ public sealed class Registration
     public void SetDetails(RegDetails value)
     {
         this.details = value ?? new RegDetails();
+    }
+
+    /// <summary>The UI's free-plan (PDL) details; null until loaded or when none is saved.</summary>
+    public FreePlanDetails FreePlan;
+
+    /// <summary>Reads the saved details again (registry value "regdetails"); none saved: a trial.</summary>
+    public void Reload()
+    {
+        this.SetDetails(Load<RegDetails>("regdetails"));
+    }
+
+    /// <summary>Reads the saved free plan (registry value "freeplan").</summary>
+    public void LoadFreePlan()
+    {
+        this.FreePlan = Load<FreePlanDetails>("freeplan");
+    }
+
+    private static T Load<T>(string name) where T : class
+    {
+        byte[] data = RegionCatalog.GetRegistryValue<byte[]>(name, null);
+        if (data == null)
+            return null;
+        try
+        {
+            using (MemoryStream stream = new MemoryStream(data))
+                return (T)new BinaryFormatter().Deserialize(stream);
+        }
+        catch (Exception ex)
+        {
+            RegionCatalog.Logger.LogError("Registration|Load|" + name, ex);
+            return null;
+        }
     }
 }

@@ -13,7 +13,7 @@ public static partial class RegistryKeyNative
     /// <param name="pSubKey">Name of the key to open</param>
     /// <param name="pIsWriteAccess">True if key can be modified</param>
     /// <param name="pViewModel">Registry view flags added to the access rights</param>
-    public static Microsoft.Win32.RegistryKey TryOpenSubKey(this Microsoft.Win32.RegistryKey pRootHive, string pSubKey, bool pIsWriteAccess, RegistryOpenOptions pViewModel)
+    public static Microsoft.Win32.RegistryKey TryOpenSubKey(this Microsoft.Win32.RegistryKey pRootHive, string pSubKey, bool pIsWriteAccess, RegistryHelper.Wow64AccessFlags pViewModel)
     {
         if (pRootHive == null || GetHandle(pRootHive).Equals(IntPtr.Zero))
         {
@@ -43,7 +43,7 @@ public static partial class RegistryKeyNative
     /// <param name="pSubKey">Name of the key to open</param>
     /// <param name="pIsWriteAccess">True if key can be modified</param>
     /// <param name="pViewModel">Registry view flags added to the access rights</param>
-    public static Microsoft.Win32.RegistryKey OpenSubKeyOrThrow(Microsoft.Win32.RegistryKey pRegistryKey, string pSubKey, bool pIsWriteAccess, RegistryOpenOptions pViewModel)
+    public static Microsoft.Win32.RegistryKey OpenSubKeyOrThrow(Microsoft.Win32.RegistryKey pRegistryKey, string pSubKey, bool pIsWriteAccess, RegistryHelper.Wow64AccessFlags pViewModel)
     {
         if (pRegistryKey == null || GetHandle(pRegistryKey).Equals(IntPtr.Zero))
         {

@@ -703,24 +703,3 @@ public sealed class HardwareInfoReader
         return retNum;
     }
 }
-
-public sealed class ValueHolder
-{
-    private string CopyData;
-
-    public ValueHolder()
-    {
-    }
-
-    public string Text
-    {
-        get
-        {
-            return CopyData;
-        }
-        set
-        {
-            CopyData = value;
-        }
-    }
-}

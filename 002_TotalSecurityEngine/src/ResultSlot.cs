@@ -8,26 +8,26 @@ public sealed class ResultSlot<T>
 {
     public ReaderWriterLockSlim adn = new ReaderWriterLockSlim();
 
-    private readonly ManualResetEvent signal;
+    public readonly ManualResetEvent Signal;
 
     public T Result;
 
     public ResultSlot(bool signalled)
     {
-        this.signal = new ManualResetEvent(signalled);
+        this.Signal = new ManualResetEvent(signalled);
     }
 
     /// <summary>Clears the answer and the signal before a request is sent.</summary>
     public void adq()
     {
         this.Result = default(T);
-        this.signal.Reset();
+        this.Signal.Reset();
     }
 
     /// <summary>Keeps the answer and wakes whoever waits for it.</summary>
     public void adq(T result)
     {
         this.Result = result;
-        this.signal.Set();
+        this.Signal.Set();
     }
 }

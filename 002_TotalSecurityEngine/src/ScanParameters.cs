@@ -75,3 +75,8 @@ public sealed class ScanParameters
         minSize = value;
     }
 }
+
+/// <summary>The kind of filter a scan applies (nothing in the code names its values).</summary>
+public enum ScanFilter
+{
+}

@@ -84,7 +84,7 @@ public sealed class ScanRequestService : IScanRequestService
 
     public cEnums.eErrorCodes RemoveInfectedFiles()
     {
-        ThreadPool.QueueUserWorkItem(state => RegionCatalog.ScanEngine.RemoveInfectedFiles());
+        InBackground(() => RegionCatalog.ScanEngine.RemoveInfectedFiles());
         return cEnums.eErrorCodes.SUCCESS;
     }
 
@@ -106,7 +106,7 @@ public sealed class ScanRequestService : IScanRequestService
 
     public cEnums.eErrorCodes ScanStartuItems(List<cStartupItem> nStartUpItems)
     {
-        ThreadPool.QueueUserWorkItem(state => RegionCatalog.ScanEngine.PreparingStartupScanAlone(nStartUpItems));
+        InBackground(() => RegionCatalog.ScanEngine.PreparingStartupScanAlone(nStartUpItems));
         return cEnums.eErrorCodes.SUCCESS;
     }
 
@@ -119,7 +119,7 @@ public sealed class ScanRequestService : IScanRequestService
     public cEnums.eErrorCodes USbScanRunRequest(string sDrivePath)
     {
         RegionCatalog.IsUsbScanStopped = false;
-        ThreadPool.QueueUserWorkItem(state => RegionCatalog.ScanEngine.StartUsbScan(sDrivePath));
+        InBackground(() => RegionCatalog.ScanEngine.StartUsbScan(sDrivePath));
         return cEnums.eErrorCodes.SUCCESS;
     }
 
@@ -147,7 +147,7 @@ public sealed class ScanRequestService : IScanRequestService
     /// </summary>
     private static cEnums.eErrorCodes RunScan()
     {
-        ThreadPool.QueueUserWorkItem(state =>
+        InBackground(() =>
         {
             RegionCatalog.ScanEngine.StartScan();
             ScanResponseCaller caller = new ScanResponseCaller();
@@ -157,5 +157,21 @@ public sealed class ScanRequestService : IScanRequestService
                 caller.StartItemOperation();
         });
         return cEnums.eErrorCodes.SUCCESS;
+    }
+
+    /// <summary>Runs the work on a worker thread; what it throws is logged.</summary>
+    private static void InBackground(Action work)
+    {
+        ThreadPool.QueueUserWorkItem(state =>
+        {
+            try
+            {
+                work();
+            }
+            catch (Exception ex)
+            {
+                RegionCatalog.Logger.LogError("ScanRequestService|", ex);
+            }
+        });
     }
 }

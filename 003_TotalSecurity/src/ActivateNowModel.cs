@@ -1,6 +1,6 @@
 using System;
 
-public sealed class ActivateNowModel : KeyLookupBase
+public sealed class ActivateNowModel : TotalSecurityEngine.Data.PropertyChanges
 {
 	public ActivateNowModel()
     {
@@ -10,7 +10,7 @@ public sealed class ActivateNowModel : KeyLookupBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Log("ActivateNowModel|ActivateNowModel|", ex);
+            RegionCatalog.Logger.LogError("ActivateNowModel|ActivateNowModel|", ex);
         }
     }
 
@@ -33,37 +33,37 @@ public sealed class ActivateNowModel : KeyLookupBase
 
 	public string Copy_paste_the_serial { get {return copyPasteTheSerialText; } set {
 			copyPasteTheSerialText = value;
-			RaisePropertyChanged("Copy_paste_the_serial");
+			OnPropertyChanged("Copy_paste_the_serial");
 		}
 	}
 
 	public string Then_click_on_activate { get {return thenClickOnActivateText; } set {
 			thenClickOnActivateText = value;
-			RaisePropertyChanged("Then_click_on_activate");
+			OnPropertyChanged("Then_click_on_activate");
 		}
 	}
 
 	public string Click_here_to_paste_the { get {return clickHereToPasteText; } set {
 			clickHereToPasteText = value;
-			RaisePropertyChanged("Click_here_to_paste_the");
+			OnPropertyChanged("Click_here_to_paste_the");
 		}
 	}
 
 	public string Activate_now { get {return activateNowText; } set {
 			activateNowText = value;
-			RaisePropertyChanged("Activate_now");
+			OnPropertyChanged("Activate_now");
 		}
 	}
 
 	public string Purchase_now { get {return purchaseNowText; } set {
 			purchaseNowText = value;
-			RaisePropertyChanged("Purchase_now");
+			OnPropertyChanged("Purchase_now");
 		}
 	}
 
 	public string Your_fully_protected_by { get {return YourFullyProtectedByText; } set {
 			YourFullyProtectedByText = value;
-			RaisePropertyChanged("Your_fully_protected_by");
+			OnPropertyChanged("Your_fully_protected_by");
 		}
 	}
 	#endregion
@@ -74,15 +74,15 @@ public sealed class ActivateNowModel : KeyLookupBase
     {
     	try
         {
-         	Copy_paste_the_serial = Localizer.GetString("IDS_COPY_PASTE_THE_SERIAL_NUMBER");
-            Then_click_on_activate = Localizer.GetString("IDS_THEN_CLICK_ON_ACTIVATE");
-            Activate_now = Localizer.GetString("IDS_ACTIVATE_NOW");
-            Purchase_now = Localizer.GetString("IDS_PURCHASE_NOW");
-            Your_fully_protected_by = Localizer.GetString("IDS_YOUR_FULLY_PROTECTED_BY_OUR_60");
+         	Copy_paste_the_serial = StringResources.GetString("IDS_COPY_PASTE_THE_SERIAL_NUMBER");
+            Then_click_on_activate = StringResources.GetString("IDS_THEN_CLICK_ON_ACTIVATE");
+            Activate_now = StringResources.GetString("IDS_ACTIVATE_NOW");
+            Purchase_now = StringResources.GetString("IDS_PURCHASE_NOW");
+            Your_fully_protected_by = StringResources.GetString("IDS_YOUR_FULLY_PROTECTED_BY_OUR_60");
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Log("ActivateNowModel|LoadLanguageStrings|", ex);
+            RegionCatalog.Logger.LogError("ActivateNowModel|LoadLanguageStrings|", ex);
         }
     }
 

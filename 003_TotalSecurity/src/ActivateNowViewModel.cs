@@ -8,7 +8,7 @@ using TotalSecurityEngine.Settings;
 /// Screen model for version, licence, subscription, signature database and system details. All text
 /// comes from Localizer and is filled in by LoadLanguageStrings.
 /// </summary>
-public sealed class ActivateNowViewModel : ViewModelBase
+public sealed class ActivateNowViewModel : TotalSecurityEngine.Data.PropertyChanges
 {
     private string _TrialL_Version;
     private string _Current_Version_Desc;
@@ -27,7 +27,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.ErrorLog("ActivateNowModel|ActivateNowModel|", exception);
+            RegionCatalog.Logger.LogError("ActivateNowModel|ActivateNowModel|", exception);
         }
     }
 
@@ -40,7 +40,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         set
         {
             this._AccountStatus = value;
-            this.RaisePropertyChanged("AccountStatus");
+            this.OnPropertyChanged("AccountStatus");
         }
     }
 
@@ -53,7 +53,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         set
         {
             this._Current_Version_Desc = value;
-            this.RaisePropertyChanged("Current_Version_Desc");
+            this.OnPropertyChanged("Current_Version_Desc");
         }
     }
 
@@ -66,7 +66,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         set
         {
             this._DB_Version = value;
-            this.RaisePropertyChanged("DB_Version");
+            this.OnPropertyChanged("DB_Version");
         }
     }
 
@@ -79,7 +79,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         set
         {
             this._Engine_Version = value;
-            this.RaisePropertyChanged("Engine_Version");
+            this.OnPropertyChanged("Engine_Version");
         }
     }
 
@@ -92,7 +92,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         set
         {
             this._More_About_System = value;
-            this.RaisePropertyChanged("More_About_System");
+            this.OnPropertyChanged("More_About_System");
         }
     }
 
@@ -105,7 +105,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         set
         {
             this._No_of_Signature = value;
-            this.RaisePropertyChanged("No_of_Signature");
+            this.OnPropertyChanged("No_of_Signature");
         }
     }
 
@@ -118,7 +118,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         set
         {
             this._TrialL_Version = value;
-            this.RaisePropertyChanged("TrialL_Version");
+            this.OnPropertyChanged("TrialL_Version");
         }
     }
 
@@ -128,75 +128,75 @@ public sealed class ActivateNowViewModel : ViewModelBase
         // values and the later ones are left unchanged.
         try
         {
-            this.Current_Version_Desc = string.Format("{0} {1}", Localizer.GetStrings("IDS_PRODUCT_VERSION"), AppHost.GetVersionInfo());
+            this.Current_Version_Desc = string.Format("{0} {1}", StringResources.GetString("IDS_PRODUCT_VERSION"), RegionCatalog.GetProductVersion());
             // The default text is the resource named by the registration status description. The
             // two branches below replace it for the expired and registered states.
-            this.TrialL_Version = Localizer.GetStrings(EnumHelper.GetEnumDescRes((Enum) AppHost.Core.GetRegistration().GetCurrentStatus()));
-            if (AppHost.Core.GetRegistration().GetCurrentStatus() == eRegStats.SubscriptionExpired)
+            this.TrialL_Version = StringResources.GetString(EnumHelper.GetEnumDescRes((Enum) RegionCatalog.Registration.GetDetails().GetRegStatus()));
+            if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
             {
                 // Payment type 2 uses the trial strings, and every other type uses the
                 // subscription strings.
-                if (AppHost.Core.GetRegistration().GetPaymentType() == 2)
+                if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                 {
-                    this.TrialL_Version = Localizer.GetStrings("IDS_TRIALEXPIRED");
+                    this.TrialL_Version = StringResources.GetString("IDS_TRIALEXPIRED");
                 }
                 else
                 {
-                    this.TrialL_Version = Localizer.GetStrings("IDS_SUBSCRIPTION_EXPIRED");
+                    this.TrialL_Version = StringResources.GetString("IDS_SUBSCRIPTION_EXPIRED");
                 }
             }
-            else if (AppHost.Core.GetRegistration().GetCurrentStatus() == eRegStats.Registered)
+            else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
             {
-                if (AppHost.Core.GetRegistration().GetPaymentType() == 2)
+                if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                 {
                     // When account details are present and subscribed, zero or fewer days left
                     // shows the subscription-expired text instead of a countdown.
-                    if ((AppHost.Core.AccountDetails != null) && (!AppHost.Core.AccountDetails.IsNotSubscribed() && (AppHost.Core.GetRegistration().GetDaysToExpire() <= 0)))
+                    if ((RegionCatalog.Registration.AccountDetails != null) && (!RegionCatalog.Registration.AccountDetails.IsNotSubscribed() && (RegionCatalog.Registration.GetDetails().GetDaysRemaining() <= 0)))
                     {
-                        this.TrialL_Version = Localizer.GetStrings("IDS_SUBSCRIPTION_EXP");
+                        this.TrialL_Version = StringResources.GetString("IDS_SUBSCRIPTION_EXP");
                     }
-                    else if (AppHost.Core.GetRegistration().GetDaysToExpire() <= 1)
+                    else if (RegionCatalog.Registration.GetDetails().GetDaysRemaining() <= 1)
                     {
-                        this.TrialL_Version = string.Format(Localizer.GetStrings("IDS_ACTIVATIONSTATUSSINGLE"), Localizer.GetStrings("IDS_TRIAL_VERSION"), AppHost.Core.GetRegistration().GetDaysToExpire());
+                        this.TrialL_Version = string.Format(StringResources.GetString("IDS_ACTIVATIONSTATUSSINGLE"), StringResources.GetString("IDS_TRIAL_VERSION"), RegionCatalog.Registration.GetDetails().GetDaysRemaining());
                     }
                     else
                     {
-                        this.TrialL_Version = string.Format(Localizer.GetStrings("IDS_ACTIVATIONSTATUS"), Localizer.GetStrings("IDS_TRIAL_VERSION"), AppHost.Core.GetRegistration().GetDaysToExpire());
+                        this.TrialL_Version = string.Format(StringResources.GetString("IDS_ACTIVATIONSTATUS"), StringResources.GetString("IDS_TRIAL_VERSION"), RegionCatalog.Registration.GetDetails().GetDaysRemaining());
                     }
                 }
-                else if (AppHost.Core.GetRegistration().GetDaysToExpire() <= 1)
+                else if (RegionCatalog.Registration.GetDetails().GetDaysRemaining() <= 1)
                 {
-                    this.TrialL_Version = string.Format(Localizer.GetStrings("IDS_ACTIVATIONSTATUSSINGLE"), Localizer.GetStrings("IDS_REGISTERDVERSION"), AppHost.Core.GetRegistration().GetDaysToExpire());
+                    this.TrialL_Version = string.Format(StringResources.GetString("IDS_ACTIVATIONSTATUSSINGLE"), StringResources.GetString("IDS_REGISTERDVERSION"), RegionCatalog.Registration.GetDetails().GetDaysRemaining());
                 }
                 else
                 {
-                    this.TrialL_Version = string.Format(Localizer.GetStrings("IDS_ACTIVATIONSTATUS"), Localizer.GetStrings("IDS_REGISTERDVERSION"), AppHost.Core.GetRegistration().GetDaysToExpire());
+                    this.TrialL_Version = string.Format(StringResources.GetString("IDS_ACTIVATIONSTATUS"), StringResources.GetString("IDS_REGISTERDVERSION"), RegionCatalog.Registration.GetDetails().GetDaysRemaining());
                 }
             }
             // The text above is built before this refresh, and the account status below is built
             // after it.
-            AppHost.Core.RefreshRegInfo();
+            RegionCatalog.Registration.Reload();
             // This check comes first: account status 1 with payment type 2 always reads as not
             // subscribed, whatever the registration says.
-            if ((AppHost.Core.AccountDetails != null) && ((AppHost.Core.AccountDetails.GetStatus() == 1) && (AppHost.Core.GetRegistration().GetPaymentType() == 2)))
+            if ((RegionCatalog.Registration.AccountDetails != null) && ((RegionCatalog.Registration.AccountDetails.GetStatus() == 1) && (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)))
             {
-                this.AccountStatus = Localizer.GetStrings("IDS_NOTSUBSCRIBED");
+                this.AccountStatus = StringResources.GetString("IDS_NOTSUBSCRIBED");
             }
-            else if ((!AppHost.IsAccRemoved && (AppHost.Core.GetRegistration().GetCurrentStatus() == eRegStats.Registered)) && (AppHost.Core.GetRegistration().GetPaymentType() == 1))
+            else if ((!AppHost.IsAccRemoved && (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)) && (RegionCatalog.Registration.GetDetails().GetKeyType() == 1))
             {
-                this.AccountStatus = Localizer.GetStrings("IDS_SUBSCRIBED");
+                this.AccountStatus = StringResources.GetString("IDS_SUBSCRIBED");
             }
             else
             {
                 // Missing account details count as not subscribed.
-                this.AccountStatus = ((AppHost.Core.AccountDetails != null) && !AppHost.Core.AccountDetails.IsNotSubscribed()) ? Localizer.GetStrings("IDS_SUBSCRIBED") : Localizer.GetStrings("IDS_NOTSUBSCRIBED");
+                this.AccountStatus = ((RegionCatalog.Registration.AccountDetails != null) && !RegionCatalog.Registration.AccountDetails.IsNotSubscribed()) ? StringResources.GetString("IDS_SUBSCRIBED") : StringResources.GetString("IDS_NOTSUBSCRIBED");
             }
             this.More_About_System = string.Format("{0}, {1}, {2}, {3}", new object[] { OS1, ComputerName, ProcessorName, BoardMaker });
             this.GetDatabaseDetails();
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.ErrorLog("ActivateNowModel|LoadLanguageStrings|", exception);
+            RegionCatalog.Logger.LogError("ActivateNowModel|LoadLanguageStrings|", exception);
         }
     }
 
@@ -217,9 +217,9 @@ public sealed class ActivateNowViewModel : ViewModelBase
                 {
                     // A missing key gives a null value, which leaves only the label and a trailing
                     // space.
-                    this.Engine_Version = string.Format("{0} {1}", Localizer.GetStrings("IDS_ENGINEVERSION"), src.FirstOrDefault<KeyValuePair<string, string>>(p => p.Key == "SE").Value);
-                    this.No_of_Signature = string.Format("{0} {1}", Localizer.GetStrings("IDS_NO_SIGNATURE"), src.FirstOrDefault<KeyValuePair<string, string>>(p => p.Key == "NS").Value);
-                    this.DB_Version = string.Format("{0} {1}", Localizer.GetStrings("IDS_DATABASE_VERSION"), src.FirstOrDefault<KeyValuePair<string, string>>(p => p.Key == "VV").Value);
+                    this.Engine_Version = string.Format("{0} {1}", StringResources.GetString("IDS_ENGINEVERSION"), src.FirstOrDefault<KeyValuePair<string, string>>(p => p.Key == "SE").Value);
+                    this.No_of_Signature = string.Format("{0} {1}", StringResources.GetString("IDS_NO_SIGNATURE"), src.FirstOrDefault<KeyValuePair<string, string>>(p => p.Key == "NS").Value);
+                    this.DB_Version = string.Format("{0} {1}", StringResources.GetString("IDS_DATABASE_VERSION"), src.FirstOrDefault<KeyValuePair<string, string>>(p => p.Key == "VV").Value);
                 }
                 else
                 {
@@ -236,7 +236,7 @@ public sealed class ActivateNowViewModel : ViewModelBase
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.ErrorLog("ActivateNowModel|GetDatabaseDetails|", exception);
+            RegionCatalog.Logger.LogError("ActivateNowModel|GetDatabaseDetails|", exception);
         }
     }
 }

@@ -26,7 +26,7 @@ public sealed class CustomDbDownloader
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.ErrorLog("cCustomDBDownloader|cCustomDBDownloader|", exception);
+            RegionCatalog.Logger.LogError("cCustomDBDownloader|cCustomDBDownloader|", exception);
         }
     }
 
@@ -56,7 +56,7 @@ public sealed class CustomDbDownloader
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.ErrorLog("cCustomDBDownloader|GetDatabaseVersion|", exception);
+            RegionCatalog.Logger.LogError("cCustomDBDownloader|GetDatabaseVersion|", exception);
         }
         finally
         {
@@ -94,7 +94,7 @@ public sealed class CustomDbDownloader
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.ErrorLog("cCustomDBDownloader|CheckCustomeDB|", exception);
+            RegionCatalog.Logger.LogError("cCustomDBDownloader|CheckCustomeDB|", exception);
         }
         // Returns the status found before downloading, not whether the installation succeeded.
         return uPTODATE;
@@ -151,14 +151,14 @@ public sealed class CustomDbDownloader
                             }
                             catch (Exception exception3)
                             {
-                                AppHost.ErrorLogger.ErrorLog("UpdatorViewModel|oDownloadAndInstallUpdate_DownloadCompleted|", exception3);
+                                RegionCatalog.Logger.LogError("UpdatorViewModel|oDownloadAndInstallUpdate_DownloadCompleted|", exception3);
                             }
                         }
                         this.UpdateDownloadStatus();
                     }
                     catch (Exception exception)
                     {
-                        AppHost.ErrorLogger.ErrorLog("UpdatorViewModel|oDownloadAndInstallUpdate_DownloadCompleted| inner|", exception);
+                        RegionCatalog.Logger.LogError("UpdatorViewModel|oDownloadAndInstallUpdate_DownloadCompleted| inner|", exception);
                     }
                     break;
 
@@ -173,7 +173,7 @@ public sealed class CustomDbDownloader
         }
         catch (Exception exception2)
         {
-            AppHost.ErrorLogger.ErrorLog("UpdatorViewModel|oDownloadAndInstallUpdate_DownloadCompleted|", exception2);
+            RegionCatalog.Logger.LogError("UpdatorViewModel|oDownloadAndInstallUpdate_DownloadCompleted|", exception2);
         }
     }
 
@@ -185,7 +185,7 @@ public sealed class CustomDbDownloader
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.ErrorLog("UpdaterDialogViewModel|bgUpdator_RunWorkerCompleted|", exception);
+            RegionCatalog.Logger.LogError("UpdaterDialogViewModel|bgUpdator_RunWorkerCompleted|", exception);
         }
     }
 }

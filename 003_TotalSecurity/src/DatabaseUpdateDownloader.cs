@@ -37,7 +37,7 @@ public sealed partial class DatabaseUpdateDownloader
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.LogError("cDownloadUpdate|cDownloadUpdate|", e);
+            RegionCatalog.Logger.LogError("cDownloadUpdate|cDownloadUpdate|", e);
         }
     }
 
@@ -87,7 +87,7 @@ public sealed partial class DatabaseUpdateDownloader
             state.Message = null;
 
             this.process = new Process();
-            this.process.StartInfo.FileName = Path.Combine(AppHost.GetProductPath(), "avupdate.exe");
+            this.process.StartInfo.FileName = Path.Combine(RegionCatalog.GetInstallPath(), "avupdate.exe");
             this.process.StartInfo.Arguments = this.UpdateArguments;
             this.process.StartInfo.UseShellExecute = false;
             this.process.StartInfo.RedirectStandardOutput = true;
@@ -103,7 +103,7 @@ public sealed partial class DatabaseUpdateDownloader
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
+            RegionCatalog.Logger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
 
             context.Status = UpdateStatus.UnknownError;
         }
@@ -142,7 +142,7 @@ public sealed partial class DatabaseUpdateDownloader
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.LogError("cDownloadUpdate|ResumeUpdate|", e);
+            RegionCatalog.Logger.LogError("cDownloadUpdate|ResumeUpdate|", e);
         }
     }
 
@@ -181,7 +181,7 @@ public sealed partial class DatabaseUpdateDownloader
         {
             status = false;
 
-            AppHost.ErrorLogger.LogError("cDownloadUpdate|DeleteExistingDatabaseFile|", e);
+            RegionCatalog.Logger.LogError("cDownloadUpdate|DeleteExistingDatabaseFile|", e);
         }
         return status;
     }
@@ -275,7 +275,7 @@ public sealed partial class DatabaseUpdateDownloader
                     {
                         // An exception on one item is logged, and the loop continues with the
                         // status unchanged.
-                        AppHost.ErrorLogger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
+                        RegionCatalog.Logger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
                     }
                 }
             }
@@ -284,7 +284,7 @@ public sealed partial class DatabaseUpdateDownloader
         {
             status = eDownloadStatus.Failed;
 
-            AppHost.ErrorLogger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
+            RegionCatalog.Logger.LogError("cDownloadUpdate|StartUpdateDownloading|", e);
         }
         finally
         {
@@ -338,7 +338,7 @@ public sealed partial class DatabaseUpdateDownloader
         {
             _status = eDownloadStatus.Failed;
 
-            AppHost.ErrorLogger.LogError("cDownloadUpdate|DowunloadingUpdates|", e);
+            RegionCatalog.Logger.LogError("cDownloadUpdate|DowunloadingUpdates|", e);
 
             return _status;
         }

@@ -30,7 +30,7 @@ public sealed class DatabaseUpdater
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cDatabseUpdator|cDatabseUpdator|", ex);
+			RegionCatalog.Logger.LogError("cDatabseUpdator|cDatabseUpdator|", ex);
 		}
 	}
 
@@ -121,7 +121,7 @@ public sealed class DatabaseUpdater
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cDatabseUpdator|bgdDatabaseUpdator_DoWork|", ex);
+			RegionCatalog.Logger.LogError("cDatabseUpdator|bgdDatabaseUpdator_DoWork|", ex);
 		}
 	}
 
@@ -137,7 +137,7 @@ public sealed class DatabaseUpdater
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cDatabseUpdator|CheckAsyncDatabaseUpdateStatus|", ex);
+			RegionCatalog.Logger.LogError("cDatabseUpdator|CheckAsyncDatabaseUpdateStatus|", ex);
 		}
 	}
 
@@ -165,7 +165,7 @@ public sealed class DatabaseUpdater
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cDatabseUpdator|GetDatabaseDefinitionVersion|", ex);
+			RegionCatalog.Logger.LogError("cDatabseUpdator|GetDatabaseDefinitionVersion|", ex);
 			return dbVersion;
 		}
 		finally
@@ -193,11 +193,11 @@ public sealed class DatabaseUpdater
 			string sUnion = string.Empty;
 			// The downloaded page is written to the update file first, because TryLoad below reads
 			// that file rather than sUnion.
-			if (cl.DownloadWebPage(AppHost.GetSetting<string>("dbupdateurl"), out sUnion))
+			if (cl.DownloadWebPage(RegionCatalog.GetRegistryValue<string>("dbupdateurl", null), out sUnion))
 			{
 				if (!string.IsNullOrEmpty(sUnion))
 				{
-					AppHost.ErrorLogger.Write(sUnion, AppHost.GetUpdateFilePath(), false);
+					RegionCatalog.Logger.WriteToFile(sUnion, AppHost.GetUpdateFilePath(), false);
 				}
 			}
 
@@ -207,7 +207,7 @@ public sealed class DatabaseUpdater
 				return UpdateStatus3.InternetNotAvailable;
 			}
 
-			if (AppHost.DataStore.TryLoad<UpdateDetails>(ref union, AppHost.GetUpdateFilePath()))
+			if (RegionCatalog.Serializer.TryLoad<UpdateDetails>(ref union, AppHost.GetUpdateFilePath()))
 			{
 				// For example, local level 120 and published updates 118, 121 and 123 give a list
 				// of 121 and 123, and 123 is stored as the latest version.
@@ -233,7 +233,7 @@ public sealed class DatabaseUpdater
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cDatabseUpdator|GetDatabaseUpdateStatus|", ex);
+			RegionCatalog.Logger.LogError("cDatabseUpdator|GetDatabaseUpdateStatus|", ex);
 			return returnStatus;
 		}
 		finally

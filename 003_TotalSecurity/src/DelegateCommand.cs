@@ -41,9 +41,9 @@ public sealed class DelegateCommand : ICommand
             return;
         }
         if (executeMethod == null)
-            AppHost.ErrorLogger.Error("DelegateCommand Action execute is null");
+            RegionCatalog.Logger.LogError("DelegateCommand Action execute is null");
         else
-            AppHost.ErrorLogger.Error("DelegateCommand Predicate canExecute is null");
+            RegionCatalog.Logger.LogError("DelegateCommand Predicate canExecute is null");
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ using TotalSecurity.Views;
 
 /// <summary>
 /// Opens every dialog of the app over the main window. Each entry point builds its window inside a
-/// delegate handed to DispatcherHelper.byz and reads the result after that call returns. The value
+/// delegate handed to DispatcherHelper.Invoke and reads the result after that call returns. The value
 /// is the user's choice only if byz has run the delegate by then; otherwise the default is
 /// returned.
 /// </summary>
@@ -31,7 +31,7 @@ public sealed class DialogNotifier
             WindowUtils.CloseWindowByName("MessageDialogWindow");
             WindowTransparent();
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
-            DispatcherHelper.byz(dpt, () =>
+            DispatcherHelper.Invoke(dpt, () =>
              {
                  w = new MessageDialogViewModel(title, message, buttons, modal, topmost);
                  // Only the UpdatedPassword style gets the blue glow. Nothing in this method
@@ -54,7 +54,7 @@ public sealed class DialogNotifier
         }
         catch(Exception e)
         {
-            AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDialog|",e);
+            RegionCatalog.Logger.LogError("cDialogNotifier|ShowDialog|",e);
             return ret_val;
         }
         finally
@@ -76,7 +76,7 @@ public sealed class DialogNotifier
             WindowUtils.CloseWindowByName("MessageDialogWindow");
             WindowTransparent();
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
-            DispatcherHelper.byz(dpt, () =>
+            DispatcherHelper.Invoke(dpt, () =>
             {
                 ppd = new MessageDialogViewModel(title, message, buttons, centered);
                 ppd.Owner = System.Windows.Application.Current.MainWindow;
@@ -87,7 +87,7 @@ public sealed class DialogNotifier
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDialogPopUp|", e);
+            RegionCatalog.Logger.LogError("cDialogNotifier|ShowDialogPopUp|", e);
             return ret_val;
         }
         finally
@@ -107,7 +107,7 @@ public sealed class DialogNotifier
         try
         {
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
-            DispatcherHelper.byz(dpt, () =>
+            DispatcherHelper.Invoke(dpt, () =>
             {
                 w = new MessageDialogViewModel(title, message, buttons);
                 w.Owner = window;
@@ -118,7 +118,7 @@ public sealed class DialogNotifier
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDialog|", e);
+            RegionCatalog.Logger.LogError("cDialogNotifier|ShowDialog|", e);
             return ret_val;
         }
         finally
@@ -142,7 +142,7 @@ public sealed class DialogNotifier
         {
             WindowTransparent();
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
-            DispatcherHelper.byz(dpt, () =>
+            DispatcherHelper.Invoke(dpt, () =>
             {
                 ret_val = ShowScreen(view, modal, payload, options, topmost);
             });
@@ -150,7 +150,7 @@ public sealed class DialogNotifier
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.bbh("cDialogNotifier|ShowFaddedDialog|", e);
+            RegionCatalog.Logger.LogError("cDialogNotifier|ShowFaddedDialog|", e);
             return ret_val;
         }
     }
@@ -223,7 +223,7 @@ public sealed class DialogNotifier
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDlg|", e);
+                        RegionCatalog.Logger.LogError("cDialogNotifier|ShowDlg|", e);
                     }
                     finally
                     {
@@ -250,7 +250,7 @@ public sealed class DialogNotifier
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDlg", e);
+                        RegionCatalog.Logger.LogError("cDialogNotifier|ShowDlg", e);
                     }
                     finally
                     {
@@ -277,7 +277,7 @@ public sealed class DialogNotifier
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDlg|FalsePositive", e);
+                        RegionCatalog.Logger.LogError("cDialogNotifier|ShowDlg|FalsePositive", e);
                     }
                     finally
                     {
@@ -304,7 +304,7 @@ public sealed class DialogNotifier
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDlg|AboutUs", e);
+                        RegionCatalog.Logger.LogError("cDialogNotifier|ShowDlg|AboutUs", e);
                     }
                     finally
                     {
@@ -363,7 +363,7 @@ public sealed class DialogNotifier
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDlg|AboutUs", e);
+                        RegionCatalog.Logger.LogError("cDialogNotifier|ShowDlg|AboutUs", e);
                     }
                     finally
                     {
@@ -477,7 +477,7 @@ public sealed class DialogNotifier
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDlg|UsbDetail", e);
+                        RegionCatalog.Logger.LogError("cDialogNotifier|ShowDlg|UsbDetail", e);
                     }
                     break;
                 case WindowView.UpgradePlan:
@@ -494,7 +494,7 @@ public sealed class DialogNotifier
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDlg|AboutUs", e);
+                        RegionCatalog.Logger.LogError("cDialogNotifier|ShowDlg|AboutUs", e);
                     }
                     finally
                     {
@@ -515,7 +515,7 @@ public sealed class DialogNotifier
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDlg|wIntialUpdate", e);
+                        RegionCatalog.Logger.LogError("cDialogNotifier|ShowDlg|wIntialUpdate", e);
                     }
 
                     break;
@@ -525,7 +525,7 @@ public sealed class DialogNotifier
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.bbh("WindowTransparent|WindowTransparent_Loaded|", e);
+            RegionCatalog.Logger.LogError("WindowTransparent|WindowTransparent_Loaded|", e);
         }
         return flag;
     }
@@ -546,7 +546,7 @@ public sealed class DialogNotifier
         {
             WindowTransparent();
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
-            DispatcherHelper.byz(dpt, () =>
+            DispatcherHelper.Invoke(dpt, () =>
             {
                 er = new OfferApp(offer, "", true);
                 er.Owner = Application.Current.MainWindow;
@@ -557,7 +557,7 @@ public sealed class DialogNotifier
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.bbh("cDialogNotifier|ShowOfferAppDialog|", e);
+            RegionCatalog.Logger.LogError("cDialogNotifier|ShowOfferAppDialog|", e);
             return result;
         }
         finally
@@ -582,7 +582,7 @@ public sealed class DialogNotifier
         {
             WindowTransparent();
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
-            DispatcherHelper.byz(dpt, () =>
+            DispatcherHelper.Invoke(dpt, () =>
             {
                 w = new MalwareExaminer(seed);
                 w.Owner = System.Windows.Application.Current.MainWindow;
@@ -598,7 +598,7 @@ public sealed class DialogNotifier
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.bbh("cDialogNotifier|ShowDialog|", e);
+            RegionCatalog.Logger.LogError("cDialogNotifier|ShowDialog|", e);
             return ret_val;
         }
         finally
@@ -623,7 +623,7 @@ public sealed class DialogNotifier
             try
             {
                 System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
-                DispatcherHelper.byz(dpt, () =>
+                DispatcherHelper.Invoke(dpt, () =>
                 {
                     wt = new WindowTransparent();
                     wt.Show();
@@ -631,7 +631,7 @@ public sealed class DialogNotifier
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("cDialogNotifier|ResetMainWindowInCenterScreen|", e);
+                RegionCatalog.Logger.LogError("cDialogNotifier|ResetMainWindowInCenterScreen|", e);
             }
         }
         finally

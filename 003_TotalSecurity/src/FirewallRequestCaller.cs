@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using DorveNiaEngine.Base;
+using TotalSecurityEngine.Base;
 
 /// <summary>
 /// Sends requests to the firewall service over a named pipe. Each request runs under a gate whose
@@ -13,10 +13,10 @@ public sealed class FirewallRequestCaller
 {
     private readonly NamedPipeChannelFactory<IFirewallRequest> channelFactory;
 
-    public RequestGate<cEnums.eErrorCodes> RunRequestGate;
-    public RequestGate<cEnums.eErrorCodes> RequestGate;
+    public ResultSlot<cEnums.eErrorCodes> RunRequestGate;
+    public ResultSlot<cEnums.eErrorCodes> RequestGate;
 
-    public RequestGate<cEnums.eErrorCodes> ProcessRequestGate;
+    public ResultSlot<cEnums.eErrorCodes> ProcessRequestGate;
 
     /// <summary>
     /// The gates are created only after the factory. If the factory throws, the error is logged and
@@ -27,14 +27,14 @@ public sealed class FirewallRequestCaller
         try
         {
 
-            channelFactory = new NamedPipeChannelFactory<IFirewallRequest>(AppHost.StgClientBase);
-            RunRequestGate = new RequestGate<cEnums.eErrorCodes>(false);
-            RequestGate = new RequestGate<cEnums.eErrorCodes>(false);
-            ProcessRequestGate = new RequestGate<cEnums.eErrorCodes>(false);
+            channelFactory = new NamedPipeChannelFactory<IFirewallRequest>(RegionCatalog.FirewallRequestAddress);
+            RunRequestGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            RequestGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            ProcessRequestGate = new ResultSlot<cEnums.eErrorCodes>(false);
         }
         catch (Exception )
         {
-            AppHost.ErrorLogger.Log("cFireWallRequestCaller:{0}:", "Null Val Caught");
+            RegionCatalog.Logger.LogInfo("cFireWallRequestCaller:{0}:", "Null Val Caught");
 
         }
     }
@@ -43,13 +43,13 @@ public sealed class FirewallRequestCaller
     /// rJ is the fallback result stored in the gate when the service is not reached or the request
     /// fails.
     /// </summary>
-    public cEnums.eErrorCodes CallWithWaitHandle<Tinput, Toutput>(Tinput  rI, ref RequestGate<Toutput> rX, Func<Tinput, cEnums.eErrorCodes> fA, Toutput rJ)
+    public cEnums.eErrorCodes CallWithWaitHandle<Tinput, Toutput>(Tinput  rI, ref ResultSlot<Toutput> rX, Func<Tinput, cEnums.eErrorCodes> fA, Toutput rJ)
     {
         var rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
 
         // A zero timeout means the call never blocks here. The lock is taken before the try, so
         // the finally never exits a lock that was not entered.
-        if (!rX.Lock.TryEnterWriteLock(0))
+        if (!rX.adn.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
@@ -57,15 +57,15 @@ public sealed class FirewallRequestCaller
         {
             // Reset runs before the request is sent, so the WaitOne below starts from the state
             // set here.
-            rX.Reset();
-            AppHost.ErrorLogger.Log("waitEvent.Reset - clientRequestFn- started");
+            rX.adq();
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- started");
 
             // Both the pipe client and the module service must be up. If either is not, nothing is
             // sent.
-            if (!AppHost.IsStgClientUp(false) || !AppHost.IsServiceOk(AppHost.ModSvcName))
+            if (!AppHost.IsClientConnected(false) || !AppHost.IsServiceRunning(AppHost.FirewallServiceName))
             {
-                AppHost.ErrorLogger.Log("Error -Firewall  Client service not able to start - returning!!");
-                rX.SetResult(rJ);
+                RegionCatalog.Logger.LogInfo("Error -Firewall  Client service not able to start - returning!!");
+                rX.adq(rJ);
 
                 rR = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
                 return cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
@@ -75,41 +75,41 @@ public sealed class FirewallRequestCaller
             }
 
             rR = fA(rI);
-            AppHost.ErrorLogger.Log("waitEvent.Reset - clientRequestFn- End");
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- End");
 
             // Only a SUCCESS reply goes on to wait. Any other code is returned at once, with rJ
             // stored.
             if ((rR != cEnums.eErrorCodes.SUCCESS))
             {
-                AppHost.ErrorLogger.Log("waitEvent.Reset - clientRequestFn- Failed");
-                rX.SetResult(rJ);
+                RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- Failed");
+                rX.adq(rJ);
                 return rR;
             }
 
-            AppHost.ErrorLogger.Log("waitEvent.Reset - clientRequestFn- running");
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- running");
 
             // This waits with no timeout while still holding the write lock. Until it is
             // signalled, other calls on this gate return REQUEST_ALREADY_IN_PROCESS.
-            rX.WaitEvent.WaitOne();
+            rX.Signal.WaitOne();
         }
         catch (CommunicationObjectFaultedException fD)
         {
 
             rR = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-            AppHost.ErrorLogger.Log("CallGetResponseBaseFn:Window Service Communication not running:", fD);
+            RegionCatalog.Logger.LogError("CallGetResponseBaseFn:Window Service Communication not running:", fD);
 
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("waitEvent.Reset - clientRequestFn- error:", rY);
+            RegionCatalog.Logger.LogError("waitEvent.Reset - clientRequestFn- error:", rY);
             rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
         }
         finally
         {
             // This also runs on the early returns inside the try, so the gate is released on every
             // path.
-            LockHelper.ExitWriteLock(rX.Lock);
-            AppHost.ErrorLogger.Log("waitEvent.Reset - clientRequestFn- Exiting:");
+            EnumIterators.ReleaseWriteLockIfHeld(rX.adn);
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- Exiting:");
         }
 
         return rR;
@@ -119,21 +119,21 @@ public sealed class FirewallRequestCaller
     /// This is like CallWithWaitHandle, but it returns as soon as fA does. It checks only that the
     /// pipe client is up.
     /// </summary>
-    public cEnums.eErrorCodes CallWithoutWait<Tinput, Toutput>(Tinput  rI, ref RequestGate<Toutput> rA, Func<Tinput, cEnums.eErrorCodes> fA, Toutput rL)
+    public cEnums.eErrorCodes CallWithoutWait<Tinput, Toutput>(Tinput  rI, ref ResultSlot<Toutput> rA, Func<Tinput, cEnums.eErrorCodes> fA, Toutput rL)
     {
         var rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!rA.Lock.TryEnterWriteLock(0))
+        if (!rA.adn.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
 
         try
         {
-            if (!AppHost.IsStgClientUp(false))
+            if (!AppHost.IsClientConnected(false))
             {
 
-                AppHost.ErrorLogger.Log("Error - Client service not able to start - returning!!");
-                rA.SetResult(rL);
+                RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
+                rA.adq(rL);
 
                 rR = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
                 return cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
@@ -145,17 +145,17 @@ public sealed class FirewallRequestCaller
         {
 
             rR = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-            AppHost.ErrorLogger.Log("CallBaseFn:Window Service Communication not running:", fD);
+            RegionCatalog.Logger.LogError("CallBaseFn:Window Service Communication not running:", fD);
 
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("waitEvent.Reset - clientRequestFn- error:", rY);
+            RegionCatalog.Logger.LogError("waitEvent.Reset - clientRequestFn- error:", rY);
             rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
         }
         finally
         {
-            LockHelper.ExitWriteLock(rA.Lock);
+            EnumIterators.ReleaseWriteLockIfHeld(rA.adn);
         }
 
         return rR;
@@ -164,20 +164,20 @@ public sealed class FirewallRequestCaller
     /// <summary>
     /// rF chooses whether the pipe client check runs. The module service check always runs.
     /// </summary>
-    public cEnums.eErrorCodes CallWithRetry(ref RequestGate<cEnums.eErrorCodes> rA, Func<cEnums.eErrorCodes> fA, bool rF)
+    public cEnums.eErrorCodes CallWithRetry(ref ResultSlot<cEnums.eErrorCodes> rA, Func<cEnums.eErrorCodes> fA, bool rF)
     {
         var rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!rA.Lock.TryEnterWriteLock(0))
+        if (!rA.adn.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
         try
         {
 
-            if (rF && !AppHost.IsStgClientUp(false))
+            if (rF && !AppHost.IsClientConnected(false))
             {
 
-                AppHost.ErrorLogger.Log("Error - Client service not able to start - returning!!");
+                RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
                 const cEnums.eErrorCodes rZ = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
                 {
                     rR = rZ;
@@ -186,9 +186,9 @@ public sealed class FirewallRequestCaller
 
             }
 
-            if (!AppHost.IsServiceStarted(AppHost.ModSvcName))
+            if (!AppHost.IsServiceRunning(AppHost.FirewallServiceName))
             {
-                AppHost.ErrorLogger.Log("Error - Client service not able to start - returning!!");
+                RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
                 const cEnums.eErrorCodes tZ = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
                 {
                     rR = tZ;
@@ -211,23 +211,23 @@ public sealed class FirewallRequestCaller
                 // one.
                 rR = fA();
 
-                AppHost.ErrorLogger.Log("CallBaseFnNoInputParam: Window Service Communication not running:retry", fD.Message);
+                RegionCatalog.Logger.LogInfo("CallBaseFnNoInputParam: Window Service Communication not running:retry", fD.Message);
             }
             catch (CommunicationObjectFaultedException )
             {
 
                 rR = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-                AppHost.ErrorLogger.Log("CallBaseFnNoInputParam: Window Service Communication not running:", fD.Message);
+                RegionCatalog.Logger.LogInfo("CallBaseFnNoInputParam: Window Service Communication not running:", fD.Message);
             }
         }
         catch (Exception rY)
         {
             rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-            AppHost.ErrorLogger.Log("waitEvent.Reset - clientRequestFn- error:", rY.Message);
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- error:", rY.Message);
         }
         finally
         {
-            LockHelper.ExitWriteLock(rA.Lock);
+            EnumIterators.ReleaseWriteLockIfHeld(rA.adn);
         }
 
         return rR;
@@ -255,7 +255,7 @@ public sealed class FirewallRequestCaller
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("cFirewallRequestCaller - FirewallRunRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - FirewallRunRequest- error:", rY);
 
         }
         return rR;
@@ -281,7 +281,7 @@ public sealed class FirewallRequestCaller
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("cFirewallRequestCaller - FirewallStopRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - FirewallStopRequest- error:", rY);
 
         }
         return rR;
@@ -307,7 +307,7 @@ public sealed class FirewallRequestCaller
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("cFirewallRequestCaller - LoadProcessRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadProcessRequest- error:", rY);
 
         }
         return rR;
@@ -332,7 +332,7 @@ public sealed class FirewallRequestCaller
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("cFirewallRequestCaller - LoadFireWallSettingRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadFireWallSettingRequest- error:", rY);
 
         }
         return rR;
@@ -356,7 +356,7 @@ public sealed class FirewallRequestCaller
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("cFirewallRequestCaller - LoadProcessRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadProcessRequest- error:", rY);
 
         }
         return rR;
@@ -380,7 +380,7 @@ public sealed class FirewallRequestCaller
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("cFirewallRequestCaller - LoadAllFirewallSettings- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadAllFirewallSettings- error:", rY);
 
         }
         return rR;
@@ -404,7 +404,7 @@ public sealed class FirewallRequestCaller
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("cFirewallRequestCaller - LoadCustomDatabase- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadCustomDatabase- error:", rY);
 
         }
         return rR;
@@ -428,7 +428,7 @@ public sealed class FirewallRequestCaller
         }
         catch (Exception rY)
         {
-            AppHost.ErrorLogger.Log("cFirewallRequestCaller - StopFilterSSL- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - StopFilterSSL- error:", rY);
 
         }
         return rR;

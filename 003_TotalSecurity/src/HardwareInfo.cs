@@ -33,7 +33,7 @@ public sealed class HardwareInfo
                 // null model makes Equals throw, so the method logs and returns null.
                 string sbd = GetComputerModel();
                 if (sbd.Equals("To Be Filled By O.E.M.", StringComparison.InvariantCultureIgnoreCase) || sbd.Equals("System Product Name", StringComparison.InvariantCultureIgnoreCase))
-                    sbd = Localizer.GetString("IDS_NOTAVAILABLE");
+                    sbd = StringResources.GetString("IDS_NOTAVAILABLE");
                 // IsVirtualMachine is tested on the already replaced text, so a placeholder model
                 // never counts as virtual. "VMware Virtual Platform" gives true.
                 hd = new cHardwareDetails()
@@ -47,11 +47,11 @@ public sealed class HardwareInfo
                     CPUManuFacturer = GetProcessorManufacturer(),
                     SoundDevice = "",
                     GraphicsCardInfo = GetGraphicsCardInfo(),
-                    OS = AppHost.GetOSType(),
+                    OS = RegionCatalog.GetOsName(),
                     systemType = GetChassisTypeName(),
                     IsVirtualMachine = sbd.ToLower().Contains("virtual"),
-                    DisplayOS = WindowsInfo.Name,
-                    OSEdition = WindowsInfo.GetEdition(),
+                    DisplayOS = OS_Info.GetFullOSName(),
+                    OSEdition = OS_Info.GetOsEdition(),
                 };
                 // sOsImage is recomputed on both paths, so its cached value is never used.
                 hd.sOsImage = GetOsImage(hd.OS);
@@ -67,7 +67,7 @@ public sealed class HardwareInfo
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.Error("GetAllSystemDetails()", e);
+            RegionCatalog.Logger.LogError("GetAllSystemDetails()", e);
         }
         return hd;
     }
@@ -93,18 +93,18 @@ public sealed class HardwareInfo
     {
         cHardwareDetails hd = null;
         // A missing value yields null, so the caller rebuilds from WMI.
-        byte[] mbarr = AppHost.GetRegistryValue<byte[]>("hdata", null);
+        byte[] mbarr = RegionCatalog.GetRegistryValue<byte[]>("hdata", null);
         if (mbarr != null)
         {
             try
             {
                 // A deserialization failure or a stored object of another type is caught, logged
                 // and treated as no cache.
-                hd = (cHardwareDetails)Serializer.Deserialize(mbarr);
+                hd = (cHardwareDetails)BinarySerializer.Deserialize(mbarr);
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.Error("GetAllSystemDetailsFromReg()", e);
+                RegionCatalog.Logger.LogError("GetAllSystemDetailsFromReg()", e);
             }
         }
         return hd;
@@ -121,9 +121,9 @@ public sealed class HardwareInfo
         // A null argument writes nothing and returns false.
         if (hd != null)
         {
-            AppHost.SetRegistryValue<byte[]>("hdata",
-                                             Serializer.Serialize(hd),
-                                             RegistryValueKind.Binary);
+            RegionCatalog.SetRegistryValue<byte[]>("hdata",
+                                                   BinarySerializer.Serialize(hd),
+                                                   RegistryValueKind.Binary);
             bRetVal = true;
         }
         return bRetVal;
@@ -214,7 +214,7 @@ public sealed class HardwareInfo
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.Error("GetWMIObject()", e);
+            RegionCatalog.Logger.LogError("GetWMIObject()", e);
         }
         finally
         {
@@ -473,7 +473,7 @@ public sealed class HardwareInfo
             }
             if (byteConvt)
             {
-                strPhysicalMem = SizeFormatter.FormatBytes(sumCapacity);
+                strPhysicalMem = new ScanUtils().FormatBytes(sumCapacity);
             }
             else
             {
@@ -485,7 +485,7 @@ public sealed class HardwareInfo
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("HardwareInfo|GetPhysicalMemory", ex);
+            RegionCatalog.Logger.LogError("HardwareInfo|GetPhysicalMemory", ex);
         }
         return strPhysicalMem;
     }
@@ -656,7 +656,7 @@ public sealed class HardwareInfo
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("HardwareInfo|GetAllServiceUsers|", ex);
+            RegionCatalog.Logger.LogError("HardwareInfo|GetAllServiceUsers|", ex);
         }
         return users;
     }

@@ -38,7 +38,7 @@ public sealed class InstallUpdate
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Log("cInstallUpdate|cInstallUpdate|", ex);
+            RegionCatalog.Logger.LogError("cInstallUpdate|cInstallUpdate|", ex);
         }
     }
 
@@ -147,7 +147,7 @@ public sealed class InstallUpdate
                             dataSet = m_Custom_Database.ExecuteQuery("SELECT CAST(DatabaseDate AS VARCHAR) AS DatabaseDate, Version FROM DatabaseDetail");
                             // copy entry from custom db meta to DatabaseDetail table
                             m_Main_Db.ExecuteNonQuery($"INSERT INTO DatabaseDetail VALUES ('{Convert.ToString(dataSet.Tables[0].Rows[0]["DatabaseDate"]).Replace("'", "''")}','{Convert.ToInt32(dataSet.Tables[0].Rows[0]["Version"])}')");
-                            foreach (cEnums.eCustomDBType enumCustomDBType in Enum.GetValues(typeof(cEnums.eCustomDBType)))
+                            foreach (cEnums.WhitelistEntryType enumCustomDBType in Enum.GetValues(typeof(cEnums.WhitelistEntryType)))
                             {
                                 if (!bSuccess)
                                 {
@@ -155,17 +155,17 @@ public sealed class InstallUpdate
                                 }
                                 switch (enumCustomDBType)
                                 {
-                                    case cEnums.eCustomDBType.URL:
+                                    case cEnums.WhitelistEntryType.URL:
                                         break;
-                                    case cEnums.eCustomDBType.Application:
+                                    case cEnums.WhitelistEntryType.Application:
                                         break;
-                                    case cEnums.eCustomDBType.WhiteListDS:
+                                    case cEnums.WhitelistEntryType.WhiteListDS:
                                         break;
-                                    case cEnums.eCustomDBType.SSL:
+                                    case cEnums.WhitelistEntryType.SSL:
                                         break;
-                                    case cEnums.eCustomDBType.SSLEXE:
+                                    case cEnums.WhitelistEntryType.SSLEXE:
                                         break;
-                                    case cEnums.eCustomDBType.DatabaseDetail:
+                                    case cEnums.WhitelistEntryType.DatabaseDetail:
                                         break;
                                 }
                             }
@@ -180,7 +180,7 @@ public sealed class InstallUpdate
                 }
                 catch (Exception ex)
                 {
-                    AppHost.ErrorLogger.Log($"cInstallUpdate|UpdateCompleteDatabase|{dbZipPath}|", ex);
+                    RegionCatalog.Logger.LogError($"cInstallUpdate|UpdateCompleteDatabase|{dbZipPath}|", ex);
                 }
                 finally
                 {
@@ -194,7 +194,7 @@ public sealed class InstallUpdate
         catch (Exception ex)
         {
             bSuccess = false;
-            AppHost.ErrorLogger.Log("cInstallUpdate|UpdateCompleteDatabase|", ex);
+            RegionCatalog.Logger.LogError("cInstallUpdate|UpdateCompleteDatabase|", ex);
         }
         return bSuccess;
     }

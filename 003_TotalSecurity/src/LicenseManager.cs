@@ -4,6 +4,9 @@ using TotalSecurityEngine.Base;
 
 public sealed class LicenseManager
 {
+	/// <summary>The one the program uses; App.Main hands it the licence details.</summary>
+	public static readonly LicenseManager Instance = new LicenseManager();
+
 	private RegDetails n_RegDetails;
 	public LicenseManager()
 	{
@@ -45,21 +48,21 @@ public sealed class LicenseManager
 					rkstatus = (cServEnumseKeyStatus)retval.KeyDetails.Status;
 					// The registration is reloaded before the details are replaced, so the fields
 					// below are set on the freshly loaded details.
-					AppHost.Registration.Reload();
+					RegionCatalog.Registration.Reload();
 					if (GetRegistrationDetails() == null)
 					{
-						SetRegistrationDetails(AppHost.Registration.CreateDetails());
+						SetRegistrationDetails(RegionCatalog.Registration.CreateDetails());
 					}
 					else
 					{
-						SetRegistrationDetails(AppHost.Registration.GetDetails());
+						SetRegistrationDetails(RegionCatalog.Registration.GetDetails());
 					}
 
 					GetRegistrationDetails().SetRegisterDate(retval.KeyDetails.RegisterDate.GetValueOrDefault());
 					// The activation count is taken from the service's KeyMode, for every status.
-					GetRegistrationDetails().SetActivationCount(retval.KeyDetails.KeyMode.GetValueOrDefault());
+					GetRegistrationDetails().SetKeyType(retval.KeyDetails.KeyMode.GetValueOrDefault());
 
-					AppHost.ErrorLogger.Write("InstallActivationKeyOnline status : {0}", new object[] { rkstatus.ToString() });
+					RegionCatalog.Logger.LogInfo("InstallActivationKeyOnline status : {0}", new object[] { rkstatus.ToString() });
 
 					switch (rkstatus)
 					{
@@ -72,20 +75,20 @@ public sealed class LicenseManager
 							GetRegistrationDetails().SetRegStatus(eRegStats.Registered);
 							GetRegistrationDetails().SetLicenseDays(retval.KeyDetails.ValidityDays.GetValueOrDefault());
 							GetRegistrationDetails().ActivationKey = Key;
-							AppHost.Registration.SaveDetails(GetRegistrationDetails());
+							RegionCatalog.Registration.SaveDetails(GetRegistrationDetails());
 							string json = serv.GetProductDetails();
-							AppHost.Registration.SaveProductDetails(json);
+							RegionCatalog.Registration.SaveProductDetails(json);
 							json = string.Empty;
 							break;
 						// Only details with activation count 2, the value ReactivateFreeTrialKey
 						// stores, are marked expired and saved. Otherwise nothing is saved.
 						case cServEnumseKeyStatus.KeyExpired:
-							if (GetRegistrationDetails().GetActivationCount() != 2)
+							if (GetRegistrationDetails().GetKeyType() != 2)
 							{
 								break;
 							}
 							GetRegistrationDetails().SetRegStatus(eRegStats.SubscriptionExpired);
-							AppHost.Registration.SaveDetails(GetRegistrationDetails());
+							RegionCatalog.Registration.SaveDetails(GetRegistrationDetails());
 							break;
 					}
 				}
@@ -93,12 +96,12 @@ public sealed class LicenseManager
 			else
 			{
 				rkstatus = cServEnumseKeyStatus.Unknown;
-				AppHost.ErrorLogger.Write("InstallActivationKeyOnline call failed status : {0}", new object[] { rkstatus.ToString() });
+				RegionCatalog.Logger.LogInfo("InstallActivationKeyOnline call failed status : {0}", new object[] { rkstatus.ToString() });
 			}
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cLicManager|InstallActivationKeyOnline|", ex);
+			RegionCatalog.Logger.LogError("cLicManager|InstallActivationKeyOnline|", ex);
 		}
 		return rkstatus;
 	}
@@ -113,7 +116,7 @@ public sealed class LicenseManager
 		cServEnumseKeyStatus rkstatus = cServEnumseKeyStatus.None;
 		try
 		{
-			AppHost.Registration.Reload();
+			RegionCatalog.Registration.Reload();
 			if (GetRegistrationDetails() == null)
 			{
 				return cServEnumseKeyStatus.KeyActive;
@@ -152,7 +155,7 @@ public sealed class LicenseManager
 					rkstatus = (cServEnumseKeyStatus)retval.KeyDetails.Status;
 					if (GetRegistrationDetails() == null)
 					{
-						SetRegistrationDetails(AppHost.Registration.CreateDetails());
+						SetRegistrationDetails(RegionCatalog.Registration.CreateDetails());
 					}
 
 					GetRegistrationDetails().SetRegisterDate(retval.KeyDetails.RegisterDate.GetValueOrDefault());
@@ -176,9 +179,9 @@ public sealed class LicenseManager
 					// The renewal date is stamped after every successful reply, which starts a new
 					// 6-day window. Statuses not listed above only update the dates.
 					GetRegistrationDetails().SetRenewalDate(DateTime.Now);
-					AppHost.Registration.SaveDetails(GetRegistrationDetails());
+					RegionCatalog.Registration.SaveDetails(GetRegistrationDetails());
 					string json = serv.GetProductDetails();
-					AppHost.Registration.SaveProductDetails(json);
+					RegionCatalog.Registration.SaveProductDetails(json);
 					json = string.Empty;
 				}
 			}
@@ -189,7 +192,7 @@ public sealed class LicenseManager
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cLicManager|GetActivationStatusOnline|", ex);
+			RegionCatalog.Logger.LogError("cLicManager|GetActivationStatusOnline|", ex);
 		}
 		return rkstatus;
 	}
@@ -220,7 +223,7 @@ public sealed class LicenseManager
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cLicManager|KeyExpiredOnline|", ex);
+			RegionCatalog.Logger.LogError("cLicManager|KeyExpiredOnline|", ex);
 		}
 		return rkstatus;
 	}
@@ -243,28 +246,28 @@ public sealed class LicenseManager
 			cServEnumseRetCode retcode = serv.ReactivateTrialKey(AppHost.TrialKey, out retval);
 			if (retcode == cServEnumseRetCode.Success)
 			{
-				AppHost.ErrorLogger.Write("FreeTrialKeyReactivate : {0}", new object[] { "Key Reactivated" });
+				RegionCatalog.Logger.LogInfo("FreeTrialKeyReactivate : {0}", new object[] { "Key Reactivated" });
 
 				// A reactivated trial is stored as Registered with count 2, starts now, and lasts
 				// 7 days.
-				AppHost.Registration.GetDetails().SetRegStatus(eRegStats.Registered);
-				AppHost.Registration.GetDetails().SetActivationCount(2);
-				AppHost.Registration.GetDetails().ActivationKey = AppHost.TrialKey;
-				AppHost.Registration.GetDetails().SetFirstRunDate(DateTime.Now);
-				AppHost.Registration.GetDetails().SetRegisterDate(DateTime.Now);
-				AppHost.Registration.GetDetails().SetDaysRemaining(7);
-				AppHost.Registration.GetDetails().SetLicenseDays(7);
-				AppHost.Registration.SaveDetails(AppHost.Registration.GetDetails());
+				RegionCatalog.Registration.GetDetails().SetRegStatus(eRegStats.Registered);
+				RegionCatalog.Registration.GetDetails().SetKeyType(2);
+				RegionCatalog.Registration.GetDetails().ActivationKey = AppHost.TrialKey;
+				RegionCatalog.Registration.GetDetails().SetInstallDate(DateTime.Now);
+				RegionCatalog.Registration.GetDetails().SetRegisterDate(DateTime.Now);
+				RegionCatalog.Registration.GetDetails().SetDaysRemaining(7);
+				RegionCatalog.Registration.GetDetails().SetLicenseDays(7);
+				RegionCatalog.Registration.SaveDetails(RegionCatalog.Registration.GetDetails());
 			}
 			else
 			{
 				kretval = cServEnumseKeyStatus.Unknown;
-				AppHost.ErrorLogger.Write("FreeTrialKeyReactivate call failed status : {0}", new object[] { kretval.ToString() });
+				RegionCatalog.Logger.LogInfo("FreeTrialKeyReactivate call failed status : {0}", new object[] { kretval.ToString() });
 			}
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cLicManager|InstallActivationKeyOnline|", ex);
+			RegionCatalog.Logger.LogError("cLicManager|InstallActivationKeyOnline|", ex);
 		}
 		return kretval;
 	}
@@ -299,7 +302,7 @@ public sealed class LicenseManager
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.Write("cLicManager|ActivateTrialKeyonDateBases|", ex);
+			RegionCatalog.Logger.LogError("cLicManager|ActivateTrialKeyonDateBases|", ex);
 		}
 		return rkstatus;
 	}

@@ -1,4 +1,4 @@
-public sealed class MemberCollectionSection : KeyLookupBase
+public sealed class MemberCollectionSection : TotalSecurityEngine.Data.PropertyChanges
 {
     private System.ComponentModel.BindingList<ConfigMember> m_cBaseSection;
 
@@ -12,7 +12,7 @@ public sealed class MemberCollectionSection : KeyLookupBase
     {
         if (this.Members != null)
         {
-            this.NotifyPropertyChanged("ParentBaseSectionState");
+            this.OnPropertyChanged("ParentBaseSectionState");
         }
     }
 

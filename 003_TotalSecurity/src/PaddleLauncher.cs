@@ -32,7 +32,7 @@ public sealed partial class PaddleLauncher
                 else
                 {
 
-                    DialogNotifier.ShowDialog(AppHost.GetAppTitle(), Localizer.GetLanguageResource("ID_PADDLE_PURCHASE_ALREADY_M"),
+                    DialogNotifier.ShowDialog(AppHost.GetAppTitle(), StringResources.GetString("ID_PADDLE_PURCHASE_ALREADY_M"),
                     MessageButtons.OK, false, false);
                 }
             }
@@ -44,7 +44,7 @@ public sealed partial class PaddleLauncher
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cInAppUtils|ShowPaddle|" , ex);
+            RegionCatalog.Logger.LogError("cInAppUtils|ShowPaddle|" , ex);
         }
     }
 
@@ -66,7 +66,7 @@ public sealed partial class PaddleLauncher
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cInAppUtils|ShowPaddle|" , ex);
+            RegionCatalog.Logger.LogError("cInAppUtils|ShowPaddle|" , ex);
 
         }
     }

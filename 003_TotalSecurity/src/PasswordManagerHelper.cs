@@ -15,7 +15,7 @@ public static class PasswordManagerHelper
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.bbh("cUIManageOtherTabs|CheckIsProductExist|", exception.Message);
+            RegionCatalog.Logger.LogInfo("cUIManageOtherTabs|CheckIsProductExist|", exception.Message);
         }
         return result;
     }
@@ -40,7 +40,7 @@ public static class PasswordManagerHelper
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.bbh("cUIManageOtherTabs|ManageIdentityProtection|", exception.Message);
+            RegionCatalog.Logger.LogInfo("cUIManageOtherTabs|ManageIdentityProtection|", exception.Message);
         }
         return info;
     }
@@ -54,7 +54,7 @@ public static class PasswordManagerHelper
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.bbh("cUIManageOtherTabs|GetReistryValue|", exception.Message);
+            RegionCatalog.Logger.LogInfo("cUIManageOtherTabs|GetReistryValue|", exception.Message);
         }
         return result;
     }
@@ -84,7 +84,7 @@ public static class PasswordManagerHelper
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.bbh("cUIManageOtherTabs|OpenAPM|", exception.Message);
+            RegionCatalog.Logger.LogInfo("cUIManageOtherTabs|OpenAPM|", exception.Message);
         }
     }
 
@@ -101,7 +101,7 @@ public static class PasswordManagerHelper
         }
         catch (Exception exception)
         {
-            AppHost.ErrorLogger.bbh("cUIManageOtherTabs|ConvertAPMDate|", exception.Message);
+            RegionCatalog.Logger.LogInfo("cUIManageOtherTabs|ConvertAPMDate|", exception.Message);
         }
         return result;
     }

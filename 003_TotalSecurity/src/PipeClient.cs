@@ -52,7 +52,7 @@ internal sealed class PipeClient
         }
         finally
         {
-            LockHelper.ExitLockIfHeld(_readWriteLock);
+            EnumIterators.ReleaseWriteLockIfHeld(_readWriteLock);
         }
         return lobjRecivedData;
     }
@@ -112,7 +112,7 @@ internal sealed class PipeClient
         }
         finally
         {
-            LockHelper.ExitLockIfHeld(_readLock);
+            EnumIterators.ReleaseWriteLockIfHeld(_readLock);
         }
     }
 }

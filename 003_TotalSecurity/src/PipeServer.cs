@@ -49,7 +49,7 @@ public sealed class PipeServer
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("Exception | cServerPipe | StartServer |  ", ex);
+			RegionCatalog.Logger.LogError("Exception | cServerPipe | StartServer |  ", ex);
 		}
 	}
 	void RunServerLoop()
@@ -82,7 +82,7 @@ public sealed class PipeServer
 				{
 					if (_DataPipeServer.IsConnected == true)
 					{
-						AppHost.ErrorLogger.bbh("Success | Start Server : Connected | " + GetPayload());
+						RegionCatalog.Logger.LogInfo("Success | Start Server : Connected | " + GetPayload());
 
 						try
 						{
@@ -98,7 +98,7 @@ public sealed class PipeServer
 						}
 						catch (Exception ex)
 						{
-							AppHost.ErrorLogger.bbh("Exception | cServerPipe | SendMessageToPipeAndGetResponse |: ", ex);
+							RegionCatalog.Logger.LogError("Exception | cServerPipe | SendMessageToPipeAndGetResponse |: ", ex);
 						}
 						continue;
 					}
@@ -120,12 +120,12 @@ public sealed class PipeServer
 				catch (Exception ex)
 				{
 					ConnectedEvent.Set();
-					AppHost.ErrorLogger.bbh("Exception (Start Server :: DoRead): ", ex);
+					RegionCatalog.Logger.LogError("Exception (Start Server :: DoRead): ", ex);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("Exception | cServerPipe | DoRead() |  ", ex);
+				RegionCatalog.Logger.LogError("Exception | cServerPipe | DoRead() |  ", ex);
 			}
 		}
 	}

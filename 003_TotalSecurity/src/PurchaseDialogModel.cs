@@ -7,7 +7,7 @@ using TotalSecurity.Views;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Settings;
 
-public partial class PurchaseDialogModel : NotifierModelBase
+public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChanges
 {
     public TotalSecurityEngine.Base.cEnums.DiscountLevel LastScanResult;
     public ResultKind ActivationState;
@@ -24,11 +24,11 @@ public partial class PurchaseDialogModel : NotifierModelBase
         LoadLastScanSettings();
         // The English badge is the fallback, used whenever no language code is set.
         MoneyBackLogo = "pack://application:,,,/Resources/moneyback/money_back_en.png";
-        if (!string.IsNullOrEmpty(AppHost.Settings.CurrentLanguage.GetLanguageCode()))
+        if (!string.IsNullOrEmpty(RegionCatalog.Settings.CurrentLanguage.GetLanguageCode()))
         {
             // The code is lower-cased to build the resource name, so a code of "DE" gives
             // money_back_de.png. Nothing here checks that such a resource exists.
-            MoneyBackLogo = string.Format("pack://application:,,,/Resources/moneyback/money_back_{0}.png", AppHost.Settings.CurrentLanguage.GetLanguageCode().ToLower());
+            MoneyBackLogo = string.Format("pack://application:,,,/Resources/moneyback/money_back_{0}.png", RegionCatalog.Settings.CurrentLanguage.GetLanguageCode().ToLower());
         }
         // Copied once at construction; later changes on AppHost are not seen by this model.
         IsShowAviraLogo = AppHost.ShowAviraLogo;
@@ -38,7 +38,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
     {
         // Stored through the property so that bindings on LastScanSettings are notified. This
         // method is public, so callers can run it again to refresh both values.
-        LastScanSettings = AppHost.Settings.GetLastScanDetails();
+        LastScanSettings = RegionCatalog.Settings.GetLastScanDetails();
         if (LastScanSettings != null)
         {
             // The difference of the three counts is cast straight to the enum, and the cast takes
@@ -338,7 +338,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|UninstallBuyNowClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|UninstallBuyNowClicked|", ex);
         }
     }
 
@@ -350,7 +350,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|ShowApplicationClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|ShowApplicationClicked|", ex);
         }
     }
 
@@ -365,7 +365,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|ShowApplicationClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|ShowApplicationClicked|", ex);
         }
     }
 
@@ -379,7 +379,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|ShowApplicationClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|ShowApplicationClicked|", ex);
         }
     }
 
@@ -393,7 +393,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|UninstallApplicationClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|UninstallApplicationClicked|", ex);
         }
     }
 
@@ -410,7 +410,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseWindowModel|BuyNowClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseWindowModel|BuyNowClicked|", ex);
         }
         finally
         {
@@ -430,7 +430,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|AlreadyPurchased|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|AlreadyPurchased|", ex);
         }
     }
 
@@ -445,7 +445,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|CloseClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|CloseClicked|", ex);
         }
     }
 
@@ -460,7 +460,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|CancelClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|CancelClicked|", ex);
         }
     }
 
@@ -475,7 +475,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|ContinueClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|ContinueClicked|", ex);
         }
     }
 
@@ -490,7 +490,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|RetryClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|RetryClicked|", ex);
         }
     }
 
@@ -504,7 +504,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|OpenMoneyBackURL|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|OpenMoneyBackURL|", ex);
         }
     }
 
@@ -516,7 +516,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseWindowModel|EULAClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseWindowModel|EULAClicked|", ex);
         }
     }
 
@@ -528,7 +528,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseWindowModel|PrivacyPolicyClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseWindowModel|PrivacyPolicyClicked|", ex);
         }
     }
 
@@ -542,7 +542,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifierModel|OpenGenralSetting|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifierModel|OpenGenralSetting|", ex);
         }
     }
 
@@ -557,7 +557,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|AlreadyPurchased|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|AlreadyPurchased|", ex);
         }
     }
 
@@ -572,7 +572,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|CloseClicked|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|CloseClicked|", ex);
         }
     }
 
@@ -587,7 +587,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.ShowError("cBaseNotifiers|CloseApplication|", ex);
+            RegionCatalog.Logger.LogError("cBaseNotifiers|CloseApplication|", ex);
         }
     }
 
@@ -707,7 +707,7 @@ public partial class PurchaseDialogModel : NotifierModelBase
                 SliderUtils.OpenSliderNag((UserControl)Argument, true, SliderUtils.NagMode.Close, null, false);
                 // A missing closeonexit setting reads as 0, which means minimize to the tray. Any
                 // nonzero value shuts the application down.
-                if (Convert.ToBoolean(AppHost.GetSettingValue<int>("closeonexit", 0)))
+                if (Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("closeonexit", 0)))
                 {
                     System.Windows.Application.Current.Shutdown();
                 }

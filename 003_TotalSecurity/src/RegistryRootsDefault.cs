@@ -1,7 +1,7 @@
 /// <summary>
-/// Adds nothing to KeyLookupBase; it only supplies a public parameterless constructor.
+/// Adds nothing to its base; it only supplies a public parameterless constructor.
 /// </summary>
-public sealed class RegistryRootsDefault : KeyLookupBase
+public sealed class RegistryRootsDefault : TotalSecurityEngine.Data.PropertyChanges
 {
     public RegistryRootsDefault()
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// Bindable scan text; setters raise property-change notifications through the base class.
 /// </summary>
-public sealed class ScanProgressNotifier : KeyLookupBase
+public sealed class ScanProgressNotifier : TotalSecurityEngine.Data.PropertyChanges
 {
     private string _initialize;
 
@@ -13,7 +13,7 @@ public sealed class ScanProgressNotifier : KeyLookupBase
         set
         {
             _initialize = value;
-            this.NotifyPropertyChanged("Initialize_Scan");
+            this.OnPropertyChanged("Initialize_Scan");
         }
     }
 
@@ -23,7 +23,7 @@ public sealed class ScanProgressNotifier : KeyLookupBase
         set
         {
             _resume = value;
-            this.NotifyPropertyChanged("Objects_Scaned");
+            this.OnPropertyChanged("Objects_Scaned");
         }
     }
 }

@@ -3,157 +3,157 @@ using TotalSecurityEngine.Base;
 
 public sealed class ScannerRequestCaller
 {
-    NamedPipeChannelFactory<IScannerRequest> channelFactory = null;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> quickScanGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> runScanGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> stopScanGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> configGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> logGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> exportGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> importGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> backupGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> restoreGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> refreshGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> repairGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> disableGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> onAccessGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> trailGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> infectedGate;
-    public RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> usbGate;
+    NamedPipeChannelFactory<IScanRequestService> channelFactory = null;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> quickScanGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> runScanGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> stopScanGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> configGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> logGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> exportGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> importGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> backupGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> restoreGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> refreshGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> repairGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> disableGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> onAccessGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> trailGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> infectedGate;
+    public ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> usbGate;
 
     public ScannerRequestCaller()
     {
         try
         {
-            channelFactory = new NamedPipeChannelFactory<IScannerRequest>(AppHost.cwt);
+            channelFactory = new NamedPipeChannelFactory<IScanRequestService>(RegionCatalog.ScanRequestAddress);
 
-            quickScanGate = new RequestGate<cEnums.eErrorCodes>(false);
-            runScanGate = new RequestGate<cEnums.eErrorCodes>(false);
-            stopScanGate = new RequestGate<cEnums.eErrorCodes>(false);
-            configGate = new RequestGate<cEnums.eErrorCodes>(false);
-            logGate = new RequestGate<cEnums.eErrorCodes>(false);
-            exportGate = new RequestGate<cEnums.eErrorCodes>(false);
-            importGate = new RequestGate<cEnums.eErrorCodes>(false);
-            backupGate = new RequestGate<cEnums.eErrorCodes>(false);
-            restoreGate = new RequestGate<cEnums.eErrorCodes>(false);
-            refreshGate = new RequestGate<cEnums.eErrorCodes>(false);
-            repairGate = new RequestGate<cEnums.eErrorCodes>(false);
-            disableGate = new RequestGate<cEnums.eErrorCodes>(false);
-            onAccessGate = new RequestGate<cEnums.eErrorCodes>(false);
-            trailGate = new RequestGate<cEnums.eErrorCodes>(false);
-            infectedGate = new RequestGate<cEnums.eErrorCodes>(false);
-            usbGate = new RequestGate<cEnums.eErrorCodes>(false);
+            quickScanGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            runScanGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            stopScanGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            configGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            logGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            exportGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            importGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            backupGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            restoreGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            refreshGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            repairGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            disableGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            onAccessGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            trailGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            infectedGate = new ResultSlot<cEnums.eErrorCodes>(false);
+            usbGate = new ResultSlot<cEnums.eErrorCodes>(false);
         }
         catch (Exception)
         {
-            AppHost.ErrorLogger.bbh("cScannerRequestCaller:{0}:", "Null Val Caught");
+            RegionCatalog.Logger.LogInfo("cScannerRequestCaller:{0}:", "Null Val Caught");
         }
 
     }
 
-    public cEnums.eErrorCodes WaitAndSendRequest<Tinput, Toutput>(Tinput input, ref RequestGate<Toutput> waitEvent, Func<Tinput, cEnums.eErrorCodes> clientRequestFn, Toutput outputParam)
+    public cEnums.eErrorCodes WaitAndSendRequest<Tinput, Toutput>(Tinput input, ref ResultSlot<Toutput> waitEvent, Func<Tinput, cEnums.eErrorCodes> clientRequestFn, Toutput outputParam)
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!waitEvent.eqh.TryEnterWriteLock(0))
+        if (!waitEvent.adn.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
         try
         {
-            waitEvent.eqk();
+            waitEvent.adq();
 
-            AppHost.ErrorLogger.bbh("waitEvent.Reset - clientRequestFn- started");
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- started");
 
-            if (AppHost.cxj(false))
+            if (AppHost.IsClientConnected(false))
             {
-                if (AppHost.cxq(AppHost.cwl))
+                if (AppHost.IsServiceRunning(RegionCatalog.ServiceName))
                     eReturn = clientRequestFn(input);
                 else
                 {
-                    AppHost.ErrorLogger.bbh("Error - Client service not able to start - returning!!");
-                    waitEvent.eqk(outputParam);
+                    RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
+                    waitEvent.adq(outputParam);
                     return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);
                 }
             }
             else
             {
-                AppHost.ErrorLogger.bbh("Error - Client service not able to start - returning!!");
-                waitEvent.eqk(outputParam);
+                RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
+                waitEvent.adq(outputParam);
                 return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);
             }
 
-            AppHost.ErrorLogger.bbh("waitEvent.Reset - clientRequestFn- End");
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- End");
 
             if (eReturn != TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS)
             {
-                AppHost.ErrorLogger.bbh("waitEvent.Reset - clientRequestFn- Failed");
+                RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- Failed");
 
-                waitEvent.eqk(outputParam);
+                waitEvent.adq(outputParam);
                 return eReturn;
             }
 
-            AppHost.ErrorLogger.bbh("waitEvent.Reset - clientRequestFn- running");
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- running");
 
-            waitEvent.eqi.WaitOne();
+            waitEvent.Signal.WaitOne();
         }
         catch (System.ServiceModel.CommunicationObjectFaultedException cEx)
         {
             eReturn = TotalSecurityEngine.Base.cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-            AppHost.ErrorLogger.bbh("CallGetResponseBaseFn:Window Service Communication not running:", cEx);
+            RegionCatalog.Logger.LogError("CallGetResponseBaseFn:Window Service Communication not running:", cEx);
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("waitEvent.Reset - clientRequestFn- error:", ex);
+            RegionCatalog.Logger.LogError("waitEvent.Reset - clientRequestFn- error:", ex);
             eReturn = TotalSecurityEngine.Base.cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
         }
         finally
         {
-            LockHelper.dcr(waitEvent.eqh);
+            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.adn);
 
-            AppHost.ErrorLogger.bbh("waitEvent.Reset - clientRequestFn- Exiting:");
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- Exiting:");
         }
         return eReturn;
     }
 
-    public cEnums.eErrorCodes SendRequest<Tinput, Toutput>(Tinput input, ref RequestGate<Toutput> waitEvent, Func<Tinput, cEnums.eErrorCodes> clientRequestFn, Toutput outputParam)
+    public cEnums.eErrorCodes SendRequest<Tinput, Toutput>(Tinput input, ref ResultSlot<Toutput> waitEvent, Func<Tinput, cEnums.eErrorCodes> clientRequestFn, Toutput outputParam)
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!waitEvent.eqh.TryEnterWriteLock(0))
+        if (!waitEvent.adn.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
         try
         {
-            if (AppHost.cxj(false))
+            if (AppHost.IsClientConnected(false))
                 eReturn = clientRequestFn(input);
             else
             {
-                AppHost.ErrorLogger.bbh("Error - Client service not able to start - returning!!");
-                waitEvent.eqk(outputParam);
+                RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
+                waitEvent.adq(outputParam);
                 return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);
             }
         }
         catch (System.ServiceModel.CommunicationObjectFaultedException cEx)
         {
             eReturn = TotalSecurityEngine.Base.cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-            AppHost.ErrorLogger.bbh("CallBaseFn:Window Service Communication not running:", cEx);
+            RegionCatalog.Logger.LogError("CallBaseFn:Window Service Communication not running:", cEx);
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("waitEvent.Reset - clientRequestFn- error:", ex);
+            RegionCatalog.Logger.LogError("waitEvent.Reset - clientRequestFn- error:", ex);
             eReturn = TotalSecurityEngine.Base.cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
         }
         finally
         {
-            LockHelper.dcr(waitEvent.eqh);
+            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.adn);
         }
         return eReturn;
     }
 
-    public cEnums.eErrorCodes SendGatedRequest(ref RequestGate<TotalSecurityEngine.Base.cEnums.eErrorCodes> requestGate, Func<TotalSecurityEngine.Base.cEnums.eErrorCodes> clientRequestFn, bool isPing)
+    public cEnums.eErrorCodes SendGatedRequest(ref ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> requestGate, Func<TotalSecurityEngine.Base.cEnums.eErrorCodes> clientRequestFn, bool isPing)
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!requestGate.eqh.TryEnterWriteLock(0))
+        if (!requestGate.adn.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
@@ -161,16 +161,16 @@ public sealed class ScannerRequestCaller
         {
             if (isPing)
             {
-                if (!AppHost.cxj(false))
+                if (!AppHost.IsClientConnected(false))
                 {
-                    AppHost.ErrorLogger.bbh("Error - Client service not able to start - returning!!");
+                    RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
                     return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);
                 }
             }
 
-            if (!AppHost.cxr(AppHost.cwl))
+            if (!AppHost.IsServiceRunning(RegionCatalog.ServiceName))
             {
-                AppHost.ErrorLogger.bbh("Error - Client service not able to start - returning!!");
+                RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
                 return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);
             }
             eReturn = clientRequestFn();
@@ -181,22 +181,22 @@ public sealed class ScannerRequestCaller
             {
                System.Threading.Thread.Sleep(1000); 
                eReturn = clientRequestFn();
-               AppHost.ErrorLogger.bbh("CallBaseFnNoInputParam: Window Service Communication not running:retry", cEx.Message);
+               RegionCatalog.Logger.LogInfo("CallBaseFnNoInputParam: Window Service Communication not running:retry", cEx.Message);
             }
             catch (System.ServiceModel.CommunicationObjectFaultedException)
             {
             eReturn = TotalSecurityEngine.Base.cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-            AppHost.ErrorLogger.bbh("CallBaseFnNoInputParam: Window Service Communication not running:", cEx.Message);
+            RegionCatalog.Logger.LogInfo("CallBaseFnNoInputParam: Window Service Communication not running:", cEx.Message);
             }              
         }
         catch (Exception ex)
         {
             eReturn = TotalSecurityEngine.Base.cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-            AppHost.ErrorLogger.bbh("waitEvent.Reset - clientRequestFn- error:", ex.Message);
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- error:", ex.Message);
         }
         finally
         {
-            LockHelper.dcr(requestGate.eqh);
+            EnumIterators.ReleaseWriteLockIfHeld(requestGate.adn);
         }
         return eReturn;
     }
@@ -212,41 +212,41 @@ public sealed class ScannerRequestCaller
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cScannerRequestCaller - QuickScanRunRequest- error:", ex);
+            RegionCatalog.Logger.LogError("cScannerRequestCaller - QuickScanRunRequest- error:", ex);
         }
         return eReturn;
     }
 
-    public cEnums.eErrorCodes RunFullScan()
+    public cEnums.eErrorCodes PauseScan()
     {
         return SendGatedRequest(ref runScanGate, delegate { return CallQuickScanPause(); }, true);
     }
 
-    public cEnums.eErrorCodes StopScan()
+    public cEnums.eErrorCodes ResumeScan()
     {
         return SendGatedRequest(ref stopScanGate, delegate { return CallQuickScanResume(); }, true);
     }
 
-    public cEnums.eErrorCodes CheckScanStatus()
+    public cEnums.eErrorCodes StopScan()
     {
         return SendGatedRequest(ref configGate, delegate { return CallQuickScanStop(); }, true);
     }
 
-    public cEnums.eErrorCodes RequestRepair()
+    public cEnums.eErrorCodes StartRealTimeProtection()
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.NONE;
         eReturn = SendGatedRequest(ref repairGate, delegate { return CallStartRealTimeProtection(); }, true);
         return eReturn;
     }
 
-    public cEnums.eErrorCodes DisableProtection()
+    public cEnums.eErrorCodes StopRealTimeProtection()
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.NONE;
         eReturn = SendGatedRequest(ref disableGate, delegate { return CallStopRealTimeProtection(); }, true);
         return eReturn;
     }
 
-    public cEnums.eErrorCodes RefreshDefinitions()
+    public cEnums.eErrorCodes IsServiceRunning()
     {
         return SendGatedRequest(ref refreshGate, delegate { return CallIsServiceRunning(); }, false);
     }
@@ -260,27 +260,27 @@ public sealed class ScannerRequestCaller
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cScannerRequestCaller - RemoveInfectedFiles- error:", ex);
+            RegionCatalog.Logger.LogError("cScannerRequestCaller - RemoveInfectedFiles- error:", ex);
         }
         return eReturn;
     }
 
-    public cEnums.eErrorCodes ResetScanState()
+    public cEnums.eErrorCodes ReloadExcludeFiles()
     {
         return SendGatedRequest(ref quickScanGate, delegate { return CallReloadExcludeFiles(); }, true);
     }
 
-    public cEnums.eErrorCodes PauseScan()
+    public cEnums.eErrorCodes StopCleaning()
     {
         return SendGatedRequest(ref configGate, delegate { return CallCleanItemStop(); }, true);
     }
 
-    public cEnums.eErrorCodes ResumeScan()
+    public cEnums.eErrorCodes ResumeCleaning()
     {
         return SendGatedRequest(ref configGate, delegate { return CallCleanItemResume(); }, true);
     }
 
-    public cEnums.eErrorCodes CancelScan()
+    public cEnums.eErrorCodes PauseCleaning()
     {
         return SendGatedRequest(ref configGate, delegate { return CallCleanItemPause(); }, true);
     }
@@ -294,17 +294,17 @@ public sealed class ScannerRequestCaller
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cScannerRequestCaller - RemoveOnAccessInfectedFiles- error:", ex);
+            RegionCatalog.Logger.LogError("cScannerRequestCaller - RemoveOnAccessInfectedFiles- error:", ex);
         }
         return eReturn;
     }
 
-    public cEnums.eErrorCodes ClearScanHistory()
+    public cEnums.eErrorCodes UpdateDatabase()
     {
         return SendGatedRequest(ref trailGate, delegate () { return CallDatabaseUpdate(); }, true);
     }
 
-    public cEnums.eErrorCodes RemoveOnAccessInfectedFiles(System.Collections.Generic.List<TotalSecurityEngine.Base.StartupManager.cStartupItem> Items)
+    public cEnums.eErrorCodes ScanStartupItems(System.Collections.Generic.List<TotalSecurityEngine.Base.StartupManager.cStartupItem> Items)
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.NONE;
         try
@@ -313,7 +313,7 @@ public sealed class ScannerRequestCaller
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cScannerRequestCaller - RemoveOnAccessInfectedFiles- error:", ex.Message);
+            RegionCatalog.Logger.LogInfo("cScannerRequestCaller - ScanStartupItems- error:", ex.Message);
         }
         return eReturn;
     }
@@ -327,7 +327,7 @@ public sealed class ScannerRequestCaller
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cScannerRequestCaller - UpdateTrailStatus- error:", ex.Message);
+            RegionCatalog.Logger.LogInfo("cScannerRequestCaller - UpdateTrailStatus- error:", ex.Message);
         }
         return eReturn;
     }
@@ -341,22 +341,22 @@ public sealed class ScannerRequestCaller
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cScannerRequestCaller - USbScanRunRequest- error:", ex);
+            RegionCatalog.Logger.LogError("cScannerRequestCaller - USbScanRunRequest- error:", ex);
         }
         return eReturn;
     }
 
-    public cEnums.eErrorCodes GetScanLog()
+    public cEnums.eErrorCodes StopUsbScan()
     {
-        return SendGatedRequest(ref configGate, delegate () { return CallGetScanLog(); }, true);
+        return SendGatedRequest(ref configGate, delegate () { return CallUsbScanStop(); }, true);
     }
 
-    public cEnums.eErrorCodes GetScanReport()
+    public cEnums.eErrorCodes ExecuteWscCommand()
     {
         return SendGatedRequest(ref configGate, delegate () { return CallExecuteWSCCommand(); }, true);
     }
 
-    public cEnums.eErrorCodes RunScanByCode(int iToken)
+    public cEnums.eErrorCodes ExecuteWscTimerCommand(int iToken)
     {
         return SendGatedRequest(ref configGate, delegate () { return CallExecuteWSCTimerCommand(iToken); }, true);
     }
@@ -365,7 +365,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallQuickScanRun(cEnums.eScanCategory scanType)
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.QuickScanRunRequest(scanType);
@@ -374,7 +374,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallQuickScanPause()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.QuickScanPauseRequest();
@@ -383,7 +383,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallQuickScanResume()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.QuickScanResumeRequest();
@@ -392,7 +392,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallQuickScanStop()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.QuickScanStopRequest();
@@ -401,7 +401,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallStartRealTimeProtection()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.StartRealTimeProtection();
@@ -410,7 +410,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallStopRealTimeProtection()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.StopRealTimeProtection();
@@ -419,7 +419,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallIsServiceRunning()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.IsServiceRunning();
@@ -428,7 +428,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallRemoveInfectedFiles()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.RemoveInfectedFiles();
@@ -437,7 +437,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallReloadExcludeFiles()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.ReloadExcludeFiles();
@@ -446,7 +446,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallCleanItemStop()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.CleanItemStopRequest();
@@ -455,7 +455,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallCleanItemResume()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.CleanItemResumeRequest();
@@ -464,7 +464,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallCleanItemPause()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.CleanItemPauseRequest();
@@ -473,7 +473,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallDatabaseUpdate()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.DatabaseUpdateRequest();
@@ -482,7 +482,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallRemoveOnAccessInfectedFiles(System.Collections.Generic.List<TotalSecurityEngine.Data.cOnAccessInfectedItemData> Items)
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.RemoveOnAccessInfectedFiles(Items);
@@ -491,16 +491,16 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallRemoveStartupItems(System.Collections.Generic.List<TotalSecurityEngine.Base.StartupManager.cStartupItem> Items)
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
-            return oScanRequest.RemoveOnAccessInfectedFiles(Items);
+            return oScanRequest.ScanStartuItems(Items);
         }
     }
 
     cEnums.eErrorCodes CallUpdateTrailStatus(bool bAll)
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.UpdateTrailStatus(bAll);
@@ -509,25 +509,25 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallUsbScanRun(string sDrive)
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.USbScanRunRequest(sDrive);
         }
     }
 
-    cEnums.eErrorCodes CallGetScanLog()
+    cEnums.eErrorCodes CallUsbScanStop()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
-            return oScanRequest.__nb987dd12576a3fbad88f7bd9();
+            return oScanRequest.USBScanStopRequest();
         }
     }
 
     cEnums.eErrorCodes CallExecuteWSCCommand()
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.ExecuteWSCCommand();
@@ -536,7 +536,7 @@ public sealed class ScannerRequestCaller
 
     cEnums.eErrorCodes CallExecuteWSCTimerCommand(int iToken)
     {
-        IScannerRequest oScanRequest = channelFactory.CreateChannel();
+        IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)
         {
             return oScanRequest.ExecuteWSCTimerCommand(iToken);

@@ -1,9 +1,9 @@
-using DorveNiaEngine.Base;
+using TotalSecurityEngine.Base;
 using System;
 
 public sealed class ServiceConnector
 {
-    private ServiceClient<NotificationService, IFirewallResponse> m_oMinoLixService;
+    private NamedPipeServiceHost<NotificationService, IFirewallResponse> m_oMinoLixService;
 
     public ServiceConnector()
     {
@@ -14,10 +14,10 @@ public sealed class ServiceConnector
     {
         try
         {
-            m_oMinoLixService = new ServiceClient<NotificationService, IFirewallResponse>(AppHost.oIP);
-            m_oMinoLixService.oCommunicationClient.Faulted += new EventHandler(OnMinoLixServiceFaulted);
-            m_oMinoLixService.oCommunicationClient.Closed += new EventHandler(OnMinoLixServiceClosed);
-            return m_oMinoLixService == null ? cEnums.eErrorCodes.CONNECTED : cEnums.eErrorCodes.SUCCESS;
+            m_oMinoLixService = new NamedPipeServiceHost<NotificationService, IFirewallResponse>(RegionCatalog.FirewallCallbackAddress);
+            m_oMinoLixService.Host.Faulted += new EventHandler(OnMinoLixServiceFaulted);
+            m_oMinoLixService.Host.Closed += new EventHandler(OnMinoLixServiceClosed);
+            return m_oMinoLixService == null ? cEnums.eErrorCodes.FAILED : cEnums.eErrorCodes.SUCCESS;
         }
         catch (Exception)
         {
@@ -27,10 +27,10 @@ public sealed class ServiceConnector
     }
     void OnMinoLixServiceFaulted(object sender, EventArgs e)
     {
-        AppHost.ErrorLogger.WriteExceptionLog("Server in faulted State:");
+        RegionCatalog.Logger.LogError("Server in faulted State:");
     }
     void OnMinoLixServiceClosed(object sender, EventArgs e)
     {
-        AppHost.ErrorLogger.WriteExceptionLog("Server Closed:");
+        RegionCatalog.Logger.LogError("Server Closed:");
     }
 }

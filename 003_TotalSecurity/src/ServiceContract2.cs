@@ -13,7 +13,7 @@ using TotalSecurityEngine.Data;
 /// no state is kept here and all view-model work goes through the UI dispatcher.
 /// </summary>
 [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall, ConcurrencyMode = ConcurrencyMode.Multiple)]
-public sealed class ServiceContract2 : IScannerResponse
+public sealed class ServiceContract2 : IScanResponseService
 {
     public ServiceContract2() { }
 
@@ -64,7 +64,7 @@ public sealed class ServiceContract2 : IScannerResponse
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("FileDeleteResponse() : ", ex.Message);
+            RegionCatalog.Logger.LogError("FileDeleteResponse() : ", ex.Message);
         }
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }
@@ -82,7 +82,7 @@ public sealed class ServiceContract2 : IScannerResponse
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("FinishScanResponse() : ", ex.Message);
+            RegionCatalog.Logger.LogError("FinishScanResponse() : ", ex.Message);
         }
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }
@@ -99,7 +99,7 @@ public sealed class ServiceContract2 : IScannerResponse
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cScannerResponseHandler|InfectedOnAccessDeleteResponse {0}", ex);
+            RegionCatalog.Logger.LogError("cScannerResponseHandler|InfectedOnAccessDeleteResponse {0}", ex);
         }
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }
@@ -112,7 +112,7 @@ public sealed class ServiceContract2 : IScannerResponse
     {
         try
         {
-            AppHost.ErrorLogger.Error("Received Scan Finnised");
+            RegionCatalog.Logger.LogError("Received Scan Finnised");
             DispatcherHelper.Invoke(Application.Current.Dispatcher, () =>
             {
                 ((MainWindowViewModel)App.mainWindow.DataContext).ShowCleanFinish();
@@ -120,7 +120,7 @@ public sealed class ServiceContract2 : IScannerResponse
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cScannerResponseHandler|FinishCleanResponse {0}", ex);
+            RegionCatalog.Logger.LogError("cScannerResponseHandler|FinishCleanResponse {0}", ex);
         }
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }
@@ -142,7 +142,7 @@ public sealed class ServiceContract2 : IScannerResponse
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Error("cScannerResponseHandler|OnAccessStartResponse {0}", ex);
+            RegionCatalog.Logger.LogError("cScannerResponseHandler|OnAccessStartResponse {0}", ex);
         }
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }

@@ -23,11 +23,11 @@ public sealed class ServiceManager
         {
             // ServiceUrl is static, so every new instance overwrites it for all callers. If the
             // read fails, it keeps its previous value.
-            ServiceUrl = AppHost.GetRegistryValue<string>("serviceurl");
+            ServiceUrl = RegionCatalog.GetServiceUrl();
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Log("ServiceManager", ex);
+            RegionCatalog.Logger.LogError("ServiceManager", ex);
         }
     }
 
@@ -60,7 +60,7 @@ public sealed class ServiceManager
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.Log("ServiceManager|GetActivationStatus|", e);
+            RegionCatalog.Logger.LogError("ServiceManager|GetActivationStatus|", e);
         }
 
         return retCode;
@@ -89,11 +89,11 @@ public sealed class ServiceManager
             InsKyRet = svcHelper.GetData(ActivationCommand.InstallKey2,
                 string.Format("/{0}/{1}/{2}/{3}", (int)I_Source, I_Key, Serializer.Serialize(SizeFormatter.GetMachineKey()), I_Status),
                 out retCode);
-            AppHost.ErrorLogger.Log(Convert.ToString(Serializer.Serialize(SizeFormatter.GetMachineKey())), new object[0]);
+            RegionCatalog.Logger.LogInfo(Convert.ToString(Serializer.Serialize(SizeFormatter.GetMachineKey())), new object[0]);
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.Log("ServiceManager|InstallKey|", e);
+            RegionCatalog.Logger.LogError("ServiceManager|InstallKey|", e);
         }
         return retCode;
     }
@@ -115,11 +115,11 @@ public sealed class ServiceManager
             var svcHelper = new JsonServiceClient<cUserKey, cRetCode>();
             var isDevServer = false;
             insKyRet = svcHelper.PostData(ActivationCommand.ExpireKey, usrKey, string.Empty, out retCode, ref isDevServer);
-            AppHost.ErrorLogger.Log(Convert.ToString(Serializer.Serialize(SizeFormatter.GetMachineKey())), new object[0]);
+            RegionCatalog.Logger.LogInfo(Convert.ToString(Serializer.Serialize(SizeFormatter.GetMachineKey())), new object[0]);
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.Log("ServiceManager|InstallKey|", e);
+            RegionCatalog.Logger.LogError("ServiceManager|InstallKey|", e);
         }
 
         return retCode;
@@ -142,11 +142,11 @@ public sealed class ServiceManager
             insKyRet = svcHelper.GetData(ActivationCommand.updateactivation,
                 string.Format("/{0}/{1}", key, Serializer.Serialize(SizeFormatter.GetMachineKey())),
                 out retCode);
-            AppHost.ErrorLogger.Log(Convert.ToString(Serializer.Serialize(SizeFormatter.GetMachineKey())), new object[0]);
+            RegionCatalog.Logger.LogInfo(Convert.ToString(Serializer.Serialize(SizeFormatter.GetMachineKey())), new object[0]);
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.Log("ServiceManager|ReInstallTrialKey|", e);
+            RegionCatalog.Logger.LogError("ServiceManager|ReInstallTrialKey|", e);
         }
         return retCode;
     }
@@ -193,7 +193,7 @@ public sealed class ServiceManager
                 }
                 // The raw body is logged only when one was received.
                 if (ms != null)
-                    AppHost.ErrorLogger.Log("call output: {0}",
+                    RegionCatalog.Logger.LogInfo("call output: {0}",
                         new object[] { Encoding.ASCII.GetString(ms.ToArray()) });
                 js = null;
                 result = null;
@@ -205,14 +205,14 @@ public sealed class ServiceManager
                 // An HTTP error status is logged twice: once here and once below. Every
                 // WebException ends in the date fallback.
                 if (wex.Status == System.Net.WebExceptionStatus.ProtocolError)
-                    AppHost.ErrorLogger.Log("Exception:{0}, WebExceptionStatus:{1}, HTTP Status Code:",
+                    RegionCatalog.Logger.LogInfo("Exception:{0}, WebExceptionStatus:{1}, HTTP Status Code:",
                         new object[] { wex.ToString(), wex.Status });
-                AppHost.ErrorLogger.Log(wex.ToString(), new object[0]);
+                RegionCatalog.Logger.LogInfo(wex.ToString(), new object[0]);
                 retValue = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.Log(ex.ToString(), new object[0]);
+                RegionCatalog.Logger.LogInfo(ex.ToString(), new object[0]);
                 retValue = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
             }
         }
@@ -238,11 +238,11 @@ public sealed class ServiceManager
             // path suffix.
             outRetCode = svcHelper.PostData(ActivationCommand.UserActivateSync, activateSync,
                 string.Empty, out retCode, ref isDevServer);
-            AppHost.ErrorLogger.Log(Convert.ToString(Serializer.Serialize(SizeFormatter.GetMachineKey())), new object[0]);
+            RegionCatalog.Logger.LogInfo(Convert.ToString(Serializer.Serialize(SizeFormatter.GetMachineKey())), new object[0]);
         }
         catch (Exception e)
         {
-            AppHost.ErrorLogger.Log("ServiceManager|ActivationKeyDate|", e);
+            RegionCatalog.Logger.LogError("ServiceManager|ActivationKeyDate|", e);
         }
         return retCode;
     }

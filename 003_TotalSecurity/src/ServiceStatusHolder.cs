@@ -1,4 +1,4 @@
-using DorveNiaEngine.Base;
+using TotalSecurityEngine.Base;
 
 /// <summary>
 /// A plain holder with no validation. The label stays null and both flags false until set.

@@ -74,7 +74,7 @@ public sealed partial class SliderUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Log("cSliderUtils|MaximizeRestore|", ex);
+            RegionCatalog.Logger.LogError("cSliderUtils|MaximizeRestore|", ex);
         }
     }
 
@@ -140,7 +140,7 @@ public sealed partial class SliderUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Log("cSliderUtils|OpenSliderNag|", ex);
+            RegionCatalog.Logger.LogError("cSliderUtils|OpenSliderNag|", ex);
         }
     }
 
@@ -162,7 +162,7 @@ public sealed partial class SliderUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Log("cWindowsUtils|CloseWindow|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|CloseWindow|", ex);
         }   
     }
 
@@ -198,7 +198,7 @@ public sealed partial class SliderUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.Log("cWindowsUtils|GetLoadedControlInSlider|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|GetLoadedControlInSlider|", ex);
             return oc.LoadedControl;
         }
         finally

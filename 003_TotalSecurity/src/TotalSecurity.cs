@@ -3,18 +3,18 @@ using System.ServiceModel;
 
 public sealed class ServiceConnection
 {
-	private ServiceClient<ServiceContract2, IScannerResponse> client;
+	private NamedPipeServiceHost<ServiceContract2, IScanResponseService> client;
 
 	public TotalSecurityEngine.Base.cEnums.eErrorCodes Connect()
 	{
 		try
 		{
-			this.client = new ServiceClient<ServiceContract2, IScannerResponse>(AppHost.cwu);
+			this.client = new NamedPipeServiceHost<ServiceContract2, IScanResponseService>(RegionCatalog.UiCallbackAddress);
 			// The handlers are attached only after construction succeeds, so a failure while
 			// building the client goes to the catch instead.
-			this.client.eqe.Faulted += this.OnServerFaulted;
-			this.client.eqe.Closed += this.OnServerClosed;
-			return (TotalSecurityEngine.Base.cEnums.eErrorCodes)((this.client == null) ? 200 : 55);
+			this.client.Host.Faulted += this.OnServerFaulted;
+			this.client.Host.Closed += this.OnServerClosed;
+			return (TotalSecurityEngine.Base.cEnums.eErrorCodes)((this.client == null) ? 55 : 200);
 		}
 		catch (Exception)
 		{
@@ -26,14 +26,14 @@ public sealed class ServiceConnection
 
 	private void OnServerFaulted(object e, EventArgs f)
 	{
-		AppHost.csq.bbh("Server in faulted State:", new object[]
+		RegionCatalog.Logger.LogInfo("Server in faulted State:", new object[]
 		{
 		});
 	}
 
 	private void OnServerClosed(object e, EventArgs f)
 	{
-		AppHost.csq.bbh("Server Closed:", new object[]
+		RegionCatalog.Logger.LogInfo("Server Closed:", new object[]
 		{
 		});
 	}

@@ -7,7 +7,7 @@ using System.Windows.Threading;
 using TotalSecurity.Views;
 using TotalSecurityEngine.Upgrader;
 
-public sealed partial class UpgraderViewModel : ViewModelBase
+public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.PropertyChanges
 {
 	private string title;
 
@@ -55,8 +55,8 @@ public sealed partial class UpgraderViewModel : ViewModelBase
     public UpgraderViewModel()
 	{
 		ScreenNO = 1;
-		Title = Localizer.ffj("IDS_UPDATER_TITLE");
-		Cancel = Localizer.ffj("IDS_CANCEL");
+		Title = StringResources.GetString("IDS_UPDATER_TITLE");
+		Cancel = StringResources.GetString("IDS_CANCEL");
 		downloadStats = new ScanStatistics();
 		bIsIndeterminate = false;
 		MinProgressValue = 0.0;
@@ -78,7 +78,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			screenNo = value;
-			edu("ScreenNO");
+			OnPropertyChanged("ScreenNO");
 		}
 	}
 
@@ -91,7 +91,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			progressValue = value;
-			edu("ProgressValue");
+			OnPropertyChanged("ProgressValue");
 		}
 	}
 
@@ -104,7 +104,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			minProgressValue = value;
-			edu("MinProgressValue");
+			OnPropertyChanged("MinProgressValue");
 		}
 	}
 
@@ -117,7 +117,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			maxProgressValue = value;
-			edu("MaxProgressValue");
+			OnPropertyChanged("MaxProgressValue");
 		}
 	}
 
@@ -130,7 +130,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			downloadName = value;
-			edu("DownloadName");
+			OnPropertyChanged("DownloadName");
 		}
 	}
 
@@ -143,7 +143,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			title = value;
-			edu("Title");
+			OnPropertyChanged("Title");
 		}
 	}
 
@@ -156,7 +156,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			cancel = value;
-			edu("Cancel");
+			OnPropertyChanged("Cancel");
 		}
 	}
 
@@ -169,7 +169,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			isIndeterminate = value;
-			edu("bIsIndeterminate");
+			OnPropertyChanged("bIsIndeterminate");
 		}
 	}
 
@@ -182,7 +182,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		set
 		{
 			downloadPercentage = value;
-			edu("DownloadPercentage");
+			OnPropertyChanged("DownloadPercentage");
 		}
 	}
 
@@ -227,7 +227,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|InitializeUpgrader|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|InitializeUpgrader|", ex);
 		}
 	}
 
@@ -244,11 +244,11 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 			{
 				totalProgressAction = TotalProgressNoop;
 			}
-			DispatcherHelper.byz(dispatcher, totalProgressAction);
+			DispatcherHelper.Invoke(dispatcher, totalProgressAction);
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_TotalDownloadProgress|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_TotalDownloadProgress|", ex);
 		}
 	}
 
@@ -274,11 +274,11 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 			{
 				action = context.dxk;
 			}
-			DispatcherHelper.byz(dispatcher, action);
+			DispatcherHelper.Invoke(dispatcher, action);
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_DownloadInitiated|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_DownloadInitiated|", ex);
 		}
 	}
 
@@ -296,7 +296,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_DownloadProgress|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_DownloadProgress|", ex);
 		}
 	}
 
@@ -323,11 +323,11 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 				break;
 			case eDownloadStatus.Failed:
 				// The key with the _M suffix is used when AppHost.jpk() returns false.
-				DialogNotifier.ShowDialog(AppHost.cyw(), Localizer.ffj(AppHost.jpk() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
+				DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppHost.jpk() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
 				CloseThis();
 				break;
 			case eDownloadStatus.PartialDownload:
-				DialogNotifier.ShowDialog(AppHost.cyw(), Localizer.ffj(AppHost.jpk() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
+				DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppHost.jpk() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
 				CloseThis();
 				break;
 			case eDownloadStatus.DownloadAborted:
@@ -339,7 +339,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_DownloadCompleted|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_DownloadCompleted|", ex);
 		}
 	}
 
@@ -356,11 +356,11 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 			{
 				action = SetIndeterminate;
 			}
-			DispatcherHelper.byz(dispatcher, action);
+			DispatcherHelper.Invoke(dispatcher, action);
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_InstallInitiated|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_InstallInitiated|", ex);
 		}
 	}
 
@@ -375,7 +375,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|oUpgradeManager_InstallComplete|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_InstallComplete|", ex);
 		}
 	}
 
@@ -389,11 +389,11 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 			{
 				action = RefreshProgress;
 			}
-			DispatcherHelper.byz(dispatcher, action);
+			DispatcherHelper.Invoke(dispatcher, action);
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|DislpayUI|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|DislpayUI|", ex);
 		}
 	}
 
@@ -414,7 +414,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 				{
 					internetErrorAction = ShowInternetError;
 				}
-				DispatcherHelper.byz(dispatcher, internetErrorAction);
+				DispatcherHelper.Invoke(dispatcher, internetErrorAction);
 				return;
 			}
 			UpdateStatus status = upgradeManager.cep(false, true);
@@ -446,7 +446,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 					{
 						upToDateAction = ShowUpToDate;
 					}
-					DispatcherHelper.byz(dispatcher, upToDateAction);
+					DispatcherHelper.Invoke(dispatcher, upToDateAction);
 					CloseThis();
 					break;
 				}
@@ -461,7 +461,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|bgUpgrader_DoWork|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|bgUpgrader_DoWork|", ex);
 		}
 	}
 
@@ -477,7 +477,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|CloseThis|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|CloseThis|", ex);
 		}
 	}
 
@@ -489,7 +489,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpgraderViewModel|StartUpgradeAsync|", ex);
+			RegionCatalog.Logger.LogError("UpgraderViewModel|StartUpgradeAsync|", ex);
 		}
 	}
 
@@ -502,11 +502,11 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 			{
 				minimizeAction = MinimizeMainWindow;
 			}
-			DispatcherHelper.byz(dispatcher, minimizeAction);
+			DispatcherHelper.Invoke(dispatcher, minimizeAction);
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("MainWindowViewModel|Minimize|", ex);
+			RegionCatalog.Logger.LogError("MainWindowViewModel|Minimize|", ex);
 		}
 	}
 
@@ -520,7 +520,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		try
 		{
 			upgradeManager.ceq(true);
-			if (bgUpgrader.IsBusy && DialogNotifier.ShowDialog(Localizer.ffj("IDS_ABORT_UPDATER"), Localizer.ffj("IDS_STOP_UPDATE"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
+			if (bgUpgrader.IsBusy && DialogNotifier.ShowDialog(StringResources.GetString("IDS_ABORT_UPDATER"), StringResources.GetString("IDS_STOP_UPDATE"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
 			{
 				upgradeManager.cep(true);
 			}
@@ -528,7 +528,7 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			AppHost.ErrorLogger.bbh("UpdaterDialogViewModel|CancelClicked|", ex);
+			RegionCatalog.Logger.LogError("UpdaterDialogViewModel|CancelClicked|", ex);
 		}
 	}
 
@@ -558,17 +558,17 @@ public sealed partial class UpgraderViewModel : ViewModelBase
 		}
 		ProgressValue = percentage;
 		DownloadName = downloadStats.GetLabel();
-		DownloadPercentage = string.Format(Localizer.ffj("IDS_DOWNLOADPRG"), SizeFormatter.cgi(downloadStats.GetDone()), SizeFormatter.cgi(downloadStats.GetTotal()));
+		DownloadPercentage = string.Format(StringResources.GetString("IDS_DOWNLOADPRG"), SizeFormatter.cgi(downloadStats.GetDone()), SizeFormatter.cgi(downloadStats.GetTotal()));
 	}
 
     private static void ShowInternetError()
 	{
-		DialogNotifier.ShowDialog(AppHost.cyw(), Localizer.ffj("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
+		DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
 	}
 
     private static void ShowUpToDate()
 	{
-		DialogNotifier.ShowDialog(AppHost.cyw(), Localizer.ffj("IDS_APPUPTODATE"), MessageButtons.OK, false, false);
+		DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_APPUPTODATE"), MessageButtons.OK, false, false);
 	}
 
     /// <summary>

@@ -9,7 +9,7 @@ using System.Windows.Controls;
 
 /// <summary>
 /// Window helpers for the WPF client. Each public method catches its own exceptions and logs them
-/// through AppHost.ErrorLogger.bbh, so callers never see a failure.
+/// through the engine logger, so callers never see a failure.
 /// </summary>
 static internal class WindowUtils
 {
@@ -21,7 +21,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 // ToList takes a snapshot, so closing a window does not change the sequence being
                 // walked.
@@ -40,14 +40,14 @@ static internal class WindowUtils
                 });
 
             }));
-            // This runs after the close delegate is handed to DispatcherHelper.byz, outside that
+            // This runs after the close delegate is handed to DispatcherHelper.Invoke, outside that
             // delegate.
             if (IsCallNeed && !AppHost.cur)
                 WindowUtils.ShowMainWindow();
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|CloseOtherWindows|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|CloseOtherWindows|", ex);
         }
     }
     /// <summary>
@@ -57,7 +57,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<Window> windowlist = Application.Current.Windows.OfType<Window>().ToList();
                 windowlist.ForEach(delegate(Window val)
@@ -74,7 +74,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|CloseSpecificWindow|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|CloseSpecificWindow|", ex);
         }
     }
 
@@ -86,7 +86,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<Window> windowlist = Application.Current.Windows.OfType<Window>().ToList();
                 windowlist.ForEach(delegate(Window val)
@@ -103,7 +103,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|CloseSpecificWindow|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|CloseSpecificWindow|", ex);
         }
     }
 
@@ -114,7 +114,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<Window> windowlist = Application.Current.Windows.OfType<Window>().ToList();
                 windowlist.ForEach(delegate(Window val)
@@ -131,7 +131,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|CloseOtherWindows|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|CloseOtherWindows|", ex);
         }
     }
 
@@ -142,7 +142,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<Window> windowlist = Application.Current.Windows.OfType<Window>().ToList();
                 windowlist.ForEach(delegate(Window val)
@@ -159,7 +159,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|CloseShieldNag|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|CloseShieldNag|", ex);
         }
     }
     /// <summary>
@@ -170,7 +170,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<Window> windowlist = Application.Current.Windows.OfType<Window>().ToList();
                 windowlist.ForEach(delegate(Window val)
@@ -190,7 +190,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|CloseAllWindowsExcept|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|CloseAllWindowsExcept|", ex);
         }
     }
     /// <summary>
@@ -200,7 +200,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<Window> windowlist = Application.Current.Windows.OfType<Window>().ToList();
                 windowlist.ForEach(delegate(Window val)
@@ -217,7 +217,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|CloseWindow|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|CloseWindow|", ex);
         }
     }
     /// <summary>
@@ -229,7 +229,7 @@ static internal class WindowUtils
         Boolean flag = false;
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<Window> windowlist = Application.Current.Windows.OfType<Window>().ToList();
                 windowlist.ForEach(delegate(Window val)
@@ -249,7 +249,7 @@ static internal class WindowUtils
         catch (Exception ex)
         {
             // On any exception the method returns false.
-            AppHost.ErrorLogger.bbh("cWindowsUtils|IsWindowOpen|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|IsWindowOpen|", ex);
         }
         return flag;
     }
@@ -263,7 +263,7 @@ static internal class WindowUtils
         Boolean flag = false;
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 var windowlist = Application.Current.Windows.OfType<Window>().ToList();
                 if (windowlist != null)
@@ -277,7 +277,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|IsOtherWindowsOpened|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|IsOtherWindowsOpened|", ex);
         }
         return flag;
     }
@@ -289,7 +289,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 // AppHost.cuz is cleared before the window is shown.
                 AppHost.cuz = false;
@@ -316,7 +316,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|ShowMainWindow|" , ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|ShowMainWindow|" , ex);
         }
     }
 
@@ -328,7 +328,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 App.mainWindow.Topmost = true;
                 App.mainWindow.Show();
@@ -337,7 +337,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|ShowMainWindowOnTopmost|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|ShowMainWindowOnTopmost|", ex);
         }
     }
 
@@ -349,7 +349,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 App.mainWindow.Hide();
                 App.mainWindow.ShowInTaskbar = false;
@@ -357,7 +357,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|HideMainApplication|" , ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|HideMainApplication|" , ex);
         }
     }
     
@@ -369,7 +369,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 ShowMainWindow();
                 ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.ScanResult, false, null, ProtectionEnums.PageFlags.GenerateManually, ProtectionEnums.PageOptions.General, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
@@ -377,7 +377,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|ShowMainWindowWithResult|" , ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|ShowMainWindowWithResult|" , ex);
         }
     }
 
@@ -389,7 +389,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 AppHost.cuz = false;
                 App.mainWindow.ShowInTaskbar = true;
@@ -419,7 +419,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|ShowMainWindowWithResult|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|ShowMainWindowWithResult|", ex);
         }
     }
 
@@ -432,13 +432,13 @@ static internal class WindowUtils
         try
         {
             ShowMainWindow();
-            // The window list is read here outside any DispatcherHelper.byz call.
+            // The window list is read here outside any DispatcherHelper.Invoke call.
             List<Window> windowlist = Application.Current.Windows.OfType<Window>().ToList();
             windowlist.ForEach(delegate(Window val) { MinimizeIfMainWindow(val); });
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|ShowMainWindowAndDialogWindowAlso|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|ShowMainWindowAndDialogWindowAlso|", ex);
         }
     }
 
@@ -452,7 +452,7 @@ static internal class WindowUtils
         {
             if (window.Name.ToLower().Equals("MainWindowWindow".ToLower()))
             {
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
                 {
                     App.mainWindow.WindowState = WindowState.Minimized;
                     App.mainWindow.Hide();
@@ -467,7 +467,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 App.mainWindow.WindowState = WindowState.Minimized;
                 App.mainWindow.Hide();
@@ -475,7 +475,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|MinimizeWindowAndDialog|" , ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|MinimizeWindowAndDialog|" , ex);
         }
     }
 
@@ -487,7 +487,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<UserControl> userControls = yc.eud<UserControl>(App.mainWindow).ToList();
                 userControls.ForEach(delegate(UserControl val)
@@ -514,7 +514,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|SetHitTestVisible|" , ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|SetHitTestVisible|" , ex);
         }
     }
 
@@ -526,13 +526,13 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 foreach (Control child in yc.eud<Control>(App.mainWindow))
                 {
                     if(!string.IsNullOrEmpty(child.Name))
                     { 
-                        AppHost.ErrorLogger.bbh("Control : {0}" ,child.Name.ToLower());
+                        RegionCatalog.Logger.LogInfo("Control : {0}" ,child.Name.ToLower());
                     }
                     if (child.Name.ToLower().Equals("lstFirewallManagedDetails".ToLower()))
                     {
@@ -543,7 +543,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|EnableSpecificControl|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|EnableSpecificControl|", ex);
         }
     }
 
@@ -567,7 +567,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|IsControlAlwaysEnable|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|IsControlAlwaysEnable|", ex);
         }
         return flag;
     }
@@ -581,7 +581,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 foreach (Control child in yc.eud<Control>(App.mainWindow))
                 {
@@ -630,7 +630,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|SetEnableDisableControls|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|SetEnableDisableControls|", ex);
         }
     }
 
@@ -641,7 +641,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 foreach (Control child in yc.eud<Control>(App.mainWindow))
                 {
@@ -690,7 +690,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|SetEnableDisableControls|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|SetEnableDisableControls|", ex);
         }
     }
 
@@ -702,7 +702,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 foreach (Control child in yc.eud<Control>(App.mainWindow))
                 {
@@ -732,7 +732,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|SetEnableDisableControls|" , ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|SetEnableDisableControls|" , ex);
         }
     }
     /// <summary>
@@ -750,7 +750,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|GetCorresponingWindow|" + dataContext.ToString(), ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|GetCorresponingWindow|" + dataContext.ToString(), ex);
             return null;
         }
     }
@@ -763,7 +763,7 @@ static internal class WindowUtils
     {
         try
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
                 List<Grid> Listitems = yc.eud<Grid>(App.mainWindow).ToList();
                 Listitems.ForEach(delegate(Grid val)
@@ -780,7 +780,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|EnableDisableOnSlider|", ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|EnableDisableOnSlider|", ex);
         }
     }
 
@@ -798,7 +798,7 @@ static internal class WindowUtils
         }
         catch (Exception ex)
         {
-            AppHost.ErrorLogger.bbh("cWindowsUtils|ShowUpdator|" , ex);
+            RegionCatalog.Logger.LogError("cWindowsUtils|ShowUpdator|" , ex);
         }
     }
 }

@@ -27,6 +27,7 @@ namespace TotalSecurityEngine.Base
         private DateTime _LastUpdateDate;
 
         private int _ShortcutOption;
+        private int _KeyType;
 
         public RegDetails()
         {
@@ -274,6 +275,17 @@ namespace TotalSecurityEngine.Base
         public int GetShortcutOption()
         {
             return this._ShortcutOption;
+        }
+
+        /// <summary>The key's type as the licence service gives it (KeyMode: 1 paid, 2 reactivated trial).</summary>
+        public int GetKeyType()
+        {
+            return this._KeyType;
+        }
+
+        public void SetKeyType(int value)
+        {
+            this._KeyType = value;
         }
     }
 }

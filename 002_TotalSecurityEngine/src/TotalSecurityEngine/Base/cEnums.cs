@@ -87,7 +87,11 @@ namespace TotalSecurityEngine.Base
             [System.Runtime.Serialization.EnumMember]
             SDK_NOT_INITIALIZED = 2,
             [System.Runtime.Serialization.EnumMember]
-            SCAN_ABORTED_BY_USER = 3
+            SCAN_ABORTED_BY_USER = 3,
+            [System.Runtime.Serialization.EnumMember]
+            CLIENT_SERVICE_BUSY,
+            [System.Runtime.Serialization.EnumMember]
+            FIREWALL_CLIENT_NOT_REACHABLE
         }
 
         public enum eExtensionType
@@ -182,6 +186,36 @@ namespace TotalSecurityEngine.Base
             NONE,
             [StringValue("user-action")]
             USERACTION
+        }
+
+        public enum UpdateComponent : int
+        {
+            UnKnown = 0,
+            Signature = 1,
+            Engine = 2,
+            Application = 3,
+            DatabaseUpdate = 4,
+            UptoDate = 5,
+        }
+
+        public enum ToggleState : byte
+        {
+            Enable = 0,
+            Disable = 1,
+        }
+
+        public enum DiscountLevel : int
+        {
+            [StringValue("")]
+            Unknown = 0,
+            [StringValue("")]
+            Dis_25 = 25,
+            [StringValue("ccode-50")]
+            Dis_50 = 50,
+            [StringValue("")]
+            Dis_75 = 75,
+            [StringValue("cpegtydnt")]
+            Dis_80 = 80,
         }
     }
 }

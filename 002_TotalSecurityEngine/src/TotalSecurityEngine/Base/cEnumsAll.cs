@@ -55,6 +55,11 @@ namespace TotalSecurityEngine.Base
             From_CENTERDAYSDISABLE
         }
 
+        /// <summary>The category of a security rule (nothing in the code names its values).</summary>
+        public enum RuleCategory
+        {
+        }
+
         public enum LanguageCode
         {
             [cn("")]

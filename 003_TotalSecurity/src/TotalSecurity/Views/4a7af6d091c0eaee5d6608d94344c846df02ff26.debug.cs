@@ -1,6 +1,6 @@
 namespace TotalSecurity.Views
 {
-    public sealed class ConnectionNode : ViewModelBase3
+    public sealed class ConnectionNode : TotalSecurityEngine.Data.PropertyChanges
     {
         private System.Collections.ObjectModel.ObservableCollection<ConnectionInfo> connections;
         private string connectionId;

@@ -9,7 +9,7 @@ namespace TotalSecurity.Views
 	/// Backs the about page: it holds the paid state and the commands that open the legal
 	/// documents.
 	/// </summary>
-	public sealed class AboutUsViewModel : ViewModelBase
+	public sealed class AboutUsViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
 		private bool paid;
 
@@ -38,7 +38,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("AboutUsViewModel|AboutUsViewModel|", ex2);
+				RegionCatalog.Logger.LogError("AboutUsViewModel|AboutUsViewModel|", ex2);
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("cBaseWindowModel|EULAClicked|", ex2);
+				RegionCatalog.Logger.LogError("cBaseWindowModel|EULAClicked|", ex2);
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("cBaseWindowModel|PrivacyPolicyClicked|", ex2);
+				RegionCatalog.Logger.LogError("cBaseWindowModel|PrivacyPolicyClicked|", ex2);
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("cBaseWindowModel|UninstallInstructionClicked|", ex2);
+				RegionCatalog.Logger.LogError("cBaseWindowModel|UninstallInstructionClicked|", ex2);
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("cBaseWindowModel|CancelPolicyClicked|", ex2);
+				RegionCatalog.Logger.LogError("cBaseWindowModel|CancelPolicyClicked|", ex2);
 			}
 		}
 

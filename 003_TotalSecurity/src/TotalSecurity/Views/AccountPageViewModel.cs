@@ -10,7 +10,7 @@ using cEnums = TotalSecurityEngine.Base.cEnumsAll;
 
 namespace TotalSecurity.Views
 {
-    public sealed partial class AccountPageViewModel : ViewModelBase
+    public sealed partial class AccountPageViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         /// <summary>
         /// Runs the sign-up request off the UI thread. The parameterless DoWorkSignUp overload
@@ -60,13 +60,13 @@ namespace TotalSecurity.Views
                 IsEnableAllControls = true;
                 AccountTypeShow = cEnums.AccountScreenType.SignUp;
                 AppServices.IsProcessingProgress = true;
-                this.SignUpText = ResourceStrings.GetStringResource("IDS_SIGNUP");
-                this.SignInText = ResourceStrings.GetStringResource("IDS_SIGNIN");
-                this.PageHeader = ResourceStrings.GetStringResource("IDS_SIGNUP");
+                this.SignUpText = StringResources.GetString("IDS_SIGNUP");
+                this.SignInText = StringResources.GetString("IDS_SIGNIN");
+                this.PageHeader = StringResources.GetString("IDS_SIGNUP");
             }
             catch (Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
 
         }
@@ -224,7 +224,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -254,7 +254,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -267,13 +267,13 @@ namespace TotalSecurity.Views
         {
             try
             {
-                this.PageHeader = ResourceStrings.GetStringResource("IDS_SIGNUP");
+                this.PageHeader = StringResources.GetString("IDS_SIGNUP");
                 AccountTypeShow = cEnums.AccountScreenType.SignUp;
                 this.oAccountSignIN.ErrorMessage = string.Empty;
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -281,13 +281,13 @@ namespace TotalSecurity.Views
         {
             try
             {
-                this.PageHeader = ResourceStrings.GetStringResource("IDS_SIGNIN");
+                this.PageHeader = StringResources.GetString("IDS_SIGNIN");
                 AccountTypeShow = cEnums.AccountScreenType.SignIn;
                 this.oAccountInfoError.ErrorMessage = string.Empty;
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }        
 
@@ -314,7 +314,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -329,7 +329,7 @@ namespace TotalSecurity.Views
             {
                 if (AppServices.GetComputerCountryCode(true).ToLower() == "in" || AppServices.OSVersion.Major < 11)
                 {
-                    AppServices.oLogger.ErrorInfo("Skipped Card Detail work : CC {0}", AppServices.GetComputerCountryCode(true).ToLower());
+                    RegionCatalog.Logger.LogError("Skipped Card Detail work : CC {0}", AppServices.GetComputerCountryCode(true).ToLower());
                     this.RunWorkerCompletedDevice();
                     return;
                 }
@@ -352,7 +352,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -369,13 +369,13 @@ namespace TotalSecurity.Views
                 // handler then finds no result and leaves the form as it was.
                 if (!oAccountInfoError.IsAccpetPrivacyPolicy)
                 {
-                    MessageDialog2.ShowDialog(ResourceStrings.GetStringResource("IDS_SIGNUP"), ResourceStrings.GetStringResource("IDS_ACCEPT_PP"), MessageButtons.OK, true, false);
+                    MessageDialog2.ShowDialog(StringResources.GetString("IDS_SIGNUP"), StringResources.GetString("IDS_ACCEPT_PP"), MessageButtons.OK, true, false);
                     return;
                 }
                 AppServices.IsProcessingProgress = true;
                 IsEnableAllControls = false;
                 IsVisibleLoader = true;
-                SignUpText = ResourceStrings.GetStringResource("IDS_WAIT_FOR_ISSUES");
+                SignUpText = StringResources.GetString("IDS_WAIT_FOR_ISSUES");
 
                 AccountService.AccountResult oWLStatusResponse;
 
@@ -413,18 +413,18 @@ namespace TotalSecurity.Views
                 {
                     // Sign-up looks up the BAD_REQUEST message by the enum name. Sign-in uses
                     // EnumText.DescriptionOf for the same result, so the two resource keys differ.
-                    oAccountInfoError.ErrorMessage = ResourceStrings.GetStringResource(EnumText.NameOf(AccountService.AccountResult.BAD_REQUEST));
+                    oAccountInfoError.ErrorMessage = StringResources.GetString(EnumText.NameOf(AccountService.AccountResult.BAD_REQUEST));
                     oAccountInfoError.ShowErrorMessage = true;
                 }
                 else
                 {
-                    oAccountInfoError.ErrorMessage = ResourceStrings.GetStringResource(EnumText.NameOf(oWLStatusResponse));
+                    oAccountInfoError.ErrorMessage = StringResources.GetString(EnumText.NameOf(oWLStatusResponse));
                     oAccountInfoError.ShowErrorMessage = true;
                 }
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -438,9 +438,9 @@ namespace TotalSecurity.Views
             {
                 #region UX Elements
                 IsEnableAllControls = true;
-                SignUpText = ResourceStrings.GetStringResource("IDS_SIGNUP");
+                SignUpText = StringResources.GetString("IDS_SIGNUP");
                 IsVisibleLoader = false;
-                UiDispatcher.Invoke(Application.Current.Dispatcher, new System.Action(HideMainLoader));
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(HideMainLoader));
                 #endregion UX Elements
                 // A null result covers every non-success path, including the privacy-policy stop
                 // and any exception that was caught and logged.
@@ -452,7 +452,7 @@ namespace TotalSecurity.Views
                         #region UX Updates
                         AppServices.IsProcessingProgress = false;
 
-                        UiDispatcher.Invoke(Application.Current.Dispatcher, delegate ()
+                        DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate ()
                         {                            
                             RunWorkerCompletedDeviceCardDetails();
                         });
@@ -463,7 +463,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -492,7 +492,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
             return splitNameText;
         }
@@ -516,7 +516,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -532,7 +532,7 @@ namespace TotalSecurity.Views
                 oAccountInfoError.ShowErrorMessage = false;
 
                 AppServices.IsProcessingProgress = true;
-                SignInText = ResourceStrings.GetStringResource("IDS_WAIT_FOR_ISSUES");
+                SignInText = StringResources.GetString("IDS_WAIT_FOR_ISSUES");
                 IsVisibleLoader = true;
                 IsEnableAllControls = false;
                 AccountService.AccountResult oWLStatusResponse;
@@ -558,18 +558,18 @@ namespace TotalSecurity.Views
                 }
                 else if (oWLStatusResponse == AccountService.AccountResult.BAD_REQUEST)
                 {
-                    oAccountSignIN.ErrorMessage = ResourceStrings.GetStringResource(EnumText.DescriptionOf(oWLStatusResponse));
+                    oAccountSignIN.ErrorMessage = StringResources.GetString(EnumText.DescriptionOf(oWLStatusResponse));
                     oAccountSignIN.ShowErrorMessage = true;
                 }
                 else
                 {
-                    oAccountSignIN.ErrorMessage = ResourceStrings.GetStringResource(EnumText.NameOf(oWLStatusResponse));
+                    oAccountSignIN.ErrorMessage = StringResources.GetString(EnumText.NameOf(oWLStatusResponse));
                     oAccountSignIN.ShowErrorMessage = true;
                 }
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -584,7 +584,7 @@ namespace TotalSecurity.Views
                 #region UX Elements
                 IsEnableAllControls = true;
                 IsVisibleLoader = false;
-                SignInText = ResourceStrings.GetStringResource("IDS_SIGNIN");
+                SignInText = StringResources.GetString("IDS_SIGNIN");
                 #endregion UX Elements
 
                 if (e.Result != null)
@@ -595,7 +595,7 @@ namespace TotalSecurity.Views
                     if (oWLStatusResponse == AccountService.AccountResult.SUCCESS)
                     {
                         AppServices.IsProcessingProgress = false;
-                        UiDispatcher.Invoke(Application.Current.Dispatcher, delegate ()
+                        DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate ()
                         {                            
                             RunWorkerCompletedDeviceCardDetails();
                         });
@@ -604,7 +604,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -621,7 +621,7 @@ namespace TotalSecurity.Views
             try
             {
                 cFUpdateMsgBox = new System.Action(closeContext.HideWindow);
-                UiDispatcher.Invoke(Application.Current.Dispatcher, cFUpdateMsgBox);
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, cFUpdateMsgBox);
                 ((MainWindowViewModel)App.mainWindow.DataContext).ShowBlurEffectOpacity = false;
                 // The back button is hidden only when the current screen is Overview.
                 if (((MainWindowViewModel)App.mainWindow.DataContext).currentScreen == cEnums.ScreenAction.Overview)
@@ -642,7 +642,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -656,7 +656,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.oLogger.ErrorInfo(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
+                RegionCatalog.Logger.LogError(string.Format("{0}|{1}|", GetType().Name, System.Reflection.MethodBase.GetCurrentMethod().Name), ex);
             }
         }
 
@@ -697,7 +697,7 @@ namespace TotalSecurity.Views
         private static void HideMainLoader()
         {
             ((MainWindowViewModel)App.mainWindow.DataContext)
-                .ShowHideLoader(false, ResourceStrings.GetStringResource("IDS_WAIT_FOR_ISSUES"));
+                .ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
         }
 
         private bool CanSignUpCommand(object e)

@@ -19,7 +19,7 @@ namespace TotalSecurity.Views
 	/// unregistered card list, fills the footer texts and the risk colour, and drives the main
 	/// window's wait indicator.
 	/// </summary>
-	public sealed class ActionCenterViewModel : ViewModelBase
+	public sealed class ActionCenterViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
 		public ActionCenterViewModel()
 		{
@@ -38,7 +38,7 @@ namespace TotalSecurity.Views
 				this.loaderWorker.DoWork += new DoWorkEventHandler(this.OnLoaderDoWork);
                 this.loaderWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.OnLoaderCompleted);
                 // Counters start at zero through the application dispatcher.
-                DispatcherHelper.Run(Application.Current.Dispatcher, new Action(this.ResetCounters));
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ResetCounters));
 				this.eActionCenterStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
 			}
 			catch (Exception)
@@ -420,7 +420,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception x)
 			{
-				AppHost.ErrorLogger.Log("ToolBoxViewModel|InitData|", x);
+				RegionCatalog.Logger.LogError("ToolBoxViewModel|InitData|", x);
 			}
 		}
 
@@ -436,15 +436,15 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				ProtectionEnums.ItemAlignment x = LockHelper.ParseEnum<ProtectionEnums.ItemAlignment>(Convert.ToString(e));
-				DispatcherHelper.Run(Application.Current.Dispatcher, new Action(delegate()
+				ProtectionEnums.ItemAlignment x = EnumIterators.ParseEnum<ProtectionEnums.ItemAlignment>(Convert.ToString(e));
+				DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
 				{
-					((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(x == ProtectionEnums.ItemAlignment.Left, Localizer.GetString("IDS_WAIT_FOR_ISSUES"));
+					((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(x == ProtectionEnums.ItemAlignment.Left, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
 				}));
 			}
 			catch (Exception x)
 			{
-				AppHost.ErrorLogger.Log("WebProtectionViewModel|WebProtection_CollapesVisable", x);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|WebProtection_CollapesVisable", x);
 			}
 		}
 
@@ -458,9 +458,9 @@ namespace TotalSecurity.Views
 				// redirection check returns 1. If either fails, clicks take the unregistered
 				// branch of OnClickedInstalled.
 				this.IsRegistered = (AppHost.RegistrationManager.GetInstance().RegisteredCheck() == eRegStats.Registered && AppHost.RegistrationManager.GetInstance().RedirectionCheck() == 1);
-                DispatcherHelper.Run(Application.Current.Dispatcher, new Action(delegate ()
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate ()
                 {
-                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, Localizer.GetString("IDS_WAIT_FOR_ISSUES"));
+                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
                 }));
 				// Hit testing stays off for the whole load and is restored in finally, also after
 				// an exception.
@@ -588,13 +588,13 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception x)
 			{
-				AppHost.ErrorLogger.Log("ActionCenterViewModel|InitData|", x);
+				RegionCatalog.Logger.LogError("ActionCenterViewModel|InitData|", x);
 			}
 			finally
 			{
-                DispatcherHelper.Run(Application.Current.Dispatcher, new Action(delegate ()
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate ()
                 {
-                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, Localizer.GetString("IDS_WAIT_FOR_ISSUES"));
+                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
                 }));
                 this.IsHitVisableButton = true;
 				clientFunction = null;
@@ -670,7 +670,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception x)
 			{
-				AppHost.ErrorLogger.Log("ActionCenterViewModel|ClickedInstalled|", x);
+				RegionCatalog.Logger.LogError("ActionCenterViewModel|ClickedInstalled|", x);
 			}
 		}
 
@@ -678,15 +678,15 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				ProtectionEnums.ItemAlignment x = LockHelper.ParseEnum<ProtectionEnums.ItemAlignment>(Convert.ToString(e));
-				DispatcherHelper.Run(Application.Current.Dispatcher, new Action(delegate()
+				ProtectionEnums.ItemAlignment x = EnumIterators.ParseEnum<ProtectionEnums.ItemAlignment>(Convert.ToString(e));
+				DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
 				{
-					((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(x == ProtectionEnums.ItemAlignment.Left, Localizer.GetString("IDS_WAIT_FOR_ISSUES"));
+					((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(x == ProtectionEnums.ItemAlignment.Left, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
 				}));
 			}
 			catch (Exception x)
 			{
-				AppHost.ErrorLogger.Log("WebProtectionViewModel|WebProtection_CollapesVisable", x);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|WebProtection_CollapesVisable", x);
 			}
 		}
 
@@ -700,7 +700,7 @@ namespace TotalSecurity.Views
 			ActDisplayModel item = null;
 			try
 			{
-				AppHost.ErrorLogger.Log("LoadDescription: {0}", new object[]
+				RegionCatalog.Logger.LogInfo("LoadDescription: {0}", new object[]
 				{
 					Convert.ToString(e)
 				});
@@ -717,7 +717,7 @@ namespace TotalSecurity.Views
 					{
 						this.IsSelectedFirst = false;
 					}
-                    DispatcherHelper.Run(Application.Current.Dispatcher, new Action(delegate ()
+                    DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate ()
                     {
                         IEnumerable<ActDisplayModel> list = from w in (SettingsRegistry.GetSetting("ProductSettings") as ProductSettingsStore).GetOfferApps(ProtectionEnums.ItemAlignment.Left, true, false)
                                                where w.Enabled == true
@@ -768,7 +768,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception x)
 			{
-				AppHost.ErrorLogger.Log("ActionCenterViewModel|LoadDescription|", x);
+				RegionCatalog.Logger.LogError("ActionCenterViewModel|LoadDescription|", x);
 			}
 			finally
 			{
@@ -804,7 +804,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception x)
 			{
-				AppHost.ErrorLogger.Log("ToolBoxViewModel|LaunchInstalledApp|", x);
+				RegionCatalog.Logger.LogError("ToolBoxViewModel|LaunchInstalledApp|", x);
 			}
 		}
 

@@ -27,7 +27,7 @@ namespace TotalSecurity.Views {
                 base.Owner = App.mainWindow;
             }
             catch (Exception e) {
-                AppHost.ErrorLogger.LogError ("ucActivateNow|" + "ucActivateNow|", e);
+                RegionCatalog.Logger.LogError ("ucActivateNow|" + "ucActivateNow|", e);
             }
         }
         [GeneratedCode ("PresentationBuildTasks", "4.0.0.0")]

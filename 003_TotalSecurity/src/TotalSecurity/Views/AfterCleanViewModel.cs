@@ -7,7 +7,7 @@ namespace TotalSecurity.Views
     /// Backs the after-clean screen: the result text, the trial title and the buy and money-back
     /// commands. IsClean starts true and only LoadCleanMessages turns it false.
     /// </summary>
-    public sealed class AfterCleanViewModel : ViewModelBase
+    public sealed class AfterCleanViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         #region Fields
         private string recommended;
@@ -29,11 +29,11 @@ namespace TotalSecurity.Views
             try
             {
                 this.IsClean = true;
-                this.sAppname = Localizer.GetString("IDS_APPNAME_FREE");
+                this.sAppname = StringResources.GetString("IDS_APPNAME_FREE");
             }
             catch (Exception exception)
             {
-                AppHost.ErrorLogger.LogException("wAfterCleanViewModel|wAfterCleanViewModel|", exception);
+                RegionCatalog.Logger.LogError("wAfterCleanViewModel|wAfterCleanViewModel|", exception);
             }
         }
 
@@ -46,7 +46,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.recommended = value;
-                RaisePropertyChanged("sRecommended");
+                OnPropertyChanged("sRecommended");
             }
         }
 
@@ -56,7 +56,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.infectedItemsCleaned = value;
-                RaisePropertyChanged("InfectedItemsCleaned");
+                OnPropertyChanged("InfectedItemsCleaned");
             }
         }
 
@@ -66,7 +66,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.trialTitle = value;
-                RaisePropertyChanged("TrialTitle");
+                OnPropertyChanged("TrialTitle");
             }
         }
 
@@ -76,7 +76,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.isClean = value;
-                RaisePropertyChanged("IsClean");
+                OnPropertyChanged("IsClean");
             }
         }
 
@@ -86,7 +86,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.appName = value;
-                RaisePropertyChanged("sAppname");
+                OnPropertyChanged("sAppname");
             }
         }
         #endregion
@@ -115,7 +115,7 @@ namespace TotalSecurity.Views
             {
                 // Counts pick singular or plural keys. For example, 3 cleaned and 1 excluded gives
                 // the IDS_CLEANEDITEMS text, then ", ", then the IDS_EXCLUDE_ONE text.
-                this.sRecommended = Localizer.GetString("IDS_ENTER_LICENSE_KEY");
+                this.sRecommended = StringResources.GetString("IDS_ENTER_LICENSE_KEY");
 
                 string cleanedVal = string.Empty;
                 string excludeVal = string.Empty;
@@ -128,20 +128,20 @@ namespace TotalSecurity.Views
                     {
                         if (LastScanSettings.CleanTotalCount > 1)
                         {
-                            cleanedVal = string.Format(Localizer.GetString("IDS_CLEANEDITEMS"), LastScanSettings.CleanTotalCount);
+                            cleanedVal = string.Format(StringResources.GetString("IDS_CLEANEDITEMS"), LastScanSettings.CleanTotalCount);
                         }
                         else
                         {
-                            cleanedVal = string.Format(Localizer.GetString("IDS_CLEANEDITEM"), LastScanSettings.CleanTotalCount);
+                            cleanedVal = string.Format(StringResources.GetString("IDS_CLEANEDITEM"), LastScanSettings.CleanTotalCount);
                         }
 
                         if (LastScanSettings.ExcludeCount > 1)
                         {
-                            excludeVal = string.Format(Localizer.GetString("IDS_EXCLUDE_CLEAN"), LastScanSettings.ExcludeCount);
+                            excludeVal = string.Format(StringResources.GetString("IDS_EXCLUDE_CLEAN"), LastScanSettings.ExcludeCount);
                         }
                         else
                         {
-                            excludeVal = string.Format(Localizer.GetString("IDS_EXCLUDE_ONE"), LastScanSettings.ExcludeCount);
+                            excludeVal = string.Format(StringResources.GetString("IDS_EXCLUDE_ONE"), LastScanSettings.ExcludeCount);
                         }
 
                         this.InfectedItemsCleaned = string.Format("{0}, {1}", cleanedVal, excludeVal);
@@ -150,11 +150,11 @@ namespace TotalSecurity.Views
                     {
                         if (LastScanSettings.CleanTotalCount > 1)
                         {
-                            cleanedVal = string.Format(Localizer.GetString("IDS_CLEANEDITEMS"), LastScanSettings.CleanTotalCount);
+                            cleanedVal = string.Format(StringResources.GetString("IDS_CLEANEDITEMS"), LastScanSettings.CleanTotalCount);
                         }
                         else
                         {
-                            cleanedVal = string.Format(Localizer.GetString("IDS_CLEANEDITEM"), LastScanSettings.CleanTotalCount);
+                            cleanedVal = string.Format(StringResources.GetString("IDS_CLEANEDITEM"), LastScanSettings.CleanTotalCount);
                         }
 
                         this.InfectedItemsCleaned = cleanedVal;
@@ -163,11 +163,11 @@ namespace TotalSecurity.Views
                     {
                         if (LastScanSettings.ExcludeCount > 1)
                         {
-                            excludeVal = string.Format(Localizer.GetString("IDS_EXCLUDE_CLEAN"), LastScanSettings.ExcludeCount);
+                            excludeVal = string.Format(StringResources.GetString("IDS_EXCLUDE_CLEAN"), LastScanSettings.ExcludeCount);
                         }
                         else
                         {
-                            excludeVal = string.Format(Localizer.GetString("IDS_EXCLUDE_ONE"), LastScanSettings.ExcludeCount);
+                            excludeVal = string.Format(StringResources.GetString("IDS_EXCLUDE_ONE"), LastScanSettings.ExcludeCount);
                         }
 
                         this.InfectedItemsCleaned = excludeVal;
@@ -183,32 +183,32 @@ namespace TotalSecurity.Views
                     // GetTrialInfo is called again for the number itself.
                     if (AppHost.LicenseService.GetTrialInfo().GetDaysLeft() <= 1)
                     {  
-                        this.TrialTitle = string.Format(Localizer.GetString("IDS_AFTERCLEANTRAIL_S"), AppHost.LicenseService.GetTrialInfo().GetDaysLeft());
+                        this.TrialTitle = string.Format(StringResources.GetString("IDS_AFTERCLEANTRAIL_S"), AppHost.LicenseService.GetTrialInfo().GetDaysLeft());
                     }
                     else
                     {
-                        this.TrialTitle = string.Format(Localizer.GetString("IDS_AFTERCLEANTRAIL"), AppHost.LicenseService.GetTrialInfo().GetDaysLeft());
+                        this.TrialTitle = string.Format(StringResources.GetString("IDS_AFTERCLEANTRAIL"), AppHost.LicenseService.GetTrialInfo().GetDaysLeft());
                     }
 
                     // Empty here means no count produced text, so the attention message is shown
                     // and IsClean becomes false.
                     if (string.IsNullOrEmpty(InfectedItemsCleaned))
                     {
-                        this.InfectedItemsCleaned = Localizer.GetString("IDS_ATTENTION_ACTION");
+                        this.InfectedItemsCleaned = StringResources.GetString("IDS_ATTENTION_ACTION");
                         this.IsClean = false;
                     }
                 }
                 else
                 {
                     // A non-None result overrides the count text whatever the counts were.
-                    this.TrialTitle = Localizer.GetString(EnumHelper.GetTitleKey(CleanResult));
-                    this.InfectedItemsCleaned = Localizer.GetString(EnumHelper.GetDescriptionKey(CleanResult));
+                    this.TrialTitle = StringResources.GetString(EnumHelper.GetTitleKey(CleanResult));
+                    this.InfectedItemsCleaned = StringResources.GetString(EnumHelper.GetDescriptionKey(CleanResult));
                     this.IsClean = false;
                 }
             }
             catch (Exception exception)
             {
-                AppHost.ErrorLogger.LogException("wAfterCleanViewModel|LoadlanguageString|", exception);
+                RegionCatalog.Logger.LogError("wAfterCleanViewModel|LoadlanguageString|", exception);
             }
         }
 
@@ -241,7 +241,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception exception)
             {
-                AppHost.ErrorLogger.LogException("WindowTrayNotifierDaysViewModel|BuyNowWithLicense|", exception);
+                RegionCatalog.Logger.LogError("WindowTrayNotifierDaysViewModel|BuyNowWithLicense|", exception);
             }
         }
 
@@ -257,7 +257,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception exception)
             {
-                AppHost.ErrorLogger.LogException("cBaseNotifiers|OpenMoneyBackURL|", exception);
+                RegionCatalog.Logger.LogError("cBaseNotifiers|OpenMoneyBackURL|", exception);
             }
         }
 

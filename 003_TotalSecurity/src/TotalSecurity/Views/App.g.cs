@@ -39,44 +39,44 @@ namespace TotalSecurity.Views {
             args = args.Select(NormalizeArgument).ToArray();
             commandLineArgs = args.ToList();
             try {
-                if (SingleInstanceGuard<App>.eec(instanceKey)) {
+                if (SingleInstanceGuard<App>.InitializeAsFirstInstance(instanceKey)) {
                     ReduceCpuLoad();
                     CheckDebug();
                     LoadLicenseInfo();
-                    AppGlobals.Localizer.dyz();
-                    AppGlobals.Tracker.bti();
+                    new StringResources().LoadStringsFromDb(true);
+                    AppGlobals.Tracker.Start();
                     App app = new App();
                     app.InitializeComponent();
                     app.Run();
-                    SingleInstanceGuard<App>.jui();
+                    SingleInstanceGuard<App>.Cleanup();
                 }
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.bbh("App|Main|", ex);
+                RegionCatalog.Logger.LogError("App|Main|", ex);
             }
         }
 
         private static void CheckDebug() {
             try {
                 if (ConfigurationManager.AppSettings["IsDebug"] != null) {
-                    AppHost.cuc = Convert.ToBoolean(Convert.ToInt16(ConfigurationManager.AppSettings["IsDebug"]));
+                    AppHost.IsDebug = Convert.ToBoolean(Convert.ToInt16(ConfigurationManager.AppSettings["IsDebug"]));
                 }
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.bbh("App|CheckDebug|", ex);
-                AppHost.cuc = false;
+                RegionCatalog.Logger.LogError("App|CheckDebug|", ex);
+                AppHost.IsDebug = false;
             }
         }
 
         private static void LoadLicenseInfo() {
             try {
-                AppHost.css.jzq();
-                AppHost.css.jzm();
-                LicenseManager.dsx.cdr(AppHost.css.jzl());
-                AppHost.FileHelper.jsx();
-                AppHost.ErrorLogger.bbh("Key Type : {0} | Day Remaining : {1}", new object[] { (cServEnumseKeyType)AppHost.css.jzl().iwk(), AppHost.css.jzl().iwi() });
-                AppHost.ErrorLogger.bbh("Key Status : {0} | Days Registered : {1} | Install Days : {2}", new object[] { AppHost.css.jzl().kjq().ToString(), AppHost.css.jzl().iwh().ToString(), Convert.ToInt32(DateTime.Now.Subtract(AppHost.css.jzl().kjy()).TotalDays) });
-                AppGlobals.Config.did(AppHost.css.jzl().kjq() != eRegStats.Registered);
+                RegionCatalog.Registration.LoadFreePlan();
+                RegionCatalog.Registration.Reload();
+                LicenseManager.Instance.SetRegistrationDetails(RegionCatalog.Registration.GetDetails());
+                RegionCatalog.Helper.MoveShortcutByRegistration();
+                RegionCatalog.Logger.LogInfo("Key Type : {0} | Day Remaining : {1}", new object[] { (cServEnumseKeyType)RegionCatalog.Registration.GetDetails().GetKeyType(), RegionCatalog.Registration.GetDetails().GetDaysRemaining() });
+                RegionCatalog.Logger.LogInfo("Key Status : {0} | Days Registered : {1} | Install Days : {2}", new object[] { RegionCatalog.Registration.GetDetails().GetRegStatus().ToString(), RegionCatalog.Registration.GetDetails().GetDaysRegistered().ToString(), Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetInstallDate()).TotalDays) });
+                AppGlobals.Config.UpdateTrailStatus(RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
             }
             catch (Exception ex) {
                 Trace.WriteLine(ex.Message);
@@ -90,13 +90,13 @@ namespace TotalSecurity.Views {
                 if (arg00 != null && arg00.Count > 0)
                 {
                     list = arg00.Select(value => value.ToLower()).ToList();
-                    list.Remove(AppHost.cze().ToLower());
+                    list.Remove(AppHost.GetUiExePath().ToLower());
                 }
 
                 ((MainWindowViewModel)MainWindow.DataContext).OnInstanceMessageReceived(list);
             }
             catch (Exception arg01) {
-                AppHost.ErrorLogger.bbh("App|SignalExternalCommandLineArgs|", arg01);
+                RegionCatalog.Logger.LogError("App|SignalExternalCommandLineArgs|", arg01);
             }
 
             return true;
@@ -114,7 +114,7 @@ namespace TotalSecurity.Views {
                 isAdmin = principal.IsInRole(WindowsBuiltInRole.Administrator);
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.bbh("IsAdministrator|", ex);
+                RegionCatalog.Logger.LogError("IsAdministrator|", ex);
             }
             return isAdmin;
         }
@@ -146,7 +146,7 @@ namespace TotalSecurity.Views {
                 }
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.bbh("GlobalObjects|ExecuteProcess", ex);
+                RegionCatalog.Logger.LogError("GlobalObjects|ExecuteProcess", ex);
             }
             return exitCode;
         }
@@ -172,7 +172,7 @@ namespace TotalSecurity.Views {
                 }
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.bbh("MainWindow|Window_KeyDown", ex);
+                RegionCatalog.Logger.LogError("MainWindow|Window_KeyDown", ex);
             }
         }
 
@@ -181,7 +181,7 @@ namespace TotalSecurity.Views {
                 Timeline.DesiredFrameRateProperty.OverrideMetadata(typeof(Timeline), new FrameworkPropertyMetadata { DefaultValue = 20 });
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.bbh("MainWindow|ReduceCPULoad", ex);
+                RegionCatalog.Logger.LogError("MainWindow|ReduceCPULoad", ex);
             }
         }
 

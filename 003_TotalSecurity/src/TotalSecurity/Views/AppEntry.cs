@@ -7,7 +7,7 @@ namespace TotalSecurity.Views
     /// List item for one application: its path, its file name, a collection of ConnectionNode
     /// children, and selection, expansion and icon state. isExpanded starts true.
     /// </summary>
-    public sealed class AppEntry : ViewModelBase3
+    public sealed class AppEntry : TotalSecurityEngine.Data.PropertyChanges
     {
         private ObservableCollection<ConnectionNode> positions;
         private string exeName;
@@ -41,7 +41,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.positions = value;
-                base.edu("Positions");
+                base.OnPropertyChanged("Positions");
             }
         }
 
@@ -54,7 +54,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.exeName = value;
-                base.edu("ExeName");
+                base.OnPropertyChanged("ExeName");
             }
         }
 
@@ -67,7 +67,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.appName = value;
-                base.edu("AppName");
+                base.OnPropertyChanged("AppName");
             }
         }
 
@@ -80,7 +80,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.isSelected = value;
-                base.edu("IsSelected");
+                base.OnPropertyChanged("IsSelected");
             }
         }
 
@@ -93,7 +93,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.isExpanded = value;
-                base.edu("IsExpanded");
+                base.OnPropertyChanged("IsExpanded");
             }
         }
 
@@ -106,7 +106,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.iconBase64 = value;
-                base.edu("IconBase64");
+                base.OnPropertyChanged("IconBase64");
             }
         }
     }

@@ -6,7 +6,7 @@ namespace TotalSecurity.Views
     /// One company node in the application rule tree. It holds the header's selection and expansion
     /// state and that company's rules.
     /// </summary>
-    public sealed class CompanyRuleGroup : ViewModelBase
+    public sealed class CompanyRuleGroup : TotalSecurityEngine.Data.PropertyChanges
     {
         #region Variables
         /// <summary>
@@ -44,7 +44,7 @@ namespace TotalSecurity.Views
             set
             {
                 _IsSelected = value;
-                RaisePropertyChanged("IsSelected");
+                OnPropertyChanged("IsSelected");
             }
         }
         public bool IsExpanded
@@ -56,7 +56,7 @@ namespace TotalSecurity.Views
             set
             {
                 _IsExpanded = value;
-                RaisePropertyChanged("IsExpanded");
+                OnPropertyChanged("IsExpanded");
             }
         }
         public string CompanyName
@@ -68,7 +68,7 @@ namespace TotalSecurity.Views
             set
             {
                 _CompanyName = value;
-                RaisePropertyChanged("CompanyName");
+                OnPropertyChanged("CompanyName");
             }
         }
         public BindingList<TagPayload> lstAppRule
@@ -82,7 +82,7 @@ namespace TotalSecurity.Views
             set
             {
                 _lstAppRule = value;
-                RaisePropertyChanged("lstAppRule");
+                OnPropertyChanged("lstAppRule");
             }
         }
         #endregion Properties

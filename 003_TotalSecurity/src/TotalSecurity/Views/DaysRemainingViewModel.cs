@@ -25,7 +25,7 @@ namespace TotalSecurity.Views
             set
             {
                 _licenseExpireText = value;
-                edu("LicenseExpireText");
+                OnPropertyChanged("LicenseExpireText");
             }
         }
 
@@ -37,7 +37,7 @@ namespace TotalSecurity.Views
             set
             {
                 _headingText = value;
-                edu("HeadingText");
+                OnPropertyChanged("HeadingText");
             }
         }
 
@@ -49,7 +49,7 @@ namespace TotalSecurity.Views
             set
             {
                 _licenseExpireUntil = value;
-                edu("LicenseExpireUntil");
+                OnPropertyChanged("LicenseExpireUntil");
             }
         }
 
@@ -64,7 +64,7 @@ namespace TotalSecurity.Views
             set
             {
                 _isVisible = value;
-                edu("IsVisible");
+                OnPropertyChanged("IsVisible");
             }
         }
 
@@ -75,27 +75,27 @@ namespace TotalSecurity.Views
             try
             {
                 // Read once so the three texts and the seven markers all use the same count.
-                int UntilDays = AppHost.css.jzl().iwi();
+                int UntilDays = RegionCatalog.Registration.GetDetails().GetDaysRemaining();
 
-                if (AppHost.css.jzl().kjq() == eRegStats.SubscriptionExpired)
+                if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
                 {
-                    this.LicenseExpireUntil = Localizer.ffj("IDS_ALERT");
-                    this.LicenseExpireText = Localizer.ffj("IDS_SUBS_EXPIRED");
-                    this.HeadingText = $" - {Localizer.ffj("IDS_TRIALEXPIRED")}";
+                    this.LicenseExpireUntil = StringResources.GetString("IDS_ALERT");
+                    this.LicenseExpireText = StringResources.GetString("IDS_SUBS_EXPIRED");
+                    this.HeadingText = $" - {StringResources.GetString("IDS_TRIALEXPIRED")}";
                 }
                 else if (UntilDays <= 1)
                 {
                     // Reached for any count of 1 or less, including 0 or a negative count, which
                     // all take the singular strings.
-                    this.LicenseExpireUntil = string.Format(Localizer.ffj("IDS_DAY_REMANING_UNTIL_S"), UntilDays);
-                    this.LicenseExpireText = string.Format(Localizer.ffj("IDS_DAY_REMANING_TITLE_S"), UntilDays);
-                    this.HeadingText = $" - {string.Format(Localizer.ffj("IDS_ACTIVATIONSTATUSSINGLE_CN"), UntilDays)}";
+                    this.LicenseExpireUntil = string.Format(StringResources.GetString("IDS_DAY_REMANING_UNTIL_S"), UntilDays);
+                    this.LicenseExpireText = string.Format(StringResources.GetString("IDS_DAY_REMANING_TITLE_S"), UntilDays);
+                    this.HeadingText = $" - {string.Format(StringResources.GetString("IDS_ACTIVATIONSTATUSSINGLE_CN"), UntilDays)}";
                 }
                 else
                 {
-                    this.LicenseExpireUntil = string.Format(Localizer.ffj("IDS_DAY_REMANING_UNTIL"), UntilDays);
-                    this.LicenseExpireText = string.Format(Localizer.ffj("IDS_DAY_REMANING_TITLE"), UntilDays);
-                    this.HeadingText = $" - {string.Format(Localizer.ffj("IDS_ACTIVATIONSTATUS_CN"), UntilDays)}";
+                    this.LicenseExpireUntil = string.Format(StringResources.GetString("IDS_DAY_REMANING_UNTIL"), UntilDays);
+                    this.LicenseExpireText = string.Format(StringResources.GetString("IDS_DAY_REMANING_TITLE"), UntilDays);
+                    this.HeadingText = $" - {string.Format(StringResources.GetString("IDS_ACTIVATIONSTATUS_CN"), UntilDays)}";
                 }
 
                 // Slot i is Visible only while i < UntilDays. With 3 days left, slots 0-2 are
@@ -110,7 +110,7 @@ namespace TotalSecurity.Views
             {
                 // A failure here can leave the texts and IsVisible null, so bindings must tolerate
                 // null values.
-                AppHost.ErrorLogger.bbh($"DaysRemainingViewModel|DaysRemainingViewModel|", oEx);
+                RegionCatalog.Logger.LogError($"DaysRemainingViewModel|DaysRemainingViewModel|", oEx);
             }
         }
 
@@ -157,7 +157,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh($"DaysRemainingViewModel|OpenCheckMark", e);
+                RegionCatalog.Logger.LogError($"DaysRemainingViewModel|OpenCheckMark", e);
             }
         }
 
@@ -165,7 +165,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                DispatcherHelper.byz(Application.Current.Dispatcher, () =>
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, () =>
                     {
                         LegalDocuments.dtc("", cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
                     }
@@ -173,7 +173,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("DaysRemainingViewModel|OpenMoneyBackURL|", e);
+                RegionCatalog.Logger.LogError("DaysRemainingViewModel|OpenMoneyBackURL|", e);
             }
         }
 
@@ -183,7 +183,7 @@ namespace TotalSecurity.Views
             {
                 // The source is set first so it is already in place when HandleBuyNow runs below.
                 AppHost.cvw = cEnumsAll.UpgradeFirstShowSource.From_CENTERDAYS;
-                DispatcherHelper.byz(Application.Current.Dispatcher, () =>
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, () =>
                         {
                         }
                     );
@@ -204,7 +204,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("DaysRemainingViewModel|BuyNowWithLicense|", e);
+                RegionCatalog.Logger.LogError("DaysRemainingViewModel|BuyNowWithLicense|", e);
             }
         }
 
@@ -212,13 +212,13 @@ namespace TotalSecurity.Views
         {
             try
             {
-                DispatcherHelper.byz(Application.Current.Dispatcher, () =>
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, () =>
                     {
                     });
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("DaysRemainingViewModel|Close|", e);
+                RegionCatalog.Logger.LogError("DaysRemainingViewModel|Close|", e);
             }
         }
 

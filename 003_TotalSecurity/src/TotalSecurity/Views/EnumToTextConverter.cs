@@ -18,7 +18,7 @@ namespace TotalSecurity.Views
                     {
                         // A failing cast or lookup returns "N/ENUM" instead of throwing.
                         ProtectionEnums.RiskLevel riskLevel = (ProtectionEnums.RiskLevel)value;
-                        return Localizer.ffj(EnumHelper.cfh(riskLevel));
+                        return StringResources.GetString(EnumHelper.cfh(riskLevel));
                     }
                     catch (Exception)
                     {
@@ -43,16 +43,16 @@ namespace TotalSecurity.Views
                     switch (displayMode)
                     {
                         case 1:
-                            displayText = Localizer.ffj(EnumHelper.cfh(value as Enum));
+                            displayText = StringResources.GetString(EnumHelper.cfh(value as Enum));
                             break;
                         case 2:
-                            displayText = Localizer.ffj(EnumHelper.cfi(value as Enum));
+                            displayText = StringResources.GetString(EnumHelper.cfi(value as Enum));
                             break;
                         case 3:
                             displayText = EnumHelper.cfi(value as Enum);
                             break;
                         case 4:
-                            displayText = Localizer.ffj(EnumHelper.cfg(value as Enum));
+                            displayText = StringResources.GetString(EnumHelper.cfg(value as Enum));
                             break;
                         case 5:
                             displayText = EnumHelper.cfi(value as Enum);
@@ -66,7 +66,7 @@ namespace TotalSecurity.Views
                 else
                 {
                     // With no parameter this behaves like mode 1.
-                    return Localizer.ffj(EnumHelper.cfh(value as Enum));
+                    return StringResources.GetString(EnumHelper.cfh(value as Enum));
                 }
             }
             catch (Exception)

@@ -90,7 +90,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("wIntialUpdate|AnimationStartStop", ex2);
+				RegionCatalog.Logger.LogError("wIntialUpdate|AnimationStartStop", ex2);
 			}
 			finally
 			{

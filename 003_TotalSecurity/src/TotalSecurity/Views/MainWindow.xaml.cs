@@ -14,7 +14,7 @@ namespace TotalSecurity.Views
     /// <summary>
     /// Handles the main window - containing code is executed when the main window is launched.  
     /// </summary>
-    public sealed partial class MainWindowViewModel : ViewModelBase
+    public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         #region events
         /// <summary>
@@ -125,19 +125,19 @@ namespace TotalSecurity.Views
             isBusy = value;
         }
 
-        public bool IsTrialVersion { get { return isTrialVersion; } set { isTrialVersion = value; edu("IsTrialVersion"); } }
+        public bool IsTrialVersion { get { return isTrialVersion; } set { isTrialVersion = value; OnPropertyChanged("IsTrialVersion"); } }
 
-        public bool IsFreeTrialFooter { get { return isFreeTrialFooter; } set { isFreeTrialFooter = value; edu("IsFreeTrialFooter"); } }
+        public bool IsFreeTrialFooter { get { return isFreeTrialFooter; } set { isFreeTrialFooter = value; OnPropertyChanged("IsFreeTrialFooter"); } }
 
-        public string FreeTrialAmount { get { return freeTrialAmount; } set { freeTrialAmount = value; edu("FreeTrialAmount"); } }
+        public string FreeTrialAmount { get { return freeTrialAmount; } set { freeTrialAmount = value; OnPropertyChanged("FreeTrialAmount"); } }
 
         /// <summary>
         /// Backed by isLicenseChecked, not by a field of its own name. A change notice is raised
         /// only under IsShowSupportIcon.
         /// </summary>
-        public bool IsShowSupportIcon { get { return isLicenseChecked; } set { isLicenseChecked = value; edu("IsShowSupportIcon"); } }
+        public bool IsShowSupportIcon { get { return isLicenseChecked; } set { isLicenseChecked = value; OnPropertyChanged("IsShowSupportIcon"); } }
 
-        public System.ComponentModel.BindingList<AppEntry> lstNetworkConnectionName { get { return networkConnectionNames; } set { networkConnectionNames = value; edu("lstNetworkConnectionName"); } }
+        public System.ComponentModel.BindingList<AppEntry> lstNetworkConnectionName { get { return networkConnectionNames; } set { networkConnectionNames = value; OnPropertyChanged("lstNetworkConnectionName"); } }
 
         /// <summary>
         /// Every get of this and the command properties below builds a new DelegateCommand. A
@@ -335,7 +335,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|UpgradeScreen", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|UpgradeScreen", ex);
             }
         }
 
@@ -351,22 +351,22 @@ namespace TotalSecurity.Views
 
             try
             {
-                if (!e && AppHost.css.jzl().kjq() == TotalSecurityEngine.Base.eRegStats.Registered && (AppHost.css.jzl().iwk() == 2) && !AppHost.jpr())
+                if (!e && RegionCatalog.Registration.GetDetails().GetRegStatus() == TotalSecurityEngine.Base.eRegStats.Registered && (RegionCatalog.Registration.GetDetails().GetKeyType() == 2) && !AppHost.jpr())
                 {
                     ret = true;
                 }
-                else if (AppHost.cxk<int>("isdbdownloaded", 0) == 0)
+                else if (RegionCatalog.GetRegistryValue<int>("isdbdownloaded", 0) == 0)
                 {
                     ret = true;
                 }
                 else
                 {
-                    ret = AppHost.csv.oUpdateSettings.AutoUpdate;
+                    ret = RegionCatalog.Settings.oUpdateSettings.AutoUpdate;
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|isAllowAutoUpdate", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|isAllowAutoUpdate", ex);
             }
 
             return ret;
@@ -383,7 +383,7 @@ namespace TotalSecurity.Views
                     // remainder the result is one short: 11 characters give restPad 17, leftPad 19
                     // and rightPad 27. Text longer than 28 gives widths below its length, and
                     // PadLeft and PadRight then return it unchanged.
-                    string txt = Localizer.ffj("IDS_PROTECTED_YOU");
+                    string txt = StringResources.GetString("IDS_PROTECTED_YOU");
                     int restPad = 28 - txt.Length;
                     int leftPad = restPad / 2 + txt.Length;
                     int rightPad = (restPad / 2) + leftPad;
@@ -403,7 +403,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|UpdateProtectedText", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|UpdateProtectedText", ex);
             }
         }
 
@@ -415,7 +415,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|bgServiceStart_DoWork", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|bgServiceStart_DoWork", ex);
             }
         }
 
@@ -427,32 +427,32 @@ namespace TotalSecurity.Views
         {
             try
             {
-                AppHost.cxt(AppHost.cty);
-                AppHost.cxt(AppHost.ctz);
+                AppHost.StartServiceIfStopped(AppHost.cty);
+                AppHost.StartServiceIfStopped(AppHost.ctz);
 
-                AppHost.cxt(AppHost.cua);
+                AppHost.StartServiceIfStopped(AppHost.cua);
 
                 #region Firewall
                 // The firewall is touched only when it is not already running and
                 // CheckServicePack1Installed passes. The dll and key values it fills are not used
                 // afterwards.
-                ServiceControllerStatus fwstatus = AppHost.jqb("itlfirewall");
+                ServiceControllerStatus fwstatus = RegionCatalog.GetServiceStatus("itlfirewall");
                 if (fwstatus != ServiceControllerStatus.Running)
                 {
                     string dll = string.Empty;
                     string key = string.Empty;
                     if (firewallInstaller.CheckServicePack1Installed(ref dll, ref key))
                     {
-                        if (!AppHost.cxp("itlfirewall"))
+                        if (!AppHost.IsServiceInstalled("itlfirewall"))
                         {
                             // The service is installed through nfregdrv.exe only when cxp reports
                             // it absent. The fixed 2000 ms pause gives the new service time to
                             // register before its status is read again.
-                            AppHost.cxj("nfregdrv.exe", "itlfirewall", false, true, true, false);
+                            RegionCatalog.RunTool("nfregdrv.exe", "itlfirewall", false, true, true, false);
                             System.Threading.Thread.Sleep(2000);
                         }
 
-                        fwstatus = AppHost.jqb("itlfirewall");
+                        fwstatus = RegionCatalog.GetServiceStatus("itlfirewall");
                         if (fwstatus != ServiceControllerStatus.Running)
                         {
                             // Started with a 5000 ms wait only if the fresh status read is still
@@ -465,44 +465,44 @@ namespace TotalSecurity.Views
 
                 // cwl is checked and started before cwn. If cwl cannot be started the method
                 // returns, so cwn is never attempted in that run.
-                if (!AppHost.cxr(AppHost.cwl))
+                if (!AppHost.IsServiceRunning(RegionCatalog.ServiceName))
                 {
-                    if (AppHost.cxj(AppHost.cwl, 5000, true))
+                    if (AppHost.cxj(RegionCatalog.ServiceName, 5000, true))
                     {
-                        AppHost.ErrorLogger.bbh("Timer Service Started: {0}", "Started");
+                        RegionCatalog.Logger.LogInfo("Timer Service Started: {0}", "Started");
                     }
                     else
                     {
-                        AppHost.ErrorLogger.bbh("Protection Service Not Found");
+                        RegionCatalog.Logger.LogInfo("Protection Service Not Found");
                         return;
                     }
                 }
                 else
                 {
-                    AppHost.ErrorLogger.bbh("Timer Service Already Running");
+                    RegionCatalog.Logger.LogInfo("Timer Service Already Running");
                 }
 
 
-                if (!AppHost.cxr(AppHost.cwn))
+                if (!AppHost.IsServiceRunning(AppHost.FirewallServiceName))
                 {
-                    if (AppHost.cxj(AppHost.cwn, 5000, true))
+                    if (AppHost.cxj(AppHost.FirewallServiceName, 5000, true))
                     {
-                        AppHost.ErrorLogger.bbh("F Timer Service Started: {0}", "Started");
+                        RegionCatalog.Logger.LogInfo("F Timer Service Started: {0}", "Started");
                     }
                     else
                     {
-                        AppHost.ErrorLogger.bbh("Firewall Service Not Found");
+                        RegionCatalog.Logger.LogInfo("Firewall Service Not Found");
                         return;
                     }
                 }
                 else
                 {
-                    AppHost.ErrorLogger.bbh("F Timer Service Already Running");
+                    RegionCatalog.Logger.LogInfo("F Timer Service Already Running");
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|StartServiceThread", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|StartServiceThread", ex);
             }
         }
 
@@ -519,7 +519,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|StartALLShields", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|StartALLShields", ex);
             }
         }
 
@@ -538,7 +538,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|AccountWindows", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|AccountWindows", ex);
             }
         }
 
@@ -556,7 +556,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|RunEmulator", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|RunEmulator", ex);
             }
         }
 
@@ -568,7 +568,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|OpenCheckMark", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|OpenCheckMark", ex);
             }
         }
 
@@ -591,7 +591,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|OpenMyAccount", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|OpenMyAccount", ex);
             }
         }
 
@@ -607,7 +607,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|BuyNowFromSlider", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|BuyNowFromSlider", ex);
             }
         }
 
@@ -627,7 +627,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|BuyNowCommon", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|BuyNowCommon", ex);
             }
         }
 
@@ -639,7 +639,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|TechnicalSupportClicked", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|TechnicalSupportClicked", ex);
             }
         }
 
@@ -651,7 +651,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|FAQsClicked", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|FAQsClicked", ex);
             }
         }
 
@@ -665,12 +665,12 @@ namespace TotalSecurity.Views
                 using (var wb = new Forms.WebBrowser())
                 {
                     AppHost.csu = wb.Version;
-                    AppHost.cxm("iever", Convert.ToString(AppHost.csu.Major), Microsoft.Win32.RegistryValueKind.String);
+                    RegionCatalog.SetRegistryValue("iever", Convert.ToString(AppHost.csu.Major), Microsoft.Win32.RegistryValueKind.String);
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|GetIEVersion|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|GetIEVersion|", ex);
             }
         }
 
@@ -689,7 +689,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|ReloadPurchaseNag|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ReloadPurchaseNag|", ex);
             }
         }
 
@@ -730,7 +730,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|GetActivationPlan|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|GetActivationPlan|", ex);
             }
 
             return planslidertype;
@@ -768,7 +768,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowPlansClick|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ShowPlansClick|", ex);
             }
         }
 
@@ -788,7 +788,7 @@ namespace TotalSecurity.Views
             {
                 dict = new System.Windows.ResourceDictionary();
 
-                switch (AppHost.csv.CurrentLanguage.jvp())
+                switch (RegionCatalog.Settings.CurrentLanguage.jvp())
                 {
                     // Both Chinese variants, Korean and Polish share the English theme, as does
                     // any unlisted language. Only French, German, Japanese and Russian have themes
@@ -862,7 +862,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|ChangeThemeAccordingToLanguage|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ChangeThemeAccordingToLanguage|", ex);
             }
         }
 
@@ -885,7 +885,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowGeneralSettings|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ShowGeneralSettings|", ex);
             }
         }
 
@@ -910,13 +910,13 @@ namespace TotalSecurity.Views
                     // previously stored startup items as they were.
                     if (holder.startupItems != null && holder.startupItems.Count() > 0)
                     {
-                        AppHost.csv.SetStartUpItems(holder.startupItems);
+                        RegionCatalog.Settings.SetStartUpItems(holder.startupItems);
                     }
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|LoadStartUpForService", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|LoadStartUpForService", ex);
             }
             finally
             {
@@ -937,19 +937,19 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (AppHost.css.jzl().kjq() != TotalSecurityEngine.Base.eRegStats.Registered)
+                if (RegionCatalog.Registration.GetDetails().GetRegStatus() != TotalSecurityEngine.Base.eRegStats.Registered)
                 {
-                    AppHost.csv.SetWSCStatus(fb.SecurityCommand.wscUnknown, 3);
+                    RegionCatalog.Settings.SetWSCStatus(fb.SecurityCommand.wscUnknown, 3);
                 }
 
-                if (AppGlobals.Config == null || AppGlobals.Config.did(5) != TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS)
+                if (AppGlobals.Config == null || AppGlobals.Config.ExecuteWscTimerCommand(5) != TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS)
                 {
                     this.wscTimer.Enabled = true;
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|StartWSCTimer|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|StartWSCTimer|", ex);
             }
         }
 
@@ -961,7 +961,7 @@ namespace TotalSecurity.Views
                 // runs. That allows one last status push and did(5) check.
                 if (wscRetryCount >= 10)
                 {
-                    AppHost.ErrorLogger.bbj("TimerCheckForWSC_Tick :: all retry failed");
+                    RegionCatalog.Logger.LogError("TimerCheckForWSC_Tick :: all retry failed");
                     this.wscTimer.Enabled = false;
                 }
 
@@ -969,20 +969,20 @@ namespace TotalSecurity.Views
 
                 // Repeated on every tick so that a non-Registered state keeps being reported while
                 // the timer runs.
-                if (AppHost.css.jzl().kjq() != TotalSecurityEngine.Base.eRegStats.Registered)
+                if (RegionCatalog.Registration.GetDetails().GetRegStatus() != TotalSecurityEngine.Base.eRegStats.Registered)
                 {
-                    AppHost.csv.SetWSCStatus(fb.SecurityCommand.wscUnknown, 3);
+                    RegionCatalog.Settings.SetWSCStatus(fb.SecurityCommand.wscUnknown, 3);
                 }
 
                 // A successful did(5) stops the timer before the retry limit is reached.
-                if (AppGlobals.Config != null && AppGlobals.Config.did(5) == TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS)
+                if (AppGlobals.Config != null && AppGlobals.Config.ExecuteWscTimerCommand(5) == TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS)
                 {
                     this.wscTimer.Enabled = false;
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerCheckForWSC_Tick()", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|TimerCheckForWSC_Tick()", ex);
             }
         }
         #endregion
@@ -1006,12 +1006,12 @@ namespace TotalSecurity.Views
             SettingsDispatchState state = new SettingsDispatchState();
             state.gqn = e;
             state.gqm = this;
-            DispatcherHelper.byz(Application.Current.Dispatcher, new System.Action(state.gqo));
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(state.gqo));
         }
 
         private void RunOnUiThread(object e)
         {
-            DispatcherHelper.byz(Application.Current.Dispatcher, new System.Action(HideSettingOnMouseClick));
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(HideSettingOnMouseClick));
         }
 
         public void OpenActivationNag(object e)
@@ -1022,7 +1022,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|OpenActivationNag|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|OpenActivationNag|", ex);
             }
         }
 
@@ -1048,17 +1048,17 @@ namespace TotalSecurity.Views
 
                 // Only the registration states listed here show anything. Any other state closes
                 // the tray windows and returns silently.
-                switch (AppHost.css.jzl().kjq())
+                switch (RegionCatalog.Registration.GetDetails().GetRegStatus())
                 {
                     case TotalSecurityEngine.Base.eRegStats.Registered:
                         {
-                            if (AppHost.css.jzl().iwk() == 2)
+                            if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                             {
                                 // jzq is called before fep is read, so the check below sees
                                 // whatever jzq leaves in fep. A null fep leads to the
                                 // AfterCleanNag dialog, not AboutUs.
-                                AppHost.css.jzq();
-                                if (AppHost.css.fep != null && !AppHost.css.fep.kjl())
+                                RegionCatalog.Registration.LoadFreePlan();
+                                if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive())
                                 {
                                     this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.AboutUs, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
                                 }
@@ -1084,7 +1084,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|OpenActivationNag|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|OpenActivationNag|", ex);
             }
         }
 
@@ -1100,7 +1100,7 @@ namespace TotalSecurity.Views
                     if (screenHistory != null && (AppHost.cxj().Contains("firstshow") || AppHost.cxj().Contains("insdb") || AppHost.cxj().Contains("insdb")))
                     {
                         WindowLoadAfterComplete(false);
-                        AppHost.ErrorLogger.bbh("FreeTrailInAppScreen : oCurrentMainScreen | {0}", "Close");
+                        RegionCatalog.Logger.LogInfo("FreeTrailInAppScreen : oCurrentMainScreen | {0}", "Close");
                     }
                     else
                     {
@@ -1113,13 +1113,13 @@ namespace TotalSecurity.Views
                     // becomes an empty string through Convert.ToString. Whatever ddl does with a
                     // value that names no ScreenAction, an exception it throws is logged here and
                     // the screen stays as it was.
-                    TotalSecurityEngine.Base.cEnumsAll.ScreenAction objtemp = LockHelper.ddl<TotalSecurityEngine.Base.cEnumsAll.ScreenAction>(Convert.ToString(e));
+                    TotalSecurityEngine.Base.cEnumsAll.ScreenAction objtemp = EnumIterators.ParseEnum<TotalSecurityEngine.Base.cEnumsAll.ScreenAction>(Convert.ToString(e));
                     this.ChangeScreen(objtemp, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("frmMain|ShowScreen|error", ex);
+                RegionCatalog.Logger.LogError("frmMain|ShowScreen|error", ex);
             }
         }
         #endregion

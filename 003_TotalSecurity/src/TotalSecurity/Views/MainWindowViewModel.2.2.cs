@@ -11,7 +11,7 @@ using TotalSecurityEngine.IPC;
 using TotalSecurityEngine.Upgrader;
 
 namespace TotalSecurity.Views {
-    public sealed partial class MainWindowViewModel : ViewModelBase {
+    public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges {
         /// <summary>
         /// Errors from showing the main window are logged and swallowed, so closing the splash
         /// never throws back to its caller.
@@ -20,7 +20,7 @@ namespace TotalSecurity.Views {
             try {
                 this.ShowMainWindow();
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|oWindowSplash_CloseThis|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oWindowSplash_CloseThis|", ex);
             }
         }
 
@@ -33,20 +33,20 @@ namespace TotalSecurity.Views {
             cEnums.eErrorCodes eErrorCodes2 = cEnums.eErrorCodes.SUCCESS;
             try {
                 // Only an External_DeviceScan counts as a non-normal scan for the progress view.
-                this.ScanProgress.IsNormalScan = (AppHost.Settings.oScanSettings.ScanType != cEnums.eScanCategory.External_DeviceScan);
+                this.ScanProgress.IsNormalScan = (RegionCatalog.Settings.oScanSettings.ScanType != cEnums.eScanCategory.External_DeviceScan);
 
                 // The global scan flags are raised before waiting for the service. StartScan
                 // checks IsScanRunning to refuse a second scan.
                 AppHost.IsScanRunning = true;
                 AppHost.IsEngineBusy = true;
                 AppHost.IsScanStopped = false;
-                AppHost.History.ResetSession();
+                RegionCatalog.ScanHistory.ResetSession();
                 this.EnableDisableSSL(false);
                 bool flag = AppHost.GetStartupArguments().Contains("firstshow");
                 bool flag2 = false;
                 // Waits up to 5000 ms for the service. The call also sets flag2, which decides
                 // below whether the registration state is sent again.
-                if (AppHost.WaitForService(AppHost.ServiceName, 5000, ref flag2)) {
+                if (AppHost.WaitForService(RegionCatalog.ServiceName, 5000, ref flag2)) {
                     // If the service cannot be brought to a usable state, the finish screen is
                     // shown and no scan request is sent.
                     if (!this.RestartServiceIfRequired()) {
@@ -54,13 +54,13 @@ namespace TotalSecurity.Views {
                         return;
                     }
                     if (flag2) {
-                        AppGlobals.Config.NotifyRegistration(AppHost.Registration.GetDetails().GetStatus() != eRegStats.Registered);
+                        AppGlobals.Config.UpdateTrailStatus(RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
                     }
                     this.LoadStartUpItems();
                     // The first refresh runs after 64 ms and then every 60000 ms, which is one
                     // minute.
                     this.CleanupTimer = new System.Threading.Timer(this.ExecuteRefreshAll, null, 64, 60000);
-                    eErrorCodes2 = AppGlobals.Config.StartScan(AppHost.Settings.oScanSettings.ScanType);
+                    eErrorCodes2 = AppGlobals.Config.RunQuickScan(RegionCatalog.Settings.oScanSettings.ScanType);
                     if (eErrorCodes2 == cEnums.eErrorCodes.SUCCESS) {
                         // A synthetic first progress packet: the Initialize area at 100% and the
                         // total at 10%, so the view moves off zero before the service reports.
@@ -68,23 +68,23 @@ namespace TotalSecurity.Views {
                         wcfCommunicationProgress.oScanAreas = cEnums.eScanAreas.Initialize;
                         wcfCommunicationProgress.ScanAreaProgress = 100;
                         wcfCommunicationProgress.TotalScanProgress = 10;
-                        wcfCommunicationProgress.CurrentFileName = Localizer.GetString("IDS_INITIAL_SCANSEC");
+                        wcfCommunicationProgress.CurrentFileName = StringResources.GetString("IDS_INITIAL_SCANSEC");
                         this.DisplayScanItem(wcfCommunicationProgress);
                         wcfCommunicationProgress = null;
-                        AppHost.ErrorLogger.Log("Successfully Sent QuickScanRunRequest", new object[0]);
+                        RegionCatalog.Logger.LogInfo("Successfully Sent QuickScanRunRequest", new object[0]);
                     } else {
-                        AppHost.ErrorLogger.Log("QuickScanRunRequest : Error {0}", new object[] { ((object)eErrorCodes2).ToString() });
+                        RegionCatalog.Logger.LogInfo("QuickScanRunRequest : Error {0}", new object[] { ((object)eErrorCodes2).ToString() });
                         this.ShowScanFinishScreen();
                     }
                 } else {
                     // Without the service, the scan is aborted through the locked stop path, which
                     // also marks it stopped, and then the finish screen is shown.
-                    AppHost.ErrorLogger.Log("Service not Started. Scan Aborted", new object[0]);
+                    RegionCatalog.Logger.LogInfo("Service not Started. Scan Aborted", new object[0]);
                     this.StopScanLocked(null);
                     this.ShowScanFinishScreen();
                 }
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|bgMainScanner_DoWork|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|bgMainScanner_DoWork|", ex);
             }
         }
 
@@ -114,7 +114,7 @@ namespace TotalSecurity.Views {
                 this.ScanProgress.RefreshView();
                 this.CleanInfectedFiles(null);
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|bgDeleteFiles_DoWork|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|bgDeleteFiles_DoWork|", ex);
             }
         }
 
@@ -140,13 +140,13 @@ namespace TotalSecurity.Views {
 
                     // History records the cleaned items only when the service reports SUCCESS. On
                     // any other code the items stay pending.
-                    if (TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS == AppGlobals.Config.CleanOnAccessItems(lstInfectedItem)) {
-                        AppHost.History.SaveCleanedItems(this.pendingFirewallNotification.lstRealTimeInfectedItems.ToList());
+                    if (TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS == AppGlobals.Config.RemoveOnAccessInfectedFiles(lstInfectedItem)) {
+                        RegionCatalog.ScanHistory.SaveCleanedItems(this.pendingFirewallNotification.lstRealTimeInfectedItems.ToList());
                     }
                 }
                 lstInfectedItem = null;
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|bgDeleteOnAccessFiles_DoWork|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|bgDeleteOnAccessFiles_DoWork|", ex);
             }
         }
 
@@ -162,7 +162,7 @@ namespace TotalSecurity.Views {
                 this.pendingFirewallNotification.InfectedItem = 0;
                 this.pendingFirewallNotification.lstRealTimeInfectedItems.Clear();
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|bgDeleteOnAccessFiles_Disposed|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|bgDeleteOnAccessFiles_Disposed|", ex);
             }
         }
 
@@ -182,37 +182,37 @@ namespace TotalSecurity.Views {
                 TotalSecurityEngine.Upgrader.Notifier upgradeInfo = null;
                 try {
 
-                    if (!AppHost.XmlStore.TryDeserialize<cNotifyInfo>(ref cNotifyInfo, AppHost.GetNotifyConfigPath())) {
-                        AppHost.ErrorLogger.Log("returning from bgShowNotification_DoWork  Deserialize failed", new object[0]);
+                    if (!RegionCatalog.Serializer.TryDeserialize<cNotifyInfo>(ref cNotifyInfo, AppHost.GetNotifyConfigPath())) {
+                        RegionCatalog.Logger.LogInfo("returning from bgShowNotification_DoWork  Deserialize failed", new object[0]);
                         return;
                     }
                     if (cNotifyInfo == null) {
-                        AppHost.ErrorLogger.Log("returning from bgShowNotification_DoWork  cNotifyConfig is null", new object[0]);
+                        RegionCatalog.Logger.LogInfo("returning from bgShowNotification_DoWork  cNotifyConfig is null", new object[0]);
                         return;
                     }
                     // Convert.ToInt32 rounds the day count to the nearest whole day, not down. For
                     // example, 2.6 days since install gives 3.
-                    int num = Convert.ToInt32(DateTime.Now.Subtract(AppHost.Registration.GetDetails().GetInstallDate()).TotalDays);
+                    int num = Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetInstallDate()).TotalDays);
                     // Within the first InitStartDays days, only registered users can get offers,
                     // and only after InitRegUserStartDays days of registration. After that period,
                     // trial users always pass this gate.
                     if (num <= cNotifyInfo.InitStartDays) {
-                        if (AppHost.Registration.GetDetails().GetStatus() != eRegStats.Registered) {
-                            AppHost.ErrorLogger.Log("returning from bgShowNotification_DoWork  cNotifyConfig is null", new object[0]);
+                        if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered) {
+                            RegionCatalog.Logger.LogInfo("returning from bgShowNotification_DoWork  cNotifyConfig is null", new object[0]);
                             return;
                         }
-                        if (Convert.ToInt32(DateTime.Now.Subtract(AppHost.Registration.GetDetails().GetRegistrationDate()).TotalDays) < cNotifyInfo.InitRegUserStartDays) {
-                            AppHost.ErrorLogger.Log(("returning from bgShowNotification_DoWork  InitRegUserStartDays not matched and InitStartDays also less current registered days found : " + Convert.ToInt32(DateTime.Now.Subtract(AppHost.Registration.GetDetails().GetRegistrationDate()).TotalDays).ToString()), new object[0]);
+                        if (Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetRegisterDate()).TotalDays) < cNotifyInfo.InitRegUserStartDays) {
+                            RegionCatalog.Logger.LogInfo(("returning from bgShowNotification_DoWork  InitRegUserStartDays not matched and InitStartDays also less current registered days found : " + Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetRegisterDate()).TotalDays).ToString()), new object[0]);
                             return;
                         }
-                    } else if (AppHost.Registration.GetDetails().GetStatus() == eRegStats.Registered && Convert.ToInt32(DateTime.Now.Subtract(AppHost.Registration.GetDetails().GetRegistrationDate()).TotalDays) < cNotifyInfo.InitRegUserStartDays) {
-                        AppHost.ErrorLogger.Log(("returning from bgShowNotification_DoWork  InitRegUserStartDays not matched current registered days found : " + Convert.ToInt32(DateTime.Now.Subtract(AppHost.Registration.GetDetails().GetRegistrationDate()).TotalDays).ToString()), new object[0]);
+                    } else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetRegisterDate()).TotalDays) < cNotifyInfo.InitRegUserStartDays) {
+                        RegionCatalog.Logger.LogInfo(("returning from bgShowNotification_DoWork  InitRegUserStartDays not matched current registered days found : " + Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetRegisterDate()).TotalDays).ToString()), new object[0]);
                         return;
                     }
                     notifyConfig = cNotifyInfo.LsNotifications;
                     // A missing setting leaves the list empty. Unreadable bytes also reset it to
                     // empty, which drops all impression and timing history.
-                    byte[] array = AppHost.ReadSetting<byte[]>("ofdata", null);
+                    byte[] array = RegionCatalog.GetRegistryValue<byte[]>("ofdata", null);
                     if (array != null) {
                         try {
                             lstNotifiyShown = (List<NotifiyShown>)Serializer.FromBytes(array);
@@ -283,10 +283,10 @@ namespace TotalSecurity.Views {
                                     flag2 = true;
                                     break;
                                 case TotalSecurityEngine.Upgrader.eNotifyType.ShowInRegisterOnly:
-                                    flag2 = (AppHost.Registration.GetDetails().GetStatus() == eRegStats.Registered);
+                                    flag2 = (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered);
                                     break;
                                 case TotalSecurityEngine.Upgrader.eNotifyType.ShowInTrialOnly:
-                                    flag2 = (AppHost.Registration.GetDetails().GetStatus() != eRegStats.Registered);
+                                    flag2 = (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
                                     break;
                                 default:
                                     break;
@@ -311,7 +311,7 @@ namespace TotalSecurity.Views {
                             notifiyShown2.SetImpressions(notifiyShown2.GetImpressions() + 1);
                             notifiyShown2.SetLastShown(DateTime.Now);
                         }
-                        AppHost.ErrorLogger.Log("Displaying offer : " + upgradeInfo.UpgradeName, new object[0]);
+                        RegionCatalog.Logger.LogInfo("Displaying offer : " + upgradeInfo.UpgradeName, new object[0]);
                         switch (upgradeInfo.NotifierDisplayType) {
                             case eNotifyDisplayType.ShowNag:
                                 // A nag closes the other windows first and keeps only the main
@@ -331,16 +331,16 @@ namespace TotalSecurity.Views {
                         }
                         // The list is saved on both branches, so a found date set inside the loop
                         // persists even when no offer was shown.
-                        AppHost.WriteSetting<byte[]>("ofdata", Serializer.ToBytes(lstNotifiyShown), RegistryValueKind.Binary);
+                        RegionCatalog.SetRegistryValue<byte[]>("ofdata", Serializer.ToBytes(lstNotifiyShown), RegistryValueKind.Binary);
                     } else {
-                        AppHost.ErrorLogger.Log("returning from bgShowNotification_DoWork no offer found to display..", new object[0]);
-                        AppHost.WriteSetting<byte[]>("ofdata", Serializer.ToBytes(lstNotifiyShown), RegistryValueKind.Binary);
+                        RegionCatalog.Logger.LogInfo("returning from bgShowNotification_DoWork no offer found to display..", new object[0]);
+                        RegionCatalog.SetRegistryValue<byte[]>("ofdata", Serializer.ToBytes(lstNotifiyShown), RegistryValueKind.Binary);
                     }
                 } catch (Exception ex) {
-                    AppHost.ErrorLogger.Log("MainWindowViewModel|bgShowNotification_DoWork|bgShowNotification_DoWork|", ex);
+                    RegionCatalog.Logger.LogError("MainWindowViewModel|bgShowNotification_DoWork|bgShowNotification_DoWork|", ex);
                 }
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|bgShowNotification_DoWork|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|bgShowNotification_DoWork|", ex);
             }
         }
         /// <summary>
@@ -357,7 +357,7 @@ namespace TotalSecurity.Views {
                 // When auto update is not allowed, the licence status is logged as the reason.
                 if (!this.IsAutoUpdateAllowed(false)) {
                     this.updateResult = UpdateStatus.None;
-                    AppHost.ErrorLogger.Log("Auto Update Skipped : {0}", new object[] { AppHost.Registration.GetDetails().GetStatus().ToString() });
+                    RegionCatalog.Logger.LogInfo("Auto Update Skipped : {0}", new object[] { RegionCatalog.Registration.GetDetails().GetRegStatus().ToString() });
                     return;
                 }
                 downloader = new DatabaseUpdateDownloader();
@@ -365,9 +365,9 @@ namespace TotalSecurity.Views {
                 downloader.UpdateArguments = AppHost.UpdateArgs;
                 this.updateResult = downloader.StartUpdateDownload(false);
                 downloader = null;
-                AppHost.ErrorLogger.Log("Auto Update Database Status : {0}", new object[] { Convert.ToString(this.updateResult) });
+                RegionCatalog.Logger.LogInfo("Auto Update Database Status : {0}", new object[] { Convert.ToString(this.updateResult) });
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|bgUpdater_DoWork|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|bgUpdater_DoWork|", ex);
             } finally {
                 downloader = null;
             }
@@ -382,21 +382,21 @@ namespace TotalSecurity.Views {
                     if (AppHost.IsSilentMode()) {
                         return;
                     }
-                    AppHost.ErrorLogger.Log("Auto Update : {0}", new object[] { "Database Available" });
+                    RegionCatalog.Logger.LogInfo("Auto Update : {0}", new object[] { "Database Available" });
                     // If the database was already updated today, only the "dbavailable" flag is
                     // set to 1 and nothing is downloaded.
                     if (this.IsDatabaseUpdatedToday()) {
-                        AppHost.WriteSetting<short>("dbavailable", 1, RegistryValueKind.DWord);
+                        RegionCatalog.SetRegistryValue<short>("dbavailable", 1, RegistryValueKind.DWord);
                         return;
                     }
-                    AppHost.WriteSetting<short>("dbavailable", 0, RegistryValueKind.DWord);
+                    RegionCatalog.SetRegistryValue<short>("dbavailable", 0, RegistryValueKind.DWord);
                     // A silent update skips the question and goes straight to the update screen.
                     // Otherwise a No answer ends here.
                     if (!AppHost.IsSilentUpdate) {
                         WindowUtils.ShowMainWindow();
                         // The wording depends on whether a database is present: an update found
                         // versus a first download.
-                        DialogResult lb = DialogNotifier.ShowDialogPopUp(Localizer.GetString("IDS_APPNAME"), AppHost.IsDatabaseReady() ? Localizer.GetString("IDS_DATABASE_UPDATE_FOUND") : Localizer.GetString("IDS_DOWNLOAD_DATABASE"), MessageButtons.YesNo, false, false);
+                        DialogResult lb = DialogNotifier.ShowDialogPopUp(StringResources.GetString("IDS_APPNAME"), AppHost.IsDatabaseReady() ? StringResources.GetString("IDS_DATABASE_UPDATE_FOUND") : StringResources.GetString("IDS_DOWNLOAD_DATABASE"), MessageButtons.YesNo, false, false);
                         if (DialogResult.IDNO == lb) {
                             return;
                         }
@@ -409,7 +409,7 @@ namespace TotalSecurity.Views {
                     this.UpdateViewModel.StartUpdateAsync(true);
                 }
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|bgMainScanner_RunWorkerCompleted|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|bgMainScanner_RunWorkerCompleted|", ex);
             }
         }
 
@@ -422,9 +422,9 @@ namespace TotalSecurity.Views {
         public bool IsDatabaseUpdatedToday() {
             bool result = false;
             try {
-                string value = AppHost.ReadSetting<string>("protupdatedate", string.Empty);
+                string value = RegionCatalog.GetRegistryValue<string>("protupdatedate", string.Empty);
                 if (!string.IsNullOrEmpty(value)) {
-                    DateTime minValue = DateTime.ParseExact(value, "MM-dd-yyyy", AppHost.Culture);
+                    DateTime minValue = DateTime.ParseExact(value, "MM-dd-yyyy", RegionCatalog.DateCulture);
                     int num = Convert.ToInt32(DateTime.UtcNow.Subtract(minValue).TotalDays);
                     if (num == 0) {
                         result = true;
@@ -432,7 +432,7 @@ namespace TotalSecurity.Views {
                 }
                 value = string.Empty;
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|IsDatabasAutoUpdate|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|IsDatabasAutoUpdate|", ex);
             }
             return result;
         }
@@ -440,7 +440,7 @@ namespace TotalSecurity.Views {
             try {
                 // A second start while a scan runs is only logged.
                 if (AppHost.IsScanRunning) {
-                    AppHost.ErrorLogger.Log("StartScan : {0}", new object[] { "Already Running" });
+                    RegionCatalog.Logger.LogInfo("StartScan : {0}", new object[] { "Already Running" });
                 } else if (!SizeFormatter.HasFreeSpace("", 750uL)) {
                     DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate {
                         ShowLowDiskSpaceMessage();
@@ -448,7 +448,7 @@ namespace TotalSecurity.Views {
                     this.OnMainWindowEvent(UiEnums.ScanView.OverView, null);
                 } else {
                     WindowUtils.SetButtonsEnabled(false);
-                    this.AnimateShellTray($"{AppHost.ProductName} - {Localizer.GetString("IDS_NOTIFY_TITLE2")}");
+                    this.AnimateShellTray($"{RegionCatalog.ProductName} - {StringResources.GetString("IDS_NOTIFY_TITLE2")}");
                     // A new worker is created for each scan. Its DoWork is RunQuickScanWorker,
                     // whatever ScanType is set.
                     this.MainScanWorker = new System.ComponentModel.BackgroundWorker();
@@ -459,15 +459,15 @@ namespace TotalSecurity.Views {
                     this.MainScanWorker.RunWorkerAsync();
                 }
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|StartScan|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|StartScan|", ex);
             }
         }
 
         private void StopScan(object e) {
             try {
-                AppGlobals.Config.StopScan();
+                AppGlobals.Config.ResumeScan();
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|StopScan|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|StopScan|", ex);
             }
         }
 
@@ -479,13 +479,13 @@ namespace TotalSecurity.Views {
                 DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, delegate {
                     this.ShowScanStopped();
                 });
-                AppGlobals.Config.AbortScan();
+                AppGlobals.Config.StopScan();
                 AppHost.IsScanStopped = true;
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|StopScan|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|StopScan|", ex);
             }
             finally {
-                LockHelper.ExitWriteLock(scanStateLock);
+                EnumIterators.ReleaseWriteLockIfHeld(scanStateLock);
             }
         }
 
@@ -493,31 +493,31 @@ namespace TotalSecurity.Views {
             try {
                 AppGlobals.Config.StopCleaning();
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|StopCleaning|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|StopCleaning|", ex);
             }
         }
 
         private void PauseScan() {
             try {
-                AppGlobals.Config.PauseScan();
+                AppGlobals.Config.PauseCleaning();
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|PauseScan|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|PauseScan|", ex);
             }
         }
 
         private void ResumeScan() {
             try {
-                AppGlobals.Config.ResumeScan();
+                AppGlobals.Config.ResumeCleaning();
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|PauseScan|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|PauseScan|", ex);
             }
         }
 
         private void ContinueScanCommand(object e) {
             try {
-                AppGlobals.Config.ContinueScan();
+                AppGlobals.Config.PauseScan();
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|PauseScan|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|PauseScan|", ex);
             }
         }
 
@@ -527,19 +527,19 @@ namespace TotalSecurity.Views {
         /// </summary>
         public void StartScanByType(object e) {
             try {
-                AppHost.Settings.oScanSettings.ScanType = cEnums.eScanCategory.QuickScan;
+                RegionCatalog.Settings.oScanSettings.ScanType = cEnums.eScanCategory.QuickScan;
                 if (!AppHost.IsDatabaseReady()) {
                     object isFirstRegister = false;
-                    if (AppHost.Registration.GetDetails().GetStatus() == eRegStats.Registered) {
+                    if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered) {
                         isFirstRegister = true;
                     }
                     this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Update, false, isFirstRegister, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
                 } else {
-                    AppHost.Settings.oScanSettings.ScanType = cEnums.eScanCategory.QuickScan;
+                    RegionCatalog.Settings.oScanSettings.ScanType = cEnums.eScanCategory.QuickScan;
                     this.OnMainWindowEvent(UiEnums.ScanView.QuickScan, null);
                 }
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("ScanTypeViewModel|StartScan|", ex);
+                RegionCatalog.Logger.LogError("ScanTypeViewModel|StartScan|", ex);
             }
         }
 
@@ -548,7 +548,7 @@ namespace TotalSecurity.Views {
         /// </summary>
         private void ReScanByType(object e) {
             try {
-                cEnums.eScanCategory scanType = AppHost.Settings.oScanSettings.ScanType;
+                cEnums.eScanCategory scanType = RegionCatalog.Settings.oScanSettings.ScanType;
                 if (!AppHost.IsDatabaseReady()) {
                     object isFirstRegister = true;
                     this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Update, false, isFirstRegister, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
@@ -556,7 +556,7 @@ namespace TotalSecurity.Views {
                     this.OnMainWindowEvent(UiEnums.ScanView.QuickScan, null);
                 }
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("ScanTypeViewModel|ReScan|", ex);
+                RegionCatalog.Logger.LogError("ScanTypeViewModel|ReScan|", ex);
             }
         }
 
@@ -564,7 +564,7 @@ namespace TotalSecurity.Views {
         public void StartCompleteScan(object e) {
             try {
                 if (AppHost.IsScanRunning) {
-                    AppHost.ErrorLogger.Log("StartQuickScan : {0}", new object[] { "Already Running" });
+                    RegionCatalog.Logger.LogInfo("StartQuickScan : {0}", new object[] { "Already Running" });
                 } else if (!AppHost.IsSilentMode()) {
                     if (!AppHost.IsDatabaseReady()) {
                         object flag = true;
@@ -581,13 +581,13 @@ namespace TotalSecurity.Views {
                     }
                 }
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log(string.Format("MainWindowViewModel|StartCompleteScan|", new object[0]), ex);
+                RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|StartCompleteScan|", new object[0]), ex);
             }
         }
 
         public void StartFirstScan(object e) {
             try {
-                AppHost.Settings.oScanSettings.ScanType = cEnums.eScanCategory.QuickScan;
+                RegionCatalog.Settings.oScanSettings.ScanType = cEnums.eScanCategory.QuickScan;
                 if (!AppHost.IsDatabaseReady()) {
                     object flag = true;
                     this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Update, false, flag, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
@@ -596,7 +596,7 @@ namespace TotalSecurity.Views {
                     this.StartCompleteScan(null);
                 }
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log(string.Format("MainWindowViewModel|StartFirstScan|", new object[0]), ex);
+                RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|StartFirstScan|", new object[0]), ex);
             }
         }
 
@@ -604,7 +604,7 @@ namespace TotalSecurity.Views {
             try {
                 this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Update, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log(string.Format("MainWindowViewModel|StartFirstScan|", new object[0]), ex);
+                RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|StartFirstScan|", new object[0]), ex);
             }
         }
         /// <summary>
@@ -614,7 +614,7 @@ namespace TotalSecurity.Views {
             try {
                 DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, delegate {
                     this.ScanProgress.TotalProgressValue = e.TotalScanProgress;
-                    this.ScanProgress.strCurrentScanPhase = Localizer.GetString("IDS_SCAN");
+                    this.ScanProgress.strCurrentScanPhase = StringResources.GetString("IDS_SCAN");
                     this.ScanProgress.ScanProgressValue = e.ScanAreaProgress;
                     this.ScanProgress.DisplayFoundItems = e.InfectedItems;
                     this.ScanProgress.Time_Elapsed = e.ElapsedTime;
@@ -631,11 +631,11 @@ namespace TotalSecurity.Views {
                     string currentFileName = e.CurrentFileName;
                     if (!string.IsNullOrEmpty(currentFileName)) {
                         if (currentFileName.StartsWith("Started Memory ")) {
-                            this.ScanProgress.strCurrentScanPhase = $"{Localizer.GetString("IDS_MEMORY")} {Localizer.GetString("IDS_SCAN")}";
+                            this.ScanProgress.strCurrentScanPhase = $"{StringResources.GetString("IDS_MEMORY")} {StringResources.GetString("IDS_SCAN")}";
                         } else if (currentFileName.StartsWith("Started Quarantine ")) {
-                            this.ScanProgress.strCurrentScanPhase = $"{Localizer.GetString("IDS_QUARANTINE_FILE")} {Localizer.GetString("IDS_SCAN")}";
+                            this.ScanProgress.strCurrentScanPhase = $"{StringResources.GetString("IDS_QUARANTINE_FILE")} {StringResources.GetString("IDS_SCAN")}";
                         } else if (currentFileName.StartsWith("Started Registry ")) {
-                            this.ScanProgress.strCurrentScanPhase = $"{Localizer.GetString("IDS_REGISTRY")} {Localizer.GetString("IDS_SCAN")}";
+                            this.ScanProgress.strCurrentScanPhase = $"{StringResources.GetString("IDS_REGISTRY")} {StringResources.GetString("IDS_SCAN")}";
                         }
                     }
                     // After a clean, the elapsed time is cleared once, on the first progress
@@ -655,7 +655,7 @@ namespace TotalSecurity.Views {
                     // remaining, and only when the infected count has grown since the last popup.
                     if (this.ScanProgress.RemainingValue > 0 && this.ScanProgress.InfectedItem > this.ScanProgress.OldStatus && this.ScanProgress.TotalValues >= 1000) {
                         WindowUtils.ShowMainWindow();
-                        DialogNotifier.ShowMessage(Localizer.GetString("IDS_APPNAME"), (this.ScanProgress.InfectedItem == 1) ? $"{this.ScanProgress.InfectedItem} {Localizer.GetString("IDS_1INFECTEDIN")} {this.ScanProgress.TotalValues} {Localizer.GetString("IDS_ITEMS")} {Localizer.GetString("IDS_FOUND_MESSAGE_AND")} {this.ScanProgress.RemainingValue} {Localizer.GetString("IDS_ITEMSAREREMAINING")}" : $"{this.ScanProgress.InfectedItem} {Localizer.GetString("IDS_INFECTEDIN")} {this.ScanProgress.TotalValues} {Localizer.GetString("IDS_ITEMS")} {Localizer.GetString("IDS_FOUND_MESSAGE_AND")} {this.ScanProgress.RemainingValue} {Localizer.GetString("IDS_ITEMSAREREMAINING")}");
+                        DialogNotifier.ShowMessage(StringResources.GetString("IDS_APPNAME"), (this.ScanProgress.InfectedItem == 1) ? $"{this.ScanProgress.InfectedItem} {StringResources.GetString("IDS_1INFECTEDIN")} {this.ScanProgress.TotalValues} {StringResources.GetString("IDS_ITEMS")} {StringResources.GetString("IDS_FOUND_MESSAGE_AND")} {this.ScanProgress.RemainingValue} {StringResources.GetString("IDS_ITEMSAREREMAINING")}" : $"{this.ScanProgress.InfectedItem} {StringResources.GetString("IDS_INFECTEDIN")} {this.ScanProgress.TotalValues} {StringResources.GetString("IDS_ITEMS")} {StringResources.GetString("IDS_FOUND_MESSAGE_AND")} {this.ScanProgress.RemainingValue} {StringResources.GetString("IDS_ITEMSAREREMAINING")}");
                         // Remembering the count means each increase produces at most one popup.
                         this.ScanProgress.OldStatus = this.ScanProgress.InfectedItem;
                     }
@@ -668,7 +668,7 @@ namespace TotalSecurity.Views {
                     this.RefreshScanStatus();
                 });
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|oMainScanner_DisplayScanItem|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMainScanner_DisplayScanItem|", ex);
             }
         }
 
@@ -678,7 +678,7 @@ namespace TotalSecurity.Views {
                     this.ScanProgress.InfectionStatus = e;
                 });
             } catch (Exception ex) {
-                AppHost.ErrorLogger.Log("MainWindowViewModel|oVirus_DisplayFound|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oVirus_DisplayFound|", ex);
             }
         }
 
@@ -689,7 +689,7 @@ namespace TotalSecurity.Views {
         {
             int index = -1;
             bool pu;
-            return AppHost.FileHelper.FindThreat(mvein, F, out pu, out index);
+            return RegionCatalog.Helper.FindThreat(mvein, F, out pu, out index);
         }
     }
 }

@@ -22,7 +22,7 @@ using TotalSecurityEngine.Data;
 
 namespace TotalSecurity.Views
 {
-	public sealed partial class MainWindowViewModel : ViewModelBase
+	public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
 		/// <summary>
 		/// Opens the requested view in the slider. Any exception is logged, and no slider is opened
@@ -97,13 +97,13 @@ namespace TotalSecurity.Views
 				case WindowView.FreeTrailInAPP:
 					if (!SizeFormatter.IsInternetAvailable())
 					{
-						DialogNotifier.ShowDialog(AppHost.GetAppTitle(), Localizer.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
+						DialogNotifier.ShowDialog(AppHost.GetAppTitle(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
 						currentScreen = cEnumsAll.ScreenAction.Overview;
 						return;
 					}
 					if (AppHost.PlanInfo == null)
 					{
-						DialogNotifier.ShowDialog(AppHost.GetAppTitle(), Localizer.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
+						DialogNotifier.ShowDialog(AppHost.GetAppTitle(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
 						currentScreen = cEnumsAll.ScreenAction.Overview;
 						return;
 					}
@@ -140,7 +140,7 @@ namespace TotalSecurity.Views
 					{
 						// An exception here is only logged; the method still goes on to open the
 						// slider.
-						AppHost.ErrorLogger.Log("MainWindowViewModel|ShowSliderNags|Inner|FreeTrailInAPP|", exception);
+						RegionCatalog.Logger.LogError("MainWindowViewModel|ShowSliderNags|Inner|FreeTrailInAPP|", exception);
 					}
 					finally
 					{
@@ -155,7 +155,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|ShowSliderNags|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ShowSliderNags|", ex);
 			}
 		}
 
@@ -168,7 +168,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|oNotifyIcon_BalloonTipClicked|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|oNotifyIcon_BalloonTipClicked|", ex);
 			}
 		}
 
@@ -185,12 +185,12 @@ namespace TotalSecurity.Views
 				else
 				{
 					ShowMainWindow();
-					DialogNotifier.ShowDialog(AppHost.GetAppTitle(), Localizer.GetString("IDS_CLOSEAPPBUSY"), MessageButtons.OK, false, false);
+					DialogNotifier.ShowDialog(AppHost.GetAppTitle(), StringResources.GetString("IDS_CLOSEAPPBUSY"), MessageButtons.OK, false, false);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|oMenuItem_About_Click|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|oMenuItem_About_Click|", ex);
 			}
 		}
 
@@ -202,7 +202,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|bgGetPlans_DoWork|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|bgGetPlans_DoWork|", ex);
 			}
 		}
 
@@ -214,7 +214,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (AppHost.GetRegistryValue<int>("ishalf", 0) == 1)
+				if (RegionCatalog.GetRegistryValue<int>("ishalf", 0) == 1)
 				{
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate
 					{
@@ -224,7 +224,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|bgGetPlans_RunWorkerCompleted|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|bgGetPlans_RunWorkerCompleted|", ex);
 			}
 		}
 
@@ -245,7 +245,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|CloseSplash|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|CloseSplash|", ex);
 			}
 		}
 
@@ -272,7 +272,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|IsShowFreeTrialInApp|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|IsShowFreeTrialInApp|", ex);
 			}
 			return isShow;
 		}
@@ -293,7 +293,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|GetAccountDetails|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|GetAccountDetails|", ex);
 			}
 			finally
 			{
@@ -331,7 +331,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|GetOrderDetails|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|GetOrderDetails|", ex);
 			}
 			finally
 			{
@@ -354,9 +354,9 @@ namespace TotalSecurity.Views
 				{
 					return shown;
 				}
-				if (AppHost.License.GetLicenseInfo().GetSubscriptionType() == 1 && AppHost.License.GetLicenseInfo().GetRegStatus() == eRegStats.Registered)
+				if (RegionCatalog.Registration.GetDetails().GetKeyType() == 1 && RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 				{
-					AppHost.ErrorLogger.Log("Skipped Card Detail work Due to PaidSubscription and Register app");
+					RegionCatalog.Logger.LogInfo("Skipped Card Detail work Due to PaidSubscription and Register app");
 					return shown;
 				}
 				if (AppHost.IsAppBusy())
@@ -370,7 +370,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|ShowAccountWindow|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|ShowAccountWindow|", ex);
 				return shown;
 			}
 		}
@@ -385,16 +385,16 @@ namespace TotalSecurity.Views
 				// values stay as they were.
 				if (!string.IsNullOrEmpty(responseDetails.eml))
 				{
-					AppHost.SetRegistryValue("usreml", responseDetails.eml, RegistryValueKind.String);
-					AppHost.SetRegistryValue("usrid", Convert.ToString(responseDetails.userid), RegistryValueKind.String);
-					AppHost.SetRegistryValue("usrnm", responseDetails.fnm, RegistryValueKind.String);
-					AppHost.SetRegistryValue("dvid", Convert.ToString(responseDetails.dvid), RegistryValueKind.String);
+					RegionCatalog.SetRegistryValue("usreml", responseDetails.eml, RegistryValueKind.String);
+					RegionCatalog.SetRegistryValue("usrid", Convert.ToString(responseDetails.userid), RegistryValueKind.String);
+					RegionCatalog.SetRegistryValue("usrnm", responseDetails.fnm, RegistryValueKind.String);
+					RegionCatalog.SetRegistryValue("dvid", Convert.ToString(responseDetails.dvid), RegistryValueKind.String);
 				}
 				responseDetails = null;
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|FillUserDetails|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|FillUserDetails|", ex);
 			}
 		}
 
@@ -411,15 +411,15 @@ namespace TotalSecurity.Views
 					MinimizeToTray(false);
 				}
 				// The load task is removed on every start.
-				AppHost.Scheduler.DeleteSchedule(AppHost.GetLoadTaskName(), true);
+				RegionCatalog.TaskManager.DeleteSchedule(AppHost.GetLoadTaskName(), true);
 				AppHost.PlanInfo = LoadPlanInfo();
 				bool skipSignIn = false;
 				if (AppHost.Edition == cEnumsAll.EditionKind.Test)
 				{
-					AppHost.ErrorLogger.Log("Skipped Sign In and free trial activate");
+					RegionCatalog.Logger.LogInfo("Skipped Sign In and free trial activate");
 					skipSignIn = true;
 					// In the Test edition, activation is tried only while "fts" is 0 or missing.
-					if (AppHost.GetRegistryValue<int>("fts", 0) == 0)
+					if (RegionCatalog.GetRegistryValue<int>("fts", 0) == 0)
 					{
 						TryActivateNow(false);
 					}
@@ -430,7 +430,7 @@ namespace TotalSecurity.Views
 				OnAccessEnableDisable(true);
 				SizeFormatter.StartNetworkWatcher();
 				mainTimer.Enabled = true;
-				AppGlobals.Config.SetTrialState(AppHost.License.GetLicenseInfo().GetRegStatus() != eRegStats.Registered);
+				AppGlobals.Config.UpdateTrailStatus(RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
 				// Command arguments are copied only once. screenHistory is later set to null after
 				// "stby" and at the end of WindowLoadAfterComplete.
 				if (screenHistory == null)
@@ -441,12 +441,12 @@ namespace TotalSecurity.Views
 				{
 					// Start-up timers apply to unregistered copies and to registered ones with
 					// subscription type 2, unless PDL data is present.
-					if (AppHost.License.GetLicenseInfo().GetRegStatus() != eRegStats.Registered || (AppHost.License.GetLicenseInfo().GetRegStatus() == eRegStats.Registered && AppHost.License.GetLicenseInfo().GetSubscriptionType() == 2))
+					if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered || (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2))
 					{
-						AppHost.License.RefreshPdlInfo();
-						if (AppHost.License.PdlInfo != null && !AppHost.License.PdlInfo.IsEmpty())
+						RegionCatalog.Registration.LoadFreePlan();
+						if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive())
 						{
-							AppHost.ErrorLogger.Log("Skipped StartUp Nags : {0}", new object[1]
+							RegionCatalog.Logger.LogInfo("Skipped StartUp Nags : {0}", new object[1]
 							{
 								"User PDL-CD Founds"
 							});
@@ -462,22 +462,22 @@ namespace TotalSecurity.Views
 						}
 					}
 				}
-				if (AppHost.Settings.AutoLaunch)
+				if (RegionCatalog.Settings.AutoLaunch)
 				{
 					// The logon task is created only if it is missing. Turning AutoLaunch off
 					// deletes it.
-					if (!AppHost.Scheduler.IsScheduleTaskExists(AppHost.GetLaunchTaskName()))
+					if (!RegionCatalog.TaskManager.IsScheduleTaskExists(AppHost.GetLaunchTaskName()))
 					{
 						ScheduleInfo launchConfig = new ScheduleInfo();
-						launchConfig.SetProgramPath(AppHost.GetLaunchTaskTitle());
+						launchConfig.SetProgramPath(AppHost.GetUiExePath());
 						launchConfig.SetArguments("stplaunch");
 						launchConfig.SetTriggerType(TaskTriggerType.Logon);
-						AppHost.Scheduler.SetSchedule(launchConfig);
+						RegionCatalog.TaskManager.SetSchedule(launchConfig);
 					}
 				}
 				else
 				{
-					AppHost.Scheduler.DeleteSchedule(AppHost.GetLaunchTaskName(), true);
+					RegionCatalog.TaskManager.DeleteSchedule(AppHost.GetLaunchTaskName(), true);
 				}
 				CloseSplash();
 				if (!AppHost.IsPlanCheckDisabled)
@@ -524,7 +524,7 @@ namespace TotalSecurity.Views
 					trayIcon.Visible = false;
 					AppHost.IsTrayActive = false;
 					// The first-show flag is written before the screens open.
-					AppHost.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
+					RegionCatalog.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
 					ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 					ChangeScreen(cEnumsAll.ScreenAction.IntialUdateScreen, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 					trayIcon.Visible = true;
@@ -533,7 +533,7 @@ namespace TotalSecurity.Views
 				if (!IsPpiBuild() || AppHost.IsFirstShowDone() || (IsPpiBuild() && !IsAutoDbBuild()))
 				{
 					ShowUpgradeScreen(false);
-					AppHost.SetRegistryValue("isppi", 0, RegistryValueKind.DWord);
+					RegionCatalog.SetRegistryValue("isppi", 0, RegistryValueKind.DWord);
 				}
 				if (AppHost.IsUpgradeFirstShow)
 				{
@@ -601,7 +601,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|WindowLoadCompleted|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|WindowLoadCompleted|", ex);
 			}
 		}
 
@@ -614,7 +614,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				AppHost.IsUpgradeFirstShow = false;
-				short accountFlag = AppHost.License.GetAccountFlag();
+				short accountFlag = RegionCatalog.Registration.GetAccountFlag();
 				// My Account is shown only when the account flag equals 1.
 				IsShowMyAccount = accountFlag == 1;
 				// A pending driver install takes precedence over every launch argument and starts
@@ -638,19 +638,19 @@ namespace TotalSecurity.Views
 							if (!AppHost.IsAppBusy())
 							{
 								WindowUtils.ShowMainWindow();
-								if (AppHost.License.GetLicenseInfo().GetRegStatus() == eRegStats.Registered)
+								if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 								{
 									if (screenHistory.Contains("scnq"))
 									{
-										AppHost.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan;
+										RegionCatalog.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan;
 									}
 									else if (screenHistory.Contains("scnc"))
 									{
-										AppHost.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.CustomScan;
+										RegionCatalog.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.CustomScan;
 									}
 									else if (screenHistory.Contains("scnd"))
 									{
-										AppHost.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.DeepScan;
+										RegionCatalog.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.DeepScan;
 									}
 									ChangeScreen(cEnumsAll.ScreenAction.Scan, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 									StartCompleteScan(null);
@@ -671,28 +671,28 @@ namespace TotalSecurity.Views
 							{
 								MinimizeToTray(false);
 								// The minimize task is removed once it has been used.
-								AppHost.Scheduler.DeleteSchedule(AppHost.GetMinimizeTaskName(), false);
+								RegionCatalog.TaskManager.DeleteSchedule(AppHost.GetMinimizeTaskName(), false);
 							}
 							if (AppHost.GetCommandArgs().Contains("rebootshow"))
 							{
 								try
 								{
-									AppHost.Scheduler.DeleteSchedule(AppHost.GetRebootTaskName(), true);
+									RegionCatalog.TaskManager.DeleteSchedule(AppHost.GetRebootTaskName(), true);
 									ShowMainWindow();
 									ChangeScreen(cEnumsAll.ScreenAction.Finish, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 								}
 								catch (Exception exception)
 								{
-									AppHost.ErrorLogger.Log("MainWindowViewModel|ShowApplication| show on top|", exception);
+									RegionCatalog.Logger.LogError("MainWindowViewModel|ShowApplication| show on top|", exception);
 								}
 							}
 							else
 							{
-								AppHost.ErrorLogger.Log(string.Join(",", AppHost.GetCommandArgs().ToArray()));
+								RegionCatalog.Logger.LogInfo(string.Join(",", AppHost.GetCommandArgs().ToArray()));
 								if (AppHost.GetCommandArgs().Contains("/cntxtmenu"))
 								{
 									WindowUtils.ShowMainWindow();
-									if (AppHost.License.GetLicenseInfo().GetRegStatus() == eRegStats.Registered)
+									if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 									{
 										// Arguments are stripped of slashes. The first two entries
 										// are removed, index 1 before index 0 so that the second
@@ -703,16 +703,16 @@ namespace TotalSecurity.Views
 										List<string> list = AppHost.GetCommandArgs().Select(StripSlashes).ToList();
 										foreach (string item in list)
 										{
-											AppHost.ErrorLogger.Log("Context Menu Path : {0}", new object[1]
+											RegionCatalog.Logger.LogInfo("Context Menu Path : {0}", new object[1]
 											{
 												item
 											});
 										}
 										list.RemoveAt(1);
 										list.RemoveAt(0);
-										if (AppHost.Settings.SetCustomScanSettings(list))
+										if (RegionCatalog.Settings.SetCustomScanSettings(list))
 										{
-											AppHost.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.ContextMenuScan;
+											RegionCatalog.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.ContextMenuScan;
 											ChangeScreen(cEnumsAll.ScreenAction.Scan, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 											StartCompleteScan(null);
 										}
@@ -724,7 +724,7 @@ namespace TotalSecurity.Views
 										OpenActivationNag(null);
 									}
 								}
-								else if (AppHost.Settings.AutoScan || AppHost.GetCommandArgs().Contains("firstshow") || AppHost.GetCommandArgs().Contains("bgshow"))
+								else if (RegionCatalog.Settings.AutoScan || AppHost.GetCommandArgs().Contains("firstshow") || AppHost.GetCommandArgs().Contains("bgshow"))
 								{
 									if (AppHost.GetCommandArgs().Contains("firstshow"))
 									{
@@ -738,9 +738,9 @@ namespace TotalSecurity.Views
 										}
 										if (AppHost.IsFirstShowDone())
 										{
-											if (AppHost.License.GetLicenseInfo().GetRegStatus() == eRegStats.Registered)
+											if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 											{
-												AppHost.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan;
+												RegionCatalog.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan;
 												ChangeScreen(cEnumsAll.ScreenAction.Scan, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 												StartCompleteScan(null);
 											}
@@ -754,7 +754,7 @@ namespace TotalSecurity.Views
 											// Boxed bool passed to the Update screen. It is set to
 											// false when UpdateViewModel shows the protected
 											// screen itself.
-											object showProtected = AppHost.License.GetLicenseInfo().GetRegStatus() == eRegStats.Registered;
+											object showProtected = RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered;
 											if (IsPpiBuild() && IsAutoDbBuild())
 											{
 												if (UpdateViewModel != null)
@@ -764,25 +764,25 @@ namespace TotalSecurity.Views
 												}
 												// The PPI and auto-DB flags are cleared so this path
 												// runs only once.
-												AppHost.SetRegistryValue("isppi", 0, RegistryValueKind.DWord);
-												AppHost.SetRegistryValue("isautodb", 0, RegistryValueKind.DWord);
+												RegionCatalog.SetRegistryValue("isppi", 0, RegistryValueKind.DWord);
+												RegionCatalog.SetRegistryValue("isautodb", 0, RegistryValueKind.DWord);
 											}
-											AppHost.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
+											RegionCatalog.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
 											AppHost.AutoStartUpdate = true;
 											ChangeScreen(cEnumsAll.ScreenAction.Update, false, showProtected);
 										}
 									}
 									else if (AppHost.GetCommandArgs().Contains("minimize"))
 									{
-										AppHost.ErrorLogger.Log("Skip auto scan : {0}", new object[1]
+										RegionCatalog.Logger.LogInfo("Skip auto scan : {0}", new object[1]
 										{
 											"Minimize cmd received"
 										});
 										LoadInitialScreen();
 									}
-									else if (AppHost.License.GetLicenseInfo().GetRegStatus() == eRegStats.Registered)
+									else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 									{
-										AppHost.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan;
+										RegionCatalog.Settings.oScanSettings.ScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan;
 										ChangeScreen(cEnumsAll.ScreenAction.Scan, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 										StartCompleteScan(null);
 									}
@@ -794,7 +794,7 @@ namespace TotalSecurity.Views
 								else if (AppHost.GetCommandArgs().Contains("insdb"))
 								{
 									CreateWeeklySchedular();
-									AppHost.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
+									RegionCatalog.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
 									// Outside the Test edition this returns after scheduling and
 									// setting the flag, skipping the workers below.
 									if (!isTestEdition)
@@ -807,7 +807,7 @@ namespace TotalSecurity.Views
 								else if (AppHost.GetCommandArgs().Contains("onlyins"))
 								{
 									CreateWeeklySchedular();
-									AppHost.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
+									RegionCatalog.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
 									// Returns early only outside the Test edition and only when
 									// the account window was actually shown.
 									if (!isTestEdition && ShowAccountWindow())
@@ -829,7 +829,7 @@ namespace TotalSecurity.Views
 					{
 						cardDetailWorker.RunWorkerAsync();
 					}
-					else if (!updateSettingsWorker.IsBusy && !AppHost.Settings.oUpdateSettings.AutoUpdate)
+					else if (!updateSettingsWorker.IsBusy && !RegionCatalog.Settings.oUpdateSettings.AutoUpdate)
 					{
 						updateSettingsWorker.RunWorkerAsync();
 					}
@@ -838,7 +838,7 @@ namespace TotalSecurity.Views
 				// The firewall shield starts only on a registered copy, when the firewall is on or
 				// "firewallauto" is set, and while its worker is idle. Notices are turned off and
 				// a restart is marked pending first.
-				if ((AppHost.Settings.FireWallOn || AppHost.GetRegistryValue<bool>("firewallauto", false)) && AppHost.License.GetLicenseInfo().GetRegStatus() == eRegStats.Registered && !AccessSettings.ShieldsWorker.IsBusy)
+				if ((RegionCatalog.Settings.FireWallOn || RegionCatalog.GetRegistryValue<bool>("firewallauto", false)) && RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && !AccessSettings.ShieldsWorker.IsBusy)
 				{
 					AccessSettings.ShowNotices = false;
 					AccessSettings.IsRestartPending = true;
@@ -851,7 +851,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log($"MainWindowViewModel|WindowLoadAfterComplete|", ex);
+				RegionCatalog.Logger.LogError($"MainWindowViewModel|WindowLoadAfterComplete|", ex);
 			}
 		}
 	}

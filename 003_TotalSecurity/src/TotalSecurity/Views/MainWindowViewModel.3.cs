@@ -15,16 +15,16 @@ using MouseButtons = System.Windows.Forms.MouseButtons;
 
 namespace TotalSecurity.Views
 {
-	public sealed partial class MainWindowViewModel : ViewModelBase
+	public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
 		public void LoadLastScanResult()
 		{
 			try
 			{
-				AppHost.Settings.GetActiveProtectionSettings();
+				RegionCatalog.Settings.GetActiveProtectionSettings();
 				new InfectedItemStore();
 				oLastScannedLogDetails = new cLastScanSettings();
-				oLastScannedLogDetails = AppHost.Settings.GetLastScanDetails();
+				oLastScannedLogDetails = RegionCatalog.Settings.GetLastScanDetails();
 				if (oLastScannedLogDetails != null)
 				{
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate
@@ -40,7 +40,7 @@ namespace TotalSecurity.Views
 					// InfectionCount and every later branch use the reduced figure.
 					oLastScannedLogDetails.TotalErrorCount -= oLastScannedLogDetails.CleanTotalCount + oLastScannedLogDetails.ExcludeCount;
 					AppHost.InfectionCount = oLastScannedLogDetails.TotalErrorCount;
-					InfectionCleaned = string.Format(Localizer.GetString("IDS_INFECTION_CLEANED"), (oLastScannedLogDetails.CleanTotalCount + oLastScannedLogDetails.ExcludeCount).ToString());
+					InfectionCleaned = string.Format(StringResources.GetString("IDS_INFECTION_CLEANED"), (oLastScannedLogDetails.CleanTotalCount + oLastScannedLogDetails.ExcludeCount).ToString());
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate
 					{
 						UpdateLastScanSummary();
@@ -63,17 +63,17 @@ namespace TotalSecurity.Views
 					{
 						if (oLastScannedLogDetails.CleanTotalCount + oLastScannedLogDetails.ExcludeCount > 0)
 						{
-							ScanProgress.Total_FileSystemCountText = string.Format(Localizer.GetString("IDS_PCONRISK"), oLastScannedLogDetails.CleanTotalCount + oLastScannedLogDetails.ExcludeCount, detectedCount);
+							ScanProgress.Total_FileSystemCountText = string.Format(StringResources.GetString("IDS_PCONRISK"), oLastScannedLogDetails.CleanTotalCount + oLastScannedLogDetails.ExcludeCount, detectedCount);
 						}
 						else
 						{
 							// Uses the singular text for exactly one item.
-							ScanProgress.Total_FileSystemCountText = ((oLastScannedLogDetails.TotalErrorCount != 1) ? string.Format(Localizer.GetString("IDS_DETECTEDITEM"), oLastScannedLogDetails.TotalErrorCount) : string.Format(Localizer.GetString("IDS_DETECTEDITEM_S"), oLastScannedLogDetails.TotalErrorCount));
+							ScanProgress.Total_FileSystemCountText = ((oLastScannedLogDetails.TotalErrorCount != 1) ? string.Format(StringResources.GetString("IDS_DETECTEDITEM"), oLastScannedLogDetails.TotalErrorCount) : string.Format(StringResources.GetString("IDS_DETECTEDITEM_S"), oLastScannedLogDetails.TotalErrorCount));
 						}
 					}
 					else
 					{
-						ScanProgress.Total_FileSystemCountText = string.Format(Localizer.GetString("IDS_CLEANEDITEM"), oLastScannedLogDetails.CleanTotalCount + oLastScannedLogDetails.ExcludeCount);
+						ScanProgress.Total_FileSystemCountText = string.Format(StringResources.GetString("IDS_CLEANEDITEM"), oLastScannedLogDetails.CleanTotalCount + oLastScannedLogDetails.ExcludeCount);
 						if (DeleteInProgress)
 						{
 							ScanProgress.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionNotFoundGreen;
@@ -118,7 +118,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("OverviewViewModel|LoadLastScanResult|", ex);
+				RegionCatalog.Logger.LogError("OverviewViewModel|LoadLastScanResult|", ex);
 			}
 			finally
 			{
@@ -134,7 +134,7 @@ namespace TotalSecurity.Views
 			context.owner = this;
 			try
 			{
-				AppHost.Settings.GetActiveProtectionSettings();
+				RegionCatalog.Settings.GetActiveProtectionSettings();
 				DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate
 				{
 					context.Apply();
@@ -142,7 +142,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("OverviewViewModel|LoadLastScanResult|", ex);
+				RegionCatalog.Logger.LogError("OverviewViewModel|LoadLastScanResult|", ex);
 			}
 		}
 
@@ -154,7 +154,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("OverviewViewModel|StartScan|", ex);
+				RegionCatalog.Logger.LogError("OverviewViewModel|StartScan|", ex);
 			}
 		}
 
@@ -169,7 +169,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("OverviewViewModel|ShowStopButton|", ex);
+				RegionCatalog.Logger.LogError("OverviewViewModel|ShowStopButton|", ex);
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|DisplayScanItem|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|DisplayScanItem|", ex);
 			}
 		}
 
@@ -199,10 +199,10 @@ namespace TotalSecurity.Views
 				ShowMainWindow();
 				// The after-clean dialog appears only for registered licence type 2, and only if
 				// there is no offer or the offer allows showing.
-				if (AppHost.License.GetLicense().GetRegStatus() == eRegStats.Registered && AppHost.License.GetLicense().GetLicenseType() == 2)
+				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 				{
-					AppHost.License.RefreshOffer();
-					if (AppHost.License.Offer == null || AppHost.License.Offer.CanShow())
+					RegionCatalog.Registration.RefreshOffer();
+					if (RegionCatalog.Registration.Offer == null || RegionCatalog.Registration.Offer.CanShow())
 					{
 						DialogNotifier.ShowAppDialog(WindowView.AfterCleanNag, true, null, ProtectionEnums.PageFlags.None, true);
 					}
@@ -214,7 +214,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|ShowCleanFinish|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ShowCleanFinish|", ex);
 			}
 		}
 
@@ -248,23 +248,23 @@ namespace TotalSecurity.Views
 					{
 						// The flag is written only when unresolved infections remain after the
 						// reload.
-						AppHost.SetRegistryValue<int>("scancmpt", 1, RegistryValueKind.DWord);
+						RegionCatalog.SetRegistryValue<int>("scancmpt", 1, RegistryValueKind.DWord);
 					}
 					CleanView.PlayStateAnimation(ProtectionEnums.ScanAction.StopScan);
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate
 					{
 						ShowInfectionFoundScreen();
 					});
-					ShowShellTrayIcon(3, AppHost.GetProductName(), string.Format(Localizer.GetString("IDS_SCAN_TRAY_MESSAGE"), AppHost.InfectionCount), ToolTipIcon.Warning, string.Format(Localizer.GetString("IDS_SCAN_TRAY_MESSAGE"), AppHost.InfectionCount));
+					ShowShellTrayIcon(3, RegionCatalog.GetProductName(), string.Format(StringResources.GetString("IDS_SCAN_TRAY_MESSAGE"), AppHost.InfectionCount), ToolTipIcon.Warning, string.Format(StringResources.GetString("IDS_SCAN_TRAY_MESSAGE"), AppHost.InfectionCount));
 				}
 				ScanProgress.CompleteScan();
 				SendLogToAccount();
 				// A zero "slts" value marks that no result has been saved yet. The save then runs
 				// on its own thread so this screen is not held up.
-				int firstScanSaved = AppHost.GetRegistryValue<int>("slts", 0);
+				int firstScanSaved = RegionCatalog.GetRegistryValue<int>("slts", 0);
 				if (firstScanSaved == 0)
 				{
-					AppHost.ErrorLogger.LogError("Save Result on First scan");
+					RegionCatalog.Logger.LogError("Save Result on First scan");
 					try
 					{
 						// This catch only covers failure to create or start the thread. Exceptions
@@ -276,7 +276,7 @@ namespace TotalSecurity.Views
 					}
 					catch (Exception ex)
 					{
-						AppHost.ErrorLogger.LogError("MainWindowViewModel|ShowScanFinishScreen|in save log on server|", ex);
+						RegionCatalog.Logger.LogError("MainWindowViewModel|ShowScanFinishScreen|in save log on server|", ex);
 					}
 				}
 				// Cleared before the window is shown. In silent mode the window stays hidden.
@@ -288,7 +288,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex2)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|ShowScanFinishScreen|", ex2);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ShowScanFinishScreen|", ex2);
 			}
 			finally
 			{
@@ -309,7 +309,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|SendLogToAccount", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|SendLogToAccount", ex);
 			}
 		}
 
@@ -339,7 +339,7 @@ namespace TotalSecurity.Views
 					// Shortened copies for display. The path is cut to 50 characters and the
 					// threat name to 22, and the full values stay in FilePath and Infectedby.
 					item.FilePathTrim = LegalDocuments.TrimPath(item.FilePath, 50);
-					item.oExtensionType = AppHost.FileHelper.GetExtensionType(item.FilePath);
+					item.oExtensionType = RegionCatalog.Helper.GetExtensionType(item.FilePath);
 					item.InfectedItemType = item.InfectedItemType.ToUpper();
 					item.InfectedByTrim = LegalDocuments.TrimText(item.Infectedby, 22);
 					item.Infectedby = item.Infectedby;
@@ -358,11 +358,11 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|UpdateMalwareFound|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|UpdateMalwareFound|", ex);
 			}
 			finally
 			{
-				LockHelper.ReleaseWriteLock(ScanResultLock);
+				EnumIterators.ReleaseWriteLockIfHeld(ScanResultLock);
 			}
 		}
 
@@ -376,7 +376,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|BeforeScanPreparation|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|BeforeScanPreparation|", ex);
 			}
 		}
 
@@ -396,7 +396,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|StartScanFromSetting|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|StartScanFromSetting|", ex);
 			}
 		}
 
@@ -411,7 +411,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|Minimize|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|Minimize|", ex);
 			}
 		}
 
@@ -421,7 +421,7 @@ namespace TotalSecurity.Views
 			// the app stays reachable.
 			if (showNotification)
 			{
-				ShowShellTrayIcon(3, AppHost.GetProductName(), Localizer.GetString("IDS_NOTIFY_TITLE"), ToolTipIcon.Info, AppHost.ProductTitle);
+				ShowShellTrayIcon(3, RegionCatalog.GetProductName(), StringResources.GetString("IDS_NOTIFY_TITLE"), ToolTipIcon.Info, AppHost.ProductTitle);
 			}
 			App.mainWindow.Hide();
 			trayIcon.Visible = true;
@@ -434,45 +434,45 @@ namespace TotalSecurity.Views
 			{
 				// An unregistered copy always has real-time protection forced off and saved before
 				// the toggle state is read.
-				if (AppHost.License.GetLicense().GetRegStatus() != eRegStats.Registered)
+				if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
 				{
-					AppHost.Settings.OnAccessOn = false;
-					AppHost.Settings.SetActiveProtectionSettings();
+					RegionCatalog.Settings.OnAccessOn = false;
+					RegionCatalog.Settings.SetActiveProtectionSettings();
 				}
 				protectionToggle.Enabled = enabled;
 				if (enabled)
 				{
-					AppHost.Settings.GetActiveProtectionSettings();
+					RegionCatalog.Settings.GetActiveProtectionSettings();
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate
 					{
 						UpdateRealTimeProtectionText();
 					});
 					// Tag 1 means protection is on, and the item then offers to disable it. Tag 0
 					// offers to enable it.
-					if (AppHost.Settings.OnAccessOn)
+					if (RegionCatalog.Settings.OnAccessOn)
 					{
 						protectionToggle.caption = "U";
-						protectionToggle.Text = Localizer.GetString("IDS_DISABLEREALTIME");
+						protectionToggle.Text = StringResources.GetString("IDS_DISABLEREALTIME");
 						protectionToggle.Tag = 1;
 					}
 					else
 					{
 						protectionToggle.caption = "Y";
-						protectionToggle.Text = Localizer.GetString("IDS_ENABLEREALTIME");
+						protectionToggle.Text = StringResources.GetString("IDS_ENABLEREALTIME");
 						protectionToggle.Tag = 0;
 					}
 				}
 				else
 				{
 					protectionToggle.caption = "Y";
-					protectionToggle.Text = Localizer.GetString("IDS_ENABLEREALTIME");
+					protectionToggle.Text = StringResources.GetString("IDS_ENABLEREALTIME");
 					protectionToggle.Tag = 0;
 				}
 				UpdateScanProgress(AppHost.InfectionCount);
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError(string.Format("MainWindowViewModel|OnAccessEnableDisable|"), ex);
+				RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|OnAccessEnableDisable|"), ex);
 			}
 		}
 
@@ -487,7 +487,7 @@ namespace TotalSecurity.Views
 				trayIcon.BalloonTipClicked += new EventHandler(OnBalloonTipClicked);
 				trayIcon.DoubleClick += new EventHandler(OnTrayDoubleClick);
 				trayIcon.MouseClick += new MouseEventHandler(OnTrayMouseClick);
-				trayIcon.Text = AppHost.GetProductName();
+				trayIcon.Text = RegionCatalog.GetProductName();
 				trayMenu = new ContextMenuStrip();
 				trayMenu.Renderer = new ToolStripProfessionalRenderer(new CustomColorTable());
 				trayMenu.ShowImageMargin = false;
@@ -502,43 +502,43 @@ namespace TotalSecurity.Views
 				trayMenu.Items.Add(statusLabel);
 				openAppItem = new StyledMenuItem(false, false, false);
 				openAppItem.caption = "6";
-				openAppItem.Text = Localizer.GetString("IDS_OPEN_APP");
+				openAppItem.Text = StringResources.GetString("IDS_OPEN_APP");
 				openAppItem.Click += new EventHandler(OnAppMenuClick);
 				trayMenu.Items.Add(openAppItem);
 				cleanButtonControl = new StyledMenuItem(false, false, false);
 				cleanButtonControl.caption = "F";
 				cleanButtonControl.Click += new EventHandler(OnFullScanClick);
-				cleanButtonControl.Text = Localizer.GetString("IDS_SCANTYPE_TITLE3");
+				cleanButtonControl.Text = StringResources.GetString("IDS_SCANTYPE_TITLE3");
 				trayMenu.Items.Add(cleanButtonControl);
 				scanTypeTwoItem = new StyledMenuItem(false, false, false);
 				scanTypeTwoItem.caption = "G";
 				scanTypeTwoItem.Click += new EventHandler(OnQuickScanClick);
-				scanTypeTwoItem.Text = Localizer.GetString("IDS_SCANTYPE_TITLE2");
+				scanTypeTwoItem.Text = StringResources.GetString("IDS_SCANTYPE_TITLE2");
 				trayMenu.Items.Add(scanTypeTwoItem);
 				protectionToggle.Click += new EventHandler(OnDisableProtectionClick);
 				// Uses the stored TotalErrorCount as it is. Cleaned and excluded items are not
 				// subtracted here the way LoadLastScanResult subtracts them.
-				AppHost.InfectionCount = ((AppHost.Settings.GetLastScanDetails() != null) ? AppHost.Settings.GetLastScanDetails().TotalErrorCount : 0);
+				AppHost.InfectionCount = ((RegionCatalog.Settings.GetLastScanDetails() != null) ? RegionCatalog.Settings.GetLastScanDetails().TotalErrorCount : 0);
 				trayMenu.Items.Add(protectionToggle);
 				reportButtonControl = new StyledMenuItem(false, false, false);
 				reportButtonControl.caption = "3";
 				reportButtonControl.Click += new EventHandler(OnSettingsMenuClick);
-				reportButtonControl.Text = Localizer.GetString("IDS_SETTINGS");
+				reportButtonControl.Text = StringResources.GetString("IDS_SETTINGS");
 				trayMenu.Items.Add(reportButtonControl);
 				logsItem = new StyledMenuItem(false, false, true);
 				logsItem.caption = "l";
 				logsItem.Click += new EventHandler(OnHistoryClick);
-				logsItem.Text = Localizer.GetString("IDS_LOGS_LIST");
+				logsItem.Text = StringResources.GetString("IDS_LOGS_LIST");
 				trayMenu.Items.Add(logsItem);
 				checkUpdateItem = new StyledMenuItem(false, false, false);
 				checkUpdateItem.caption = "9";
 				checkUpdateItem.Click += new EventHandler(OnUpdateMenuClick);
-				checkUpdateItem.Text = Localizer.GetString("IDS_CHECK_FOR_UPDATE");
+				checkUpdateItem.Text = StringResources.GetString("IDS_CHECK_FOR_UPDATE");
 				trayMenu.Items.Add(checkUpdateItem);
 				aboutItem = new StyledMenuItem(false, false, false);
 				aboutItem.caption = "W";
 				aboutItem.Click += new EventHandler(OnAboutClicked);
-				aboutItem.Text = Localizer.GetString("IDS_ABOUT_US_TITLE");
+				aboutItem.Text = StringResources.GetString("IDS_ABOUT_US_TITLE");
 				aboutItem.isEmphasized = false;
 				trayMenu.Items.Add(aboutItem);
 				// The menu shows its items in the order they were added above.
@@ -547,7 +547,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError(string.Format("MainWindowViewModel|CreateShellTray|"), ex);
+				RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|CreateShellTray|"), ex);
 			}
 		}
 
@@ -570,7 +570,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError(string.Format("MainWindowViewModel|ChangeShellSize|"), ex);
+				RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|ChangeShellSize|"), ex);
 			}
 		}
 
@@ -583,7 +583,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError(string.Format("MainWindowViewModel|oNotifyIcon_DoubleClick|"), ex);
+				RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|oNotifyIcon_DoubleClick|"), ex);
 			}
 		}
 
@@ -613,7 +613,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError(string.Format("MainWindowViewModel|oNotifyIcon_MouseClick|"), ex);
+				RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|oNotifyIcon_MouseClick|"), ex);
 			}
 		}
 
@@ -625,7 +625,7 @@ namespace TotalSecurity.Views
 				if (!AppHost.IsSilentMode)
 				{
 					bool showBalloon = true;
-					string[] versionParts = Enumerable.ToArray(Enumerable.Take(AppHost.GetOsVersion().Split('.'), 2));
+					string[] versionParts = Enumerable.ToArray(Enumerable.Take(RegionCatalog.GetOsVersion().Split('.'), 2));
 					// Windows 10 and later hand the text to the background worker instead of a
 					// balloon. "10.0.x" gives major part 10. If the worker is still busy, this
 					// message is dropped. A version part that is not a number throws, and then
@@ -643,7 +643,7 @@ namespace TotalSecurity.Views
 						trayIcon.Visible = true;
 						if (!string.IsNullOrEmpty(toolTip))
 						{
-							LockHelper.SetNotifyIconText(trayIcon, toolTip);
+							EnumIterators.SetTooltipText(trayIcon, toolTip);
 						}
 						trayIcon.BalloonTipText = text;
 						trayIcon.BalloonTipTitle = title;
@@ -654,7 +654,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError(string.Format("MainWindowViewModel|ShowShellTrayIcon|"), ex);
+				RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|ShowShellTrayIcon|"), ex);
 			}
 		}
 
@@ -669,11 +669,11 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|UpdateMalwareFound|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|UpdateMalwareFound|", ex);
 			}
 			finally
 			{
-				LockHelper.ReleaseWriteLock(MalwareLock);
+				EnumIterators.ReleaseWriteLockIfHeld(MalwareLock);
 			}
 		}
 
@@ -686,11 +686,11 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|OnAccessShowCleanedNotification|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|OnAccessShowCleanedNotification|", ex);
 			}
 			finally
 			{
-				LockHelper.ReleaseWriteLock(CleanedItemsLock);
+				EnumIterators.ReleaseWriteLockIfHeld(CleanedItemsLock);
 			}
 		}
 
@@ -718,19 +718,19 @@ namespace TotalSecurity.Views
 				}
 				if (apply)
 				{
-					AppHost.Settings.LangID = context.language.GetLangId();
+					RegionCatalog.Settings.LangID = context.language.GetLangId();
 					// Null when no language record matches the new id.
-					AppHost.Settings.CurrentLanguage = Enumerable.FirstOrDefault(AppHost.Settings.LsLanguageSettings, context.IsLanguageMatchWf);
-					AppHost.Settings.SetGeneralSettings();
+					RegionCatalog.Settings.CurrentLanguage = Enumerable.FirstOrDefault(RegionCatalog.Settings.LsLanguageSettings, context.IsLanguageMatchWf);
+					RegionCatalog.Settings.SetGeneralSettings();
 					// Saved settings come first, then the reset flag, then the strings are
 					// reloaded in the new language.
-					AppHost.SetRegistryValue<int>("langreset", 1, RegistryValueKind.DWord);
+					RegionCatalog.SetRegistryValue<int>("langreset", 1, RegistryValueKind.DWord);
 					LoadLanguageStrings();
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|ChangeApplicationLanguage|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ChangeApplicationLanguage|", ex);
 			}
 			// True only when the user confirmed in the dialog. A change made without asking is
 			// applied but returns false.
@@ -741,8 +741,8 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				Localizer localizer = new Localizer();
-				localizer.Reload(true);
+				StringResources localizer = new StringResources();
+				localizer.LoadStringsFromDb(true);
 				oMainWindowModel.ResetAppName();
 				// Single throws when zero or several entries match. The error is logged and
 				// LangIndex keeps its old value.
@@ -750,7 +750,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|LoadLanguageStrings|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|LoadLanguageStrings|", ex);
 			}
 		}
 
@@ -760,15 +760,15 @@ namespace TotalSecurity.Views
 			{
 				// LoadLanguages reads LangAbv and the language list from these settings, so they
 				// must be loaded first.
-				AppHost.Settings.GetAllSettings();
+				RegionCatalog.Settings.GetAllSettings();
 				LoadLanguages();
-				Localizer localizer = new Localizer();
-				localizer.Reload(true);
+				StringResources localizer = new StringResources();
+				localizer.LoadStringsFromDb(true);
 				AppHost.ActivationPlan = GetActivationPlan();
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|LoadAllSettings|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|LoadAllSettings|", ex);
 			}
 		}
 
@@ -776,7 +776,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				List<LanguageInfo> lsLanguageSettings = AppHost.Settings.LsLanguageSettings;
+				List<LanguageInfo> lsLanguageSettings = RegionCatalog.Settings.LsLanguageSettings;
 				LanguageInfo english = new LanguageInfo();
 				english.SetKind(cEnumsAll.LanguageKind.English);
 				english.SetDefault(true);
@@ -787,19 +787,19 @@ namespace TotalSecurity.Views
 				english.FlagImagePath = "/TotalSecurity;;component/Resources/Images/en.png";
 				// English is appended on each call so there is always a fallback entry.
 				lsLanguageSettings.Add(english);
-				if (!string.IsNullOrEmpty(AppHost.Settings.LangAbv))
+				if (!string.IsNullOrEmpty(RegionCatalog.Settings.LangAbv))
 				{
-					AppHost.Settings.CurrentLanguage = Enumerable.FirstOrDefault(AppHost.Settings.LsLanguageSettings, IsCurrentLangAbv);
+					RegionCatalog.Settings.CurrentLanguage = Enumerable.FirstOrDefault(RegionCatalog.Settings.LsLanguageSettings, IsCurrentLangAbv);
 				}
 				// An empty LangAbv, or one with no matching language, falls back to English.
-				if (AppHost.Settings.CurrentLanguage == null)
+				if (RegionCatalog.Settings.CurrentLanguage == null)
 				{
-					AppHost.Settings.CurrentLanguage = Enumerable.FirstOrDefault(AppHost.Settings.LsLanguageSettings, IsEnglishLanguage);
+					RegionCatalog.Settings.CurrentLanguage = Enumerable.FirstOrDefault(RegionCatalog.Settings.LsLanguageSettings, IsEnglishLanguage);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|LoadLanguages|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|LoadLanguages|", ex);
 			}
 		}
 
@@ -819,35 +819,35 @@ namespace TotalSecurity.Views
 				// The checks run in order: main service, firewall service, then each executable in
 				// the install folder. The first failure stops the timer and reports a single
 				// message.
-				if (!AppHost.IsServiceInstalled(AppHost.ServiceName))
+				if (!AppHost.IsServiceInstalled(RegionCatalog.ServiceName))
 				{
 					refreshTimer.Dispose();
-					HandleAppServiceNotFound(Localizer.GetString("IDS_SERVICENOTFOUND"), true);
+					HandleAppServiceNotFound(StringResources.GetString("IDS_SERVICENOTFOUND"), true);
 					return;
 				}
 				if (!AppHost.IsServiceInstalled(AppHost.FirewallServiceName))
 				{
 					refreshTimer.Dispose();
-					HandleAppServiceNotFound(Localizer.GetString("IDS_SERVICENOTFOUND_FIREWALL"), true);
+					HandleAppServiceNotFound(StringResources.GetString("IDS_SERVICENOTFOUND_FIREWALL"), true);
 					return;
 				}
-				string path = Path.Combine(AppHost.GetInstallFolder(), string.Format("{0}.exe", AppHost.ServiceName));
+				string path = Path.Combine(RegionCatalog.GetInstallPath(), string.Format("{0}.exe", RegionCatalog.ServiceName));
 				if (!File.Exists(path))
 				{
 					refreshTimer.Dispose();
-					HandleAppServiceNotFound(Localizer.GetString("IDS_SERVICENOTFOUND"), true);
+					HandleAppServiceNotFound(StringResources.GetString("IDS_SERVICENOTFOUND"), true);
 					return;
 				}
-				path = Path.Combine(AppHost.GetInstallFolder(), string.Format("{0}.exe", AppHost.FirewallServiceName));
+				path = Path.Combine(RegionCatalog.GetInstallPath(), string.Format("{0}.exe", AppHost.FirewallServiceName));
 				if (!File.Exists(path))
 				{
 					refreshTimer.Dispose();
-					HandleAppServiceNotFound(Localizer.GetString("IDS_SERVICENOTFOUND_FIREWALL"), true);
+					HandleAppServiceNotFound(StringResources.GetString("IDS_SERVICENOTFOUND_FIREWALL"), true);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowsViewModel|RealTimeServiceStateCheckStatic()|{0}", ex);
+				RegionCatalog.Logger.LogError("MainWindowsViewModel|RealTimeServiceStateCheckStatic()|{0}", ex);
 			}
 		}
 
@@ -866,7 +866,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("RealTimeServiceStateCheck-Check Communication", ex);
+				RegionCatalog.Logger.LogError("RealTimeServiceStateCheck-Check Communication", ex);
 			}
 			try
 			{
@@ -882,7 +882,7 @@ namespace TotalSecurity.Views
 				{
 					return;
 				}
-				cEnums.eErrorCodes errorCode = AppGlobals.Config.GetServiceStatus();
+				cEnums.eErrorCodes errorCode = AppGlobals.Config.IsServiceRunning();
 				if (cEnums.eErrorCodes.SUCCESS == errorCode)
 				{
 					return;
@@ -893,9 +893,9 @@ namespace TotalSecurity.Views
 					CleanupTimer = null;
 				}
 				// Reconnects only when the service process is still running.
-				if (AppHost.IsServiceRunning(AppHost.ServiceName))
+				if (AppHost.IsServiceRunning(RegionCatalog.ServiceName))
 				{
-					AppGlobals.Config.Reconnect();
+					AppHost.IsClientConnected(true);
 				}
 				if (AppHost.IsBusy())
 				{
@@ -909,7 +909,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowsViewModel|RealTimeServiceStateCheck()|{0}", ex);
+				RegionCatalog.Logger.LogError("MainWindowsViewModel|RealTimeServiceStateCheck()|{0}", ex);
 			}
 			finally
 			{
@@ -921,7 +921,7 @@ namespace TotalSecurity.Views
 				// not held would throw.
 				if (realTimeCheckLock.IsWriteLockHeld)
 				{
-					LockHelper.ReleaseWriteLock(realTimeCheckLock);
+					EnumIterators.ReleaseWriteLockIfHeld(realTimeCheckLock);
 				}
 			}
 		}

@@ -13,7 +13,7 @@ using TotalSecurityEngine.Upgrader;
 
 namespace TotalSecurity.Views
 {
-    public sealed partial class MainWindowViewModel : ViewModelBase
+    public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         #region Public Methods
 
@@ -32,19 +32,19 @@ namespace TotalSecurity.Views
                 {
                     // On enable, dig runs only when the AppHost.cxj call for AppHost.cwl returns
                     // true; otherwise the result stays NONE.
-                    if (AppHost.cxj(AppHost.cwl, 5000, ref bServiceAlreadyRunning))
+                    if (AppHost.cxj(RegionCatalog.ServiceName, 5000, ref bServiceAlreadyRunning))
                     {
-                        mErrorCodes = AppGlobals.Config.dig();
+                        mErrorCodes = AppGlobals.Config.StartRealTimeProtection();
                     }
                 }
                 else
                 {
-                    mErrorCodes = AppGlobals.Config.dih();
+                    mErrorCodes = AppGlobals.Config.StopRealTimeProtection();
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowsViewModel|EnableDisableOnAccess()|{0}", ex);
+                RegionCatalog.Logger.LogError("MainWindowsViewModel|EnableDisableOnAccess()|{0}", ex);
             }
             return mErrorCodes;
         }
@@ -65,7 +65,7 @@ namespace TotalSecurity.Views
                 {
                     // Only turning protection on needs registration. Unregistered users get the
                     // main window and the activation nag, and the setting is left as it was.
-                    if (AppHost.css.jzl().kjq() != eRegStats.Registered)
+                    if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
                     {
                         WindowUtils.ShowMainWindow();
 
@@ -88,7 +88,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMenuItem_DisableProtection_Click|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMenuItem_DisableProtection_Click|", ex);
             }
         }
 
@@ -106,7 +106,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMenuItem_Setting_Click|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMenuItem_Setting_Click|", ex);
             }
         }
 
@@ -124,7 +124,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMenuItem_Setting_Click|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMenuItem_Setting_Click|", ex);
             }
 
         }
@@ -143,7 +143,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMenuItem_Setting_Click|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMenuItem_Setting_Click|", ex);
             }
         }
 
@@ -156,7 +156,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMenuItem_App_Click|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMenuItem_App_Click|", ex);
             }
         }
 
@@ -172,13 +172,13 @@ namespace TotalSecurity.Views
 
                     // ScanType must be set before the event. Full and quick scan raise the same
                     // QuickScan view and differ only by this setting.
-                    AppHost.csv.oScanSettings.ScanType = cEnums.eScanCategory.DeepScan;
+                    RegionCatalog.Settings.oScanSettings.ScanType = cEnums.eScanCategory.DeepScan;
                     OnMainWindowEvent(UiEnums.ScanView.QuickScan, null);
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMenuItem_FullScan_Click|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMenuItem_FullScan_Click|", ex);
             }
         }
 
@@ -192,13 +192,13 @@ namespace TotalSecurity.Views
                     ShowMainWindow();
                     WindowUtils.CloseOtherWindows("MainWindowWindow", true);
 
-                    AppHost.csv.oScanSettings.ScanType = cEnums.eScanCategory.QuickScan;
+                    RegionCatalog.Settings.oScanSettings.ScanType = cEnums.eScanCategory.QuickScan;
                     OnMainWindowEvent(UiEnums.ScanView.QuickScan, null);
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMenuItem_QuickScan_Click|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMenuItem_QuickScan_Click|", ex);
             }
         }
 
@@ -218,11 +218,11 @@ namespace TotalSecurity.Views
                     updateAction = new Action(displayItemUpdater.ApplyDisplayItem);
                 }
 
-                DispatcherHelper.byz(dispatcher0, updateAction);
+                DispatcherHelper.Invoke(dispatcher0, updateAction);
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMainScanner_ProgressChanged|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMainScanner_ProgressChanged|", ex);
             }
         }
 
@@ -268,7 +268,7 @@ namespace TotalSecurity.Views
                             {
                                 // Only a completed scan records scancmpt = 1 as a DWORD; a stopped
                                 // scan does not.
-                                AppHost.cxm<int>("scancmpt", 1, Microsoft.Win32.RegistryValueKind.DWord);
+                                RegionCatalog.SetRegistryValue<int>("scancmpt", 1, Microsoft.Win32.RegistryValueKind.DWord);
                             }
 
                             ShowScanFinishScreen();
@@ -276,22 +276,22 @@ namespace TotalSecurity.Views
                         break;
                     case eProgressType.ProgressError:
                         {
-                            AppHost.ErrorLogger.bbh("ProgressError {0}", Convert.ToString(p_ws.oProgressError));
+                            RegionCatalog.Logger.LogInfo("ProgressError {0}", Convert.ToString(p_ws.oProgressError));
                             string p = string.Empty;
                             switch (p_ws.oProgressError)
                             {
                                 case cEnums.eErrorCodes.SDK_NOT_INITIALIZED:
-                                    p = Localizer.ffj("IDS_UPATETAKEERROR");
+                                    p = StringResources.GetString("IDS_UPATETAKEERROR");
                                     break;
                                 case cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING:
-                                    p = Localizer.ffj("IDS_CLIENTSERVICEERROR");
+                                    p = StringResources.GetString("IDS_CLIENTSERVICEERROR");
                                     break;
                                 default:
-                                    p = Localizer.ffj("IDS_UNKNOWNERROR");
+                                    p = StringResources.GetString("IDS_UNKNOWNERROR");
                                     break;
                             }
 
-                            cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Config.dii();
+                            cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Config.IsServiceRunning();
                             // If dii reports SUCCESS, the error is only logged and the current
                             // screen stays.
                             if (cEnums.eErrorCodes.SUCCESS != eErrorCodes_)
@@ -301,7 +301,7 @@ namespace TotalSecurity.Views
                                 if (AppHost.cur == false)
                                 {
                                     WindowUtils.ShowMainWindow();
-                                    DialogNotifier.ShowDialog(Localizer.ffj("IDS_APPNAME"), p, MessageButtons.OK, false, false);
+                                    DialogNotifier.ShowDialog(StringResources.GetString("IDS_APPNAME"), p, MessageButtons.OK, false, false);
                                 }
                                 ShowScanFinishScreen();
                             }
@@ -313,7 +313,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oMainScanner_DisplayScanItem|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oMainScanner_DisplayScanItem|", ex);
             }
         }
 
@@ -327,51 +327,51 @@ namespace TotalSecurity.Views
             bool bResult = true;
             try
             {
-                cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Config.dii();
+                cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Config.IsServiceRunning();
                 if (cEnums.eErrorCodes.SUCCESS != eErrorCodes_)
                 {
-                    AppHost.FileHelper.dzx(AppHost.cwl);
+                    RegionCatalog.Helper.dzx(RegionCatalog.ServiceName);
                     Thread.Sleep(2500);
-                    bResult = AppHost.cxj(AppHost.cwl, 5000, true);
+                    bResult = AppHost.cxj(RegionCatalog.ServiceName, 5000, true);
                     if (!bResult)
                     {
-                        AppHost.ErrorLogger.bbh("Service Start Failed : {0}", "Retry again");
-                        bResult = AppHost.cxj(AppHost.cwl, 5000, true);
+                        RegionCatalog.Logger.LogInfo("Service Start Failed : {0}", "Retry again");
+                        bResult = AppHost.cxj(RegionCatalog.ServiceName, 5000, true);
                     }
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|RestartServiceifRequire|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|RestartServiceifRequire|", ex);
             }
             return bResult;
         }
 
         /// <summary>
-        /// Same sequence as RestartServiceIfRequired, but for AppHost.cwn, with the status taken
-        /// from AppGlobals.Session.ang.
+        /// Same sequence as RestartServiceIfRequired, but for AppHost.FirewallServiceName, with the status taken
+        /// from AppGlobals.Session.ProcessRequest.
         /// </summary>
         internal bool RestartFirewallServiceIfRequired()
         {
             bool bResult = true;
             try
             {
-                cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Session.ang();
+                cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Session.ProcessRequest();
                 if (cEnums.eErrorCodes.SUCCESS != eErrorCodes_)
                 {
-                    AppHost.FileHelper.dzx(AppHost.cwn);
+                    RegionCatalog.Helper.dzx(AppHost.FirewallServiceName);
                     Thread.Sleep(2500);
-                    bResult = AppHost.cxj(AppHost.cwn, 5000, true);
+                    bResult = AppHost.cxj(AppHost.FirewallServiceName, 5000, true);
                     if (!bResult)
                     {
-                        AppHost.ErrorLogger.bbh("F Service Start Failed : {0}", "Retry again");
-                        bResult = AppHost.cxj(AppHost.cwn, 5000, true);
+                        RegionCatalog.Logger.LogInfo("F Service Start Failed : {0}", "Retry again");
+                        bResult = AppHost.cxj(AppHost.FirewallServiceName, 5000, true);
                     }
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|RestartFirewallServiceifRequire|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|RestartFirewallServiceifRequire|", ex);
             }
             return bResult;
         }
@@ -388,18 +388,18 @@ namespace TotalSecurity.Views
                 InfectedItemStore eWrkIOConverter_ = new InfectedItemStore();
                 // Deleting first makes the file hold only this list, never entries left from an
                 // earlier clean.
-                if (File.Exists(AppHost.czs()))
+                if (File.Exists(RegionCatalog.GetInfectedItemsPath()))
                 {
-                    File.Delete(AppHost.czs());
+                    File.Delete(RegionCatalog.GetInfectedItemsPath());
                 }
 
-                eWrkIOConverter_.ckj<List<cInfectedItemData>>(p_items, AppHost.czs());
+                eWrkIOConverter_.ckj<List<cInfectedItemData>>(p_items, RegionCatalog.GetInfectedItemsPath());
                 eWrkIOConverter_ = null;
                 bResult = true;
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|SendInfectedFileToServer|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|SendInfectedFileToServer|", ex);
             }
             return bResult;
         }
@@ -417,7 +417,7 @@ namespace TotalSecurity.Views
 
             try
             {
-                AppHost.ErrorLogger.bbh("Cleaning : {0}", "Started");
+                RegionCatalog.Logger.LogInfo("Cleaning : {0}", "Started");
                 // Reset before cleaning, because RemoveFileFromList counts each cleaned item up
                 // from here.
                 itemCount = 0;
@@ -427,7 +427,7 @@ namespace TotalSecurity.Views
                     eAction = new Action(PrepareClean);
                 }
 
-                DispatcherHelper.byz(dispatcher, eAction);
+                DispatcherHelper.Invoke(dispatcher, eAction);
                 // DisableItem runs over this copy, so later changes to lstItems do not affect the
                 // loop.
                 List<cInfectedItemData> bInfectedItemList = ScanProgress.lstItems.ToList();
@@ -438,7 +438,7 @@ namespace TotalSecurity.Views
                 bInfectedItemList.ForEach(removeItemAction);
 
                 bool bIsRebootRequired = false;
-                if (AppHost.cxj(AppHost.cwl, 5000, ref bIsRebootRequired))
+                if (AppHost.cxj(RegionCatalog.ServiceName, 5000, ref bIsRebootRequired))
                 {
                     cleanupContext = new CleanupContext();
                     cleanupContext.owner = this;
@@ -446,7 +446,7 @@ namespace TotalSecurity.Views
                     {
                         // The argument is true only when the product is not registered: Registered
                         // gives 0 and so false, any other state gives 1 and so true.
-                        AppGlobals.Config.did((AppHost.css.jzl().kjq() == eRegStats.Registered ? 0 : 1) != 0);
+                        AppGlobals.Config.UpdateTrailStatus((RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered ? 0 : 1) != 0);
                     }
                     //Restart the Service if not running
                     if (!RestartServiceIfRequired())
@@ -472,20 +472,20 @@ namespace TotalSecurity.Views
                         eAction0 = new Action(ResetCleanButtons);
                     }
 
-                    DispatcherHelper.byz(dispatcher0, eAction0);
+                    DispatcherHelper.Invoke(dispatcher0, eAction0);
 
                     cleanupContext.copies = new List<cInfectedItemData>();
-                    DispatcherHelper.byz(Application.Current.Dispatcher, new Action(cleanupContext.CopyInfectedItems));
+                    DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(cleanupContext.CopyInfectedItems));
                     // copies is read as soon as the dispatch call returns, so CopyInfectedItems
                     // must have filled it by then.
                     SendInfectedFilesToServer(cleanupContext.copies);
-                    AppGlobals.Config.dij();
+                    AppGlobals.Config.RemoveInfectedFiles();
                     cleanupContext.copies = null;
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|RemoveFiles", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|RemoveFiles", ex);
             }
         }
 
@@ -508,22 +508,22 @@ namespace TotalSecurity.Views
                     eAction = new Action(removeFileContext.RemoveItem);
                 }
 
-                DispatcherHelper.byz(dispatcher, eAction);
+                DispatcherHelper.Invoke(dispatcher, eAction);
                 var dispatcher0 = Application.Current.Dispatcher;
                 if (eAction0 == null)
                 {
                     eAction0 = new Action(ShowCleanedCount);
                 }
 
-                DispatcherHelper.byz(dispatcher0, eAction0);
+                DispatcherHelper.Invoke(dispatcher0, eAction0);
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|RemoveFileFromList", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|RemoveFileFromList", ex);
             }
             finally
             {
-                LockHelper.dcr(ViewLock);
+                EnumIterators.ReleaseWriteLockIfHeld(ViewLock);
             }
         }
 
@@ -607,7 +607,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh(string.Format("MainWindowViewModel|IsScheduleScanParam|"), ex);
+                RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|IsScheduleScanParam|"), ex);
             }
             return ps;
         }
@@ -645,7 +645,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh(string.Format("MainWindowViewModel|IsRemediationParam|"), ex);
+                RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|IsRemediationParam|"), ex);
             }
             return ps;
         }
@@ -682,7 +682,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|IsAnimationOnOff", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|IsAnimationOnOff", ex);
             }
         }
 
@@ -705,17 +705,17 @@ namespace TotalSecurity.Views
                     eAction = new Action(instanceMessageContext.HandleMessage);
                 }
 
-                DispatcherHelper.byz(dispatcher, eAction);
+                DispatcherHelper.Invoke(dispatcher, eAction);
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh(string.Format("MainWindowViewModel|InstaneManager_MessageReceived|"), ex);
+                RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|InstaneManager_MessageReceived|"), ex);
             }
             finally
             {
                 // Cleared even when the dispatch throws.
-                if (AppHost.cvn != null)
-                    AppHost.cvn.Clear();
+                if (AppHost.PendingInstanceArgs != null)
+                    AppHost.PendingInstanceArgs.Clear();
             }
         }
 
@@ -753,7 +753,7 @@ namespace TotalSecurity.Views
                                 errorAction = new Action(NoOpDp);
                             }
 
-                            DispatcherHelper.byz(dispatcher, errorAction);
+                            DispatcherHelper.Invoke(dispatcher, errorAction);
                         }
                         break;
                     case cEnumsAll.InstallPhase.Initialize:
@@ -764,7 +764,7 @@ namespace TotalSecurity.Views
                                 initializeAction = new Action(NoOpDs);
                             }
 
-                            DispatcherHelper.byz(dispatcher0, initializeAction);
+                            DispatcherHelper.Invoke(dispatcher0, initializeAction);
                         }
                         break;
 
@@ -775,11 +775,11 @@ namespace TotalSecurity.Views
                         {
 
                             wcfCommunicationProgress wcfProgress_ = new wcfCommunicationProgress();
-                            wcfProgress_.CurrentFileName = Localizer.ffj("IDS_CLEANING_HEAD3");
+                            wcfProgress_.CurrentFileName = StringResources.GetString("IDS_CLEANING_HEAD3");
                             wcfProgress_.oScanAreas = cEnums.eScanAreas.Initialize;
                             wcfProgress_.ScanAreaProgress = i;
                             // Integer division, so TotalScanProgress drops any remainder.
-                            wcfProgress_.TotalScanProgress = wcfProgress_.ScanAreaProgress / Convert.ToInt16(cEnums.ScanStage.InitializeEngine);
+                            wcfProgress_.TotalScanProgress = wcfProgress_.ScanAreaProgress / Convert.ToInt16(cEnums.ScanStepWeight.InitializeEngine);
                             DisplayScanItem(wcfProgress_);
                             wcfProgress_ = null;
                             Thread.Sleep(50);
@@ -789,12 +789,12 @@ namespace TotalSecurity.Views
                         {
 
                             wcfCommunicationProgress wcfProgress_ = new wcfCommunicationProgress();
-                            wcfProgress_.CurrentFileName = Localizer.ffj("IDS_CLEANING_HEAD3");
+                            wcfProgress_.CurrentFileName = StringResources.GetString("IDS_CLEANING_HEAD3");
                             wcfProgress_.oScanAreas = cEnums.eScanAreas.Initialize;
                             // The code is halved before the same division as above, so 80 becomes
                             // 40.
                             wcfProgress_.ScanAreaProgress = e.GetCode() / 2;
-                            wcfProgress_.TotalScanProgress = wcfProgress_.ScanAreaProgress / Convert.ToInt16(cEnums.ScanStage.InitializeEngine);
+                            wcfProgress_.TotalScanProgress = wcfProgress_.ScanAreaProgress / Convert.ToInt16(cEnums.ScanStepWeight.InitializeEngine);
                             DisplayScanItem(wcfProgress_);
                             wcfProgress_ = null;
                         }
@@ -809,7 +809,7 @@ namespace TotalSecurity.Views
                                 installingAction = new Action(NoOpDu);
                             }
 
-                            DispatcherHelper.byz(dispatcher, installingAction);
+                            DispatcherHelper.Invoke(dispatcher, installingAction);
 
                         }
                         break;
@@ -822,7 +822,7 @@ namespace TotalSecurity.Views
                                 completedAction = new Action(NoOpDw);
                             }
 
-                            DispatcherHelper.byz(dispatcher, completedAction);
+                            DispatcherHelper.Invoke(dispatcher, completedAction);
                         }
                         break;
                     case cEnumsAll.InstallPhase.UpdateAborted:
@@ -833,14 +833,14 @@ namespace TotalSecurity.Views
                                 abortedAction = new Action(NoOpDy);
                             }
 
-                            DispatcherHelper.byz(dispatcher, abortedAction);
+                            DispatcherHelper.Invoke(dispatcher, abortedAction);
                         }
                         break;
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("UpdatorViewModel|oDownloadPgrogress|", ex);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|oDownloadPgrogress|", ex);
             }
 
         }
@@ -856,7 +856,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh(string.Format("MainWindowViewModel|ShutDownApplication|"), ex);
+                RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|ShutDownApplication|"), ex);
             }
         }
 
@@ -864,10 +864,10 @@ namespace TotalSecurity.Views
         {
             try
             {
-                AppHost.ErrorLogger.bbh("before firing url as silent build : ");
-                int firedCount = AppHost.cxk<int>("affired", 0);
-                string j = AppHost.cxk<string>("afterInstallUrl", "");
-                AppHost.ErrorLogger.bbh("firing url as silent build : " + j);
+                RegionCatalog.Logger.LogInfo("before firing url as silent build : ");
+                int firedCount = RegionCatalog.GetRegistryValue<int>("affired", 0);
+                string j = RegionCatalog.GetRegistryValue<string>("afterInstallUrl", "");
+                RegionCatalog.Logger.LogInfo("firing url as silent build : " + j);
                 // Fires only when a URL is stored and affired is 0; this method reads affired but
                 // never changes it.
                 if (!String.IsNullOrEmpty(j) && firedCount == 0)
@@ -879,7 +879,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("TrackInstallForSilent", ex);
+                RegionCatalog.Logger.LogError("TrackInstallForSilent", ex);
             }
         }
 
@@ -920,7 +920,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|CheckIfNotificationInstalled|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|CheckIfNotificationInstalled|", ex);
                 return false;
             }
 
@@ -962,7 +962,7 @@ namespace TotalSecurity.Views
                 // With no condition configured, every device qualifies.
                 if (!checkCountry && !checkOs && !checkInclusion && !checkExclusion && !checkInstalldays)
                 {
-                    AppHost.ErrorLogger.bbh("returning true CheckOfferIsValidforDevice  no validity condition found to compare");
+                    RegionCatalog.Logger.LogInfo("returning true CheckOfferIsValidforDevice  no validity condition found to compare");
                     return result;
                 }
                 // The device country is lowercased before an exact Contains, while entries are
@@ -970,38 +970,38 @@ namespace TotalSecurity.Views
                 var country = AppHost.cxk(true).ToLower();
                 if (checkCountry && !e.LsCountrySList.Contains(country))
                 {
-                    AppHost.ErrorLogger.bbh("CheckOfferIsValidforDevice| country not found return false | {0}, checked value {1}", e.UpgradeName, country);
+                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| country not found return false | {0}, checked value {1}", e.UpgradeName, country);
                     return false;
                 }
                 // Each OS entry is matched as a substring of the lowercased OS name;
                 // FirstOrDefault yields null when no entry fits.
                 if (checkOs && e.LsOSList.FirstOrDefault(e1 => AppHost.ctd.OS.ToLower().Contains(e1)) == null)
                 {
-                    AppHost.ErrorLogger.bbh("CheckOfferIsValidforDevice| os not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.ctd.OS.ToLower());
+                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| os not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.ctd.OS.ToLower());
                     return false;
                 }
 
                 if (checkInclusion && !e.InclusioncSrc.Contains(AppHost.dbg().ToLower()))
                 {
-                    AppHost.ErrorLogger.bbh("CheckOfferIsValidforDevice| InclusioncSrc not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.dbg().ToLower());
+                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| InclusioncSrc not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.dbg().ToLower());
                     return false;
                 }
                 if (checkExclusion && e.ExclusionSrc.Contains(AppHost.dbg().ToLower()))
                 {
-                    AppHost.ErrorLogger.bbh("CheckOfferIsValidforDevice| ExclusionSrc not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.dbg().ToLower());
+                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| ExclusionSrc not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.dbg().ToLower());
                     return false;
                 }
                 // The offer passes only once installDays reaches ShowAfterIntallDays; with 7, day
                 // 6 is rejected and day 7 passes.
                 if (checkInstalldays && installDays < e.ShowAfterIntallDays)
                 {
-                    AppHost.ErrorLogger.bbh("CheckOfferIsValidforDevice| ShowAfterIntallDays not found return false | {0} , checked value {1}", e.UpgradeName, installDays);
+                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| ShowAfterIntallDays not found return false | {0} , checked value {1}", e.UpgradeName, installDays);
                     return false;
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|CheckOfferIsValidforDevice|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|CheckOfferIsValidforDevice|", ex);
                 result = false;
             }
             return result;
@@ -1011,10 +1011,10 @@ namespace TotalSecurity.Views
         {
             try
             {
-                int delay = AppHost.cxk<int>("delay", 0);
+                int delay = RegionCatalog.GetRegistryValue<int>("delay", 0);
                 if (delay > 0)
                 {
-                    AppHost.ErrorLogger.bbh("setting delay for {0} min", delay);
+                    RegionCatalog.Logger.LogInfo("setting delay for {0} min", delay);
                     // The value is in minutes: 5 becomes 300000 ms and blocks the calling thread
                     // that long. Above 35791 minutes the int product overflows; a negative wrapped
                     // value makes Thread.Sleep throw, and the catch logs it.
@@ -1023,7 +1023,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("SetDelay", ex);
+                RegionCatalog.Logger.LogError("SetDelay", ex);
             }
         }
 
@@ -1034,11 +1034,11 @@ namespace TotalSecurity.Views
             try
             {
                 // Defaults to false when the value is absent or reading it fails.
-                isPPI = AppHost.cxk<bool>("isppi", false);
+                isPPI = RegionCatalog.GetRegistryValue<bool>("isppi", false);
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("IsPPI", ex);
+                RegionCatalog.Logger.LogError("IsPPI", ex);
             }
             return isPPI;
         }
@@ -1049,11 +1049,11 @@ namespace TotalSecurity.Views
             try
             {
                 // Defaults to false when the value is absent or reading it fails.
-                isppi = AppHost.cxk<bool>("isautodb", false);
+                isppi = RegionCatalog.GetRegistryValue<bool>("isautodb", false);
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("IsAutoDB", ex);
+                RegionCatalog.Logger.LogError("IsAutoDB", ex);
             }
             return isppi;
         }
@@ -1070,12 +1070,12 @@ namespace TotalSecurity.Views
                     updateAction = new Action(UpdateTrialAndPhoneInfo);
                 }
 
-                DispatcherHelper.byz(dispatcher, updateAction);
+                DispatcherHelper.Invoke(dispatcher, updateAction);
 
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|SetScreenAccordingToActivationStatus|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|SetScreenAccordingToActivationStatus|", ex);
             }
         }
 
@@ -1093,7 +1093,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|CloseOpenSlider|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|CloseOpenSlider|", ex);
             }
         }
 

@@ -72,7 +72,7 @@ using DiscountLevel = TotalSecurityEngine.Base.cEnums.DiscountLevel;
 
 namespace TotalSecurity.Views
 {
-	public sealed partial class MainWindowViewModel : ViewModelBase
+	public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
         internal void CloseApp()
 		{
@@ -80,7 +80,7 @@ namespace TotalSecurity.Views
 			{
 				// A nonzero closeonexit shuts down. Otherwise any open slider is closed and the
 				// window goes to the tray. The shutdown delegate is created once and then reused.
-				if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+				if (Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("closeonexit", 0)))
 				{
                     Dispatcher dispatcher = Application.Current.Dispatcher;
                     System.Action action = closeAppAction;
@@ -88,7 +88,7 @@ namespace TotalSecurity.Views
 					{
 						action = (closeAppAction = new System.Action(ShutdownApplication));
 					}
-					UiDispatcher.byz(dispatcher, action);
+					DispatcherHelper.Invoke(dispatcher, action);
 				}
 				else
 				{
@@ -101,7 +101,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|CloseApp|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|CloseApp|", ex);
 			}
 		}
         private void StartDatabaseUpdate(bool isUserInitiated, bool showProgress, bool isForced)
@@ -115,7 +115,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh(string.Format("MainWindowViewModel|StartDatabaseUpdator|", new object[0]), ex);
+                RegionCatalog.Logger.LogError(string.Format("MainWindowViewModel|StartDatabaseUpdator|", new object[0]), ex);
             }
         }
         public void ShowOnAccessNotification<T>(T item)
@@ -130,7 +130,7 @@ namespace TotalSecurity.Views
                     notifier.grf = this;
                     notifier.gre = new cInfectedItemData();
                     notifier.gre = (cInfectedItemData)Convert.ChangeType(item, typeof(T));
-                    UiDispatcher.byz(Application.Current.Dispatcher, new System.Action(notifier.grg));
+                    DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(notifier.grg));
                     notifier.gre = null;
                 }
                 else if (typeof(T) == typeof(List<cInfectedItemData>))
@@ -144,13 +144,13 @@ namespace TotalSecurity.Views
                     {
                         return;
                     }
-                    UiDispatcher.byz(Application.Current.Dispatcher, new System.Action(reporter.ReportCleanedItems));
+                    DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(reporter.ReportCleanedItems));
                     reporter.cleanedItems = null;
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowOnAccessNotification|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ShowOnAccessNotification|", ex);
                 // Any failure clears both pending notifications, not only the one this call
                 // handles.
                 this.pendingItemNotification = null;
@@ -171,11 +171,11 @@ namespace TotalSecurity.Views
                 {
                     action2 = (action = new System.Action(adder.AddManagedApp));
                 }
-                UiDispatcher.byz(dispatcher, action2);
+                DispatcherHelper.Invoke(dispatcher, action2);
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowFirewallNotification|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ShowFirewallNotification|", ex);
                 this.pendingItemNotification = null;
                 this.pendingFirewallNotification = null;
             }
@@ -193,7 +193,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|InitializeShellTrayForAnimation|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|InitializeShellTrayForAnimation|", ex);
             }
         }
         /// <summary>
@@ -239,7 +239,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|oShellTrayAnimaton_Timer_Elapsed|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|oShellTrayAnimaton_Timer_Elapsed|", ex);
             }
         }
 		public void AnimateShellTray(string message)
@@ -255,7 +255,7 @@ namespace TotalSecurity.Views
 					{
 						message = message.Substring(0, 62) + "..";
 					}
-					this.ShowShellTrayIcon(3, AppHost.cyw(), message, ToolTipIcon.Info, "");
+					this.ShowShellTrayIcon(3, RegionCatalog.GetProductName(), message, ToolTipIcon.Info, "");
 				}
                 this.trayIcon.Text = message;
                 this.trayIcon.Visible = true;
@@ -263,7 +263,7 @@ namespace TotalSecurity.Views
             }
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|AnimateShellTray|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|AnimateShellTray|", ex);
 			}
 		}
 		public void StopShellTrayAnimation()
@@ -271,12 +271,12 @@ namespace TotalSecurity.Views
 			try
 			{
                 this.animationTimer.Enabled = false;
-                this.trayIcon.Text = ((!AppHost.cur) ? AppHost.cyw() : ResourceStrings.ffj("IDS_NOTIFY_TITLE1"));
+                this.trayIcon.Text = ((!AppHost.cur) ? RegionCatalog.GetProductName() : StringResources.GetString("IDS_NOTIFY_TITLE1"));
                 this.trayIcon.Icon = Resources2.GetApplicationIcon();
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|StopShellTrayAnimation|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|StopShellTrayAnimation|", ex);
 			}
 		}
 		private void ActivateNow(object parameter)
@@ -287,7 +287,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|ActivateNow|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ActivateNow|", ex);
 			}
 		}
 		private void CreateWeeklySchedular()
@@ -325,7 +325,7 @@ namespace TotalSecurity.Views
 				}
 				ScheduleInfo scheduleConfig = new ScheduleInfo();
 				scheduleConfig.SetTaskName(AppHost.cxo());
-				scheduleConfig.SetProgramPath(AppHost.cze());
+				scheduleConfig.SetProgramPath(AppHost.GetUiExePath());
 				scheduleConfig.SetArguments("scnq");
 				scheduleConfig.SetTriggerType(TaskTriggerType.Weekly);
 				// A StartBoundary of now also fixes the time of day of every weekly run to the
@@ -335,11 +335,11 @@ namespace TotalSecurity.Views
 					DaysOfWeek = (DaysOfTheWeek)Convert.ToInt16(value),
 					StartBoundary = DateTime.Now
 				});
-				AppHost.cta.SetSchedule(scheduleConfig);
+				RegionCatalog.TaskManager.SetSchedule(scheduleConfig);
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|CreateWeeklySchedular|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|CreateWeeklySchedular|", ex);
 			}
 		}
 		private void EnableDisableSSL(bool enable)
@@ -350,16 +350,16 @@ namespace TotalSecurity.Views
 				// Disabling always passes false.
 				if (enable)
 				{
-					AppGlobals.Session.amy(AppHost.csv.GetFireWallSettings().IsAllowHTTPS);
+					AppGlobals.Session.StopFilterSsl(RegionCatalog.Settings.GetFireWallSettings().IsAllowHTTPS);
 				}
 				else
 				{
-					AppGlobals.Session.amy(enable);
+					AppGlobals.Session.StopFilterSsl(enable);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|EnableDisableSSL|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|EnableDisableSSL|", ex);
 			}
 		}
 		private void ToastNotificationDoWork(object sender, DoWorkEventArgs args)
@@ -375,7 +375,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgToastNotification_DoWork|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgToastNotification_DoWork|", ex);
 			}
 		}
 		private void ShowToastNotification(string message)
@@ -383,7 +383,7 @@ namespace TotalSecurity.Views
 			Process process = null;
 			try
 			{
-				string toastPath = Path.Combine(AppHost.cyo(), "ToastNotification.exe");
+				string toastPath = Path.Combine(RegionCatalog.GetInstallPath(), "ToastNotification.exe");
 				// When the helper file is missing, no toast appears and nothing is logged.
 				if (System.IO.File.Exists(toastPath))
 				{
@@ -408,7 +408,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowToastNotification|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ShowToastNotification|", ex);
 			}
 		}
 		/// <summary>
@@ -427,12 +427,12 @@ namespace TotalSecurity.Views
 			{
 				orderParam = cCdnOrderParam;
 				upgradeManager = new UpgradeManager();
-				if (AppHost.css == null)
+				if (RegionCatalog.Registration == null)
 				{
 					return result;
 				}
-				AppHost.css.jzm();
-				if ((AppHost.jqh(true).ToLower() != "us" && AppHost.jqh(true).ToLower() != "uk" && AppHost.jqh(true).ToLower() != "au") || (AppHost.css.jzl().kjq() != eRegStats.Trial || AppHost.css.jzl().kjs() > 5))
+				RegionCatalog.Registration.Reload();
+				if ((AppHost.jqh(true).ToLower() != "us" && AppHost.jqh(true).ToLower() != "uk" && AppHost.jqh(true).ToLower() != "au") || (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Trial || RegionCatalog.Registration.GetDetails().GetDaysInstalled() > 5))
 				{
 					return result;
 				}
@@ -445,11 +445,11 @@ namespace TotalSecurity.Views
 					{
 						return result;
 					}
-					AppHost.ErrorLogger.bbh(s, AppHost.dag(), false);
+					RegionCatalog.Logger.WriteToFile(s, AppHost.dag(), false);
 				}
-				if (!AppHost.ctc.cko<cCdnOrderParam>(ref cCdnOrderParam, AppHost.dag()))
+				if (!RegionCatalog.Serializer.cko<cCdnOrderParam>(ref cCdnOrderParam, AppHost.dag()))
 				{
-					AppHost.ErrorLogger.bbh("CheckActReminder()|curropt file downloaded unable to Deserialize skipping", new object[0]);
+					RegionCatalog.Logger.LogInfo("CheckActReminder()|curropt file downloaded unable to Deserialize skipping", new object[0]);
 					return result;
 				}
 				if (cCdnOrderParam != null)
@@ -460,7 +460,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh(string.Format("{0}|CheckActReminder()|exception:", this), ex);
+				RegionCatalog.Logger.LogError(string.Format("{0}|CheckActReminder()|exception:", this), ex);
 			}
 			finally
 			{
@@ -479,7 +479,7 @@ namespace TotalSecurity.Views
 			cCdnOrderParam cCdnOrderParam = null;
 			try
 			{
-				if (AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 1)
+				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 1)
 				{
 					this.resultToastTimer.Enabled = false;
 					return;
@@ -488,16 +488,16 @@ namespace TotalSecurity.Views
 				// always reach the notifiers.
 				if (!AppHost.cxj().Contains("firstshow") || Convert.ToInt32(this.resultToastTimer.Tag) != 0)
 				{
-					AppHost.css.jzq();
+					RegionCatalog.Registration.LoadFreePlan();
 					int viewCount = 1;
-					int nFoundItem = AppHost.csz.jfp().nFoundItem;
-					if (Convert.ToInt32(this.resultToastTimer.Tag) == 0 && !AppHost.jpc() && AppHost.css.jzl().kjq() == eRegStats.SubscriptionExpired && AppHost.css.jzl().iwk() == 2)
+					int nFoundItem = RegionCatalog.ScanHistory.jfp().nFoundItem;
+					if (Convert.ToInt32(this.resultToastTimer.Tag) == 0 && !AppHost.jpc() && RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired && RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 					{
 						LicenseManager.dsw.ShowStartupNotifier(false);
 					}
 					else if (!AppHost.jpc())
 					{
-						if (AppHost.cxd != (EditionKind)3 && !AppHost.jps() && AppHost.cxk<int>("dntshowact", 0) == 0)
+						if (AppHost.cxd != (EditionKind)3 && !AppHost.jps() && RegionCatalog.GetRegistryValue<int>("dntshowact", 0) == 0)
 						{
 							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.TrayAccountNotActivate, DiscountLevel.Unknown, null, null);
 						}
@@ -505,8 +505,8 @@ namespace TotalSecurity.Views
 						{
 							// aroview counts how many times the activation reminder has been
 							// shown.
-							viewCount = AppHost.cxk<int>("aroview", 0);
-							AppHost.cxm<int>("aroview", ++viewCount, RegistryValueKind.DWord);
+							viewCount = RegionCatalog.GetRegistryValue<int>("aroview", 0);
+							RegionCatalog.SetRegistryValue<int>("aroview", ++viewCount, RegistryValueKind.DWord);
 							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.activationreminder, DiscountLevel.Unknown, null, null);
 						}
 						else
@@ -519,7 +519,7 @@ namespace TotalSecurity.Views
 				// cth. Convert.ToInt32 rounds the day count to the nearest whole number. The
 				// 13,800,000 ms (230 minutes) is replaced by the "tosstnext" minutes when that
 				// value is positive. The second pass always turns the timer off.
-				if (Convert.ToInt32(DateTime.Now.Subtract(AppHost.css.jzl().kjy()).TotalDays) <= AppHost.cth && Convert.ToInt32(this.resultToastTimer.Tag) == 0)
+				if (Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetInstallDate()).TotalDays) <= AppHost.cth && Convert.ToInt32(this.resultToastTimer.Tag) == 0)
 				{
                     this.resultToastTimer.Enabled = true;
                     this.resultToastTimer.Interval = 13800000;
@@ -533,7 +533,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerResToaster_Tick|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|TimerResToaster_Tick|", ex);
 			}
 		}
 		/// <summary>
@@ -553,7 +553,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|SetTimersRuntime|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|SetTimersRuntime|", ex);
 			}
 		}
 		public void FirePixelInWeb2(string url, bool openInBrowser)
@@ -575,7 +575,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh(string.Format("FirePixelInWeb()|url:{0}", pixelFirer.url), ex);
+				RegionCatalog.Logger.LogError(string.Format("FirePixelInWeb()|url:{0}", pixelFirer.url), ex);
 			}
 		}
 		private void OnWebBrowserDocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs args)
@@ -589,7 +589,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckForALLUpgrade_DoWork|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgCheckForALLUpgrade_DoWork|", ex);
 			}
 		}
 		private void OnAllUpgradeCheckCompleted(object sender, RunWorkerCompletedEventArgs args)
@@ -600,7 +600,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckForALLUpgrade_RunWorkerCompleted|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgCheckForALLUpgrade_RunWorkerCompleted|", ex);
 			}
 		}
 		private void UpgradeAllUrl()
@@ -616,7 +616,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|UpgradeALLURL|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|UpgradeALLURL|", ex);
 			}
 		}
 		private void CheckPhoneAndAppUpdate()
@@ -630,7 +630,7 @@ namespace TotalSecurity.Views
 					WindowUtils.CloseOtherWindows("MainWindowWindow", true);
 					if (!NetworkChecker.cgi())
 					{
-						DialogNotifier.ShowDialog(AppHost.cyw(), ResourceStrings.ffj("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
+						DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
 						return;
 					}
 				}
@@ -638,16 +638,16 @@ namespace TotalSecurity.Views
 				string inAppPhone = ne.cnk();
 				// TELNO_INAPP is written even when empty, while TELNO keeps its old value when
 				// none is returned.
-				AppHost.cxm<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
+				RegionCatalog.SetRegistryValue<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
 				AppHost.cxn<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
 				bool isTELNO_Server = false;
 				string phoneNumber = this.upgradeChecker.cep(out isTELNO_Server);
 				if (!string.IsNullOrEmpty(phoneNumber))
 				{
-                    AppHost.cxm<string>("TELNO", phoneNumber, RegistryValueKind.String);
+                    RegionCatalog.SetRegistryValue<string>("TELNO", phoneNumber, RegistryValueKind.String);
 					AppHost.cxn<string>("TELNO", phoneNumber, RegistryValueKind.String);
 				}
-				AppHost.cxm<int>("ISTELNO", isTELNO_Server ? 1 : 0, RegistryValueKind.DWord);
+				RegionCatalog.SetRegistryValue<int>("ISTELNO", isTELNO_Server ? 1 : 0, RegistryValueKind.DWord);
 				this.SetScreenByActivation();
 				// Upgrade prompts are skipped while jpc() is true, but the phone values above are
 				// still saved.
@@ -671,7 +671,7 @@ namespace TotalSecurity.Views
 								else
 								{
 									Dispatcher dispatcher = Application.Current.Dispatcher;
-									UiDispatcher.byz(dispatcher, new System.Action(upgradePrompt.gql));
+									DispatcherHelper.Invoke(dispatcher, new System.Action(upgradePrompt.gql));
 								}
 								if (upgradePrompt.gqj)
 								{
@@ -693,7 +693,7 @@ namespace TotalSecurity.Views
 							{
 								if (this.isUserInitiated)
 								{
-									DialogNotifier.ShowDialog(AppHost.cyw(), ResourceStrings.ffj("IDS_APPUPTODATE"), MessageButtons.OK, false, false);
+									DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_APPUPTODATE"), MessageButtons.OK, false, false);
 								}
 								return;
 							}
@@ -706,7 +706,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|CheckPhoneandAppUpdate|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|CheckPhoneandAppUpdate|", ex);
 			}
 		}
 		private void OnUpdateCheckDoWork(object sender, DoWorkEventArgs args)
@@ -717,7 +717,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckForUpdate_DoWork|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgCheckForUpdate_DoWork|", ex);
 			}
 		}
 		private void CloseShell(object sender, RunWorkerCompletedEventArgs args)
@@ -728,11 +728,11 @@ namespace TotalSecurity.Views
 				// timer before dik() runs.
 				this.UpdateDbUpdateTimer();
 				this.SetNotificationSettings();
-				AppGlobals.Config.dik();
+				AppGlobals.Config.ReloadExcludeFiles();
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckForUpdate_RunWorkerCompleted|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgCheckForUpdate_RunWorkerCompleted|", ex);
 			}
 		}
 		internal void UpdateDbUpdateTimer()
@@ -745,7 +745,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|UpdateDbUpdateTimer|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|UpdateDbUpdateTimer|", ex);
 			}
 		}
 		internal void SetNotificationSettings()
@@ -754,10 +754,10 @@ namespace TotalSecurity.Views
 			{
 				cNotifyInfo cNotifyInfo = null;
 				bool useDefault = true;
-				if (AppHost.ctc.cko<cNotifyInfo>(ref cNotifyInfo, AppHost.czv()))
+				if (RegionCatalog.Serializer.cko<cNotifyInfo>(ref cNotifyInfo, AppHost.czv()))
 				{
 					List<cDateRangeConfig> dateRangeConfig = cNotifyInfo.DateRangeConfig;
-					int installedDays = AppHost.css.jzl().kjs();
+					int installedDays = RegionCatalog.Registration.GetDetails().GetDaysInstalled();
                     // The first range wins where StartInstalleDays ≤ installed days ≤
                     // EndInstalleDays, and an end of 0 means open-ended. With ranges 0–7 and 8–0,
                     // day 10 matches the second. A null DateRangeConfig throws here and is logged,
@@ -777,7 +777,7 @@ namespace TotalSecurity.Views
 					}
 					else
 					{
-						AppHost.ErrorLogger.bbh("MainWindowViewModel|SetNotificationSettings|no LsConfig for current daterange found| current install days :" + installedDays, new object[0]);
+						RegionCatalog.Logger.LogInfo("MainWindowViewModel|SetNotificationSettings|no LsConfig for current daterange found| current install days :" + installedDays, new object[0]);
 					}
 				}
 				// Falls back to the "tosoff" runtime value when the file cannot be read or no
@@ -790,7 +790,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|SetNotificationSettings|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|SetNotificationSettings|", ex);
 			}
 		}
 		private void OnNotificationTimerTick(object sender, System.EventArgs args)
@@ -812,11 +812,11 @@ namespace TotalSecurity.Views
 					{
                         this.notificationTimer.Interval = 60000 * this.currentDateRangeConfig.NextShowTime;
                         this.notificationTimer.Enabled = true;
-                        AppHost.ErrorLogger.bbh("next TimerShowNotification_Tick timer set at minutes :" + this.currentDateRangeConfig.NextShowTime, new object[0]);
+                        RegionCatalog.Logger.LogInfo("next TimerShowNotification_Tick timer set at minutes :" + this.currentDateRangeConfig.NextShowTime, new object[0]);
 					}
 					else
 					{
-						AppHost.ErrorLogger.bbh("next TimerShowNotification_Tick timer impressions exceeded stopping", new object[0]);
+						RegionCatalog.Logger.LogInfo("next TimerShowNotification_Tick timer impressions exceeded stopping", new object[0]);
 					}
 				}
 				else
@@ -825,25 +825,25 @@ namespace TotalSecurity.Views
 					// "tosoff" interval.
 					this.SetTimersRuntime(ref this.notificationTimer, "tosoff");
                     this.notificationTimer.Enabled = true;
-					AppHost.ErrorLogger.bbh("next TimerShowNotification_Tick timer check failed oFoundRange is null enabling timer to default settings", new object[0]);
+					RegionCatalog.Logger.LogInfo("next TimerShowNotification_Tick timer check failed oFoundRange is null enabling timer to default settings", new object[0]);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerShowNotification_Tick|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|TimerShowNotification_Tick|", ex);
 			}
 		}
 		public void CheckActivation()
 		{
 			try
 			{
-				LicenseManager.dsx.jmv();
+				LicenseManager.Instance.jmv();
 				string productDetails = new ServiceManager().GetProductDetails();
-				AppHost.css.fer(productDetails);
+				RegionCatalog.Registration.SaveProductDetails(productDetails);
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|CheckActivation|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|CheckActivation|", ex);
 			}
 		}
 		private void OnActivationCheckDoWork(object sender, DoWorkEventArgs args)
@@ -854,21 +854,21 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckActivation_DoWork|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgCheckActivation_DoWork|", ex);
 			}
 		}
 		private void ActivationCheckCompleted(object sender, RunWorkerCompletedEventArgs args)
 		{
 			try
 			{
-				AppHost.css.jzm();
+				RegionCatalog.Registration.Reload();
 				this.UpdateBottomStatus();
 				// did receives true for every status other than Registered.
-				AppGlobals.Config.did(AppHost.css.jzl().kjq() != eRegStats.Registered);
+				AppGlobals.Config.UpdateTrailStatus(RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|bgCheckActivation_RunWorkerCompleted|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgCheckActivation_RunWorkerCompleted|", ex);
 			}
 		}
 		/// <summary>
@@ -883,18 +883,18 @@ namespace TotalSecurity.Views
 			{
 				if (AppHost.jpc())
 				{
-					if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+					if (Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("closeonexit", 0)))
 					{
-						DialogNotifier.ShowDialog(AppHost.cyw(), ResourceStrings.ffj("IDS_CLOSEAPPBUSY"), MessageButtons.OK, false, false);
+						DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_CLOSEAPPBUSY"), MessageButtons.OK, false, false);
 					}
 					else
 					{
 						this.MinimizeToTray(false);
 					}
 				}
-				else if (AppHost.css.jzl().kjq() == eRegStats.Registered)
+				else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 				{
-					if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+					if (Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("closeonexit", 0)))
 					{
 						this.ConfirmExit();
 					}
@@ -905,7 +905,7 @@ namespace TotalSecurity.Views
 				}
 				else if (SliderUtils.IsSliderInWindow)
 				{
-					if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+					if (Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("closeonexit", 0)))
 					{
 						Dispatcher dispatcher = Application.Current.Dispatcher;
                         System.Action action = closeAfterDialogAction;
@@ -913,14 +913,14 @@ namespace TotalSecurity.Views
 						{
 							action = (closeAfterDialogAction = new System.Action(ShutdownApplicationG));
 						}
-						UiDispatcher.byz(dispatcher, action);
+						DispatcherHelper.Invoke(dispatcher, action);
 					}
 					else
 					{
 						this.MinimizeToTray(true);
 					}
 				}
-				else if (Convert.ToBoolean(AppHost.cxk<int>("closeonexit", 0)))
+				else if (Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("closeonexit", 0)))
 				{
 					this.ConfirmExit();
 				}
@@ -933,14 +933,14 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|Close|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|Close|", ex);
 			}
 		}
 		public void ConfirmExit()
 		{
 			try
 			{
-				DialogResult result = DialogNotifier.ShowDialog(ResourceStrings.ffj("IDS_APPNAME"), ResourceStrings.ffj("IDS_EXIT_APP"), MessageButtons.YesNo, true, false);
+				DialogResult result = DialogNotifier.ShowDialog(StringResources.GetString("IDS_APPNAME"), StringResources.GetString("IDS_EXIT_APP"), MessageButtons.YesNo, true, false);
 				// The purchase nag is closed before shutdown, and only after a Yes answer.
 				if (result == DialogResult.Yes)
 				{
@@ -955,12 +955,12 @@ namespace TotalSecurity.Views
 					{
 						action = (exitAppAction = new System.Action(ShutdownApplicationH));
 					}
-					UiDispatcher.byz(dispatcher, action);
+					DispatcherHelper.Invoke(dispatcher, action);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|Close|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|Close|", ex);
 			}
 		}
 		private void OnUpdateCheckTimerTick(object sender, System.EventArgs args)
@@ -980,7 +980,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerCheckForUpdate_Tick", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|TimerCheckForUpdate_Tick", ex);
 			}
 		}
 		private void OnDatabaseUpdateTimerTick(object sender, System.EventArgs args)
@@ -998,13 +998,13 @@ namespace TotalSecurity.Views
 					{
 						return;
 					}
-					AppHost.ErrorLogger.bbh("Call Database update timer", new object[0]);
+					RegionCatalog.Logger.LogInfo("Call Database update timer", new object[0]);
 					this.StartDatabaseUpdate(false, false, true);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerCheckForDatabaseUpdate_Tick|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|TimerCheckForDatabaseUpdate_Tick|", ex);
 			}
 		}
 		internal void ClearPendingState()
@@ -1016,12 +1016,12 @@ namespace TotalSecurity.Views
 			{
 				// Acts only when the status is Registered with iwk() 2 and kjw() false, or
 				// SubscriptionExpired. Any other status stops the timer.
-				if ((AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 2 && !AppHost.css.jzl().kjw()) || AppHost.css.jzl().kjq() == eRegStats.SubscriptionExpired)
+				if ((RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2 && !RegionCatalog.Registration.GetDetails().kjw()) || RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
 				{
 					if (!AppHost.jpc())
 					{
 						WindowUtils.CloseMessageDialogs();
-						if (AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 2)
+						if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 						{
 							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.DaysRemaning, DiscountLevel.Unknown, null, null);
 						}
@@ -1053,7 +1053,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|TimerTrialToaster_Tick|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|TimerTrialToaster_Tick|", ex);
 			}
 		}
 		public void SaveResultInRegistry()
@@ -1064,10 +1064,10 @@ namespace TotalSecurity.Views
 				if (ed.bcd())
 				{
 					Dispatcher dispatcher = Application.Current.Dispatcher;
-					UiDispatcher.byz(dispatcher, new System.Action(this.ShowCreateRestorePoint));
+					DispatcherHelper.Invoke(dispatcher, new System.Action(this.ShowCreateRestorePoint));
 					if (ed.bce())
 					{
-                        ed.bcd(AppHost.cyw(), ed.ef.Normal, out sequenceNumber);
+                        ed.bcd(RegionCatalog.GetProductName(), ed.ef.Normal, out sequenceNumber);
 					}
 					MemoryTrimmer.TrimMemory();
 				}
@@ -1078,7 +1078,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("cScanningEngine|SaveResultinRegistry|", ex);
+				RegionCatalog.Logger.LogError("cScanningEngine|SaveResultinRegistry|", ex);
 			}
 		}
 		public bool ShowHideHeaderForFreeSubscription(bool show)
@@ -1090,14 +1090,14 @@ namespace TotalSecurity.Views
 				{
                     this.IsShowBackButton = show;
 				}
-				AppHost.css.jzq();
+				RegionCatalog.Registration.LoadFreePlan();
 				// The red icon shows only when show is true, fep is null or kjl() is true, and the
 				// state is not Registered with iwk() 1.
-				if (AppHost.css.fep != null && !AppHost.css.fep.kjl())
+				if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive())
 				{
                     this.IsStartupManager_RedIconMove = false;
                 }
-				else if (AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 1)
+				else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 1)
 				{
 					this.IsStartupManager_RedIconMove = false;
                 }
@@ -1110,7 +1110,7 @@ namespace TotalSecurity.Views
             }
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowHideHeaderForFreeSubscription|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ShowHideHeaderForFreeSubscription|", ex);
 			}
 			// Always returns true, even after a logged exception.
 			return true;
@@ -1124,7 +1124,7 @@ namespace TotalSecurity.Views
 			{
 				result = false;
 			}
-			else if (AppHost.css.jzl().iwk() == 1)
+			else if (RegionCatalog.Registration.GetDetails().GetKeyType() == 1)
 			{
 				result = true;
 			}

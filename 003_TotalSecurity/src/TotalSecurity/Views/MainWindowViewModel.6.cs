@@ -35,20 +35,20 @@ namespace TotalSecurity.Views
 					if (cServEnumseKeyStatus == ActService.cServEnumseKeyStatus.KeyExpired)
 					{
 						// Only an expired key sets "fts"; an invalid key leaves it unchanged.
-						AppHost.SetRegistryValue<int>("fts", 1, RegistryValueKind.DWord);
+						RegionCatalog.SetRegistryValue<int>("fts", 1, RegistryValueKind.DWord);
 					}
 					// Registration is refreshed before its status is read below, so the identity
 					// check uses the new state.
-					AppHost.License.RefreshRegistration();
+					RegionCatalog.Registration.Reload();
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ExecuteRestorePointActionAlt));
 					this.UpdateMainMenuTab(AppHost.CurrentScreen);
-					if (AppHost.License.GetRegistration().GetStatus() == eRegStats.Registered)
+					if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 					{
-						AppGlobals.Config.SetTimelyCheckIdentity(false);
+						AppGlobals.Config.UpdateTrailStatus(false);
 					}
 					else
 					{
-						AppGlobals.Config.SetTimelyCheckIdentity(true);
+						AppGlobals.Config.UpdateTrailStatus(true);
 					}
 					break;
 				case ActService.cServEnumseKeyStatus.KeyActive:
@@ -57,22 +57,22 @@ namespace TotalSecurity.Views
 					// Set before the remaining steps, so an exception after this point still
 					// returns true. Statuses not listed here return false without any changes.
 					flag = true;
-					AppHost.SetRegistryValue<int>("fts", 1, RegistryValueKind.DWord);
-					AppHost.ErrorLogger.Log("TD Key Activated : {0}", new object[] { "Success" });
-					AppHost.License.RefreshRegistration();
+					RegionCatalog.SetRegistryValue<int>("fts", 1, RegistryValueKind.DWord);
+					RegionCatalog.Logger.LogInfo("TD Key Activated : {0}", new object[] { "Success" });
+					RegionCatalog.Registration.Reload();
 					if (startShields)
 					{
 						this.StartAllShields(false);
 					}
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ExecuteRestorePointAction));
 					this.UpdateMainMenuTab(AppHost.CurrentScreen);
-					if (AppHost.License.GetRegistration().GetStatus() == eRegStats.Registered)
+					if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 					{
-						AppGlobals.Config.SetTimelyCheckIdentity(false);
+						AppGlobals.Config.UpdateTrailStatus(false);
 					}
 					else
 					{
-						AppGlobals.Config.SetTimelyCheckIdentity(true);
+						AppGlobals.Config.UpdateTrailStatus(true);
 					}
 					if (showNotification)
 					{
@@ -80,14 +80,14 @@ namespace TotalSecurity.Views
 					}
 					if (!skipSave)
 					{
-						AppHost.FileHelper.Save();
+						RegionCatalog.Helper.Save();
 					}
 					break;
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|ActivateManually|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ActivateManually|", ex);
 			}
 			return flag;
 		}
@@ -100,11 +100,11 @@ namespace TotalSecurity.Views
 				// licence type 2, otherwise 30. With useDefaultExpiry, a type 2 plan starting on
 				// day D expires on D + 7, and an expired one on D itself.
 				int num = 0;
-				if (AppHost.License.GetRegistration().GetStatus() == eRegStats.SubscriptionExpired)
+				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
 				{
 					num = 0;
 				}
-				else if (AppHost.License.GetRegistration().GetLicenseType() == 2)
+				else if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 				{
 					num = 7;
 				}
@@ -114,50 +114,50 @@ namespace TotalSecurity.Views
 				}
 				// A fresh object replaces any loaded plan. If a later step throws, this partly
 				// filled object stays in place instead of being cleared.
-				AppHost.License.FreePlan = new FreePlanDetails();
-				AppHost.License.FreePlan.SetPlanName("");
-				AppHost.License.FreePlan.SetProductVersion(planDetails.GetProductVersion());
-				AppHost.License.FreePlan.SetProductKey(planDetails.GetProductKey());
-				AppHost.License.FreePlan.SetStartDate(planDetails.GetStartDate());
-				AppHost.License.FreePlan.SetDaysValid(planDetails.GetDaysValid());
-				AppHost.License.FreePlan.SetPlanCode(planDetails.GetPlanCode());
-				AppHost.License.FreePlan.SetLevelCode(levelCode);
-				AppHost.License.FreePlan.SetContactEmail(planDetails.GetContactEmail());
+				RegionCatalog.Registration.FreePlan = new FreePlanDetails();
+				RegionCatalog.Registration.FreePlan.SetPlanName("");
+				RegionCatalog.Registration.FreePlan.SetProductVersion(planDetails.GetProductVersion());
+				RegionCatalog.Registration.FreePlan.SetProductKey(planDetails.GetProductKey());
+				RegionCatalog.Registration.FreePlan.SetStartDate(planDetails.GetStartDate());
+				RegionCatalog.Registration.FreePlan.SetDaysValid(planDetails.GetDaysValid());
+				RegionCatalog.Registration.FreePlan.SetPlanCode(planDetails.GetPlanCode());
+				RegionCatalog.Registration.FreePlan.SetLevelCode(levelCode);
+				RegionCatalog.Registration.FreePlan.SetContactEmail(planDetails.GetContactEmail());
 				if (useDefaultExpiry)
 				{
-					AppHost.License.FreePlan.SetExpiryDate(planDetails.GetStartDate().AddDays((double)num));
+					RegionCatalog.Registration.FreePlan.SetExpiryDate(planDetails.GetStartDate().AddDays((double)num));
 				}
 				else
 				{
-					AppHost.License.FreePlan.SetExpiryDate(expiryDate);
+					RegionCatalog.Registration.FreePlan.SetExpiryDate(expiryDate);
 				}
-				AppHost.License.FreePlan.SetDaysUsed(0);
-				AppHost.License.FreePlan.SetIsActive(false);
-				AppHost.License.FreePlan.SetIsRenewable(false);
-				AppHost.ErrorLogger.Log("User PDL-CD Are : OID-{0}, CustomerEmail-{1}, OrderDate-{2}, PlanId-{3}, NextRenewalCheckDate-{4}", new object[]
+				RegionCatalog.Registration.FreePlan.SetDaysUsed(0);
+				RegionCatalog.Registration.FreePlan.SetIsActive(false);
+				RegionCatalog.Registration.FreePlan.SetIsRenewable(false);
+				RegionCatalog.Logger.LogInfo("User PDL-CD Are : OID-{0}, CustomerEmail-{1}, OrderDate-{2}, PlanId-{3}, NextRenewalCheckDate-{4}", new object[]
 				{
-					AppHost.License.FreePlan.GetDaysValid(),
-					AppHost.License.FreePlan.GetProductKey(),
-					AppHost.License.FreePlan.GetStartDate(),
-					AppHost.License.FreePlan.GetPlanCode(),
-					AppHost.License.FreePlan.GetExpiryDate()
+					RegionCatalog.Registration.FreePlan.GetDaysValid(),
+					RegionCatalog.Registration.FreePlan.GetProductKey(),
+					RegionCatalog.Registration.FreePlan.GetStartDate(),
+					RegionCatalog.Registration.FreePlan.GetPlanCode(),
+					RegionCatalog.Registration.FreePlan.GetExpiryDate()
 				});
 				// The log line above runs before this, so it never reflects the renewable flag set
 				// here.
-				if (AppHost.License.GetRegistration().GetStatus() == eRegStats.SubscriptionExpired)
+				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
 				{
-					AppHost.License.FreePlan.SetIsRenewable(true);
+					RegionCatalog.Registration.FreePlan.SetIsRenewable(true);
 				}
-				byte[] b = Serializer.Serialize(AppHost.License.FreePlan);
-				AppHost.License.SaveFreePlan(b);
+				byte[] b = Serializer.Serialize(RegionCatalog.Registration.FreePlan);
+				RegionCatalog.Registration.SaveFreePlan(b);
 				// The plan is cleared after saving; readers must call LoadFreePlan again, as
 				// UpdateBottomStatus does.
-				AppHost.License.FreePlan = null;
-				AppHost.FileHelper.Save();
+				RegionCatalog.Registration.FreePlan = null;
+				RegionCatalog.Helper.Save();
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|SetFreePlanInRegistry|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|SetFreePlanInRegistry|", ex);
 			}
 		}
 
@@ -178,80 +178,80 @@ namespace TotalSecurity.Views
 				this.IsShowSupportIcon = (AppHost.GetCountryCode(true).ToLower() != "in");
 				// Must precede the FreePlan checks below, because SaveFreePlanToRegistry leaves
 				// FreePlan null.
-				AppHost.License.LoadFreePlan();
+				RegionCatalog.Registration.LoadFreePlan();
 				string text = string.Empty;
 				// If the status matches none of these branches, ActivationStatus keeps its
 				// previous value.
-				if (AppHost.License.GetRegistration().GetStatus() == eRegStats.Registered)
+				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 				{
-					if (AppHost.License.GetRegistration().GetLicenseType() == 2)
+					if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 					{
-						text = Localizer.GetString("IDS_TRIAL_VERSION");
+						text = StringResources.GetString("IDS_TRIAL_VERSION");
 						// A level-2 free plan that is not active shows as subscribed and hides the
 						// activate prompt.
-						if (AppHost.License.FreePlan != null && !AppHost.License.FreePlan.GetIsActive() && AppHost.License.FreePlan.GetLevelCode() == 2)
+						if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive() && RegionCatalog.Registration.FreePlan.GetLevelCode() == 2)
 						{
 							this.IsShowActivateNow = false;
 							this.IsStartupManager_RedIconMove = false;
-							this.ActivationStatus = string.Format("{0} {1}", Localizer.GetString("IDS_ACTIVATION"), Localizer.GetString("IDS_SUBSCRIBED"));
+							this.ActivationStatus = string.Format("{0} {1}", StringResources.GetString("IDS_ACTIVATION"), StringResources.GetString("IDS_SUBSCRIBED"));
 						}
 						else
 						{
 							// A level-1 free plan turns off auto-renew and saves the registration
 							// at once.
-							if (AppHost.License.FreePlan != null && AppHost.License.FreePlan.GetLevelCode() == 1)
+							if (RegionCatalog.Registration.FreePlan != null && RegionCatalog.Registration.FreePlan.GetLevelCode() == 1)
 							{
-								AppHost.License.GetRegistration().SetAutoRenew(false);
-								AppHost.License.SaveRegistration(AppHost.License.GetRegistration());
+								RegionCatalog.Registration.GetDetails().SetAutoRenew(false);
+								RegionCatalog.Registration.SaveDetails(RegionCatalog.Registration.GetDetails());
 							}
 							// The singular text is used for 1 and also for 0 or fewer remaining
 							// days.
-							if (AppHost.License.GetRegistration().GetRemainingDays() <= 1)
+							if (RegionCatalog.Registration.GetDetails().GetDaysRemaining() <= 1)
 							{
-								this.ActivationStatus = string.Format(Localizer.GetString("IDS_ACTIVATIONSTATUSSINGLE"), text, AppHost.License.GetRegistration().GetRemainingDays());
+								this.ActivationStatus = string.Format(StringResources.GetString("IDS_ACTIVATIONSTATUSSINGLE"), text, RegionCatalog.Registration.GetDetails().GetDaysRemaining());
 							}
 							else
 							{
-								this.ActivationStatus = string.Format(Localizer.GetString("IDS_ACTIVATIONSTATUS"), text, AppHost.License.GetRegistration().GetRemainingDays());
+								this.ActivationStatus = string.Format(StringResources.GetString("IDS_ACTIVATIONSTATUS"), text, RegionCatalog.Registration.GetDetails().GetDaysRemaining());
 							}
 						}
 					}
 					else
 					{
 						this.IsShowActivateNow = false;
-						text = Localizer.GetString("IDS_LICENSE");
-						this.ActivationStatus = Localizer.GetString("IDS_REGISTERDVERSION");
+						text = StringResources.GetString("IDS_LICENSE");
+						this.ActivationStatus = StringResources.GetString("IDS_REGISTERDVERSION");
 						this.IsStartupManager_RedIconMove = false;
 						this.RedIconCount = 0;
 						this.FirewallViewModel.IsRegisteredVersion = true;
 						this.IsRegisteredVersion = true;
 					}
 				}
-				else if (AppHost.License.GetRegistration().GetStatus() == eRegStats.Trial)
+				else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Trial)
 				{
-					text = Localizer.GetString("IDS_TRIAL_VERSION");
+					text = StringResources.GetString("IDS_TRIAL_VERSION");
 					this.ActivationStatus = text;
 					this.AccessSettings.RefreshExpiryStatus();
 				}
-				else if (AppHost.License.GetRegistration().GetStatus() == eRegStats.SubscriptionExpired)
+				else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
 				{
-					if (AppHost.License.GetRegistration().GetLicenseType() == 2)
+					if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 					{
-						text = Localizer.GetString("IDS_TRIALEXPIRED");
+						text = StringResources.GetString("IDS_TRIALEXPIRED");
 						this.ActivationStatus = text;
 					}
 					else
 					{
-						text = Localizer.GetString("IDS_SUBSCRIPTION_EXPIRED");
+						text = StringResources.GetString("IDS_SUBSCRIPTION_EXPIRED");
 						this.ActivationStatus = text;
-						AppHost.License.GetRegistration().SetAutoRenew(false);
-						AppHost.License.SaveRegistration(AppHost.License.GetRegistration());
+						RegionCatalog.Registration.GetDetails().SetAutoRenew(false);
+						RegionCatalog.Registration.SaveDetails(RegionCatalog.Registration.GetDetails());
 					}
 					this.AccessSettings.RefreshExpiryStatus();
 				}
-				else if (AppHost.License.GetRegistration().GetStatus() == eRegStats.TrialExpired)
+				else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.TrialExpired)
 				{
-					text = Localizer.GetString("IDS_TRIALEXPIRED");
+					text = StringResources.GetString("IDS_TRIALEXPIRED");
 					this.ActivationStatus = text;
 				}
 				this.AccessSettings.RefreshStatus();
@@ -261,7 +261,7 @@ namespace TotalSecurity.Views
 				this.IsRegisteredVersion = this.GetIsRegistered();
 				// Only a registered type 1 licence counts as registered for AccessSettings; any
 				// other type gets false.
-				if (AppHost.License.GetRegistration().GetStatus() == eRegStats.Registered && AppHost.License.GetRegistration().GetLicenseType() == 1)
+				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 1)
 				{
 					this.AccessSettings.IsRegisteredVersion = this.GetIsRegistered();
 				}
@@ -272,7 +272,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|SetBottomStatus|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|SetBottomStatus|", ex);
 			}
 		}
 
@@ -299,7 +299,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|ShowHideLoader|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ShowHideLoader|", ex);
 			}
 		}
 
@@ -309,18 +309,18 @@ namespace TotalSecurity.Views
 			try
 			{
 				// "scntime" is written even when no last-scan details exist.
-				AppHost.SetRegistryValue<string>("scntime", this.ScanProgress.Time_Elapsed, RegistryValueKind.String);
-				cLastScanSettings = AppHost.Settings.GetLastScanDetails();
+				RegionCatalog.SetRegistryValue<string>("scntime", this.ScanProgress.Time_Elapsed, RegistryValueKind.String);
+				cLastScanSettings = RegionCatalog.Settings.GetLastScanDetails();
 				if (cLastScanSettings != null)
 				{
 					cLastScanSettings.TimeTaken = this.ScanProgress.Time_Elapsed;
-					AppHost.Settings.SetLastScanDetails(cLastScanSettings);
-					AppHost.ScanHistory.SetTimeTaken(this.ScanProgress.Time_Elapsed);
+					RegionCatalog.Settings.SetLastScanDetails(cLastScanSettings);
+					RegionCatalog.ScanHistory.SetTimeTaken(this.ScanProgress.Time_Elapsed);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|UpdateTimeElasped|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|UpdateTimeElasped|", ex);
 			}
 		}
 
@@ -332,7 +332,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|OsIconLogo|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|OsIconLogo|", ex);
 			}
 		}
 
@@ -342,7 +342,7 @@ namespace TotalSecurity.Views
 			cLastScanSettings cLastScanSettings = null;
 			try
 			{
-				cLastScanSettings = AppHost.Settings.GetLastScanDetails();
+				cLastScanSettings = RegionCatalog.Settings.GetLastScanDetails();
 				if (cLastScanSettings != null)
 				{
 					// Badge count = errors - (cleaned + excluded); e.g. 10 errors, 6 cleaned and 1
@@ -353,7 +353,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception value)
 			{
-				AppHost.ErrorLogger.Log(string.Format("|CreateCustomIcon()|exception:", new object[0]), value.Message);
+				RegionCatalog.Logger.LogInfo(string.Format("|CreateCustomIcon()|exception:", new object[0]), value.Message);
 			}
 		}
 
@@ -369,7 +369,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|IdentityStatusManage|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|IdentityStatusManage|", ex);
 			}
 		}
 
@@ -384,7 +384,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|IdentityStatusManage|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|IdentityStatusManage|", ex);
 			}
 		}
 
@@ -399,7 +399,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|WebProtectionTab|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|WebProtectionTab|", ex);
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|LoadAllFirewallProcess|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|LoadAllFirewallProcess|", ex);
 			}
 		}
 
@@ -438,7 +438,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|ActionCenterManage|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ActionCenterManage|", ex);
 			}
 		}
 
@@ -453,7 +453,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|StartupManagerTab|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|StartupManagerTab|", ex);
 			}
 		}
 
@@ -475,7 +475,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|GetDefaultPlanPrice|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|GetDefaultPlanPrice|", ex);
 			}
 			return result;
 		}
@@ -490,18 +490,18 @@ namespace TotalSecurity.Views
 				string arg = string.Format("{0}{1}", AppHost.PlanPrices.currency, AppHost.PlanPrice);
 				if (!AppHost.HasFreePlan)
 				{
-					this.FreeTrialAmount = string.Format(Localizer.GetString("IDS_AVOID_CHARGE_N"), arg);
+					this.FreeTrialAmount = string.Format(StringResources.GetString("IDS_AVOID_CHARGE_N"), arg);
 				}
 				else
 				{
-					this.FreeTrialAmount = string.Format(Localizer.GetString("IDS_AVOID_CHARGE"), arg);
+					this.FreeTrialAmount = string.Format(StringResources.GetString("IDS_AVOID_CHARGE"), arg);
 				}
 				// Set only when pricing succeeded.
 				AppHost.PlanPriceState = 1;
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|GetPlanPrice| in call plan service|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|GetPlanPrice| in call plan service|", ex);
 			}
 		}
 
@@ -528,16 +528,16 @@ namespace TotalSecurity.Views
 				string arg = string.Format("{0}{1}", AppHost.PlanPrices.currency, AppHost.PlanPrice);
 				if (!AppHost.HasFreePlan)
 				{
-					this.FreeTrialAmount = string.Format(Localizer.GetString("IDS_AVOID_CHARGE_N"), arg);
+					this.FreeTrialAmount = string.Format(StringResources.GetString("IDS_AVOID_CHARGE_N"), arg);
 				}
 				else
 				{
-					this.FreeTrialAmount = string.Format(Localizer.GetString("IDS_AVOID_CHARGE"), arg);
+					this.FreeTrialAmount = string.Format(StringResources.GetString("IDS_AVOID_CHARGE"), arg);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|GetPlanPrice| in call plan service|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|GetPlanPrice| in call plan service|", ex);
 			}
 		}
 
@@ -558,7 +558,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|UpdatePlanforHalf|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|UpdatePlanforHalf|", ex);
 			}
 		}
 
@@ -568,7 +568,7 @@ namespace TotalSecurity.Views
 		public PlanInfo LoadPlanInfo()
 		{
 			PlanInfo result = null;
-			byte[] array = AppHost.GetRegistryValue<byte[]>("plandtls", null);
+			byte[] array = RegionCatalog.GetRegistryValue<byte[]>("plandtls", null);
 			if (array != null)
 			{
 				try
@@ -582,12 +582,12 @@ namespace TotalSecurity.Views
 						// Checkout are already set, and the deserialized object is still returned.
 						AppHost.Edition = (cEnumsAll.EditionKind)result.model.Value;
 						// Mirrors the deployment mode into "showpriceplan" as an int.
-						AppHost.SetRegistryValue<int>("showpriceplan", (int)AppHost.PlanAction, RegistryValueKind.DWord);
+						RegionCatalog.SetRegistryValue<int>("showpriceplan", (int)AppHost.PlanAction, RegistryValueKind.DWord);
 					}
 				}
 				catch (Exception ex)
 				{
-					AppHost.ErrorLogger.Log("GetPlanInfoSerialize()", ex);
+					RegionCatalog.Logger.LogError("GetPlanInfoSerialize()", ex);
 				}
 			}
 			return result;
@@ -601,7 +601,7 @@ namespace TotalSecurity.Views
 				bool flag = false;
 				// If the service check fails, the result is NONE, the same as when an exception is
 				// logged.
-				if (AppHost.CheckServiceRunning(AppHost.ClientServiceName, 5000, ref flag))
+				if (AppHost.CheckServiceRunning(AppHost.FirewallServiceName, 5000, ref flag))
 				{
 					// A failed restart reports the client service as not running, and the firewall
 					// is not started.
@@ -615,7 +615,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|StartFireWall|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|StartFireWall|", ex);
 			}
 			return result;
 		}
@@ -627,11 +627,11 @@ namespace TotalSecurity.Views
 				// The connection list is replaced before stopping, so the view no longer shows old
 				// entries.
 				this.lstNetworkConnectionName = new BindingList<AppEntry>();
-				AppGlobals.Session.StopFirewall();
+				AppGlobals.Session.FirewallStopRequest();
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|StopFireWall|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|StopFireWall|", ex);
 			}
 		}
 
@@ -647,7 +647,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|SendAppStatusResponse|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|SendAppStatusResponse|", ex);
 			}
 		}
 
@@ -662,7 +662,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|CloseTCPStatusResponse|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|CloseTCPStatusResponse|", ex);
 			}
 		}
 
@@ -677,7 +677,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|ReceiveTCPStatusResponse|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ReceiveTCPStatusResponse|", ex);
 			}
 		}
 
@@ -692,7 +692,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|SendTCPStatusResponses|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|SendTCPStatusResponses|", ex);
 			}
 		}
 
@@ -705,7 +705,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|ClearEmptyField|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ClearEmptyField|", ex);
 			}
 		}
 
@@ -718,7 +718,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|LoadFireWallSetting|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|LoadFireWallSetting|", ex);
 			}
 		}
 
@@ -736,7 +736,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|RegisterUSB|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|RegisterUSB|", ex);
 			}
 		}
 
@@ -744,7 +744,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (AppHost.Settings.UsbProtectionOn)
+				if (RegionCatalog.Settings.UsbProtectionOn)
 				{
 					foreach (DriveInfo driveInfo in DriveInfo.GetDrives())
 					{
@@ -781,7 +781,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|bgUSBDetected_DoWork|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgUSBDetected_DoWork|", ex);
 			}
 		}
 
@@ -796,7 +796,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|ReceiveUSBScanProcess|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ReceiveUSBScanProcess|", ex);
 			}
 		}
 
@@ -809,7 +809,7 @@ namespace TotalSecurity.Views
 				{
 					// Never eligible with a registered type 1 licence; otherwise eligible only
 					// when one of the three startup arguments is present.
-					if (AppHost.License.GetRegistration().GetStatus() == eRegStats.Registered && AppHost.License.GetRegistration().GetLicenseType() == 1)
+					if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 1)
 					{
 						return result;
 					}
@@ -818,7 +818,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|isEligableforUpgrade|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|isEligableforUpgrade|", ex);
 			}
 			return result;
 		}
@@ -834,7 +834,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|bgDownloadFirewallDB_DoWork|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgDownloadFirewallDB_DoWork|", ex);
 			}
 		}
 
@@ -849,11 +849,11 @@ namespace TotalSecurity.Views
 					{
 						// Firewall rules are reloaded before the custom database is refreshed.
 						AppGlobals.Session.ReloadFirewallRules();
-						AppGlobals.Config.RefreshCustomDb();
+						AppGlobals.Config.UpdateDatabase();
 					}
 					else
 					{
-						AppHost.ErrorLogger.Log("Custome DB Status {0}:", new object[]
+						RegionCatalog.Logger.LogInfo("Custome DB Status {0}:", new object[]
 						{
 							(cEnums.UpdateComponent)args.Result
 						});
@@ -865,7 +865,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|bgDownloadFirewallDB_RunWorkerCompleted|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|bgDownloadFirewallDB_RunWorkerCompleted|", ex);
 			}
 		}
 
@@ -873,20 +873,20 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				AppHost.ErrorLogger.Log("TimerCheckForCustomDatabaseUpdate_Tick FireWall DB", new object[0]);
+				RegionCatalog.Logger.LogInfo("TimerCheckForCustomDatabaseUpdate_Tick FireWall DB", new object[0]);
 				// Skips this tick if any of the three workers is busy; nothing is queued, so the
 				// next attempt waits for the next tick.
 				if (this.finishWorker.IsBusy)
 				{
-					AppHost.ErrorLogger.Log("TimerCheckForCustomDatabaseUpdate_Tick FireWall DB Skipped Firewall DB Is Busy", new object[0]);
+					RegionCatalog.Logger.LogInfo("TimerCheckForCustomDatabaseUpdate_Tick FireWall DB Skipped Firewall DB Is Busy", new object[0]);
 				}
 				else if (this.updateSettingsWorker.IsBusy)
 				{
-					AppHost.ErrorLogger.Log("TimerCheckForCustomDatabaseUpdate_Tick FireWall DB Skipped CheckForALLUpgrade Is Busy", new object[0]);
+					RegionCatalog.Logger.LogInfo("TimerCheckForCustomDatabaseUpdate_Tick FireWall DB Skipped CheckForALLUpgrade Is Busy", new object[0]);
 				}
 				else if (this.cardDetailWorker.IsBusy)
 				{
-					AppHost.ErrorLogger.Log("TimerCheckForCustomDatabaseUpdate_Tick FireWall DB Skipped CheckForUpdate Is Busy", new object[0]);
+					RegionCatalog.Logger.LogInfo("TimerCheckForCustomDatabaseUpdate_Tick FireWall DB Skipped CheckForUpdate Is Busy", new object[0]);
 				}
 				else
 				{
@@ -895,7 +895,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|TimerCheckForDatabaseUpdate_Tick|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|TimerCheckForDatabaseUpdate_Tick|", ex);
 			}
 		}
 
@@ -903,7 +903,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				AppHost.ErrorLogger.Log("TimerCheckForActivation_Tick", new object[0]);
+				RegionCatalog.Logger.LogInfo("TimerCheckForActivation_Tick", new object[0]);
 				if (AppHost.IsSilentMode())
 				{
 					return;
@@ -916,7 +916,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("TimerCheckForActivation_Tick()", ex);
+				RegionCatalog.Logger.LogError("TimerCheckForActivation_Tick()", ex);
 			}
 		}
 
@@ -934,14 +934,14 @@ namespace TotalSecurity.Views
 					AppHost.IsAppServiceMissing = isServiceMissing;
 					// Blocks until dismissed; cleanup and shutdown happen only after OK.
 					DialogNotifier.ShowDialog(AppHost.GetProductTitle(), message, MessageButtons.OK, false, false);
-					AppHost.FileHelper.Cleanup(AppHost.AppServiceName);
-					AppHost.FileHelper.Cleanup(AppHost.ClientServiceName);
+					RegionCatalog.Helper.Cleanup(AppHost.AppServiceName);
+					RegionCatalog.Helper.Cleanup(AppHost.FirewallServiceName);
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(ShutdownApplicationK));
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.Log("MainWindowViewModel|CloseAppServiceNoFound", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|CloseAppServiceNoFound", ex);
 			}
 		}
 	}

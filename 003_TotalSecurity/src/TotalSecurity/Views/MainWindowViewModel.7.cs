@@ -17,7 +17,7 @@ using TotalSecurityEngine.Upgrader;
 
 namespace TotalSecurity.Views
 {
-	public sealed partial class MainWindowViewModel : ViewModelBase
+	public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
 		private bool InstallElamPpl()
 		{
@@ -26,10 +26,10 @@ namespace TotalSecurity.Views
 			{
 				// Only Windows 10 at release 1809 or later gets the early-launch service; older
 				// systems are just logged and nothing is installed.
-				if (AppHost.FileHelper.IsWindows10OrLater() && AppHost.GetWindowsReleaseId() >= 1809)
+				if (RegionCatalog.Helper.IsWindows10OrLater() && AppHost.GetWindowsReleaseId() >= 1809)
 				{
-					AppHost.ErrorLogger.LogInfo("Windows 10 and above 1809", new object[0]);
-					AppHost.RunProcess("savapi\\ams_setup.exe", "install_elam_ppl silent", false, true, true, false);
+					RegionCatalog.Logger.LogInfo("Windows 10 and above 1809", new object[0]);
+					RegionCatalog.RunTool("savapi\\ams_setup.exe", "install_elam_ppl silent", false, true, true, false);
 					// Gives the silent setup two seconds to register the service before its state
 					// is checked; checking at once could see it as not yet present.
 					Thread.Sleep(2000);
@@ -38,7 +38,7 @@ namespace TotalSecurity.Views
 						// Waits up to 5000 ms for the start. A failure here goes to the catch, so
 						// the ini file below is not moved.
 						AppHost.StartService(AppHost.AmsServiceName, 5000, true);
-						AppHost.ErrorLogger.LogInfo("AMPS Service Status Main: {0}", new object[]
+						RegionCatalog.Logger.LogInfo("AMPS Service Status Main: {0}", new object[]
 						{
 							"Started"
 						});
@@ -57,12 +57,12 @@ namespace TotalSecurity.Views
 				}
 				else
 				{
-					AppHost.ErrorLogger.LogInfo("Windows 10 Lower Version", new object[0]);
+					RegionCatalog.Logger.LogInfo("Windows 10 Lower Version", new object[0]);
 				}
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogException("MainWindowViewModel|InstallELAM_PPL", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|InstallELAM_PPL", ex);
 			}
 			return flag;
 		}
@@ -183,7 +183,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|HideSettingOnMouseClick|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|HideSettingOnMouseClick|", ex);
 			}
 		}
 
@@ -227,20 +227,20 @@ namespace TotalSecurity.Views
 
 		private static void ShowLowDiskSpaceMessage()
 		{
-			DialogNotifier.ShowDialog(Localizer.GetString("IDS_APPNAME"), Localizer.GetString("IDS_LOW_DISK_SPACE_FILE_SCAN"), MessageButtons.OK, false, false);
+			DialogNotifier.ShowDialog(StringResources.GetString("IDS_APPNAME"), StringResources.GetString("IDS_LOW_DISK_SPACE_FILE_SCAN"), MessageButtons.OK, false, false);
 		}
 
 		private void ShowScanStopped()
 		{
 			this.ScanProgress.EnableCommonButton = false;
-			this.ScanProgress.DisplayItem = Localizer.GetString("IDS_SCANNING_STOPPED");
+			this.ScanProgress.DisplayItem = StringResources.GetString("IDS_SCANNING_STOPPED");
 		}
 
 		private void ResetScanProgress()
 		{
 			this.ScanProgress.eFileSystem = ProtectionEnums.ScanState.Scanning;
 			this.ScanProgress.eFileSystemLevel = ProtectionEnums.ScanState.Scanning;
-			this.ScanProgress.DisplayItem = Localizer.GetString("IDS_INITIALIZE");
+			this.ScanProgress.DisplayItem = StringResources.GetString("IDS_INITIALIZE");
 			this.ScanProgress.Time_Elapsed = "00:00:00";
 			this.ScanProgress.Objects_Scanned = "0";
 		}
@@ -256,13 +256,13 @@ namespace TotalSecurity.Views
 				return;
 			}
 			this.AccessSettings.IsScanPerformed = false;
-			this.AccessSettings.LastScan = Localizer.GetString("IDS_SCAN_NOW");
+			this.AccessSettings.LastScan = StringResources.GetString("IDS_SCAN_NOW");
 		}
 
 		private void UpdateLastScanSummary()
 		{
 			this.AccessSettings.InfectionFound = this.oLastScannedLogDetails.TotalErrorCount.ToString();
-			this.AccessSettings.RealTimeProtection = ((AppHost.ClientSettings.OnAccessOn ? Localizer.GetString("IDS_ON") : Localizer.GetString("IDS_OFF")));
+			this.AccessSettings.RealTimeProtection = ((RegionCatalog.Settings.OnAccessOn ? StringResources.GetString("IDS_ON") : StringResources.GetString("IDS_OFF")));
 			this.ScanProgress.Total_Time_Elapsed = this.oLastScannedLogDetails.TimeTaken;
 			this.ScanProgress.Total_Objects_Scanned = this.oLastScannedLogDetails.SecFileCount.ToString();
 			this.ScanProgress.IsCheckAll = new bool?(true);
@@ -273,38 +273,38 @@ namespace TotalSecurity.Views
 		private void ShowDatabaseUpToDate()
 		{
 			this.AccessSettings.IsDatabaseUptoDate = true;
-			this.AccessSettings.ProtectionUpdate = Localizer.GetString("IDS_UP_TO_DATE");
+			this.AccessSettings.ProtectionUpdate = StringResources.GetString("IDS_UP_TO_DATE");
 		}
 
 		private void ShowDatabaseOutOfDate()
 		{
 			this.AccessSettings.IsDatabaseUptoDate = false;
-			this.AccessSettings.ProtectionUpdate = Localizer.GetString("IDS_OUT_OF_DATE");
+			this.AccessSettings.ProtectionUpdate = StringResources.GetString("IDS_OUT_OF_DATE");
 		}
 
 		private void ResetHomeStatus()
 		{
 			this.AccessSettings.IsScanPerformed = false;
 			this.AccessSettings.InfectionFound = "0";
-			this.AccessSettings.RealTimeProtection = ((AppHost.ClientSettings.OnAccessOn ? Localizer.GetString("IDS_ON") : Localizer.GetString("IDS_OFF")));
+			this.AccessSettings.RealTimeProtection = ((RegionCatalog.Settings.OnAccessOn ? StringResources.GetString("IDS_ON") : StringResources.GetString("IDS_OFF")));
 			this.AccessSettings.isShowLastScan = false;
 		}
 
 		private void ShowProtectionUpToDate()
 		{
 			this.AccessSettings.IsDatabaseUptoDate = true;
-			this.AccessSettings.ProtectionUpdate = Localizer.GetString("IDS_UP_TO_DATE");
+			this.AccessSettings.ProtectionUpdate = StringResources.GetString("IDS_UP_TO_DATE");
 		}
 
 		private void ShowProtectionOutOfDate()
 		{
 			this.AccessSettings.IsDatabaseUptoDate = false;
-			this.AccessSettings.ProtectionUpdate = Localizer.GetString("IDS_OUT_OF_DATE");
+			this.AccessSettings.ProtectionUpdate = StringResources.GetString("IDS_OUT_OF_DATE");
 		}
 
 		private void ShowScanNow()
 		{
-			this.AccessSettings.LastScan = Localizer.GetString("IDS_SCAN_NOW");
+			this.AccessSettings.LastScan = StringResources.GetString("IDS_SCAN_NOW");
 		}
 
 		private void EnableCommonButton()
@@ -337,7 +337,7 @@ namespace TotalSecurity.Views
 
 		private void ShowLoadingResult()
 		{
-			this.ScanProgress.DisplayItem = Localizer.GetString("IDS_LOADING_RESULT");
+			this.ScanProgress.DisplayItem = StringResources.GetString("IDS_LOADING_RESULT");
 		}
 
 		private void ShowInfectionFoundScreen()
@@ -356,7 +356,7 @@ namespace TotalSecurity.Views
 				// exist. Any error is logged and not passed on.
 				if (File.Exists(text))
 				{
-					cLastScanSettings lastScanDetails = AppHost.ClientSettings.GetLastScanDetails();
+					cLastScanSettings lastScanDetails = RegionCatalog.Settings.GetLastScanDetails();
 					if (lastScanDetails != null)
 					{
 						ScanResultData data = this.ScanProgress.CreateScanResult(lastScanDetails, text);
@@ -366,7 +366,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|ShowScanFinishScreen|in thread|", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|ShowScanFinishScreen|in thread|", ex);
 			}
 		}
 
@@ -394,10 +394,10 @@ namespace TotalSecurity.Views
 						// scan figures are sent.
 						accountLinkBuilder.RequestData.dvid = responseDetails.lsDevices.SingleOrDefault(MainWindowViewModel.MatchDeviceHandler).dvid;
 						accountLinkBuilder.RequestData.uid = responseDetails.userid;
-						if (AppHost.ClientSettings.GetLastScanDetails() != null)
+						if (RegionCatalog.Settings.GetLastScanDetails() != null)
 						{
-							accountLinkBuilder.RequestData.infectioncount = AppHost.ClientSettings.GetLastScanDetails().TotalErrorCount;
-							accountLinkBuilder.RequestData.scanfilecount = AppHost.ClientSettings.GetLastScanDetails().SecFileCount;
+							accountLinkBuilder.RequestData.infectioncount = RegionCatalog.Settings.GetLastScanDetails().TotalErrorCount;
+							accountLinkBuilder.RequestData.scanfilecount = RegionCatalog.Settings.GetLastScanDetails().SecFileCount;
 							accountLinkBuilder.SendRequest(AccountLinkBuilder.ApiAction.ScanDetails);
 						}
 					}
@@ -405,7 +405,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.LogError("MainWindowViewModel|SendLogToAccount : Inner", ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|SendLogToAccount : Inner", ex);
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace TotalSecurity.Views
 
 		private void UpdateRealTimeProtectionText()
 		{
-			this.AccessSettings.RealTimeProtection = string.Format(AppHost.ClientSettings.OnAccessOn ? Localizer.GetString("IDS_ON") : Localizer.GetString("IDS_OFF"), new object[0]);
+			this.AccessSettings.RealTimeProtection = string.Format(RegionCatalog.Settings.OnAccessOn ? StringResources.GetString("IDS_ON") : StringResources.GetString("IDS_OFF"), new object[0]);
 		}
 
 		private void DisableMenuButtons()
@@ -455,7 +455,7 @@ namespace TotalSecurity.Views
 
 		private static bool IsCurrentLangAbv(LanguageInfo e)
 		{
-			return e.GetKey() == AppHost.ClientSettings.LangAbv;
+			return e.GetKey() == RegionCatalog.Settings.LangAbv;
 		}
 
 		private static bool IsEnglishLanguage(LanguageInfo e)
@@ -476,7 +476,7 @@ namespace TotalSecurity.Views
 
 		private void PrepareClean()
 		{
-			this.ScanProgress.DisplayItem = Localizer.GetString("IDS_PREPARECLEAN");
+			this.ScanProgress.DisplayItem = StringResources.GetString("IDS_PREPARECLEAN");
 			this.ScanProgress.Clean_ItemCount = this.itemCount;
 			this.ScanProgress.Clean_ItemCount = 0;
 			// The common button is shown but disabled, and per-item cleaning is turned off while
@@ -563,10 +563,10 @@ namespace TotalSecurity.Views
 		{
 			// Any registration state other than Registered, not only an unregistered one, is shown
 			// as a trial.
-			this.IsTrialVersion = (AppHost.LicenseInfo.GetRegistration().GetStatus() != eRegStats.Registered);
+			this.IsTrialVersion = (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
 			this.IsShowPhoneNumber = AppHost.IsPhoneSupportVisible();
-			this.TelephoneNumber = AppHost.GetSupportPhoneNumber();
-			this.TelephoneTooltipText = string.Format(Localizer.GetString("IDS_TOOLTIP_TELPEHONE_NUMBER"), AppHost.GetSupportPhoneNumber(), AppHost.GetSupportHours());
+			this.TelephoneNumber = RegionCatalog.GetSupportPhoneNumber();
+			this.TelephoneTooltipText = string.Format(StringResources.GetString("IDS_TOOLTIP_TELPEHONE_NUMBER"), RegionCatalog.GetSupportPhoneNumber(), AppHost.GetSupportHours());
 		}
 
 		private static void ShutdownApplication()
@@ -586,7 +586,7 @@ namespace TotalSecurity.Views
 
 		private void ShowCreateRestorePoint()
 		{
-			this.ScanProgress.DisplayItem = Localizer.GetString("IDS_CREATE_RESTORE_POINT");
+			this.ScanProgress.DisplayItem = StringResources.GetString("IDS_CREATE_RESTORE_POINT");
 		}
 
 		private void ExecuteRestorePointAction()
@@ -752,7 +752,7 @@ namespace TotalSecurity.Views
 				// since the callback always returns true.
 				this.cleanedItems.Where(MainWindowViewModel.CleanedItemsReporter<T>.IsQuarantinedFilter).All(this.AddRealTimeCleanedItem);
 				// A count of 0 or 1 uses the singular text, and 2 or more uses the plural.
-				this.owner.cleanedWindowModel.CleanedItemText = string.Format("{0} {1}", this.owner.cleanedItemCount, (this.owner.cleanedItemCount > 1) ? Localizer.GetString("IDS_LAST_INFECTIONS_CLEAN") : Localizer.GetString("IDS_LAST_INFECTIONS_CLEAN_ONE"));
+				this.owner.cleanedWindowModel.CleanedItemText = string.Format("{0} {1}", this.owner.cleanedItemCount, (this.owner.cleanedItemCount > 1) ? StringResources.GetString("IDS_LAST_INFECTIONS_CLEAN") : StringResources.GetString("IDS_LAST_INFECTIONS_CLEAN_ONE"));
 			}
 
 			private static bool IsQuarantined(cInfectedItemData e)
@@ -774,7 +774,7 @@ namespace TotalSecurity.Views
 					{
 						IsSelected = true,
 						FilePathTrim = LegalDocuments.TrimText(matcher.item.FilePath, 50),
-						oExtensionType = AppHost.FileHelper.GetExtensionType(matcher.item.FilePath),
+						oExtensionType = RegionCatalog.Helper.GetExtensionType(matcher.item.FilePath),
 						oFinalStatus = cEnums.eActionToPerform.Quarantine,
 						Infectedby = matcher.item.Infectedby,
 						FilePath = matcher.item.FilePath
@@ -932,7 +932,7 @@ namespace TotalSecurity.Views
 				}
 				catch (Exception ex)
 				{
-					AppHost.ErrorLogger.LogError(string.Format("FirePixelInWeb()|url:{0}", this.url), ex);
+					RegionCatalog.Logger.LogError(string.Format("FirePixelInWeb()|url:{0}", this.url), ex);
 				}
 			}
 		}

@@ -13,7 +13,7 @@ using DiscountLevel = TotalSecurityEngine.Base.cEnums.DiscountLevel;
 
 namespace TotalSecurity.Views
 {
-    public sealed partial class MainWindowViewModel : ViewModelBase
+    public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         /// <summary>
         /// Switches the main window to the given screen or dialog. It also updates the back button,
@@ -97,7 +97,7 @@ namespace TotalSecurity.Views
                     // Scan requires a registered state. Otherwise the activation nag is shown and
                     // the method returns early, which skips MemoryTrimmer. By this point
                     // currentScreen and the menu tab already name Scan.
-                    bool flag7 = AppHost.css.jzl().kjq() == eRegStats.Registered;
+                    bool flag7 = RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered;
                     if (flag7)
                     {
                         this.ShowScreen(WindowView.Scan, ProtectionEnums.PageFlags.PanelAnimation, ProtectionEnums.PageOptions.None, ScreenId.PlanScreen, DiscountLevel.Unknown);
@@ -244,7 +244,7 @@ namespace TotalSecurity.Views
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("MainWindowViewModel|ChangeScreen| in open inApp dialog|", e);
+                        RegionCatalog.Logger.LogError("MainWindowViewModel|ChangeScreen| in open inApp dialog|", e);
                     }
                     finally
                     {
@@ -261,7 +261,7 @@ namespace TotalSecurity.Views
                 case ScreenAction.EmailTo:
                     // The localized string is started through the shell. If no handler exists, the
                     // exception is logged by the outer catch.
-                    Process.Start(Localizer.ffj("IDS_SUPPORT_MAIL"));
+                    Process.Start(StringResources.GetString("IDS_SUPPORT_MAIL"));
                     break;
                 case ScreenAction.Account:
                     DialogNotifier.ShowAppDialog(WindowView.Account, true, null, ProtectionEnums.PageFlags.SlideFromBottom, this.IsAccountScreen);
@@ -290,7 +290,7 @@ namespace TotalSecurity.Views
                 case ScreenAction.USBDetail:
                     // Unlike Scan, an unregistered state here shows the activation nag for USB
                     // protection without returning, so the memory trim still runs.
-                    if (AppHost.css.jzl().kjq() == eRegStats.Registered)
+                    if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
                     {
                         DialogNotifier.ShowAppDialog(WindowView.USBDetail, false, null, ProtectionEnums.PageFlags.PanelAnimation, true);
                     }
@@ -308,7 +308,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|ChangeScreen|", e);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ChangeScreen|", e);
             }
         }
 
@@ -355,7 +355,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|WebProtectionAnimation_CollapesVisable", e);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|WebProtectionAnimation_CollapesVisable", e);
             }
         }
 
@@ -386,7 +386,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|WebProtectionAnimation_CollapesVisable", e);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|WebProtectionAnimation_CollapesVisable", e);
             }
         }
 
@@ -403,7 +403,7 @@ namespace TotalSecurity.Views
                 bool flag = this.trayIcon != null;
                 if (flag)
                 {
-                    this.trayIcon.Text = AppHost.cyw();
+                    this.trayIcon.Text = RegionCatalog.GetProductName();
                 }
                 AppHost.cur = false;
                 WindowUtils.ShowMainWindowAndDialogs();
@@ -416,7 +416,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|ShowMainWindow|", e);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ShowMainWindow|", e);
             }
         }
 
@@ -428,7 +428,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|LoadInitialScreen|", e);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|LoadInitialScreen|", e);
             }
         }
 
@@ -452,7 +452,7 @@ namespace TotalSecurity.Views
                                 // The registration check is repeated here so that
                                 // StartCompleteScan is never called when unregistered. The screen
                                 // changes first and the scan starts after it.
-                                bool flag2 = AppHost.css.jzl().kjq() == eRegStats.Registered;
+                                bool flag2 = RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered;
                                 if (flag2)
                                 {
                                     this.ChangeScreen(ScreenAction.Scan, false, null, ProtectionEnums.PageFlags.PanelAnimation, ProtectionEnums.PageOptions.None, ScreenId.PlanScreen, DiscountLevel.Unknown);
@@ -479,7 +479,7 @@ namespace TotalSecurity.Views
                     }
                     catch (Exception e)
                     {
-                        AppHost.ErrorLogger.bbh("MainWindowViewModel|CallMainWindowEvent|in cEventHandler.eOverview|", e);
+                        RegionCatalog.Logger.LogError("MainWindowViewModel|CallMainWindowEvent|in cEventHandler.eOverview|", e);
                     }
                 }
                 else
@@ -499,8 +499,8 @@ namespace TotalSecurity.Views
                                     this.ContinueScanCommand(null);
                                     // The abort prompt names the scan type taken from the global
                                     // scan settings.
-                                    string text = string.Format(Localizer.ffj("IDS_SCAN_ABORT_DESCRIPTION"), Localizer.ffj(EnumHelper.cfh(AppHost.csv.oScanSettings.ScanType)));
-                                    DialogResult dialogResult = DialogNotifier.ShowDialog(Localizer.ffj("IDS_SCAN_ABORT_TITLE"), text, MessageButtons.YesNo, false, false);
+                                    string text = string.Format(StringResources.GetString("IDS_SCAN_ABORT_DESCRIPTION"), StringResources.GetString(EnumHelper.cfh(RegionCatalog.Settings.oScanSettings.ScanType)));
+                                    DialogResult dialogResult = DialogNotifier.ShowDialog(StringResources.GetString("IDS_SCAN_ABORT_TITLE"), text, MessageButtons.YesNo, false, false);
                                     bool flag4 = dialogResult == DialogResult.Yes;
                                     if (flag4)
                                     {
@@ -517,7 +517,7 @@ namespace TotalSecurity.Views
                                     // Cleaning is paused while the prompt is open. Yes stops it
                                     // and No resumes it, so every answer ends the pause.
                                     this.PauseScan();
-                                    DialogResult dialogResult2 = DialogNotifier.ShowDialog(Localizer.ffj("IDS_ABORT_CLEANING"), Localizer.ffj("IDS_CLEAN_ABORT_DESCRIPTION"), MessageButtons.YesNo, false, false);
+                                    DialogResult dialogResult2 = DialogNotifier.ShowDialog(StringResources.GetString("IDS_ABORT_CLEANING"), StringResources.GetString("IDS_CLEAN_ABORT_DESCRIPTION"), MessageButtons.YesNo, false, false);
                                     bool flag5 = dialogResult2 == DialogResult.Yes;
                                     if (flag5)
                                     {
@@ -531,7 +531,7 @@ namespace TotalSecurity.Views
                                 }
                             case UiEnums.UiCommand.RemoveFiles:
                                 {
-                                    bool flag6 = AppHost.css.jzl().kjq() == eRegStats.Registered;
+                                    bool flag6 = RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered;
                                     if (flag6)
                                     {
                                         // Both predicate delegates are created on first use and
@@ -553,11 +553,11 @@ namespace TotalSecurity.Views
                                         bool flag7 = num == num2;
                                         if (flag7)
                                         {
-                                            DialogNotifier.ShowDialog(Localizer.ffj("IDS_CLEAN_TITLE"), Localizer.ffj("IDS_SELECT_TO_REMOVEEXCLUDE"), MessageButtons.OK, false, false);
+                                            DialogNotifier.ShowDialog(StringResources.GetString("IDS_CLEAN_TITLE"), StringResources.GetString("IDS_SELECT_TO_REMOVEEXCLUDE"), MessageButtons.OK, false, false);
                                         }
                                         else
                                         {
-                                            DialogResult dialogResult3 = DialogNotifier.ShowDialog(Localizer.ffj("IDS_CLEAN_TITLE"), Localizer.ffj("IDS_CLEAN_DESCRIPTION"), MessageButtons.YesNo, false, false);
+                                            DialogResult dialogResult3 = DialogNotifier.ShowDialog(StringResources.GetString("IDS_CLEAN_TITLE"), StringResources.GetString("IDS_CLEAN_DESCRIPTION"), MessageButtons.YesNo, false, false);
                                             bool flag8 = dialogResult3 == DialogResult.Yes;
                                             if (flag8)
                                             {
@@ -603,7 +603,7 @@ namespace TotalSecurity.Views
                         }
                         catch (Exception e2)
                         {
-                            AppHost.ErrorLogger.bbh("MainWindowViewModel|CallMainWindowEvent|in cEventHandler.eScan|", e2);
+                            RegionCatalog.Logger.LogError("MainWindowViewModel|CallMainWindowEvent|in cEventHandler.eScan|", e2);
                         }
                     }
                     else
@@ -614,7 +614,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e3)
             {
-                AppHost.ErrorLogger.bbh("MainWindowViewModel|CallMainWindowEvent|in cEventHandler.eOverview|", e3);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|CallMainWindowEvent|in cEventHandler.eOverview|", e3);
             }
         }
 

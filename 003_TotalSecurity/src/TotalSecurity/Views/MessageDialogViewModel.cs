@@ -7,7 +7,7 @@ namespace TotalSecurity.Views
     /// <summary>
     /// ViewModel of messagebox
     /// </summary>
-    public sealed class MessageDialogViewModel : ViewModelBase2
+    public sealed class MessageDialogViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         #region Variables
 
@@ -40,14 +40,14 @@ namespace TotalSecurity.Views
             // is logged and the captions after it stay null.
             try
             {
-                Ok = Localizer.GetString("IDS_OK");
-                Cancel = Localizer.GetString("IDS_CANCEL");
-                No = Localizer.GetString("IDS_NO");
-                Yes = Localizer.GetString("IDS_YES");
+                Ok = StringResources.GetString("IDS_OK");
+                Cancel = StringResources.GetString("IDS_CANCEL");
+                No = StringResources.GetString("IDS_NO");
+                Yes = StringResources.GetString("IDS_YES");
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("MessageDialogViewModel|MessageDialogViewModel|", ex);
+                RegionCatalog.Logger.LogError("MessageDialogViewModel|MessageDialogViewModel|", ex);
             }
         }
 
@@ -65,7 +65,7 @@ namespace TotalSecurity.Views
             set
             {
                 _oMessageDialogType = value;
-                RaisePropertyChanged("oMessageDialogType");
+                OnPropertyChanged("oMessageDialogType");
             }
         }
 
@@ -75,7 +75,7 @@ namespace TotalSecurity.Views
             set
             {
                 _Title = value;
-                RaisePropertyChanged("Title");
+                OnPropertyChanged("Title");
             }
         }
 
@@ -85,7 +85,7 @@ namespace TotalSecurity.Views
             set
             {
                 _Description = value;
-                RaisePropertyChanged("Description");
+                OnPropertyChanged("Description");
             }
         }
 
@@ -95,8 +95,8 @@ namespace TotalSecurity.Views
             set
             {
                 _Ok = value;
-                RaisePropertyChanged("Ok");
-                RaisePropertyChanged("Ok");
+                OnPropertyChanged("Ok");
+                OnPropertyChanged("Ok");
             }
         }
 
@@ -106,7 +106,7 @@ namespace TotalSecurity.Views
             set
             {
                 _Yes = value;
-                RaisePropertyChanged("Yes");
+                OnPropertyChanged("Yes");
             }
         }
 
@@ -116,7 +116,7 @@ namespace TotalSecurity.Views
             set
             {
                 _No = value;
-                RaisePropertyChanged("No");
+                OnPropertyChanged("No");
             }
         }
 
@@ -126,7 +126,7 @@ namespace TotalSecurity.Views
             set
             {
                 _Cancel = value;
-                RaisePropertyChanged("Cancel");
+                OnPropertyChanged("Cancel");
             }
         }
 
@@ -136,7 +136,7 @@ namespace TotalSecurity.Views
             set
             {
                 _IsIgnoreListEnable = value;
-                RaisePropertyChanged("IsIgnoreListEnable");
+                OnPropertyChanged("IsIgnoreListEnable");
             }
         }
 
@@ -146,7 +146,7 @@ namespace TotalSecurity.Views
             set
             {
                 _IsIgnoreListVisible = value;
-                RaisePropertyChanged("IsIgnoreListVisible");
+                OnPropertyChanged("IsIgnoreListVisible");
             }
         }
         #endregion Properties
@@ -205,7 +205,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("MessageDialogViewModel|SetDialogType|", ex);
+                RegionCatalog.Logger.LogError("MessageDialogViewModel|SetDialogType|", ex);
             }
         }
 
@@ -228,7 +228,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("MessageDialogViewModel|YesClicked|", ex);
+                RegionCatalog.Logger.LogError("MessageDialogViewModel|YesClicked|", ex);
             }
         }
 
@@ -250,7 +250,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("MessageDialogViewModel|NoClicked|", ex);
+                RegionCatalog.Logger.LogError("MessageDialogViewModel|NoClicked|", ex);
             }
         }
 
@@ -272,7 +272,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("MessageDialogViewModel|CancelClicked|", ex);
+                RegionCatalog.Logger.LogError("MessageDialogViewModel|CancelClicked|", ex);
             }
         }
 
@@ -294,7 +294,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("MessageDialogViewModel|OkClicked|", ex);
+                RegionCatalog.Logger.LogError("MessageDialogViewModel|OkClicked|", ex);
             }
         }
         #endregion Methods

@@ -19,7 +19,7 @@ namespace TotalSecurity.Views
             set
             {
                 _warningText = value;
-                edu("sWarningText");
+                OnPropertyChanged("sWarningText");
             }
         }
 
@@ -31,7 +31,7 @@ namespace TotalSecurity.Views
             set
             {
                 _recommended = value;
-                edu("sRecommended");
+                OnPropertyChanged("sRecommended");
             }
         }
 
@@ -43,7 +43,7 @@ namespace TotalSecurity.Views
             set
             {
                 _infectedItem = value;
-                edu("InfectedItem");
+                OnPropertyChanged("InfectedItem");
             }
         }
 
@@ -55,7 +55,7 @@ namespace TotalSecurity.Views
             set
             {
                 _infectedItemText = value;
-                edu("InfectedItemText");
+                OnPropertyChanged("InfectedItemText");
             }
         }
 
@@ -67,7 +67,7 @@ namespace TotalSecurity.Views
             set
             {
                 _realTimeInfectedItems = value;
-                edu("lstRealTimeInfectedItems");
+                OnPropertyChanged("lstRealTimeInfectedItems");
             }
         }
         #endregion
@@ -81,7 +81,7 @@ namespace TotalSecurity.Views
             set
             {
                 _isPurchaseNowShow = value;
-                edu("bIsPurchaseNowShow");
+                OnPropertyChanged("bIsPurchaseNowShow");
             }
         }
 
@@ -97,7 +97,7 @@ namespace TotalSecurity.Views
             set
             {
                 _isFixNowShow = value;
-                edu("bIsFixNowShow");
+                OnPropertyChanged("bIsFixNowShow");
             }
         }
 
@@ -111,20 +111,20 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (AppHost.css.jzl().kjq() == eRegStats.Trial)
+                if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Trial)
                 {
-                    this.sWarningText = Localizer.ffj("IDS_TRIAL_VERSION");
+                    this.sWarningText = StringResources.GetString("IDS_TRIAL_VERSION");
                 }
-                else if (AppHost.css.jzl().iwk() == 2)
+                else if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                 {
-                    this.sWarningText = Localizer.ffj("IDS_TRIALEXPIRED");
+                    this.sWarningText = StringResources.GetString("IDS_TRIALEXPIRED");
                 }
                 else
                 {
-                    this.sWarningText = Localizer.ffj("IDS_SUBSCRIPTION_EXPIRED");
+                    this.sWarningText = StringResources.GetString("IDS_SUBSCRIPTION_EXPIRED");
                 }
 
-                this.sRecommended = Localizer.ffj("IDS_RECOMM") + " " + Localizer.ffj("IDS_UPGREADENOW") + "";
+                this.sRecommended = StringResources.GetString("IDS_RECOMM") + " " + StringResources.GetString("IDS_UPGREADENOW") + "";
 
                 // Starts as an empty collection rather than null.
                 this.lstRealTimeInfectedItems = new ObservableCollection<cInfectedItemData>();
@@ -135,7 +135,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception oEx)
             {
-                AppHost.ErrorLogger.bbh($"WindowsTrayOnAccessNotifierViewModel|WindowsTrayOnAccessNotifierViewModel|", oEx);
+                RegionCatalog.Logger.LogError($"WindowsTrayOnAccessNotifierViewModel|WindowsTrayOnAccessNotifierViewModel|", oEx);
             }
         }
 
@@ -162,7 +162,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("WindowsTrayOnAccessNotifierViewModel|FixNow|", e);
+                RegionCatalog.Logger.LogError("WindowsTrayOnAccessNotifierViewModel|FixNow|", e);
             }
         }
 
@@ -171,11 +171,11 @@ namespace TotalSecurity.Views
             try
             {
                 // The flag changes are routed through the application dispatcher.
-                DispatcherHelper.byz(Application.Current.Dispatcher, OnAccessTrialAlert);
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, OnAccessTrialAlert);
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("WindowsTrayOnAccessNotifierViewModel|SetButtonStatus|", e);
+                RegionCatalog.Logger.LogError("WindowsTrayOnAccessNotifierViewModel|SetButtonStatus|", e);
             }
         }
 
@@ -185,7 +185,7 @@ namespace TotalSecurity.Views
             {
                 // The source is set first so it is already in place when HandleBuyNow runs below.
                 AppHost.cvw = cEnumsAll.UpgradeFirstShowSource.From_ONACCESSTRIAL;
-                DispatcherHelper.byz(Application.Current.Dispatcher, () =>
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, () =>
                         {
                             // The window passed as the command parameter is hidden and then closed
                             // inside the dispatcher call.
@@ -211,7 +211,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh("WindowsTrayOnAccessNotifierViewModel|BuyNowWithLicense|", e);
+                RegionCatalog.Logger.LogError("WindowsTrayOnAccessNotifierViewModel|BuyNowWithLicense|", e);
             }
         }
 

@@ -12,7 +12,7 @@ using System.Threading;
 
 namespace TotalSecurity.Views
 {
-  public sealed partial class OverviewViewModel : ViewModelBase
+  public sealed partial class OverviewViewModel : TotalSecurityEngine.Data.PropertyChanges
   {
     private string recommendedAction;
     private bool isScanPerformed;
@@ -70,20 +70,20 @@ namespace TotalSecurity.Views
           this.IsAllowFireWall = true;
           this.IsAllowUSBProtection = true;
           this.IsAllowLiveUpdate = true;
-          AppHost.csv.AutoUpdate = true;
-          AppHost.csv.UsbProtectionOn = true;
-          AppHost.csv.FireWallOn = true;
-          AppHost.csv.oUpdateSettings.AutoUpdate = true;
-          AppHost.csv.SetAllShieldSettings();
-          AppHost.csv.SetUpdateSettings(AppHost.csv.oUpdateSettings);
+          RegionCatalog.Settings.AutoUpdate = true;
+          RegionCatalog.Settings.UsbProtectionOn = true;
+          RegionCatalog.Settings.FireWallOn = true;
+          RegionCatalog.Settings.oUpdateSettings.AutoUpdate = true;
+          RegionCatalog.Settings.SetAllShieldSettings();
+          RegionCatalog.Settings.SetUpdateSettings(RegionCatalog.Settings.oUpdateSettings);
         }
         // These reads must follow the block above, or the view would show the values from before
         // the save.
-        this.IsAllowWebShield = AppHost.csv.WebShieldOn;
-        this.IsAllowOnAccess = AppHost.csv.OnAccessOn;
-        this.IsAllowUSBProtection = AppHost.csv.UsbProtectionOn;
-        this.IsAllowLiveUpdate = AppHost.csv.AutoUpdate;
-        this.IsAllowFireWall = AppHost.csv.FireWallOn;
+        this.IsAllowWebShield = RegionCatalog.Settings.WebShieldOn;
+        this.IsAllowOnAccess = RegionCatalog.Settings.OnAccessOn;
+        this.IsAllowUSBProtection = RegionCatalog.Settings.UsbProtectionOn;
+        this.IsAllowLiveUpdate = RegionCatalog.Settings.AutoUpdate;
+        this.IsAllowFireWall = RegionCatalog.Settings.FireWallOn;
         this.ShieldsWorker = new System.ComponentModel.BackgroundWorker();
         this.ShieldsWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.UpdateShieldsDoWork);
         this.ShieldsWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.UpdateShieldsCompleted);
@@ -95,7 +95,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|OverviewViewModel|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|OverviewViewModel|", ex);
       }
     }
 
@@ -112,7 +112,7 @@ namespace TotalSecurity.Views
       set
       {
         this.recommendedAction = value;
-        this.edu("sRemmmendedAction");
+        this.OnPropertyChanged("sRemmmendedAction");
       }
     }
 
@@ -125,7 +125,7 @@ namespace TotalSecurity.Views
       set
       {
         this.isScanPerformed = value;
-        this.edu("IsScanPerformed");
+        this.OnPropertyChanged("IsScanPerformed");
       }
     }
 
@@ -138,7 +138,7 @@ namespace TotalSecurity.Views
       set
       {
         this.isDatabaseUptoDate = value;
-        this.edu("IsDatabaseUptoDate");
+        this.OnPropertyChanged("IsDatabaseUptoDate");
       }
     }
 
@@ -151,7 +151,7 @@ namespace TotalSecurity.Views
       set
       {
         this.realTimeProtection = value;
-        this.edu("RealTimeProtection");
+        this.OnPropertyChanged("RealTimeProtection");
       }
     }
 
@@ -164,7 +164,7 @@ namespace TotalSecurity.Views
       set
       {
         this.infectionFound = value;
-        this.edu("InfectionFound");
+        this.OnPropertyChanged("InfectionFound");
         // The recommended action depends on the infection count, so it is refreshed whenever the
         // count changes.
         this.RefreshRecommendedAction();
@@ -180,7 +180,7 @@ namespace TotalSecurity.Views
       set
       {
         this.protectionUpdate = value;
-        this.edu("ProtectionUpdate");
+        this.OnPropertyChanged("ProtectionUpdate");
       }
     }
 
@@ -193,7 +193,7 @@ namespace TotalSecurity.Views
       set
       {
         this.lastScan = value;
-        this.edu("LastScan");
+        this.OnPropertyChanged("LastScan");
       }
     }
 
@@ -206,7 +206,7 @@ namespace TotalSecurity.Views
       set
       {
         this.infectionStatus = value;
-        this.edu("eInfectionStatus");
+        this.OnPropertyChanged("eInfectionStatus");
       }
     }
 
@@ -219,7 +219,7 @@ namespace TotalSecurity.Views
       set
       {
         this.titleStatus = value;
-        this.edu("TitleStatus");
+        this.OnPropertyChanged("TitleStatus");
       }
     }
 
@@ -232,7 +232,7 @@ namespace TotalSecurity.Views
       set
       {
         this.osName = value;
-        this.edu("OSName");
+        this.OnPropertyChanged("OSName");
       }
     }
 
@@ -245,7 +245,7 @@ namespace TotalSecurity.Views
       set
       {
         this.productStatus = value;
-        this.edu("oProductStatus");
+        this.OnPropertyChanged("oProductStatus");
       }
     }
 
@@ -258,7 +258,7 @@ namespace TotalSecurity.Views
       set
       {
         this.mainButtonText = value;
-        this.edu("MainButtonText");
+        this.OnPropertyChanged("MainButtonText");
       }
     }
 
@@ -271,7 +271,7 @@ namespace TotalSecurity.Views
       set
       {
         this.usbFont = value;
-        this.edu("sUSB_Font");
+        this.OnPropertyChanged("sUSB_Font");
       }
     }
 
@@ -284,7 +284,7 @@ namespace TotalSecurity.Views
       set
       {
         this.subscriptionStatus = value;
-        this.edu("SubscriptionStatus");
+        this.OnPropertyChanged("SubscriptionStatus");
       }
     }
 
@@ -297,7 +297,7 @@ namespace TotalSecurity.Views
       set
       {
         this.isAllowOnAccess = value;
-        this.edu("IsAllowOnAccess");
+        this.OnPropertyChanged("IsAllowOnAccess");
       }
     }
 
@@ -310,7 +310,7 @@ namespace TotalSecurity.Views
       set
       {
         this.isAllowWebShield = value;
-        this.edu("IsAllowWebShield");
+        this.OnPropertyChanged("IsAllowWebShield");
       }
     }
 
@@ -323,7 +323,7 @@ namespace TotalSecurity.Views
       set
       {
         this.isAllowFireWall = value;
-        this.edu("IsAllowFireWall");
+        this.OnPropertyChanged("IsAllowFireWall");
       }
     }
 
@@ -336,7 +336,7 @@ namespace TotalSecurity.Views
       set
       {
         this.isAllowLiveUpdate = value;
-        this.edu("IsAllowLiveUpdate");
+        this.OnPropertyChanged("IsAllowLiveUpdate");
       }
     }
 
@@ -349,7 +349,7 @@ namespace TotalSecurity.Views
       set
       {
         this.isAllowUSBProtection = value;
-        this.edu("IsAllowUSBProtection");
+        this.OnPropertyChanged("IsAllowUSBProtection");
       }
     }
 
@@ -362,7 +362,7 @@ namespace TotalSecurity.Views
       set
       {
         this.showLastScan = value;
-        this.edu("isShowLastScan");
+        this.OnPropertyChanged("isShowLastScan");
       }
     }
 
@@ -375,7 +375,7 @@ namespace TotalSecurity.Views
       set
       {
         this.shields = value;
-        this.edu("oShields");
+        this.OnPropertyChanged("oShields");
       }
     }
 
@@ -388,7 +388,7 @@ namespace TotalSecurity.Views
       set
       {
         this.noOfSignature = value;
-        this.edu("sNoofSignature");
+        this.OnPropertyChanged("sNoofSignature");
       }
     }
 
@@ -401,7 +401,7 @@ namespace TotalSecurity.Views
       set
       {
         this.dbVersion = value;
-        this.edu("sDbVersion");
+        this.OnPropertyChanged("sDbVersion");
       }
     }
 
@@ -527,14 +527,14 @@ namespace TotalSecurity.Views
     {
       try
       {
-        if (AppHost.css.jzl().kjq() == eRegStats.Registered)
+        if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
           ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Settings, false, (object) null, ProtectionEnums.PageFlags.ACT_APPLICATIONSCREEN, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
         else
           this.ShowNagForShield((object) null, TotalSecurityEngine.Base.cEnumsAll.ShieldType.ONACCESS);
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|OpenOnAccessScreen|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|OpenOnAccessScreen|", ex);
       }
     }
 
@@ -546,7 +546,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|StartScan|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|StartScan|", ex);
       }
     }
 
@@ -558,7 +558,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|LoadResult|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|LoadResult|", ex);
       }
     }
 
@@ -566,14 +566,14 @@ namespace TotalSecurity.Views
     {
       try
       {
-        if (AppHost.css.jzl().kjq() == eRegStats.Registered)
+        if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
           ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StartFirstScan((object) null);
         else
           this.ShowNag((object) null);
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|LoadResult|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|LoadResult|", ex);
       }
     }
 
@@ -584,11 +584,11 @@ namespace TotalSecurity.Views
         // Convert.ToString turns a null parameter into an empty string before ddl parses it into a
         // screen action.
         WindowUtils.CloseTrayNotifierWindows();
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeScreen(LockHelper.ddl<TotalSecurityEngine.Base.cEnumsAll.ScreenAction>(System.Convert.ToString(e)), false, (object) null, ProtectionEnums.PageFlags.ACT_NONE, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeScreen(EnumIterators.ParseEnum<TotalSecurityEngine.Base.cEnumsAll.ScreenAction>(System.Convert.ToString(e)), false, (object) null, ProtectionEnums.PageFlags.ACT_NONE, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|ShowScreen|error", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|ShowScreen|error", ex);
       }
     }
 
@@ -600,7 +600,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|StartQScanMain|error", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|StartQScanMain|error", ex);
       }
     }
 
@@ -612,7 +612,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|StartUpdate|error", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|StartUpdate|error", ex);
       }
     }
 
@@ -624,7 +624,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|StartUpdate|error", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|StartUpdate|error", ex);
       }
     }
 
@@ -638,47 +638,47 @@ namespace TotalSecurity.Views
     {
       try
       {
-        this.MainButtonText = Localizer.ffj("IDS_FIXNOW_OVERVIEW");
+        this.MainButtonText = StringResources.GetString("IDS_FIXNOW_OVERVIEW");
         // days stays 0 in both NO_DB branches because IsProtectionOutDated only fills it in its
         // own, later branch.
         int days = 0;
-        if (!AppHost.css.jzl().IsRegistered)
+        if (!RegionCatalog.Registration.GetDetails().IsRegistered)
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.PRODUCT_EXPIRED;
-          if (AppHost.css.jzl().kjq() == eRegStats.SubscriptionExpired)
+          if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
           {
-            if (AppHost.css.jzl().iwk() == 1)
+            if (RegionCatalog.Registration.GetDetails().GetKeyType() == 1)
             {
               if (f > 0)
               {
                 if (f == 1)
-                  this.OSName = string.Format(Localizer.ffj("IDS_INFECTION_SUBTRIAL"), (object) f);
+                  this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_SUBTRIAL"), (object) f);
                 else
-                  this.OSName = string.Format(Localizer.ffj("IDS_INFECTIONS_SUBTRIAL"), (object) f);
+                  this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_SUBTRIAL"), (object) f);
               }
               else
-                this.OSName = Localizer.ffj("IDS_PRODUCT_SUBSEXPIRED_DES");
+                this.OSName = StringResources.GetString("IDS_PRODUCT_SUBSEXPIRED_DES");
             }
             else if (f > 0)
             {
               if (f == 1)
-                this.OSName = string.Format(Localizer.ffj("IDS_INFECTION_FREETRIAL"), (object) f);
+                this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_FREETRIAL"), (object) f);
               else
-                this.OSName = string.Format(Localizer.ffj("IDS_INFECTIONS_FREETRIAL"), (object) f);
+                this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_FREETRIAL"), (object) f);
             }
             else
-              this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+              this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
           }
           else if (f > 0)
           {
             if (f == 1)
-              this.OSName = string.Format(Localizer.ffj("IDS_INFECTION_TRIAL"), (object) f);
+              this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_TRIAL"), (object) f);
             else
-              this.OSName = string.Format(Localizer.ffj("IDS_INFECTIONS_TRIAL"), (object) f);
+              this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_TRIAL"), (object) f);
           }
           else
-            this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfg()), (object) AppHost.ctd.DisplayOS);
+            this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) AppHost.ctd.DisplayOS);
           // For unregistered users this replaces the yellow set above, so any infection count
           // above zero shows red.
           if (f > 0)
@@ -690,77 +690,77 @@ namespace TotalSecurity.Views
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.NO_DB;
-          this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfi()), (object) days);
+          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) days);
         }
         else if (f > 0)
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionFoundRed;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.ITEM_FOUND;
-          this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
         }
         else if (this.IsDatabaseUpdateAvailable())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.NO_DB;
-          this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfg()), (object) days);
+          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) days);
         }
         else if (this.IsProtectionOutDated(ref days))
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.DB_OUTDATED;
-          this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfg()), (object) days);
-          AppGlobals.StartupService.diq();
+          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) days);
+          AppGlobals.Config.ExecuteWscCommand();
         }
         else if (!e)
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.ONACCESS_OFF;
-          this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
         }
-        else if (!AppHost.csv.FireWallOn && !this.IsFreeTrialUser())
+        else if (!RegionCatalog.Settings.FireWallOn && !this.IsFreeTrialUser())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.FIREWALL_OFF;
-          this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
         }
-        else if (!AppHost.csv.oUpdateSettings.AutoUpdate && !this.IsFreeTrialUser())
+        else if (!RegionCatalog.Settings.oUpdateSettings.AutoUpdate && !this.IsFreeTrialUser())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.DBPROTECTION;
-          this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
         }
         else if (!this.IsScanCompleted())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.QUICKSCAN;
-          this.OSName = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
-          this.MainButtonText = Localizer.ffj("IDS_SCANNOW");
+          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.MainButtonText = StringResources.GetString("IDS_SCANNOW");
         }
         else
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionNotFoundGreen;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.SECURE;
-          string str = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
-          cLastScanSettings lastScanDetails = AppHost.csv.GetLastScanDetails();
+          string str = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          cLastScanSettings lastScanDetails = RegionCatalog.Settings.GetLastScanDetails();
           // The alternate cfg() text is used only when the last scan had at least one error and
           // every error equals the cleaned plus excluded items. A null result keeps the default
           // text.
           if (lastScanDetails != null && lastScanDetails.TotalErrorCount >= 1 && lastScanDetails.TotalErrorCount == lastScanDetails.CleanTotalCount + lastScanDetails.ExcludeCount)
-            str = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfg()), (object) AppHost.ctd.DisplayOS);
+            str = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) AppHost.ctd.DisplayOS);
           this.OSName = str;
-          this.MainButtonText = Localizer.ffj("IDS_SCANNOW");
+          this.MainButtonText = StringResources.GetString("IDS_SCANNOW");
         }
         // With one infection the title uses the cfg() text; with any other count it uses cfh().
         // Every non-infection alert takes cfh() formatted with the display OS.
         if (this.oProductStatus == ProtectionEnums.ProtectionAlert.ITEM_FOUND)
         {
           if (f == 1)
-            this.TitleStatus = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfg()), (object) f);
+            this.TitleStatus = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) f);
           else
-            this.TitleStatus = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfh()), (object) f);
+            this.TitleStatus = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfh()), (object) f);
         }
         else
-          this.TitleStatus = string.Format(Localizer.ffj(((Enum) this.oProductStatus).cfh()), (object) AppHost.ctd.DisplayOS);
+          this.TitleStatus = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfh()), (object) AppHost.ctd.DisplayOS);
         // Centres TitleStatus in a field about 28 characters wide. For a 20-character title the
         // shortfall is 8, so it is padded left to 24 and right to 28. For 21 characters the
         // shortfall is 7, and 7 / 2 rounds down to 3, so the result is 24 then 27 wide. Titles of
@@ -780,7 +780,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|SetOverviewStatus|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|SetOverviewStatus|", ex);
       }
     }
 
@@ -795,10 +795,10 @@ namespace TotalSecurity.Views
       bool flag = false;
       try
       {
-        string set = AppHost.cxk<string>("protupdatedate", string.Empty);
+        string set = RegionCatalog.GetRegistryValue<string>("protupdatedate", string.Empty);
         if (!string.IsNullOrEmpty(set))
         {
-          DateTime dateTime = System.DateTime.ParseExact(set, "MM-dd-yyyy", (IFormatProvider) AppHost.cst);
+          DateTime dateTime = System.DateTime.ParseExact(set, "MM-dd-yyyy", (IFormatProvider) RegionCatalog.DateCulture);
           // Both sides are dates at midnight, so TotalDays is a whole number. A future stored date
           // gives a negative count, which never exceeds the threshold.
           int int32 = System.Convert.ToInt32(System.DateTime.Now.Date.Subtract(dateTime.Date).TotalDays);
@@ -809,7 +809,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|IsProtectionOutDated|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|IsProtectionOutDated|", ex);
       }
       return flag;
     }
@@ -827,7 +827,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|isDatabaseAvailable|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|isDatabaseAvailable|", ex);
       }
       return flag;
     }
@@ -839,11 +839,11 @@ namespace TotalSecurity.Views
       {
         // Any nonzero stored value counts as a completed scan. A missing value defaults to 0,
         // which means not completed.
-        flag = System.Convert.ToBoolean(AppHost.cxk<int>("scancmpt", 0));
+        flag = System.Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("scancmpt", 0));
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|IsScanCompleted|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|IsScanCompleted|", ex);
       }
       return flag;
     }
@@ -855,7 +855,7 @@ namespace TotalSecurity.Views
         WindowUtils.CloseTrayNotifierWindows();
         // The command parameter's string form is converted to an alert by ddl. Alerts not listed
         // below do nothing.
-        ProtectionEnums.ProtectionAlert @enum = LockHelper.ddl<ProtectionEnums.ProtectionAlert>(System.Convert.ToString(e));
+        ProtectionEnums.ProtectionAlert @enum = EnumIterators.ParseEnum<ProtectionEnums.ProtectionAlert>(System.Convert.ToString(e));
         switch (@enum)
         {
           case ProtectionEnums.ProtectionAlert.DB_OUTDATED:
@@ -898,7 +898,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|FixNowMain|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|FixNowMain|", ex);
       }
     }
 
@@ -908,12 +908,12 @@ namespace TotalSecurity.Views
       try
       {
         // Only a stored value of exactly 1 counts as an update being available.
-        if ((int) AppHost.cxk<short>("dbavailable", (short) 0) == 1)
+        if ((int) RegionCatalog.GetRegistryValue<short>("dbavailable", (short) 0) == 1)
           flag = true;
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|IsDatabaseUpdateAvailable|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|IsDatabaseUpdateAvailable|", ex);
       }
       return flag;
     }
@@ -930,7 +930,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|UpdateShields|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|UpdateShields|", ex);
       }
     }
 
@@ -942,7 +942,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|ShowNag|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|ShowNag|", ex);
       }
     }
 
@@ -954,7 +954,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|ShowNag|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|ShowNag|", ex);
       }
     }
 
@@ -973,13 +973,13 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|ShowNag|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|ShowNag|", ex);
       }
     }
 
     /// <summary>
     /// Runs on the worker thread. Every change to the view or to bound properties goes to
-    /// Application.Current.Dispatcher through DispatcherHelper.byz. An argument that is not a
+    /// Application.Current.Dispatcher through DispatcherHelper.Invoke. An argument that is not a
     /// ShieldType does nothing beyond showing the loader.
     /// </summary>
     private void UpdateShieldsDoWork(object e, System.ComponentModel.DoWorkEventArgs f)
@@ -999,7 +999,7 @@ namespace TotalSecurity.Views
         // ShowNotices set to false suppresses the loader here and the service-pack dialog below.
         // The completed handler sets it back to true.
         if (this.ShowNotices)
-          DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.ShowUpdateLoader));
+          DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ShowUpdateLoader));
         step.ErrorCode = TotalSecurityEngine.Base.cEnums.eErrorCodes.NONE;
         if (context.WorkArgs.Argument is TotalSecurityEngine.Base.cEnumsAll.ShieldType)
         {
@@ -1009,28 +1009,28 @@ namespace TotalSecurity.Views
             case TotalSecurityEngine.Base.cEnumsAll.ShieldType.ONACCESS:
               // Each shield checks registration on its own. For an unregistered user the switch is
               // reverted and the nag is shown instead.
-              if (AppHost.css.jzl().kjq() != eRegStats.Registered)
+              if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
               {
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.RevertOnAccessAndShowNag));
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.RevertOnAccessAndShowNag));
                 return;
               }
-              DispatcherHelper.byz(Application.Current.Dispatcher, new Action(step.foj));
-              AppHost.csv.OnAccessOn = this.IsAllowOnAccess;
+              DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(step.foj));
+              RegionCatalog.Settings.OnAccessOn = this.IsAllowOnAccess;
               // EnableOnAccess is called only when SetActiveProtectionSettings reports success.
               // OnAccessOn must be written before that call.
-              if (AppHost.csv.SetActiveProtectionSettings())
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(OverviewViewModel.EnableOnAccess));
+              if (RegionCatalog.Settings.SetActiveProtectionSettings())
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(OverviewViewModel.EnableOnAccess));
               break;
             case TotalSecurityEngine.Base.cEnumsAll.ShieldType.FIREWALL:
-              if (AppHost.css.jzl().kjq() != eRegStats.Registered)
+              if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
               {
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.RevertFirewallAndShowNag));
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.RevertFirewallAndShowNag));
                 return;
               }
               // When the registry value firewallauto is set, the switch is forced on first, so the
               // enable path below is taken.
-              if (AppHost.cxk<bool>("firewallauto", false))
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.EnableFirewallSwitch));
+              if (RegionCatalog.GetRegistryValue<bool>("firewallauto", false))
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.EnableFirewallSwitch));
               if (this.IsAllowFireWall)
               {
                 string longDescription = string.Empty;
@@ -1040,49 +1040,49 @@ namespace TotalSecurity.Views
                 // without applying shield settings.
                 if (!this.scanUtils.CheckServicePack1Installed(ref longDescription, ref appImageURL))
                 {
-                  if (this.ShowNotices && DialogNotifier.ShowDialogPopUp(Localizer.ffj("IDS_APPNAME"), longDescription, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+                  if (this.ShowNotices && DialogNotifier.ShowDialogPopUp(StringResources.GetString("IDS_APPNAME"), longDescription, MessageButtons.YesNo, false, false) == DialogResult.Yes)
                     System.Diagnostics.Process.Start(appImageURL);
-                  DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.DisableFirewallSetting));
+                  DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.DisableFirewallSetting));
                   return;
                 }
                 // firewallauto is cleared only after a successful enable.
-                AppHost.cxm<bool>("firewallauto", false, Microsoft.Win32.RegistryValueKind.DWord);
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(step.fok));
+                RegionCatalog.SetRegistryValue<bool>("firewallauto", false, Microsoft.Win32.RegistryValueKind.DWord);
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(step.fok));
               }
               else
               {
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(OverviewViewModel.StopFirewall));
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.DisableFirewallSwitch));
-                AppHost.csv.InsertFirewallLog(string.Empty, cEnums.FirewallEventKind.FIREWALL_OFF_STATUS);
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(OverviewViewModel.StopFirewall));
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.DisableFirewallSwitch));
+                RegionCatalog.Settings.InsertFirewallLog(string.Empty, cEnums.FirewallOperation.FIREWALL_OFF_STATUS);
               }
-              DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.ApplyFirewallSetting));
+              DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ApplyFirewallSetting));
               break;
             case TotalSecurityEngine.Base.cEnumsAll.ShieldType.LIVEUPDATE:
-              if (AppHost.css.jzl().kjq() != eRegStats.Registered)
+              if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
               {
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.RevertLiveUpdateAndShowNag));
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.RevertLiveUpdateAndShowNag));
                 return;
               }
               // The flag is written to both AppHost.csv.AutoUpdate and oUpdateSettings before the
               // settings are saved.
-              AppHost.csv.AutoUpdate = this.IsAllowLiveUpdate;
-              AppHost.csv.oUpdateSettings.AutoUpdate = this.IsAllowLiveUpdate;
-              AppHost.csv.SetUpdateSettings(AppHost.csv.oUpdateSettings);
+              RegionCatalog.Settings.AutoUpdate = this.IsAllowLiveUpdate;
+              RegionCatalog.Settings.oUpdateSettings.AutoUpdate = this.IsAllowLiveUpdate;
+              RegionCatalog.Settings.SetUpdateSettings(RegionCatalog.Settings.oUpdateSettings);
               // The value passed is 1 when auto update is on and 3 when it is off. diq() runs only
               // when SetWSCStatus returns true.
-              if (AppHost.csv.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AutoUpdate, AppHost.csv.AutoUpdate ? 1 : 3))
-                AppGlobals.StartupService.diq();
+              if (RegionCatalog.Settings.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AutoUpdate, RegionCatalog.Settings.AutoUpdate ? 1 : 3))
+                AppGlobals.Config.ExecuteWscCommand();
               break;
             case TotalSecurityEngine.Base.cEnumsAll.ShieldType.USBPROTECTION:
-              if (AppHost.css.jzl().kjq() != eRegStats.Registered)
+              if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
               {
-                DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.RevertUsbAndShowNag));
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.RevertUsbAndShowNag));
                 return;
               }
-              DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.ApplyUsbSetting));
+              DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ApplyUsbSetting));
               break;
           }
-          DispatcherHelper.byz(Application.Current.Dispatcher, new Action(OverviewViewModel.ApplyAllShieldSettings));
+          DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(OverviewViewModel.ApplyAllShieldSettings));
           // Keeps the worker busy for 1.5 s after applying. During that time IsBusy stays true and
           // UpdateShields ignores further requests. The early returns above skip both this wait
           // and ApplyAllShieldSettings.
@@ -1091,7 +1091,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|bgUpdateShields_DoWork|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|bgUpdateShields_DoWork|", ex);
       }
     }
 
@@ -1106,7 +1106,7 @@ namespace TotalSecurity.Views
           AppHost.cuy = false;
         if (this.ShowNotices)
         {
-          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(false, Localizer.ffj("IDS_WAIT_FOR_ISSUES"));
+          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
           this.IsHitVisableButton = true;
           ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = true;
         }
@@ -1118,7 +1118,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|bgUpdateShields_DoWork|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|bgUpdateShields_DoWork|", ex);
       }
     }
 
@@ -1133,23 +1133,23 @@ namespace TotalSecurity.Views
         // The loader is shown only when the argument is the boolean true. Null or any other value
         // skips it.
         if (f.Argument != null && f.Argument is bool && (bool) f.Argument)
-          DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.ShowStartLoader));
+          DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ShowStartLoader));
         context.ErrorCode = TotalSecurityEngine.Base.cEnums.eErrorCodes.NONE;
-        DispatcherHelper.byz(Application.Current.Dispatcher, new Action(context.fop));
-        DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.ApplyOnAccessAndEnableFirewall));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.fop));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ApplyOnAccessAndEnableFirewall));
         string longDescription = string.Empty;
         string appImageURL = string.Empty;
         // ApplyOnAccessAndEnableFirewall has just turned the firewall switch on. When the check
         // fails, ResetFirewallSwitch turns it back off, so this check must come after that step.
         if (this.scanUtils.CheckServicePack1Installed(ref longDescription, ref appImageURL))
-          DispatcherHelper.byz(Application.Current.Dispatcher, new Action(context.foq));
+          DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.foq));
         else
-          DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.ResetFirewallSwitch));
-        DispatcherHelper.byz(Application.Current.Dispatcher, new Action(context.fos));
+          DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ResetFirewallSwitch));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.fos));
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|bgStartShields_DoWork|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|bgStartShields_DoWork|", ex);
       }
     }
 
@@ -1165,14 +1165,14 @@ namespace TotalSecurity.Views
       {
         if (!AppHost.cuw && !AppHost.cux)
           AppHost.cuy = false;
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(false, Localizer.ffj("IDS_WAIT_FOR_ISSUES"));
+        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
         this.IsHitVisableButton = true;
         ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = true;
         MemoryTrimmer.TrimMemory();
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|bgStartShields_RunWorkerCompleted|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|bgStartShields_RunWorkerCompleted|", ex);
       }
     }
 
@@ -1180,7 +1180,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        Dictionary<string, string> dbVersion = AppHost.csv.GetDbVersion();
+        Dictionary<string, string> dbVersion = RegionCatalog.Settings.GetDbVersion();
         // A null or empty dictionary gives the out-of-date text on both lines.
         if (dbVersion != null)
         {
@@ -1188,24 +1188,24 @@ namespace TotalSecurity.Views
           {
             // A missing "NS" or "VV" key gives the default pair, whose Value is null.
             // string.Format writes null as empty, so the label then shows no value.
-            this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) Localizer.ffj("IDS_NO_SIGNATURE"), (object) dbVersion.Where<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (e => e.Key == "NS")).FirstOrDefault<KeyValuePair<string, string>>().Value);
-            this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) Localizer.ffj("IDS_DATABASE_VERSION"), (object) dbVersion.Where<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (e => e.Key == "VV")).FirstOrDefault<KeyValuePair<string, string>>().Value);
+            this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_NO_SIGNATURE"), (object) dbVersion.Where<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (e => e.Key == "NS")).FirstOrDefault<KeyValuePair<string, string>>().Value);
+            this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_DATABASE_VERSION"), (object) dbVersion.Where<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (e => e.Key == "VV")).FirstOrDefault<KeyValuePair<string, string>>().Value);
           }
           else
           {
-            this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) Localizer.ffj("IDS_NO_SIGNATURE"), (object) Localizer.ffj("IDS_OUT_OF_DATE"));
-            this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) Localizer.ffj("IDS_DATABASE_VERSION"), (object) Localizer.ffj("IDS_OUT_OF_DATE"));
+            this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_NO_SIGNATURE"), (object) StringResources.GetString("IDS_OUT_OF_DATE"));
+            this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_DATABASE_VERSION"), (object) StringResources.GetString("IDS_OUT_OF_DATE"));
           }
         }
         else
         {
-          this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) Localizer.ffj("IDS_NO_SIGNATURE"), (object) Localizer.ffj("IDS_OUT_OF_DATE"));
-          this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) Localizer.ffj("IDS_DATABASE_VERSION"), (object) Localizer.ffj("IDS_OUT_OF_DATE"));
+          this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_NO_SIGNATURE"), (object) StringResources.GetString("IDS_OUT_OF_DATE"));
+          this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_DATABASE_VERSION"), (object) StringResources.GetString("IDS_OUT_OF_DATE"));
         }
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|GetDbVersion|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|GetDbVersion|", ex);
       }
     }
 
@@ -1222,7 +1222,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|DisableAllShields|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|DisableAllShields|", ex);
       }
     }
 
@@ -1232,13 +1232,13 @@ namespace TotalSecurity.Views
       {
         // Must run before ApplyDisabledShields. That step copies the IsAllow fields into
         // AppHost.csv, and it relies on this step having set them all to false.
-        DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.DisableShieldSwitches));
-        DispatcherHelper.byz(Application.Current.Dispatcher, new Action(this.ApplyDisabledShields));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.DisableShieldSwitches));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ApplyDisabledShields));
         MemoryTrimmer.TrimMemory();
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|bgStopShields_DoWork|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|bgStopShields_DoWork|", ex);
       }
     }
 
@@ -1246,7 +1246,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        if (AppHost.css.jzl().kjq() == eRegStats.Registered)
+        if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
         {
           // Convert.ToInt32 turns a null count into 0. A non-numeric count throws, is logged, and
           // no action runs.
@@ -1263,7 +1263,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|RecommendedAction|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|RecommendedAction|", ex);
       }
     }
 
@@ -1276,7 +1276,7 @@ namespace TotalSecurity.Views
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|RecommendedAction|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|RecommendedAction|", ex);
       }
     }
 
@@ -1284,21 +1284,21 @@ namespace TotalSecurity.Views
     {
       try
       {
-        if (AppHost.css.jzl().kjq() == eRegStats.Registered)
+        if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
         {
           // Uses the same rule as RecommendedAction, so the label always names the action a click
           // will take.
           if (System.Convert.ToInt32(this.InfectionFound) == 0)
-            this.sRemmmendedAction = Localizer.ffj("IDS_RUN_SMART_SCAN");
+            this.sRemmmendedAction = StringResources.GetString("IDS_RUN_SMART_SCAN");
           else
-            this.sRemmmendedAction = Localizer.ffj("IDS_REMOVE_INFECTIONS");
+            this.sRemmmendedAction = StringResources.GetString("IDS_REMOVE_INFECTIONS");
         }
         else
-          this.sRemmmendedAction = Localizer.ffj("IDS_UPGREADENOW");
+          this.sRemmmendedAction = StringResources.GetString("IDS_UPGREADENOW");
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|RecommendedAction|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|RecommendedAction|", ex);
       }
     }
 
@@ -1309,12 +1309,12 @@ namespace TotalSecurity.Views
       {
         // Only registered users with iwk() equal to 2 count here. SetOverviewStatus uses this to
         // skip the firewall-off and auto-update-off alerts for them.
-        if (AppHost.css.jzl().kjq() == eRegStats.Registered && AppHost.css.jzl().iwk() == 2)
+        if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
           flag = true;
       }
       catch (System.Exception ex)
       {
-        AppHost.ErrorLogger.bbh("OverviewViewModel|IsFreeTrialUser|", ex);
+        RegionCatalog.Logger.LogError("OverviewViewModel|IsFreeTrialUser|", ex);
       }
       return flag;
     }
@@ -1374,7 +1374,7 @@ namespace TotalSecurity.Views
     /// </summary>
     private void ShowUpdateLoader()
     {
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(true, Localizer.ffj("IDS_WAIT_FOR_ISSUES"));
+      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = false;
       this.IsHitVisableButton = false;
     }
@@ -1399,7 +1399,7 @@ namespace TotalSecurity.Views
     private void RevertFirewallAndShowNag()
     {
       this.IsAllowFireWall = false;
-      AppHost.csv.FireWallOn = this.IsAllowFireWall;
+      RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
       this.ShowNagForShield((object) false, this.oShields);
     }
 
@@ -1411,7 +1411,7 @@ namespace TotalSecurity.Views
     private void DisableFirewallSetting()
     {
       this.IsAllowFireWall = false;
-      AppHost.csv.FireWallOn = this.IsAllowFireWall;
+      RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
     }
 
     private static void StopFirewall()
@@ -1426,7 +1426,7 @@ namespace TotalSecurity.Views
 
     private void ApplyFirewallSetting()
     {
-      AppHost.csv.FireWallOn = this.IsAllowFireWall;
+      RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.iqb();
     }
 
@@ -1444,19 +1444,19 @@ namespace TotalSecurity.Views
 
     private void ApplyUsbSetting()
     {
-      AppHost.csv.UsbProtectionOn = this.IsAllowUSBProtection;
+      RegionCatalog.Settings.UsbProtectionOn = this.IsAllowUSBProtection;
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ScanSettingsControl.IsAllowUSBProtection = this.IsAllowUSBProtection;
     }
 
     private static void ApplyAllShieldSettings()
     {
-      AppHost.csv.SetAllShieldSettings();
+      RegionCatalog.Settings.SetAllShieldSettings();
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).SetWebProtectionVisibility(AppHost.cvt);
     }
 
     private void ShowStartLoader()
     {
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(true, Localizer.ffj("IDS_WAIT_FOR_ISSUES"));
+      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = false;
       this.IsHitVisableButton = false;
     }
@@ -1466,8 +1466,8 @@ namespace TotalSecurity.Views
     /// </summary>
     private void ApplyOnAccessAndEnableFirewall()
     {
-      AppHost.csv.OnAccessOn = this.IsAllowOnAccess;
-      bool flag = AppHost.csv.SetActiveProtectionSettings();
+      RegionCatalog.Settings.OnAccessOn = this.IsAllowOnAccess;
+      bool flag = RegionCatalog.Settings.SetActiveProtectionSettings();
       if (flag)
         ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).OnAccessEnableDisable(true);
       this.IsAllowFireWall = true;
@@ -1485,28 +1485,28 @@ namespace TotalSecurity.Views
       this.IsAllowLiveUpdate = false;
       this.IsAllowOnAccess = false;
       // OnAccessOn must be written before SetActiveProtectionSettings reads it.
-      AppHost.csv.OnAccessOn = this.IsAllowOnAccess;
+      RegionCatalog.Settings.OnAccessOn = this.IsAllowOnAccess;
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ApplyOnAccessState(false);
-      if (AppHost.csv.SetActiveProtectionSettings())
+      if (RegionCatalog.Settings.SetActiveProtectionSettings())
         ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).OnAccessEnableDisable(true);
     }
 
     private void ApplyDisabledShields()
     {
-      AppHost.csv.FireWallOn = this.IsAllowFireWall;
+      RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StopFirewall();
-      AppHost.csv.InsertFirewallLog(string.Empty, cEnums.FirewallEventKind.FIREWALL_OFF_STATUS);
+      RegionCatalog.Settings.InsertFirewallLog(string.Empty, cEnums.FirewallOperation.FIREWALL_OFF_STATUS);
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.iqb();
-      AppHost.csv.AutoUpdate = this.IsAllowLiveUpdate;
-      AppHost.csv.UsbProtectionOn = this.IsAllowUSBProtection;
-      AppHost.csv.SetAllShieldSettings();
-      AppHost.csv.UsbProtectionOn = false;
+      RegionCatalog.Settings.AutoUpdate = this.IsAllowLiveUpdate;
+      RegionCatalog.Settings.UsbProtectionOn = this.IsAllowUSBProtection;
+      RegionCatalog.Settings.SetAllShieldSettings();
+      RegionCatalog.Settings.UsbProtectionOn = false;
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ScanSettingsControl.IsAllowUSBProtection = false;
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ScanSettingsControl.IsRegisteredVersion = false;
       // IsAllowOnAccess is false by now because DisableShieldSwitches ran first, so auto update in
       // the update settings is saved as off.
-      AppHost.csv.oUpdateSettings.AutoUpdate = this.IsAllowOnAccess;
-      AppHost.csv.SetUpdateSettings(AppHost.csv.oUpdateSettings);
+      RegionCatalog.Settings.oUpdateSettings.AutoUpdate = this.IsAllowOnAccess;
+      RegionCatalog.Settings.SetUpdateSettings(RegionCatalog.Settings.oUpdateSettings);
     }
 
     /// <summary>

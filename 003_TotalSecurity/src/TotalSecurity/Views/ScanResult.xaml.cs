@@ -70,7 +70,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("ucScan|AnimationStartStop", ex);
+                RegionCatalog.Logger.LogError("ucScan|AnimationStartStop", ex);
             }
             finally
             {
@@ -97,7 +97,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("ucScan|AnimationStartColour_ToScan", ex);
+                RegionCatalog.Logger.LogError("ucScan|AnimationStartColour_ToScan", ex);
             }
             finally
             {
@@ -121,7 +121,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("ucScan|AnimationStartColour_Cleaning", ex);
+                RegionCatalog.Logger.LogError("ucScan|AnimationStartColour_Cleaning", ex);
             }
             finally
             {
@@ -146,7 +146,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("ucScan|AnimationStartColour_Cleaning", ex);
+                RegionCatalog.Logger.LogError("ucScan|AnimationStartColour_Cleaning", ex);
             }
             finally
             {

@@ -17,7 +17,7 @@ namespace TotalSecurity.Views
     /// View model behind the scan result screen. It holds the infected item list and the tree
     /// items, and it hands the loading of the last scan result to the main window's view model.
     /// </summary>
-    public sealed class ScanResultViewModel : ViewModelBase
+    public sealed class ScanResultViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
          #region Variables
 
@@ -51,7 +51,7 @@ namespace TotalSecurity.Views
             set
             {
                 _IsnoitemFounds = value;
-                RaisePropertyChanged("IsNoItemFound");
+                OnPropertyChanged("IsNoItemFound");
             }
         }
 
@@ -103,7 +103,7 @@ namespace TotalSecurity.Views
             set
             {
                 _lstItems = value;
-                RaisePropertyChanged("lstItems");
+                OnPropertyChanged("lstItems");
             }
         }
 
@@ -143,7 +143,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("ScanResultViewModel|bgLoadResult_DoWork|", ex);
+                RegionCatalog.Logger.LogError("ScanResultViewModel|bgLoadResult_DoWork|", ex);
             }
         }
 
@@ -171,7 +171,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("ScanResultViewModel|LoadScanResult|", ex);
+                RegionCatalog.Logger.LogError("ScanResultViewModel|LoadScanResult|", ex);
             }
         }
         
@@ -184,7 +184,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("ScanViewModel|stopscan|", ex);
+                RegionCatalog.Logger.LogError("ScanViewModel|stopscan|", ex);
             }
         }
 
@@ -200,7 +200,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("ScanViewModel|GotoBack|", ex);
+                RegionCatalog.Logger.LogError("ScanViewModel|GotoBack|", ex);
             }
         }
         #endregion

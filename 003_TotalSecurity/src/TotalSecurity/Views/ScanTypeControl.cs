@@ -22,8 +22,8 @@ namespace TotalSecurity.Views {
         public ScanTypeControl () {
             InitializeComponent ();
             (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
-            (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE2");
-            (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_SMART_DESC");
+            (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE2");
+            (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_SMART_DESC");
             (base.DataContext as ScanTypeViewModel).oScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan;
         }
         private
@@ -34,8 +34,8 @@ namespace TotalSecurity.Views {
                 Point position = e.GetPosition (SliderCanvas as IInputElement);
                 if (position.X >= 32 && position.X <= 249) {
                     (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
-                    (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE2");
-                    (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_SMART_DESC");
+                    (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE2");
+                    (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_SMART_DESC");
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan) {
                         storyboard = FindResource ("Animation_BootomAro_FirstToFirst") as Storyboard;
                         storyboard.Begin (this);
@@ -56,8 +56,8 @@ namespace TotalSecurity.Views {
                 else if (position.X >= 277 && position.X <= 495)
                 {
                     (base.DataContext as ScanTypeViewModel).FooterIcon = "F";
-                    (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE3");
-                    (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_DEEP_DESC");
+                    (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE3");
+                    (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_DEEP_DESC");
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan) {
                         storyboard = FindResource ("ScanType_BootomAro_FirstToSecond") as Storyboard;
                         storyboard.Begin (this);
@@ -74,8 +74,8 @@ namespace TotalSecurity.Views {
                 else if (position.X >= 524 && position.X <= 741)
                 {
                     (base.DataContext as ScanTypeViewModel).FooterIcon = "H";
-                    (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE4");
-                    (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
+                    (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE4");
+                    (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan) {
                         storyboard = FindResource ("ScanType_BootomAro_FirstToThird") as Storyboard;
                         storyboard.Begin (this);
@@ -92,8 +92,8 @@ namespace TotalSecurity.Views {
                 else if (position.X >= 770 && position.X <= 987)
                 {
                     (base.DataContext as ScanTypeViewModel).FooterIcon = "á";
-                    (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE6");
-                    (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_EXTERNAL_DESC");
+                    (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE6");
+                    (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_EXTERNAL_DESC");
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan) {
                         storyboard = FindResource ("ScanType_BootomAro_FirstToForth") as Storyboard;
                         storyboard.Begin (this);
@@ -109,7 +109,7 @@ namespace TotalSecurity.Views {
                 }
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.LogError ("ucScanType|" + "btnSupportSlider_Enter|", ex);
+                RegionCatalog.Logger.LogError ("ucScanType|" + "btnSupportSlider_Enter|", ex);
             }
             finally {
                 storyboard = null;
@@ -129,29 +129,29 @@ namespace TotalSecurity.Views {
                         storyboard = FindResource("Animation_BootomAro_FirstToFirst") as Storyboard;
                         storyboard.Begin(this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString("IDS_SCANTYPE_TITLE2");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString("IDS_SCANTYPE_SMART_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString("IDS_SCANTYPE_TITLE2");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString("IDS_SCANTYPE_SMART_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.DeepScan) {
                         storyboard = FindResource ("ScanType_BootomAro_FirstToSecond") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "F";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE3");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_DEEP_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE3");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_DEEP_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.CustomScan) {
                         storyboard = FindResource ("ScanType_BootomAro_FirstToThird") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "H";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE4");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE4");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.External_DeviceScan) {
                         storyboard = FindResource ("ScanType_BootomAro_FirstToForth") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "á";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE6");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_EXTERNAL_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE6");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_EXTERNAL_DESC");
                     }
                 }
                 if (position.X >= 277 && position.X <= 540)
@@ -160,27 +160,27 @@ namespace TotalSecurity.Views {
                         storyboard = FindResource ("ScanType_BootomAro_SecondToFirst") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE2");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_SMART_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE2");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_SMART_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.DeepScan) {
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "F";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE3");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_DEEP_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE3");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_DEEP_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.CustomScan) {
                         storyboard = FindResource ("ScanType_BootomAro_SecondToThird") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "H";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE4");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE4");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.External_DeviceScan) {
                         storyboard = FindResource ("ScanType_BootomAro_SecondToForth") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "á";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE6");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_EXTERNAL_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE6");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_EXTERNAL_DESC");
                     }
                 }
                 else if (position.X >= 524 && position.X <= 755)
@@ -189,27 +189,27 @@ namespace TotalSecurity.Views {
                         storyboard = FindResource ("ScanType_BootomAro_ThirdToFirst") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE2");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_SMART_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE2");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_SMART_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.DeepScan) {
                         storyboard = FindResource ("ScanType_BootomAro_ThirdToSecond") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "F";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE3");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_DEEP_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE3");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_DEEP_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.CustomScan) {
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "H";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE4");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE4");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.External_DeviceScan) {
                         storyboard = FindResource ("ScanType_BootomAro_ThirdToForth") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "á";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE6");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_EXTERNAL_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE6");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_EXTERNAL_DESC");
                     }
                 }
                 else if (position.X >= 750 && position.X <= 1005)
@@ -218,27 +218,27 @@ namespace TotalSecurity.Views {
                         storyboard = FindResource ("ScanType_BootomAro_ForthToFirst") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE2");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_SMART_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE2");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_SMART_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.DeepScan) {
                         storyboard = FindResource ("ScanType_BootomAro_ForthToSecond") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "F";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE3");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_DEEP_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE3");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_DEEP_DESC");
                     }
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.CustomScan) {
                         storyboard = FindResource ("ScanType_BootomAro_ForthToThird") as Storyboard;
                         storyboard.Begin (this);
                         (base.DataContext as ScanTypeViewModel).FooterIcon = "H";
-                        (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE4");
-                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
+                        (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE4");
+                        (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_CUSTOM_DESC");
                     }
                 }
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.LogError ("ucScanType|" + "btnSupportSlider_Leave|", ex);
+                RegionCatalog.Logger.LogError ("ucScanType|" + "btnSupportSlider_Leave|", ex);
             }
             finally {
                 storyboard = null;
@@ -249,13 +249,13 @@ namespace TotalSecurity.Views {
             try {
                 (base.DataContext as ScanTypeViewModel).oScanType = TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan;
                 (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
-                (base.DataContext as ScanTypeViewModel).FooterTitle = ResourceStrings.GetString ("IDS_SCANTYPE_TITLE2");
-                (base.DataContext as ScanTypeViewModel).FooterTitleDesc = ResourceStrings.GetString ("IDS_SCANTYPE_SMART_DESC");
+                (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE2");
+                (base.DataContext as ScanTypeViewModel).FooterTitleDesc = StringResources.GetString ("IDS_SCANTYPE_SMART_DESC");
                 storyboard = FindResource ("Animation_BootomAro_FirstToFirst") as Storyboard;
                 storyboard.Begin (this);
             }
             catch (Exception ex) {
-                AppHost.ErrorLogger.LogError ("ucScanType|" + "DefaultAnimation|", ex);
+                RegionCatalog.Logger.LogError ("ucScanType|" + "DefaultAnimation|", ex);
             }
             finally {
                 storyboard = null;

@@ -10,7 +10,7 @@ namespace TotalSecurity.Views
 	/// Backs the scan type picker. Selecting a type updates the footer text, then routes to a scan,
 	/// an update, the custom scan view, the external device screen or an activation prompt.
 	/// </summary>
-	public sealed class ScanTypeViewModel : ViewModelBase
+	public sealed class ScanTypeViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
 		private cEnums.eScanCategory scanType;
 
@@ -33,7 +33,7 @@ namespace TotalSecurity.Views
 				// Registration and USB protection are read once here, and later changes show only
 				// if these setters are called again.
 				this.IsRegisteredVersion = this.IsRegistered();
-				this.IsAllowUSBProtection = AppHost.Settings.UsbProtectionOn;
+				this.IsAllowUSBProtection = RegionCatalog.Settings.UsbProtectionOn;
 				// This is the same icon the quick scan branch sets, so the footer starts out
 				// matching quick scan.
 				this.FooterIcon = "G";
@@ -41,7 +41,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("ScanTypeViewModel|ScanTypeViewModel|", ex2);
+				RegionCatalog.Logger.LogError("ScanTypeViewModel|ScanTypeViewModel|", ex2);
 			}
 		}
 
@@ -187,11 +187,11 @@ namespace TotalSecurity.Views
 				this.oScanType = (cEnums.eScanCategory)e;
 				// The setting is stored before the registration check, so it changes even when the
 				// activation nag is shown instead.
-				AppHost.Settings.oScanSettings.ScanType = this.oScanType;
+				RegionCatalog.Settings.oScanSettings.ScanType = this.oScanType;
 				// Order matters: unregistered users always get the nag, custom scan skips the
 				// database check, and other types open the update screen while the database is not
 				// updated.
-				if (AppHost.Registration.GetDetails().GetStatus() != eRegStats.Registered)
+				if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
 				{
 					this.ShowNag((object)null);
 				}
@@ -219,7 +219,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("ScanTypeViewModel|StartScan|", ex2);
+				RegionCatalog.Logger.LogError("ScanTypeViewModel|StartScan|", ex2);
 			}
 		}
 
@@ -234,8 +234,8 @@ namespace TotalSecurity.Views
 				{
 					this.oScanType = cEnums.eScanCategory.QuickScan;
 					this.FooterIcon = "G";
-					this.FooterTitle = Localizer.GetString("IDS_SCANTYPE_TITLE2");
-					this.FooterTitleDesc = Localizer.GetString("IDS_SCANTYPE_SMART_DESC");
+					this.FooterTitle = StringResources.GetString("IDS_SCANTYPE_TITLE2");
+					this.FooterTitleDesc = StringResources.GetString("IDS_SCANTYPE_SMART_DESC");
 					// StartScan casts the same parameter again and repeats the registration check.
 					this.StartScan(e);
 				}
@@ -243,16 +243,16 @@ namespace TotalSecurity.Views
 				{
 					this.oScanType = cEnums.eScanCategory.DeepScan;
 					this.FooterIcon = "F";
-					this.FooterTitle = Localizer.GetString("IDS_SCANTYPE_TITLE3");
-					this.FooterTitleDesc = Localizer.GetString("IDS_SCANTYPE_DEEP_DESC");
+					this.FooterTitle = StringResources.GetString("IDS_SCANTYPE_TITLE3");
+					this.FooterTitleDesc = StringResources.GetString("IDS_SCANTYPE_DEEP_DESC");
 					this.StartScan(e);
 				}
 				else if (this.oScanType == cEnums.eScanCategory.CustomScan)
 				{
 					this.oScanType = cEnums.eScanCategory.CustomScan;
 					this.FooterIcon = "H";
-					this.FooterTitle = Localizer.GetString("IDS_SCANTYPE_TITLE4");
-					this.FooterTitleDesc = Localizer.GetString("IDS_SCANTYPE_CUSTOM_DESC");
+					this.FooterTitle = StringResources.GetString("IDS_SCANTYPE_TITLE4");
+					this.FooterTitleDesc = StringResources.GetString("IDS_SCANTYPE_CUSTOM_DESC");
 					this.StartScan(e);
 				}
 				else if (this.oScanType == cEnums.eScanCategory.External_DeviceScan)
@@ -261,9 +261,9 @@ namespace TotalSecurity.Views
 					// unchanged and the database state is not checked.
 					this.oScanType = cEnums.eScanCategory.External_DeviceScan;
 					this.FooterIcon = "á";
-					this.FooterTitle = Localizer.GetString("IDS_SCANTYPE_TITLE6");
-					this.FooterTitleDesc = Localizer.GetString("IDS_SCANTYPE_EXTERNAL_DESC");
-					if (AppHost.Registration.GetDetails().GetStatus() == eRegStats.Registered)
+					this.FooterTitle = StringResources.GetString("IDS_SCANTYPE_TITLE6");
+					this.FooterTitleDesc = StringResources.GetString("IDS_SCANTYPE_EXTERNAL_DESC");
+					if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 					{
 						((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(
 							cEnumsAll.ScreenAction.USBDetail,
@@ -285,7 +285,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("ScanTypeViewModel|StartScan|", ex2);
+				RegionCatalog.Logger.LogError("ScanTypeViewModel|StartScan|", ex2);
 			}
 		}
 
@@ -298,7 +298,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("ScanTypeViewModel|BackButton", ex2);
+				RegionCatalog.Logger.LogError("ScanTypeViewModel|BackButton", ex2);
 			}
 		}
 
@@ -311,7 +311,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("OverviewViewModel|ShowNag|", ex2);
+				RegionCatalog.Logger.LogError("OverviewViewModel|ShowNag|", ex2);
 			}
 		}
 
@@ -324,7 +324,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("OverviewViewModel|ShowNag|", ex2);
+				RegionCatalog.Logger.LogError("OverviewViewModel|ShowNag|", ex2);
 			}
 		}
 

@@ -15,7 +15,7 @@ using TotalSecurity.ViewModel.NG;
 
 namespace TotalSecurity.Views
 {
-    public sealed partial class MainWindowViewModel : ViewModelBase3
+    public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         private static ReaderWriterLockSlim scanStateLock = null;
         public static ReaderWriterLockSlim MalwareLock = null;
@@ -1001,53 +1001,53 @@ namespace TotalSecurity.Views
                         string sTempax = string.Empty;
                         if (NetworkChecker.GetPlatform() == PlatformType.X64)
                         {
-                            sTempax = string.Format("{0}\\tscontexthelper64.dll", AppServices.GetInstallDirectory());
+                            sTempax = string.Format("{0}\\tscontexthelper64.dll", RegionCatalog.GetInstallPath());
                         }
                         else
                         {
-                            sTempax = string.Format("{0}\\tscontexthelper32.dll", AppServices.GetInstallDirectory());
+                            sTempax = string.Format("{0}\\tscontexthelper32.dll", RegionCatalog.GetInstallPath());
                         }
                         NetworkChecker.DeleteFileOrFolder(sTempax);
 
-                        NetworkChecker.DeleteFileOrFolder(AppServices.GetInstallDirectory());
+                        NetworkChecker.DeleteFileOrFolder(RegionCatalog.GetInstallPath());
 
                         Thread.Sleep(1000);
                         ShutDownApplication(0);
                     }
                     catch (Exception ex)
                     {
-                        AppServices.ErrorLogger.LogError("MainWindowViewModel|Inner CMD_UNINSTALLURL", ex);
+                        RegionCatalog.Logger.LogError("MainWindowViewModel|Inner CMD_UNINSTALLURL", ex);
                     }
                 }
 
-                AppServices.FileHelper.ClearUpdatePackage("");
-                AppServices.FileHelper.ClearUpdatePackage("avupdate");
+                RegionCatalog.Helper.ClearUpdatePackage("");
+                RegionCatalog.Helper.ClearUpdatePackage("avupdate");
 
                 LoadAllSettings();
 
                 ChangeThemeByLanguage();
-                AppServices.FileHelper.UpdateLastSyncTime(true, 0);
+                RegionCatalog.Helper.UpdateLastSyncTime(true, 0);
 
                 if (screenHistory.Contains("afterupdate") || firewallInstaller.IsRestartPending())
                 {
                     try
                     {
-                        if (!AppServices.GetRegistryValue<bool>("isaftrupdtfire", false))
+                        if (!RegionCatalog.GetRegistryValue<bool>("isaftrupdtfire", false))
                         {
                             string sURL = string.Format("http://trk.tracker.example/trackerwcfsrv/tracker.svc/trackOffersView/?q=utm_source%3D{0}%26utm_campaign%3D{0}%26pxl%3D{1}%26utm_pubid%3D{0}%26x-count%3D1", "appafterupdate", "PIXEL_ID_PLACEHOLDER");
                             FirePixelInWeb2(sURL, false);
-                            AppServices.SetRegistryValue<int>("isaftrupdtfire", 1, Microsoft.Win32.RegistryValueKind.DWord);
+                            RegionCatalog.SetRegistryValue<int>("isaftrupdtfire", 1, Microsoft.Win32.RegistryValueKind.DWord);
                         }
 
                         this.SetIsBusy(false);
                         NetworkChecker.DeleteFileOrFolder(Path.Combine(Path.GetTempPath(), "appsecurity_aftupdt"));
-                        if (!AppServices.Scheduler.IsScheduleTaskExists(AppServices.GetStartupTaskName()))
+                        if (!RegionCatalog.TaskManager.IsScheduleTaskExists(AppServices.GetStartupTaskName()))
                         {
                             ScheduleInfo oStartup = new ScheduleInfo();
-                            oStartup.SetProgramPath(AppServices.GetStartupTaskTitle());
+                            oStartup.SetProgramPath(AppHost.GetUiExePath());
                             oStartup.SetArguments("stplaunch");
                             oStartup.SetTriggerType(Microsoft.Win32.TaskScheduler.TaskTriggerType.Logon);
-                            AppServices.Scheduler.SetSchedule(oStartup);
+                            RegionCatalog.TaskManager.SetSchedule(oStartup);
                         }
                         AfterUpdateWindow oAfterUpdtBtn = new AfterUpdateWindow();
                         AfterUpdateViewModel model = new AfterUpdateViewModel();
@@ -1058,21 +1058,21 @@ namespace TotalSecurity.Views
                     }
                     catch (Exception ex)
                     {
-                        AppServices.ErrorLogger.LogError("MainWindowViewModel|Inner CMD_UNINSTALLURL", ex);
+                        RegionCatalog.Logger.LogError("MainWindowViewModel|Inner CMD_UNINSTALLURL", ex);
                     }
                 }
 
-                if (AppServices.GetRegistryValue<bool>("isinstalldrivers", false))
+                if (RegionCatalog.GetRegistryValue<bool>("isinstalldrivers", false))
                 {
-                    AppServices.RunProcess(System.IO.Path.Combine(AppServices.GetAppDirectory(), "savapi\\ams_setup.exe"), "install", false, true, true, false);
-                    AppServices.SetRegistryValue<int>("isinstalldrivers", 0, Microsoft.Win32.RegistryValueKind.DWord);
+                    RegionCatalog.RunTool(System.IO.Path.Combine(RegionCatalog.GetInstallPath(), "savapi\\ams_setup.exe"), "install", false, true, true, false);
+                    RegionCatalog.SetRegistryValue<int>("isinstalldrivers", 0, Microsoft.Win32.RegistryValueKind.DWord);
                     isDriverInstallPending = true;
                 }
 
 
                 if (this.GetIsBusy())
                 {
-                    UiDispatcher.Invoke(Application.Current.Dispatcher, delegate
+                    DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate
                     {
                         try
                         {
@@ -1084,7 +1084,7 @@ namespace TotalSecurity.Views
                         }
                         catch (Exception eX)
                         {
-                            AppServices.ErrorLogger.LogError("MainWindowViewModel|MainWindowViewModel|Dispatcher.CurrentDispatcher", eX);
+                            RegionCatalog.Logger.LogError("MainWindowViewModel|MainWindowViewModel|Dispatcher.CurrentDispatcher", eX);
                         }
                     });
                 }
@@ -1092,9 +1092,9 @@ namespace TotalSecurity.Views
                 IsStartUpdator = false;
                 oMainWindowModel = new MainWindowModel();
                 LanguageViewItem __sLanguage = new LanguageViewItem();
-                __sLanguage.SetLanguageId((int)AppServices.Settings.CurrentLanguage.GetKind());
-                __sLanguage.SetAbbreviation(AppServices.Settings.CurrentLanguage.Abbreviation);
-                __sLanguage.SetFullName(AppServices.Settings.CurrentLanguage.FullName);
+                __sLanguage.SetLanguageId((int)RegionCatalog.Settings.CurrentLanguage.GetKind());
+                __sLanguage.SetAbbreviation(RegionCatalog.Settings.CurrentLanguage.Abbreviation);
+                __sLanguage.SetFullName(RegionCatalog.Settings.CurrentLanguage.FullName);
                 this.SelectedLanguage = __sLanguage;
 
                 this.oMainWindowModel.LangIndex = this.oMainWindowModel.LangCollection.IndexOf(this.oMainWindowModel.LangCollection.Single(x => x.GetLanguageId() == this.SelectedLanguage.GetLanguageId()));
@@ -1262,11 +1262,11 @@ namespace TotalSecurity.Views
 
                 AppServices.IsModelBuild = LicenseManager.GetValue<int>("model") == 1;
 
-                AppServices.Settings.GetAllSettings();
+                RegionCatalog.Settings.GetAllSettings();
 
                 InitializeShellTrayForAnimation();
                 SelectedTab = 0;
-                TabMenuIdentitySow = AppServices.GetRegistryValue<bool>("showidentity", 0);
+                TabMenuIdentitySow = RegionCatalog.GetRegistryValue<bool>("showidentity", 0);
                 if (!PlansWorker.IsBusy)
                     PlansWorker.RunWorkerAsync();
 
@@ -1277,7 +1277,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppServices.ErrorLogger.LogError("MainWindowViewModel|MainWindowViewModel", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|MainWindowViewModel", ex);
             }
         }
 

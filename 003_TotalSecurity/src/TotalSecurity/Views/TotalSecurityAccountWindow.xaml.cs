@@ -47,7 +47,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", ex);
+                RegionCatalog.Logger.LogError($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", ex);
             }
         }
 
@@ -82,7 +82,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", e);
+                RegionCatalog.Logger.LogError($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", e);
             }
         }
 
@@ -95,7 +95,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", e);
+                RegionCatalog.Logger.LogError($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", e);
             }
         }
 
@@ -107,7 +107,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", e);
+                RegionCatalog.Logger.LogError($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", e);
             }
         }
 
@@ -122,7 +122,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception e)
             {
-                AppHost.ErrorLogger.bbh($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", e);
+                RegionCatalog.Logger.LogError($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", e);
             }
         }
 
@@ -135,7 +135,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", ex);
+                RegionCatalog.Logger.LogError($"{this.GetType().Name}|{System.Reflection.MethodBase.GetCurrentMethod().Name}|", ex);
             }
         }
 

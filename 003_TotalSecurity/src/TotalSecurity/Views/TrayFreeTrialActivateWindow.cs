@@ -43,7 +43,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("WindowTrayNotifierDiscount|WindowTrayFreeTrailActivate|", ex2);
+				RegionCatalog.Logger.LogError("WindowTrayNotifierDiscount|WindowTrayFreeTrailActivate|", ex2);
 			}
 		}
 
@@ -58,7 +58,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("WindowTrayFreeTrailActivate|MainWindow_Loaded|", ex2);
+				RegionCatalog.Logger.LogError("WindowTrayFreeTrailActivate|MainWindow_Loaded|", ex2);
 			}
 		}
 

@@ -15,7 +15,7 @@ namespace TotalSecurity.Views
     /// View model for the expired-licence tray pop-up. All texts are chosen once in the
     /// constructor, so later licence changes do not update an existing instance.
     /// </summary>
-    public sealed class TrayNotifierDaysViewModel : ViewModelBase
+    public sealed class TrayNotifierDaysViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         private Timer timer;
         private string recommended;
@@ -30,18 +30,18 @@ namespace TotalSecurity.Views
             // stays false.
             try
             {
-                this.sRecommended = string.Format("{0} {1}", ResourceStrings.ffj("IDS_RECOMM"), ResourceStrings.ffj("IDS_UPGREADENOW"));
+                this.sRecommended = string.Format("{0} {1}", StringResources.GetString("IDS_RECOMM"), StringResources.GetString("IDS_UPGREADENOW"));
                 // iwk() is read only after iwi() has run on the jzl() object. Keep this order.
-                AppServices.css.jzl().iwi();
+                RegionCatalog.Registration.GetDetails().GetDaysRemaining();
                 // iwk() equal to 2 selects the trial texts. Any other value selects the
                 // subscription texts. The same test is repeated below.
-                if (AppServices.css.jzl().iwk() == 2)
+                if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                 {
-                    this.LicenseExpireText = ResourceStrings.ffj("IDS_TRIALEXPIRED");
+                    this.LicenseExpireText = StringResources.GetString("IDS_TRIALEXPIRED");
                 }
                 else
                 {
-                    this.LicenseExpireText = ResourceStrings.ffj("IDS_SUBSCRIPTION_EXPIRED");
+                    this.LicenseExpireText = StringResources.GetString("IDS_SUBSCRIPTION_EXPIRED");
                 }
                 // cvt above 0 sets IsExpired and puts the count in the title. A value of 1 uses
                 // the INFECTION_ keys, and above 1 the INFECTIONS_ keys. For example, cvt 3 with
@@ -51,34 +51,34 @@ namespace TotalSecurity.Views
                 {
                     if (AppServices.cvt == 1)
                     {
-                        if (AppServices.css.jzl().iwk() == 2)
+                        if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                         {
-                            this.ExpiredTitle = string.Format(ResourceStrings.ffj("IDS_INFECTION_FREETRIALACT"), AppServices.cvt);
+                            this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTION_FREETRIALACT"), AppServices.cvt);
                         }
                         else
                         {
-                            this.ExpiredTitle = string.Format(ResourceStrings.ffj("IDS_INFECTION_SUBTRIALACT"), AppServices.cvt);
+                            this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTION_SUBTRIALACT"), AppServices.cvt);
                         }
                     }
-                    else if (AppServices.css.jzl().iwk() == 2)
+                    else if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                     {
-                        this.ExpiredTitle = string.Format(ResourceStrings.ffj("IDS_INFECTIONS_FREETRIALACT"), AppServices.cvt);
+                        this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTIONS_FREETRIALACT"), AppServices.cvt);
                     }
                     else
                     {
-                        this.ExpiredTitle = string.Format(ResourceStrings.ffj("IDS_INFECTIONS_SUBTRIALACT"), AppServices.cvt);
+                        this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTIONS_SUBTRIALACT"), AppServices.cvt);
                     }
                     this.IsExpired = true;
                 }
                 else
                 {
                     this.IsExpired = false;
-                    this.ExpiredTitle = ResourceStrings.ffj("IDS_TRIALEXPIRED_DAYS_DESC");
+                    this.ExpiredTitle = StringResources.GetString("IDS_TRIALEXPIRED_DAYS_DESC");
                 }
             }
             catch (Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayNotifierDaysViewModel|WindowTrayNotifierDaysViewModel|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayNotifierDaysViewModel|WindowTrayNotifierDaysViewModel|", ex);
             }
         }
 
@@ -91,7 +91,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.recommended = value;
-                base.edu("sRecommended");
+                base.OnPropertyChanged("sRecommended");
             }
         }
 
@@ -104,7 +104,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.isExpired = value;
-                base.edu("IsExpired");
+                base.OnPropertyChanged("IsExpired");
             }
         }
 
@@ -117,7 +117,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.dayCount = value;
-                base.edu("DayCount");
+                base.OnPropertyChanged("DayCount");
             }
         }
 
@@ -130,7 +130,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.licenseExpireText = value;
-                base.edu("LicenseExpireText");
+                base.OnPropertyChanged("LicenseExpireText");
             }
         }
 
@@ -143,7 +143,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.expiredTitle = value;
-                base.edu("ExpiredTitle");
+                base.OnPropertyChanged("ExpiredTitle");
             }
         }
 
@@ -181,7 +181,7 @@ namespace TotalSecurity.Views
             {
                 AppServices.cvw = UpgradeFirstShowSource.From_TRAYEXPIRED;
                 this.ash(null);
-                UiDispatcher.byz(System.Windows.Application.Current.Dispatcher, new Action(delegate
+                DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new Action(delegate
                 {
                 }));
                 if (AppServices.jpi())
@@ -192,7 +192,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayNotifierDaysViewModel|BuyNowWithLicense|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayNotifierDaysViewModel|BuyNowWithLicense|", ex);
             }
         }
 
@@ -209,13 +209,13 @@ namespace TotalSecurity.Views
                 {
                     ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(ScreenAction.ActivateNow, false, null, 0, 0, ScreenId.PlanScreen, DiscountLevel.Unknown);
                 }
-                UiDispatcher.byz(System.Windows.Application.Current.Dispatcher, new Action(delegate
+                DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new Action(delegate
                 {
                 }));
             }
             catch (Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayNotifierDaysViewModel|OpenLicense|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayNotifierDaysViewModel|OpenLicense|", ex);
             }
         }
     }

@@ -9,7 +9,7 @@ namespace TotalSecurity.Views
     using System.Windows.Input;
     using TotalSecurityEngine.Base;
 
-    public sealed partial class UpdaterViewModel : ViewModelBase
+    public sealed partial class UpdaterViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         /// <summary>
         /// ResetAsync replaces this worker before every run, so a BackgroundWorker is never started
@@ -79,11 +79,11 @@ namespace TotalSecurity.Views
         {
             try
             {
-                this.Title = Localizer.GetString("IDS_UPDATER_TITLE");
-                this.Cancel = Localizer.GetString("IDS_CANCEL");
-                this.Minimize = Localizer.GetString("IDS_MINIMIZE");
+                this.Title = StringResources.GetString("IDS_UPDATER_TITLE");
+                this.Cancel = StringResources.GetString("IDS_CANCEL");
+                this.Minimize = StringResources.GetString("IDS_MINIMIZE");
                 this.UpdateCountText = "";
-                this.sDatabaseTitle = Localizer.GetString("IDS_UPDATE_WAIT");
+                this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT");
                 this.downloader = new DatabaseUpdateDownloader();
                 // The listener must be attached before CheckforUpdate starts the worker, or the
                 // first reports would reach no handler.
@@ -95,7 +95,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("UpdatorViewModel|UpdatorViewModel|", exception);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|UpdatorViewModel|", exception);
             }
         }
 
@@ -452,19 +452,19 @@ namespace TotalSecurity.Views
                     }
                     case TotalSecurityEngine.Base.cEnumsAll.InstallPhase.NoUpdateAvailable:
                     {
-                        this.sDatabaseTitle = Localizer.GetString("IDS_UPDATE_ALREADY");
+                        this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ALREADY");
                         this.ChangeStatusUpdator(TotalSecurityEngine.Base.cEnumsAll.InstallPhase.NoUpdateAvailable);
                         DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new System.Action(context.OnNoUpdateAvailable));
                         // The check date is written even when nothing was downloaded, as
                         // MM-dd-yyyy in UTC, the same format used on completion.
-                        AppHost.SetRegistryValue<string>("protupdatedate", System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
+                        RegionCatalog.SetRegistryValue<string>("protupdatedate", System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
                         break;
                     }
                     case TotalSecurityEngine.Base.cEnumsAll.InstallPhase.StartDownloading:
                     {
                         if (!this.isAborted)
                         {
-                            this.sDatabaseTitle = Localizer.GetString("IDS_UPDATE_WAIT_DNLD");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT_DNLD");
                             this.ChangeStatusUpdator(TotalSecurityEngine.Base.cEnumsAll.InstallPhase.StartDownloading);
                             // UpdateStart goes out once per run, on the first StartDownloading.
                             if (!this.updateStartRaised)
@@ -479,7 +479,7 @@ namespace TotalSecurity.Views
                     }
                     case TotalSecurityEngine.Base.cEnumsAll.InstallPhase.StartInstalling:
                     {
-                        this.sDatabaseTitle = Localizer.GetString("IDS_UPDATE_WAIT_INS");
+                        this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT_INS");
                         // Installing starts only after the download, so the bar is pinned to its
                         // maximum of 100.
                         this.ProgressValue = 100.0;
@@ -497,35 +497,35 @@ namespace TotalSecurity.Views
                     }
                     case TotalSecurityEngine.Base.cEnumsAll.InstallPhase.UpdateCompleted:
                     {
-                        this.UpdateStatusIU = Localizer.GetString("IDS_COMPLETED");
-                        this.sDatabaseTitle = Localizer.GetString("IDS_UPDATE_INSTALLED");
+                        this.UpdateStatusIU = StringResources.GetString("IDS_COMPLETED");
+                        this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_INSTALLED");
                         // Both Security Center flags are set only after a completed update.
                         AppHost.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AntiSpyware, 1);
                         AppHost.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AntiVirus, 1);
-                        AppHost.ErrorLogger.Log("Db Update Completed", new object[0]);
-                        if (AppHost.GetRegistryValue<short>("isfirstshow", 0) == 0)
+                        RegionCatalog.Logger.LogInfo("Db Update Completed", new object[0]);
+                        if (RegionCatalog.GetRegistryValue<short>("isfirstshow", 0) == 0)
                         {
                             AppHost.ReloadEngine();
-                            AppHost.ErrorLogger.Log("Engine reload request", new object[0]);
+                            RegionCatalog.Logger.LogInfo("Engine reload request", new object[0]);
                         }
-                        AppHost.SetRegistryValue<short>("isfirstshow", 0, RegistryValueKind.DWord);
+                        RegionCatalog.SetRegistryValue<short>("isfirstshow", 0, RegistryValueKind.DWord);
                         // The agent is stopped, then started again after 2.5 s. This blocks the
                         // thread that delivered the report for at least that long.
-                        AppHost.FileHelper.StopProcess(AppHost.AgentProcessName);
+                        RegionCatalog.Helper.StopProcess(AppHost.AgentProcessName);
                         Thread.Sleep(2500);
-                        AppHost.StartProcess(AppHost.AgentProcessName, 10000, true);
-                        AppHost.SetRegistryValue<string>("protupdatedate", System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
+                        AppHost.StartService(AppHost.AgentProcessName, 10000, true);
+                        RegionCatalog.SetRegistryValue<string>("protupdatedate", System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
                         this.oDatabaseUpdateUIStatusIU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Complete;
                         DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new System.Action(context.OnUpdateCompleted));
                         this.ShowCanCelButton = false;
                         // Any licence status other than Registered counts as trial. Config.Refresh
                         // must follow so the new mode is read.
-                        AppGlobals.Config.SetTrialMode(AppHost.License.GetRegistration().GetStatus() != TotalSecurityEngine.Base.eRegStats.Registered);
-                        AppGlobals.Config.Refresh();
+                        AppGlobals.Config.UpdateTrailStatus(RegionCatalog.Registration.GetDetails().GetRegStatus() != TotalSecurityEngine.Base.eRegStats.Registered);
+                        AppGlobals.Config.UpdateDatabase();
                         // On-access protection is switched on only for registered licences, and
                         // only when it is off. EnableOnAccess touches the main window, so it runs
                         // on the dispatcher.
-                        if ((AppHost.License.GetRegistration().GetStatus() == TotalSecurityEngine.Base.eRegStats.Registered) && !AppHost.IsOnAccessEnabled())
+                        if ((RegionCatalog.Registration.GetDetails().GetRegStatus() == TotalSecurityEngine.Base.eRegStats.Registered) && !AppHost.IsOnAccessEnabled())
                         {
                             DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new System.Action(EnableOnAccess));
                         }
@@ -534,7 +534,7 @@ namespace TotalSecurity.Views
                     case TotalSecurityEngine.Base.cEnumsAll.InstallPhase.UpdateAborted:
                     {
                         Thread.Sleep(1000);
-                        this.sDatabaseTitle = Localizer.GetString("IDS_UPDATE_ABORTED");
+                        this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                         this.ChangeStatusUpdator(TotalSecurityEngine.Base.cEnumsAll.InstallPhase.UpdateAborted);
                         base.SendUiCommand(UiEnums.UiCommand.UpdateStop, null);
                         // Set only after the status rows and UpdateStop. From here on, later
@@ -548,12 +548,12 @@ namespace TotalSecurity.Views
                     // the downloader starts. It reuses the aborted title.
                     case TotalSecurityEngine.Base.cEnumsAll.InstallPhase.ConnectionError:
                     {
-                        this.sDatabaseTitle = Localizer.GetString("IDS_UPDATE_ABORTED");
+                        this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                         this.ChangeStatusUpdator(TotalSecurityEngine.Base.cEnumsAll.InstallPhase.ConnectionError);
                         base.SendUiCommand(UiEnums.UiCommand.UpdateStop, null);
                         this.isAborted = true;
                         this.ShowCanCelButton = false;
-                        AppHost.ErrorLogger.Log("oDownloadPgrogress | Database Connection {0}", new object[] { "Error" });
+                        RegionCatalog.Logger.LogInfo("oDownloadPgrogress | Database Connection {0}", new object[] { "Error" });
                         DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new System.Action(context.OnConnectionError));
                         break;
                     }
@@ -561,7 +561,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("UpdatorViewModel|oDownloadPgrogress|", exception);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|oDownloadPgrogress|", exception);
             }
         }
 
@@ -579,16 +579,16 @@ namespace TotalSecurity.Views
                 {
                     this.oDatabaseUpdateUIStatusDU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Complete;
                     this.oDatabaseUpdateUIStatusIU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Complete;
-                    this.UpdateStatusDU = this.UpdateStatusCFU = this.UpdateStatusIU = Localizer.GetString("IDS_UP_TO_DATE");
+                    this.UpdateStatusDU = this.UpdateStatusCFU = this.UpdateStatusIU = StringResources.GetString("IDS_UP_TO_DATE");
                 }
                 else if (Status == TotalSecurityEngine.Base.cEnumsAll.InstallPhase.StartDownloading)
                 {
-                    this.UpdateStatusCFU = Localizer.GetString("IDS_COMPLETED");
+                    this.UpdateStatusCFU = StringResources.GetString("IDS_COMPLETED");
                 }
                 else if (Status == TotalSecurityEngine.Base.cEnumsAll.InstallPhase.StartInstalling)
                 {
                     this.oDatabaseUpdateUIStatusDU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Complete;
-                    this.UpdateStatusDU = this.UpdateStatusCFU = Localizer.GetString("IDS_COMPLETED");
+                    this.UpdateStatusDU = this.UpdateStatusCFU = StringResources.GetString("IDS_COMPLETED");
                 }
                 else
                 {
@@ -596,18 +596,18 @@ namespace TotalSecurity.Views
                     {
                         this.oDatabaseUpdateUIStatusDU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Abort;
                         // The phase's enum description serves as the localisation key.
-                        this.UpdateStatusDU = Localizer.GetString(EnumHelper.GetDescription(Status));
+                        this.UpdateStatusDU = StringResources.GetString(EnumHelper.GetDescription(Status));
                     }
                     if (this.oDatabaseUpdateUIStatusIU != TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusIU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Abort;
-                        this.UpdateStatusIU = Localizer.GetString(EnumHelper.GetDescription(Status));
+                        this.UpdateStatusIU = StringResources.GetString(EnumHelper.GetDescription(Status));
                     }
                 }
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("UpdatorViewModel|ChangeStatusUpdator|", exception);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|ChangeStatusUpdator|", exception);
             }
         }
 
@@ -640,7 +640,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("UpdatorViewModel|MinimizeClicked|", exception);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|MinimizeClicked|", exception);
             }
         }
 
@@ -653,7 +653,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (DialogNotifier.ShowDialogPopUp(Localizer.GetString("IDS_ABORT_UPDATER"), Localizer.GetString("IDS_ABORT_UPDATER_DES"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
+                if (DialogNotifier.ShowDialogPopUp(StringResources.GetString("IDS_ABORT_UPDATER"), StringResources.GetString("IDS_ABORT_UPDATER_DES"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
                 {
                     WindowUtils.SetButtonsEnabled(true);
                     this.cancelledByUser = true;
@@ -668,7 +668,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("UpdatorViewModel|CancelClicked|", exception);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|CancelClicked|", exception);
             }
         }
 
@@ -682,12 +682,12 @@ namespace TotalSecurity.Views
             {
                 this.startRequested = QuickUpdate;
                 DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new System.Action(this.PrepareUpdate));
-                this.sDatabaseTitle = Localizer.GetString("IDS_UPDATE_WAIT");
+                this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT");
                 this.updateWorker.RunWorkerAsync();
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("UpdaterDialogViewModel|StartUpdateAsync|", exception);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|StartUpdateAsync|", exception);
             }
         }
 
@@ -700,7 +700,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("UpdaterDialogViewModel|CheckforUpdate|", exception);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|CheckforUpdate|", exception);
             }
         }
 
@@ -725,7 +725,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("UpdaterDialogViewModel|ResetAsync|", exception);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|ResetAsync|", exception);
             }
         }
 
@@ -762,7 +762,7 @@ namespace TotalSecurity.Views
                 }
                 // The updater executable must be in the install folder. Any running instance is
                 // ended first, so it does not run next to this one.
-                if (System.IO.File.Exists(System.IO.Path.Combine(AppHost.GetInstallFolder(), "avupdate.exe")))
+                if (System.IO.File.Exists(System.IO.Path.Combine(RegionCatalog.GetInstallPath(), "avupdate.exe")))
                 {
                     ScanUtils.KillProcessesByName("avupdate");
                     this.downloader.StartUpdateDownload(false);
@@ -770,7 +770,7 @@ namespace TotalSecurity.Views
                 else
                 {
                     WindowUtils.ShowMainWindow();
-                    AppHost.ErrorLogger.Log("Database error : {0}", new object[] { "avupdate.exe not found" });
+                    RegionCatalog.Logger.LogInfo("Database error : {0}", new object[] { "avupdate.exe not found" });
                     // Marks the rows as aborted without going through OnUpdateStatus, so isAborted
                     // stays false.
                     this.ChangeStatusUpdator(TotalSecurityEngine.Base.cEnumsAll.InstallPhase.UpdateAborted);
@@ -778,7 +778,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("IntialUpdateViewModel|bgUpdator_DoWork|", exception);
+                RegionCatalog.Logger.LogError("IntialUpdateViewModel|bgUpdator_DoWork|", exception);
             }
         }
 
@@ -794,14 +794,14 @@ namespace TotalSecurity.Views
                 AppHost.IsDatabaseUpdating = false;
                 if (this.oDatabaseUpdateUIStatusIU == TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Complete)
                 {
-                    AppHost.SetRegistryValue<int>("isdbdownloaded", 1, RegistryValueKind.DWord);
+                    RegionCatalog.SetRegistryValue<int>("isdbdownloaded", 1, RegistryValueKind.DWord);
                 }
                 // Cleared whatever the outcome.
-                AppHost.SetRegistryValue<short>("dbavailable", 0, RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<short>("dbavailable", 0, RegistryValueKind.DWord);
                 AppHost.IsUpdateRunning = false;
                 WindowUtils.SetButtonsEnabled(true);
                 // Ends any updater instance still running after the run.
-                if (System.IO.File.Exists(System.IO.Path.Combine(AppHost.GetInstallFolder(), "avupdate.exe")))
+                if (System.IO.File.Exists(System.IO.Path.Combine(RegionCatalog.GetInstallPath(), "avupdate.exe")))
                 {
                     ScanUtils.KillProcessesByName("avupdate");
                 }
@@ -815,7 +815,7 @@ namespace TotalSecurity.Views
                     if (!this.cancelledByUser)
                     {
                         // Skipped when the user cancelled. The application still exits.
-                        DialogNotifier.ShowDialogPopUp(AppHost.GetProductName(), Localizer.GetString("IDS_DECTECTION_UPDATE_ERROR"), MessageButtons.OK, false, false);
+                        DialogNotifier.ShowDialogPopUp(RegionCatalog.GetProductName(), StringResources.GetString("IDS_DECTECTION_UPDATE_ERROR"), MessageButtons.OK, false, false);
                     }
                     ScanUtils.KillProcessesByName(AppHost.HelperProcessName);
                     ScanUtils.KillProcessesByName(AppHost.AgentProcessName);
@@ -827,7 +827,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception exception)
             {
-                AppHost.ErrorLogger.Log("InitialUpdateViewModel|bgUpdator_RunWorkerCompleted|", exception);
+                RegionCatalog.Logger.LogError("InitialUpdateViewModel|bgUpdator_RunWorkerCompleted|", exception);
             }
         }
 

@@ -17,7 +17,7 @@ namespace TotalSecurity.Views
     /// row has a UiUpdateStatus and a text. AU goes with ApplicationUpdateStatus; CFU, DU and IU go
     /// with their UpdateStatus strings.
     /// </summary>
-    public sealed class UpdaterViewModel2 : ViewModelBase2
+    public sealed class UpdaterViewModel2 : TotalSecurityEngine.Data.PropertyChanges
     {
         private UpgradeManager upgradeManager;
 
@@ -95,23 +95,23 @@ namespace TotalSecurity.Views
         {
             try
             {
-                this.Title = ResourceStrings.GetString("IDS_UPDATER_TITLE");
-                this.Cancel = ResourceStrings.GetString("IDS_CANCEL");
-                this.Minimize = ResourceStrings.GetString("IDS_MINIMIZE");
+                this.Title = StringResources.GetString("IDS_UPDATER_TITLE");
+                this.Cancel = StringResources.GetString("IDS_CANCEL");
+                this.Minimize = StringResources.GetString("IDS_MINIMIZE");
                 this.UpdateCountText = "";
-                this.ProgressText = ResourceStrings.GetString("IDS_SEARCHINGFOR_UPDATE");
-                this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_WAIT");
+                this.ProgressText = StringResources.GetString("IDS_SEARCHINGFOR_UPDATE");
+                this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT");
                 this.downloadManager = new DownloadManager();
                 this.downloadManager.AddStatusListener(new DownloadManager.UpdateStatusHandler(this.OnDatabaseUpdateStatus));
                 // All rows start Pending, the cancel button is shown and both after-update actions
                 // are off.
-                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, this.ResetStatuses);
+                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, this.ResetStatuses);
                 this.upgradeManager = new UpgradeManager();
                 this.AttachUpgrader(this.upgradeManager);
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdatorViewModel|UpdatorViewModel|", value);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|UpdatorViewModel|", value);
             }
         }
 
@@ -484,7 +484,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpgraderViewModel|InitializeUpgrader|", value);
+                RegionCatalog.Logger.LogError("UpgraderViewModel|InitializeUpgrader|", value);
             }
         }
 
@@ -500,7 +500,7 @@ namespace TotalSecurity.Views
                 // stays still after a cancel.
                 if (!this.upgradeManager.IsAborted())
                 {
-                    UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                    DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                     {
                         this.bIsIndeterminate = false;
                         this.ProgressText = "Downloading";
@@ -514,7 +514,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpgraderViewModel|oUpgradeManager_DownloadProgress|", value);
+                RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_DownloadProgress|", value);
             }
         }
 
@@ -525,11 +525,11 @@ namespace TotalSecurity.Views
                 switch (status)
                 {
                     case eDownloadStatus.Success:
-                        UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                        DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
                             this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Initialize;
-                            this.ApplicationUpdateStatus = ResourceStrings.GetString("IDS_UPDATE_WAIT_INS");
-                            this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_WAIT_DNLD");
+                            this.ApplicationUpdateStatus = StringResources.GetString("IDS_UPDATE_WAIT_INS");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT_DNLD");
                         });
                         // The install runs on the thread that reported the completion, after the
                         // row was set to Initialize.
@@ -539,25 +539,25 @@ namespace TotalSecurity.Views
                         AccessControl2.ShowMainWindow();
                         // The message text depends on whether a support phone is available. The
                         // dialog is shown before the title changes.
-                        MessageDialog2.ShowDialog(AppServices.GetProductName(), ResourceStrings.GetString(AppServices.IsSupportPhoneAvailable() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
-                        UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                        MessageDialog2.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppServices.IsSupportPhoneAvailable() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
+                        DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
-                            this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_ABORTED");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                         });
                         break;
                     case eDownloadStatus.PartialDownload:
                         AccessControl2.ShowMainWindow();
-                        MessageDialog2.ShowDialog(AppServices.GetProductName(), ResourceStrings.GetString(AppServices.IsSupportPhoneAvailable() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
-                        UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                        MessageDialog2.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppServices.IsSupportPhoneAvailable() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
+                        DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
-                            this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_ABORTED");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                         });
                         break;
                     case eDownloadStatus.DownloadAborted:
-                        UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                        DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
                             this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Abort;
-                            this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_ABORTED");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                         });
                         break;
                     case eDownloadStatus.NotStarted:
@@ -566,7 +566,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpgraderViewModel|oUpgradeManager_DownloadCompleted|", value);
+                RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_DownloadCompleted|", value);
             }
         }
 
@@ -574,14 +574,14 @@ namespace TotalSecurity.Views
         {
             try
             {
-                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                 {
                     this.bIsIndeterminate = true;
                 });
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpgraderViewModel|oUpgradeManager_InstallInitiated|", value);
+                RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_InstallInitiated|", value);
             }
         }
 
@@ -589,14 +589,14 @@ namespace TotalSecurity.Views
         {
             try
             {
-                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                 {
                     this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Complete;
                 });
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpgraderViewModel|oUpgradeManager_InstallComplete|", value);
+                RegionCatalog.Logger.LogError("UpgraderViewModel|oUpgradeManager_InstallComplete|", value);
             }
         }
 
@@ -612,7 +612,7 @@ namespace TotalSecurity.Views
                     switch (item.GetKind())
                     {
                         case cEnumsAll.InstallPhase.Error:
-                            UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                            DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                             {
                                 this.ProgressText = "An error Occured";
                                 this.ProgressValue = 0.0;
@@ -620,27 +620,27 @@ namespace TotalSecurity.Views
                             break;
                         case cEnumsAll.InstallPhase.Initialize:
                             this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Initialize;
-                            UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                            DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                             {
-                                this.ApplicationUpdateStatus = ResourceStrings.GetString("IDS_CHEKINGUPDATE");
+                                this.ApplicationUpdateStatus = StringResources.GetString("IDS_CHEKINGUPDATE");
                             });
                             break;
                         case cEnumsAll.InstallPhase.NoUpdateAvailable:
-                            this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_ALREADY");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ALREADY");
                             this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.NoUpdateAvailable);
-                            UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                            DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                             {
                                 this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Complete;
-                                this.ApplicationUpdateStatus = string.Format("{0} {1} {2}", ResourceStrings.GetString("IDS_UP_TO_DATE"), "Version :", AppServices.GetAppVersion());
+                                this.ApplicationUpdateStatus = string.Format("{0} {1} {2}", StringResources.GetString("IDS_UP_TO_DATE"), "Version :", RegionCatalog.GetProductVersion());
                             });
                             // Stores the current UTC date as month-day-year with two-digit month
                             // and day. This is the same format written after a completed update.
-                            AppServices.SetRegistryValue<string>("protupdatedate", global::System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
+                            RegionCatalog.SetRegistryValue<string>("protupdatedate", global::System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
                             break;
                         case cEnumsAll.InstallPhase.StartDownloading:
                             if (!this.updateAborted)
                             {
-                                this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_WAIT_DNLD");
+                                this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT_DNLD");
                                 this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.StartDownloading);
                                 // The two flags make UpdateStart and UpdateStop go out at most
                                 // once per run from these phases, and StartUpdateAsync resets
@@ -652,9 +652,9 @@ namespace TotalSecurity.Views
                                     this.updateStartNotified = true;
                                 }
                                 this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Initialize;
-                                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                                 {
-                                    this.UpdateStatusDU = ResourceStrings.GetString("IDS_UPDATE_WAIT");
+                                    this.UpdateStatusDU = StringResources.GetString("IDS_UPDATE_WAIT");
                                     this.bIsIndeterminate = true;
                                     this.ProgressValue = 0.0;
                                     this.DownloadingText = "Downloading...";
@@ -663,7 +663,7 @@ namespace TotalSecurity.Views
                             break;
                         case cEnumsAll.InstallPhase.StartInstalling:
                             {
-                                this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_WAIT_INS");
+                                this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT_INS");
                                 // Database progress jumps to 100 as soon as installing starts.
                                 this.ProgressValue = 100.0;
                                 this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.StartInstalling);
@@ -675,48 +675,48 @@ namespace TotalSecurity.Views
                                 // IU is set to Initialize on the calling thread and then to
                                 // Complete on the UI thread.
                                 this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Initialize;
-                                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                                 {
                                     this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Complete;
                                 });
                                 break;
                             }
                         case cEnumsAll.InstallPhase.UpdateCompleted:
-                            this.UpdateStatusIU = ResourceStrings.GetString("IDS_COMPLETED");
-                            this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_INSTALLED");
+                            this.UpdateStatusIU = StringResources.GetString("IDS_COMPLETED");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_INSTALLED");
                             AppServices.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AntiSpyware, 1);
                             AppServices.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.Antivirus, 1);
-                            AppServices.ErrorLogger.Log("Db Update Completed");
+                            RegionCatalog.Logger.LogInfo("Db Update Completed");
                             // A missing value reads as 0, so the reload is requested unless a
                             // non-zero value was stored elsewhere. The write below sets it back to
                             // 0, so the next completion asks again.
-                            if (AppServices.GetRegistryValue<short>("isfirstshow", 0) == 0)
+                            if (RegionCatalog.GetRegistryValue<short>("isfirstshow", 0) == 0)
                             {
                                 AppServices.RequestEngineReload();
-                                AppServices.ErrorLogger.Log("Engine reload request");
+                                RegionCatalog.Logger.LogInfo("Engine reload request");
                             }
-                            AppServices.SetRegistryValue<short>("isfirstshow", (short)0, RegistryValueKind.DWord);
+                            RegionCatalog.SetRegistryValue<short>("isfirstshow", (short)0, RegistryValueKind.DWord);
                             // Stops the engine service, waits 2.5 s and starts it again. The sleep
                             // and the start call block the thread that delivered this status.
-                            AppServices.FileHelper.StopService(AppServices.EngineServiceName);
+                            RegionCatalog.Helper.StopService(AppServices.EngineServiceName);
                             global::System.Threading.Thread.Sleep(2500);
-                            AppServices.StartService(AppServices.EngineServiceName, 10000, true);
-                            AppServices.SetRegistryValue<string>("protupdatedate", global::System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
+                            AppHost.StartService(AppServices.EngineServiceName, 10000, true);
+                            RegionCatalog.SetRegistryValue<string>("protupdatedate", global::System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
                             this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Complete;
-                            UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                            DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                             {
-                                this.ProgressText = ResourceStrings.GetString("IDS_UPDATED");
+                                this.ProgressText = StringResources.GetString("IDS_UPDATED");
                             });
                             this.ShowCanCelButton = false;
                             // Trial mode is set before ApplySettings so the applied settings use
                             // the current registration state.
-                            Bootstrapper.Config.SetTrialMode(AppServices.LicenseManager.GetLicense().GetRegistrationStatus() != eRegStats.Registered);
-                            Bootstrapper.Config.ApplySettings();
+                            AppGlobals.Config.UpdateTrailStatus(AppServices.LicenseManager.GetLicense().GetRegistrationStatus() != eRegStats.Registered);
+                            AppGlobals.Config.UpdateDatabase();
                             // On-access protection is only switched on here, never off, and only
                             // for a registered licence with on-access not disabled.
                             if (AppServices.LicenseManager.GetLicense().GetRegistrationStatus() == eRegStats.Registered && !AppServices.IsOnAccessDisabled())
                             {
-                                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                                 {
                                     if (!((MainWindowViewModel)App.mainWindow.DataContext).AccessSettings.IsAllowOnAccess)
                                     {
@@ -729,12 +729,12 @@ namespace TotalSecurity.Views
                             // Blocks the reporting thread for one second before the abort is
                             // shown.
                             global::System.Threading.Thread.Sleep(1000);
-                            this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_ABORTED");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                             this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.UpdateAborted);
                             this.SendMessage((object)UiEnums.UiCommand.UpdateStop, null);
                             this.updateAborted = true;
                             this.ShowCanCelButton = false;
-                            UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                            DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                             {
                                 this.ProgressText = "Update Aborted";
                             });
@@ -742,13 +742,13 @@ namespace TotalSecurity.Views
                         // Same effect as the abort phase but without the pause, and it also writes
                         // a log line.
                         case cEnumsAll.InstallPhase.ConnectionError:
-                            this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_ABORTED");
+                            this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                             this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.ConnectionError);
                             this.SendMessage((object)UiEnums.UiCommand.UpdateStop, null);
                             this.updateAborted = true;
                             this.ShowCanCelButton = false;
-                            AppServices.ErrorLogger.Log("oDownloadPgrogress | Database Connection {0}", "Error");
-                            UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                            RegionCatalog.Logger.LogInfo("oDownloadPgrogress | Database Connection {0}", "Error");
+                            DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                             {
                                 this.ProgressText = "Install Aborted";
                             });
@@ -758,7 +758,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdatorViewModel|oDownloadPgrogress|", value);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|oDownloadPgrogress|", value);
             }
         }
 
@@ -774,18 +774,18 @@ namespace TotalSecurity.Views
                     this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Complete;
                     this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Complete;
                     this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Complete;
-                    this.UpdateStatusDU = (this.UpdateStatusCFU = (this.UpdateStatusIU = ResourceStrings.GetString("IDS_UP_TO_DATE")));
+                    this.UpdateStatusDU = (this.UpdateStatusCFU = (this.UpdateStatusIU = StringResources.GetString("IDS_UP_TO_DATE")));
                 }
                 else if (phase == cEnumsAll.InstallPhase.StartDownloading)
                 {
                     this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Complete;
-                    this.UpdateStatusCFU = ResourceStrings.GetString("IDS_COMPLETED");
+                    this.UpdateStatusCFU = StringResources.GetString("IDS_COMPLETED");
                 }
                 else if (phase == cEnumsAll.InstallPhase.StartInstalling)
                 {
                     this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Complete;
                     this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Complete;
-                    this.UpdateStatusDU = (this.UpdateStatusCFU = ResourceStrings.GetString("IDS_COMPLETED"));
+                    this.UpdateStatusDU = (this.UpdateStatusCFU = StringResources.GetString("IDS_COMPLETED"));
                 }
                 else
                 {
@@ -795,28 +795,28 @@ namespace TotalSecurity.Views
                     if (this.oDatabaseUpdateUIStatusAU != cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Abort;
-                        this.ApplicationUpdateStatus = ResourceStrings.GetString(EnumText.GetText(phase));
+                        this.ApplicationUpdateStatus = StringResources.GetString(EnumText.GetText(phase));
                     }
                     if (this.oDatabaseUpdateUIStatusCFU != cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Abort;
-                        this.UpdateStatusCFU = ResourceStrings.GetString(EnumText.GetText(phase));
+                        this.UpdateStatusCFU = StringResources.GetString(EnumText.GetText(phase));
                     }
                     if (this.oDatabaseUpdateUIStatusDU != cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Abort;
-                        this.UpdateStatusDU = ResourceStrings.GetString(EnumText.GetText(phase));
+                        this.UpdateStatusDU = StringResources.GetString(EnumText.GetText(phase));
                     }
                     if (this.oDatabaseUpdateUIStatusIU != cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Abort;
-                        this.UpdateStatusIU = ResourceStrings.GetString(EnumText.GetText(phase));
+                        this.UpdateStatusIU = StringResources.GetString(EnumText.GetText(phase));
                     }
                 }
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdatorViewModel|ChangeStatusUpdator|", value);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|ChangeStatusUpdator|", value);
             }
         }
 
@@ -838,7 +838,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdatorViewModel|MinimizeClicked|", value);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|MinimizeClicked|", value);
             }
         }
 
@@ -849,7 +849,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (MessageDialog2.ShowDialog(ResourceStrings.GetString("IDS_ABORT_UPDATER"), ResourceStrings.GetString("IDS_ABORT_UPDATER_DES"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
+                if (MessageDialog2.ShowDialog(StringResources.GetString("IDS_ABORT_UPDATER"), StringResources.GetString("IDS_ABORT_UPDATER_DES"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
                 {
                     // The application upgrader is always told to abort once the user confirms,
                     // whatever the phase.
@@ -862,7 +862,7 @@ namespace TotalSecurity.Views
                     {
                         this.downloadManager.SetAborted(true);
                         this.updateAborted = true;
-                        UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                        DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
                             this.ShowCheckForUpdateButton = true;
                             this.ShowCanCelButton = false;
@@ -882,7 +882,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdatorViewModel|CancelClicked|", value);
+                RegionCatalog.Logger.LogError("UpdatorViewModel|CancelClicked|", value);
             }
         }
 
@@ -895,7 +895,7 @@ namespace TotalSecurity.Views
             try
             {
                 this.isUpdateRequested = isRequested;
-                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                 {
                     this.updateStopNotified = false;
                     this.updateStartNotified = false;
@@ -912,14 +912,14 @@ namespace TotalSecurity.Views
                     this.ShowCheckForUpdateButton = false;
                     this.ResetAsync();
                 });
-                this.sDatabaseTitle = ResourceStrings.GetString("IDS_UPDATE_WAIT");
+                this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT");
                 // ResetAsync creates the worker inside the delegate above, and it stays null until
                 // the first call to this method.
                 this.updaterWorker.RunWorkerAsync();
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdaterDialogViewModel|StartUpdateAsync|", value);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|StartUpdateAsync|", value);
             }
         }
 
@@ -932,7 +932,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdaterDialogViewModel|CheckforUpdate|", value);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|CheckforUpdate|", value);
             }
         }
 
@@ -944,7 +944,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdaterDialogViewModel|Gotoback|", value);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|Gotoback|", value);
             }
         }
 
@@ -969,7 +969,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdaterDialogViewModel|ResetAsync|", value);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|ResetAsync|", value);
             }
         }
 
@@ -991,17 +991,17 @@ namespace TotalSecurity.Views
                     this.OnDatabaseUpdateStatus(item);
                     return;
                 }
-                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                 {
                     this.ProgressText = "Checking For Update";
                     this.DownloadProgress = "DownloadProgress";
                     this.bIsIndeterminate = true;
                     this.ProgressValue = 0.0;
                 });
-                UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                 {
                     this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Initialize;
-                    this.ApplicationUpdateStatus = ResourceStrings.GetString("IDS_CHEKINGUPDATE");
+                    this.ApplicationUpdateStatus = StringResources.GetString("IDS_CHEKINGUPDATE");
                 });
                 // Blocks the worker for one second between showing the checking state and the
                 // check itself.
@@ -1028,7 +1028,7 @@ namespace TotalSecurity.Views
                                 // leaves as it is.
                                 if (this.oDatabaseUpdateUIStatusAU != cEnumsAll.UiUpdateStatus.Abort)
                                 {
-                                    UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                                    DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                                     {
                                         this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.UnknownError;
                                     });
@@ -1037,10 +1037,10 @@ namespace TotalSecurity.Views
                         }
                         break;
                     case UpgradeCheckResult.UptoDate:
-                        UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                        DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
                             this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Complete;
-                            this.ApplicationUpdateStatus = string.Format("{0} {1} {2}", ResourceStrings.GetString("IDS_UP_TO_DATE"), "Version :", AppServices.GetAppVersion());
+                            this.ApplicationUpdateStatus = string.Format("{0} {1} {2}", StringResources.GetString("IDS_UP_TO_DATE"), "Version :", RegionCatalog.GetProductVersion());
                         });
                         break;
                     case UpgradeCheckResult.None:
@@ -1065,7 +1065,7 @@ namespace TotalSecurity.Views
                     // Running copies of avupdate are killed first so that only the one started
                     // here is active. If the tool is missing, the user is told and every database
                     // row not yet Complete is aborted.
-                    if (File.Exists(Path.Combine(AppServices.GetInstallFolder(), "avupdate.exe")))
+                    if (File.Exists(Path.Combine(RegionCatalog.GetInstallPath(), "avupdate.exe")))
                     {
                         ProcessHelper.KillProcessesByName("avupdate");
                         this.downloadManager.StartUpdateDownload(false);
@@ -1073,15 +1073,15 @@ namespace TotalSecurity.Views
                     else
                     {
                         AccessControl2.ShowMainWindow();
-                        MessageDialog2.ShowDialog(AppServices.GetProductName(), ResourceStrings.GetString("IDS_DATABASE_INSTALL_ERROR_MAIL"), MessageButtons.OK, false, false);
-                        AppServices.ErrorLogger.Log("Database error : {0}", "avupdate.exe not found");
+                        MessageDialog2.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_DATABASE_INSTALL_ERROR_MAIL"), MessageButtons.OK, false, false);
+                        RegionCatalog.Logger.LogInfo("Database error : {0}", "avupdate.exe not found");
                         this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.UpdateAborted);
                     }
                 }
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdaterDialogViewModel|bgUpdator_DoWork|", value);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|bgUpdator_DoWork|", value);
             }
         }
 
@@ -1094,9 +1094,9 @@ namespace TotalSecurity.Views
                 // reset to 0 after every run.
                 if (this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Complete)
                 {
-                    AppServices.SetRegistryValue<int>("isdbdownloaded", 1, RegistryValueKind.DWord);
+                    RegionCatalog.SetRegistryValue<int>("isdbdownloaded", 1, RegistryValueKind.DWord);
                 }
-                AppServices.SetRegistryValue<short>("dbavailable", (short)0, RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<short>("dbavailable", (short)0, RegistryValueKind.DWord);
                 AppServices.IsUpdateInProgress = false;
                 // There are three endings: a requested scan, the protected screen when the install
                 // finished and the main window is shown, or the cleanup below.
@@ -1171,11 +1171,11 @@ namespace TotalSecurity.Views
                         this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Abort;
                         if (NetworkChecker.IsConnected())
                         {
-                            this.ApplicationUpdateStatus = ResourceStrings.GetString("IDS_UNKNOWN_ERROR");
+                            this.ApplicationUpdateStatus = StringResources.GetString("IDS_UNKNOWN_ERROR");
                         }
                         else
                         {
-                            this.ApplicationUpdateStatus = ResourceStrings.GetString("IDS_NOINT");
+                            this.ApplicationUpdateStatus = StringResources.GetString("IDS_NOINT");
                         }
                     }
                     if (this.oDatabaseUpdateUIStatusCFU == cEnumsAll.UiUpdateStatus.Pending)
@@ -1183,11 +1183,11 @@ namespace TotalSecurity.Views
                         this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Abort;
                         if (NetworkChecker.IsConnected())
                         {
-                            this.UpdateStatusCFU = ResourceStrings.GetString("IDS_UNKNOWN_ERROR");
+                            this.UpdateStatusCFU = StringResources.GetString("IDS_UNKNOWN_ERROR");
                         }
                         else
                         {
-                            this.UpdateStatusCFU = ResourceStrings.GetString("IDS_NOINT");
+                            this.UpdateStatusCFU = StringResources.GetString("IDS_NOINT");
                         }
                     }
                     if (this.oDatabaseUpdateUIStatusDU == cEnumsAll.UiUpdateStatus.Pending)
@@ -1195,11 +1195,11 @@ namespace TotalSecurity.Views
                         this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Abort;
                         if (NetworkChecker.IsConnected())
                         {
-                            this.UpdateStatusDU = ResourceStrings.GetString("IDS_UNKNOWN_ERROR");
+                            this.UpdateStatusDU = StringResources.GetString("IDS_UNKNOWN_ERROR");
                         }
                         else
                         {
-                            this.UpdateStatusDU = ResourceStrings.GetString("IDS_NOINT");
+                            this.UpdateStatusDU = StringResources.GetString("IDS_NOINT");
                         }
                     }
                     if (this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Pending)
@@ -1207,20 +1207,20 @@ namespace TotalSecurity.Views
                         this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Abort;
                         if (NetworkChecker.IsConnected())
                         {
-                            this.UpdateStatusIU = ResourceStrings.GetString("IDS_UNKNOWN_ERROR");
+                            this.UpdateStatusIU = StringResources.GetString("IDS_UNKNOWN_ERROR");
                         }
                         else
                         {
-                            this.UpdateStatusIU = ResourceStrings.GetString("IDS_NOINT");
+                            this.UpdateStatusIU = StringResources.GetString("IDS_NOINT");
                         }
                     }
                     AccessControl2.SetButtonsEnabled(true);
                     // Ends any avupdate process still running from this run.
-                    if (File.Exists(Path.Combine(AppServices.GetInstallFolder(), "avupdate.exe")))
+                    if (File.Exists(Path.Combine(RegionCatalog.GetInstallPath(), "avupdate.exe")))
                     {
                         ProcessHelper.KillProcessesByName("avupdate");
                     }
-                    UiDispatcher.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
+                    DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                     {
                         this.ShowCheckForUpdateButton = true;
                         this.ShowCanCelButton = false;
@@ -1248,7 +1248,7 @@ namespace TotalSecurity.Views
             }
             catch (global::System.Exception value)
             {
-                AppServices.ErrorLogger.Log("UpdaterDialogViewModel|bgUpdator_RunWorkerCompleted|", value);
+                RegionCatalog.Logger.LogError("UpdaterDialogViewModel|bgUpdator_RunWorkerCompleted|", value);
             }
         }
 

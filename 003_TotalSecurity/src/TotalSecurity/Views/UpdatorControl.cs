@@ -91,7 +91,7 @@ namespace TotalSecurity.Views
 			catch (Exception ex)
 			{
 				Exception ex2 = ex;
-				AppHost.ErrorLogger.Log("MainWindowViewModel|AnimationStartStop", ex2);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|AnimationStartStop", ex2);
 			}
 			finally
 			{

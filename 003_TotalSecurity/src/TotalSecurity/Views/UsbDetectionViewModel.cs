@@ -19,7 +19,7 @@ namespace TotalSecurity.Views
     /// View model for the USB-detected tray pop-up. Every property setter passes its own property
     /// name to base.edu, so each set raises a change notification even when the value is unchanged.
     /// </summary>
-    public sealed class UsbDetectionViewModel : ViewModelBase
+    public sealed class UsbDetectionViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         private bool usbScanStarted;
         public System.ComponentModel.BackgroundWorker ScanWorker;
@@ -58,20 +58,20 @@ namespace TotalSecurity.Views
             try
             {
                 // Both texts format the same Tag.arn() value into their resource string.
-                this.sUsbDetectHeading = string.Format(ResourceStrings.ffj("IDS_USB_DETECT_HEADING"), this.Tag.arn());
-                this.sDriveName = string.Format(ResourceStrings.ffj("IDS_SCAN_DRIVE"), this.Tag.arn());
+                this.sUsbDetectHeading = string.Format(StringResources.GetString("IDS_USB_DETECT_HEADING"), this.Tag.arn());
+                this.sDriveName = string.Format(StringResources.GetString("IDS_SCAN_DRIVE"), this.Tag.arn());
                 this.DriverName = this.Tag.arm();
                 this.IsUsbDetected = true;
             }
             catch (System.Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|BindData|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayUSBDetectionViewModel|BindData|", ex);
             }
         }
 
         /// <summary>
         /// Both branches run AccessControl2.doe and StartMainScan, but in opposite order. When
-        /// jpc() is true, the scan is handed to UiDispatcher.byz first and doe follows. Otherwise
+        /// jpc() is true, the scan is handed to DispatcherHelper.Invoke first and doe follows. Otherwise
         /// doe runs first and the scan is started directly. Keep the per-branch order when editing
         /// either one.
         /// </summary>
@@ -81,7 +81,7 @@ namespace TotalSecurity.Views
             {
                 if (AppServices.jpc())
                 {
-                    UiDispatcher.byz(Application.Current.Dispatcher, new Action(delegate
+                    DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
                     {
                         this.StartMainScan(parameter);
                     }));
@@ -95,7 +95,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|ScanUSB|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayUSBDetectionViewModel|ScanUSB|", ex);
             }
         }
 
@@ -116,18 +116,18 @@ namespace TotalSecurity.Views
                     drives.Add(this.Tag.arn());
                     // The scan setup and screen switch run only when SetCustomScanSettings accepts
                     // the list. The pop-up call below runs either way.
-                    if (drives.Count<string>() > 0 && AppServices.csv.SetCustomScanSettings(drives) == true)
+                    if (drives.Count<string>() > 0 && RegionCatalog.Settings.SetCustomScanSettings(drives) == true)
                     {
                         // The scan type must be set before the main window starts the scan, so
                         // that the scan uses it.
-                        AppServices.csv.oScanSettings.ScanType = eScanCategory.External_DeviceScan;
+                        RegionCatalog.Settings.oScanSettings.ScanType = eScanCategory.External_DeviceScan;
                         var vm = (MainWindowViewModel)App.mainWindow.DataContext;
                         // Switch to the scan screen first, then start the scan with the settings
                         // prepared above.
                         vm.ChangeScreen(ScreenAction.Scan, false, null, 0, 0, ScreenId.PlanScreen, DiscountLevel.Unknown);
                         vm.StartCompleteScan(null);
                     }
-                    UiDispatcher.byz(Application.Current.Dispatcher, new Action(delegate
+                    DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
                     {
                         ((WindowTrayUSBDetection)parameter).l1ilill11Ii();
                     }));
@@ -135,7 +135,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|StartMainScan|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayUSBDetectionViewModel|StartMainScan|", ex);
             }
             drives = null;
         }
@@ -157,26 +157,26 @@ namespace TotalSecurity.Views
                 // UpdateValue reads ScanAreaProgress, not TotalScanProgress, so the bar starts at
                 // 0.
                 progress.TotalScanProgress = 10;
-                progress.CurrentFileName = ResourceStrings.ffj("IDS_INITIAL_SCANSEC");
+                progress.CurrentFileName = StringResources.GetString("IDS_INITIAL_SCANSEC");
                 this.UpdateValue(progress);
                 progress = null;
-                if (AppServices.cxj(AppServices.cwl, 5000, ref flag))
+                if (AppServices.cxj(RegionCatalog.ServiceName, 5000, ref flag))
                 {
                     // A false result returns without logging, and usbScanStarted stays false.
                     if (!((MainWindowViewModel)App.mainWindow.DataContext).RestartServiceIfRequired())
                     {
                         return;
                     }
-                    result = Bootstrapper.ejs.did("D:\\");
+                    result = AppGlobals.Config.RunUsbScan("D:\\");
                     if (result == eErrorCodes.SUCCESS)
                     {
-                        AppServices.csq.bbh("Successfully Sent USbScanRunRequest", new object[0]);
+                        RegionCatalog.Logger.LogInfo("Successfully Sent USbScanRunRequest", new object[0]);
                         // usbScanStarted becomes true only after a SUCCESS reply.
                         this.usbScanStarted = true;
                     }
                     else
                     {
-                        AppServices.csq.bbh("StartUSBScan : Error {0}", new object[]
+                        RegionCatalog.Logger.LogInfo("StartUSBScan : Error {0}", new object[]
                         {
                         result.ToString()
                         });
@@ -184,12 +184,12 @@ namespace TotalSecurity.Views
                 }
                 else
                 {
-                    AppServices.csq.bbh("USB Service not Started. Scan Aborted", new object[0]);
+                    RegionCatalog.Logger.LogInfo("USB Service not Started. Scan Aborted", new object[0]);
                 }
             }
             catch (System.Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|StartUSBScan|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayUSBDetectionViewModel|StartUSBScan|", ex);
             }
         }
 
@@ -205,7 +205,7 @@ namespace TotalSecurity.Views
             {
                 if (progress.oScanAreas == eUSBScanStatus.Stop)
                 {
-                    this.ProgressValueText = ResourceStrings.ffj("IDS_SCANNING_STOPPED");
+                    this.ProgressValueText = StringResources.GetString("IDS_SCANNING_STOPPED");
                 }
                 else
                 {
@@ -214,11 +214,11 @@ namespace TotalSecurity.Views
                 this.ProgressValue = (double)progress.ScanAreaProgress;
                 this.DurationValue = "00:00:00";
                 this.FinishedValue = "00:00:00";
-                this.ItemFoundText = string.Format(ResourceStrings.ffj("IDS_USB_PROCESS"), progress.TotalFilesCount, progress.TotalInfectedFiles);
+                this.ItemFoundText = string.Format(StringResources.GetString("IDS_USB_PROCESS"), progress.TotalFilesCount, progress.TotalInfectedFiles);
             }
             catch (System.Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|UpdateValue|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayUSBDetectionViewModel|UpdateValue|", ex);
             }
         }
 
@@ -229,11 +229,11 @@ namespace TotalSecurity.Views
         {
             try
             {
-                Bootstrapper.ejs.dip();
+                AppGlobals.Config.StopUsbScan();
             }
             catch (System.Exception ex)
             {
-                AppServices.csq.bbh("WindowTrayUSBDetectionViewModel|StopUSBScan|", ex);
+                RegionCatalog.Logger.LogError("WindowTrayUSBDetectionViewModel|StopUSBScan|", ex);
             }
 
         }
@@ -255,7 +255,7 @@ namespace TotalSecurity.Views
                 {
                     BindData();
                 }
-                base.edu("Tag");
+                base.OnPropertyChanged("Tag");
             }
         }
 
@@ -268,7 +268,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.driverName = value;
-                base.edu("DriverName");
+                base.OnPropertyChanged("DriverName");
             }
         }
 
@@ -281,7 +281,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.usbDetectHeading = value;
-                base.edu("sUsbDetectHeading");
+                base.OnPropertyChanged("sUsbDetectHeading");
             }
         }
 
@@ -294,7 +294,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.driveName = value;
-                base.edu("sDriveName");
+                base.OnPropertyChanged("sDriveName");
             }
         }
 
@@ -307,7 +307,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.isUsbDetected = value;
-                base.edu("IsUsbDetected");
+                base.OnPropertyChanged("IsUsbDetected");
             }
         }
 
@@ -320,7 +320,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.progressValueText = value;
-                base.edu("ProgressValueText");
+                base.OnPropertyChanged("ProgressValueText");
             }
         }
 
@@ -333,7 +333,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.itemFoundText = value;
-                base.edu("ItemFoundText");
+                base.OnPropertyChanged("ItemFoundText");
             }
         }
 
@@ -346,7 +346,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.progressValue = value;
-                base.edu("ProgressValue");
+                base.OnPropertyChanged("ProgressValue");
             }
         }
 
@@ -359,7 +359,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.totalProgressValue = value;
-                base.edu("TotalProgressValue");
+                base.OnPropertyChanged("TotalProgressValue");
             }
         }
 
@@ -372,7 +372,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.durationValue = value;
-                base.edu("DurationValue");
+                base.OnPropertyChanged("DurationValue");
             }
         }
 
@@ -385,7 +385,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.finishedValue = value;
-                base.edu("FinishedValue");
+                base.OnPropertyChanged("FinishedValue");
             }
         }
 
@@ -398,7 +398,7 @@ namespace TotalSecurity.Views
             set
             {
                 this.isShowRemoveButton = value;
-                base.edu("IsShowRemoveButton");
+                base.OnPropertyChanged("IsShowRemoveButton");
             }
         }
 

@@ -9,7 +9,7 @@ using TotalSecurityEngine.WebBase;
 
 namespace TotalSecurity.Views
 {
-	public sealed partial class WebProtectionViewModel : ViewModelBase
+	public sealed partial class WebProtectionViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
 		/// <summary>
 		/// Public field rather than a property, so replacing it raises no change notification; the
@@ -44,7 +44,7 @@ namespace TotalSecurity.Views
 			set
 			{
 				this.webGCResultDetail = value;
-				this.edu("WebGCResultDetail");
+				this.OnPropertyChanged("WebGCResultDetail");
 			}
 		}
 		public TotalSecurityEngine.WebBase.WebScanResult WebFFResultDetail
@@ -56,7 +56,7 @@ namespace TotalSecurity.Views
 			set
 			{
 				this.webFFResultDetail = value;
-				this.edu("WebFFResultDetail");
+				this.OnPropertyChanged("WebFFResultDetail");
 			}
 		}
 		public TotalSecurityEngine.WebBase.WebScanResult WebIEResultDetail
@@ -68,7 +68,7 @@ namespace TotalSecurity.Views
 			set
 			{
 				this.webIEResultDetail = value;
-				this.edu("WebIEResultDetail");
+				this.OnPropertyChanged("WebIEResultDetail");
 			}
 		}
 		/// <summary>
@@ -84,7 +84,7 @@ namespace TotalSecurity.Views
 			set
 			{
 				this.webProtectionStatus = value;
-				this.edu("eWebProtectionStatus");
+				this.OnPropertyChanged("eWebProtectionStatus");
 			}
 		}
 		public System.String BrowsingStatus
@@ -96,7 +96,7 @@ namespace TotalSecurity.Views
 			set
 			{
 				this.browsingStatus = value;
-				this.edu("BrowsingStatus");
+				this.OnPropertyChanged("BrowsingStatus");
 			}
 		}
 		/// <summary>
@@ -151,7 +151,7 @@ namespace TotalSecurity.Views
 			}
 			catch (System.Exception Ex)
 			{
-				AppHost.ErrorLogger.bbh("WebProtectionViewModel|LoadWebResult|", Ex);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|LoadWebResult|", Ex);
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace TotalSecurity.Views
 			}
 			catch (System.Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("WebProtectionViewModel|OpenAdBlockerWebsite|", ex);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|OpenAdBlockerWebsite|", ex);
 			}
 		}
 
@@ -181,9 +181,9 @@ namespace TotalSecurity.Views
 				// sets it back to false.
 				AppHost.cuy = true;
 				// The loader is shown before the task starts so it covers the whole scan.
-				DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate
+				DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
 				{
-					((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, Localizer.ffj("IDS_WAIT_FOR_ISSUES"));
+					((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
 				}));
 				IsHitVisableButton = false;
 				Task.Factory.StartNew(delegate
@@ -197,7 +197,7 @@ namespace TotalSecurity.Views
 					}
 					catch (Exception ex)
 					{
-						AppHost.ErrorLogger.bbh("GeneralSettingsViewModel|Task.Factory.StartNew|RefreshWebResults", ex);
+						RegionCatalog.Logger.LogError("GeneralSettingsViewModel|Task.Factory.StartNew|RefreshWebResults", ex);
 					}
 				}).ContinueWith(delegate
 				{
@@ -212,13 +212,13 @@ namespace TotalSecurity.Views
 						// when the scan produced Results.
 						if (GeneralSettings.Results != null)
 						{
-							AppHost.csv.SetWebProtection(GeneralSettings.Results);
+							RegionCatalog.Settings.SetWebProtection(GeneralSettings.Results);
 							// SetWebResultScreen sends its own UI work to the dispatcher, so it
 							// can be called from this pool thread.
 							this.SetWebResultScreen(null);
-							DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate
+							DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
 							{
-								((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, Localizer.ffj("IDS_WAIT_FOR_ISSUES"));
+								((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
 							}));
 							IsHitVisableButton = true;
 							AppHost.cuy = false;
@@ -226,14 +226,14 @@ namespace TotalSecurity.Views
 					}
 					catch (Exception ex)
 					{
-						AppHost.ErrorLogger.bbh("WebProtectionViewModel|ContinueWith|RefreshWebResults|", ex);
+						RegionCatalog.Logger.LogError("WebProtectionViewModel|ContinueWith|RefreshWebResults|", ex);
 						AppHost.cuy = false;
 					}
 				});
 			}
 			catch (Exception ex)
 			{
-				AppHost.ErrorLogger.bbh("WebProtectionViewModel|WebProtectionRefresh|", ex);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|WebProtectionRefresh|", ex);
 				AppHost.cuy = false;
 			}
 		}
@@ -274,7 +274,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception Ex)
 			{
-				AppHost.ErrorLogger.bbh("WebProtectionViewModel|SetBrowserStatus|", Ex);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|SetBrowserStatus|", Ex);
 				// Returns null if the result object could not be created, otherwise a partly
 				// filled result.
 				return webScanResult;
@@ -301,14 +301,14 @@ namespace TotalSecurity.Views
 
 				scanItems = resultRegistry.jfy();
 
-				DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate
+				DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
 				{
 					this.DisplayWebResults(webProtectionResults, scanItems);
 				}));
 			}
 			catch (Exception Ex)
 			{
-				AppHost.ErrorLogger.bbh("WebProtectionViewModel|SetWebResultScreen|", Ex);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|SetWebResultScreen|", Ex);
 			}
 			finally
 			{
@@ -363,7 +363,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception Ex)
 			{
-				AppHost.ErrorLogger.bbh("WebProtectionViewModel|InstallExtension|", Ex);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|InstallExtension|", Ex);
 			}
 		}
 
@@ -378,13 +378,13 @@ namespace TotalSecurity.Views
 				switch (extType)
 				{
 				case TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer:
-						AppHost.FileHelper.dzx("iexplore.exe", string.Empty, false, true, true);
+						RegionCatalog.Helper.dzx("iexplore.exe", string.Empty, false, true, true);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.Firefox:
-						AppHost.FileHelper.dzx("firefox.exe", "about:addons", false, true, true);
+						RegionCatalog.Helper.dzx("firefox.exe", "about:addons", false, true, true);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome:
-						AppHost.FileHelper.dzx("chrome.exe", string.Empty, false, true, true);
+						RegionCatalog.Helper.dzx("chrome.exe", string.Empty, false, true, true);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.Unknown:
 					break;
@@ -392,7 +392,7 @@ namespace TotalSecurity.Views
 			}
 			catch (Exception Ex)
 			{
-				AppHost.ErrorLogger.bbh("WebProtectionViewModel|EnableExtension|", Ex);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|EnableExtension|", Ex);
 			}
 		}
 
@@ -405,7 +405,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				UiEnums.BrowserKind browserKind = LockHelper.ddl<UiEnums.BrowserKind>(System.Convert.ToString(obj));
+				UiEnums.BrowserKind browserKind = EnumIterators.ParseEnum<UiEnums.BrowserKind>(System.Convert.ToString(obj));
 				string text = string.Empty;
 				switch (browserKind)
 				{
@@ -416,8 +416,8 @@ namespace TotalSecurity.Views
 						{
 							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_INSTALL"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
-								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								text = string.Format(StringResources.GetString("IDS_BROWSER_INSTALL"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
+								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
 								{
 									InstallExtension(TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer);
 								}
@@ -427,8 +427,8 @@ namespace TotalSecurity.Views
 							}
 							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_ENABLE"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
-								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								text = string.Format(StringResources.GetString("IDS_BROWSER_ENABLE"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
+								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
 								{
 									EnableExtension(TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer);
 								}
@@ -436,35 +436,35 @@ namespace TotalSecurity.Views
 							}
 							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
 							{
-								text = string.Format(Localizer.ffj("IDS_ALREADY_BROWSER_INSTALL"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_ALREADY_BROWSER_INSTALL"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_FRAMEWORK_REQ"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_FRAMEWORK_REQ"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							// None gets the same outdated message as BrowserNotCompatible; a
 							// status not tested here shows no dialog at all.
 							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 						}
 						else
 						{
-							text = string.Format(Localizer.ffj("IDS_BROWSER_NOT_AVAILABLE"), Localizer.ffj("IDS_INTERNET_EXPLORER"));
-							DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+							text = string.Format(StringResources.GetString("IDS_BROWSER_NOT_AVAILABLE"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
+							DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 						}
 						break;
 				// The Firefox and Chrome branches repeat the Internet Explorer rules with their
@@ -474,8 +474,8 @@ namespace TotalSecurity.Views
 						{
 							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_INSTALL"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
-								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								text = string.Format(StringResources.GetString("IDS_BROWSER_INSTALL"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
+								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
 								{
 									InstallExtension(TotalSecurityEngine.WebBase.eBrowserType.Firefox);
 								}
@@ -483,8 +483,8 @@ namespace TotalSecurity.Views
 							}
 							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_ENABLE"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
-								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								text = string.Format(StringResources.GetString("IDS_BROWSER_ENABLE"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
+								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
 								{
 									EnableExtension(TotalSecurityEngine.WebBase.eBrowserType.Firefox);
 								}
@@ -492,33 +492,33 @@ namespace TotalSecurity.Views
 							}
 							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
 							{
-								text = string.Format(Localizer.ffj("IDS_ALREADY_BROWSER_INSTALL"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_ALREADY_BROWSER_INSTALL"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_FRAMEWORK_REQ"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_FRAMEWORK_REQ"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 						}
 						else
 						{
-							text = string.Format(Localizer.ffj("IDS_BROWSER_NOT_AVAILABLE"), Localizer.ffj("IDS_MOZILA_FIREFOX"));
-							DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+							text = string.Format(StringResources.GetString("IDS_BROWSER_NOT_AVAILABLE"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
+							DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 						}
 						break;
 				case UiEnums.BrowserKind.Chrome:
@@ -526,8 +526,8 @@ namespace TotalSecurity.Views
 						{
 							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_INSTALL"), Localizer.ffj("IDS_GOOGLE_CHROME"));
-								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								text = string.Format(StringResources.GetString("IDS_BROWSER_INSTALL"), StringResources.GetString("IDS_GOOGLE_CHROME"));
+								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
 								{
 									InstallExtension(TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome);
 								}
@@ -535,8 +535,8 @@ namespace TotalSecurity.Views
 							}
 							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_ENABLE"), Localizer.ffj("IDS_GOOGLE_CHROME"));
-								if (DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
+								text = string.Format(StringResources.GetString("IDS_BROWSER_ENABLE"), StringResources.GetString("IDS_GOOGLE_CHROME"));
+								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
 								{
 									EnableExtension(TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome);
 								}
@@ -544,33 +544,33 @@ namespace TotalSecurity.Views
 							}
 							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_GOOGLE_CHROME"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_GOOGLE_CHROME"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
 							{
-								text = string.Format(Localizer.ffj("IDS_ALREADY_BROWSER_INSTALL"), Localizer.ffj("IDS_GOOGLE_CHROME"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_ALREADY_BROWSER_INSTALL"), StringResources.GetString("IDS_GOOGLE_CHROME"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_FRAMEWORK_REQ"), Localizer.ffj("IDS_GOOGLE_CHROME"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_FRAMEWORK_REQ"), StringResources.GetString("IDS_GOOGLE_CHROME"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
 							{
-								text = string.Format(Localizer.ffj("IDS_BROWSER_OUTDATE"), Localizer.ffj("IDS_GOOGLE_CHROME"));
-								DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_GOOGLE_CHROME"));
+								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
 						}
 						else
 						{
-							text = string.Format(Localizer.ffj("IDS_BROWSER_NOT_AVAILABLE"), Localizer.ffj("IDS_GOOGLE_CHROME"));
-							DialogNotifier.ShowDialog(AppHost.cyw(), text, MessageButtons.OK, false, false);
+							text = string.Format(StringResources.GetString("IDS_BROWSER_NOT_AVAILABLE"), StringResources.GetString("IDS_GOOGLE_CHROME"));
+							DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 						}
 						break;
 				}
@@ -579,7 +579,7 @@ namespace TotalSecurity.Views
 			{
 				// A null result or item in the chosen branch throws and ends up here, so the click
 				// shows nothing.
-				AppHost.ErrorLogger.bbh("MainWindowViewModel|WebProtectionButton|", Ex);
+				RegionCatalog.Logger.LogError("MainWindowViewModel|WebProtectionButton|", Ex);
 			}
 		}
 
@@ -589,15 +589,15 @@ namespace TotalSecurity.Views
 			{
 				// The string form of the parameter selects the panel state, which the main window
 				// applies through the dispatcher.
-				ProtectionEnums.PanelVisibility visibility = LockHelper.ddl<ProtectionEnums.PanelVisibility>(System.Convert.ToString(obj));
-				DispatcherHelper.byz(Application.Current.Dispatcher, new Action(delegate
+				ProtectionEnums.PanelVisibility visibility = EnumIterators.ParseEnum<ProtectionEnums.PanelVisibility>(System.Convert.ToString(obj));
+				DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
 				{
 					((MainWindowViewModel)App.mainWindow.DataContext).SetWebProtectionVisibility(visibility);
 				}));
 			}
 			catch (Exception Ex)
 			{
-				AppHost.ErrorLogger.bbh("WebProtectionViewModel|WebProtection_CollapesVisable", Ex);
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|WebProtection_CollapesVisable", Ex);
 			}
 		}
 	}

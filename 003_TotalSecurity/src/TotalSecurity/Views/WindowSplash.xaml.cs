@@ -56,7 +56,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.WriteExceptionLog("MainWindowViewModel|meSplash_MediaEnded|", ex);
+                RegionCatalog.Logger.LogError("MainWindowViewModel|meSplash_MediaEnded|", ex);
             }
         }
 
@@ -77,7 +77,7 @@ namespace TotalSecurity.Views
             // to the UI thread.
             DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate()
             {
-                loadingText.Text = Localizer.GetResource("IDS_LOADING");
+                loadingText.Text = StringResources.GetString("IDS_LOADING");
                 this.Show();
             });
         }
@@ -93,11 +93,11 @@ namespace TotalSecurity.Views
         }
         public void ShowLoadingMessage(String Message)
         {
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate() { loadingText.Text = Localizer.GetResource("IDS_LOADING"); });
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate() { loadingText.Text = StringResources.GetString("IDS_LOADING"); });
         }
         public void ShowLoadingMessageDetailed(String Message, LoadingInfo Info)
         {
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate() { loadingText.Text = Localizer.GetResource("IDS_LOADING"); });
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate() { loadingText.Text = StringResources.GetString("IDS_LOADING"); });
         }
         #endregion
     }

@@ -56,7 +56,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppServices.csq.bbh("ucWebProtection|AnimationStartStop", ex);
+                RegionCatalog.Logger.LogError("ucWebProtection|AnimationStartStop", ex);
             }
             finally
             {

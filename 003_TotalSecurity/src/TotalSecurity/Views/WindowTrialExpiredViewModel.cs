@@ -32,29 +32,29 @@ namespace TotalSecurity.Views
                 // The day count is kept as text and passed as argument {0} of IDS_PREM_TITLE_DESC.
                 // For example, a period of 30 days puts "30" at that placeholder.
                 DayCount = AppHost.LicenseManager.GetApplicationPremData().GetTotalDaysPeriod().ToString();
-                Prem_Title_Desc = string.Format(Localizer.GetString("IDS_PREM_TITLE_DESC"), DayCount);
+                Prem_Title_Desc = string.Format(StringResources.GetString("IDS_PREM_TITLE_DESC"), DayCount);
                 // The value 2 selects the upgrade wording and the upgrade-now button. Every other
                 // value selects the renewal wording and the renew-now button.
                 if (AppHost.LicenseManager.GetApplicationPremData().GetPremBasicOrTrial() == 2)
                 {
-                    sTrialDesc = Localizer.GetString("IDS_FREE_TRIL_EXP_TILE_DESC");
-                    sUpgrade = Localizer.GetString("IDS_TRIL_UPGRADAFE_TILE");
-                    sUpgradeDESC = Localizer.GetString("IDS_TRIL_UPGRADE_TILE_DESC");
-                    sUpgradeorIns = Localizer.GetString("IDS_TRIL_UPGRADE_TILE_DESC3");
-                    sButtonText = Localizer.GetString("IDS_UPGREADENOW");
+                    sTrialDesc = StringResources.GetString("IDS_FREE_TRIL_EXP_TILE_DESC");
+                    sUpgrade = StringResources.GetString("IDS_TRIL_UPGRADAFE_TILE");
+                    sUpgradeDESC = StringResources.GetString("IDS_TRIL_UPGRADE_TILE_DESC");
+                    sUpgradeorIns = StringResources.GetString("IDS_TRIL_UPGRADE_TILE_DESC3");
+                    sButtonText = StringResources.GetString("IDS_UPGREADENOW");
                 }
                 else
                 {
-                    sTrialDesc = Localizer.GetString("IDS_TRIL_EXP_TILE_DESC");
-                    sUpgrade = Localizer.GetString("IDS_TRIL_EXP_TILE1");
-                    sUpgradeDESC = Localizer.GetString("IDS_TRIL_EXP_TILE_DESC1");
-                    sUpgradeorIns = Localizer.GetString("IDS_TRIL_EXP_TILE_DESC3");
-                    sButtonText = Localizer.GetString("IDS_RENEW_NOW");
+                    sTrialDesc = StringResources.GetString("IDS_TRIL_EXP_TILE_DESC");
+                    sUpgrade = StringResources.GetString("IDS_TRIL_EXP_TILE1");
+                    sUpgradeDESC = StringResources.GetString("IDS_TRIL_EXP_TILE_DESC1");
+                    sUpgradeorIns = StringResources.GetString("IDS_TRIL_EXP_TILE_DESC3");
+                    sButtonText = StringResources.GetString("IDS_RENEW_NOW");
                 }
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("WindowTrialExpiredViewModel|WindowTrialExpiredViewModel|", ex);
+                RegionCatalog.Logger.LogError("WindowTrialExpiredViewModel|WindowTrialExpiredViewModel|", ex);
             }
         }
 
@@ -71,7 +71,7 @@ namespace TotalSecurity.Views
             set
             {
                 _Prem_Title_Desc = value;
-                RaisePropertyChanged("Prem_Title_Desc");
+                OnPropertyChanged("Prem_Title_Desc");
             }
         }
 
@@ -84,7 +84,7 @@ namespace TotalSecurity.Views
             set
             {
                 _DayCount = value;
-                RaisePropertyChanged("DayCount");
+                OnPropertyChanged("DayCount");
             }
         }
 
@@ -97,7 +97,7 @@ namespace TotalSecurity.Views
             set
             {
                 _sTrialDesc = value;
-                RaisePropertyChanged("sTrialDesc");
+                OnPropertyChanged("sTrialDesc");
             }
         }
 
@@ -110,7 +110,7 @@ namespace TotalSecurity.Views
             set
             {
                 _sUpgrade = value;
-                RaisePropertyChanged("sUpgrade");
+                OnPropertyChanged("sUpgrade");
             }
         }
 
@@ -123,7 +123,7 @@ namespace TotalSecurity.Views
             set
             {
                 _sUpgradeDESC = value;
-                RaisePropertyChanged("sUpgradeDESC");
+                OnPropertyChanged("sUpgradeDESC");
             }
         }
 
@@ -136,7 +136,7 @@ namespace TotalSecurity.Views
             set
             {
                 _sUpgradeorIns = value;
-                RaisePropertyChanged("sUpgradeorIns");
+                OnPropertyChanged("sUpgradeorIns");
             }
         }
 
@@ -150,7 +150,7 @@ namespace TotalSecurity.Views
             set
             {
                 _sButtonText = value;
-                RaisePropertyChanged("sButtonText");
+                OnPropertyChanged("sButtonText");
             }
         }
         #endregion
@@ -196,7 +196,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("WindowTrialExpiredViewModel|Close|", ex);
+                RegionCatalog.Logger.LogError("WindowTrialExpiredViewModel|Close|", ex);
             }
         }
 
@@ -241,7 +241,7 @@ namespace TotalSecurity.Views
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.LogErrorMessage("WindowTrialExpiredViewModel|BuyNowNewClicked|", ex);
+                RegionCatalog.Logger.LogError("WindowTrialExpiredViewModel|BuyNowNewClicked|", ex);
             }
        }         
         #endregion

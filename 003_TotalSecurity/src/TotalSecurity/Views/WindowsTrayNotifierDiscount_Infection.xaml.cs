@@ -19,7 +19,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppHost.ErrorLogger.WriteExceptionLog("WindowsTrayNotifierDiscount_Infection|WindowsTrayNotifierDiscount_Infection|", ex);
+                RegionCatalog.Logger.LogError("WindowsTrayNotifierDiscount_Infection|WindowsTrayNotifierDiscount_Infection|", ex);
             }
         }
 
@@ -44,7 +44,7 @@ namespace TotalSecurity.Views
             }
             catch (System.Exception ex)
             {
-                AppHost.ErrorLogger.WriteExceptionLog("WindowsTrayNotifierDiscount_Infection|MainWindow_Loaded|", ex);
+                RegionCatalog.Logger.LogError("WindowsTrayNotifierDiscount_Infection|MainWindow_Loaded|", ex);
             }
         }
 

@@ -19,7 +19,7 @@ using TotalSecurity.Views;
 
 namespace TotalSecurity.Views
 {
-    public sealed class StartupManagerViewModel : global::ViewModelBase
+    public sealed class StartupManagerViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
         #region Globals
         private ProtectionEnums.WebProtectionState startUpState;
@@ -154,7 +154,7 @@ namespace TotalSecurity.Views
                 Worker.RunWorkerCompleted += bgLoadStartupDetails_RunWorkerCompleted;
                 GetStartUpStatus();
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|StartupManagerViewModel", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|StartupManagerViewModel", ex); }
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace TotalSecurity.Views
                 LsResults = null;
                 LoadStartupItems(true);
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|RefreshStartup|", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|RefreshStartup|", ex); }
         }
 
         /// <summary>
@@ -190,12 +190,12 @@ namespace TotalSecurity.Views
                 // Hides the loader shown by LoadStartupItems and clears the busy flag set there.
                 DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(() =>
                 {
-                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, Localizer.GetString("IDS_WAIT_FOR_ISSUES"));
+                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
                 }));
                 DisplayedItems.Clear();
                 AppHost.IsStartupBusy = false;
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|bgLoadStartupDetails_RunWorkerCompleted", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|bgLoadStartupDetails_RunWorkerCompleted", ex); }
         }
         #endregion
         #region Public fuctions
@@ -209,7 +209,7 @@ namespace TotalSecurity.Views
             {
                 NavigateTo(cEnumsAll.ScreenAction.StartupManager, null);
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|StartupManagerForm|", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|StartupManagerForm|", ex); }
         }
         /// <summary>
         /// Load all startup items
@@ -223,13 +223,13 @@ namespace TotalSecurity.Views
                 AppHost.IsStartupBusy = true;
                 DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(() =>
                 {
-                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, Localizer.GetString("IDS_WAIT_FOR_ISSUES"));
+                    ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
                 }));
                 // isRefresh goes to DoWork as e.Argument, and only true makes FillStartupList
                 // rescan.
                 Worker.RunWorkerAsync(isRefresh);
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|LoadStartupItems|", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|LoadStartupItems|", ex); }
         }
 
         private void bgLoadStartupItems_DoWork(object sender, DoWorkEventArgs e)
@@ -270,11 +270,11 @@ namespace TotalSecurity.Views
                 }
                 // Must run before GetStartUpStatus, which reads this registry count back to decide
                 // the status.
-                AppHost.SetRegistryValue("startupcnt", Convert.ToString(LsResults.Count()), RegistryValueKind.String);
+                RegionCatalog.SetRegistryValue("startupcnt", Convert.ToString(LsResults.Count()), RegistryValueKind.String);
                 GetStartUpStatus();
                 OnPropertyChanged("LsResults");
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|bgLoadStartupItems_DoWork", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|bgLoadStartupItems_DoWork", ex); }
         }
 
         /// <summary>
@@ -288,7 +288,7 @@ namespace TotalSecurity.Views
                 // startupScanner already holds.
                 if (isRefresh)
                 {
-                    AppHost.FileHelper.Prepare();
+                    RegionCatalog.Helper.Prepare();
                     if (startupScanner == null)
                         startupScanner = new StartupScanner(true);
                     startupScanner.GetStartupDetails(false);
@@ -301,7 +301,7 @@ namespace TotalSecurity.Views
                     }));
                     // Items are scanned only if the configuration initializes; otherwise they keep
                     // the ScanStatus they already had.
-                    if (cEnums.eErrorCodes.SUCCESS == AppGlobals.Config.Initialize())
+                    if (cEnums.eErrorCodes.SUCCESS == AppGlobals.Config.IsServiceRunning())
                     {
                         AppGlobals.Config.ScanStartupItems(DisplayedItems);
                     }
@@ -313,7 +313,7 @@ namespace TotalSecurity.Views
                     }));
                 }
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|FillStartupList", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|FillStartupList", ex); }
         }
 
         /// <summary>
@@ -325,7 +325,7 @@ namespace TotalSecurity.Views
             {
                 // Reads the count written after the last load, or 0 if none was stored. Below 1,
                 // the status is always "protected" and InfectedStartUpCount is left unchanged.
-                int StartupCount = Convert.ToInt32(AppHost.GetRegistryValue<string>("startupcnt", 0));
+                int StartupCount = Convert.ToInt32(RegionCatalog.GetRegistryValue<string>("startupcnt", 0));
                 if (StartupCount >= 1)
                 {
                     StartUpCount = StartupCount;
@@ -333,23 +333,23 @@ namespace TotalSecurity.Views
                     InfectedStartUpCount = LsResults != null ? LsResults.Where(x => x.ScanStatus == cEnumsAll.eScanStatus.Infected).Count() : 0;
                     if (InfectedStartUpCount > 0)
                     {
-                        StartUpStatus = Localizer.GetString("IDS_STARTUP_NOT_PROTECTED");
+                        StartUpStatus = StringResources.GetString("IDS_STARTUP_NOT_PROTECTED");
                         eStartUpStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
                     }
                     else
                     {
-                        StartUpStatus = Localizer.GetString("IDS_STARTUP_PROTECTED");
+                        StartUpStatus = StringResources.GetString("IDS_STARTUP_PROTECTED");
                         eStartUpStatus = ProtectionEnums.WebProtectionState.InfectionNotFoundGreen;
                     }
                 }
                 else
                 {
                     StartUpCount = 0;
-                    StartUpStatus = Localizer.GetString("IDS_STARTUP_PROTECTED");
+                    StartUpStatus = StringResources.GetString("IDS_STARTUP_PROTECTED");
                     eStartUpStatus = ProtectionEnums.WebProtectionState.InfectionNotFoundGreen;
                 }
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|GetStartUpStatus", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|GetStartUpStatus", ex); }
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace TotalSecurity.Views
                     }
                 }));
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("StartupManagerViewModel|DeleteItem", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|DeleteItem", ex); }
         }
 
         /// <summary>

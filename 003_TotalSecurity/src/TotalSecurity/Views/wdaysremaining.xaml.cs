@@ -22,14 +22,14 @@ namespace TotalSecurity.Views
                 // Dragging the header moves the window.
                 HeaderGrid.MouseLeftButtonDown += HeaderGrid_MouseLeftButtonDown;
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("wDaysRemaining|wDaysRemaining|", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("wDaysRemaining|wDaysRemaining|", ex); }
         }
         private void HeaderGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // DragMove throws when the left button is not pressed; the exception is logged
             // instead.
             try { DragMove(); }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("wDaysRemaining|grdHeader_MouseLeftButtonDown|", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("wDaysRemaining|grdHeader_MouseLeftButtonDown|", ex); }
         }
     }
 }

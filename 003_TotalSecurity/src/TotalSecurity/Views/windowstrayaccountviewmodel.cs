@@ -62,18 +62,18 @@ namespace TotalSecurity.Views
                     // A count of exactly 1 uses IDS_ACCOUNTDESC_COUNTS and larger counts use
                     // IDS_ACCOUNTDESC_COUNT. The count is passed as the format argument.
                     if (AppHost.ThreatCount == 1)
-                        sDescriptionStatus = string.Format(Localizer.GetString("IDS_ACCOUNTDESC_COUNTS"), AppHost.ThreatCount);
+                        sDescriptionStatus = string.Format(StringResources.GetString("IDS_ACCOUNTDESC_COUNTS"), AppHost.ThreatCount);
                     else
-                        sDescriptionStatus = string.Format(Localizer.GetString("IDS_ACCOUNTDESC_COUNT"), AppHost.ThreatCount); ;
+                        sDescriptionStatus = string.Format(StringResources.GetString("IDS_ACCOUNTDESC_COUNT"), AppHost.ThreatCount); ;
                     IsInfected = true;
                 }
                 else
                 {
-                    sDescriptionStatus = Localizer.GetString("IDS_ACCOUNTDESC");
+                    sDescriptionStatus = StringResources.GetString("IDS_ACCOUNTDESC");
                     IsInfected = false;
                 }
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("WindowsTrayAccountViewModel|WindowsTrayAccountViewModel|", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("WindowsTrayAccountViewModel|WindowsTrayAccountViewModel|", ex); }
         }
         #endregion
 
@@ -109,9 +109,9 @@ namespace TotalSecurity.Views
                 }));
                 // Saves the checkbox choice as DWord 1 or 0. OpenAccount stores the same value, so
                 // both buttons keep it.
-                AppHost.SetRegistryValue("dntshowact", DonotShow ? 1 : 0, RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue("dntshowact", DonotShow ? 1 : 0, RegistryValueKind.DWord);
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("WindowsTrayAccountViewModel|CloseAccount|", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("WindowsTrayAccountViewModel|CloseAccount|", ex); }
         }
         /// <summary>
         /// When the account window open button clicked this function is called
@@ -129,9 +129,9 @@ namespace TotalSecurity.Views
                 ((MainWindowViewModel)App.mainWindow.DataContext).ShowAccountWindow();
                 // The choice is saved after the account window is shown. If ShowAccountWindow
                 // throws, it is not saved.
-                AppHost.SetRegistryValue("dntshowact", DonotShow ? 1 : 0, RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue("dntshowact", DonotShow ? 1 : 0, RegistryValueKind.DWord);
             }
-            catch (Exception ex) { AppHost.ErrorLogger.LogError("WindowsTrayAccountViewModel|OpenAccount|", ex); }
+            catch (Exception ex) { RegionCatalog.Logger.LogError("WindowsTrayAccountViewModel|OpenAccount|", ex); }
         }
         #endregion
     }

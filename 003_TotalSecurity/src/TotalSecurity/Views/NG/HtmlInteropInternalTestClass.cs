@@ -13,12 +13,12 @@ namespace TotalSecurity.Views.NG
         {
             try
             {
-                AppHost.ErrorLogger.bbh("sJsonData : {0}", sJsonData);
+                RegionCatalog.Logger.LogInfo("sJsonData : {0}", sJsonData);
                 delsendInAppDataEve(sJsonData);
             }
             catch (Exception ex)
             {
-                AppHost.ErrorLogger.bbh("WindowPurchaseNagViewModel|sendInAppData|", ex);
+                RegionCatalog.Logger.LogError("WindowPurchaseNagViewModel|sendInAppData|", ex);
             }
         }
     }

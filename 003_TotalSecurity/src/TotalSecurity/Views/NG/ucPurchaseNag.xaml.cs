@@ -37,7 +37,7 @@ namespace TotalSecurity.Views.NG
       }
       catch (Exception ex)
       {
-        AppHost.ErrorLogger.bbh("ucPurchaseNag|ucPurchaseNag", ex);
+        RegionCatalog.Logger.LogError("ucPurchaseNag|ucPurchaseNag", ex);
       }
     }
     #endregion
@@ -71,7 +71,7 @@ namespace TotalSecurity.Views.NG
       }
       catch (Exception ex)
       {
-        AppHost.ErrorLogger.bbh("ucPurchaseNag|RunEmulator", ex);
+        RegionCatalog.Logger.LogError("ucPurchaseNag|RunEmulator", ex);
       }
     }
 
@@ -88,7 +88,7 @@ namespace TotalSecurity.Views.NG
       }
       catch (Exception ex)
       {
-        AppHost.ErrorLogger.bbh("ucPurchaseNag|LoadInAPP", ex);
+        RegionCatalog.Logger.LogError("ucPurchaseNag|LoadInAPP", ex);
       }
     }
 
@@ -105,7 +105,7 @@ namespace TotalSecurity.Views.NG
       }
       catch (Exception ex)
       {
-        AppHost.ErrorLogger.bbh("WindowPurchaseNagViewModel|UpdatePreview|", ex);
+        RegionCatalog.Logger.LogError("WindowPurchaseNagViewModel|UpdatePreview|", ex);
       }
     }
     #endregion
@@ -137,7 +137,7 @@ namespace TotalSecurity.Views.NG
       }
       catch (Exception ex)
       {
-        AppHost.ErrorLogger.bbh("WindowPurchaseNagViewModel|Hyperlink_Click|", ex);
+        RegionCatalog.Logger.LogError("WindowPurchaseNagViewModel|Hyperlink_Click|", ex);
       }
     }
 

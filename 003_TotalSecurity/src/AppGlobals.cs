@@ -1,0 +1,14 @@
+/// <summary>
+/// The UI's service callers and the hosts for the services' answers; nothing else creates them.
+/// </summary>
+public static class AppGlobals
+{
+    /// <summary>Requests to the scanner service.</summary>
+    public static readonly ScannerRequestCaller Config = new ScannerRequestCaller();
+
+    /// <summary>The UI's host for the scanner service's answers (IScanResponseService).</summary>
+    public static readonly ServiceConnection ScannerCallback = new ServiceConnection();
+
+    /// <summary>The product's usage tracker.</summary>
+    public static readonly UsageTracker Tracker = new UsageTracker();
+}
