@@ -11,4 +11,19 @@ public static class AppGlobals
 
     /// <summary>The product's usage tracker.</summary>
     public static readonly UsageTracker Tracker = new UsageTracker();
+
+    private static bool callbacksOpen;
+
+    /// <summary>
+    /// Asked before each request to a service: whether the UI's host for the scanner's
+    /// answers is open; it is opened the first time, and again when reconnect is asked.
+    /// </summary>
+    public static bool IsClientConnected(bool reconnect)
+    {
+        if (!callbacksOpen || reconnect)
+        {
+            callbacksOpen = ScannerCallback.Connect() == TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
+        }
+        return callbacksOpen;
+    }
 }

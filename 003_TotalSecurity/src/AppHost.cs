@@ -24,19 +24,4 @@ public static class AppHost
     {
         return RegionCatalog.GetServiceStatus(serviceName) == ServiceControllerStatus.Running;
     }
-
-    private static bool callbacksOpen;
-
-    /// <summary>
-    /// Asked before each request to the scanner service: whether the UI's host for the service's
-    /// answers is open; it is opened the first time, and again when reconnect is asked.
-    /// </summary>
-    public static bool IsClientConnected(bool reconnect)
-    {
-        if (!callbacksOpen || reconnect)
-        {
-            callbacksOpen = AppGlobals.ScannerCallback.Connect() == TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
-        }
-        return callbacksOpen;
-    }
 }

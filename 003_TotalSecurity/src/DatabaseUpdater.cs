@@ -92,19 +92,19 @@ public sealed class DatabaseUpdater
 	}
 
 	/// <summary>
-	/// Any argument that is not a ScanRecord leaves dbVersion null, and ComputeUpdateStatus then
+	/// Any argument that is not a DefinitionsVersion leaves dbVersion null, and ComputeUpdateStatus then
 	/// reads the version from disk. If a handler throws, the error is logged and the completion
 	/// handler is skipped.
 	/// </summary>
 	private void bgdDatabaseUpdator_DoWork(object sender, DoWorkEventArgs e)
 	{
-		ScanRecord dbVersion = null;
+		DefinitionsVersion dbVersion = null;
 
 		try
 		{
-			if (e.Argument is ScanRecord)
+			if (e.Argument is DefinitionsVersion)
 			{
-				dbVersion = (ScanRecord)e.Argument;
+				dbVersion = (DefinitionsVersion)e.Argument;
 			}
 
 			if (this.DatabaseUpdateCheckStatus != null)
@@ -129,7 +129,7 @@ public sealed class DatabaseUpdater
 	/// RunWorkerAsync throws while a check is still running. That exception is logged, so a second
 	/// request during a check is dropped.
 	/// </summary>
-	internal void StartUpdate(ScanRecord DBVersion)
+	internal void StartUpdate(DefinitionsVersion DBVersion)
 	{
 		try
 		{
@@ -142,16 +142,16 @@ public sealed class DatabaseUpdater
 	}
 
 	/// <summary>
-	/// With no database file, an empty ScanRecord is returned. The date is only looked up for a
+	/// With no database file, an empty DefinitionsVersion is returned. The date is only looked up for a
 	/// positive level.
 	/// </summary>
-	internal ScanRecord ReadDefinitionVersion()
+	internal DefinitionsVersion ReadDefinitionVersion()
 	{
 		CustomDatabase odb = null;
-		ScanRecord dbVersion = null;
+		DefinitionsVersion dbVersion = null;
 		try
 		{
-			dbVersion = new ScanRecord();
+			dbVersion = new DefinitionsVersion();
 			if (File.Exists(AppHost.GetDefinitionDatabasePath()))
 			{
 				odb = new CustomDatabase();
@@ -175,7 +175,7 @@ public sealed class DatabaseUpdater
 		}
 	}
 
-	internal UpdateStatus3 ComputeUpdateStatus(ref List<cDBUpdate> UpdateList, ScanRecord DBVersion)
+	internal UpdateStatus3 ComputeUpdateStatus(ref List<cDBUpdate> UpdateList, DefinitionsVersion DBVersion)
 	{
 		UpdateStatus3 returnStatus = UpdateStatus3.NoUpdateAvailable;
 		UpdateDetails union = null;

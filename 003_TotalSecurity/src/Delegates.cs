@@ -10,8 +10,6 @@ public delegate void NotifyHandler();
 /// </summary>
 public delegate void CleanCompletedHandler(cCleanInfectedItems items);
 
-public delegate void InfectedItemFoundHandler(cInfectedItemData item, int nItemFound);
-
 public delegate void InfectedItemsDeletedHandler(List<cInfectedItemData> items);
 
 public delegate void InfectedOnAccessHandler(cInfectedItemData item);

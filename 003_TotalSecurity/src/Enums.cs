@@ -1,28 +1,4 @@
 /// <summary>
-/// Content filter options of the firewall driver
-/// </summary>
-internal enum ContentFilterFlag : int
-{
-    /// <summary>
-    /// Values are explicit because they are passed to the driver as ints; changing a number changes
-    /// which option the driver applies.
-    /// </summary>
-    CFP_FILTER_SSL = 0,
-    CFP_FILTER_RAW = 1,
-    CFP_HTML_STOP_WORD = 2,
-    CFP_URL_STOP_WORD = 3,
-    CFP_BLOCK_PAGE = 4,
-    CFP_SKIP_DOMAIN = 5,
-    CFP_BLOCK_IMAGES = 6,
-    CFP_BLOCK_FLV = 7,
-    CFP_BLOCK_ADDRESS = 8,
-    CFP_MAIL_PREFIX = 9,
-    CFP_BLOCK_ICQ_UIN = 10,
-    CFP_BLOCK_ICQ_STRING = 11,
-    CFP_BLOCK_ICQ_FILE_TRANSFERS = 12,
-}
-
-/// <summary>
 /// Windows and pages of the user interface
 /// </summary>
 public enum WindowView : int

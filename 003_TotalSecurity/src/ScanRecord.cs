@@ -1,9 +1,9 @@
 using System;
 using TotalSecurityEngine.Base;
 
-public sealed class ScanRecord
+public sealed class DefinitionsVersion
 {
-    public ScanRecord()
+    public DefinitionsVersion()
     {
 
     }

@@ -64,7 +64,7 @@ public sealed class ScannerRequestCaller
 
             RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- started");
 
-            if (AppHost.IsClientConnected(false))
+            if (AppGlobals.IsClientConnected(false))
             {
                 if (AppHost.IsServiceRunning(RegionCatalog.ServiceName))
                     eReturn = clientRequestFn(input);
@@ -124,7 +124,7 @@ public sealed class ScannerRequestCaller
         }
         try
         {
-            if (AppHost.IsClientConnected(false))
+            if (AppGlobals.IsClientConnected(false))
                 eReturn = clientRequestFn(input);
             else
             {
@@ -161,7 +161,7 @@ public sealed class ScannerRequestCaller
         {
             if (isPing)
             {
-                if (!AppHost.IsClientConnected(false))
+                if (!AppGlobals.IsClientConnected(false))
                 {
                     RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
                     return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);

@@ -895,7 +895,7 @@ namespace TotalSecurity.Views
 				// Reconnects only when the service process is still running.
 				if (AppHost.IsServiceRunning(RegionCatalog.ServiceName))
 				{
-					AppHost.IsClientConnected(true);
+					AppGlobals.IsClientConnected(true);
 				}
 				if (AppHost.IsBusy())
 				{
