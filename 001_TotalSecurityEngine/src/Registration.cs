@@ -18,6 +18,24 @@ public sealed class Registration
         this.details = value ?? new RegDetails();
     }
 
+    public RegDetails CreateDetails()
+    {
+        return new RegDetails();
+    }
+
+    /// <summary>Keeps the details and saves them (registry value "regdetails").</summary>
+    public void SaveDetails(RegDetails value)
+    {
+        this.SetDetails(value);
+        RegionCatalog.SetRegistryValue("regdetails", BinarySerializer.Serialize(this.details), Microsoft.Win32.RegistryValueKind.Binary);
+    }
+
+    /// <summary>Saves the product details the licence server gives (registry value "productdetails").</summary>
+    public void SaveProductDetails(string json)
+    {
+        RegionCatalog.SetRegistryValue("productdetails", json, Microsoft.Win32.RegistryValueKind.String);
+    }
+
     /// <summary>The UI's free-plan (PDL) details; null until loaded or when none is saved.</summary>
     public FreePlanDetails FreePlan;
 

@@ -102,6 +102,20 @@ public static class BinarySerializer
         return DateTime.ParseExact(text, "MM/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
     }
 
+    /// <summary>
+    /// Parses a date and time in the current culture's general form, as DateTimeToString
+    /// writes it.
+    /// </summary>
+    public static DateTime StringToDateTime(string text)
+    {
+        return DateTime.Parse(text);
+    }
+
+    public static string DateTimeToString(DateTime value)
+    {
+        return value.ToString();
+    }
+
     private static string ToHex(byte[] bytes)
     {
         StringBuilder text = new StringBuilder(bytes.Length * 2);

@@ -43,4 +43,13 @@ public static partial class EnumHelper
 		var text = field == null ? null : (EnumTextAttribute)(Attribute.GetCustomAttribute(field, typeof(StringValueAttribute)) ?? Attribute.GetCustomAttribute(field, typeof(DisplayTextAttribute)));
 		return text != null ? text.Value : value.ToString();
 	}
+
+	/// <summary>The member's TAttribute text, else its name.</summary>
+	public static string GetText<TAttribute>(Enum value)
+		where TAttribute : EnumTextAttribute
+	{
+		var field = value.GetType().GetField(value.ToString());
+		var text = field == null ? null : (TAttribute)Attribute.GetCustomAttribute(field, typeof(TAttribute));
+		return text != null ? text.Value : value.ToString();
+	}
 }

@@ -6,6 +6,9 @@ using System.Reflection;
 using System.IO;
 using TotalSecurityEngine.Base;
 
+// The UI's database update check reads the version through the internal members below.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TotalSecurity")]
+
 /// <summary>
 /// Reads rule lists, the database version and the database date from the rules database file in the
 /// log directory. Each method logs and swallows its own errors, so callers get defaults instead of

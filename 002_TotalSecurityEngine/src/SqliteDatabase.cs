@@ -242,6 +242,20 @@ public sealed class SqliteDatabase
 			return ResultSet;
 		}
 	}
+	/// <summary>
+	/// Runs a statement that returns no rows and gives the number of rows it changed.
+	/// </summary>
+	public int ExecuteNonQuery(string SQLQry)
+	{
+		if (_SqliteConn.State != ConnectionState.Open)
+		{
+			_SqliteConn.Open();
+		}
+		using (SQLiteCommand command = new SQLiteCommand(SQLQry, _SqliteConn))
+		{
+			return command.ExecuteNonQuery();
+		}
+	}
 	public System.Data.SQLite.SQLiteDataReader SelectDataReader2(string SQLQry)
 	{
 		System.Data.SQLite.SQLiteDataReader dr = null;

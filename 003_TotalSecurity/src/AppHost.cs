@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.ServiceProcess;
 
 /// <summary>
@@ -14,6 +15,12 @@ public static class AppHost
     /// <summary>Arguments another copy of the program handed over, until they are handled.</summary>
     public static List<string> PendingInstanceArgs = new List<string>();
 
+    /// <summary>Set when the splash video has ended.</summary>
+    public static bool SplashFinished;
+
+    /// <summary>The free-trial key the licence server reactivates; none is known here.</summary>
+    public static string TrialKey = string.Empty;
+
     /// <summary>The program's own path, as the scheduled tasks start it.</summary>
     public static string GetUiExePath()
     {
@@ -23,5 +30,66 @@ public static class AppHost
     public static bool IsServiceRunning(string serviceName)
     {
         return RegionCatalog.GetServiceStatus(serviceName) == ServiceControllerStatus.Running;
+    }
+
+    /// <summary>Newest database version the update list offers (set by the update check).</summary>
+    private static int latestDatabaseVersion;
+
+    public static int GetLatestDatabaseVersion()
+    {
+        return latestDatabaseVersion;
+    }
+
+    public static void SetLatestDatabaseVersion(int value)
+    {
+        latestDatabaseVersion = value;
+    }
+
+    /// <summary>The definitions database (rule lists and DatabaseDetail), as ListLoader reads it.</summary>
+    public static string GetDefinitionDatabasePath()
+    {
+        return Path.Combine(new ScanUtils().GetLogDirectory(), RegionCatalog.RulesDbFileName);
+    }
+
+    /// <summary>Creates the folder the update list and the update packages are downloaded to.</summary>
+    public static void InitializeUpdatePaths()
+    {
+        Directory.CreateDirectory(RegionCatalog.GetTempFolder());
+    }
+
+    /// <summary>The downloaded update list (UpdateDetails XML).</summary>
+    public static string GetUpdateFilePath()
+    {
+        return RegionCatalog.GetTempFolder() + "\\UpdateDetails.xml";
+    }
+
+    /// <summary>Folder of the program, where the complete database is installed.</summary>
+    public static string GetAppBasePath()
+    {
+        return RegionCatalog.GetInstallPath();
+    }
+
+    /// <summary>Folder of the add-on databases installed by the database update.</summary>
+    public static string GetAddonFolder()
+    {
+        string folder = RegionCatalog.GetDataFolder() + "\\Addons";
+        Directory.CreateDirectory(folder);
+        return folder;
+    }
+
+    /// <summary>
+    /// Tells the scanner service that the database changed (its DatabaseUpdateRequest reloads the
+    /// engine). When the service cannot be reached the failure is logged.
+    /// </summary>
+    public static void NotifyStatusToService()
+    {
+        try
+        {
+            new NamedPipeChannelFactory<IScanRequestService>(RegionCatalog.ScanRequestAddress).CreateChannel().DatabaseUpdateRequest();
+        }
+        catch (System.Exception ex)
+        {
+            RegionCatalog.Logger.LogError("AppHost|NotifyStatusToService|", ex);
+        }
     }
 }

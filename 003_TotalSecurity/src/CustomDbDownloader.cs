@@ -7,6 +7,9 @@ using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Updator;
 using TotalSecurityEngine.Upgrader;
 
+// The tests drive the database update through the internal members below.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TotalSecurity.Tests")]
+
 /// <summary>
 /// Checks for signature database updates, downloads them, and installs the extracted files into the
 /// app folder or the addon folder.
@@ -42,14 +45,14 @@ public sealed class CustomDbDownloader
         {
             ListOfDownloadDB = new List<cDBUpdate>();
             updator = new DatabaseUpdater();
-            switch (updator.ComputeUpdateStatus(ref ListOfDownloadDB, (ScanRecord) null))
+            switch (updator.ComputeUpdateStatus(ref ListOfDownloadDB, (DefinitionsVersion) null))
             {
-                case UpdateStatus3.Avalable:
+                case UpdateStatus3.UpdateAvailable:
                 case UpdateStatus3.OnlyEngineUpdate:
                     uPTODATE = cEnums.UpdateComponent.DatabaseUpdate;
                     break;
 
-                case UpdateStatus3.UpToDate:
+                case UpdateStatus3.NoUpdateAvailable:
                     uPTODATE = cEnums.UpdateComponent.UptoDate;
                     break;
             }
@@ -74,7 +77,7 @@ public sealed class CustomDbDownloader
         {
             this._CustomDbStore = new CustomDbStore();
             // Without a connection nothing is checked, and UnKnown is returned.
-            if (!SizeFormatter.IsConnectedToInternet())
+            if (!SizeFormatter.IsInternetAvailable())
             {
                 return uPTODATE;
             }
@@ -119,14 +122,14 @@ public sealed class CustomDbDownloader
                                 // A file whose name, ignoring extension and case, contains the
                                 // complete database's name replaces the main database in the app
                                 // folder.
-                                if (Path.GetFileNameWithoutExtension(str).ToLower().Contains(Path.GetFileNameWithoutExtension(EnumHelper.GetEnumDescRes((Enum) cEnumsAll.DatabaseFile.CompleteDatabase)).ToLower()))
+                                if (Path.GetFileNameWithoutExtension(str).ToLower().Contains(Path.GetFileNameWithoutExtension(EnumHelper.GetText<cemkvsys.gtAttribute>(cEnumsAll.UpdateDatabaseKind.CompleteDatabase)).ToLower()))
                                 {
                                     // Pooled SQLite connections can keep the database file open,
                                     // so the pools are cleared and garbage collected before the
                                     // file is replaced.
                                     SQLiteConnection.ClearAllPools();
                                     GC.Collect();
-                                    flag = DbInstaller.ExtractAndCleanVirusSigFile(str, AppHost.GetAppBasePath(), EnumHelper.GetEnumDescRes((Enum) cEnumsAll.DatabaseFile.CompleteDatabase));
+                                    flag = DbInstaller.ExtractAndCleanVirusSigFile(str, AppHost.GetAppBasePath(), EnumHelper.GetText<cemkvsys.gtAttribute>(cEnumsAll.UpdateDatabaseKind.CompleteDatabase));
                                     if (!flag)
                                     {
                                         // The first failed install stops the remaining files. An

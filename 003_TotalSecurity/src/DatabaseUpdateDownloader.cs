@@ -215,24 +215,25 @@ public sealed partial class DatabaseUpdateDownloader
 
             //Complete Database
             holder.PendingUpdate = (from DBContext in lstDBUpdates
-                                    where DBContext.a == UpdateType.CompleteDatabase
+                                    where DBContext.UpdateKind == UpdateType.CompleteDatabase
                                     select DBContext).FirstOrDefault();
 
+            lstDbUpdate = lstDBUpdates;
             if (holder.PendingUpdate != null)
             {
                 lstDbUpdate = lstDBUpdates.Where(holder.IsNotPendingUpdate).ToList();
             }
             lstDbUpdate = (from DBContext in lstDbUpdate
-                           orderby DBContext.b
+                           orderby DBContext.Version
                            select DBContext).ToList();
 
             if (holder.PendingUpdate != null)
             {
-                DirectoryHelper.CreateDirectory(AppHost.GetTempDir());
+                Directory.CreateDirectory(RegionCatalog.GetTempFolder());
 
                 // GetUpdateFilePath throws for names that leave the temp folder; the outer catch
                 // turns that into Failed for the whole run.
-                fileName = GetUpdateFilePath(holder.PendingUpdate.c);
+                fileName = GetUpdateFilePath(holder.PendingUpdate.FileName);
 
                 // Option for existing file
                 this.DeleteExistingDatabaseFile(fileName);
@@ -253,7 +254,7 @@ public sealed partial class DatabaseUpdateDownloader
                     {
                         if (status == eDownloadStatus.Success)
                         {
-                            fileName = GetUpdateFilePath(item.c);
+                            fileName = GetUpdateFilePath(item.FileName);
                             // Counts attempted incremental updates only; the complete database is
                             // not counted.
                             this._totalComplete++;
@@ -300,7 +301,7 @@ public sealed partial class DatabaseUpdateDownloader
     /// </summary>
     private static string GetUpdateFilePath(string name)
     {
-        string tempDir = AppHost.GetTempDir();
+        string tempDir = RegionCatalog.GetTempFolder();
         string filePath = string.Format("{0}\\{1}", tempDir, name);
         // The trailing separator keeps a sibling such as "C:\tmp2\f" from passing the prefix test
         // against "C:\tmp".
@@ -315,19 +316,19 @@ public sealed partial class DatabaseUpdateDownloader
     {
         cUpgrade updates_2;
         eDownloadStatus _status = eDownloadStatus.Success;
-        Downloader downloader = null;
+        FileDownloader downloader = null;
         updates_2 = null;
 
         try
         {
-            downloader = new Downloader();
+            downloader = new FileDownloader();
 
             updates_2 = new cUpgrade();
-            updates_2.FileLength = updates.f;
+            updates_2.FileLength = updates.Size;
             updates_2.IsMandtory = false;
-            updates_2.LocalSavePath = GetUpdateFilePath(updates.c);
-            updates_2.Md5Hash = updates.d;
-            updates_2.UpgradeUrl = updates.e;
+            updates_2.LocalSavePath = GetUpdateFilePath(updates.FileName);
+            updates_2.Md5Hash = updates.Hash;
+            updates_2.UpgradeUrl = updates.DownloadUrl;
 
             // Returns the downloader's status unchanged; any exception becomes Failed.
             _status = downloader.DownloadResumableFile2(updates_2, true, true);
@@ -362,11 +363,50 @@ public sealed partial class DatabaseUpdateDownloader
         public DownloadContext Context;
 
         public OperationStatus Message;
+
+        /// <summary>
+        /// Reads one line of the updater's output, "phase [code]" (a cEnumsAll.InstallPhase name
+        /// and a percentage), reports it, and keeps the run's result. Other lines are skipped.
+        /// </summary>
+        public void OnOutputDataReceived(object sender, DataReceivedEventArgs e)
+        {
+            string[] parts = (e.Data ?? string.Empty).Trim().Split(' ');
+            if (!Enum.IsDefined(typeof(cEnumsAll.InstallPhase), parts[0]))
+            {
+                return;
+            }
+            int code;
+            this.Message = new OperationStatus();
+            this.Message.SetKind((cEnumsAll.InstallPhase)Enum.Parse(typeof(cEnumsAll.InstallPhase), parts[0]));
+            this.Message.SetCode(parts.Length > 1 && int.TryParse(parts[1], out code) ? code : 0);
+            switch (this.Message.GetKind())
+            {
+                case cEnumsAll.InstallPhase.NoUpdateAvailable:
+                    this.Context.Status = UpdateStatus.UptoDate;
+                    break;
+                case cEnumsAll.InstallPhase.StartDownloading:
+                    this.Context.Status = UpdateStatus.DBAvailable;
+                    break;
+                case cEnumsAll.InstallPhase.ConnectionError:
+                    this.Context.Status = UpdateStatus.ConnectionError;
+                    break;
+                case cEnumsAll.InstallPhase.UpdateAborted:
+                case cEnumsAll.InstallPhase.Error:
+                    this.Context.Status = UpdateStatus.UnknownError;
+                    break;
+            }
+            this.Context.Owner._statusChanged(this.Message);
+        }
     }
 
     private sealed partial class PendingUpdateHolder
     {
         public cDBUpdate PendingUpdate;
+
+        public bool IsNotPendingUpdate(cDBUpdate update)
+        {
+            return update != this.PendingUpdate;
+        }
     }
 
     public delegate void StatusChangedHandler(OperationStatus status);

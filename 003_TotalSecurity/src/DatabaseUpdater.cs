@@ -147,14 +147,14 @@ public sealed class DatabaseUpdater
 	/// </summary>
 	internal DefinitionsVersion ReadDefinitionVersion()
 	{
-		CustomDatabase odb = null;
+		ListLoader odb = null;
 		DefinitionsVersion dbVersion = null;
 		try
 		{
 			dbVersion = new DefinitionsVersion();
 			if (File.Exists(AppHost.GetDefinitionDatabasePath()))
 			{
-				odb = new CustomDatabase();
+				odb = new ListLoader();
 				dbVersion.SetLevel(odb.GetDatabaseVersion());
 				if (dbVersion.GetLevel() > 0)
 				{
@@ -179,12 +179,12 @@ public sealed class DatabaseUpdater
 	{
 		UpdateStatus3 returnStatus = UpdateStatus3.NoUpdateAvailable;
 		UpdateDetails union = null;
-		Downloader cl = null;
+		FileDownloader cl = null;
 		try
 		{
 			AppHost.InitializeUpdatePaths();
 			union = new UpdateDetails();
-			cl = new Downloader();
+			cl = new FileDownloader();
 			if (DBVersion == null)
 			{
 				DBVersion = ReadDefinitionVersion();
@@ -193,7 +193,7 @@ public sealed class DatabaseUpdater
 			string sUnion = string.Empty;
 			// The downloaded page is written to the update file first, because TryLoad below reads
 			// that file rather than sUnion.
-			if (cl.DownloadWebPage(RegionCatalog.GetRegistryValue<string>("dbupdateurl", null), out sUnion))
+			if (cl.TryDownloadPage(RegionCatalog.GetRegistryValue<string>("dbupdateurl", null), out sUnion))
 			{
 				if (!string.IsNullOrEmpty(sUnion))
 				{
@@ -207,11 +207,11 @@ public sealed class DatabaseUpdater
 				return UpdateStatus3.InternetNotAvailable;
 			}
 
-			if (RegionCatalog.Serializer.TryLoad<UpdateDetails>(ref union, AppHost.GetUpdateFilePath()))
+			if (RegionCatalog.Serializer.TryLoadObjectFromXml<UpdateDetails>(ref union, AppHost.GetUpdateFilePath()))
 			{
 				// For example, local level 120 and published updates 118, 121 and 123 give a list
 				// of 121 and 123, and 123 is stored as the latest version.
-				UpdateList = union.DatabaseUpdates.Updates.Where(x => x.Version > DBVersion.GetLevel()).ToList();
+				UpdateList = union.Databases.Updates.Where(x => x.Version > DBVersion.GetLevel()).ToList();
 				// A level of zero or less means no local database. The full list is kept and
 				// Initiated is returned before the latest version is stored.
 				if (DBVersion.GetLevel() <= 0)
@@ -242,4 +242,16 @@ public sealed class DatabaseUpdater
 			cl = null;
 		}
 	}
+}
+
+/// <summary>
+/// Result of the database update check.
+/// </summary>
+public enum UpdateStatus3
+{
+	NoUpdateAvailable,
+	UpdateAvailable,
+	OnlyEngineUpdate,
+	Initiated,
+	InternetNotAvailable
 }

@@ -109,3 +109,25 @@ public enum ConnectionResult : int
     Error = 2,
     NoInternet = 3,
 }
+
+/// <summary>
+/// The answer a message dialog returns; None is what a dialog that failed to show gives.
+/// </summary>
+public enum DialogResult : int
+{
+    None = 0,
+    OK = 1,
+    Cancel = 2,
+    Yes = 3,
+    No = 4,
+}
+
+/// <summary>
+/// The buttons a message dialog shows.
+/// </summary>
+public enum MessageButtons : int
+{
+    OK = 0,
+    YesNo = 1,
+    UpdatedPassword = 2,
+}

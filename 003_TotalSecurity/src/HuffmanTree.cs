@@ -169,3 +169,30 @@ public sealed class HuffmanTree
         }
     }
 }
+
+/// <summary>
+/// The three code sets of a deflate block.
+/// </summary>
+public enum HuffmanKind
+{
+    Literal,
+    Distance,
+    CodeLength
+}
+
+internal static class BitUtils
+{
+    /// <summary>
+    /// Reverses the low 16 bits, so a left-aligned 16-bit code becomes the low-bit-first index the
+    /// decoder reads: 0x8000 gives 1.
+    /// </summary>
+    public static int ReverseBits(int value)
+    {
+        int result = 0;
+        for (int bit = 0; bit < 16; bit++)
+        {
+            result = result << 1 | value >> bit & 1;
+        }
+        return result;
+    }
+}

@@ -454,3 +454,13 @@ public partial class Inflater
 		throw new System.ApplicationException("WriteBytes routine is missing");
 	}
 }
+
+/// <summary>
+/// Block types of the deflate format (the two bits after the last-block bit).
+/// </summary>
+internal enum BlockType
+{
+	Stored = 0,
+	Fixed = 1,
+	Dynamic = 2
+}

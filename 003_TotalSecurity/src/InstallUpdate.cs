@@ -12,12 +12,12 @@ public sealed class InstallUpdate
     /// <summary>
     ///     Main database
     /// </summary>
-    private DatabaseConnection m_Main_Db;
+    private SqliteDatabase m_Main_Db;
 
     /// <summary>
     ///     Custom database currently being merged
     /// </summary>
-    private DatabaseConnection m_Custom_Database;
+    private SqliteDatabase m_Custom_Database;
 
     private ProgressHandler m_Progress;
 
@@ -34,7 +34,7 @@ public sealed class InstallUpdate
         // without raising the completed event.
         try
         {
-            m_Main_Db = new DatabaseConnection();
+            m_Main_Db = new SqliteDatabase();
         }
         catch (Exception ex)
         {
@@ -121,7 +121,7 @@ public sealed class InstallUpdate
             m_Progress?.Invoke(databaseStatus, sDbList.Count);
             // The main database is opened once, before the loop, with the same flags that are used
             // for every package.
-            m_Main_Db.OpenDatabase(AppHost.GetDatabasePath(), false, true, true, "", "");
+            m_Main_Db.ConnectDatabaseFile(AppHost.GetDefinitionDatabasePath());
             foreach (var dbZipPath in sDbList)
             {
                 DataSet dataSet = null;
@@ -139,12 +139,12 @@ public sealed class InstallUpdate
                         {
                             // A new connection is created for each package. After the loop,
                             // m_Custom_Database refers to the last package that was opened.
-                            m_Custom_Database = new DatabaseConnection();
-                            m_Custom_Database.OpenDatabase(dbZipPath, false, true, true, "", "");
+                            m_Custom_Database = new SqliteDatabase();
+                            m_Custom_Database.ConnectDatabaseFile(dbZipPath);
                             // Only the first DetailRow is read. If the table is empty, Rows[0]
                             // throws, the file is logged by the inner catch, and the loop moves
                             // on.
-                            dataSet = m_Custom_Database.ExecuteQuery("SELECT CAST(DatabaseDate AS VARCHAR) AS DatabaseDate, Version FROM DatabaseDetail");
+                            dataSet = m_Custom_Database.SelectData2("SELECT CAST(DatabaseDate AS VARCHAR) AS DatabaseDate, Version FROM DatabaseDetail");
                             // copy entry from custom db meta to DatabaseDetail table
                             m_Main_Db.ExecuteNonQuery($"INSERT INTO DatabaseDetail VALUES ('{Convert.ToString(dataSet.Tables[0].Rows[0]["DatabaseDate"]).Replace("'", "''")}','{Convert.ToInt32(dataSet.Tables[0].Rows[0]["Version"])}')");
                             foreach (cEnums.WhitelistEntryType enumCustomDBType in Enum.GetValues(typeof(cEnums.WhitelistEntryType)))
@@ -200,4 +200,13 @@ public sealed class InstallUpdate
     }
 
     #endregion
+}
+
+/// <summary>
+/// Outcome of installing downloaded database packages.
+/// </summary>
+public enum UpdateStatus2
+{
+    QueNoYesOK,
+    QueNoCancelError
 }

@@ -74,7 +74,7 @@ public sealed class LicenseManager
 						case cServEnumseKeyStatus.KeyAlreadyRegisteredGood:
 							GetRegistrationDetails().SetRegStatus(eRegStats.Registered);
 							GetRegistrationDetails().SetLicenseDays(retval.KeyDetails.ValidityDays.GetValueOrDefault());
-							GetRegistrationDetails().ActivationKey = Key;
+							GetRegistrationDetails().SetRegistrationKey(Key);
 							RegionCatalog.Registration.SaveDetails(GetRegistrationDetails());
 							string json = serv.GetProductDetails();
 							RegionCatalog.Registration.SaveProductDetails(json);
@@ -147,7 +147,7 @@ public sealed class LicenseManager
 
 			ServiceManager serv = new ServiceManager();
 			rkstatus = cServEnumseKeyStatus.None;
-			cServEnumseRetCode retcode = serv.GetActivationStatus(ActivationKeyCode.KeyActivation, GetRegistrationDetails().ActivationKey, out retval);
+			cServEnumseRetCode retcode = serv.GetActivationStatus(ActivationKeyCode.KeyActivation, GetRegistrationDetails().GetRegistrationKey(), out retval);
 			if (retcode == cServEnumseRetCode.Success)
 			{
 				if (retval != null)
@@ -215,7 +215,7 @@ public sealed class LicenseManager
 			paramUserKey.macadd = Convert.ToString(Serializer.Encode(SizeFormatter.GetMacAddress()));
 			ServiceManager serv = new ServiceManager();
 			rkstatus = cServEnumseKeyStatus.None;
-			cServEnumseRetCode retcode = serv.CheckKeyExpired(paramUserKey, out retval);
+			cServEnumseRetCode retcode = serv.InstallTrialKey(paramUserKey, out retval);
 			if (retcode == cServEnumseRetCode.Success)
 			{
 				rkstatus = (cServEnumseKeyStatus)retval.ret.Value;
@@ -243,7 +243,7 @@ public sealed class LicenseManager
 			}
 			ServiceManager serv = new ServiceManager();
 			kretval = cServEnumseKeyStatus.None;
-			cServEnumseRetCode retcode = serv.ReactivateTrialKey(AppHost.TrialKey, out retval);
+			cServEnumseRetCode retcode = serv.ReInstallTrialKey(AppHost.TrialKey, out retval);
 			if (retcode == cServEnumseRetCode.Success)
 			{
 				RegionCatalog.Logger.LogInfo("FreeTrialKeyReactivate : {0}", new object[] { "Key Reactivated" });
@@ -252,8 +252,10 @@ public sealed class LicenseManager
 				// 7 days.
 				RegionCatalog.Registration.GetDetails().SetRegStatus(eRegStats.Registered);
 				RegionCatalog.Registration.GetDetails().SetKeyType(2);
-				RegionCatalog.Registration.GetDetails().ActivationKey = AppHost.TrialKey;
-				RegionCatalog.Registration.GetDetails().SetInstallDate(DateTime.Now);
+				RegionCatalog.Registration.GetDetails().SetRegistrationKey(AppHost.TrialKey);
+				// The date the days remaining count to (003's copy of RegDetails called it InstallDate;
+				// the built one's InstallDate is the first run, which the trial's days installed use).
+				RegionCatalog.Registration.GetDetails().SetReferenceDate(DateTime.Now);
 				RegionCatalog.Registration.GetDetails().SetRegisterDate(DateTime.Now);
 				RegionCatalog.Registration.GetDetails().SetDaysRemaining(7);
 				RegionCatalog.Registration.GetDetails().SetLicenseDays(7);
@@ -294,7 +296,7 @@ public sealed class LicenseManager
 			paramUserKey.installdays = GetRegistrationDetails().GetDaysInstalled();
 			ServiceManager serv = new ServiceManager();
 			rkstatus = cServEnumseKeyStatus.None;
-			cServEnumseRetCode retcode = serv.ActivateTrialKey(paramUserKey, out retval);
+			cServEnumseRetCode retcode = serv.UserActivateSync(paramUserKey, out retval);
 			if (retcode == cServEnumseRetCode.Success)
 			{
 				rkstatus = (cServEnumseKeyStatus)retval.ret.Value;

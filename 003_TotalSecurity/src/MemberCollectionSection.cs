@@ -28,3 +28,8 @@ public sealed class MemberCollectionSection : TotalSecurityEngine.Data.PropertyC
         }
     }
 }
+
+/// <summary>One member of a MemberCollectionSection; no caller reads its fields.</summary>
+public sealed class ConfigMember
+{
+}

@@ -75,3 +75,8 @@ public static class OverlayManager
 		Hide();
 	}
 }
+
+/// <summary>Details handed with a loading message; the splash shows the message alone.</summary>
+public sealed class LoadingInfo
+{
+}

@@ -161,7 +161,7 @@ public sealed class ServiceManager
         // The caller receives either the server's string or the current local time formatted as
         // text. Both are plain strings, so only their content tells them apart.
         var retValue = string.Empty;
-        if (!SizeFormatter.IsNetworkAvailable())
+        if (!SizeFormatter.IsInternetAvailable())
         {
             var dt = DateTime.Now;
             retValue = dt.ToString("yyyy-MM-dd hh:mm:ss");

@@ -85,6 +85,17 @@ public sealed partial class SetupApi
     [DllImport("CfgMgr32.dll", EntryPoint = "CM_Reenumerate_DevNode", SetLastError = true)]
     public static extern int CM_Reenumerate_DevNode(int devInst, int flags);
 
+    /// <summary>SetupDiGetClassDevs's DIGCF_ flags; no caller names one.</summary>
+    [Flags]
+    public enum ClassDevsFlags
+    {
+    }
+
+    /// <summary>SetupDiGetDeviceRegistryProperty's SPDRP_ property codes; no caller names one.</summary>
+    public enum DeviceRegistryProperty
+    {
+    }
+
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public sealed class ClassImageList
     {

@@ -28,6 +28,7 @@ namespace TotalSecurityEngine.Base
 
         private int _ShortcutOption;
         private int _KeyType;
+        private DateTime? _RenewalDate;
 
         public RegDetails()
         {
@@ -286,6 +287,17 @@ namespace TotalSecurityEngine.Base
         public void SetKeyType(int value)
         {
             this._KeyType = value;
+        }
+
+        /// <summary>When the licence server last confirmed the key.</summary>
+        public DateTime? GetRenewalDate()
+        {
+            return this._RenewalDate;
+        }
+
+        public void SetRenewalDate(DateTime? value)
+        {
+            this._RenewalDate = value;
         }
     }
 }

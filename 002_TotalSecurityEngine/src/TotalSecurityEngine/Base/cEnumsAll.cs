@@ -115,6 +115,19 @@ namespace TotalSecurityEngine.Base
             DailyUpdate
         }
 
+        /// <summary>Phases of a database update, as the updater reports them to the UI.</summary>
+        public enum InstallPhase
+        {
+            Initialize,
+            StartDownloading,
+            StartInstalling,
+            UpdateCompleted,
+            NoUpdateAvailable,
+            UpdateAborted,
+            ConnectionError,
+            Error
+        }
+
         public enum CSIDL : int
         {
             CSIDL_ADMINTOOLS = 0x30,

@@ -18,5 +18,11 @@ namespace TotalSecurityEngine.Data
             if (handler != null)
                 handler(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        /// <summary>Whether the view model's commands can run; nothing turns it off.</summary>
+        protected bool CanExecute
+        {
+            get { return true; }
+        }
     }
 }

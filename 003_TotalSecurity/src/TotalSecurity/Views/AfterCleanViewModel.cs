@@ -201,8 +201,8 @@ namespace TotalSecurity.Views
                 else
                 {
                     // A non-None result overrides the count text whatever the counts were.
-                    this.TrialTitle = StringResources.GetString(EnumHelper.GetTitleKey(CleanResult));
-                    this.InfectedItemsCleaned = StringResources.GetString(EnumHelper.GetDescriptionKey(CleanResult));
+                    this.TrialTitle = StringResources.GetString(EnumHelper.GetText<TitleKeyAttribute>(CleanResult));
+                    this.InfectedItemsCleaned = StringResources.GetString(EnumHelper.GetText<DescriptionKeyAttribute>(CleanResult));
                     this.IsClean = false;
                 }
             }

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using TotalSecurityEngine.Base.Firewall;
 
 namespace TotalSecurity.Views
 {
@@ -10,11 +11,11 @@ namespace TotalSecurity.Views
     {
         #region Variables
         /// <summary>
-        /// BindingList raises ListChanged when rules are added or removed. When TagPayload
+        /// BindingList raises ListChanged when rules are added or removed. When cApplicationList
         /// implements INotifyPropertyChanged, it also raises ListChanged when a rule's properties
         /// change.
         /// </summary>
-        private BindingList<TagPayload> _lstAppRule;
+        private BindingList<cApplicationList> _lstAppRule;
         private bool _IsSelected;
         private bool _IsExpanded;
         private string _CompanyName;
@@ -28,7 +29,7 @@ namespace TotalSecurity.Views
         {
             CompanyName = strCompanyName;
             // Starts with an empty rule list, which callers fill afterwards.
-            _lstAppRule = new BindingList<TagPayload>();
+            _lstAppRule = new BindingList<cApplicationList>();
             IsSelected = isSelected;
             IsExpanded = isExpanded;
         }
@@ -71,7 +72,7 @@ namespace TotalSecurity.Views
                 OnPropertyChanged("CompanyName");
             }
         }
-        public BindingList<TagPayload> lstAppRule
+        public BindingList<cApplicationList> lstAppRule
         {
             get
             {

@@ -18,7 +18,7 @@ namespace TotalSecurity.Views
                     {
                         // A failing cast or lookup returns "N/ENUM" instead of throwing.
                         ProtectionEnums.RiskLevel riskLevel = (ProtectionEnums.RiskLevel)value;
-                        return StringResources.GetString(EnumHelper.cfh(riskLevel));
+                        return StringResources.GetString(EnumHelper.GetDescription(riskLevel));
                     }
                     catch (Exception)
                     {
@@ -43,19 +43,19 @@ namespace TotalSecurity.Views
                     switch (displayMode)
                     {
                         case 1:
-                            displayText = StringResources.GetString(EnumHelper.cfh(value as Enum));
+                            displayText = StringResources.GetString(EnumHelper.GetDescription(value as Enum));
                             break;
                         case 2:
-                            displayText = StringResources.GetString(EnumHelper.cfi(value as Enum));
+                            displayText = StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(value as Enum));
                             break;
                         case 3:
-                            displayText = EnumHelper.cfi(value as Enum);
+                            displayText = EnumHelper.GetText<AlternateValueAttribute>(value as Enum);
                             break;
                         case 4:
-                            displayText = StringResources.GetString(EnumHelper.cfg(value as Enum));
+                            displayText = StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(value as Enum));
                             break;
                         case 5:
-                            displayText = EnumHelper.cfi(value as Enum);
+                            displayText = EnumHelper.GetText<AlternateValueAttribute>(value as Enum);
                             break;
                         default:
                             displayText = "N/A";
@@ -66,7 +66,7 @@ namespace TotalSecurity.Views
                 else
                 {
                     // With no parameter this behaves like mode 1.
-                    return StringResources.GetString(EnumHelper.cfh(value as Enum));
+                    return StringResources.GetString(EnumHelper.GetDescription(value as Enum));
                 }
             }
             catch (Exception)

@@ -158,6 +158,33 @@ namespace TotalSecurity.Views
 			public Storyboard activeStoryboard;
 
 			public InitialUpdateWindow owner;
+
+			// The storyboard keys follow ScanView's (ScanResult.xaml.cs).
+			internal void RunScanAnimation()
+			{
+				this.activeStoryboard = (Storyboard)this.owner.FindResource("Animation_Start_Scan");
+				this.activeStoryboard.Begin(this.owner);
+			}
+
+			internal void RunStopScanAnimation()
+			{
+				this.activeStoryboard = (Storyboard)this.owner.FindResource("Animation_Stop_Scan");
+				this.activeStoryboard.Begin(this.owner);
+			}
+
+			/// <summary>Runs later on the dispatcher, so it logs its own errors.</summary>
+			internal void RunRemoveFilesAnimation()
+			{
+				try
+				{
+					this.activeStoryboard = (Storyboard)this.owner.FindResource("Animation_Remove_Files");
+					this.activeStoryboard.Begin(this.owner);
+				}
+				catch (Exception ex)
+				{
+					RegionCatalog.Logger.LogError("wIntialUpdate|RemoveFilesAnimation", ex);
+				}
+			}
 		}
 	}
 }

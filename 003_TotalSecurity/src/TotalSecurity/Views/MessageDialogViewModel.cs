@@ -22,10 +22,10 @@ namespace TotalSecurity.Views
         private bool _IsIgnoreListVisible;
 
         /// <summary>
-        /// Stays CMDNO on a fresh instance until a button sets it. If the window is closed any
-        /// other way, such as the title bar or Esc, the caller reads CMDNO.
+        /// Stays No on a fresh instance until a button sets it. If the window is closed any
+        /// other way, such as the title bar or Esc, the caller reads No.
         /// </summary>
-        internal DialogResult DialogResult = DialogResult.CMDNO;
+        internal DialogResult DialogResult = DialogResult.No;
 
         #endregion Variables
 
@@ -219,10 +219,10 @@ namespace TotalSecurity.Views
             {
                 // A parameter that is not a Window does nothing: no result is set and nothing
                 // closes. The result is set before Close, so code waiting on ShowDialog or on
-                // Closed already sees CMDYES.
+                // Closed already sees Yes.
                 if (obj is Window)
                 {
-                    DialogResult = DialogResult.CMDYES;
+                    DialogResult = DialogResult.Yes;
                     ((Window)obj).Close();
                 }
             }
@@ -240,11 +240,11 @@ namespace TotalSecurity.Views
         {
             try
             {
-                // Same rule as Yes: set CMDNO first, then close. A parameter that is not a Window
+                // Same rule as Yes: set No first, then close. A parameter that is not a Window
                 // is ignored.
                 if (obj is Window)
                 {
-                    DialogResult = DialogResult.CMDNO;
+                    DialogResult = DialogResult.No;
                     ((Window)obj).Close();
                 }
             }
@@ -262,11 +262,11 @@ namespace TotalSecurity.Views
         {
             try
             {
-                // Same rule as Yes: set CMDCANCEL first, then close. A parameter that is not a
+                // Same rule as Yes: set Cancel first, then close. A parameter that is not a
                 // Window is ignored.
                 if (obj is Window)
                 {
-                    DialogResult = DialogResult.CMDCANCEL;
+                    DialogResult = DialogResult.Cancel;
                     ((Window)obj).Close();
                 }
             }
@@ -284,11 +284,11 @@ namespace TotalSecurity.Views
         {
             try
             {
-                // Same rule as Yes: set CMDOK first, then close. A parameter that is not a Window
+                // Same rule as Yes: set OK first, then close. A parameter that is not a Window
                 // is ignored.
                 if (obj is Window)
                 {
-                    DialogResult = DialogResult.CMDOK;
+                    DialogResult = DialogResult.OK;
                     ((Window)obj).Close();
                 }
             }

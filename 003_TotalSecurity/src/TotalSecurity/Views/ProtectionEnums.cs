@@ -38,13 +38,13 @@ namespace TotalSecurity.Views
 
 		public enum ScanState
 		{
-			[LabelAttribute2("IDS_STATUS_UNK")]
+			[StringValue("IDS_STATUS_UNK")]
 			NotStarted,
-			[LabelAttribute2("IDS_NOTIFY_TITLE2")]
+			[StringValue("IDS_NOTIFY_TITLE2")]
 			ScanStarted,
-			[LabelAttribute2("IDS_POOR")]
+			[StringValue("IDS_POOR")]
 			ScanCompletedFound,
-			[LabelAttribute2("IDS_NOTIFY_TITLE3")]
+			[StringValue("IDS_NOTIFY_TITLE3")]
 			CleanStarted,
 			/// <summary>
 			/// The only state without a label attribute.
@@ -57,15 +57,15 @@ namespace TotalSecurity.Views
 		/// </summary>
 		public enum RiskLevel
 		{
-			[LabelAttribute2("IDS_STATUS_UNK")]
+			[StringValue("IDS_STATUS_UNK")]
 			None,
-			[LabelAttribute2("IDS_GOOD")]
+			[StringValue("IDS_GOOD")]
 			Low = 25,
-			[LabelAttribute2("IDS_MODRATE")]
+			[StringValue("IDS_MODRATE")]
 			Moderate = 50,
-			[LabelAttribute2("IDS_POOR")]
+			[StringValue("IDS_POOR")]
 			High = 75,
-			[LabelAttribute2("IDS_POOR")]
+			[StringValue("IDS_POOR")]
 			Severe = 100
 		}
 
@@ -76,40 +76,40 @@ namespace TotalSecurity.Views
 		public enum ProtectionAlert
 		{
 			None,
-			[sf("IDS_PRODUCT_TRIAL_DES")]
-			[LabelAttribute2("IDS_PROT_DISBALE")]
-			[LabelAttribute("IDS_PRODUCT_EXPIRED_DES")]
+			[LocalizedString("IDS_PRODUCT_TRIAL_DES")]
+			[StringValue("IDS_PROT_DISBALE")]
+			[AlternateValue("IDS_PRODUCT_EXPIRED_DES")]
 			PRODUCT_EXPIRED,
-			[sf("IDS_INFECTION_SINGLE")]
-			[LabelAttribute("IDS_INFECTION_DES")]
-			[LabelAttribute2("IDS_INFECTIONS")]
+			[LocalizedString("IDS_INFECTION_SINGLE")]
+			[AlternateValue("IDS_INFECTION_DES")]
+			[StringValue("IDS_INFECTIONS")]
 			ITEM_FOUND,
-			[LabelAttribute2("IDS_RELATIME")]
-			[LabelAttribute("IDS_RELATIME_DES")]
+			[StringValue("IDS_RELATIME")]
+			[AlternateValue("IDS_RELATIME_DES")]
 			ONACCESS_OFF,
-			[sf("IDS_PROTECTION_DES")]
-			[LabelAttribute("IDS_LIVEPROTECTION_DES")]
-			[LabelAttribute2("IDS_PROTECTION_DEFINITION")]
+			[LocalizedString("IDS_PROTECTION_DES")]
+			[AlternateValue("IDS_LIVEPROTECTION_DES")]
+			[StringValue("IDS_PROTECTION_DEFINITION")]
 			DB_OUTDATED,
-			[sf("IDS_LIVEPROTECTION_OUT")]
-			[LabelAttribute("IDS_LIVEPROTECTION_NEVER")]
-			[LabelAttribute2("IDS_PROTECTION_DEFINITION")]
+			[LocalizedString("IDS_LIVEPROTECTION_OUT")]
+			[AlternateValue("IDS_LIVEPROTECTION_NEVER")]
+			[StringValue("IDS_PROTECTION_DEFINITION")]
 			NO_DB,
-			[LabelAttribute("IDS_PROTECTION_DES")]
-			[LabelAttribute2("IDS_NOSCAN_PERFORM")]
+			[AlternateValue("IDS_PROTECTION_DES")]
+			[StringValue("IDS_NOSCAN_PERFORM")]
 			SCAN_PENDING,
-			[LabelAttribute("IDS_AUTOUPDATE_DES")]
-			[LabelAttribute2("IDS_AUTOUPDATE")]
+			[AlternateValue("IDS_AUTOUPDATE_DES")]
+			[StringValue("IDS_AUTOUPDATE")]
 			DBPROTECTION,
-			[LabelAttribute2("IDS_NOSCAN_PERFORM")]
-			[LabelAttribute("IDS_NOSCAN_DES")]
+			[StringValue("IDS_NOSCAN_PERFORM")]
+			[AlternateValue("IDS_NOSCAN_DES")]
 			QUICKSCAN,
-			[LabelAttribute("IDS_PROTECTED_DES")]
-			[LabelAttribute2("IDS_PROTECTED")]
-			[sf("IDS_PROTECTED_DES_CLEAN")]
+			[AlternateValue("IDS_PROTECTED_DES")]
+			[StringValue("IDS_PROTECTED")]
+			[LocalizedString("IDS_PROTECTED_DES_CLEAN")]
 			SECURE,
-			[LabelAttribute("IDS_FIREWALL_TITLE_DISABLE_DESC")]
-			[LabelAttribute2("IDS_FIREWALL_TITLE_DISABLE")]
+			[AlternateValue("IDS_FIREWALL_TITLE_DISABLE_DESC")]
+			[StringValue("IDS_FIREWALL_TITLE_DISABLE")]
 			FIREWALL_OFF
 		}
 

@@ -85,7 +85,7 @@ namespace TotalSecurity.Views
                 source.CustomDateTime = (String)e.NewValue;
                 // If parsing throws, the catch below logs it and the fields keep their previous
                 // text.
-                dtmDatetime = Serializer.StringToDateTime(source.CustomDateTime);
+                dtmDatetime = BinarySerializer.StringToDateTime(source.CustomDateTime);
                 if (blIsAmPm)
                 {
                     source.ampmGrid.Visibility = Visibility.Visible;
@@ -317,7 +317,7 @@ namespace TotalSecurity.Views
                 // Runs even when no field is selected. Setting the property runs
                 // CustomDateTimePropertyChanged, which re-parses the string into dtmDatetime and
                 // redraws the texts.
-                CustomDateTime = Serializer.DateTimeToString(dtmDatetime);
+                CustomDateTime = BinarySerializer.DateTimeToString(dtmDatetime);
             }
             catch (Exception ex)
             {
@@ -355,7 +355,7 @@ namespace TotalSecurity.Views
                     dtmDatetime = dtmDatetime.AddHours(12);
                     Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonAmPm_Focus);
                 }
-                CustomDateTime = Serializer.DateTimeToString(dtmDatetime);
+                CustomDateTime = BinarySerializer.DateTimeToString(dtmDatetime);
             }
             catch (Exception ex)
             {
@@ -390,7 +390,7 @@ namespace TotalSecurity.Views
                     dtmDatetime = dtmDatetime.AddHours(-12);
                     Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonAmPm_Focus);
                 }
-                CustomDateTime = Serializer.DateTimeToString(dtmDatetime);
+                CustomDateTime = BinarySerializer.DateTimeToString(dtmDatetime);
             }
             catch (Exception ex)
             {

@@ -19,7 +19,7 @@ namespace TotalSecurityEngine.Base.Firewall
             set
             {
                 this._IconBase64 = value;
-                iwv("IconBase64");
+                OnPropertyChanged("IconBase64");
             }
         }
         public string Desc { get; set; }
