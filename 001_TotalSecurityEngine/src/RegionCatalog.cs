@@ -328,7 +328,7 @@ public static partial class RegionCatalog
     /// <summary>Copyright line of the scan-log XML.</summary>
     public static string GetCopyright() { return GetProductName(); }
     /// <summary>Support phone number (IDS_TELEPHONE_NO).</summary>
-    public static string GetSupportPhoneNumber() { return GetRegistryValue<string>("phoneno", string.Empty); }
+    public static string GetSupportPhoneNumber() { return GetRegistryValue<string>("TELNO", string.Empty); }
     /// <summary>Support e-mail (IDS_SUPPORT_MAIL / IDS_SUPPORT_EMAILTO).</summary>
     public static string GetSupportEmail() { return GetRegistryValue<string>("supportmail", "support@totalsecurity.example"); }
 
@@ -361,6 +361,9 @@ public static partial class RegionCatalog
     public static string GetScanTaskName() { return "TotalSecurity Scheduled Scan"; }
     public static string GetStartupTaskName() { return "TotalSecurity Startup"; }
     public static string GetOneTimeScanTaskName() { return "TotalSecurity One Time Scan"; }
+    /// <summary>Tasks the setup leaves to start the UI once (after install, after a reboot); the UI deletes them.</summary>
+    public static string GetLoadTaskName() { return "TotalSecurity Load"; }
+    public static string GetRebootTaskName() { return "TotalSecurity Reboot"; }
     /// <summary>Culture of the task date strings.</summary>
     public static readonly CultureInfo DateCulture = new CultureInfo("en-US");
 

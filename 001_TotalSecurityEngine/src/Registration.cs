@@ -51,6 +51,12 @@ public sealed class Registration
         this.FreePlan = Load<FreePlanDetails>("freeplan");
     }
 
+    /// <summary>Saves the free plan (registry value "freeplan", as LoadFreePlan reads it).</summary>
+    public void SaveFreePlan(byte[] data)
+    {
+        RegionCatalog.SetRegistryValue("freeplan", data, Microsoft.Win32.RegistryValueKind.Binary);
+    }
+
     private static T Load<T>(string name) where T : class
     {
         byte[] data = RegionCatalog.GetRegistryValue<byte[]>(name, null);

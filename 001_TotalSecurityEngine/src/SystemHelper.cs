@@ -346,6 +346,11 @@ public sealed class SystemHelper
         return os.Platform == PlatformID.Win32NT && ((os.Version.Major > 6) || (os.Version.Major == 6 && os.Version.Minor >= 2));
     }
 
+    public bool IsWindows10OrLater()
+    {
+        return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 10;
+    }
+
     public bool CheckInstallRegistryValue()
     {
         RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\WPA\PosReady");

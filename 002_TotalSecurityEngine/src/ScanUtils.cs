@@ -852,7 +852,7 @@ public sealed class ScanUtils
     /// Serialises the result to a uniquely named XML file (GUID without hyphens), uploads it,
     /// removes it via doa, and records slts=1. Any failure skips the remaining steps.
     /// </summary>
-    internal void UploadScanLog(ScanResultData scanResult)
+    public void UploadScanLog(ScanResultData scanResult)
     {
         ServiceClient client = null;
         try

@@ -199,5 +199,12 @@ public sealed class ServiceSettings
         label = value;
     }
 
+    /// <summary>The language's names and flag image as the UI's language list shows them.</summary>
+    public string Name { get; set; }
+
+    public string FullName { get; set; }
+
+    public string FlagImagePath { get; set; }
+
     #endregion
 }

@@ -6,6 +6,9 @@ public static class AppGlobals
     /// <summary>Requests to the scanner service.</summary>
     public static readonly ScannerRequestCaller Config = new ScannerRequestCaller();
 
+    /// <summary>Requests to the firewall service.</summary>
+    public static readonly FirewallRequestCaller Session = new FirewallRequestCaller();
+
     /// <summary>The UI's host for the scanner service's answers (IScanResponseService).</summary>
     public static readonly ServiceConnection ScannerCallback = new ServiceConnection();
 

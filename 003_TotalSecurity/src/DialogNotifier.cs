@@ -23,7 +23,7 @@ public sealed class DialogNotifier
     internal static DialogResult ShowDialog(string title, string message, MessageButtons buttons, bool modal, bool topmost)
     {
         DialogResult ret_val = default(DialogResult);
-        MessageDialogViewModel w = null;
+        MessageDialog w = null;
         try
         {
             // Closes any message dialog still open first, so at most one MessageDialogWindow
@@ -33,7 +33,7 @@ public sealed class DialogNotifier
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
             DispatcherHelper.Invoke(dpt, () =>
              {
-                 w = new MessageDialogViewModel(title, message, buttons, modal, topmost);
+                 w = new MessageDialog(title, message, buttons, modal, topmost);
                  // Only the UpdatedPassword style gets the blue glow. Nothing in this method
                  // removes it. MainWindow.Effect is set back to null only in ShowDialogWithResult.
                  if (buttons == MessageButtons.UpdatedPassword)
@@ -70,7 +70,7 @@ public sealed class DialogNotifier
     internal static DialogResult ShowDialogPopUp(string title, string message, MessageButtons buttons, bool modal, bool centered)
     {
         DialogResult ret_val = default(DialogResult);
-        MessageDialogViewModel ppd = null;
+        MessageDialog ppd = null;
         try
         {
             WindowUtils.CloseWindowByName("MessageDialogWindow");
@@ -78,7 +78,7 @@ public sealed class DialogNotifier
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
             DispatcherHelper.Invoke(dpt, () =>
             {
-                ppd = new MessageDialogViewModel(title, message, buttons, centered);
+                ppd = new MessageDialog(title, message, buttons, centered);
                 ppd.Owner = System.Windows.Application.Current.MainWindow;
                 ppd.ShowDialog();
                 ret_val = ppd.DialogMessageResult;
@@ -102,14 +102,14 @@ public sealed class DialogNotifier
     /// </summary>
     internal static DialogResult ShowDialogWithOwner(string title, string message, MessageButtons buttons, Window window)
     {
-        MessageDialogViewModel w = null;
+        MessageDialog w = null;
         DialogResult ret_val = default(DialogResult);
         try
         {
             System.Windows.Threading.Dispatcher dpt = Application.Current.Dispatcher;
             DispatcherHelper.Invoke(dpt, () =>
             {
-                w = new MessageDialogViewModel(title, message, buttons);
+                w = new MessageDialog(title, message, buttons);
                 w.Owner = window;
                 w.ShowDialog();
                 ret_val = w.DialogMessageResult;
@@ -207,7 +207,7 @@ public sealed class DialogNotifier
                         activwin = new ActivateNowWindow();
                         // The cast throws if the window's DataContext is of another type. The
                         // inner catch logs it and the view returns default.
-                        var viewModel = (ActiveNowWinViewModel)activwin.DataContext;
+                        var viewModel = (ActivateNowViewModel)activwin.DataContext;
                         // These sizes are set in code before showing and replace whatever the
                         // window would otherwise size to. The other views follow the same pattern.
                         activwin.Height = 350;

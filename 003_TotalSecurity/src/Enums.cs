@@ -131,3 +131,18 @@ public enum MessageButtons : int
     YesNo = 1,
     UpdatedPassword = 2,
 }
+
+/// <summary>
+/// What the user chose in a dialog or nag window (DialogNotifier.ShowAppDialog).
+/// </summary>
+public enum NotifyResult : int
+{
+    None = 0,
+    Yes = 1,
+    Cancel = 2,
+    Close = 3,
+    Retry = 4,
+    Register = 5,
+    ActivateNow = 6,
+    OkInformation = 7,
+}

@@ -26,16 +26,16 @@ public sealed class ServiceContract2 : IScanResponseService
 
         // The main window's DataContext must be a MainWindowViewModel; any other type makes this
         // cast throw inside the dispatched call.
-        DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).ProcessCommunicationProgress(wcfCommunicationProgress));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).OnScanProgressReceived(wcfCommunicationProgress));
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }
 
-    public TotalSecurityEngine.Base.cEnums.eErrorCodes InfectedItemFoundResponse(cInfectedItemData InfectedItem, int deviceSlotNo)
+    public TotalSecurityEngine.Base.cEnums.eErrorCodes InfectedItemFoundResponse(cInfectedItemData InfectedItem, int infectionCount)
     {
         if (App.mainWindow == null || InfectedItem == null)
             return TotalSecurityEngine.Base.cEnums.eErrorCodes.FAILED;
 
-        DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).FileDetected(InfectedItem, deviceSlotNo));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).UpdateMalwareFound(InfectedItem, infectionCount));
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }
 
@@ -43,7 +43,7 @@ public sealed class ServiceContract2 : IScanResponseService
     {
         if (App.mainWindow == null || InfectedItem == null)
             return TotalSecurityEngine.Base.cEnums.eErrorCodes.FAILED;
-        DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).FileDelete(InfectedItem));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).QueueMalwareFound(InfectedItem));
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }
 
@@ -60,7 +60,7 @@ public sealed class ServiceContract2 : IScanResponseService
         // non-null payload once the window exists.
         try
         {
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).FilesDelete(InfectedItems));
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).RemoveFileFromList(InfectedItems));
         }
         catch (Exception ex)
         {
@@ -95,7 +95,7 @@ public sealed class ServiceContract2 : IScanResponseService
             // while exceptions from the UI update still give SUCCESS.
             if (App.mainWindow == null || list == null)
                 return TotalSecurityEngine.Base.cEnums.eErrorCodes.FAILED;
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).InfectedOnAccessDelete(list));
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).OnInstanceMessageReceived(list));
         }
         catch (Exception ex)
         {
@@ -153,7 +153,7 @@ public sealed class ServiceContract2 : IScanResponseService
         // the USB progress is missing.
         if (App.mainWindow == null || usbProgress == null)
             return TotalSecurityEngine.Base.cEnums.eErrorCodes.FAILED;
-        DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).ProcessUSBProgress(usbProgress));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, () => ((MainWindowViewModel)App.mainWindow.DataContext).ReceiveUsbScanProgress(usbProgress));
         return TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
     }
 }

@@ -219,6 +219,17 @@ public sealed partial class SliderUtils
 
     #endregion
 
+    /// <summary>How OpenSliderNag shows (or closes) a control.</summary>
+    internal enum NagMode
+    {
+        None,
+        Slider,
+        DisplayOnTop,
+        Replacecompletly,
+        CloseSlider,
+        Close
+    }
+
     #region Nested type: SliderNagState
 
     /// <summary>

@@ -15,7 +15,7 @@ static internal class WindowUtils
 {
     /// <summary>
     /// Closes every open window whose Name matches, ignoring case. When IsCallNeed is true and
-    /// AppHost.cur is false, it then shows the main window.
+    /// AppHost.IsMinimizedToTray is false, it then shows the main window.
     /// </summary>
     internal static void CloseOtherWindows(string Name, bool IsCallNeed)
     {
@@ -42,7 +42,7 @@ static internal class WindowUtils
             }));
             // This runs after the close delegate is handed to DispatcherHelper.Invoke, outside that
             // delegate.
-            if (IsCallNeed && !AppHost.cur)
+            if (IsCallNeed && !AppHost.IsMinimizedToTray)
                 WindowUtils.ShowMainWindow();
         }
         catch (Exception ex)
@@ -164,7 +164,7 @@ static internal class WindowUtils
     }
     /// <summary>
     /// Closes each window whose Name equals the argument, ignoring case. Then it shows the main
-    /// window unless AppHost.cur is true.
+    /// window unless AppHost.IsMinimizedToTray is true.
     /// </summary>
     internal static void CloseAllWindowsExcept(string window)
     {
@@ -185,7 +185,7 @@ static internal class WindowUtils
                 });
 
             }));
-            if (!AppHost.cur)
+            if (!AppHost.IsMinimizedToTray)
                 WindowUtils.ShowMainWindow();
         }
         catch (Exception ex)
@@ -291,8 +291,8 @@ static internal class WindowUtils
         {
             DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
-                // AppHost.cuz is cleared before the window is shown.
-                AppHost.cuz = false;
+                // AppHost.StartMinimized is cleared before the window is shown.
+                AppHost.StartMinimized = false;
                 App.mainWindow.ShowInTaskbar = true;
                 App.mainWindow.Show();
                 // A minimized window is restored to Normal. Otherwise Show and Activate would
@@ -391,7 +391,7 @@ static internal class WindowUtils
         {
             DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
-                AppHost.cuz = false;
+                AppHost.StartMinimized = false;
                 App.mainWindow.ShowInTaskbar = true;
                 // Only when the window is not active, it is shown and the running thread is
                 // blocked for 200 ms before the state check.
@@ -480,7 +480,7 @@ static internal class WindowUtils
     }
 
     /// <summary>
-    /// Sets IsEnabled (not IsHitTestVisible) on every UserControl that yc.eud returns for the main
+    /// Sets IsEnabled (not IsHitTestVisible) on every UserControl that FindVisualChildren returns for the main
     /// window. Values that already match are left untouched.
     /// </summary>
     internal static void SetHitTestVisible(bool flag)
@@ -489,7 +489,7 @@ static internal class WindowUtils
         {
             DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
-                List<UserControl> userControls = yc.eud<UserControl>(App.mainWindow).ToList();
+                List<UserControl> userControls = FindVisualChildren<UserControl>(App.mainWindow).ToList();
                 userControls.ForEach(delegate(UserControl val)
                 {
                     if (val != null)
@@ -528,7 +528,7 @@ static internal class WindowUtils
         {
             DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
-                foreach (Control child in yc.eud<Control>(App.mainWindow))
+                foreach (Control child in FindVisualChildren<Control>(App.mainWindow))
                 {
                     if(!string.IsNullOrEmpty(child.Name))
                     { 
@@ -583,7 +583,7 @@ static internal class WindowUtils
         {
             DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
-                foreach (Control child in yc.eud<Control>(App.mainWindow))
+                foreach (Control child in FindVisualChildren<Control>(App.mainWindow))
                 {
                     if (child != null)
                     {
@@ -609,7 +609,7 @@ static internal class WindowUtils
                     }
                 }
 
-                foreach (Control child in yc.eud<Control>(userControl))
+                foreach (Control child in FindVisualChildren<Control>(userControl))
                 {
                     if (child != null)
                     {
@@ -643,7 +643,7 @@ static internal class WindowUtils
         {
             DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
-                foreach (Control child in yc.eud<Control>(App.mainWindow))
+                foreach (Control child in FindVisualChildren<Control>(App.mainWindow))
                 {
                     if (child != null)
                     {
@@ -669,7 +669,7 @@ static internal class WindowUtils
                     }
                 }
 
-                foreach (Control child in yc.eud<Control>(window))
+                foreach (Control child in FindVisualChildren<Control>(window))
                 {
                     if (child != null)
                     {
@@ -704,7 +704,7 @@ static internal class WindowUtils
         {
             DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
-                foreach (Control child in yc.eud<Control>(App.mainWindow))
+                foreach (Control child in FindVisualChildren<Control>(App.mainWindow))
                 {
                     if (child != null)
                     {
@@ -765,7 +765,7 @@ static internal class WindowUtils
         {
             DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate()
             {
-                List<Grid> Listitems = yc.eud<Grid>(App.mainWindow).ToList();
+                List<Grid> Listitems = FindVisualChildren<Grid>(App.mainWindow).ToList();
                 Listitems.ForEach(delegate(Grid val)
                 {
                     if (val != null)
@@ -799,6 +799,29 @@ static internal class WindowUtils
         catch (Exception ex)
         {
             RegionCatalog.Logger.LogError("cWindowsUtils|ShowUpdator|" , ex);
+        }
+    }
+
+    /// <summary>
+    /// Every element of type T below parent in the visual tree, depth first.
+    /// </summary>
+    private static IEnumerable<T> FindVisualChildren<T>(DependencyObject parent) where T : DependencyObject
+    {
+        if (parent == null)
+        {
+            yield break;
+        }
+        for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent); i++)
+        {
+            DependencyObject child = System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
+            if (child is T)
+            {
+                yield return (T)child;
+            }
+            foreach (T descendant in FindVisualChildren<T>(child))
+            {
+                yield return descendant;
+            }
         }
     }
 }

@@ -29,6 +29,7 @@ namespace TotalSecurityEngine.Base
         private int _ShortcutOption;
         private int _KeyType;
         private DateTime? _RenewalDate;
+        private bool _IsAutoRenew;
 
         public RegDetails()
         {
@@ -287,6 +288,17 @@ namespace TotalSecurityEngine.Base
         public void SetKeyType(int value)
         {
             this._KeyType = value;
+        }
+
+        /// <summary>Whether the subscription renews by itself.</summary>
+        public bool GetIsAutoRenew()
+        {
+            return this._IsAutoRenew;
+        }
+
+        public void SetIsAutoRenew(bool value)
+        {
+            this._IsAutoRenew = value;
         }
 
         /// <summary>When the licence server last confirmed the key.</summary>

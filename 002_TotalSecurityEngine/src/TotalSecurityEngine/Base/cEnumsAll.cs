@@ -246,6 +246,87 @@ namespace TotalSecurityEngine.Base
             x86 = 1
         }
 
+        /// <summary>The main window's screens (ChangeScreen).</summary>
+        public enum ScreenAction
+        {
+            Unknown = 0,
+            Overview, Scan, ScanResult, Update, CheckForUpdate, Settings, History, StartupManager,
+            Identity, ActionCenter, WebProtection, Firewall, FirewallLog, FirewallSettings,
+            FirAppliSetting, NetworkConnection, AllowDisaConnection, USBDetail, UpgradePlan,
+            AboutUs, Account, ActivateNow, EnterLicense, BuyNow, BuyNowSlider, PurchaseNag, TrialNag,
+            CloseNag, Finish, Cleaning, ViewIssuess, FalsePositive, AddExclusion, MessageDialog,
+            FreeTrailInAppScreen, IntialUdateScreen, TechnicalSuport, FAQs, Help, WebSite, ToolBox,
+            TbSummary, TbMalware, TbDisk, TbSystem, TbWeb,
+            ScanType, EmailTo, AppUpdater, RestoreConfirm, InAppScreen, OverviewWithPurchaseNag, TrialFinish
+        }
+
+        /// <summary>Which purchase screen a screen change opens.</summary>
+        public enum ScreenId
+        {
+            PlanScreen = 0,
+            InAppScreen,
+            ThankYouScreen
+        }
+
+        /// <summary>The protection shields the overview shows.</summary>
+        public enum ShieldType
+        {
+            NONE = 0,
+            ONACCESS,
+            FIREWALL,
+            USBPROTECTION,
+            LIVEUPDATE
+        }
+
+        /// <summary>The plan kind (registry "showpriceplan", plan info "action").</summary>
+        public enum DeploymentMode
+        {
+            Personal = 0,
+            Team,
+            Corporate,
+            InAppDefault,
+            OemPartner,
+            YesWithLatest
+        }
+
+        /// <summary>The product edition (plan info "model"); Test skips the sign-in.</summary>
+        public enum EditionKind
+        {
+            Default = 0,
+            Test
+        }
+
+        /// <summary>The main window's menu tabs (tab index; None selects no tab).</summary>
+        public enum MainMenuTab
+        {
+            None = -1,
+            Home,
+            ThreatDetection,
+            ManageStartup,
+            WindowFirewall,
+            Identity,
+            WebProtection,
+            Firewall
+        }
+
+        /// <summary>The offer the main window shows (NoOffer until the licence warrants one).</summary>
+        public enum OfferKind
+        {
+            NoOffer = 0
+        }
+
+        /// <summary>Whether the purchase nag shows the in-app free-trial price.</summary>
+        public enum DisplayMode
+        {
+            Hide = 0,
+            Show
+        }
+
+        /// <summary>The plan info's checkout kind; no code names its values.</summary>
+        public enum CheckoutKind
+        {
+        }
+
         #endregion
     }
 }

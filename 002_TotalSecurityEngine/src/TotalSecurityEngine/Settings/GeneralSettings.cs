@@ -1134,7 +1134,7 @@ namespace TotalSecurityEngine.Settings
             }
         }
 
-        internal ProtectionOptions GetFireWallSettings()
+        public ProtectionOptions GetFireWallSettings()
         {
             ProtectionOptions _cFireWallSetting = null;
             DataManager _DatabaseLayer = null;
@@ -1157,7 +1157,7 @@ namespace TotalSecurityEngine.Settings
         #endregion
 
         #region FIREWALL LOG
-        internal void InsertFirewallLog(string sProcessName,Base.cEnums.FirewallOperation oStatus)
+        public void InsertFirewallLog(string sProcessName,Base.cEnums.FirewallOperation oStatus)
         {
             DataManager _DatabaseLayer = null;
             string _sLogDescription = string.Empty;

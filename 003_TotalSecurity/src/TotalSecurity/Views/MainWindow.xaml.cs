@@ -213,7 +213,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(HideSettingsOnUiThread), new System.Predicate<object>(CanRunCommandKdh));
+                return new DelegateCommand(new System.Action<object>(ToggleSettingsOnUiThread), new System.Predicate<object>(CanRunCommandKdh));
             }
         }
 
@@ -325,7 +325,7 @@ namespace TotalSecurity.Views
                 {
                     trayIcon.Visible = false;
                     WindowUtils.ShowMainWindow();
-                    AppHost.cur = false;
+                    AppHost.IsMinimizedToTray = false;
                     // Overview is switched to first and UpgradePlan second, so UpgradePlan is the
                     // last screen requested.
                     this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Overview, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
@@ -341,7 +341,7 @@ namespace TotalSecurity.Views
 
         /// <summary>
         /// Returns true in two cases. The first is when e is false, the registration is Registered,
-        /// iwk() is 2 and jpr() is false. The second is when the "isdbdownloaded" value reads 0,
+        /// GetKeyType() is 2 and IsAutoUpdateLocked() is false. The second is when the "isdbdownloaded" value reads 0,
         /// which is also its default when absent. Otherwise the user's AutoUpdate setting decides.
         /// An exception here yields false.
         /// </summary>
@@ -351,7 +351,7 @@ namespace TotalSecurity.Views
 
             try
             {
-                if (!e && RegionCatalog.Registration.GetDetails().GetRegStatus() == TotalSecurityEngine.Base.eRegStats.Registered && (RegionCatalog.Registration.GetDetails().GetKeyType() == 2) && !AppHost.jpr())
+                if (!e && RegionCatalog.Registration.GetDetails().GetRegStatus() == TotalSecurityEngine.Base.eRegStats.Registered && (RegionCatalog.Registration.GetDetails().GetKeyType() == 2) && !AppHost.IsAutoUpdateLocked())
                 {
                     ret = true;
                 }
@@ -390,14 +390,14 @@ namespace TotalSecurity.Views
 
                     this.statusLabel.Text = txt.PadLeft(leftPad).PadRight(rightPad);
 
-                    // In the protected case cuo is always 4; otherwise it takes the caller's x
+                    // In the protected case InfectionStatus is always 4; otherwise it takes the caller's x
                     // together with the caller's text f.
-                    AppHost.cuo = 4;
+                    AppHost.InfectionStatus = 4;
                 }
                 else
                 {
                     this.statusLabel.Text = f;
-                    AppHost.cuo = x;
+                    AppHost.InfectionStatus = x;
 
                 }
             }
@@ -427,25 +427,25 @@ namespace TotalSecurity.Views
         {
             try
             {
-                AppHost.StartServiceIfStopped(AppHost.cty);
-                AppHost.StartServiceIfStopped(AppHost.ctz);
+                AppHost.StartServiceIfStopped(AppHost.SecurityCenterServiceName);
+                AppHost.StartServiceIfStopped(AppHost.SchedulerServiceName);
 
-                AppHost.StartServiceIfStopped(AppHost.cua);
+                AppHost.StartServiceIfStopped(AppHost.WmiServiceName);
 
                 #region Firewall
                 // The firewall is touched only when it is not already running and
-                // CheckServicePack1Installed passes. The dll and key values it fills are not used
+                // IsServicePack1Installed passes. The dll and key values it fills are not used
                 // afterwards.
                 ServiceControllerStatus fwstatus = RegionCatalog.GetServiceStatus("itlfirewall");
                 if (fwstatus != ServiceControllerStatus.Running)
                 {
                     string dll = string.Empty;
                     string key = string.Empty;
-                    if (firewallInstaller.CheckServicePack1Installed(ref dll, ref key))
+                    if (firewallInstaller.IsServicePack1Installed(ref dll, ref key))
                     {
                         if (!AppHost.IsServiceInstalled("itlfirewall"))
                         {
-                            // The service is installed through nfregdrv.exe only when cxp reports
+                            // The service is installed through nfregdrv.exe only when IsServiceInstalled reports
                             // it absent. The fixed 2000 ms pause gives the new service time to
                             // register before its status is read again.
                             RegionCatalog.RunTool("nfregdrv.exe", "itlfirewall", false, true, true, false);
@@ -457,7 +457,7 @@ namespace TotalSecurity.Views
                         {
                             // Started with a 5000 ms wait only if the fresh status read is still
                             // not Running.
-                            AppHost.cxj("itlfirewall", 5000, false);
+                            AppHost.StartService("itlfirewall", 5000, false);
                         }
                     }
                 }
@@ -467,7 +467,7 @@ namespace TotalSecurity.Views
                 // returns, so cwn is never attempted in that run.
                 if (!AppHost.IsServiceRunning(RegionCatalog.ServiceName))
                 {
-                    if (AppHost.cxj(RegionCatalog.ServiceName, 5000, true))
+                    if (AppHost.StartService(RegionCatalog.ServiceName, 5000, true))
                     {
                         RegionCatalog.Logger.LogInfo("Timer Service Started: {0}", "Started");
                     }
@@ -485,7 +485,7 @@ namespace TotalSecurity.Views
 
                 if (!AppHost.IsServiceRunning(AppHost.FirewallServiceName))
                 {
-                    if (AppHost.cxj(AppHost.FirewallServiceName, 5000, true))
+                    if (AppHost.StartService(AppHost.FirewallServiceName, 5000, true))
                     {
                         RegionCatalog.Logger.LogInfo("F Timer Service Started: {0}", "Started");
                     }
@@ -527,9 +527,9 @@ namespace TotalSecurity.Views
         {
             try
             {
-                // When jpc() is true the account dialog is not shown, and the tray notifier
+                // When IsUninstallInProgress() is true the account dialog is not shown, and the tray notifier
                 // windows are left open as well.
-                if (!AppHost.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
                     WindowUtils.CloseTrayNotifierWindows();
                     WindowUtils.ShowMainWindow();
@@ -584,7 +584,7 @@ namespace TotalSecurity.Views
                 if (!string.IsNullOrEmpty(Resdetail.eml))
                 {
                     string val = tmpJx.cbr(Resdetail.eml, false);
-                    Process.Start(AppHost.jqe(val));
+                    Process.Start(AppHost.GetAccountUrl(val));
                 }
                 tmpJx = null;
                 Resdetail = null;
@@ -602,7 +602,7 @@ namespace TotalSecurity.Views
                 WindowUtils.CloseTrayNotifierWindows();
                 // The source is set before BuyNowCommon runs, so anything it triggers sees the
                 // overview slider as the origin.
-                AppHost.cvw = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource.From_OverView;
+                AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverView;
                 this.BuyNowCommon();
             }
             catch (Exception ex)
@@ -612,7 +612,7 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// fae(null) always runs. The ActivateNow screen follows only when jpi() is true.
+        /// fae(null) always runs. The ActivateNow screen follows only when IsPlanScreenEnabled() is true.
         /// </summary>
         public void BuyNowCommon()
         {
@@ -620,7 +620,7 @@ namespace TotalSecurity.Views
             {
                 fae(null);
 
-                if (AppHost.jpi())
+                if (AppHost.IsPlanScreenEnabled())
                 {
                     this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.ActivateNow, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
                 }
@@ -635,7 +635,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                Process.Start(AppHost.dbo());
+                Process.Start(AppHost.GetSupportUrl());
             }
             catch (Exception ex)
             {
@@ -647,7 +647,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                Process.Start(AppHost.cxk());
+                Process.Start(AppHost.GetFaqUrl());
             }
             catch (Exception ex)
             {
@@ -664,8 +664,8 @@ namespace TotalSecurity.Views
                 // control is disposed right after.
                 using (var wb = new Forms.WebBrowser())
                 {
-                    AppHost.csu = wb.Version;
-                    RegionCatalog.SetRegistryValue("iever", Convert.ToString(AppHost.csu.Major), Microsoft.Win32.RegistryValueKind.String);
+                    AppHost.IeVersion = wb.Version;
+                    RegionCatalog.SetRegistryValue("iever", Convert.ToString(AppHost.IeVersion.Major), Microsoft.Win32.RegistryValueKind.String);
                 }
             }
             catch (Exception ex)
@@ -695,7 +695,7 @@ namespace TotalSecurity.Views
 
         /// <summary>
         /// Personal, Team and Corporate map to themselves. Any other mode, or an exception from
-        /// jpb(), yields Team.
+        /// GetPlanType(), yields Team.
         /// </summary>
         private TotalSecurityEngine.Base.cEnumsAll.DeploymentMode GetActivationPlan()
         {
@@ -703,7 +703,7 @@ namespace TotalSecurity.Views
 
             try
             {
-                switch (AppHost.jpb())
+                switch (AppHost.GetPlanType())
                 {
                     case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Personal:
                         {
@@ -742,7 +742,7 @@ namespace TotalSecurity.Views
             {
                 // Personal and Corporate both go to dsy and Team goes to dsz. Any other cxb value
                 // skips this step but still reaches the jpi() check below.
-                switch (AppHost.cxb)
+                switch (AppHost.ActivationPlan)
                 {
                     case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Personal:
                         {
@@ -761,7 +761,7 @@ namespace TotalSecurity.Views
                         }
                 }
 
-                if (AppHost.jpi())
+                if (AppHost.IsPlanScreenEnabled())
                 {
                     this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.ActivateNow, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
                 }
@@ -788,64 +788,64 @@ namespace TotalSecurity.Views
             {
                 dict = new System.Windows.ResourceDictionary();
 
-                switch (RegionCatalog.Settings.CurrentLanguage.jvp())
+                switch (RegionCatalog.Settings.CurrentLanguage.GetKind())
                 {
                     // Both Chinese variants, Korean and Polish share the English theme, as does
                     // any unlisted language. Only French, German, Japanese and Russian have themes
                     // of their own.
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Chinese_PRC:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.Chinese_PRC:
                         {
                             dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
                             break;
                         }
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Chinese_Hong_Kong_SAR:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.Chinese_Hong_Kong_SAR:
                         {
                             dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
                             break;
                         }
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.English:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.English:
                         {
                             dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
                             break;
                         }
 
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.French_Standard:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.French_Standard:
                         {
                             dict.Source = new Uri("/Views/Themes/French.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
                             break;
                         }
 
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.German_Standard:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.German_Standard:
                         {
                             dict.Source = new Uri("/Views/Themes/German.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
                             break;
                         }
 
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Japanese:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.Japanese:
                         {
                             dict.Source = new Uri("/Views/Themes/Japanese.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
                             break;
                         }
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Korean:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.Korean:
                         {
                             dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
                             break;
                         }
 
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Polish:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.Polish:
                         {
                             dict.Source = new Uri("/Views/Themes/English.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
                             break;
                         }
-                    case TotalSecurityEngine.Base.cEnumsAll.ajn.Russian:
+                    case TotalSecurityEngine.Base.cEnumsAll.LanguageCode.Russian:
                         {
                             dict.Source = new Uri("/Views/Themes/Russian.xaml", UriKind.Relative);
                             Application.Current.Resources.MergedDictionaries.Add(dict);
@@ -877,7 +877,7 @@ namespace TotalSecurity.Views
             {
                 // The settings screen is opened only when jpc() is false; otherwise the call has
                 // no effect.
-                if (!AppHost.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
                     this.ShowMainWindow();
                     this.ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Settings, false, null, 0, 0, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
@@ -891,20 +891,18 @@ namespace TotalSecurity.Views
 
         private void LoadStartUpItems()
         {
-            StartupScanner wsc = null;
+            StartupManager2 wsc = null;
             var holder = new StartupItemsHolder();
             holder.startupItems = null;
             try
             {
-                wsc = new StartupScanner(true);
+                wsc = new StartupManager2(true);
                 holder.startupItems = new List<TotalSecurityEngine.Base.StartupManager.cStartupItem>();
-                wsc.GetStartupDetails(true);
+                wsc.LoadStartupDetails(true);
 
-                if (wsc.eof != null)
+                if (wsc.startupItems != null)
                 {
-                    // Enumerable.All stops at the first element for which gpp returns false. Items
-                    // after that point are never passed to the holder.
-                    wsc.eof.All(holder.gpp);
+                    wsc.startupItems.All(item => { holder.startupItems.Add(item); return true; });
 
                     // Stored only when at least one item was collected. An empty scan leaves the
                     // previously stored startup items as they were.
@@ -929,7 +927,7 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// A non-Registered install is reported to the security center as wscUnknown with 3 before
+        /// A non-Registered install is reported to the security center as on-access status 3 (expired) before
         /// any check. The retry timer starts only when Config is missing or did(5) does not return
         /// SUCCESS.
         /// </summary>
@@ -939,7 +937,7 @@ namespace TotalSecurity.Views
             {
                 if (RegionCatalog.Registration.GetDetails().GetRegStatus() != TotalSecurityEngine.Base.eRegStats.Registered)
                 {
-                    RegionCatalog.Settings.SetWSCStatus(fb.SecurityCommand.wscUnknown, 3);
+                    RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.onaccessstauts, 3);
                 }
 
                 if (AppGlobals.Config == null || AppGlobals.Config.ExecuteWscTimerCommand(5) != TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS)
@@ -971,7 +969,7 @@ namespace TotalSecurity.Views
                 // the timer runs.
                 if (RegionCatalog.Registration.GetDetails().GetRegStatus() != TotalSecurityEngine.Base.eRegStats.Registered)
                 {
-                    RegionCatalog.Settings.SetWSCStatus(fb.SecurityCommand.wscUnknown, 3);
+                    RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.onaccessstauts, 3);
                 }
 
                 // A successful did(5) stops the timer before the retry limit is reached.
@@ -994,19 +992,31 @@ namespace TotalSecurity.Views
         /// </summary>
         internal void HideSettingsIfVisible()
         {
-            if (IsSettingsVisible) HideSettingsOnUiThread(null);
+            if (IsSettingsVisible) ToggleSettingsOnUiThread(null);
+        }
+
+        private void ToggleSettingsOnUiThread(object e)
+        {
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(ToggleSettingsPanel));
         }
 
         /// <summary>
-        /// The argument and this instance are captured in a state object so that gqo can run with
-        /// them on the UI dispatcher.
+        /// Opens the settings panel (width 210) when it is closed and closes it when it is open, as
+        /// HideSettingOnMouseClick closes it; the window's grids take clicks only while it is closed.
         /// </summary>
-        private void HideSettingsOnUiThread(object e)
+        private void ToggleSettingsPanel()
         {
-            SettingsDispatchState state = new SettingsDispatchState();
-            state.gqn = e;
-            state.gqm = this;
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(state.gqo));
+            try
+            {
+                System.Windows.Controls.Grid grid = (System.Windows.Controls.Grid)SettingsGrid;
+                bool open = grid.ActualWidth == 0.0;
+                grid.BeginAnimation(FrameworkElement.WidthProperty, new System.Windows.Media.Animation.DoubleAnimation(open ? 210 : 0, TimeSpan.FromSeconds(0.2)));
+                WindowUtils.SetGridsHitTestVisible(!open);
+            }
+            catch (Exception ex)
+            {
+                RegionCatalog.Logger.LogError("MainWindowViewModel|ToggleSettingsPanel|", ex);
+            }
         }
 
         private void RunOnUiThread(object e)
@@ -1041,7 +1051,7 @@ namespace TotalSecurity.Views
                 // Tray notifier windows are closed even when the early return below follows.
                 WindowUtils.CloseTrayNotifierWindows();
 
-                if (openactivation && AppHost.jpc())
+                if (openactivation && AppHost.IsUninstallInProgress())
                 {
                     return;
                 }
@@ -1093,11 +1103,11 @@ namespace TotalSecurity.Views
             try
             {
                 // On the free-trial screen the argument is ignored. The window either completes
-                // its load, when screenHistory exists and cxj() holds "firstshow" or "insdb", or
+                // its load, when screenHistory exists and the command line holds "firstshow" or "insdb", or
                 // falls back to Overview.
                 if (this.currentScreen == TotalSecurityEngine.Base.cEnumsAll.ScreenAction.FreeTrailInAppScreen)
                 {
-                    if (screenHistory != null && (AppHost.cxj().Contains("firstshow") || AppHost.cxj().Contains("insdb") || AppHost.cxj().Contains("insdb")))
+                    if (screenHistory != null && (App.commandLineArgs.Contains("firstshow") || App.commandLineArgs.Contains("insdb") || App.commandLineArgs.Contains("insdb")))
                     {
                         WindowLoadAfterComplete(false);
                         RegionCatalog.Logger.LogInfo("FreeTrailInAppScreen : oCurrentMainScreen | {0}", "Close");

@@ -40,9 +40,9 @@ namespace TotalSecurity.Views {
                 AppHost.IsScanRunning = true;
                 AppHost.IsEngineBusy = true;
                 AppHost.IsScanStopped = false;
-                RegionCatalog.ScanHistory.ResetSession();
+                RegionCatalog.ScanHistory.ResetScanState();
                 this.EnableDisableSSL(false);
-                bool flag = AppHost.GetStartupArguments().Contains("firstshow");
+                bool flag = App.commandLineArgs.Contains("firstshow");
                 bool flag2 = false;
                 // Waits up to 5000 ms for the service. The call also sets flag2, which decides
                 // below whether the registration state is sent again.
@@ -134,14 +134,14 @@ namespace TotalSecurity.Views {
                     // All() with a lambda that always returns true is used as a for-each, so every
                     // pending item is visited.
                     this.pendingFirewallNotification.lstRealTimeInfectedItems.All(item => {
-                        lstInfectedItem.Add(new cOnAccessInfectedItemData { ThreatName = item.ThreatName, FilePath = item.FilePath, FileName = item.Object, PID = item.PID });
+                        lstInfectedItem.Add(new cOnAccessInfectedItemData { Infectedby = item.Infectedby, FilePath = item.FilePath, FileName = item.FileName });
                         return true;
                     });
 
                     // History records the cleaned items only when the service reports SUCCESS. On
                     // any other code the items stay pending.
                     if (TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS == AppGlobals.Config.RemoveOnAccessInfectedFiles(lstInfectedItem)) {
-                        RegionCatalog.ScanHistory.SaveCleanedItems(this.pendingFirewallNotification.lstRealTimeInfectedItems.ToList());
+                        RegionCatalog.ScanHistory.SaveInfectedItems(this.pendingFirewallNotification.lstRealTimeInfectedItems.ToList());
                     }
                 }
                 lstInfectedItem = null;
@@ -182,7 +182,7 @@ namespace TotalSecurity.Views {
                 TotalSecurityEngine.Upgrader.Notifier upgradeInfo = null;
                 try {
 
-                    if (!RegionCatalog.Serializer.TryDeserialize<cNotifyInfo>(ref cNotifyInfo, AppHost.GetNotifyConfigPath())) {
+                    if (!RegionCatalog.Serializer.TryLoadObjectFromXml<cNotifyInfo>(ref cNotifyInfo, AppHost.GetNotifyConfigPath())) {
                         RegionCatalog.Logger.LogInfo("returning from bgShowNotification_DoWork  Deserialize failed", new object[0]);
                         return;
                     }
@@ -215,7 +215,7 @@ namespace TotalSecurity.Views {
                     byte[] array = RegionCatalog.GetRegistryValue<byte[]>("ofdata", null);
                     if (array != null) {
                         try {
-                            lstNotifiyShown = (List<NotifiyShown>)Serializer.FromBytes(array);
+                            lstNotifiyShown = (List<NotifiyShown>)BinarySerializer.Deserialize(array);
                         } catch (Exception) {
                             lstNotifiyShown = new List<NotifiyShown>();
                         }
@@ -225,26 +225,26 @@ namespace TotalSecurity.Views {
                     // run.
                     foreach (TotalSecurityEngine.Upgrader.Notifier notifier in notifyConfig) {
                         bool flag2 = true;
-                        NotifiyShown notifiyShown = lstNotifiyShown.FirstOrDefault((shown => shown.UpgradeName == notifier.OfferLink));
+                        NotifiyShown notifiyShown = lstNotifiyShown.FirstOrDefault((shown => shown.GetNotifier().UpgradeName == notifier.UpgradeName));
                         if (notifiyShown != null) {
                             if (!this.IsOfferValidForDevice(notifier, num)) {
                                 flag2 = false;
                             }
-                            if (notifiyShown.IsExpired()) {
+                            if (notifiyShown.GetDismissed()) {
                                 flag2 = false;
                             }
                             // A device that already has the offer installed is recorded the first
                             // time it is seen. Then all offers are held back for DelayLoadIfFound
                             // hours, and after that only this offer is skipped.
                             if (flag2 && this.IsNotificationInstalled(notifier)) {
-                                if (notifiyShown.GetFoundDate() == DateTime.MinValue) {
-                                    notifiyShown.SetFoundDate(DateTime.Now);
+                                if (notifiyShown.GetNextShowDate() == DateTime.MinValue) {
+                                    notifiyShown.SetNextShowDate(DateTime.Now);
                                     source.Clear();
                                     break;
                                 }
                                 // For example, with DelayLoadIfFound = 24 and the install found 10
                                 // hours ago, 10 < 24, so no offer is shown this run.
-                                if (DateTime.Now.Subtract(notifiyShown.GetFoundDate()).TotalHours < (double)notifier.DelayLoadIfFound) {
+                                if (DateTime.Now.Subtract(notifiyShown.GetNextShowDate()).TotalHours < (double)notifier.DelayLoadIfFound) {
                                     source.Clear();
                                     break;
                                 }
@@ -252,7 +252,7 @@ namespace TotalSecurity.Views {
                                 continue;
                             }
                             // Hours since this offer was last shown, rounded to the nearest hour.
-                            int num2 = Convert.ToInt32(DateTime.Now.Subtract(notifiyShown.GetLastShown()).TotalHours);
+                            int num2 = Convert.ToInt32(DateTime.Now.Subtract(notifiyShown.GetLastShownDate()).TotalHours);
                             // If the offer was shown more recently than its RepeatFreqency, the
                             // whole run stops, not only this offer. For example, RepeatFreqency 24
                             // and 5 hours elapsed gives no offer.
@@ -262,7 +262,7 @@ namespace TotalSecurity.Views {
                             }
                             // Offers that reached MaxNoOfImpressions are skipped and the next
                             // offer is tried.
-                            if (flag2 && notifiyShown.GetImpressions() >= notifier.MaxNoOfImpressions) {
+                            if (flag2 && notifiyShown.GetShownCount() >= notifier.MaxNoOfImpressions) {
                                 flag2 = false;
                                 source.Add(notifier.OfferId);
                                 continue;
@@ -298,18 +298,18 @@ namespace TotalSecurity.Views {
                         }
                     }
                     if (upgradeInfo != null) {
-                        NotifiyShown notifiyShown2 = lstNotifiyShown.FirstOrDefault((shown => shown.UpgradeName == upgradeInfo.UpgradeName));
+                        NotifiyShown notifiyShown2 = lstNotifiyShown.FirstOrDefault((shown => shown.GetNotifier().UpgradeName == upgradeInfo.UpgradeName));
                         // The first display creates the record with one impression. Later displays
                         // add one and move LastShown to now.
                         if (notifiyShown2 == null) {
                             notifiyShown2 = new NotifiyShown();
                             notifiyShown2.SetNotifier(upgradeInfo);
-                            notifiyShown2.SetLastShown(DateTime.Now);
-                            notifiyShown2.SetImpressions(1);
+                            notifiyShown2.SetLastShownDate(DateTime.Now);
+                            notifiyShown2.SetShownCount(1);
                             lstNotifiyShown.Add(notifiyShown2);
                         } else {
-                            notifiyShown2.SetImpressions(notifiyShown2.GetImpressions() + 1);
-                            notifiyShown2.SetLastShown(DateTime.Now);
+                            notifiyShown2.SetShownCount(notifiyShown2.GetShownCount() + 1);
+                            notifiyShown2.SetLastShownDate(DateTime.Now);
                         }
                         RegionCatalog.Logger.LogInfo("Displaying offer : " + upgradeInfo.UpgradeName, new object[0]);
                         switch (upgradeInfo.NotifierDisplayType) {
@@ -331,10 +331,10 @@ namespace TotalSecurity.Views {
                         }
                         // The list is saved on both branches, so a found date set inside the loop
                         // persists even when no offer was shown.
-                        RegionCatalog.SetRegistryValue<byte[]>("ofdata", Serializer.ToBytes(lstNotifiyShown), RegistryValueKind.Binary);
+                        RegionCatalog.SetRegistryValue<byte[]>("ofdata", BinarySerializer.Serialize(lstNotifiyShown), RegistryValueKind.Binary);
                     } else {
                         RegionCatalog.Logger.LogInfo("returning from bgShowNotification_DoWork no offer found to display..", new object[0]);
-                        RegionCatalog.SetRegistryValue<byte[]>("ofdata", Serializer.ToBytes(lstNotifiyShown), RegistryValueKind.Binary);
+                        RegionCatalog.SetRegistryValue<byte[]>("ofdata", BinarySerializer.Serialize(lstNotifiyShown), RegistryValueKind.Binary);
                     }
                 } catch (Exception ex) {
                     RegionCatalog.Logger.LogError("MainWindowViewModel|bgShowNotification_DoWork|bgShowNotification_DoWork|", ex);
@@ -355,14 +355,14 @@ namespace TotalSecurity.Views {
                     return;
                 }
                 // When auto update is not allowed, the licence status is logged as the reason.
-                if (!this.IsAutoUpdateAllowed(false)) {
+                if (!this.IsAllowAutoUpdate(false)) {
                     this.updateResult = UpdateStatus.None;
                     RegionCatalog.Logger.LogInfo("Auto Update Skipped : {0}", new object[] { RegionCatalog.Registration.GetDetails().GetRegStatus().ToString() });
                     return;
                 }
                 downloader = new DatabaseUpdateDownloader();
                 downloader.AddStatusListener(new DatabaseUpdateDownloader.StatusChangedHandler(this.OnUpdateProgressChanged));
-                downloader.UpdateArguments = AppHost.UpdateArgs;
+                downloader.UpdateArguments = AppHost.ScheduledUpdateArguments;
                 this.updateResult = downloader.StartUpdateDownload(false);
                 downloader = null;
                 RegionCatalog.Logger.LogInfo("Auto Update Database Status : {0}", new object[] { Convert.ToString(this.updateResult) });
@@ -397,7 +397,7 @@ namespace TotalSecurity.Views {
                         // The wording depends on whether a database is present: an update found
                         // versus a first download.
                         DialogResult lb = DialogNotifier.ShowDialogPopUp(StringResources.GetString("IDS_APPNAME"), AppHost.IsDatabaseReady() ? StringResources.GetString("IDS_DATABASE_UPDATE_FOUND") : StringResources.GetString("IDS_DOWNLOAD_DATABASE"), MessageButtons.YesNo, false, false);
-                        if (DialogResult.IDNO == lb) {
+                        if (DialogResult.No == lb) {
                             return;
                         }
                     }
@@ -441,7 +441,7 @@ namespace TotalSecurity.Views {
                 // A second start while a scan runs is only logged.
                 if (AppHost.IsScanRunning) {
                     RegionCatalog.Logger.LogInfo("StartScan : {0}", new object[] { "Already Running" });
-                } else if (!SizeFormatter.HasFreeSpace("", 750uL)) {
+                } else if (!NativeMethods.HasEnoughFreeSpace("", 750uL)) {
                     DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate {
                         ShowLowDiskSpaceMessage();
                     });
@@ -655,7 +655,7 @@ namespace TotalSecurity.Views {
                     // remaining, and only when the infected count has grown since the last popup.
                     if (this.ScanProgress.RemainingValue > 0 && this.ScanProgress.InfectedItem > this.ScanProgress.OldStatus && this.ScanProgress.TotalValues >= 1000) {
                         WindowUtils.ShowMainWindow();
-                        DialogNotifier.ShowMessage(StringResources.GetString("IDS_APPNAME"), (this.ScanProgress.InfectedItem == 1) ? $"{this.ScanProgress.InfectedItem} {StringResources.GetString("IDS_1INFECTEDIN")} {this.ScanProgress.TotalValues} {StringResources.GetString("IDS_ITEMS")} {StringResources.GetString("IDS_FOUND_MESSAGE_AND")} {this.ScanProgress.RemainingValue} {StringResources.GetString("IDS_ITEMSAREREMAINING")}" : $"{this.ScanProgress.InfectedItem} {StringResources.GetString("IDS_INFECTEDIN")} {this.ScanProgress.TotalValues} {StringResources.GetString("IDS_ITEMS")} {StringResources.GetString("IDS_FOUND_MESSAGE_AND")} {this.ScanProgress.RemainingValue} {StringResources.GetString("IDS_ITEMSAREREMAINING")}");
+                        DialogNotifier.ShowDialog(StringResources.GetString("IDS_APPNAME"), (this.ScanProgress.InfectedItem == 1) ? $"{this.ScanProgress.InfectedItem} {StringResources.GetString("IDS_1INFECTEDIN")} {this.ScanProgress.TotalValues} {StringResources.GetString("IDS_ITEMS")} {StringResources.GetString("IDS_FOUND_MESSAGE_AND")} {this.ScanProgress.RemainingValue} {StringResources.GetString("IDS_ITEMSAREREMAINING")}" : $"{this.ScanProgress.InfectedItem} {StringResources.GetString("IDS_INFECTEDIN")} {this.ScanProgress.TotalValues} {StringResources.GetString("IDS_ITEMS")} {StringResources.GetString("IDS_FOUND_MESSAGE_AND")} {this.ScanProgress.RemainingValue} {StringResources.GetString("IDS_ITEMSAREREMAINING")}", MessageButtons.OK, false, false);
                         // Remembering the count means each increase produces at most one popup.
                         this.ScanProgress.OldStatus = this.ScanProgress.InfectedItem;
                     }

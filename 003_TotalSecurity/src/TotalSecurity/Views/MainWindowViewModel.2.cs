@@ -11,8 +11,6 @@ using Microsoft.Win32;
 using Microsoft.Win32.TaskScheduler;
 using System.Windows.Forms;
 using System.Data;
-using TotalSecurity.Model.Common;
-using TotalSecurity.ViewModel.NG;
 using TotalSecurity.Views.NG;
 using System.Text;
 using System.IO;
@@ -50,16 +48,16 @@ namespace TotalSecurity.Views
 				// shows the snap; ScanResult keeps the count and hides it.
 				case WindowView.ScanResult:
 					CleanView = new ScanView();
-					ScanProgress = (ScanProgressViewModel)CleanView.DataContext;
-					ScanProgress.SetCloseHandler(OnMainWindowEvent);
+					ScanProgress = (ScanResultViewModel)CleanView.DataContext;
+					ScanProgress.RegisterMainWindowHandler(OnMainWindowEvent);
 					nagMode = SliderUtils.NagMode.Slider;
 					ActiveUserControl = CleanView;
 					ScanProgress.SetSnapVisibility(false);
 					break;
 				case WindowView.Scan:
 					CleanView = new ScanView();
-					ScanProgress = (ScanProgressViewModel)CleanView.DataContext;
-					ScanProgress.SetCloseHandler(OnMainWindowEvent);
+					ScanProgress = (ScanResultViewModel)CleanView.DataContext;
+					ScanProgress.RegisterMainWindowHandler(OnMainWindowEvent);
 					nagMode = SliderUtils.NagMode.Slider;
 					ActiveUserControl = CleanView;
 					AppHost.ScanItemCount = 0;
@@ -97,13 +95,13 @@ namespace TotalSecurity.Views
 				case WindowView.FreeTrailInAPP:
 					if (!SizeFormatter.IsInternetAvailable())
 					{
-						DialogNotifier.ShowDialog(AppHost.GetAppTitle(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
+						DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
 						currentScreen = cEnumsAll.ScreenAction.Overview;
 						return;
 					}
 					if (AppHost.PlanInfo == null)
 					{
-						DialogNotifier.ShowDialog(AppHost.GetAppTitle(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
+						DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
 						currentScreen = cEnumsAll.ScreenAction.Overview;
 						return;
 					}
@@ -122,7 +120,7 @@ namespace TotalSecurity.Views
 						{
 							AppHost.PurchaseSession.Reset();
 							purchaseNagViewModel = (WindowPurchaseNagViewModel)purchaseNagView.DataContext;
-							purchaseNagViewModel.SetCloseHandler(OnMainWindowEvent);
+							purchaseNagViewModel.RegisterMainWindowHandler(OnMainWindowEvent);
 							ActiveUserControl = purchaseNagView;
 							nagMode = SliderUtils.NagMode.Slider;
 							// A discount level of 0 keeps whatever discount AppHost already holds.
@@ -176,7 +174,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (!AppHost.IsAppBusy())
+				if (!AppHost.IsBusy())
 				{
 					WindowUtils.CloseTrayNotifierWindows();
 					ShowMainWindow();
@@ -185,7 +183,7 @@ namespace TotalSecurity.Views
 				else
 				{
 					ShowMainWindow();
-					DialogNotifier.ShowDialog(AppHost.GetAppTitle(), StringResources.GetString("IDS_CLOSEAPPBUSY"), MessageButtons.OK, false, false);
+					DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_CLOSEAPPBUSY"), MessageButtons.OK, false, false);
 				}
 			}
 			catch (Exception ex)
@@ -258,7 +256,7 @@ namespace TotalSecurity.Views
 			bool isShow = true;
 			try
 			{
-				if (AppHost.OsVersion.Major >= 11)
+				if (AppHost.IeVersion.Major >= 11)
 				{
 					if (AppHost.GetCountryCode(true).ToLower() == "in")
 					{
@@ -320,7 +318,7 @@ namespace TotalSecurity.Views
 				{
 					builder.Order = new OrderDetails();
 					// The device is identified by the CRC of DeviceInfo, sent as a decimal string.
-					builder.Order.dvcrc = Convert.ToString(Serializer.ComputeCrc(AppHost.DeviceInfo));
+					builder.Order.dvcrc = Convert.ToString(BinarySerializer.GetCrc(SizeFormatter.GetMachineKey()));
 					builder.Order.uid = details.userid;
 					builder.ShowMessages = false;
 					if (builder.Execute(AccountLinkBuilder.ApiAction.GetDetails) == AccountLinkBuilder.ApiResult.SUCCESS)
@@ -359,7 +357,7 @@ namespace TotalSecurity.Views
 					RegionCatalog.Logger.LogInfo("Skipped Card Detail work Due to PaidSubscription and Register app");
 					return shown;
 				}
-				if (AppHost.IsAppBusy())
+				if (AppHost.IsBusy())
 				{
 					return shown;
 				}
@@ -411,7 +409,7 @@ namespace TotalSecurity.Views
 					MinimizeToTray(false);
 				}
 				// The load task is removed on every start.
-				RegionCatalog.TaskManager.DeleteSchedule(AppHost.GetLoadTaskName(), true);
+				RegionCatalog.TaskManager.DeleteSchedule(RegionCatalog.GetLoadTaskName(), true);
 				AppHost.PlanInfo = LoadPlanInfo();
 				bool skipSignIn = false;
 				if (AppHost.Edition == cEnumsAll.EditionKind.Test)
@@ -435,7 +433,7 @@ namespace TotalSecurity.Views
 				// "stby" and at the end of WindowLoadAfterComplete.
 				if (screenHistory == null)
 				{
-					screenHistory = AppHost.GetCommandArgs().ToList();
+					screenHistory = App.commandLineArgs.ToList();
 				}
 				if (screenHistory.Contains("stplaunch"))
 				{
@@ -456,9 +454,9 @@ namespace TotalSecurity.Views
 							SetTimersRuntime(ref resultToastTimer, "tosst1");
 							// The timers stay off only when the VM check is on and the machine is
 							// a virtual machine.
-							resultToastTimer.Enabled = !AppHost.IsVmCheckEnabled || !AppHost.SystemInfo.IsVirtualMachine;
+							resultToastTimer.Enabled = !AppHost.IsVmCheckEnabled || !AppHost.HardwareDetails.IsVirtualMachine;
 							SetTimersRuntime(ref trayTimer, "tosstt");
-							trayTimer.Enabled = !AppHost.IsVmCheckEnabled || !AppHost.SystemInfo.IsVirtualMachine;
+							trayTimer.Enabled = !AppHost.IsVmCheckEnabled || !AppHost.HardwareDetails.IsVirtualMachine;
 						}
 					}
 				}
@@ -466,7 +464,7 @@ namespace TotalSecurity.Views
 				{
 					// The logon task is created only if it is missing. Turning AutoLaunch off
 					// deletes it.
-					if (!RegionCatalog.TaskManager.IsScheduleTaskExists(AppHost.GetLaunchTaskName()))
+					if (!RegionCatalog.TaskManager.IsScheduleTaskExists(RegionCatalog.GetStartupTaskName()))
 					{
 						ScheduleInfo launchConfig = new ScheduleInfo();
 						launchConfig.SetProgramPath(AppHost.GetUiExePath());
@@ -477,7 +475,7 @@ namespace TotalSecurity.Views
 				}
 				else
 				{
-					RegionCatalog.TaskManager.DeleteSchedule(AppHost.GetLaunchTaskName(), true);
+					RegionCatalog.TaskManager.DeleteSchedule(RegionCatalog.GetStartupTaskName(), true);
 				}
 				CloseSplash();
 				if (!AppHost.IsPlanCheckDisabled)
@@ -491,7 +489,7 @@ namespace TotalSecurity.Views
 					screenHistory = null;
 					// OS major version below 11, or country "in", opens the purchase page
 					// directly. In silent mode the app then shuts down with exit code 0.
-					if (AppHost.OsVersion.Major < 11 || AppHost.GetCountryCode(true).ToLower() == "in")
+					if (AppHost.IeVersion.Major < 11 || AppHost.GetCountryCode(true).ToLower() == "in")
 					{
 						if (!AppHost.IsSilentMode())
 						{
@@ -522,7 +520,7 @@ namespace TotalSecurity.Views
 					// The tray icon is hidden while the two first-run screens are pushed, and
 					// shown again afterwards.
 					trayIcon.Visible = false;
-					AppHost.IsTrayActive = false;
+					AppHost.IsMinimizedToTray = false;
 					// The first-show flag is written before the screens open.
 					RegionCatalog.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
 					ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
@@ -537,11 +535,11 @@ namespace TotalSecurity.Views
 				}
 				if (AppHost.IsUpgradeFirstShow)
 				{
-					AppHost.UpgradeSource = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource.From_UPGRADEFRISTSHOW;
+					AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_UPGRADEFRISTSHOW;
 					BuyNowCommon();
 					if (!AppHost.IsFirstShowDone())
 					{
-						if (AppHost.Deployment == TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.YesWithLatest)
+						if (AppHost.PlanAction == TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.YesWithLatest)
 						{
 							AppHost.AutoStartUpdate = true;
 							ChangeScreen(cEnumsAll.ScreenAction.Update, false, (object)false);
@@ -635,7 +633,7 @@ namespace TotalSecurity.Views
 						// scan.
 						if (screenHistory.Contains("scnq") || screenHistory.Contains("scnc") || screenHistory.Contains("scnd"))
 						{
-							if (!AppHost.IsAppBusy())
+							if (!AppHost.IsBusy())
 							{
 								WindowUtils.ShowMainWindow();
 								if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
@@ -667,17 +665,17 @@ namespace TotalSecurity.Views
 							{
 								MinimizeToTray(false);
 							}
-							if (AppHost.GetCommandArgs().Contains("minimize"))
+							if (App.commandLineArgs.Contains("minimize"))
 							{
 								MinimizeToTray(false);
 								// The minimize task is removed once it has been used.
-								RegionCatalog.TaskManager.DeleteSchedule(AppHost.GetMinimizeTaskName(), false);
+								RegionCatalog.TaskManager.DeleteSchedule(RegionCatalog.GetOneTimeScanTaskName(), false);
 							}
-							if (AppHost.GetCommandArgs().Contains("rebootshow"))
+							if (App.commandLineArgs.Contains("rebootshow"))
 							{
 								try
 								{
-									RegionCatalog.TaskManager.DeleteSchedule(AppHost.GetRebootTaskName(), true);
+									RegionCatalog.TaskManager.DeleteSchedule(RegionCatalog.GetRebootTaskName(), true);
 									ShowMainWindow();
 									ChangeScreen(cEnumsAll.ScreenAction.Finish, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 								}
@@ -688,8 +686,8 @@ namespace TotalSecurity.Views
 							}
 							else
 							{
-								RegionCatalog.Logger.LogInfo(string.Join(",", AppHost.GetCommandArgs().ToArray()));
-								if (AppHost.GetCommandArgs().Contains("/cntxtmenu"))
+								RegionCatalog.Logger.LogInfo(string.Join(",", App.commandLineArgs.ToArray()));
+								if (App.commandLineArgs.Contains("/cntxtmenu"))
 								{
 									WindowUtils.ShowMainWindow();
 									if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
@@ -700,7 +698,7 @@ namespace TotalSecurity.Views
 										// example, [a, b, c, d] becomes [c, d]. Fewer than two
 										// arguments throws, and the exception is logged by the
 										// outer catch.
-										List<string> list = AppHost.GetCommandArgs().Select(StripSlashes).ToList();
+										List<string> list = App.commandLineArgs.Select(StripSlashes).ToList();
 										foreach (string item in list)
 										{
 											RegionCatalog.Logger.LogInfo("Context Menu Path : {0}", new object[1]
@@ -724,9 +722,9 @@ namespace TotalSecurity.Views
 										OpenActivationNag(null);
 									}
 								}
-								else if (RegionCatalog.Settings.AutoScan || AppHost.GetCommandArgs().Contains("firstshow") || AppHost.GetCommandArgs().Contains("bgshow"))
+								else if (RegionCatalog.Settings.AutoScan || App.commandLineArgs.Contains("firstshow") || App.commandLineArgs.Contains("bgshow"))
 								{
-									if (AppHost.GetCommandArgs().Contains("firstshow"))
+									if (App.commandLineArgs.Contains("firstshow"))
 									{
 										CreateWeeklySchedular();
 										// Outside the Test edition this return leaves the method.
@@ -772,7 +770,7 @@ namespace TotalSecurity.Views
 											ChangeScreen(cEnumsAll.ScreenAction.Update, false, showProtected);
 										}
 									}
-									else if (AppHost.GetCommandArgs().Contains("minimize"))
+									else if (App.commandLineArgs.Contains("minimize"))
 									{
 										RegionCatalog.Logger.LogInfo("Skip auto scan : {0}", new object[1]
 										{
@@ -791,7 +789,7 @@ namespace TotalSecurity.Views
 										ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 									}
 								}
-								else if (AppHost.GetCommandArgs().Contains("insdb"))
+								else if (App.commandLineArgs.Contains("insdb"))
 								{
 									CreateWeeklySchedular();
 									RegionCatalog.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
@@ -804,7 +802,7 @@ namespace TotalSecurity.Views
 									AppHost.AutoStartUpdate = true;
 									ChangeScreen(cEnumsAll.ScreenAction.Update, false, (object)false);
 								}
-								else if (AppHost.GetCommandArgs().Contains("onlyins"))
+								else if (App.commandLineArgs.Contains("onlyins"))
 								{
 									CreateWeeklySchedular();
 									RegionCatalog.SetRegistryValue("isfirstshow", (short)1, RegistryValueKind.DWord);
@@ -825,7 +823,7 @@ namespace TotalSecurity.Views
 					}
 					// The card-detail check takes priority. The update-settings worker runs only
 					// when the card-detail worker does not start and auto-update is off.
-					if (!cardDetailWorker.IsBusy && !AppHost.IsAppBusy() && IsCardDetailPending(false))
+					if (!cardDetailWorker.IsBusy && !AppHost.IsBusy() && IsCardDetailPending(false))
 					{
 						cardDetailWorker.RunWorkerAsync();
 					}

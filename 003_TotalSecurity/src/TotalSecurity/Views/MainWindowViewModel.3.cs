@@ -22,7 +22,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				RegionCatalog.Settings.GetActiveProtectionSettings();
-				new InfectedItemStore();
+				new DataSerializer();
 				oLastScannedLogDetails = new cLastScanSettings();
 				oLastScannedLogDetails = RegionCatalog.Settings.GetLastScanDetails();
 				if (oLastScannedLogDetails != null)
@@ -269,7 +269,7 @@ namespace TotalSecurity.Views
 					{
 						// This catch only covers failure to create or start the thread. Exceptions
 						// inside ShowScanFinishScreen2 are not caught here.
-						new Thread(delegate
+						new Thread((ThreadStart)delegate
 						{
 							ShowScanFinishScreen2();
 						}).Start();
@@ -281,7 +281,7 @@ namespace TotalSecurity.Views
 				}
 				// Cleared before the window is shown. In silent mode the window stays hidden.
 				AppHost.IsTaskRunning = false;
-				if (!AppHost.IsSilentMode)
+				if (!AppHost.IsSilentMode())
 				{
 					ShowMainWindow();
 				}
@@ -302,7 +302,7 @@ namespace TotalSecurity.Views
 			{
 				// Runs on a new foreground thread, which keeps the process alive until it
 				// finishes. Exceptions inside SendLogToAccount2 are not caught by this handler.
-				new Thread(delegate
+				new Thread((ThreadStart)delegate
 				{
 					SendLogToAccount2();
 				}).Start();
@@ -339,7 +339,7 @@ namespace TotalSecurity.Views
 					// Shortened copies for display. The path is cut to 50 characters and the
 					// threat name to 22, and the full values stay in FilePath and Infectedby.
 					item.FilePathTrim = LegalDocuments.TrimPath(item.FilePath, 50);
-					item.oExtensionType = RegionCatalog.Helper.GetExtensionType(item.FilePath);
+					item.oExtensionType = RegionCatalog.Helper.GetFileExtensionType(item.FilePath);
 					item.InfectedItemType = item.InfectedItemType.ToUpper();
 					item.InfectedByTrim = LegalDocuments.TrimText(item.Infectedby, 22);
 					item.Infectedby = item.Infectedby;
@@ -371,7 +371,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				hasInfections = false;
-				AppHost.ScanStopped = false;
+				AppHost.IsScanStopped = false;
 				AppHost.InfectionCount = 0;
 			}
 			catch (Exception ex)
@@ -421,7 +421,7 @@ namespace TotalSecurity.Views
 			// the app stays reachable.
 			if (showNotification)
 			{
-				ShowShellTrayIcon(3, RegionCatalog.GetProductName(), StringResources.GetString("IDS_NOTIFY_TITLE"), ToolTipIcon.Info, AppHost.ProductTitle);
+				ShowShellTrayIcon(3, RegionCatalog.GetProductName(), StringResources.GetString("IDS_NOTIFY_TITLE"), ToolTipIcon.Info, RegionCatalog.GetProductName());
 			}
 			App.mainWindow.Hide();
 			trayIcon.Visible = true;
@@ -492,7 +492,7 @@ namespace TotalSecurity.Views
 				trayMenu.Renderer = new ToolStripProfessionalRenderer(new CustomColorTable());
 				trayMenu.ShowImageMargin = false;
 				headerItem = new StyledMenuItem(true, false, false);
-				headerItem.Text = AppHost.ProductTitle;
+				headerItem.Text = RegionCatalog.GetProductName();
 				headerItem.Click += new EventHandler(OnAppMenuClick);
 				headerItem.Height = 30;
 				trayMenu.Items.Add(headerItem);
@@ -622,7 +622,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				// Silent mode suppresses both the toast path and the balloon.
-				if (!AppHost.IsSilentMode)
+				if (!AppHost.IsSilentMode())
 				{
 					bool showBalloon = true;
 					string[] versionParts = Enumerable.ToArray(Enumerable.Take(RegionCatalog.GetOsVersion().Split('.'), 2));
@@ -694,7 +694,7 @@ namespace TotalSecurity.Views
 			}
 		}
 
-		private bool ChangeApplicationLanguage(LanguageRecord language, bool askUser)
+		private bool ChangeApplicationLanguage(LanguageViewItem language, bool askUser)
 		{
 			LanguageChangeContext context = new LanguageChangeContext();
 			context.language = language;
@@ -718,7 +718,7 @@ namespace TotalSecurity.Views
 				}
 				if (apply)
 				{
-					RegionCatalog.Settings.LangID = context.language.GetLangId();
+					RegionCatalog.Settings.LangID = context.language.GetLanguageId();
 					// Null when no language record matches the new id.
 					RegionCatalog.Settings.CurrentLanguage = Enumerable.FirstOrDefault(RegionCatalog.Settings.LsLanguageSettings, context.IsLanguageMatchWf);
 					RegionCatalog.Settings.SetGeneralSettings();
@@ -776,13 +776,13 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				List<LanguageInfo> lsLanguageSettings = RegionCatalog.Settings.LsLanguageSettings;
-				LanguageInfo english = new LanguageInfo();
-				english.SetKind(cEnumsAll.LanguageKind.English);
-				english.SetDefault(true);
+				List<ServiceSettings> lsLanguageSettings = RegionCatalog.Settings.LsLanguageSettings;
+				ServiceSettings english = new ServiceSettings();
+				english.SetKind(cEnumsAll.LanguageCode.English);
+				english.SetEnabled(true);
 				english.SetPath("english_en");
 				english.FullName = "English";
-				english.SetKey("en");
+				english.SetTitle("en");
 				english.Name = "English";
 				english.FlagImagePath = "/TotalSecurity;;component/Resources/Images/en.png";
 				// English is appended on each call so there is always a fallback entry.

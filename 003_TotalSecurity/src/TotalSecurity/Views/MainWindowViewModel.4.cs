@@ -15,6 +15,10 @@ namespace TotalSecurity.Views
 {
     public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
     {
+        // Delegates made once and reused (CleanInfectedFiles, OnUpdateProgressChanged).
+        private static Action<cInfectedItemData> removeItemAction;
+        private static Action errorAction, initializeAction, installingAction, completedAction, abortedAction;
+
         #region Public Methods
 
         /// <summary>
@@ -27,12 +31,12 @@ namespace TotalSecurity.Views
 
             try
             {
-                bool bServiceAlreadyRunning = false;
+                bool bServiceStarted = false;
                 if (p_eEnable == true)
                 {
-                    // On enable, dig runs only when the AppHost.cxj call for AppHost.cwl returns
+                    // On enable, StartRealTimeProtection runs only when WaitForService for the scanner service returns
                     // true; otherwise the result stays NONE.
-                    if (AppHost.cxj(RegionCatalog.ServiceName, 5000, ref bServiceAlreadyRunning))
+                    if (AppHost.WaitForService(RegionCatalog.ServiceName, 5000, ref bServiceStarted))
                     {
                         mErrorCodes = AppGlobals.Config.StartRealTimeProtection();
                     }
@@ -96,12 +100,12 @@ namespace TotalSecurity.Views
         {
             try
             {
-                // Menu navigation does nothing while AppHost.jpc() returns true.
-                if (!AppHost.jpc())
+                // Menu navigation does nothing while AppHost.IsUninstallInProgress() returns true.
+                if (!AppHost.IsUninstallInProgress())
                 {
                     ShowMainWindow();
                     WindowUtils.CloseOtherWindows("MainWindowWindow", true);
-                    ChangeScreen(cEnumsAll.ScreenAction.History, false, null, ProtectionEnums.PageFlags.NONE, ProtectionEnums.PageOptions.NONE, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
+                    ChangeScreen(cEnumsAll.ScreenAction.History, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
                 }
             }
             catch (Exception ex)
@@ -114,12 +118,12 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (!AppHost.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
                     WindowUtils.CloseTrayNotifierWindows();
                     ShowMainWindow();
                     WindowUtils.CloseOtherWindows("MainWindowWindow", true);
-                    ChangeScreen(cEnumsAll.ScreenAction.Update, false, null, ProtectionEnums.PageFlags.NONE, ProtectionEnums.PageOptions.NONE, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
+                    ChangeScreen(cEnumsAll.ScreenAction.Update, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
                 }
             }
             catch (Exception ex)
@@ -133,12 +137,12 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (!AppHost.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
                     WindowUtils.CloseTrayNotifierWindows();
                     ShowMainWindow();
                     WindowUtils.CloseOtherWindows("MainWindowWindow", true);
-                    ChangeScreen(cEnumsAll.ScreenAction.Settings, false, null, ProtectionEnums.PageFlags.NONE, ProtectionEnums.PageOptions.NONE, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
+                    ChangeScreen(cEnumsAll.ScreenAction.Settings, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
                 }
             }
             catch (Exception ex)
@@ -164,7 +168,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (!AppHost.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
                     WindowUtils.CloseTrayNotifierWindows();
                     ShowMainWindow();
@@ -186,7 +190,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (!AppHost.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
                     WindowUtils.CloseTrayNotifierWindows();
                     ShowMainWindow();
@@ -245,11 +249,11 @@ namespace TotalSecurity.Views
                             // so progress does not pull the user away from either.
                             if (currentScreen != cEnumsAll.ScreenAction.Scan && currentScreen != cEnumsAll.ScreenAction.StartupManager)
                             {
-                                ChangeScreen(cEnumsAll.ScreenAction.Scan, false, null, ProtectionEnums.PageFlags.NONE, ProtectionEnums.PageOptions.NONE, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
+                                ChangeScreen(cEnumsAll.ScreenAction.Scan, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
                                 
                             }
 
-                            if ((ScanProgress.EnableCommonButton == false)&& (AppHost.cvq != true))
+                            if ((ScanProgress.EnableCommonButton == false)&& (AppHost.IsScanStopped != true))
                                 ShowStopButton();
                             DisplayScanItem(p_ws);
                             // The bar is set here only at exactly 100; lower values reach the view
@@ -292,13 +296,13 @@ namespace TotalSecurity.Views
                             }
 
                             cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Config.IsServiceRunning();
-                            // If dii reports SUCCESS, the error is only logged and the current
+                            // If IsServiceRunning reports SUCCESS, the error is only logged and the current
                             // screen stays.
                             if (cEnums.eErrorCodes.SUCCESS != eErrorCodes_)
                             {
-                                // The dialog is skipped when AppHost.cur is true, but the finish
+                                // The dialog is skipped when AppHost.IsMinimizedToTray is true, but the finish
                                 // screen still shows.
-                                if (AppHost.cur == false)
+                                if (AppHost.IsMinimizedToTray == false)
                                 {
                                     WindowUtils.ShowMainWindow();
                                     DialogNotifier.ShowDialog(StringResources.GetString("IDS_APPNAME"), p, MessageButtons.OK, false, false);
@@ -318,7 +322,7 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// A SUCCESS status means no restart and a result of true. Otherwise dzx runs, a 2.5 s
+        /// A SUCCESS status means no restart and a result of true. Otherwise the service is stopped, a 2.5 s
         /// pause follows, then a start with a 5000 timeout that is retried once; the result is the
         /// last attempt. An exception before the start call leaves the result true.
         /// </summary>
@@ -330,13 +334,13 @@ namespace TotalSecurity.Views
                 cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Config.IsServiceRunning();
                 if (cEnums.eErrorCodes.SUCCESS != eErrorCodes_)
                 {
-                    RegionCatalog.Helper.dzx(RegionCatalog.ServiceName);
+                    AppHost.StopService(RegionCatalog.ServiceName);
                     Thread.Sleep(2500);
-                    bResult = AppHost.cxj(RegionCatalog.ServiceName, 5000, true);
+                    bResult = AppHost.StartService(RegionCatalog.ServiceName, 5000, true);
                     if (!bResult)
                     {
                         RegionCatalog.Logger.LogInfo("Service Start Failed : {0}", "Retry again");
-                        bResult = AppHost.cxj(RegionCatalog.ServiceName, 5000, true);
+                        bResult = AppHost.StartService(RegionCatalog.ServiceName, 5000, true);
                     }
                 }
             }
@@ -359,13 +363,13 @@ namespace TotalSecurity.Views
                 cEnums.eErrorCodes eErrorCodes_ = AppGlobals.Session.ProcessRequest();
                 if (cEnums.eErrorCodes.SUCCESS != eErrorCodes_)
                 {
-                    RegionCatalog.Helper.dzx(AppHost.FirewallServiceName);
+                    AppHost.StopService(AppHost.FirewallServiceName);
                     Thread.Sleep(2500);
-                    bResult = AppHost.cxj(AppHost.FirewallServiceName, 5000, true);
+                    bResult = AppHost.StartService(AppHost.FirewallServiceName, 5000, true);
                     if (!bResult)
                     {
                         RegionCatalog.Logger.LogInfo("F Service Start Failed : {0}", "Retry again");
-                        bResult = AppHost.cxj(AppHost.FirewallServiceName, 5000, true);
+                        bResult = AppHost.StartService(AppHost.FirewallServiceName, 5000, true);
                     }
                 }
             }
@@ -377,7 +381,7 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// Writes the list to the local path from AppHost.czs. Returns true only when the delete
+        /// Writes the list to the local path from RegionCatalog.GetInfectedItemsPath. Returns true only when the delete
         /// and the write finish without an exception.
         /// </summary>
         private bool SendInfectedFilesToServer(List<cInfectedItemData> p_items)
@@ -385,7 +389,7 @@ namespace TotalSecurity.Views
             bool bResult = false;
             try
             {
-                InfectedItemStore eWrkIOConverter_ = new InfectedItemStore();
+                DataSerializer eWrkIOConverter_ = new DataSerializer();
                 // Deleting first makes the file hold only this list, never entries left from an
                 // earlier clean.
                 if (File.Exists(RegionCatalog.GetInfectedItemsPath()))
@@ -393,7 +397,7 @@ namespace TotalSecurity.Views
                     File.Delete(RegionCatalog.GetInfectedItemsPath());
                 }
 
-                eWrkIOConverter_.ckj<List<cInfectedItemData>>(p_items, RegionCatalog.GetInfectedItemsPath());
+                eWrkIOConverter_.SaveObjectToXml<List<cInfectedItemData>>(p_items, RegionCatalog.GetInfectedItemsPath());
                 eWrkIOConverter_ = null;
                 bResult = true;
             }
@@ -405,7 +409,7 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// Only the preparation and item disabling take effect when the AppHost.cxj call returns
+        /// Only the preparation and item disabling take effect when the WaitForService call returns
         /// false; everything else depends on it returning true.
         /// </summary>
         private void CleanInfectedFiles(string p_value)
@@ -437,12 +441,12 @@ namespace TotalSecurity.Views
                 }
                 bInfectedItemList.ForEach(removeItemAction);
 
-                bool bIsRebootRequired = false;
-                if (AppHost.cxj(RegionCatalog.ServiceName, 5000, ref bIsRebootRequired))
+                bool bServiceStarted = false;
+                if (AppHost.WaitForService(RegionCatalog.ServiceName, 5000, ref bServiceStarted))
                 {
                     cleanupContext = new CleanupContext();
                     cleanupContext.owner = this;
-                    if (bIsRebootRequired)
+                    if (bServiceStarted)
                     {
                         // The argument is true only when the product is not registered: Registered
                         // gives 0 and so false, any other state gives 1 and so true.
@@ -575,19 +579,19 @@ namespace TotalSecurity.Views
             bool ps = false;
             try
             {
-                // With no argument the check falls back to AppHost.cxj() and uses substring
-                // matching; an explicit argument must equal a code exactly.
+                // With no argument the check looks for a code among the command line arguments;
+                // an explicit argument must equal a code.
                 if (string.IsNullOrEmpty(param))
                 {
-                    if (AppHost.cxj().Contains("scnq"))
+                    if (App.commandLineArgs.Contains("scnq"))
                     {
                         ps = true;
                     }
-                    else if (AppHost.cxj().Contains("scnd"))
+                    else if (App.commandLineArgs.Contains("scnd"))
                     {
                         ps = true;
                     }
-                    else if (AppHost.cxj().Contains("scnc"))
+                    else if (App.commandLineArgs.Contains("scnc"))
                     {
                         ps = true;
                     }
@@ -695,7 +699,7 @@ namespace TotalSecurity.Views
         {
             Action eAction = null;
             InstanceMessageContext instanceMessageContext = new InstanceMessageContext();
-            instanceMessageContext.args = args;
+            instanceMessageContext.messages = args;
             instanceMessageContext.owner = this;
             try
             {
@@ -728,7 +732,7 @@ namespace TotalSecurity.Views
                 // The listener is attached before the download starts, so no early status is
                 // missed.
                 downloader.AddStatusListener(new DatabaseUpdateDownloader.StatusChangedHandler(this.OnUpdateProgressChanged));
-                downloader.UpdateArguments = AppHost.cww;
+                downloader.UpdateArguments = AppHost.ScheduledUpdateArguments;
                 downloader.StartUpdateDownload(false);
             }
             catch (Exception)
@@ -872,7 +876,7 @@ namespace TotalSecurity.Views
                 // never changes it.
                 if (!String.IsNullOrEmpty(j) && firedCount == 0)
                 {
-                    j = AppHost.cxj(j, false, 0, "none", "", true, "", false);
+                    j = AppHost.BuildTrackingUrl(j, false, 0, "none", "", true, "", false);
                     // The second argument is true for builds that are not PPI.
                     FirePixelInWeb2(j, !IsPpiBuild());
                 }
@@ -967,7 +971,7 @@ namespace TotalSecurity.Views
                 }
                 // The device country is lowercased before an exact Contains, while entries are
                 // compared as stored, so only lowercase entries can match.
-                var country = AppHost.cxk(true).ToLower();
+                var country = AppHost.GetCountryCode(true).ToLower();
                 if (checkCountry && !e.LsCountrySList.Contains(country))
                 {
                     RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| country not found return false | {0}, checked value {1}", e.UpgradeName, country);
@@ -975,20 +979,20 @@ namespace TotalSecurity.Views
                 }
                 // Each OS entry is matched as a substring of the lowercased OS name;
                 // FirstOrDefault yields null when no entry fits.
-                if (checkOs && e.LsOSList.FirstOrDefault(e1 => AppHost.ctd.OS.ToLower().Contains(e1)) == null)
+                if (checkOs && e.LsOSList.FirstOrDefault(e1 => AppHost.HardwareDetails.OS.ToLower().Contains(e1)) == null)
                 {
-                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| os not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.ctd.OS.ToLower());
+                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| os not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.HardwareDetails.OS.ToLower());
                     return false;
                 }
 
-                if (checkInclusion && !e.InclusioncSrc.Contains(AppHost.dbg().ToLower()))
+                if (checkInclusion && !e.InclusioncSrc.Contains(AppHost.GetSource().ToLower()))
                 {
-                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| InclusioncSrc not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.dbg().ToLower());
+                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| InclusioncSrc not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.GetSource().ToLower());
                     return false;
                 }
-                if (checkExclusion && e.ExclusionSrc.Contains(AppHost.dbg().ToLower()))
+                if (checkExclusion && e.ExclusionSrc.Contains(AppHost.GetSource().ToLower()))
                 {
-                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| ExclusionSrc not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.dbg().ToLower());
+                    RegionCatalog.Logger.LogInfo("CheckOfferIsValidforDevice| ExclusionSrc not found return false | {0} , checked value {1}", e.UpgradeName, AppHost.GetSource().ToLower());
                     return false;
                 }
                 // The offer passes only once installDays reaches ShowAfterIntallDays; with 7, day

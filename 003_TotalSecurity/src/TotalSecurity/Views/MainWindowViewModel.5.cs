@@ -18,53 +18,26 @@ using Microsoft.Win32;
 using Microsoft.Win32.TaskScheduler;
 using TotalSecurity;
 using TotalSecurity.ActService;
-using TotalSecurity.ViewModel;
-using TotalSecurity.ViewModel.NG;
 using TotalSecurity.Views;
-using TotalSecurity.Views.CommonPages;
-using TotalSecurity.Views.DashBoard;
 using TotalSecurityEngine;
-using TotalSecurityEngine.Action;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Data;
-using TotalSecurityEngine.Delegates;
-using WPFToolkit.Utilities;
 using System.Diagnostics.Eventing.Reader;
 using System.Windows.Forms;
-using TotalSecurity.Hyperlinq;
-using TotalSecurity.MethodArgs;
 using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
 using Microsoft.VisualBasic;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using Path = System.IO.Path;
-using TotalSecurityEngine.Helpers;
 using TotalSecurityEngine.Upgrader;
-using TotalSecurity.HelperClasses;
-using TAFactory.IconPack;
-using TotalSecurity.ViewModel.DashBoard;
 using System.Windows.Interop;
-using SavapiSDK;
-using TotalSecurity.ShellTray;
 using System.Timers;
 using System.Data.SQLite;
 using System.Management;
 using System.Runtime.Remoting.Messaging;
 using Newtonsoft.Json;
-using IWshRuntimeLibrary;
 using System.Web;
-using TotalSecurity.PageHandlers;
-using TotalSecurityEngine.Action.URLScanner;
-using TotalSecurityEngine.VirusScanner;
-using TotalSecurityEngine.ZipEngineFactory;
-using TotalSecurityEngine.ZipEngineFactory.SharpEngine;
-using TotalSecurity.ViewModel.InAppMarket;
-using TotalSecurity.Controls;
-using TotalSecurity.ViewModel.SystemOptimizer;
-using static TotalSecurity.ActService.OnlineActivationCall;
-using TotalSecurity.Services;
-using TotalSecurity.AppUpdaterOld;
 using ScreenAction = TotalSecurityEngine.Base.cEnumsAll.ScreenAction;
 using ScreenId = TotalSecurityEngine.Base.cEnumsAll.ScreenId;
 using EditionKind = TotalSecurityEngine.Base.cEnumsAll.EditionKind;
@@ -74,6 +47,9 @@ namespace TotalSecurity.Views
 {
 	public sealed partial class MainWindowViewModel : TotalSecurityEngine.Data.PropertyChanges
 	{
+		// Shutdown delegates made once and reused (CloseApp, HandleClose, ConfirmExit).
+		private static System.Action closeAppAction, closeAfterDialogAction, exitAppAction;
+
         internal void CloseApp()
 		{
 			try
@@ -157,7 +133,7 @@ namespace TotalSecurity.Views
                 this.pendingFirewallNotification = null;
             }
         }
-        public void ShowFirewallNotification(cs app)
+        public void ShowFirewallNotification(AppEntry app)
         {
             System.Action action = null;
             MainWindowViewModel.ManagedAppAdder adder = new MainWindowViewModel.ManagedAppAdder();
@@ -246,9 +222,9 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (!AppHost.cuz)
+				if (!AppHost.StartMinimized)
 				{
-					// This runs only when cuz is false. A message over 65 characters becomes its
+					// This runs only when StartMinimized is not set. A message over 65 characters becomes its
 					// first 62 plus "..", 64 in all, and shorter ones pass unchanged. The tray
 					// text below takes the same value, trimmed or not.
 					if (!string.IsNullOrEmpty(message) && message.Length > 65)
@@ -271,7 +247,7 @@ namespace TotalSecurity.Views
 			try
 			{
                 this.animationTimer.Enabled = false;
-                this.trayIcon.Text = ((!AppHost.cur) ? RegionCatalog.GetProductName() : StringResources.GetString("IDS_NOTIFY_TITLE1"));
+                this.trayIcon.Text = ((!AppHost.IsMinimizedToTray) ? RegionCatalog.GetProductName() : StringResources.GetString("IDS_NOTIFY_TITLE1"));
                 this.trayIcon.Icon = Resources2.GetApplicationIcon();
 			}
 			catch (Exception ex)
@@ -324,7 +300,7 @@ namespace TotalSecurity.Views
 						break;
 				}
 				ScheduleInfo scheduleConfig = new ScheduleInfo();
-				scheduleConfig.SetTaskName(AppHost.cxo());
+				scheduleConfig.SetTaskName(RegionCatalog.GetScanTaskName());
 				scheduleConfig.SetProgramPath(AppHost.GetUiExePath());
 				scheduleConfig.SetArguments("scnq");
 				scheduleConfig.SetTriggerType(TaskTriggerType.Weekly);
@@ -412,8 +388,8 @@ namespace TotalSecurity.Views
 			}
 		}
 		/// <summary>
-		/// Returns true only when all of these hold: css is present, jqh(true) is us, uk or au, the
-		/// status is Trial with kjs() at most 5, the order file deserializes to a non-null value,
+		/// Returns true only when all of these hold: the licence holder is present, the country is us, uk or au, the
+		/// status is Trial with at most 5 days installed, the order file deserializes to a non-null value,
 		/// and its OrderDate is at least one hour before the current UTC time. An order 45 minutes
 		/// old gives false; one 90 minutes old gives true.
 		/// </summary>
@@ -432,12 +408,12 @@ namespace TotalSecurity.Views
 					return result;
 				}
 				RegionCatalog.Registration.Reload();
-				if ((AppHost.jqh(true).ToLower() != "us" && AppHost.jqh(true).ToLower() != "uk" && AppHost.jqh(true).ToLower() != "au") || (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Trial || RegionCatalog.Registration.GetDetails().GetDaysInstalled() > 5))
+				if ((AppHost.GetCountryCode(true).ToLower() != "us" && AppHost.GetCountryCode(true).ToLower() != "uk" && AppHost.GetCountryCode(true).ToLower() != "au") || (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Trial || RegionCatalog.Registration.GetDetails().GetDaysInstalled() > 5))
 				{
 					return result;
 				}
 				string s = string.Empty;
-				if (upgradeManager.cel.brs(AppHost.dbu(), out s))
+				if (upgradeManager.cel.brs(AppHost.GetCdnOrderUrl(), out s))
 				{
 					// A successful call that leaves s empty ends the check with false. A non-empty
 					// s is logged and the check goes on.
@@ -445,9 +421,9 @@ namespace TotalSecurity.Views
 					{
 						return result;
 					}
-					RegionCatalog.Logger.WriteToFile(s, AppHost.dag(), false);
+					RegionCatalog.Logger.WriteToFile(s, AppHost.GetCdnOrderPath(), false);
 				}
-				if (!RegionCatalog.Serializer.cko<cCdnOrderParam>(ref cCdnOrderParam, AppHost.dag()))
+				if (!RegionCatalog.Serializer.TryLoadObjectFromXml<cCdnOrderParam>(ref cCdnOrderParam, AppHost.GetCdnOrderPath()))
 				{
 					RegionCatalog.Logger.LogInfo("CheckActReminder()|curropt file downloaded unable to Deserialize skipping", new object[0]);
 					return result;
@@ -471,7 +447,7 @@ namespace TotalSecurity.Views
 			return false;
 		}
 		/// <summary>
-		/// Tag 0 marks the first pass and 1 the follow-up pass. Registered with iwk() 1 stops the
+		/// Tag 0 marks the first pass and 1 the follow-up pass. Registered with key type 1 stops the
 		/// timer for good.
 		/// </summary>
 		private void OnResultToasterTick(object sender, System.EventArgs args)
@@ -484,22 +460,22 @@ namespace TotalSecurity.Views
 					this.resultToastTimer.Enabled = false;
 					return;
 				}
-				// On the first pass nothing is shown when cxj() contains "firstshow". Later passes
+				// On the first pass nothing is shown when the command line holds "firstshow". Later passes
 				// always reach the notifiers.
-				if (!AppHost.cxj().Contains("firstshow") || Convert.ToInt32(this.resultToastTimer.Tag) != 0)
+				if (!App.commandLineArgs.Contains("firstshow") || Convert.ToInt32(this.resultToastTimer.Tag) != 0)
 				{
 					RegionCatalog.Registration.LoadFreePlan();
 					int viewCount = 1;
-					int nFoundItem = RegionCatalog.ScanHistory.jfp().nFoundItem;
-					if (Convert.ToInt32(this.resultToastTimer.Tag) == 0 && !AppHost.jpc() && RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired && RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
+					int nFoundItem = RegionCatalog.ScanHistory.GetLatestScanRecord().nFoundItem;
+					if (Convert.ToInt32(this.resultToastTimer.Tag) == 0 && !AppHost.IsUninstallInProgress() && RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired && RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 					{
-						LicenseManager.dsw.ShowStartupNotifier(false);
+						LegalDocuments.Notifications.ShowStartupNotifier(false);
 					}
-					else if (!AppHost.jpc())
+					else if (!AppHost.IsUninstallInProgress())
 					{
-						if (AppHost.cxd != (EditionKind)3 && !AppHost.jps() && RegionCatalog.GetRegistryValue<int>("dntshowact", 0) == 0)
+						if (AppHost.Edition != (EditionKind)3 && !AppHost.IsExternalSetupInProgress() && RegionCatalog.GetRegistryValue<int>("dntshowact", 0) == 0)
 						{
-							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.TrayAccountNotActivate, DiscountLevel.Unknown, null, null);
+							LegalDocuments.Notifications.ShowNotification(NotificationManager.NotifierKind.TrayAccountNotActivate, DiscountLevel.Unknown, null, null);
 						}
 						else if (Convert.ToInt32(this.resultToastTimer.Tag) == 0 && this.CheckActReminder2(out cCdnOrderParam))
 						{
@@ -507,19 +483,19 @@ namespace TotalSecurity.Views
 							// shown.
 							viewCount = RegionCatalog.GetRegistryValue<int>("aroview", 0);
 							RegionCatalog.SetRegistryValue<int>("aroview", ++viewCount, RegistryValueKind.DWord);
-							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.activationreminder, DiscountLevel.Unknown, null, null);
+							LegalDocuments.Notifications.ShowNotification(NotificationManager.NotifierKind.activationreminder, DiscountLevel.Unknown, null, null);
 						}
 						else
 						{
-							LicenseManager.dsw.ShowStartupNotifier(Convert.ToInt32(this.resultToastTimer.Tag) == 0 && AppHost.cuz);
+							LegalDocuments.Notifications.ShowStartupNotifier(Convert.ToInt32(this.resultToastTimer.Tag) == 0 && AppHost.StartMinimized);
 						}
 					}
 				}
-				// Only the first pass reschedules, and only while the days since kjy() are at most
-				// cth. Convert.ToInt32 rounds the day count to the nearest whole number. The
+				// Only the first pass reschedules, and only while the days since the install date are at most
+				// ToastInstallDays. Convert.ToInt32 rounds the day count to the nearest whole number. The
 				// 13,800,000 ms (230 minutes) is replaced by the "tosstnext" minutes when that
 				// value is positive. The second pass always turns the timer off.
-				if (Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetInstallDate()).TotalDays) <= AppHost.cth && Convert.ToInt32(this.resultToastTimer.Tag) == 0)
+				if (Convert.ToInt32(DateTime.Now.Subtract(RegionCatalog.Registration.GetDetails().GetInstallDate()).TotalDays) <= AppHost.ToastInstallDays && Convert.ToInt32(this.resultToastTimer.Tag) == 0)
 				{
                     this.resultToastTimer.Enabled = true;
                     this.resultToastTimer.Interval = 13800000;
@@ -545,7 +521,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				int minutes = LicenseManager.dsy<int>(key);
+				int minutes = LegalDocuments.GetValue<int>(key);
 				if (minutes > 0)
 				{
 					timer.Interval = 60000 * minutes;
@@ -628,13 +604,13 @@ namespace TotalSecurity.Views
 				if (this.isUserInitiated)
 				{
 					WindowUtils.CloseOtherWindows("MainWindowWindow", true);
-					if (!NetworkChecker.cgi())
+					if (!SizeFormatter.IsInternetAvailable())
 					{
 						DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_INTERNET_ERROR"), MessageButtons.OK, false, false);
 						return;
 					}
 				}
-				UpgradeCheckResult upgradeResult = this.upgradeChecker.cep(false, true);
+				UpgradeCheckResult upgradeResult = this.upgradeChecker.CheckForUpdates(false, true);
 				string inAppPhone = ne.cnk();
 				// TELNO_INAPP is written even when empty, while TELNO keeps its old value when
 				// none is returned.
@@ -649,9 +625,9 @@ namespace TotalSecurity.Views
 				}
 				RegionCatalog.SetRegistryValue<int>("ISTELNO", isTELNO_Server ? 1 : 0, RegistryValueKind.DWord);
 				this.SetScreenByActivation();
-				// Upgrade prompts are skipped while jpc() is true, but the phone values above are
+				// Upgrade prompts are skipped while an uninstall is in progress, but the phone values above are
 				// still saved.
-				if (!AppHost.jpc())
+				if (!AppHost.IsUninstallInProgress())
 				{
 					switch (upgradeResult)
 					{
@@ -725,7 +701,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				// Each completed update check re-arms the database timer and then the notification
-				// timer before dik() runs.
+				// timer before ReloadExcludeFiles runs.
 				this.UpdateDbUpdateTimer();
 				this.SetNotificationSettings();
 				AppGlobals.Config.ReloadExcludeFiles();
@@ -740,7 +716,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				this.SetTimersRuntime(ref this.databaseUpdateTimer, "dbupdt");
-                this.databaseUpdateTimer.Enabled = this.kcx(false);
+                this.databaseUpdateTimer.Enabled = this.IsAllowAutoUpdate(false);
 				this.databaseUpdateTimer.Start();
 			}
 			catch (Exception ex)
@@ -754,18 +730,18 @@ namespace TotalSecurity.Views
 			{
 				cNotifyInfo cNotifyInfo = null;
 				bool useDefault = true;
-				if (RegionCatalog.Serializer.cko<cNotifyInfo>(ref cNotifyInfo, AppHost.czv()))
+				if (RegionCatalog.Serializer.TryLoadObjectFromXml<cNotifyInfo>(ref cNotifyInfo, AppHost.GetNotifyConfigPath()))
 				{
 					List<cDateRangeConfig> dateRangeConfig = cNotifyInfo.DateRangeConfig;
 					int installedDays = RegionCatalog.Registration.GetDetails().GetDaysInstalled();
-                    // The first range wins where StartInstalleDays ≤ installed days ≤
-                    // EndInstalleDays, and an end of 0 means open-ended. With ranges 0–7 and 8–0,
+                    // The first range wins where StartDayRange ≤ installed days ≤
+                    // EndDayRange, and an end of 0 means open-ended. With ranges 0–7 and 8–0,
                     // day 10 matches the second. A null DateRangeConfig throws here and is logged,
                     // and the timer is not re-enabled.
                     this.currentDateRangeConfig = dateRangeConfig.FirstOrDefault(delegate(cDateRangeConfig range)
 					{
-						int startInstalleDays = range.StartInstalleDays;
-						int endInstalleDays = range.EndInstalleDays;
+						int startInstalleDays = range.StartDayRange;
+						int endInstalleDays = range.EndDayRange;
 						return startInstalleDays <= installedDays && (endInstalleDays >= installedDays || endInstalleDays == 0);
 					});
                     if (this.currentDateRangeConfig != null)
@@ -837,7 +813,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				LicenseManager.Instance.jmv();
+				LicenseManager.Instance.GetActivationStatusOnline();
 				string productDetails = new ServiceManager().GetProductDetails();
 				RegionCatalog.Registration.SaveProductDetails(productDetails);
 			}
@@ -863,7 +839,7 @@ namespace TotalSecurity.Views
 			{
 				RegionCatalog.Registration.Reload();
 				this.UpdateBottomStatus();
-				// did receives true for every status other than Registered.
+				// UpdateTrailStatus receives true for every status other than Registered.
 				AppGlobals.Config.UpdateTrailStatus(RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
 			}
 			catch (Exception ex)
@@ -872,7 +848,7 @@ namespace TotalSecurity.Views
 			}
 		}
 		/// <summary>
-		/// While jpc() is true, closeonexit shows a busy dialog instead of exiting; without it, the
+		/// While an uninstall is in progress, closeonexit shows a busy dialog instead of exiting; without it, the
 		/// window goes to the tray. When Registered, the user confirms exit or the window
 		/// minimises. When unregistered with the slider open, the app shuts down without the Yes/No
 		/// question. Otherwise the user confirms or the window minimises.
@@ -881,7 +857,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (AppHost.jpc())
+				if (AppHost.IsUninstallInProgress())
 				{
 					if (Convert.ToBoolean(RegionCatalog.GetRegistryValue<int>("closeonexit", 0)))
 					{
@@ -987,12 +963,12 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-                this.databaseUpdateTimer.Enabled = this.kcx(true);
+                this.databaseUpdateTimer.Enabled = this.IsAllowAutoUpdate(true);
                 // The next check comes in 7,200,000 ms (two hours).
                 this.databaseUpdateTimer.Interval = 7200000;
-				if (!AppHost.jpc())
+				if (!AppHost.IsUninstallInProgress())
 				{
-					// No update starts while one of these screens is current or jpc() is true. A
+					// No update starts while one of these screens is current or an uninstall is in progress. A
 					// skipped tick waits for the next interval.
 					if (this.currentScreen == ScreenAction.AboutUs || this.currentScreen == ScreenAction.ActivateNow || this.currentScreen == ScreenAction.CloseNag || this.currentScreen == ScreenAction.MessageDialog || this.currentScreen == ScreenAction.RestoreConfirm || this.currentScreen == ScreenAction.Scan || this.currentScreen == ScreenAction.TrialFinish || this.currentScreen == ScreenAction.TrialNag || this.currentScreen == ScreenAction.OverviewWithPurchaseNag || this.currentScreen == ScreenAction.InAppScreen)
 					{
@@ -1014,20 +990,20 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				// Acts only when the status is Registered with iwk() 2 and kjw() false, or
+				// Acts only when the status is Registered with key type 2 and no auto-renewal, or
 				// SubscriptionExpired. Any other status stops the timer.
-				if ((RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2 && !RegionCatalog.Registration.GetDetails().kjw()) || RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
+				if ((RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2 && !RegionCatalog.Registration.GetDetails().GetIsAutoRenew()) || RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
 				{
-					if (!AppHost.jpc())
+					if (!AppHost.IsUninstallInProgress())
 					{
 						WindowUtils.CloseMessageDialogs();
 						if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 						{
-							LicenseManager.dsw.ShowNotification(NotificationManager.NotifierKind.DaysRemaning, DiscountLevel.Unknown, null, null);
+							LegalDocuments.Notifications.ShowNotification(NotificationManager.NotifierKind.DaysRemaning, DiscountLevel.Unknown, null, null);
 						}
 						this.SetTimersRuntime(ref this.trayTimer, "tossttnext");
 						// Tag must already hold an int. It counts handled ticks, and the timer
-						// stops at 2. While jpc() is true, ticks count only when cur is set and
+						// stops at 2. While an uninstall is in progress, ticks count only when IsMinimizedToTray is set and
 						// PurchaseNag is the active control.
 						this.trayTimer.Tag = (int)this.trayTimer.Tag + 1;
 						if ((int)this.trayTimer.Tag >= 2)
@@ -1035,7 +1011,7 @@ namespace TotalSecurity.Views
 							this.trayTimer.Enabled = false;
 						}
 					}
-					else if (AppHost.cur && this.ActiveUserControl != null && ((FrameworkElement)this.ActiveUserControl).Name == "PurchaseNag")
+					else if (AppHost.IsMinimizedToTray && this.ActiveUserControl != null && ((FrameworkElement)this.ActiveUserControl).Name == "PurchaseNag")
 					{
 						this.SetTimersRuntime(ref this.trayTimer, "tossttnext");
 						this.trayTimer.Tag = (int)this.trayTimer.Tag + 1;
@@ -1091,8 +1067,8 @@ namespace TotalSecurity.Views
                     this.IsShowBackButton = show;
 				}
 				RegionCatalog.Registration.LoadFreePlan();
-				// The red icon shows only when show is true, fep is null or kjl() is true, and the
-				// state is not Registered with iwk() 1.
+				// The red icon shows only when show is true, there is no free plan or it is active, and the
+				// state is not Registered with key type 1.
 				if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive())
 				{
                     this.IsStartupManager_RedIconMove = false;
@@ -1106,7 +1082,7 @@ namespace TotalSecurity.Views
 					this.IsStartupManager_RedIconMove = show;
                 }
                 this.IsShowSetting = show;
-                AppHost.cuy = !show;
+                AppHost.IsWebScanRunning = !show;
             }
 			catch (Exception ex)
 			{
@@ -1117,10 +1093,10 @@ namespace TotalSecurity.Views
 		}
 		public bool TryActivateNow(bool showMessage)
 		{
-			// Returns false only when there is no network. It returns true when iwk() is 1 and no
+			// Returns false only when there is no network. It returns true when the key type is 1 and no
 			// activation runs, and true regardless of how ActivateKey ends.
 			bool result;
-			if (!NetworkChecker.cgi())
+			if (!SizeFormatter.IsInternetAvailable())
 			{
 				result = false;
 			}
@@ -1130,7 +1106,7 @@ namespace TotalSecurity.Views
 			}
 			else
 			{
-                this.ActivateKey(AppHost.ctg, true, false, showMessage, false);
+                this.ActivateKey(AppHost.TrialKey, true, false, showMessage, false);
 				result = true;
 			}
 			return result;

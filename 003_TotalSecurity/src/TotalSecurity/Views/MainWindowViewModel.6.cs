@@ -41,7 +41,7 @@ namespace TotalSecurity.Views
 					// check uses the new state.
 					RegionCatalog.Registration.Reload();
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ExecuteRestorePointActionAlt));
-					this.UpdateMainMenuTab(AppHost.CurrentScreen);
+					this.UpdateMainMenuTab(this.currentScreen);
 					if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 					{
 						AppGlobals.Config.UpdateTrailStatus(false);
@@ -65,7 +65,7 @@ namespace TotalSecurity.Views
 						this.StartAllShields(false);
 					}
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ExecuteRestorePointAction));
-					this.UpdateMainMenuTab(AppHost.CurrentScreen);
+					this.UpdateMainMenuTab(this.currentScreen);
 					if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
 					{
 						AppGlobals.Config.UpdateTrailStatus(false);
@@ -116,12 +116,12 @@ namespace TotalSecurity.Views
 				// filled object stays in place instead of being cleared.
 				RegionCatalog.Registration.FreePlan = new FreePlanDetails();
 				RegionCatalog.Registration.FreePlan.SetPlanName("");
-				RegionCatalog.Registration.FreePlan.SetProductVersion(planDetails.GetProductVersion());
-				RegionCatalog.Registration.FreePlan.SetProductKey(planDetails.GetProductKey());
+				RegionCatalog.Registration.FreePlan.SetActivationCode(planDetails.GetActivationCode());
+				RegionCatalog.Registration.FreePlan.SetLicenseKey(planDetails.GetLicenseKey());
 				RegionCatalog.Registration.FreePlan.SetStartDate(planDetails.GetStartDate());
 				RegionCatalog.Registration.FreePlan.SetDaysValid(planDetails.GetDaysValid());
 				RegionCatalog.Registration.FreePlan.SetPlanCode(planDetails.GetPlanCode());
-				RegionCatalog.Registration.FreePlan.SetLevelCode(levelCode);
+				RegionCatalog.Registration.FreePlan.SetStatusCode(levelCode);
 				RegionCatalog.Registration.FreePlan.SetContactEmail(planDetails.GetContactEmail());
 				if (useDefaultExpiry)
 				{
@@ -131,13 +131,13 @@ namespace TotalSecurity.Views
 				{
 					RegionCatalog.Registration.FreePlan.SetExpiryDate(expiryDate);
 				}
-				RegionCatalog.Registration.FreePlan.SetDaysUsed(0);
+				RegionCatalog.Registration.FreePlan.SetDaysLeft(0);
 				RegionCatalog.Registration.FreePlan.SetIsActive(false);
-				RegionCatalog.Registration.FreePlan.SetIsRenewable(false);
+				RegionCatalog.Registration.FreePlan.SetIsTrial(false);
 				RegionCatalog.Logger.LogInfo("User PDL-CD Are : OID-{0}, CustomerEmail-{1}, OrderDate-{2}, PlanId-{3}, NextRenewalCheckDate-{4}", new object[]
 				{
 					RegionCatalog.Registration.FreePlan.GetDaysValid(),
-					RegionCatalog.Registration.FreePlan.GetProductKey(),
+					RegionCatalog.Registration.FreePlan.GetLicenseKey(),
 					RegionCatalog.Registration.FreePlan.GetStartDate(),
 					RegionCatalog.Registration.FreePlan.GetPlanCode(),
 					RegionCatalog.Registration.FreePlan.GetExpiryDate()
@@ -146,9 +146,9 @@ namespace TotalSecurity.Views
 				// here.
 				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
 				{
-					RegionCatalog.Registration.FreePlan.SetIsRenewable(true);
+					RegionCatalog.Registration.FreePlan.SetIsTrial(true);
 				}
-				byte[] b = Serializer.Serialize(RegionCatalog.Registration.FreePlan);
+				byte[] b = BinarySerializer.Serialize(RegionCatalog.Registration.FreePlan);
 				RegionCatalog.Registration.SaveFreePlan(b);
 				// The plan is cleared after saving; readers must call LoadFreePlan again, as
 				// UpdateBottomStatus does.
@@ -189,7 +189,7 @@ namespace TotalSecurity.Views
 						text = StringResources.GetString("IDS_TRIAL_VERSION");
 						// A level-2 free plan that is not active shows as subscribed and hides the
 						// activate prompt.
-						if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive() && RegionCatalog.Registration.FreePlan.GetLevelCode() == 2)
+						if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive() && RegionCatalog.Registration.FreePlan.GetStatusCode() == 2)
 						{
 							this.IsShowActivateNow = false;
 							this.IsStartupManager_RedIconMove = false;
@@ -199,9 +199,9 @@ namespace TotalSecurity.Views
 						{
 							// A level-1 free plan turns off auto-renew and saves the registration
 							// at once.
-							if (RegionCatalog.Registration.FreePlan != null && RegionCatalog.Registration.FreePlan.GetLevelCode() == 1)
+							if (RegionCatalog.Registration.FreePlan != null && RegionCatalog.Registration.FreePlan.GetStatusCode() == 1)
 							{
-								RegionCatalog.Registration.GetDetails().SetAutoRenew(false);
+								RegionCatalog.Registration.GetDetails().SetIsAutoRenew(false);
 								RegionCatalog.Registration.SaveDetails(RegionCatalog.Registration.GetDetails());
 							}
 							// The singular text is used for 1 and also for 0 or fewer remaining
@@ -244,7 +244,7 @@ namespace TotalSecurity.Views
 					{
 						text = StringResources.GetString("IDS_SUBSCRIPTION_EXPIRED");
 						this.ActivationStatus = text;
-						RegionCatalog.Registration.GetDetails().SetAutoRenew(false);
+						RegionCatalog.Registration.GetDetails().SetIsAutoRenew(false);
 						RegionCatalog.Registration.SaveDetails(RegionCatalog.Registration.GetDetails());
 					}
 					this.AccessSettings.RefreshExpiryStatus();
@@ -257,13 +257,13 @@ namespace TotalSecurity.Views
 				this.AccessSettings.RefreshStatus();
 				this.AccessSettings.SubscriptionStatus = this.ActivationStatus;
 				// Overwrites the values set in the full-licence branch with GetIsRegistered().
-				this.FirewallViewModel.IsRegisteredVersion = this.GetIsRegistered();
-				this.IsRegisteredVersion = this.GetIsRegistered();
+				this.FirewallViewModel.IsRegisteredVersion = RegionCatalog.Registration.GetDetails().GetIsRegistered();
+				this.IsRegisteredVersion = RegionCatalog.Registration.GetDetails().GetIsRegistered();
 				// Only a registered type 1 licence counts as registered for AccessSettings; any
 				// other type gets false.
 				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 1)
 				{
-					this.AccessSettings.IsRegisteredVersion = this.GetIsRegistered();
+					this.AccessSettings.IsRegisteredVersion = RegionCatalog.Registration.GetDetails().GetIsRegistered();
 				}
 				else
 				{
@@ -362,7 +362,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				// Skipped when this tab is already selected, so the screen is not rebuilt.
-				if (this.SelectedMenuTab != cEnumsAll.MenuTab.Overview)
+				if (this.SelectedMenuTab != cEnumsAll.MainMenuTab.Home)
 				{
 					this.ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 				}
@@ -377,7 +377,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (this.SelectedMenuTab != cEnumsAll.MenuTab.Identity)
+				if (this.SelectedMenuTab != cEnumsAll.MainMenuTab.Identity)
 				{
 					this.ChangeScreen(cEnumsAll.ScreenAction.Identity, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 				}
@@ -392,7 +392,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (this.SelectedMenuTab != cEnumsAll.MenuTab.WebProtection)
+				if (this.SelectedMenuTab != cEnumsAll.MainMenuTab.WebProtection)
 				{
 					this.ChangeScreen(cEnumsAll.ScreenAction.WebProtection, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 				}
@@ -406,7 +406,7 @@ namespace TotalSecurity.Views
 		private void OpenFirewallTab(object parameter)
 		{
 			// Has no try/catch, so exceptions from ChangeScreen reach the caller.
-			if (this.SelectedMenuTab != cEnumsAll.MenuTab.Firewall)
+			if (this.SelectedMenuTab != cEnumsAll.MainMenuTab.Firewall)
 			{
 				this.ChangeScreen(cEnumsAll.ScreenAction.Firewall, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 			}
@@ -431,7 +431,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (this.SelectedMenuTab != cEnumsAll.MenuTab.ActionCenter)
+				if (this.SelectedMenuTab != cEnumsAll.MainMenuTab.WindowFirewall)
 				{
 					this.ChangeScreen(cEnumsAll.ScreenAction.ActionCenter, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 				}
@@ -446,7 +446,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				if (this.SelectedMenuTab != cEnumsAll.MenuTab.StartupManager)
+				if (this.SelectedMenuTab != cEnumsAll.MainMenuTab.ManageStartup)
 				{
 					this.ChangeScreen(cEnumsAll.ScreenAction.StartupManager, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
 				}
@@ -573,7 +573,7 @@ namespace TotalSecurity.Views
 			{
 				try
 				{
-					result = (PlanInfo)Serializer.Deserialize(array);
+					result = (PlanInfo)BinarySerializer.Deserialize(array);
 					if (result != null)
 					{
 						AppHost.PlanAction = (cEnumsAll.DeploymentMode)result.action;
@@ -601,7 +601,7 @@ namespace TotalSecurity.Views
 				bool flag = false;
 				// If the service check fails, the result is NONE, the same as when an exception is
 				// logged.
-				if (AppHost.CheckServiceRunning(AppHost.FirewallServiceName, 5000, ref flag))
+				if (AppHost.WaitForService(AppHost.FirewallServiceName, 5000, ref flag))
 				{
 					// A failed restart reports the client service as not running, and the firewall
 					// is not started.
@@ -610,7 +610,7 @@ namespace TotalSecurity.Views
 						result = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
 						return result;
 					}
-					result = AppGlobals.Session.StartFirewall();
+					result = AppGlobals.Session.FirewallRunRequest();
 				}
 			}
 			catch (Exception ex)
@@ -805,7 +805,7 @@ namespace TotalSecurity.Views
 			bool result = false;
 			try
 			{
-				if (AppHost.GetStartupArgs().Contains("firstshow") || AppHost.GetStartupArgs().Contains("insdb") || AppHost.GetStartupArgs().Contains("onlyins"))
+				if (App.commandLineArgs.Contains("firstshow") || App.commandLineArgs.Contains("insdb") || App.commandLineArgs.Contains("onlyins"))
 				{
 					// Never eligible with a registered type 1 licence; otherwise eligible only
 					// when one of the three startup arguments is present.
@@ -848,7 +848,7 @@ namespace TotalSecurity.Views
 					if ((cEnums.UpdateComponent)args.Result == cEnums.UpdateComponent.DatabaseUpdate)
 					{
 						// Firewall rules are reloaded before the custom database is refreshed.
-						AppGlobals.Session.ReloadFirewallRules();
+						AppGlobals.Session.LoadCustomDatabase();
 						AppGlobals.Config.UpdateDatabase();
 					}
 					else
@@ -860,8 +860,8 @@ namespace TotalSecurity.Views
 					}
 				}
 				// Re-enabled on every completed run, including failures, so the check repeats.
-				this.customDbTimer.Enabled = true;
-				this.SetTimersRuntime(ref this.customDbTimer, "cusdb");
+				this.customDatabaseUpdateTimer.Enabled = true;
+				this.SetTimersRuntime(ref this.customDatabaseUpdateTimer, "cusdb");
 			}
 			catch (Exception ex)
 			{
@@ -933,9 +933,9 @@ namespace TotalSecurity.Views
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ExecuteLoadAction));
 					AppHost.IsAppServiceMissing = isServiceMissing;
 					// Blocks until dismissed; cleanup and shutdown happen only after OK.
-					DialogNotifier.ShowDialog(AppHost.GetProductTitle(), message, MessageButtons.OK, false, false);
-					RegionCatalog.Helper.Cleanup(AppHost.AppServiceName);
-					RegionCatalog.Helper.Cleanup(AppHost.FirewallServiceName);
+					DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), message, MessageButtons.OK, false, false);
+					RegionCatalog.Helper.KillProcessesByName(RegionCatalog.ServiceName);
+					RegionCatalog.Helper.KillProcessesByName(AppHost.FirewallServiceName);
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(ShutdownApplicationK));
 				}
 			}

@@ -147,7 +147,7 @@ namespace TotalSecurity.Views
 			OverlayManager.Show();
 		}
 
-		private bool IsSameLanguage(LanguageRecord e)
+		private bool IsSameLanguage(LanguageViewItem e)
 		{
 			return e.GetLanguageId() == SelectedLanguage.GetLanguageId();
 		}
@@ -351,7 +351,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				string text = Path.Combine(this.firewallInstaller.GetLogFolder(), "Result.xml");
+				string text = Path.Combine(this.firewallInstaller.GetLogDirectory(), "Result.xml");
 				// Nothing is uploaded unless both Result.xml and the stored last-scan details
 				// exist. Any error is logged and not passed on.
 				if (File.Exists(text))
@@ -413,7 +413,7 @@ namespace TotalSecurity.Views
 		{
 			// A device matches when its stored CRC text equals the CRC of this machine's key,
 			// written as a decimal string.
-			return e.dvcrc == Convert.ToString(Serializer.GetCrc(SizeFormatter.GetMachineKey()));
+			return e.dvcrc == Convert.ToString(BinarySerializer.GetCrc(SizeFormatter.GetMachineKey()));
 		}
 
 		private static void MinimizeMainWindow()
@@ -448,19 +448,19 @@ namespace TotalSecurity.Views
 			this.protectionToggle.Enabled = true;
 		}
 
-		private bool IsLanguageMatch(LanguageRecord e)
+		private bool IsLanguageMatch(LanguageViewItem e)
 		{
 			return e.GetLanguageId() == SelectedLanguage.GetLanguageId();
 		}
 
-		private static bool IsCurrentLangAbv(LanguageInfo e)
+		private static bool IsCurrentLangAbv(ServiceSettings e)
 		{
-			return e.GetKey() == RegionCatalog.Settings.LangAbv;
+			return e.GetTitle() == RegionCatalog.Settings.LangAbv;
 		}
 
-		private static bool IsEnglishLanguage(LanguageInfo e)
+		private static bool IsEnglishLanguage(ServiceSettings e)
 		{
-			return e.GetKey() == "en";
+			return e.GetTitle() == "en";
 		}
 
 		private void ShowClientServiceError()
@@ -556,7 +556,7 @@ namespace TotalSecurity.Views
 		{
 			// Case-insensitive substring test, so "windows 10" matches an OS name of "Microsoft
 			// Windows 10 Pro".
-			return AppHost.SystemInfo.OS.ToLower().Contains(e.ToLower());
+			return AppHost.HardwareDetails.OS.ToLower().Contains(e.ToLower());
 		}
 
 		private void UpdateTrialAndPhoneInfo()
@@ -564,7 +564,7 @@ namespace TotalSecurity.Views
 			// Any registration state other than Registered, not only an unregistered one, is shown
 			// as a trial.
 			this.IsTrialVersion = (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
-			this.IsShowPhoneNumber = AppHost.IsPhoneSupportVisible();
+			this.IsShowPhoneNumber = AppHost.IsSupportPhoneAvailable();
 			this.TelephoneNumber = RegionCatalog.GetSupportPhoneNumber();
 			this.TelephoneTooltipText = string.Format(StringResources.GetString("IDS_TOOLTIP_TELPEHONE_NUMBER"), RegionCatalog.GetSupportPhoneNumber(), AppHost.GetSupportHours());
 		}
@@ -684,11 +684,28 @@ namespace TotalSecurity.Views
 			Application.Current.Shutdown();
 		}
 
+		private static Action<cInfectedItemData> EnableItemHandler;
+
+		private static Func<LsDevice, bool> MatchDeviceHandler;
+
+		private static Func<AppEntry, bool> IsConnectedFilter;
+
 		private sealed class LoaderContext
 		{
 			public MainWindowViewModel viewModel;
 
 			public string displayText;
+
+			public void ShowLoader()
+			{
+				this.viewModel.LoaderDisplayText = this.displayText;
+				this.viewModel.IsVisibleLoader = true;
+			}
+
+			public void HideLoader()
+			{
+				this.viewModel.IsVisibleLoader = false;
+			}
 		}
 
 		private sealed class OnAccessBatch
@@ -697,11 +714,11 @@ namespace TotalSecurity.Views
 
 			public bool CollectOnAccessItem(cInfectedItemData e)
 			{
-				// Unticked on-access items are recorded as Skip, not dropped, so the batch keeps
+				// Unticked on-access items are recorded as Skipped, not dropped, so the batch keeps
 				// one record per item.
 				this.collectedItems.Add(new cOnAccessInfectedItemData
 				{
-					ActionPerformed = (e.IsSelected ? cEnums.eActionToPerform.Clean : cEnums.eActionToPerform.Skip),
+					ActionPerformed = (e.IsSelected ? cEnums.eActionToPerform.Cleaned : cEnums.eActionToPerform.Skipped),
 					FilePath = e.FilePath,
 					Infectedby = e.Infectedby,
 					ScanArea = cEnums.eScanAreas.OnAccess
@@ -713,9 +730,9 @@ namespace TotalSecurity.Views
 
 		private sealed class LanguageChangeContext
 		{
-			public LanguageRecord language;
+			public LanguageViewItem language;
 
-			public bool IsLanguageMatchWf(LanguageInfo e)
+			public bool IsLanguageMatchWf(ServiceSettings e)
 			{
 				// The language kind is compared by its numeric value against the record's id, so
 				// the two numberings must agree.
@@ -739,10 +756,10 @@ namespace TotalSecurity.Views
 				if (Application.Current.Windows.OfType<TrayAccessCleanedWindow>().Count<TrayAccessCleanedWindow>() == 0)
 				{
 					this.owner.cleanedItemCount = 0;
-					this.owner.cleanedWindow = new TrayAccessCleanedWindow();
-					this.owner.cleanedWindowModel = (TrayAccessCleanedViewModel)this.owner.cleanedWindow.DataContext;
+					this.owner.accessCleanedWindow = new TrayAccessCleanedWindow();
+					this.owner.cleanedWindowModel = (TrayAccessCleanedViewModel)this.owner.accessCleanedWindow.DataContext;
 					this.owner.cleanedWindowModel.AddCloseHandler(new EventHandler(this.owner.OnMainWindowEvent));
-					this.owner.cleanedWindow.Show();
+					this.owner.accessCleanedWindow.Show();
 				}
 				if (MainWindowViewModel.CleanedItemsReporter<T>.IsQuarantinedFilter == null)
 				{
@@ -774,7 +791,7 @@ namespace TotalSecurity.Views
 					{
 						IsSelected = true,
 						FilePathTrim = LegalDocuments.TrimText(matcher.item.FilePath, 50),
-						oExtensionType = RegionCatalog.Helper.GetExtensionType(matcher.item.FilePath),
+						oExtensionType = RegionCatalog.Helper.GetFileExtensionType(matcher.item.FilePath),
 						oFinalStatus = cEnums.eActionToPerform.Quarantine,
 						Infectedby = matcher.item.Infectedby,
 						FilePath = matcher.item.FilePath
@@ -895,9 +912,9 @@ namespace TotalSecurity.Views
 			public bool CopyInfectedItem(cInfectedItemData e)
 			{
 				cInfectedItemData copy = new cInfectedItemData();
-				// Unticked items become Ignore here, not Skip as in the on-access batch. Every
+				// Unticked items become Ignored here, not Skipped as in the on-access batch. Every
 				// item is copied, whether ticked or not.
-				copy.ActionPerformed = (e.IsSelected ? cEnums.eActionToPerform.Clean : cEnums.eActionToPerform.Ignore);
+				copy.ActionPerformed = (e.IsSelected ? cEnums.eActionToPerform.Cleaned : cEnums.eActionToPerform.Ignored);
 				copy.FilePath = e.FilePath;
 				copy.Infectedby = e.Infectedby;
 				copy.InfectedItemStatus = e.InfectedItemStatus;

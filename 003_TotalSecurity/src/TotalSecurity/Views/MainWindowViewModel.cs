@@ -22,7 +22,7 @@ namespace TotalSecurity.Views
         /// screenId and discountLevel are passed only by the two in-app purchase screens. Any
         /// failure is logged and never rethrown.
         /// </summary>
-        internal void ChangeScreen(ScreenAction screen, bool showDialog, object parameter, ProtectionEnums.PageFlags pageFlags, ProtectionEnums.PageOptions pageOptions, ScreenId screenId, DiscountLevel discountLevel)
+        internal void ChangeScreen(ScreenAction screen, bool showDialog, object parameter, ProtectionEnums.PageFlags pageFlags = ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions pageOptions = ProtectionEnums.PageOptions.None, ScreenId screenId = ScreenId.PlanScreen, DiscountLevel discountLevel = DiscountLevel.Unknown)
         {
             try
             {
@@ -194,7 +194,7 @@ namespace TotalSecurity.Views
                     // back to this class.
                     this.SettingsView = new SettingsView();
                     this.SettingsViewModel = (SettingsViewModel)this.SettingsView.DataContext;
-                    this.SettingsViewModel.edu(new EventHandler(this.OnMainWindowEvent));
+                    this.SettingsViewModel.RegisterMainWindowHandler(this.OnMainWindowEvent);
                     this.SettingsViewModel.hhk.RunWorkerAsync();
                     this.ShowScreen(WindowView.Settings, pageFlags, ProtectionEnums.PageOptions.None, ScreenId.PlanScreen, DiscountLevel.Unknown);
                     break;
@@ -369,18 +369,18 @@ namespace TotalSecurity.Views
                 bool flag = alignment == ProtectionEnums.ItemAlignment.Left;
                 if (flag)
                 {
-                    this.ActionCenterView.hml(ProtectionEnums.ItemAlignment.Left);
+                    this.ActionCenterView.SetItemAlignment(ProtectionEnums.ItemAlignment.Left);
                 }
                 else
                 {
                     bool flag2 = alignment == ProtectionEnums.ItemAlignment.Right;
                     if (flag2)
                     {
-                        this.ActionCenterView.hml(ProtectionEnums.ItemAlignment.Right);
+                        this.ActionCenterView.SetItemAlignment(ProtectionEnums.ItemAlignment.Right);
                     }
                     else
                     {
-                        this.ActionCenterView.hml(ProtectionEnums.ItemAlignment.Center);
+                        this.ActionCenterView.SetItemAlignment(ProtectionEnums.ItemAlignment.Center);
                     }
                 }
             }
@@ -399,13 +399,13 @@ namespace TotalSecurity.Views
         {
             try
             {
-                AppHost.cuz = false;
+                AppHost.StartMinimized = false;
                 bool flag = this.trayIcon != null;
                 if (flag)
                 {
                     this.trayIcon.Text = RegionCatalog.GetProductName();
                 }
-                AppHost.cur = false;
+                AppHost.IsMinimizedToTray = false;
                 WindowUtils.ShowMainWindowAndDialogs();
                 object dataContext = App.mainWindow.DataContext;
                 bool flag2 = dataContext != null;
@@ -499,7 +499,7 @@ namespace TotalSecurity.Views
                                     this.ContinueScanCommand(null);
                                     // The abort prompt names the scan type taken from the global
                                     // scan settings.
-                                    string text = string.Format(StringResources.GetString("IDS_SCAN_ABORT_DESCRIPTION"), StringResources.GetString(EnumHelper.cfh(RegionCatalog.Settings.oScanSettings.ScanType)));
+                                    string text = string.Format(StringResources.GetString("IDS_SCAN_ABORT_DESCRIPTION"), StringResources.GetString(EnumHelper.GetDescription(RegionCatalog.Settings.oScanSettings.ScanType)));
                                     DialogResult dialogResult = DialogNotifier.ShowDialog(StringResources.GetString("IDS_SCAN_ABORT_TITLE"), text, MessageButtons.YesNo, false, false);
                                     bool flag4 = dialogResult == DialogResult.Yes;
                                     if (flag4)
@@ -534,22 +534,12 @@ namespace TotalSecurity.Views
                                     bool flag6 = RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered;
                                     if (flag6)
                                     {
-                                        // Both predicate delegates are created on first use and
-                                        // reused after that.
-                                        if (SelectedItemPredicate == null)
-                                        {
-                                            SelectedItemPredicate = new Func<cInfectedItemData, bool>(IsExcludedOrQuarantined);
-                                        }
                                         // RemoveFiles compares two counts over the same list. When
                                         // they are equal, only the OK message shows and nothing is
                                         // cleaned. For example, 0 and 0 or 4 and 4 give the
                                         // message, while 2 and 5 lead to the clean prompt.
-                                        int num = this.ScanProgress.lstItems.Where(SelectedItemPredicate).Count();
-                                        if (ItemPredicate == null)
-                                        {
-                                            ItemPredicate = new Func<cInfectedItemData, bool>(IsSelectedItem);
-                                        }
-                                        int num2 = this.ScanProgress.lstItems.Where(ItemPredicate).Count();
+                                        int num = this.ScanProgress.lstItems.Where(IsExcludedOrQuarantined).Count();
+                                        int num2 = this.ScanProgress.lstItems.Where(IsSelectedItem).Count();
                                         bool flag7 = num == num2;
                                         if (flag7)
                                         {

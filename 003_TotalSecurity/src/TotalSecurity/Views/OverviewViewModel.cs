@@ -17,6 +17,7 @@ namespace TotalSecurity.Views
     private string recommendedAction;
     private bool isScanPerformed;
     private bool isDatabaseUptoDate;
+    private bool isHitVisableButton;
     private string realTimeProtection;
     private string infectionFound;
     private string protectionUpdate;
@@ -42,7 +43,7 @@ namespace TotalSecurity.Views
     private string noOfSignature;
     private string dbVersion;
     /// <summary>
-    /// When true, the next shields run leaves AppHost.cuy untouched. That run then clears the flag.
+    /// When true, the next shields run leaves AppHost.IsWebScanRunning untouched. That run then clears the flag.
     /// </summary>
     public bool IsRestartPending;
     public System.ComponentModel.BackgroundWorker ShieldsWorker;
@@ -63,7 +64,7 @@ namespace TotalSecurity.Views
         this.IsDatabaseUptoDate = false;
         this.sUSB_Font = "á";
         // When jyp() returns false, firewall, USB and live update are switched on and saved to
-        // AppHost.csv. The lines below then reload every switch from AppHost.csv, so the stored
+        // RegionCatalog.Settings. The lines below then reload every switch from RegionCatalog.Settings, so the stored
         // values always win.
         if (!this.jyp())
         {
@@ -126,6 +127,20 @@ namespace TotalSecurity.Views
       {
         this.isScanPerformed = value;
         this.OnPropertyChanged("IsScanPerformed");
+      }
+    }
+
+    /// <summary>Whether the shield switches take clicks; off while a shield change runs.</summary>
+    public bool IsHitVisableButton
+    {
+      get
+      {
+        return this.isHitVisableButton;
+      }
+      set
+      {
+        this.isHitVisableButton = value;
+        this.OnPropertyChanged("IsHitVisableButton");
       }
     }
 
@@ -542,7 +557,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        ((ViewModelBase) this).__na676d695d68478e91561638a((object) UiEnums.ScanView.QuickScan, (object) null);
+        this.ChangeView((object) UiEnums.ScanView.QuickScan, (EventArgs) null);
       }
       catch (System.Exception ex)
       {
@@ -642,7 +657,7 @@ namespace TotalSecurity.Views
         // days stays 0 in both NO_DB branches because IsProtectionOutDated only fills it in its
         // own, later branch.
         int days = 0;
-        if (!RegionCatalog.Registration.GetDetails().IsRegistered)
+        if (!RegionCatalog.Registration.GetDetails().GetIsRegistered())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.PRODUCT_EXPIRED;
@@ -668,7 +683,7 @@ namespace TotalSecurity.Views
                 this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_FREETRIAL"), (object) f);
             }
             else
-              this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+              this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
           }
           else if (f > 0)
           {
@@ -678,7 +693,7 @@ namespace TotalSecurity.Views
               this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_TRIAL"), (object) f);
           }
           else
-            this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) AppHost.ctd.DisplayOS);
+            this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
           // For unregistered users this replaces the yellow set above, so any infection count
           // above zero shows red.
           if (f > 0)
@@ -690,77 +705,77 @@ namespace TotalSecurity.Views
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.NO_DB;
-          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) days);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) days);
         }
         else if (f > 0)
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionFoundRed;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.ITEM_FOUND;
-          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
         }
         else if (this.IsDatabaseUpdateAvailable())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.NO_DB;
-          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) days);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) days);
         }
         else if (this.IsProtectionOutDated(ref days))
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.DB_OUTDATED;
-          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) days);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) days);
           AppGlobals.Config.ExecuteWscCommand();
         }
         else if (!e)
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.ONACCESS_OFF;
-          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
         }
         else if (!RegionCatalog.Settings.FireWallOn && !this.IsFreeTrialUser())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.FIREWALL_OFF;
-          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
         }
         else if (!RegionCatalog.Settings.oUpdateSettings.AutoUpdate && !this.IsFreeTrialUser())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.DBPROTECTION;
-          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
         }
         else if (!this.IsScanCompleted())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.QUICKSCAN;
-          this.OSName = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
           this.MainButtonText = StringResources.GetString("IDS_SCANNOW");
         }
         else
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionNotFoundGreen;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.SECURE;
-          string str = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfi()), (object) AppHost.ctd.DisplayOS);
+          string str = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
           cLastScanSettings lastScanDetails = RegionCatalog.Settings.GetLastScanDetails();
-          // The alternate cfg() text is used only when the last scan had at least one error and
+          // The LocalizedString text is used only when the last scan had at least one error and
           // every error equals the cleaned plus excluded items. A null result keeps the default
           // text.
           if (lastScanDetails != null && lastScanDetails.TotalErrorCount >= 1 && lastScanDetails.TotalErrorCount == lastScanDetails.CleanTotalCount + lastScanDetails.ExcludeCount)
-            str = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) AppHost.ctd.DisplayOS);
+            str = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
           this.OSName = str;
           this.MainButtonText = StringResources.GetString("IDS_SCANNOW");
         }
-        // With one infection the title uses the cfg() text; with any other count it uses cfh().
-        // Every non-infection alert takes cfh() formatted with the display OS.
+        // With one infection the title uses the LocalizedString text; with any other count its StringValue.
+        // Every non-infection alert takes its StringValue formatted with the display OS.
         if (this.oProductStatus == ProtectionEnums.ProtectionAlert.ITEM_FOUND)
         {
           if (f == 1)
-            this.TitleStatus = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfg()), (object) f);
+            this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) f);
           else
-            this.TitleStatus = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfh()), (object) f);
+            this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<StringValueAttribute>(this.oProductStatus)), (object) f);
         }
         else
-          this.TitleStatus = string.Format(StringResources.GetString(((Enum) this.oProductStatus).cfh()), (object) AppHost.ctd.DisplayOS);
+          this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<StringValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
         // Centres TitleStatus in a field about 28 characters wide. For a 20-character title the
         // shortfall is 8, so it is padded left to 24 and right to 28. For 21 characters the
         // shortfall is 7, and 7 / 2 rounds down to 3, so the result is 24 then 27 wide. Titles of
@@ -775,7 +790,7 @@ namespace TotalSecurity.Views
         else
           ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).statusLabel.Text = this.TitleStatus;
         ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeShellSize();
-        AppHost.cuo = (int) this.eInfectionStatus;
+        AppHost.InfectionStatus = (int) this.eInfectionStatus;
         this.LoadDbVersion();
       }
       catch (System.Exception ex)
@@ -785,7 +800,7 @@ namespace TotalSecurity.Views
     }
 
     /// <summary>
-    /// Returns true only when the stored date parses and is more than the dsy("dbotdt") days old. e
+    /// Returns true only when the stored date parses and is more than the GetValue("dbotdt") days old. e
     /// receives the day count whenever the date parses, not only when it returns true. A missing
     /// key leaves e untouched. A date not in "MM-dd-yyyy" form throws, is logged, and returns
     /// false.
@@ -802,7 +817,7 @@ namespace TotalSecurity.Views
           // Both sides are dates at midnight, so TotalDays is a whole number. A future stored date
           // gives a negative count, which never exceeds the threshold.
           int int32 = System.Convert.ToInt32(System.DateTime.Now.Date.Subtract(dateTime.Date).TotalDays);
-          if (int32 > LegalDocuments.dsy<int>("dbotdt"))
+          if (int32 > LegalDocuments.GetValue<int>("dbotdt"))
             flag = true;
           e = int32;
         }
@@ -815,14 +830,14 @@ namespace TotalSecurity.Views
     }
 
     /// <summary>
-    /// Returns true when jpr() returns false. An exception is logged and reported as false.
+    /// Returns true when IsAutoUpdateLocked() returns false. An exception is logged and reported as false.
     /// </summary>
     private bool IsDatabaseMissing()
     {
       bool flag = false;
       try
       {
-        if (!AppHost.jpr())
+        if (!AppHost.IsAutoUpdateLocked())
           flag = true;
       }
       catch (System.Exception ex)
@@ -871,7 +886,7 @@ namespace TotalSecurity.Views
             this.ShieldsWorker.RunWorkerAsync((object) TotalSecurityEngine.Base.cEnumsAll.ShieldType.LIVEUPDATE);
             break;
           case ProtectionEnums.ProtectionAlert.ITEM_FOUND:
-            ((ViewModelBase) this).__na676d695d68478e91561638a((object) UiEnums.UiCommand.LoadResult, (object) null);
+            this.ChangeView((object) UiEnums.UiCommand.LoadResult, (EventArgs) null);
             break;
           case ProtectionEnums.ProtectionAlert.ONACCESS_OFF:
             this.IsAllowOnAccess = true;
@@ -880,7 +895,7 @@ namespace TotalSecurity.Views
           case ProtectionEnums.ProtectionAlert.PRODUCT_EXPIRED:
             // All three upgrade entry points set cvw to their own source value before calling fae:
             // FixNow, Recommended and Status.
-            AppHost.cvw = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource.From_OverViewFixNow;
+            AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewFixNow;
             this.fae((object) null);
             break;
           case ProtectionEnums.ProtectionAlert.FIREWALL_OFF:
@@ -991,10 +1006,10 @@ namespace TotalSecurity.Views
       {
         ShieldsWorkStepContext step = new ShieldsWorkStepContext();
         step.Context = context;
-        // When IsRestartPending is set, AppHost.cuy is left alone for this run. The flag is always
+        // When IsRestartPending is set, AppHost.IsWebScanRunning is left alone for this run. The flag is always
         // cleared, so it affects only one run.
         if (!this.IsRestartPending)
-          AppHost.cuy = true;
+          AppHost.IsWebScanRunning = true;
         this.IsRestartPending = false;
         // ShowNotices set to false suppresses the loader here and the service-pack dialog below.
         // The completed handler sets it back to true.
@@ -1038,7 +1053,7 @@ namespace TotalSecurity.Views
                 // Turning the firewall on requires this check to pass. If it fails, the optional
                 // dialog can open the returned URL, the switch is reverted, and the run ends
                 // without applying shield settings.
-                if (!this.scanUtils.CheckServicePack1Installed(ref longDescription, ref appImageURL))
+                if (!this.scanUtils.IsServicePack1Installed(ref longDescription, ref appImageURL))
                 {
                   if (this.ShowNotices && DialogNotifier.ShowDialogPopUp(StringResources.GetString("IDS_APPNAME"), longDescription, MessageButtons.YesNo, false, false) == DialogResult.Yes)
                     System.Diagnostics.Process.Start(appImageURL);
@@ -1063,14 +1078,14 @@ namespace TotalSecurity.Views
                 DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.RevertLiveUpdateAndShowNag));
                 return;
               }
-              // The flag is written to both AppHost.csv.AutoUpdate and oUpdateSettings before the
+              // The flag is written to both RegionCatalog.Settings.AutoUpdate and oUpdateSettings before the
               // settings are saved.
               RegionCatalog.Settings.AutoUpdate = this.IsAllowLiveUpdate;
               RegionCatalog.Settings.oUpdateSettings.AutoUpdate = this.IsAllowLiveUpdate;
               RegionCatalog.Settings.SetUpdateSettings(RegionCatalog.Settings.oUpdateSettings);
               // The value passed is 1 when auto update is on and 3 when it is off. diq() runs only
               // when SetWSCStatus returns true.
-              if (RegionCatalog.Settings.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AutoUpdate, RegionCatalog.Settings.AutoUpdate ? 1 : 3))
+              if (RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.protectionUpdSubStatus, RegionCatalog.Settings.AutoUpdate ? 1 : 3))
                 AppGlobals.Config.ExecuteWscCommand();
               break;
             case TotalSecurityEngine.Base.cEnumsAll.ShieldType.USBPROTECTION:
@@ -1101,9 +1116,9 @@ namespace TotalSecurity.Views
     {
       try
       {
-        // cuy is cleared only when neither cuw nor cux is set.
-        if (!AppHost.cuw && !AppHost.cux)
-          AppHost.cuy = false;
+        // IsWebScanRunning is cleared only when neither IsShieldsBusy nor IsFirewallBusy is set.
+        if (!AppHost.IsShieldsBusy && !AppHost.IsFirewallBusy)
+          AppHost.IsWebScanRunning = false;
         if (this.ShowNotices)
         {
           ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
@@ -1128,8 +1143,8 @@ namespace TotalSecurity.Views
       {
         StartShieldsContext context = new StartShieldsContext();
         context.Owner = this;
-        // Unlike the shield-update run, this sets cuy every time and ignores IsRestartPending.
-        AppHost.cuy = true;
+        // Unlike the shield-update run, this sets IsWebScanRunning every time and ignores IsRestartPending.
+        AppHost.IsWebScanRunning = true;
         // The loader is shown only when the argument is the boolean true. Null or any other value
         // skips it.
         if (f.Argument != null && f.Argument is bool && (bool) f.Argument)
@@ -1141,7 +1156,7 @@ namespace TotalSecurity.Views
         string appImageURL = string.Empty;
         // ApplyOnAccessAndEnableFirewall has just turned the firewall switch on. When the check
         // fails, ResetFirewallSwitch turns it back off, so this check must come after that step.
-        if (this.scanUtils.CheckServicePack1Installed(ref longDescription, ref appImageURL))
+        if (this.scanUtils.IsServicePack1Installed(ref longDescription, ref appImageURL))
           DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.foq));
         else
           DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ResetFirewallSwitch));
@@ -1163,8 +1178,8 @@ namespace TotalSecurity.Views
     {
       try
       {
-        if (!AppHost.cuw && !AppHost.cux)
-          AppHost.cuy = false;
+        if (!AppHost.IsShieldsBusy && !AppHost.IsFirewallBusy)
+          AppHost.IsWebScanRunning = false;
         ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
         this.IsHitVisableButton = true;
         ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = true;
@@ -1231,7 +1246,7 @@ namespace TotalSecurity.Views
       try
       {
         // Must run before ApplyDisabledShields. That step copies the IsAllow fields into
-        // AppHost.csv, and it relies on this step having set them all to false.
+        // RegionCatalog.Settings, and it relies on this step having set them all to false.
         DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.DisableShieldSwitches));
         DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ApplyDisabledShields));
         MemoryTrimmer.TrimMemory();
@@ -1257,7 +1272,7 @@ namespace TotalSecurity.Views
         }
         else
         {
-          AppHost.cvw = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource.From_OverViewRecommended;
+          AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewRecommended;
           this.fae((object) null);
         }
       }
@@ -1271,7 +1286,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        AppHost.cvw = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource.From_OverViewStatus;
+        AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewStatus;
         this.fae((object) null);
       }
       catch (System.Exception ex)
@@ -1394,7 +1409,7 @@ namespace TotalSecurity.Views
     }
 
     /// <summary>
-    /// Unlike the other Revert methods, this one also writes the reverted value to AppHost.csv.
+    /// Unlike the other Revert methods, this one also writes the reverted value to RegionCatalog.Settings.
     /// </summary>
     private void RevertFirewallAndShowNag()
     {
@@ -1451,7 +1466,7 @@ namespace TotalSecurity.Views
     private static void ApplyAllShieldSettings()
     {
       RegionCatalog.Settings.SetAllShieldSettings();
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).SetWebProtectionVisibility(AppHost.cvt);
+      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).SetWebProtectionVisibility(AppHost.WebProtectionVisibility);
     }
 
     private void ShowStartLoader()

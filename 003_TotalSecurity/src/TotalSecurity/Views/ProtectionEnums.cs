@@ -28,6 +28,30 @@ namespace TotalSecurity.Views
 			InfectionNotFoundGreen = 4
 		}
 
+		/// <summary>How ChangeScreen opens a screen.</summary>
+		public enum PageFlags
+		{
+			None,
+			Unknown,
+			PanelAnimation,
+			SlideFromBottom,
+			MinimizeMaximize,
+			GenerateManually,
+			Account,
+			ACT_NONE,
+			ACT_APPLICATIONSCREEN
+		}
+
+		/// <summary>Which page of a screen ChangeScreen opens.</summary>
+		public enum PageOptions
+		{
+			None,
+			Unknown,
+			General,
+			OVERVIEW,
+			SlideFromBottom
+		}
+
 		public enum ItemAlignment
 		{
 			Unknown,

@@ -10,6 +10,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Settings;
+using TotalSecurityEngine.IPC;
 using TotalSecurity.Views.NG;
 using TotalSecurity.ViewModel.NG;
 
@@ -26,10 +27,10 @@ namespace TotalSecurity.Views
 
         private bool isDriverInstallPending;
 
-        private UpgradeCheckResult updateResult = UpgradeCheckResult.DBAvailable;
+        private UpdateStatus updateResult = UpdateStatus.DBAvailable;
         public Dictionary<string, bool> featureStates = new Dictionary<string, bool>();
 
-        private cEnumsAll.MenuTab SelectedMenuTab = cEnumsAll.MenuTab.Unknown;
+        private cEnumsAll.MainMenuTab SelectedMenuTab = cEnumsAll.MainMenuTab.None;
 
         /// <summary>
         /// Store the MainMenuTabIndex
@@ -80,7 +81,7 @@ namespace TotalSecurity.Views
         /// <summary>
         /// Store the offer type value
         /// </summary>
-        private cEnumsAll.OfferType offerType;
+        private cEnumsAll.OfferKind offerType;
 
         /// <summary>
         /// Store the IsShowRecommendedButton value
@@ -144,7 +145,19 @@ namespace TotalSecurity.Views
 
         private ThirdStateHandler thirdHandlers;
 
+        public delegate void NavigationRequestedHandler(AppStatusResponse response);
+
+        public delegate void StatusChangedHandler(ulong connectionId);
+
+        public delegate void FirstStateHandler(ulong connectionId, int status);
+
+        public delegate void SecondStateHandler(ulong connectionId, int status);
+
+        public delegate void ThirdStateHandler(wcfUSBProgress progress);
+
         private bool isTrialVersion;
+
+        private bool isRegisteredVersion;
 
         private int itemCount;
 
@@ -166,11 +179,11 @@ namespace TotalSecurity.Views
 
         private BindingList<AppEntry> networkConnectionNames;
 
-        public InfectedItemStore settingsModel = new InfectedItemStore();
+        public DataSerializer settingsModel = new DataSerializer();
 
         public DriverScanner scanModel = new DriverScanner();
 
-        private ProcessHelper firewallInstaller = new ProcessHelper();
+        private ScanUtils firewallInstaller = new ScanUtils();
 
         public int impressionCount = 5;
 
@@ -228,25 +241,25 @@ namespace TotalSecurity.Views
 
         private BackgroundWorker finishWorker;
 
-        private TrayMenuItem protectionToggle;
+        private StyledMenuItem protectionToggle;
 
-        private TrayMenuItem cleanButtonControl;
+        private StyledMenuItem cleanButtonControl;
 
-        private TrayMenuItem scanTypeTwoItem;
+        private StyledMenuItem scanTypeTwoItem;
 
-        private TrayMenuItem reportButtonControl;
+        private StyledMenuItem reportButtonControl;
 
-        private TrayMenuItem logsItem;
+        private StyledMenuItem logsItem;
 
-        private TrayMenuItem headerItem;
+        private StyledMenuItem headerItem;
 
-        private TrayMenuItem checkUpdateItem;
+        private StyledMenuItem checkUpdateItem;
 
-        private TrayMenuItem openAppItem;
+        private StyledMenuItem openAppItem;
 
-        private TrayMenuItem aboutItem;
+        private StyledMenuItem aboutItem;
 
-        public TrayMenuItem statusLabel;
+        public StyledMenuItem statusLabel;
 
         private StatusServer statusServer;
 
@@ -339,6 +352,12 @@ namespace TotalSecurity.Views
         private OnAccessNotifierViewModel pendingFirewallNotification;
 
         private TrayAccessCleanedWindow accessCleanedWindow;
+
+        private TrayAccessCleanedViewModel cleanedWindowModel;
+
+        private int cleanedItemCount;
+
+        private Dictionary<string, bool> detectedDrives = new Dictionary<string, bool>();
 
         private UpdaterModel updaterModel;
 
@@ -568,7 +587,7 @@ namespace TotalSecurity.Views
             }
         }
 
-        public cEnumsAll.OfferType oOfferType
+        public cEnumsAll.OfferKind oOfferType
         {
             get
             {
@@ -863,6 +882,19 @@ namespace TotalSecurity.Views
             }
         }
 
+        public bool IsRegisteredVersion
+        {
+            get
+            {
+                return isRegisteredVersion;
+            }
+            set
+            {
+                isRegisteredVersion = value;
+                OnPropertyChanged("IsRegisteredVersion");
+            }
+        }
+
         public MainWindowViewModel()
         {
             try
@@ -871,35 +903,35 @@ namespace TotalSecurity.Views
                 IsShowSetting = true;
                 this.SetIsBusy(true);
 
-                AppServices.IsBackgroundLaunch = false;
+                AppHost.StartMinimized = false;
                 lstNetworkConnectionName = new BindingList<AppEntry>();
                 this.GetIeVersion();
 
-                AppServices.CurrentDeploymentMode = GetActivationPlan();
-                screenHistory = AppServices.GetCommandLineArgs().ToList();
+                AppHost.ActivationPlan = GetActivationPlan();
+                screenHistory = App.commandLineArgs.ToList();
 
                 if (screenHistory.Contains("settelno"))
                 {
                     NUIDAppConfig.Initialize();
-                    AppServices.RegistrySettings.Load();
+                    RegionCatalog.Settings.GetGeneralSettings();
                     RunEmulator();
 
                     SetLanguageViaCommandLine oSetLanguageCmd = new SetLanguageViaCommandLine();
                     oSetLanguageCmd.SetTelephoneNumber();
 
-                    if (NetworkChecker.IsInternetAvailable())
+                    if (SizeFormatter.IsInternetAvailable())
                     {
-                        LoadFreeTrialPrice(AppServices.GetRewardedType(true).ToLower());
+                        LoadFreeTrialPrice(AppHost.GetCountryCode(true).ToLower());
                         upgradeChecker = new UpgradeManager();
                         UpgradeAllUrl();
                     }
 
-                    AppServices.Cleanup();
+                    AppHost.Cleanup();
                     ShutDownApplication(0);
                 }
                 else if (screenHistory.Contains("stplaunch") || screenHistory.Contains("rebootshow"))
                 {
-                    AppServices.IsBackgroundLaunch = true;
+                    AppHost.StartMinimized = true;
                     this.SetIsBusy(false);
                 }
 
@@ -907,13 +939,13 @@ namespace TotalSecurity.Views
                 {
                     if (screenHistory.Contains("bgshow"))
                     {
-                        AppServices.IsBackgroundLaunch = true;
+                        AppHost.StartMinimized = true;
                         this.SetIsBusy(false);
                     }
                     if (IsPpiBuild())
                     {
                         this.SetIsBusy(false);
-                        AppServices.IsBackgroundLaunch = true;
+                        AppHost.StartMinimized = true;
                     }
 
                     TrackSilentInstall();
@@ -924,12 +956,12 @@ namespace TotalSecurity.Views
                 {
                     NotifyResult dResult = NotifyResult.Cancel;
 
-                    if (AppServices.IsUninstallConfirmationRequired())
+                    if (AppHost.IsUninstallConfirmationRequired())
                     {
-                        if (AppServices.IsPhoneSupportEnabled())
-                            dResult = LicenseManager.Notifications.ShowNotification(NotificationManager.NotifierKind.Uninstall, cEnums.DiscountLevel.Unknown, null, null);
-                        else if (!AppServices.IsPhoneSupportHidden())
-                            dResult = LicenseManager.Notifications.ShowNotification(NotificationManager.NotifierKind.UninstallNoPhone, cEnums.DiscountLevel.Unknown, null, null);
+                        if (AppHost.IsSupportPhoneAvailable())
+                            dResult = LegalDocuments.Notifications.ShowNotification(NotificationManager.NotifierKind.Uninstall, cEnums.DiscountLevel.Unknown, null, null);
+                        else if (!AppHost.IsPhoneSupportHidden())
+                            dResult = LegalDocuments.Notifications.ShowNotification(NotificationManager.NotifierKind.UninstallNoPhone, cEnums.DiscountLevel.Unknown, null, null);
                     }
 
                     if (dResult == NotifyResult.Yes || dResult == NotifyResult.OkInformation)
@@ -941,15 +973,15 @@ namespace TotalSecurity.Views
                 }
                 else if (screenHistory.Contains("stby"))
                 {
-                    AppServices.StandbyMonitor.Refresh();
-                    if (AppServices.StandbyMonitor.Status != null && !AppServices.StandbyMonitor.Status.IsActive())
+                    AppHost.StandbyMonitor.Refresh();
+                    if (AppHost.StandbyMonitor.Status != null && !AppHost.StandbyMonitor.Status.IsActive())
                     {
                         ShutDownApplication(0);
                     }
                     else
                     {
                         this.SetIsBusy(false);
-                        if (AppServices.CurrentDeploymentMode != cEnumsAll.DeploymentMode.OemPartner)
+                        if (AppHost.ActivationPlan != cEnumsAll.DeploymentMode.OemPartner)
                         {
                             ShowPlansClick(null);
                             ShutDownApplication(0);
@@ -959,20 +991,20 @@ namespace TotalSecurity.Views
                 else if (screenHistory.Contains("getdetails"))
                 {
                     NUIDAppConfig.Initialize();
-                    AppServices.RegistrySettings.Load();
+                    RegionCatalog.Settings.GetGeneralSettings();
                     RunEmulator();
 
                     SetLanguageViaCommandLine oSetLanguageCmd = new SetLanguageViaCommandLine();
                     oSetLanguageCmd.GetDetails();
 
-                    if (NetworkChecker.IsInternetAvailable())
+                    if (SizeFormatter.IsInternetAvailable())
                     {
-                        LoadFreeTrialPrice(AppServices.GetRewardedType(true).ToLower());
+                        LoadFreeTrialPrice(AppHost.GetCountryCode(true).ToLower());
                         upgradeChecker = new UpgradeManager();
                         UpgradeAllUrl();
                     }
 
-                    AppServices.Cleanup();
+                    AppHost.Cleanup();
                     ShutDownApplication(0);
                 }
                 else if (screenHistory.Contains("inselamppl"))
@@ -986,7 +1018,7 @@ namespace TotalSecurity.Views
                 }
                 else if (screenHistory.Contains("bgshow"))
                 {
-                    AppServices.IsBackgroundLaunch = true;
+                    AppHost.StartMinimized = true;
                     this.SetIsBusy(false);
                 }
                 else if (screenHistory.Contains("minimize"))
@@ -997,9 +1029,9 @@ namespace TotalSecurity.Views
                 {
                     try
                     {
-                        NetworkChecker.DeleteFileOrFolder(Path.Combine(Path.GetTempPath(), "appsecurity_toberst"));
+                        AppHost.DeleteFileOrFolder(Path.Combine(Path.GetTempPath(), "appsecurity_toberst"));
                         string sTempax = string.Empty;
-                        if (NetworkChecker.GetPlatform() == PlatformType.X64)
+                        if (Environment.Is64BitOperatingSystem)
                         {
                             sTempax = string.Format("{0}\\tscontexthelper64.dll", RegionCatalog.GetInstallPath());
                         }
@@ -1007,9 +1039,9 @@ namespace TotalSecurity.Views
                         {
                             sTempax = string.Format("{0}\\tscontexthelper32.dll", RegionCatalog.GetInstallPath());
                         }
-                        NetworkChecker.DeleteFileOrFolder(sTempax);
+                        AppHost.DeleteFileOrFolder(sTempax);
 
-                        NetworkChecker.DeleteFileOrFolder(RegionCatalog.GetInstallPath());
+                        AppHost.DeleteFileOrFolder(RegionCatalog.GetInstallPath());
 
                         Thread.Sleep(1000);
                         ShutDownApplication(0);
@@ -1040,8 +1072,8 @@ namespace TotalSecurity.Views
                         }
 
                         this.SetIsBusy(false);
-                        NetworkChecker.DeleteFileOrFolder(Path.Combine(Path.GetTempPath(), "appsecurity_aftupdt"));
-                        if (!RegionCatalog.TaskManager.IsScheduleTaskExists(AppServices.GetStartupTaskName()))
+                        AppHost.DeleteFileOrFolder(Path.Combine(Path.GetTempPath(), "appsecurity_aftupdt"));
+                        if (!RegionCatalog.TaskManager.IsScheduleTaskExists(RegionCatalog.GetStartupTaskName()))
                         {
                             ScheduleInfo oStartup = new ScheduleInfo();
                             oStartup.SetProgramPath(AppHost.GetUiExePath());
@@ -1093,7 +1125,7 @@ namespace TotalSecurity.Views
                 oMainWindowModel = new MainWindowModel();
                 LanguageViewItem __sLanguage = new LanguageViewItem();
                 __sLanguage.SetLanguageId((int)RegionCatalog.Settings.CurrentLanguage.GetKind());
-                __sLanguage.SetAbbreviation(RegionCatalog.Settings.CurrentLanguage.Abbreviation);
+                __sLanguage.SetAbbreviation(RegionCatalog.Settings.CurrentLanguage.GetTitle());
                 __sLanguage.SetFullName(RegionCatalog.Settings.CurrentLanguage.FullName);
                 this.SelectedLanguage = __sLanguage;
 
@@ -1250,23 +1282,20 @@ namespace TotalSecurity.Views
                 wscTimer.Enabled = false;
                 wscTimer.Interval = 5000;
 
-                #region Registration of Event from different class
-                Bootstrapper.AddStateChanged(new CommunicationProgressHandler(DisplayScanItem));
-                #endregion Registration of Event from different class
                 #endregion Timer
 
-                if (string.IsNullOrEmpty(AppServices.HardwareDetails.OS))
+                if (string.IsNullOrEmpty(AppHost.HardwareDetails.OS))
                 {
-                    AppServices.HardwareDetails = new HardwareInfo().GetAllSystemDetails2();
+                    AppHost.HardwareDetails = new HardwareInfo().GetAllSystemDetails2();
                 }
 
-                AppServices.IsModelBuild = LicenseManager.GetValue<int>("model") == 1;
+                AppHost.IsModelBuild = LegalDocuments.GetValue<int>("model") == 1;
 
                 RegionCatalog.Settings.GetAllSettings();
 
                 InitializeShellTrayForAnimation();
                 SelectedTab = 0;
-                TabMenuIdentitySow = RegionCatalog.GetRegistryValue<bool>("showidentity", 0);
+                TabMenuIdentitySow = RegionCatalog.GetRegistryValue<bool>("showidentity", false);
                 if (!PlansWorker.IsBusy)
                     PlansWorker.RunWorkerAsync();
 
