@@ -1531,6 +1531,14 @@ public sealed class ScanUtils
         return result;
     }
     /// <summary>
+    /// USB detection looks at removable and fixed drives; the system drive is not one to report.
+    /// </summary>
+    public bool IsDriveAllowed(string driveName)
+    {
+        return !string.Equals(Path.GetPathRoot(Environment.SystemDirectory), driveName, StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
     /// True when any PendingFileRenameOperations entry contains the marker "norterix_aftupdt"
     /// (case-sensitive). The value is a REG_MULTI_SZ, hence the string[] cast.
     /// </summary>

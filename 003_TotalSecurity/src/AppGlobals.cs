@@ -15,7 +15,11 @@ public static class AppGlobals
     /// <summary>The product's usage tracker.</summary>
     public static readonly UsageTracker Tracker = new UsageTracker();
 
+    /// <summary>The UI's host for the firewall service's answers (IFirewallResponse).</summary>
+    public static readonly ServiceConnector FirewallCallback = new ServiceConnector();
+
     private static bool callbacksOpen;
+    private static bool firewallCallbacksOpen;
 
     /// <summary>
     /// Asked before each request to a service: whether the UI's host for the scanner's
@@ -28,5 +32,15 @@ public static class AppGlobals
             callbacksOpen = ScannerCallback.Connect() == TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
         }
         return callbacksOpen;
+    }
+
+    /// <summary>As IsClientConnected, for the host of the firewall service's answers.</summary>
+    public static bool IsFirewallClientConnected(bool reconnect)
+    {
+        if (!firewallCallbacksOpen || reconnect)
+        {
+            firewallCallbacksOpen = FirewallCallback.ConnectToService() == TotalSecurityEngine.Base.cEnums.eErrorCodes.SUCCESS;
+        }
+        return firewallCallbacksOpen;
     }
 }

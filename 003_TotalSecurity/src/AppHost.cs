@@ -283,6 +283,32 @@ public static class AppHost
         return RegionCatalog.GetRegistryValue<short>("isfirstshow", 0) == 1;
     }
 
+    /// <summary>
+    /// The database was updated ("protupdatedate", MM-dd-yyyy) no more than "dbotdt" days ago, the
+    /// limit the overview uses.
+    /// </summary>
+    public static bool IsDatabaseUpToDate()
+    {
+        System.DateTime updated;
+        return System.DateTime.TryParseExact(RegionCatalog.GetRegistryValue<string>("protupdatedate", string.Empty), "MM-dd-yyyy", RegionCatalog.DateCulture, System.Globalization.DateTimeStyles.None, out updated)
+            && System.DateTime.Now.Date.Subtract(updated.Date).TotalDays <= RegionCatalog.GetRegistryValue<int>("dbotdt", 0);
+    }
+
+    /// <summary>Arguments the background database updates pass to the updater (none).</summary>
+    public static string ScheduledUpdateArguments = string.Empty;
+
+    /// <summary>The scan-result toast is re-armed while the install is at most this many days old.</summary>
+    public static int ToastInstallDays = 7;
+
+    /// <summary>
+    /// The after-install tracking address. The values the stored address takes are not known; it
+    /// is used as stored.
+    /// </summary>
+    public static string BuildTrackingUrl(string url, bool flag1, int number, string text1, string text2, bool flag2, string text3, bool flag3)
+    {
+        return url;
+    }
+
     /// <summary>The first database has been downloaded ("isdbdownloaded").</summary>
     public static bool IsDatabaseReady()
     {
@@ -350,7 +376,22 @@ public static class AppHost
         return RegionCatalog.GetServiceUrl() + "cdn/order";
     }
 
-    /// <summary>LegalDocuments' "model" value is 1.</summary>
+    /// <summary>The purchase page (also the uninstall prompt's buy button).</summary>
+    public static string GetUninstallBuyNowUrl()
+    {
+        return RegionCatalog.GetServiceUrl() + "buy";
+    }
+
+    /// <summary>
+    /// The buy buttons' action: opens the purchase page in the browser. The purchase is made on
+    /// that page; this changes no licence.
+    /// </summary>
+    public static void OpenBuyNow(object source)
+    {
+        System.Diagnostics.Process.Start(GetUninstallBuyNowUrl());
+    }
+
+    /// <summary>The registry value "model" is 1.</summary>
     public static bool IsModelBuild;
 
     /// <summary>Plan prices as LoadFreeTrialPrice found them.</summary>
@@ -358,6 +399,20 @@ public static class AppHost
     public static string PlanPrice;
     public static int PlanPriceState;
     public static bool IsHalfPlan;
+    /// <summary>The plan service's prices (LoadFreeTrialPrice) and the half-price plan's id.</summary>
+    public static TotalSecurityEngine.InAppSDK.PlanInfo PlanPrices;
+    public static int HalfPlanId;
+    /// <summary>Whether the purchase screens show the engine maker's logo; nothing in the code sets it.</summary>
+    public static bool ShowAviraLogo;
+
+    /// <summary>The in-app checkout (stubs/Checkout): whether the product was bought there.</summary>
+    public static TotalSecurity.Checkout.InAppCheckout InAppConfig = new TotalSecurity.Checkout.InAppCheckout();
+
+    /// <summary>Whether a buyer's order is due to be checked again; nothing in the code sets one.</summary>
+    public static bool IsTimeForRecheckPaddle()
+    {
+        return false;
+    }
     public static TotalSecurityEngine.Base.cEnumsAll.CheckoutKind Checkout;
 
     public static bool IsPresentationMode;

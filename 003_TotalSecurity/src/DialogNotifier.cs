@@ -538,7 +538,7 @@ public sealed class DialogNotifier
     /// Shows the offer dialog over the main window. Returns false on any exception, or if the
     /// delegate did not run.
     /// </summary>
-    internal static bool ShowOfferAppDialog(OfferAppInfo offer)
+    internal static bool ShowOfferAppDialog(ActDisplayModel offer)
     {
         OfferApp er = null;
         bool result = false;

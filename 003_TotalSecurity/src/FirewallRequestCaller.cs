@@ -62,7 +62,7 @@ public sealed class FirewallRequestCaller
 
             // Both the pipe client and the module service must be up. If either is not, nothing is
             // sent.
-            if (!AppGlobals.IsClientConnected(false) || !AppHost.IsServiceRunning(AppHost.FirewallServiceName))
+            if (!AppGlobals.IsFirewallClientConnected(false) || !AppHost.IsServiceRunning(AppHost.FirewallServiceName))
             {
                 RegionCatalog.Logger.LogInfo("Error -Firewall  Client service not able to start - returning!!");
                 rX.adq(rJ);
@@ -129,7 +129,7 @@ public sealed class FirewallRequestCaller
 
         try
         {
-            if (!AppGlobals.IsClientConnected(false))
+            if (!AppGlobals.IsFirewallClientConnected(false))
             {
 
                 RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
@@ -174,7 +174,7 @@ public sealed class FirewallRequestCaller
         try
         {
 
-            if (rF && !AppGlobals.IsClientConnected(false))
+            if (rF && !AppGlobals.IsFirewallClientConnected(false))
             {
 
                 RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");

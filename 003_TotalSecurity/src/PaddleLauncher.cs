@@ -32,7 +32,7 @@ public sealed partial class PaddleLauncher
                 else
                 {
 
-                    DialogNotifier.ShowDialog(AppHost.GetAppTitle(), StringResources.GetString("ID_PADDLE_PURCHASE_ALREADY_M"),
+                    DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("ID_PADDLE_PURCHASE_ALREADY_M"),
                     MessageButtons.OK, false, false);
                 }
             }
@@ -52,12 +52,13 @@ public sealed partial class PaddleLauncher
     {
         PaddleDialogState state = new PaddleDialogState();
         state.PurchaseSource = paddleType;
+        state.ScreenType = paddleScreenType;
 
         try
         {
             // The dashboard control is removed and the other windows are closed before the paddle
             // window goes to the application dispatcher, so it is not shown inside this call.
-            AppHost.DashboardPage.RemoveUserControl();
+            ((MainWindowViewModel)App.mainWindow.DataContext).RemoveUserControl();
             WindowUtils.CloseOtherWindows("MainWindowWindow", true);
 
             Dispatcher dispatcher = Application.Current.Dispatcher;
@@ -74,5 +75,12 @@ public sealed partial class PaddleLauncher
     private sealed partial class PaddleDialogState
     {
         public cEnums.DiscountLevel PurchaseSource;
+        public cEnumsAll.ScreenId ScreenType;
+
+        /// <summary>The purchase (in-app) screen of the main window.</summary>
+        public void ShowPaddleWindow()
+        {
+            ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnumsAll.ScreenAction.InAppScreen, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, ScreenType, PurchaseSource);
+        }
     }
 }

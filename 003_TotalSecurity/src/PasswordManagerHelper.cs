@@ -67,7 +67,7 @@ public static class PasswordManagerHelper
             string text = PasswordManagerHelper.ReadRegistryValue(extension, "");
             if (string.IsNullOrEmpty(text))
             {
-                LegalDocuments.dsz("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
+                LegalDocuments.OpenProductPage("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
             }
             else
             {
@@ -78,7 +78,7 @@ public static class PasswordManagerHelper
                 }
                 else
                 {
-                    LegalDocuments.dsz("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
+                    LegalDocuments.OpenProductPage("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
                 }
             }
         }

@@ -24,11 +24,11 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
         LoadLastScanSettings();
         // The English badge is the fallback, used whenever no language code is set.
         MoneyBackLogo = "pack://application:,,,/Resources/moneyback/money_back_en.png";
-        if (!string.IsNullOrEmpty(RegionCatalog.Settings.CurrentLanguage.GetLanguageCode()))
+        if (!string.IsNullOrEmpty(RegionCatalog.Settings.CurrentLanguage.GetTitle()))
         {
             // The code is lower-cased to build the resource name, so a code of "DE" gives
             // money_back_de.png. Nothing here checks that such a resource exists.
-            MoneyBackLogo = string.Format("pack://application:,,,/Resources/moneyback/money_back_{0}.png", RegionCatalog.Settings.CurrentLanguage.GetLanguageCode().ToLower());
+            MoneyBackLogo = string.Format("pack://application:,,,/Resources/moneyback/money_back_{0}.png", RegionCatalog.Settings.CurrentLanguage.GetTitle().ToLower());
         }
         // Copied once at construction; later changes on AppHost are not seen by this model.
         IsShowAviraLogo = AppHost.ShowAviraLogo;
@@ -512,7 +512,7 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
     {
         try
         {
-            LegalDocuments.ShowEula();
+            LegalDocuments.OpenEula();
         }
         catch (Exception ex)
         {
@@ -524,7 +524,7 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
     {
         try
         {
-            LegalDocuments.ShowPrivacyPolicy();
+            LegalDocuments.OpenPrivacyPolicy();
         }
         catch (Exception ex)
         {
@@ -610,12 +610,21 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
     {
         // The money-back page is opened with an empty first argument and Unknown for both enums,
         // so it carries no scan or activation state.
-        LegalDocuments.OpenAboutMoneyBack("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
+        LegalDocuments.OpenMoneyBackGuarantee("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
     }
 
     private sealed partial class ShowApplicationContext
     {
         public object Argument;
+
+        public void ShowApplication()
+        {
+            if (Argument is Window)
+            {
+                ((Window)Argument).Close();
+            }
+            ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
+        }
     }
 
     private sealed class RetryContext
@@ -638,6 +647,32 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
     private sealed partial class ActivateNowContext
     {
         public object Argument;
+
+        public void ShowActivateNow()
+        {
+            if (Argument is Window)
+            {
+                ((Window)Argument).Close();
+            }
+            ShowActivationScreen();
+        }
+    }
+
+    /// <summary>The main window, on its activation (key entry) screen.</summary>
+    private static void ShowActivationScreen()
+    {
+        ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
+        ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.ActivateNow, false, null, TotalSecurity.Views.ProtectionEnums.PageFlags.None, TotalSecurity.Views.ProtectionEnums.PageOptions.None, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+    }
+
+    /// <summary>Records the step that ended the prompt and closes a Window argument.</summary>
+    private static void EndPrompt(PurchaseDialogModel model, object argument, NotifyResult step)
+    {
+        model.CurrentStep = step;
+        if (argument is Window)
+        {
+            ((Window)argument).Close();
+        }
     }
 
     private sealed class GeneralSettingContext
@@ -660,6 +695,11 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
     {
         public List<object> Disposables;
         public object Argument;
+
+        public void BuyNow()
+        {
+            AppHost.OpenBuyNow(Argument);
+        }
     }
 
     private sealed class AlreadyPurchasedSliderContext
@@ -688,6 +728,11 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
     {
         public PurchaseDialogModel Model;
         public object Argument;
+
+        public void Close()
+        {
+            EndPrompt(Model, Argument, NotifyResult.Close);
+        }
     }
 
     private sealed class CloseApplicationContext
@@ -725,6 +770,13 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
     {
         public PurchaseDialogModel Model;
         public object Argument;
+
+        /// <summary>A buyer enters the key on the activation screen.</summary>
+        public void CheckPurchase()
+        {
+            EndPrompt(Model, Argument, NotifyResult.ActivateNow);
+            ShowActivationScreen();
+        }
     }
 
     private sealed class CloseSliderContext
@@ -749,11 +801,21 @@ public partial class PurchaseDialogModel : TotalSecurityEngine.Data.PropertyChan
     {
         public PurchaseDialogModel Model;
         public object Argument;
+
+        public void Cancel()
+        {
+            EndPrompt(Model, Argument, NotifyResult.Cancel);
+        }
     }
 
     private sealed partial class ContinueContext
     {
         public PurchaseDialogModel Model;
         public object Argument;
+
+        public void Continue()
+        {
+            EndPrompt(Model, Argument, NotifyResult.Yes);
+        }
     }
 }

@@ -215,6 +215,42 @@ public sealed partial class SliderUtils
     {
         public UserControl LoadedControl;
         public ContentControl Container;
+
+        public void FindNagControl()
+        {
+            LoadedControl = FirstControl("SliderGridNag");
+        }
+
+        public void FindSliderControl()
+        {
+            LoadedControl = FirstControl("SliderGrid");
+        }
+    }
+
+    /// <summary>The main window's panel of that name (SliderGrid, SliderGridNag).</summary>
+    private static Panel SliderPanel(string name)
+    {
+        return (Panel)TotalSecurity.Views.App.mainWindow.FindName(name);
+    }
+
+    private static UserControl FirstControl(string panelName)
+    {
+        foreach (object child in SliderPanel(panelName).Children)
+        {
+            if (child is UserControl)
+            {
+                return (UserControl)child;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>Shows the control alone in the panel.</summary>
+    private static void PlaceControl(string panelName, UserControl control)
+    {
+        Panel panel = SliderPanel(panelName);
+        panel.Children.Clear();
+        panel.Children.Add(control);
     }
 
     #endregion
@@ -254,6 +290,30 @@ public sealed partial class SliderUtils
         public SliderNagState State;
         public object PendingResult;
         public object PendingError;
+
+        public void LoadNagControl()
+        {
+            PlaceControl("SliderGridNag", State.Control);
+        }
+
+        public void LoadSliderControl()
+        {
+            PlaceControl("SliderGrid", State.Control);
+        }
+
+        /// <summary>The Close modes take the control away; the others show it.</summary>
+        public void ShowLoadedControl()
+        {
+            if (State.Mode == NagMode.Close || State.Mode == NagMode.CloseSlider)
+            {
+                SliderPanel("SliderGrid").Children.Remove(State.Control);
+                SliderPanel("SliderGridNag").Children.Remove(State.Control);
+            }
+            else
+            {
+                State.Control.Visibility = Visibility.Visible;
+            }
+        }
     }
 
     #endregion
@@ -263,6 +323,19 @@ public sealed partial class SliderUtils
     private sealed partial class WindowCloseState
     {
         public string WindowName;
+
+        /// <summary>Takes the slider or nag of that name out of the main window.</summary>
+        public void Close()
+        {
+            foreach (string panelName in new[] { "SliderGrid", "SliderGridNag" })
+            {
+                UserControl control = FirstControl(panelName);
+                if (control != null && control.Name == WindowName)
+                {
+                    SliderPanel(panelName).Children.Remove(control);
+                }
+            }
+        }
     }
 
     #endregion

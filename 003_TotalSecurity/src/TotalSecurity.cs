@@ -24,6 +24,15 @@ public sealed class ServiceConnection
 		return TotalSecurityEngine.Base.cEnums.eErrorCodes.FAILED;
 	}
 
+	/// <summary>Closes the callback host, so no more service calls arrive.</summary>
+	public void Disconnect()
+	{
+		if (this.client != null)
+		{
+			this.client.Host.Close();
+		}
+	}
+
 	private void OnServerFaulted(object e, EventArgs f)
 	{
 		RegionCatalog.Logger.LogInfo("Server in faulted State:", new object[]

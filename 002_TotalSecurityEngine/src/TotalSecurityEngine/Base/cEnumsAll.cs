@@ -268,6 +268,13 @@ namespace TotalSecurityEngine.Base
             ThankYouScreen
         }
 
+        /// <summary>The account page's form (AccountPageViewModel.AccountTypeShow).</summary>
+        public enum AccountScreenType
+        {
+            SignUp = 0,
+            SignIn
+        }
+
         /// <summary>The protection shields the overview shows.</summary>
         public enum ShieldType
         {

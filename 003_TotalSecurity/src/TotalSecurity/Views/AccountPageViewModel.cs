@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.ComponentModel;
 using System.Windows.Threading;
 using TotalSecurityEngine.Base;
+using TotalSecurity.Model.Common;
 using cEnums = TotalSecurityEngine.Base.cEnumsAll;
 
 namespace TotalSecurity.Views
@@ -39,7 +40,7 @@ namespace TotalSecurity.Views
 
         /// <summary>
         /// The screen opens on sign-up, with email alerts off and the privacy policy already
-        /// ticked. AppServices.IsProcessingProgress is raised here and cleared only on a successful
+        /// ticked. AppHost.IsActivationRunning is raised here and cleared only on a successful
         /// sign-in or sign-up, or in CloseMainApp.
         /// </summary>
         public AccountPageViewModel()
@@ -59,7 +60,7 @@ namespace TotalSecurity.Views
                 _SignInWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(RunWorkerCompletedSignIN);
                 IsEnableAllControls = true;
                 AccountTypeShow = cEnums.AccountScreenType.SignUp;
-                AppServices.IsProcessingProgress = true;
+                AppHost.IsActivationRunning = true;
                 this.SignUpText = StringResources.GetString("IDS_SIGNUP");
                 this.SignInText = StringResources.GetString("IDS_SIGNIN");
                 this.PageHeader = StringResources.GetString("IDS_SIGNUP");
@@ -96,7 +97,7 @@ namespace TotalSecurity.Views
             set
             {
                 _IsVisibleLoader = value;
-                RaisePropertyChenged("IsVisibleLoader");
+                OnPropertyChanged("IsVisibleLoader");
             }
         }
 
@@ -106,7 +107,7 @@ namespace TotalSecurity.Views
             set
             {
                 _IsEnableAllControls = value;
-                RaisePropertyChenged("IsEnableAllControls");
+                OnPropertyChanged("IsEnableAllControls");
             }
         }
 
@@ -116,7 +117,7 @@ namespace TotalSecurity.Views
             set
             {
                 _AccountTypeShow = value;
-                RaisePropertyChenged("AccountTypeShow");
+                OnPropertyChanged("AccountTypeShow");
             }
         }
 
@@ -126,7 +127,7 @@ namespace TotalSecurity.Views
             set
             {
                 _SignUpText = value;
-                RaisePropertyChenged("SignUpText");
+                OnPropertyChanged("SignUpText");
             }
         }
 
@@ -136,7 +137,7 @@ namespace TotalSecurity.Views
             set
             {
                 _SignInText = value;
-                RaisePropertyChenged("SignInText");
+                OnPropertyChanged("SignInText");
             }
         }
 
@@ -146,7 +147,7 @@ namespace TotalSecurity.Views
             set
             {
                 _PageHeader = value;
-                RaisePropertyChenged("PageHeader");
+                OnPropertyChanged("PageHeader");
             }
         }
         #endregion Property Implement
@@ -160,7 +161,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(DoWorkSignUp, CanSignUpCommand);
+                return new DelegateCommand(DoWorkSignUp, CanSignUpCommand);
             }
         }
 
@@ -168,7 +169,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(ShowSignUp, CanSignUp);
+                return new DelegateCommand(ShowSignUp, CanSignUp);
             }
         }
 
@@ -176,7 +177,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(ShowSignIn, CanSignIn);
+                return new DelegateCommand(ShowSignIn, CanSignIn);
             }
         }
 
@@ -184,7 +185,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(DoWorkSignIN, CanSignInCommand);
+                return new DelegateCommand(DoWorkSignIN, CanSignInCommand);
             }
         }
 
@@ -192,7 +193,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(CloseMainApp, CanClose);
+                return new DelegateCommand(CloseMainApp, CanClose);
             }
         }
 
@@ -200,7 +201,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(ForgotPasswordClick, CanForgotPasswordClick);
+                return new DelegateCommand(ForgotPasswordClick, CanForgotPasswordClick);
             }
         }
 
@@ -208,7 +209,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(LostFocusPassword, CanExecuteLostFocus);
+                return new DelegateCommand(LostFocusPassword, CanExecuteLostFocus);
             }
         }
         #endregion Implement Command
@@ -303,7 +304,7 @@ namespace TotalSecurity.Views
                 {
                     // My Account is shown only when the device count is exactly 1. A count of 0 or
                     // 2 hides it.
-                    short nDeviceInfo = AppServices.oMSDevice.GetDeviceCount();
+                    short nDeviceInfo = RegionCatalog.Registration.GetAccountFlag();
                     ((MainWindowViewModel)App.mainWindow.DataContext).IsShowMyAccount = nDeviceInfo == 1;
                     ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnums.ScreenAction.Overview, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnums.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
                 }
@@ -327,9 +328,9 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (AppServices.GetComputerCountryCode(true).ToLower() == "in" || AppServices.OSVersion.Major < 11)
+                if (AppHost.GetCountryCode(true).ToLower() == "in" || AppServices.OSVersion.Major < 11)
                 {
-                    RegionCatalog.Logger.LogError("Skipped Card Detail work : CC {0}", AppServices.GetComputerCountryCode(true).ToLower());
+                    RegionCatalog.Logger.LogError("Skipped Card Detail work : CC {0}", AppHost.GetCountryCode(true).ToLower());
                     this.RunWorkerCompletedDevice();
                     return;
                 }
@@ -338,7 +339,7 @@ namespace TotalSecurity.Views
                 // them fails, the normal device flow runs.
                 if (AppServices.oMSDevice.GetCpuArchitecture().ToCode() != 1
                  && AppServices.oMSDevice.ExpiryDate == null
-                 && AppServices.SubscriptionType == cEnums.DeploymentMode.newSubscription
+                 && AppHost.PlanAction == cEnums.DeploymentMode.newSubscription
                  && AppServices.IsTrialVisible)
                 {
                     ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnums.ScreenAction.FreeTrailInAppScreen, 
@@ -369,36 +370,36 @@ namespace TotalSecurity.Views
                 // handler then finds no result and leaves the form as it was.
                 if (!oAccountInfoError.IsAccpetPrivacyPolicy)
                 {
-                    MessageDialog2.ShowDialog(StringResources.GetString("IDS_SIGNUP"), StringResources.GetString("IDS_ACCEPT_PP"), MessageButtons.OK, true, false);
+                    DialogNotifier.ShowDialog(StringResources.GetString("IDS_SIGNUP"), StringResources.GetString("IDS_ACCEPT_PP"), MessageButtons.OK, true, false);
                     return;
                 }
-                AppServices.IsProcessingProgress = true;
+                AppHost.IsActivationRunning = true;
                 IsEnableAllControls = false;
                 IsVisibleLoader = true;
                 SignUpText = StringResources.GetString("IDS_WAIT_FOR_ISSUES");
 
                 AccountService.AccountResult oWLStatusResponse;
 
-                _AccountService.SignUpData = new SignUpRequest();
-                _AccountService.SignUpData.platform = 1;
-                // dvcrc is the ID generated from ComputerID, and dvsr is ComputerID itself. Both
+                _AccountService.RequestData = new OrderDetails();
+                _AccountService.RequestData.platform = 1;
+                // dvcrc is the CRC of the machine key, and dvsr is the key itself. Both
                 // describe the same machine.
-                _AccountService.SignUpData.dvcrc = Convert.ToString(MachineIdProvider.GenerateComputerID(AppServices.ComputerID));
-                _AccountService.SignUpData.dvnm = "Windows";
-                _AccountService.SignUpData.dvsr = Convert.ToString(AppServices.ComputerID);
-                _AccountService.SignUpData.eml = oAccountInfoError.Email;
-                _AccountService.SignUpData.osnm = AppServices.oMComputer.OS;
-                _AccountService.SignUpData.osver = NetworkChecker.GetOSVersion();
-                _AccountService.SignUpData.pwd = oAccountInfoError.Password;
-                _AccountService.SignUpData.fnm = oAccountInfoError.FirstName;
-                _AccountService.SignUpData.lnm = oAccountInfoError.LastName;
+                _AccountService.RequestData.dvcrc = Convert.ToString(BinarySerializer.GetCrc(SizeFormatter.GetMachineKey()));
+                _AccountService.RequestData.dvnm = "Windows";
+                _AccountService.RequestData.dvsr = SizeFormatter.GetMachineKey();
+                _AccountService.RequestData.eml = oAccountInfoError.Email;
+                _AccountService.RequestData.osnm = AppHost.HardwareDetails.OS;
+                _AccountService.RequestData.osver = RegionCatalog.GetOsVersion();
+                _AccountService.RequestData.pwd = oAccountInfoError.Password;
+                _AccountService.RequestData.fnm = oAccountInfoError.FirstName;
+                _AccountService.RequestData.lnm = oAccountInfoError.LastName;
                 // Converts the bool to a short: true gives 1 and false gives 0.
-                _AccountService.SignUpData.isnotification = Convert.ToInt16(oAccountInfoError.IsSendEmailAlert);
-                _AccountService.SignUpData.source = AppServices.GetSource();
-                _AccountService.SignUpData.campaign = AppServices.GetCampaign();
-                _AccountService.SignUpData.medium = AppServices.GetMedium();
-                _AccountService.SignUpData.pixel = AppServices.GetPixel();
-                _AccountService.SignUpData.trial_days = AppServices.TrialDays;
+                _AccountService.RequestData.isnotification = Convert.ToInt16(oAccountInfoError.IsSendEmailAlert);
+                _AccountService.RequestData.source = AppHost.GetSource();
+                _AccountService.RequestData.campaign = RegionCatalog.GetRegistryValue<string>("campaign", string.Empty);
+                _AccountService.RequestData.medium = RegionCatalog.GetRegistryValue<string>("medium", string.Empty);
+                _AccountService.RequestData.pixel = RegionCatalog.GetRegistryValue<string>("pixel", string.Empty);
+                _AccountService.RequestData.trial_days = AppServices.TrialDays;
 
                 oWLStatusResponse = _AccountService.Submit(AccountService.AccountRequest.SignUp);
                 if (oWLStatusResponse == AccountService.AccountResult.SUCCESS)
@@ -450,7 +451,7 @@ namespace TotalSecurity.Views
                     if (oWLStatusResponse == AccountService.AccountResult.SUCCESS)
                     {
                         #region UX Updates
-                        AppServices.IsProcessingProgress = false;
+                        AppHost.IsActivationRunning = false;
 
                         DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate ()
                         {                            
@@ -531,22 +532,22 @@ namespace TotalSecurity.Views
                 oAccountInfoError.ErrorMessage = string.Empty;
                 oAccountInfoError.ShowErrorMessage = false;
 
-                AppServices.IsProcessingProgress = true;
+                AppHost.IsActivationRunning = true;
                 SignInText = StringResources.GetString("IDS_WAIT_FOR_ISSUES");
                 IsVisibleLoader = true;
                 IsEnableAllControls = false;
                 AccountService.AccountResult oWLStatusResponse;
 
 
-                _AccountService.SignInData = new SignInRequest()
+                _AccountService.RequestData = new OrderDetails()
                 {
                     platform = 1,
-                    dvcrc = Convert.ToString(MachineIdProvider.GenerateComputerID(AppServices.ComputerID)),
+                    dvcrc = Convert.ToString(BinarySerializer.GetCrc(SizeFormatter.GetMachineKey())),
                     dvnm = "Windows",
-                    dvsr = AppServices.ComputerID,
+                    dvsr = SizeFormatter.GetMachineKey(),
                     eml = oAccountSignIN.Email,
-                    osnm = AppServices.oMComputer.OS,
-                    osver = NetworkChecker.GetOSVersion(),
+                    osnm = AppHost.HardwareDetails.OS,
+                    osver = RegionCatalog.GetOsVersion(),
                     pwd = oAccountSignIN.Password,
                 };
 
@@ -594,7 +595,7 @@ namespace TotalSecurity.Views
 
                     if (oWLStatusResponse == AccountService.AccountResult.SUCCESS)
                     {
-                        AppServices.IsProcessingProgress = false;
+                        AppHost.IsActivationRunning = false;
                         DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate ()
                         {                            
                             RunWorkerCompletedDeviceCardDetails();
@@ -632,7 +633,7 @@ namespace TotalSecurity.Views
                 {
                     ((MainWindowViewModel)App.mainWindow.DataContext).IsShowBackButton = true;
                 }
-                AppServices.IsProcessingProgress = false;
+                AppHost.IsActivationRunning = false;
                 // On a first run, closing this page still finishes the window load, passing true
                 // where the sign-in flow passes false.
                 if (IsFirstRun)
@@ -652,7 +653,7 @@ namespace TotalSecurity.Views
             {
                 // WebUri is joined to the path with no separator, so it has to end with a slash
                 // for the path to form correctly.
-                System.Diagnostics.Process.Start(string.Format("{0}Home/ForgotPassword", AppServices.WebUri));
+                System.Diagnostics.Process.Start(string.Format("{0}Home/ForgotPassword", RegionCatalog.GetServiceUrl()));
             }
             catch (System.Exception ex)
             {
@@ -709,6 +710,12 @@ namespace TotalSecurity.Views
         private sealed partial class CloseContext
         {
             public object Argument;
+
+            /// <summary>The close command's parameter is the account window.</summary>
+            public void HideWindow()
+            {
+                (this.Argument as Window)?.Hide();
+            }
         }
     }
 

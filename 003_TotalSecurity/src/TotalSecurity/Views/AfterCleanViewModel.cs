@@ -222,7 +222,7 @@ namespace TotalSecurity.Views
                 // changes.
                 AppHost.UpgradeSource = source;
 
-                this.TrackUpgradeClick(null);
+                AppHost.OpenBuyNow(null);
 
                 // This path needs the main window's DataContext to be a MainWindowViewModel. Any
                 // other type throws in the cast, and the exception is only logged below.
@@ -236,7 +236,7 @@ namespace TotalSecurity.Views
                 }
                 else
                 {
-                    this.OpenBuyNow(obj);
+                    AppHost.OpenBuyNow(obj);
                 }
             }
             catch (Exception exception)

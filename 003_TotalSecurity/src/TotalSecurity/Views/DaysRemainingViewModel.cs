@@ -167,7 +167,7 @@ namespace TotalSecurity.Views
             {
                 DispatcherHelper.Invoke(Application.Current.Dispatcher, () =>
                     {
-                        LegalDocuments.dtc("", cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
+                        LegalDocuments.OpenMoneyBackGuarantee("", cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
                     }
                 );
             }
@@ -182,20 +182,20 @@ namespace TotalSecurity.Views
             try
             {
                 // The source is set first so it is already in place when HandleBuyNow runs below.
-                AppHost.cvw = cEnumsAll.UpgradeFirstShowSource.From_CENTERDAYS;
+                AppHost.UpgradeShowSource = cEnumsAll.PromptOrigin.From_CENTERDAYS;
                 DispatcherHelper.Invoke(Application.Current.Dispatcher, () =>
                         {
                         }
                     );
 
-                if (!AppHost.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
-                    if (!AppHost.jps())
+                    if (!AppHost.IsExternalSetupInProgress())
                     {
                         ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
                     }
                     HandleBuyNow(null);
-                    if (AppHost.jpi())
+                    if (AppHost.IsPlanScreenEnabled())
                     {
                         ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
                         ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnumsAll.ScreenAction.ActivateNow, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);

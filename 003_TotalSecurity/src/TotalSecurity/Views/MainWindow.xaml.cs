@@ -576,14 +576,14 @@ namespace TotalSecurity.Views
         {
             try
             {
-                AccountLinkBuilder tmpJx = new AccountLinkBuilder();
+                AccountService tmpJx = new AccountService();
                 TotalSecurity.Model.Common.ResponseDetails Resdetail = new TotalSecurity.Model.Common.ResponseDetails();
-                tmpJx.cbr(ref Resdetail);
+                tmpJx.GetAccountDetails(ref Resdetail);
                 // The account page opens only when the response carries a non-empty eml. Otherwise
                 // the click does nothing visible and nothing is logged.
                 if (!string.IsNullOrEmpty(Resdetail.eml))
                 {
-                    string val = tmpJx.cbr(Resdetail.eml, false);
+                    string val = tmpJx.GetAccountLink(Resdetail.eml, false);
                     Process.Start(AppHost.GetAccountUrl(val));
                 }
                 tmpJx = null;
@@ -612,13 +612,13 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// fae(null) always runs. The ActivateNow screen follows only when IsPlanScreenEnabled() is true.
+        /// AppHost.OpenBuyNow(null) always runs. The ActivateNow screen follows only when IsPlanScreenEnabled() is true.
         /// </summary>
         public void BuyNowCommon()
         {
             try
             {
-                fae(null);
+                AppHost.OpenBuyNow(null);
 
                 if (AppHost.IsPlanScreenEnabled())
                 {
@@ -685,7 +685,7 @@ namespace TotalSecurity.Views
                 // InvalidCastException, which is logged, and purchaseNagViewModel keeps its
                 // previous value.
                 purchaseNagViewModel = (WindowPurchaseNagViewModel)purchaseNagView.DataContext;
-                purchaseNagViewModel.edu(new EventHandler(OnMainWindowEvent));
+                purchaseNagViewModel.RegisterMainWindowHandler(OnMainWindowEvent);
             }
             catch (Exception ex)
             {
@@ -740,23 +740,23 @@ namespace TotalSecurity.Views
         {
             try
             {
-                // Personal and Corporate both go to dsy and Team goes to dsz. Any other cxb value
+                // Personal and Corporate both go to the plans page and Team goes to the product page. Any other cxb value
                 // skips this step but still reaches the jpi() check below.
                 switch (AppHost.ActivationPlan)
                 {
                     case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Personal:
                         {
-                            LegalDocuments.dsy("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown, ii1i1i1IIlll.None);
+                            LegalDocuments.OpenPlanPage("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
                             break;
                         }
                     case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Team:
                         {
-                            LegalDocuments.dsz("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown, ii1i1i1IIlll.None);
+                            LegalDocuments.OpenProductPage("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
                             break;
                         }
                     case TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.Corporate:
                         {
-                            LegalDocuments.dsy("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown, ii1i1i1IIlll.None);
+                            LegalDocuments.OpenPlanPage("", TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown, ResultKind.Unknown);
                             break;
                         }
                 }

@@ -616,13 +616,9 @@ namespace TotalSecurity.Views {
                     this.ScanProgress.TotalProgressValue = e.TotalScanProgress;
                     this.ScanProgress.strCurrentScanPhase = StringResources.GetString("IDS_SCAN");
                     this.ScanProgress.ScanProgressValue = e.ScanAreaProgress;
-                    this.ScanProgress.DisplayFoundItems = e.InfectedItems;
-                    this.ScanProgress.Time_Elapsed = e.ElapsedTime;
-                    this.ScanProgress.InfectedItem = e.InfectedItems;
-                    this.ScanProgress.TotalValues = e.TotalItems;
-                    this.ScanProgress.ScannedCount = e.ScannedCount;
-                    this.ScanProgress.PUPItem = e.PUPItems;
-                    this.ScanProgress.CookiesValue = e.NoOfCookies;
+                    // The engine's message carries the scanned count only; the infected, PUP and
+                    // cookie counts, the total and the elapsed time keep the values set elsewhere.
+                    this.ScanProgress.ScannedCount = (int)e.TotalFilesCount;
                     // Values starting with "Started " are phase markers, not paths. They keep the
                     // last file name shown and only change the phase label.
                     if (!string.IsNullOrEmpty(e.CurrentFileName) && !e.CurrentFileName.StartsWith("Started ")) {
@@ -665,7 +661,6 @@ namespace TotalSecurity.Views {
                     this.ScanProgress.VirusesFound.Count = this.ScanProgress.InfectedItem - this.ScanProgress.CookiesValue;
                     this.ScanProgress.PupsFound.Count = this.ScanProgress.PUPItem;
                     this.ScanProgress.RefreshView();
-                    this.RefreshScanStatus();
                 });
             } catch (Exception ex) {
                 RegionCatalog.Logger.LogError("MainWindowViewModel|oMainScanner_DisplayScanItem|", ex);
@@ -689,7 +684,7 @@ namespace TotalSecurity.Views {
         {
             int index = -1;
             bool pu;
-            return RegionCatalog.Helper.FindThreat(mvein, F, out pu, out index);
+            return RegionCatalog.Helper.FormatDateAge(mvein, F, out pu, out index);
         }
     }
 }

@@ -17,6 +17,7 @@ using System.IO;
 using Application = System.Windows.Application;
 using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Data;
+using TotalSecurity.Model.Common;
 
 namespace TotalSecurity.Views
 {
@@ -36,7 +37,7 @@ namespace TotalSecurity.Views
 				SliderUtils.NagMode nagMode = default(SliderUtils.NagMode);
 				ResponseDetails responseDetails;
 				bool isClosable = true;
-				AccountLinkBuilder accountBuilder;
+				AccountService accountBuilder;
 				switch (view)
 				{
 				case WindowView.TrialNag:
@@ -111,15 +112,15 @@ namespace TotalSecurity.Views
 					responseDetails = null;
 					try
 					{
-						accountBuilder = new AccountLinkBuilder();
+						accountBuilder = new AccountService();
 						responseDetails = new ResponseDetails();
-						accountBuilder.ReadAccount(ref responseDetails);
+						accountBuilder.GetAccountDetails(ref responseDetails);
 						// The purchase view is set up only when the account has an email, or in
 						// the Test edition where the email may be empty.
 						if (!string.IsNullOrEmpty(responseDetails.eml) || AppHost.Edition == cEnumsAll.EditionKind.Test)
 						{
 							AppHost.PurchaseSession.Reset();
-							purchaseNagViewModel = (WindowPurchaseNagViewModel)purchaseNagView.DataContext;
+							purchaseNagViewModel = (TotalSecurity.ViewModel.NG.WindowPurchaseNagViewModel)purchaseNagView.DataContext;
 							purchaseNagViewModel.RegisterMainWindowHandler(OnMainWindowEvent);
 							ActiveUserControl = purchaseNagView;
 							nagMode = SliderUtils.NagMode.Slider;
@@ -281,13 +282,13 @@ namespace TotalSecurity.Views
 		/// </summary>
 		public ResponseDetails GetAccountDetails()
 		{
-			AccountLinkBuilder builder = null;
+			AccountService builder = null;
 			ResponseDetails details = null;
 			try
 			{
-				builder = new AccountLinkBuilder();
+				builder = new AccountService();
 				details = new ResponseDetails();
-				builder.ReadAccount(ref details);
+				builder.GetAccountDetails(ref details);
 			}
 			catch (Exception ex)
 			{
@@ -307,21 +308,21 @@ namespace TotalSecurity.Views
 		public bool IsOrderActive()
 		{
 			bool isActive = false;
-			AccountLinkBuilder builder = null;
+			AccountService builder = null;
 			ResponseDetails details = null;
 			try
 			{
-				builder = new AccountLinkBuilder();
+				builder = new AccountService();
 				details = new ResponseDetails();
-				builder.ReadAccount(ref details);
+				builder.GetAccountDetails(ref details);
 				if (!string.IsNullOrEmpty(details.eml))
 				{
-					builder.Order = new OrderDetails();
+					builder.RequestData = new OrderDetails();
 					// The device is identified by the CRC of DeviceInfo, sent as a decimal string.
-					builder.Order.dvcrc = Convert.ToString(BinarySerializer.GetCrc(SizeFormatter.GetMachineKey()));
-					builder.Order.uid = details.userid;
+					builder.RequestData.dvcrc = Convert.ToString(BinarySerializer.GetCrc(SizeFormatter.GetMachineKey()));
+					builder.RequestData.uid = details.userid;
 					builder.ShowMessages = false;
-					if (builder.Execute(AccountLinkBuilder.ApiAction.GetDetails) == AccountLinkBuilder.ApiResult.SUCCESS)
+					if (builder.Submit(AccountService.AccountRequest.GetDetails) == AccountService.AccountResult.SUCCESS)
 					{
 						isActive = true;
 					}
@@ -426,7 +427,6 @@ namespace TotalSecurity.Views
 				CreateCustomIcon2();
 				UpdateBottomStatus();
 				OnAccessEnableDisable(true);
-				SizeFormatter.StartNetworkWatcher();
 				mainTimer.Enabled = true;
 				AppGlobals.Config.UpdateTrailStatus(RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
 				// Command arguments are copied only once. screenHistory is later set to null after
@@ -495,10 +495,10 @@ namespace TotalSecurity.Views
 						{
 							WindowUtils.ShowMainWindow();
 							ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
-							LegalDocuments.OpenPurchasePage();
+							AppHost.OpenBuyNow(null);
 							return;
 						}
-						LegalDocuments.OpenPurchasePage();
+						AppHost.OpenBuyNow(null);
 						ShutDownApplication(0);
 					}
 					else
@@ -511,7 +511,7 @@ namespace TotalSecurity.Views
 						}
 						WindowUtils.ShowMainWindow();
 						ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, default(ProtectionEnums.PageFlags), default(ProtectionEnums.PageOptions), cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
-						LegalDocuments.OpenPurchasePage();
+						AppHost.OpenBuyNow(null);
 						return;
 					}
 				}

@@ -338,7 +338,7 @@ namespace TotalSecurity.Views
 					hasInfections = true;
 					// Shortened copies for display. The path is cut to 50 characters and the
 					// threat name to 22, and the full values stay in FilePath and Infectedby.
-					item.FilePathTrim = LegalDocuments.TrimPath(item.FilePath, 50);
+					item.FilePathTrim = LegalDocuments.TrimText(item.FilePath, 50);
 					item.oExtensionType = RegionCatalog.Helper.GetFileExtensionType(item.FilePath);
 					item.InfectedItemType = item.InfectedItemType.ToUpper();
 					item.InfectedByTrim = LegalDocuments.TrimText(item.Infectedby, 22);

@@ -102,12 +102,12 @@ namespace TotalSecurity.Views
                 // types are ignored.
                 if (typeof(T) == typeof(cInfectedItemData))
                 {
-                    MainWindowViewModel.aeq<T> notifier = new MainWindowViewModel.aeq<T>();
-                    notifier.grf = this;
-                    notifier.gre = new cInfectedItemData();
-                    notifier.gre = (cInfectedItemData)Convert.ChangeType(item, typeof(T));
-                    DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(notifier.grg));
-                    notifier.gre = null;
+                    MainWindowViewModel.OnAccessItemNotifier<T> notifier = new MainWindowViewModel.OnAccessItemNotifier<T>();
+                    notifier.owner = this;
+                    notifier.item = new cInfectedItemData();
+                    notifier.item = (cInfectedItemData)Convert.ChangeType(item, typeof(T));
+                    DispatcherHelper.Invoke(Application.Current.Dispatcher, new System.Action(notifier.ShowItem));
+                    notifier.item = null;
                 }
                 else if (typeof(T) == typeof(List<cInfectedItemData>))
                 {
@@ -133,7 +133,7 @@ namespace TotalSecurity.Views
                 this.pendingFirewallNotification = null;
             }
         }
-        public void ShowFirewallNotification(AppEntry app)
+        public void ShowFirewallNotification(global::AppEntry app)
         {
             System.Action action = null;
             MainWindowViewModel.ManagedAppAdder adder = new MainWindowViewModel.ManagedAppAdder();
@@ -521,7 +521,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				int minutes = LegalDocuments.GetValue<int>(key);
+				int minutes = RegionCatalog.GetRegistryValue<int>(key, 0);
 				if (minutes > 0)
 				{
 					timer.Interval = 60000 * minutes;
@@ -610,18 +610,16 @@ namespace TotalSecurity.Views
 						return;
 					}
 				}
-				UpgradeCheckResult upgradeResult = this.upgradeChecker.CheckForUpdates(false, true);
+				UpdateStatus upgradeResult = this.upgradeChecker.CheckForUpdates(false, true);
 				string inAppPhone = ne.cnk();
 				// TELNO_INAPP is written even when empty, while TELNO keeps its old value when
 				// none is returned.
 				RegionCatalog.SetRegistryValue<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
-				AppHost.cxn<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
 				bool isTELNO_Server = false;
 				string phoneNumber = this.upgradeChecker.cep(out isTELNO_Server);
 				if (!string.IsNullOrEmpty(phoneNumber))
 				{
                     RegionCatalog.SetRegistryValue<string>("TELNO", phoneNumber, RegistryValueKind.String);
-					AppHost.cxn<string>("TELNO", phoneNumber, RegistryValueKind.String);
 				}
 				RegionCatalog.SetRegistryValue<int>("ISTELNO", isTELNO_Server ? 1 : 0, RegistryValueKind.DWord);
 				this.SetScreenByActivation();
@@ -631,25 +629,25 @@ namespace TotalSecurity.Views
 				{
 					switch (upgradeResult)
 					{
-						case UpgradeCheckResult.AppAvailable:
+						case UpdateStatus.AppAvailable:
 							{
-								MainWindowViewModel.aej upgradePrompt = new MainWindowViewModel.aej();
-								upgradePrompt.gqk = this;
-								upgradePrompt.gqj = false;
+								MainWindowViewModel.UpgradePrompt upgradePrompt = new MainWindowViewModel.UpgradePrompt();
+								upgradePrompt.owner = this;
+								upgradePrompt.accepted = false;
 								// First throws on an empty list, and the outer catch logs it. A
 								// mandatory upgrade skips the prompt and goes straight to the URL
 								// or the Update screen.
 								bool isMandtory = this.upgradeChecker.cek.First<cUpgrade>().IsMandtory;
 								if (isMandtory)
 								{
-									upgradePrompt.gqj = true;
+									upgradePrompt.accepted = true;
 								}
 								else
 								{
 									Dispatcher dispatcher = Application.Current.Dispatcher;
-									DispatcherHelper.Invoke(dispatcher, new System.Action(upgradePrompt.gql));
+									DispatcherHelper.Invoke(dispatcher, new System.Action(upgradePrompt.Ask));
 								}
-								if (upgradePrompt.gqj)
+								if (upgradePrompt.accepted)
 								{
 									eUpgradeType updateType = this.upgradeChecker.cek.First<cUpgrade>().UpdateType;
 									if (updateType == eUpgradeType.AppOpenInUrl)
@@ -663,9 +661,9 @@ namespace TotalSecurity.Views
 								}
 								return;
 							}
-						case UpgradeCheckResult.None:
+						case UpdateStatus.None:
 							return;
-						case UpgradeCheckResult.UptoDate:
+						case UpdateStatus.UptoDate:
 							{
 								if (this.isUserInitiated)
 								{
@@ -673,9 +671,9 @@ namespace TotalSecurity.Views
 								}
 								return;
 							}
-						case UpgradeCheckResult.ConnectionError:
+						case UpdateStatus.ConnectionError:
 							return;
-						case UpgradeCheckResult.UnknownError:
+						case UpdateStatus.UnknownError:
 							return;
 					}
 				}
@@ -920,7 +918,7 @@ namespace TotalSecurity.Views
 				// The purchase nag is closed before shutdown, and only after a Yes answer.
 				if (result == DialogResult.Yes)
 				{
-					WindowPurchaseNagViewModel windowPurchaseNagViewModel = this.purchaseNagViewModel;
+					TotalSecurity.ViewModel.NG.WindowPurchaseNagViewModel windowPurchaseNagViewModel = this.purchaseNagViewModel;
 					if (windowPurchaseNagViewModel != null)
 					{
                         windowPurchaseNagViewModel.InAppClose(null);
@@ -1034,23 +1032,13 @@ namespace TotalSecurity.Views
 		}
 		public void SaveResultInRegistry()
 		{
-			long sequenceNumber = 0L;
 			try
 			{
-				if (ed.bcd())
-				{
-					Dispatcher dispatcher = Application.Current.Dispatcher;
-					DispatcherHelper.Invoke(dispatcher, new System.Action(this.ShowCreateRestorePoint));
-					if (ed.bce())
-					{
-                        ed.bcd(RegionCatalog.GetProductName(), ed.ef.Normal, out sequenceNumber);
-					}
-					MemoryTrimmer.TrimMemory();
-				}
-				else
-				{
-					Thread.Sleep(1000);
-				}
+				Dispatcher dispatcher = Application.Current.Dispatcher;
+				DispatcherHelper.Invoke(dispatcher, new System.Action(this.ShowCreateRestorePoint));
+				// The engine's restore point call logs a failure (no System Restore) and goes on.
+				RegionCatalog.Helper.InvokeWmiMethod(default(SystemHelper.RestorePointType));
+				MemoryTrimmer.TrimMemory();
 			}
 			catch (Exception ex)
 			{

@@ -22,12 +22,11 @@ namespace TotalSecurity.Views
 			bool flag = false;
 			try
 			{
-				new UiInitializer();
 				if (showMainWindow)
 				{
 					this.ShowMainWindow();
 				}
-				ActService.cServEnumseKeyStatus cServEnumseKeyStatus = LegalDocuments.Activation.ActivateKey(key, ActivationKeyCode.ManualActivation);
+				ActService.cServEnumseKeyStatus cServEnumseKeyStatus = LicenseManager.Instance.InstallActivationKeyOnline(key, ActivationKeyCode.ManualActivation);
 				switch (cServEnumseKeyStatus)
 				{
 				case ActService.cServEnumseKeyStatus.KeyInvalid:
@@ -80,7 +79,7 @@ namespace TotalSecurity.Views
 					}
 					if (!skipSave)
 					{
-						RegionCatalog.Helper.Save();
+						RegionCatalog.Helper.MoveShortcutByRegistration();
 					}
 					break;
 				}
@@ -153,7 +152,7 @@ namespace TotalSecurity.Views
 				// The plan is cleared after saving; readers must call LoadFreePlan again, as
 				// UpdateBottomStatus does.
 				RegionCatalog.Registration.FreePlan = null;
-				RegionCatalog.Helper.Save();
+				RegionCatalog.Helper.MoveShortcutByRegistration();
 			}
 			catch (Exception ex)
 			{
@@ -231,7 +230,7 @@ namespace TotalSecurity.Views
 				{
 					text = StringResources.GetString("IDS_TRIAL_VERSION");
 					this.ActivationStatus = text;
-					this.AccessSettings.RefreshExpiryStatus();
+					this.AccessSettings.SetOverviewStatus(RegionCatalog.Settings.OnAccessOn, AppHost.InfectionCount);
 				}
 				else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
 				{
@@ -247,14 +246,14 @@ namespace TotalSecurity.Views
 						RegionCatalog.Registration.GetDetails().SetIsAutoRenew(false);
 						RegionCatalog.Registration.SaveDetails(RegionCatalog.Registration.GetDetails());
 					}
-					this.AccessSettings.RefreshExpiryStatus();
+					this.AccessSettings.SetOverviewStatus(RegionCatalog.Settings.OnAccessOn, AppHost.InfectionCount);
 				}
 				else if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.TrialExpired)
 				{
 					text = StringResources.GetString("IDS_TRIALEXPIRED");
 					this.ActivationStatus = text;
 				}
-				this.AccessSettings.RefreshStatus();
+				this.AccessSettings.RefreshRecommendedAction();
 				this.AccessSettings.SubscriptionStatus = this.ActivationStatus;
 				// Overwrites the values set in the full-licence branch with GetIsRegistered().
 				this.FirewallViewModel.IsRegisteredVersion = RegionCatalog.Registration.GetDetails().GetIsRegistered();
@@ -315,7 +314,6 @@ namespace TotalSecurity.Views
 				{
 					cLastScanSettings.TimeTaken = this.ScanProgress.Time_Elapsed;
 					RegionCatalog.Settings.SetLastScanDetails(cLastScanSettings);
-					RegionCatalog.ScanHistory.SetTimeTaken(this.ScanProgress.Time_Elapsed);
 				}
 			}
 			catch (Exception ex)
@@ -635,12 +633,12 @@ namespace TotalSecurity.Views
 			}
 		}
 
-		public void SendAppStatusResponse(AppStatusResponse response)
+		public void SendAppStatusResponse(ConnectionInfo response)
 		{
 			try
 			{
-				// Responses without a RequestId are dropped.
-				if (response != null && !string.IsNullOrEmpty(response.RequestId) && this.navigationRequested != null)
+				// Responses without an image path are dropped.
+				if (response != null && !string.IsNullOrEmpty(response.ImagePath) && this.navigationRequested != null)
 				{
 					this.navigationRequested(response);
 				}
@@ -714,7 +712,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				this.AccessSettings.IsAllowFireWall = isAllowed;
-				this.AccessSettings.UpdateShield(cEnumsAll.ShieldType.FIREWALL);
+				this.AccessSettings.UpdateShields(cEnumsAll.ShieldType.FIREWALL);
 			}
 			catch (Exception ex)
 			{
@@ -929,7 +927,7 @@ namespace TotalSecurity.Views
 				{
 					// Disconnects before the modal dialog, so no service calls arrive while it is
 					// shown.
-					AppHost.Communicator.Disconnect(AppHost.GetClientId(), true);
+					AppGlobals.ScannerCallback.Disconnect();
 					DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ExecuteLoadAction));
 					AppHost.IsAppServiceMissing = isServiceMissing;
 					// Blocks until dismissed; cleanup and shutdown happen only after OK.

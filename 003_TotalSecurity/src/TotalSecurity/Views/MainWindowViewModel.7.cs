@@ -238,8 +238,8 @@ namespace TotalSecurity.Views
 
 		private void ResetScanProgress()
 		{
-			this.ScanProgress.eFileSystem = ProtectionEnums.ScanState.Scanning;
-			this.ScanProgress.eFileSystemLevel = ProtectionEnums.ScanState.Scanning;
+			this.ScanProgress.eFileSystem = ProtectionEnums.ScanState.ScanStarted;
+			this.ScanProgress.eFileSystemLevel = ProtectionEnums.ScanState.ScanStarted;
 			this.ScanProgress.DisplayItem = StringResources.GetString("IDS_INITIALIZE");
 			this.ScanProgress.Time_Elapsed = "00:00:00";
 			this.ScanProgress.Objects_Scanned = "0";
@@ -343,7 +343,7 @@ namespace TotalSecurity.Views
 		private void ShowInfectionFoundScreen()
 		{
 			this.ScanProgress.ShowCommonButton = false;
-			this.ScanProgress.IsShowRemoveButton = true;
+			this.ScanProgress.ShowRemoveButton = true;
 			this.ScanProgress.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionFoundRed;
 		}
 
@@ -372,11 +372,11 @@ namespace TotalSecurity.Views
 
 		private static void SendLogToAccount2()
 		{
-			AccountLinkBuilder accountLinkBuilder = null;
+			AccountService accountLinkBuilder = null;
 			ResponseDetails responseDetails = null;
 			try
 			{
-				accountLinkBuilder = new AccountLinkBuilder();
+				accountLinkBuilder = new AccountService();
 				responseDetails = new ResponseDetails();
 				if (responseDetails != null)
 				{
@@ -398,7 +398,7 @@ namespace TotalSecurity.Views
 						{
 							accountLinkBuilder.RequestData.infectioncount = RegionCatalog.Settings.GetLastScanDetails().TotalErrorCount;
 							accountLinkBuilder.RequestData.scanfilecount = RegionCatalog.Settings.GetLastScanDetails().SecFileCount;
-							accountLinkBuilder.SendRequest(AccountLinkBuilder.ApiAction.ScanDetails);
+							accountLinkBuilder.Submit(AccountService.AccountRequest.ScanDetails);
 						}
 					}
 				}
@@ -482,7 +482,7 @@ namespace TotalSecurity.Views
 			// The common button is shown but disabled, and per-item cleaning is turned off while
 			// the clean is prepared.
 			this.ScanProgress.ShowCommonButton = true;
-			this.ScanProgress.IsShowRemoveButton = false;
+			this.ScanProgress.ShowRemoveButton = false;
 			this.ScanProgress.EnableCommonButton = false;
 			this.ScanProgress.Total_FileSystemCount = AppHost.TotalFileSystemCount;
 			this.ScanProgress.IsEnableAllCleaning = false;
@@ -758,7 +758,7 @@ namespace TotalSecurity.Views
 					this.owner.cleanedItemCount = 0;
 					this.owner.accessCleanedWindow = new TrayAccessCleanedWindow();
 					this.owner.cleanedWindowModel = (TrayAccessCleanedViewModel)this.owner.accessCleanedWindow.DataContext;
-					this.owner.cleanedWindowModel.AddCloseHandler(new EventHandler(this.owner.OnMainWindowEvent));
+					this.owner.cleanedWindowModel.RegisterMainWindowHandler(new EventHandler(this.owner.OnMainWindowEvent));
 					this.owner.accessCleanedWindow.Show();
 				}
 				if (MainWindowViewModel.CleanedItemsReporter<T>.IsQuarantinedFilter == null)
@@ -817,6 +817,18 @@ namespace TotalSecurity.Views
 		{
 			public int count;
 
+			/// <summary>
+			/// Drops the connection nodes left without connections and counts them.
+			/// </summary>
+			public void CheckConnection(AppEntry e)
+			{
+				foreach (ConnectionNode node in e.Positions.Where(n => n.lstConnection.Count == 0).ToList())
+				{
+					e.Positions.Remove(node);
+					this.count++;
+				}
+			}
+
 			internal sealed class NetworkConnectionCapture
 			{
 				public MainWindowViewModel.ProgressCounter counter;
@@ -851,7 +863,7 @@ namespace TotalSecurity.Views
 		{
 			public MainWindowViewModel owner;
 
-			public FirewallAppInfo app;
+			public global::AppEntry app;
 
 			public void AddManagedApp()
 			{
@@ -862,18 +874,18 @@ namespace TotalSecurity.Views
 					WindowUtils.CloseTrayNotifierWindows();
 					this.owner.tagPopupWindow = new TagPopupWindow();
 					this.owner.tagPopupModel = (TagPopupModel)this.owner.tagPopupWindow.DataContext;
-					this.owner.tagPopupModel.AddCloseHandler(new EventHandler(this.owner.OnMainWindowEvent));
+					this.owner.tagPopupModel.RegisterMainWindowHandler(new EventHandler(this.owner.OnMainWindowEvent));
 					this.owner.tagPopupWindow.Show();
 				}
 				// An app already listed under the same path, ignoring case and surrounding spaces,
 				// is not added again.
-				if (this.owner.tagPopupModel.lstAppsmanaged.Where(this.IsSameAppPath).Count<FirewallAppInfo>() == 0)
+				if (this.owner.tagPopupModel.lstAppsmanaged.Where(this.IsSameAppPath).Count<global::AppEntry>() == 0)
 				{
 					this.owner.tagPopupModel.lstAppsmanaged.Add(this.app);
 				}
 			}
 
-			public bool IsSameAppPath(FirewallAppInfo e)
+			public bool IsSameAppPath(global::AppEntry e)
 			{
 				return e.sAppPath.ToLower().Trim() == this.app.sAppPath.ToLower().Trim();
 			}
@@ -884,6 +896,11 @@ namespace TotalSecurity.Views
 			public AppEntry connection;
 
 			public MainWindowViewModel owner;
+
+			public void UpdateConnection()
+			{
+				this.owner.lstNetworkConnectionName.Remove(this.connection);
+			}
 		}
 
 		private sealed class NotifierOfferContext
@@ -983,6 +1000,139 @@ namespace TotalSecurity.Views
 			private static Func<string, string> TrimSelector;
 
 			private static Func<string, string> LowerSelector;
+
+			/// <summary>
+			/// A second start's arguments are handled like the first start's: they become the
+			/// command line and the window acts on them again.
+			/// </summary>
+			public void HandleMessage()
+			{
+				if (TrimSelector == null)
+				{
+					TrimSelector = e => e.Trim();
+				}
+				if (LowerSelector == null)
+				{
+					LowerSelector = e => e.ToLower();
+				}
+				App.commandLineArgs = this.messages.Select(TrimSelector).Select(LowerSelector).ToList();
+				this.owner.screenHistory = App.commandLineArgs.ToList();
+				this.owner.ShowMainWindow();
+				this.owner.WindowLoadAfterComplete(false);
+			}
+		}
+	
+		private sealed class ScanProgressContext
+		{
+			public int infectionCount;
+
+			public MainWindowViewModel owner;
+
+			public void Apply()
+			{
+				this.owner.ScanProgress.InfectedItem = this.infectionCount;
+			}
+		}
+
+		private sealed class InfectedItemContext
+		{
+			public cInfectedItemData item;
+
+			public int infectionCount;
+
+			public MainWindowViewModel owner;
+
+			public void UpdateStartupItems()
+			{
+				this.owner.InfectedStartUpCount++;
+			}
+
+			public void AddInfectedItem()
+			{
+				this.owner.ScanProgress.lstItems.Add(this.item);
+			}
+
+			public void UpdateInfectionCount()
+			{
+				this.owner.ScanProgress.InfectedItem = this.infectionCount;
+			}
+		}
+
+		private sealed class RemoveFileContext
+		{
+			public cCleanInfectedItems cleanedItems;
+
+			public MainWindowViewModel owner;
+
+			/// <summary>
+			/// The service reports each cleaned file; its row takes the final status reported.
+			/// </summary>
+			public void RemoveItem()
+			{
+				foreach (cInfectedItemData e in this.owner.ScanProgress.lstItems.Where(e => e.FilePath == this.cleanedItems.GetFilePath()))
+				{
+					e.oFinalStatus = (cEnums.eActionToPerform)this.cleanedItems.GetFinalStatus();
+				}
+			}
+		}
+
+		private sealed class NotifierCheckContext
+		{
+			public List<bool> results;
+
+			/// <summary>
+			/// Records each path not found in the state it asks for (present, or absent when
+			/// CheckPathAsExists is false).
+			/// </summary>
+			public void CheckPath(cPathItem p)
+			{
+				if (!RegionCatalog.Helper.CheckRegistryOrFileExists(p.Path, p.IsReg, !p.CheckPathAsExists))
+				{
+					this.results.Add(false);
+				}
+			}
+		}
+
+		private sealed class OnAccessItemNotifier<T>
+		{
+			public cInfectedItemData item;
+
+			public MainWindowViewModel owner;
+
+			public void ShowItem()
+			{
+				if (Application.Current.Windows.OfType<AccessNotifierWindow>().Count<AccessNotifierWindow>() == 0)
+				{
+					this.owner.pendingFirewallNotification = new OnAccessNotifierViewModel();
+					this.owner.pendingItemNotification = new AccessNotifierWindow();
+					this.owner.pendingItemNotification.DataContext = this.owner.pendingFirewallNotification;
+					this.owner.pendingItemNotification.Show();
+				}
+				this.owner.pendingFirewallNotification.lstRealTimeInfectedItems.Add(this.item);
+				this.owner.pendingFirewallNotification.InfectedItem = this.owner.pendingFirewallNotification.lstRealTimeInfectedItems.Count;
+			}
+		}
+
+		private sealed class UpgradePrompt
+		{
+			public MainWindowViewModel owner;
+
+			public bool accepted;
+
+			public void Ask()
+			{
+				this.accepted = DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_UPGRADE_AVAILABLE"), MessageButtons.YesNo, false, false) == DialogResult.Yes;
+			}
+		}
+
+		private sealed class UsbDriveContext
+		{
+			public DriveInfo drive;
+
+			public bool GetDriveValue(KeyValuePair<string, bool> e)
+			{
+				return e.Value;
+			}
 		}
 	}
 }

@@ -112,12 +112,13 @@ namespace TotalSecurity.Views
                 }
                 case ScreenAction.ScanResult:
                     this.ShowScreen(WindowView.ScanResult, ProtectionEnums.PageFlags.PanelAnimation, ProtectionEnums.PageOptions.None, ScreenId.PlanScreen, DiscountLevel.Unknown);
-                    this.ScanProgress.hxj();
+                    this.ScanProgress.LoadScanResult();
                     break;
                 case ScreenAction.ScanType:
                     this.ShowScreen(WindowView.ScanType, ProtectionEnums.PageFlags.PanelAnimation, ProtectionEnums.PageOptions.None, ScreenId.PlanScreen, DiscountLevel.Unknown);
                     this.RefreshOsIconLogo();
-                    ((ViewModelBase)this.ScanSettingsControl).ezs((cLastScanSettings)null);
+                    this.ScanSettingsControl.IsRegisteredVersion = RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered;
+                    this.ScanSettingsControl.IsAllowUSBProtection = RegionCatalog.Settings.UsbProtectionOn;
                     this.ScanTypeController.PlayDefaultAnimation();
                     break;
                 case ScreenAction.StartupManager:
@@ -136,7 +137,7 @@ namespace TotalSecurity.Views
                     {
                         this.IdentityView
                     };
-                    this.IdentityViewModel.fyf(UiEnums.IdentityFeature.IdentityStatus);
+                    this.IdentityViewModel.ShowFeature(UiEnums.IdentityFeature.IdentityStatus);
                     break;
                 case ScreenAction.WebProtection:
                     this.oLeftMenuMainScreen = ScreenAction.WebProtection;
@@ -154,7 +155,7 @@ namespace TotalSecurity.Views
                     {
                         this.FirewallView
                     };
-                    this.FirewallViewModel.iqb();
+                    this.FirewallViewModel.LoadApplications();
                     break;
                 case ScreenAction.ActionCenter:
                     this.oLeftMenuMainScreen = ScreenAction.ActionCenter;
@@ -175,7 +176,8 @@ namespace TotalSecurity.Views
                     {
                         this.OverviewControl
                     };
-                    ((ViewModelBase)this.ScanSettingsControl).ezs((cLastScanSettings)null);
+                    this.ScanSettingsControl.IsRegisteredVersion = RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered;
+                    this.ScanSettingsControl.IsAllowUSBProtection = RegionCatalog.Settings.UsbProtectionOn;
                     this.LoadLastScanResult();
                     // Overview always resets the tab selection to the first tab.
                     this.SelectedTab = 0;
@@ -195,12 +197,12 @@ namespace TotalSecurity.Views
                     this.SettingsView = new SettingsView();
                     this.SettingsViewModel = (SettingsViewModel)this.SettingsView.DataContext;
                     this.SettingsViewModel.RegisterMainWindowHandler(this.OnMainWindowEvent);
-                    this.SettingsViewModel.hhk.RunWorkerAsync();
+                    this.SettingsViewModel.bgLoadSettings.RunWorkerAsync();
                     this.ShowScreen(WindowView.Settings, pageFlags, ProtectionEnums.PageOptions.None, ScreenId.PlanScreen, DiscountLevel.Unknown);
                     break;
                 }
                 case ScreenAction.History:
-                    this.HistoryViewModel.gxh();
+                    this.HistoryViewModel.LoadHistory();
                     this.ShowScreen(WindowView.History, pageFlags, pageOptions, ScreenId.PlanScreen, DiscountLevel.Unknown);
                     break;
                 case ScreenAction.AppUpdater:

@@ -17,6 +17,7 @@ namespace TotalSecurity.Views
     private string recommendedAction;
     private bool isScanPerformed;
     private bool isDatabaseUptoDate;
+    private bool isRegisteredVersion;
     private bool isHitVisableButton;
     private string realTimeProtection;
     private string infectionFound;
@@ -63,10 +64,10 @@ namespace TotalSecurity.Views
         this.IsScanPerformed = false;
         this.IsDatabaseUptoDate = false;
         this.sUSB_Font = "á";
-        // When jyp() returns false, firewall, USB and live update are switched on and saved to
+        // When no shield settings are saved yet, firewall, USB and live update are switched on and saved to
         // RegionCatalog.Settings. The lines below then reload every switch from RegionCatalog.Settings, so the stored
         // values always win.
-        if (!this.jyp())
+        if (!System.IO.File.Exists(RegionCatalog.GetAllShieldsPath()))
         {
           this.IsAllowFireWall = true;
           this.IsAllowUSBProtection = true;
@@ -154,6 +155,19 @@ namespace TotalSecurity.Views
       {
         this.isDatabaseUptoDate = value;
         this.OnPropertyChanged("IsDatabaseUptoDate");
+      }
+    }
+
+    public bool IsRegisteredVersion
+    {
+      get
+      {
+        return this.isRegisteredVersion;
+      }
+      set
+      {
+        this.isRegisteredVersion = value;
+        this.OnPropertyChanged("IsRegisteredVersion");
       }
     }
 
@@ -800,7 +814,7 @@ namespace TotalSecurity.Views
     }
 
     /// <summary>
-    /// Returns true only when the stored date parses and is more than the GetValue("dbotdt") days old. e
+    /// Returns true only when the stored date parses and is more than the registry value "dbotdt" days old. e
     /// receives the day count whenever the date parses, not only when it returns true. A missing
     /// key leaves e untouched. A date not in "MM-dd-yyyy" form throws, is logged, and returns
     /// false.
@@ -817,7 +831,7 @@ namespace TotalSecurity.Views
           // Both sides are dates at midnight, so TotalDays is a whole number. A future stored date
           // gives a negative count, which never exceeds the threshold.
           int int32 = System.Convert.ToInt32(System.DateTime.Now.Date.Subtract(dateTime.Date).TotalDays);
-          if (int32 > LegalDocuments.GetValue<int>("dbotdt"))
+          if (int32 > RegionCatalog.GetRegistryValue<int>("dbotdt", 0))
             flag = true;
           e = int32;
         }
@@ -893,10 +907,10 @@ namespace TotalSecurity.Views
             this.ShieldsWorker.RunWorkerAsync((object) TotalSecurityEngine.Base.cEnumsAll.ShieldType.ONACCESS);
             break;
           case ProtectionEnums.ProtectionAlert.PRODUCT_EXPIRED:
-            // All three upgrade entry points set cvw to their own source value before calling fae:
+            // All three upgrade entry points set UpgradeShowSource to their own source value before calling OpenBuyNow:
             // FixNow, Recommended and Status.
             AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewFixNow;
-            this.fae((object) null);
+            AppHost.OpenBuyNow((object) null);
             break;
           case ProtectionEnums.ProtectionAlert.FIREWALL_OFF:
             // This toggles the switch rather than forcing it on. The worker then applies whichever
@@ -1029,7 +1043,7 @@ namespace TotalSecurity.Views
                 DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.RevertOnAccessAndShowNag));
                 return;
               }
-              DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(step.foj));
+              DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(step.ApplyOnAccess));
               RegionCatalog.Settings.OnAccessOn = this.IsAllowOnAccess;
               // EnableOnAccess is called only when SetActiveProtectionSettings reports success.
               // OnAccessOn must be written before that call.
@@ -1062,7 +1076,7 @@ namespace TotalSecurity.Views
                 }
                 // firewallauto is cleared only after a successful enable.
                 RegionCatalog.SetRegistryValue<bool>("firewallauto", false, Microsoft.Win32.RegistryValueKind.DWord);
-                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(step.fok));
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(step.StartFirewall));
               }
               else
               {
@@ -1150,17 +1164,17 @@ namespace TotalSecurity.Views
         if (f.Argument != null && f.Argument is bool && (bool) f.Argument)
           DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ShowStartLoader));
         context.ErrorCode = TotalSecurityEngine.Base.cEnums.eErrorCodes.NONE;
-        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.fop));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.EnableShieldSwitches));
         DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ApplyOnAccessAndEnableFirewall));
         string longDescription = string.Empty;
         string appImageURL = string.Empty;
         // ApplyOnAccessAndEnableFirewall has just turned the firewall switch on. When the check
         // fails, ResetFirewallSwitch turns it back off, so this check must come after that step.
         if (this.scanUtils.IsServicePack1Installed(ref longDescription, ref appImageURL))
-          DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.foq));
+          DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.StartFirewall));
         else
           DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(this.ResetFirewallSwitch));
-        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.fos));
+        DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(context.SaveShieldSettings));
       }
       catch (System.Exception ex)
       {
@@ -1273,7 +1287,7 @@ namespace TotalSecurity.Views
         else
         {
           AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewRecommended;
-          this.fae((object) null);
+          AppHost.OpenBuyNow((object) null);
         }
       }
       catch (System.Exception ex)
@@ -1287,7 +1301,7 @@ namespace TotalSecurity.Views
       try
       {
         AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewStatus;
-        this.fae((object) null);
+        AppHost.OpenBuyNow((object) null);
       }
       catch (System.Exception ex)
       {
@@ -1442,7 +1456,7 @@ namespace TotalSecurity.Views
     private void ApplyFirewallSetting()
     {
       RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.iqb();
+      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.LoadApplications();
     }
 
     private void RevertLiveUpdateAndShowNag()
@@ -1511,7 +1525,7 @@ namespace TotalSecurity.Views
       RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
       ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StopFirewall();
       RegionCatalog.Settings.InsertFirewallLog(string.Empty, cEnums.FirewallOperation.FIREWALL_OFF_STATUS);
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.iqb();
+      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.LoadApplications();
       RegionCatalog.Settings.AutoUpdate = this.IsAllowLiveUpdate;
       RegionCatalog.Settings.UsbProtectionOn = this.IsAllowUSBProtection;
       RegionCatalog.Settings.SetAllShieldSettings();
@@ -1540,12 +1554,44 @@ namespace TotalSecurity.Views
       /// </summary>
       public OverviewViewModel.ShieldsWorkContext Context;
       public TotalSecurityEngine.Base.cEnums.eErrorCodes ErrorCode;
+
+      public void ApplyOnAccess()
+      {
+        this.ErrorCode = ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ApplyOnAccessState(this.Context.Owner.IsAllowOnAccess);
+      }
+
+      public void StartFirewall()
+      {
+        this.ErrorCode = ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StartFirewall();
+      }
     }
 
     private sealed partial class StartShieldsContext
     {
       public TotalSecurityEngine.Base.cEnums.eErrorCodes ErrorCode;
       public OverviewViewModel Owner;
+
+      public void EnableShieldSwitches()
+      {
+        this.Owner.IsAllowOnAccess = true;
+        this.Owner.IsAllowUSBProtection = true;
+        this.Owner.IsAllowLiveUpdate = true;
+      }
+
+      public void StartFirewall()
+      {
+        this.ErrorCode = ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StartFirewall();
+      }
+
+      public void SaveShieldSettings()
+      {
+        RegionCatalog.Settings.FireWallOn = this.Owner.IsAllowFireWall;
+        RegionCatalog.Settings.UsbProtectionOn = this.Owner.IsAllowUSBProtection;
+        RegionCatalog.Settings.AutoUpdate = this.Owner.IsAllowLiveUpdate;
+        RegionCatalog.Settings.oUpdateSettings.AutoUpdate = this.Owner.IsAllowLiveUpdate;
+        RegionCatalog.Settings.SetAllShieldSettings();
+        RegionCatalog.Settings.SetUpdateSettings(RegionCatalog.Settings.oUpdateSettings);
+      }
     }
   }
 }

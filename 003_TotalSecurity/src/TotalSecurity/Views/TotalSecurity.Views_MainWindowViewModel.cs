@@ -145,7 +145,7 @@ namespace TotalSecurity.Views
 
         private ThirdStateHandler thirdHandlers;
 
-        public delegate void NavigationRequestedHandler(AppStatusResponse response);
+        public delegate void NavigationRequestedHandler(ConnectionInfo response);
 
         public delegate void StatusChangedHandler(ulong connectionId);
 
@@ -311,7 +311,7 @@ namespace TotalSecurity.Views
 
         public OverviewViewModel AccessSettings;
 
-        public ScanResultViewModel2 ScanProgress;
+        public ScanResultViewModel ScanProgress;
 
         private UpdaterViewModel2 UpdateViewModel;
 
@@ -1052,13 +1052,12 @@ namespace TotalSecurity.Views
                     }
                 }
 
-                RegionCatalog.Helper.ClearUpdatePackage("");
-                RegionCatalog.Helper.ClearUpdatePackage("avupdate");
+                // Update packages left in the temp folder by an earlier run are removed.
+                RegionCatalog.Helper.DeleteAllFilesInFolder();
 
                 LoadAllSettings();
 
                 ChangeThemeByLanguage();
-                RegionCatalog.Helper.UpdateLastSyncTime(true, 0);
 
                 if (screenHistory.Contains("afterupdate") || firewallInstaller.IsRestartPending())
                 {
@@ -1145,7 +1144,7 @@ namespace TotalSecurity.Views
                 ActionCenterView = new ActionCenterControl();
                 AccessSettings = (OverviewViewModel)OverviewControl.DataContext;
                 AccessSettings.RegisterMainWindowHandler(OnMainWindowEvent);
-                ScanProgress = (ScanResultViewModel2)CleanView.DataContext;
+                ScanProgress = (ScanResultViewModel)CleanView.DataContext;
                 ScanProgress.RegisterMainWindowHandler(OnMainWindowEvent);
                 ScanSettingsControl = (ScanTypeViewModel)ScanTypeController.DataContext;
                 ScanSettingsControl.RegisterMainWindowHandler(OnMainWindowEvent);
@@ -1161,7 +1160,7 @@ namespace TotalSecurity.Views
                 SettingsViewModel = (SettingsViewModel)SettingsView.DataContext;
                 SettingsViewModel.RegisterMainWindowHandler(OnMainWindowEvent);
                 HistoryViewModel = (HistoryViewModel)historyView.DataContext;
-                HistoryViewModel.AttachMainWindowHandler(OnMainWindowEvent);
+                HistoryViewModel.RegisterMainWindowHandler(OnMainWindowEvent);
                 StartupManagerViewModel = (StartupManagerViewModel)StartupManagerView.DataContext;
                 StartupManagerViewModel.RegisterMainWindowHandler(OnMainWindowEvent);
                 IdentityViewModel = (IdentityViewModel)IdentityView.DataContext;
@@ -1289,7 +1288,7 @@ namespace TotalSecurity.Views
                     AppHost.HardwareDetails = new HardwareInfo().GetAllSystemDetails2();
                 }
 
-                AppHost.IsModelBuild = LegalDocuments.GetValue<int>("model") == 1;
+                AppHost.IsModelBuild = RegionCatalog.GetRegistryValue<int>("model", 0) == 1;
 
                 RegionCatalog.Settings.GetAllSettings();
 

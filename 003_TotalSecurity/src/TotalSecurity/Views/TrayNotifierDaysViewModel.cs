@@ -9,7 +9,7 @@ namespace TotalSecurity.Views
     using DiscountLevel = TotalSecurityEngine.Base.cEnums.DiscountLevel;
     using ScreenAction = TotalSecurityEngine.Base.cEnumsAll.ScreenAction;
     using ScreenId = TotalSecurityEngine.Base.cEnumsAll.ScreenId;
-    using UpgradeFirstShowSource = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource;
+    using PromptOrigin = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin;
 
     /// <summary>
     /// View model for the expired-licence tray pop-up. All texts are chosen once in the
@@ -47,26 +47,26 @@ namespace TotalSecurity.Views
                 // the INFECTION_ keys, and above 1 the INFECTIONS_ keys. For example, cvt 3 with
                 // iwk() 2 formats IDS_INFECTIONS_FREETRIALACT with 3. Zero or below shows the
                 // fixed days description instead.
-                if (AppServices.cvt > 0)
+                if (AppHost.InfectionCount > 0)
                 {
-                    if (AppServices.cvt == 1)
+                    if (AppHost.InfectionCount == 1)
                     {
                         if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                         {
-                            this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTION_FREETRIALACT"), AppServices.cvt);
+                            this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTION_FREETRIALACT"), AppHost.InfectionCount);
                         }
                         else
                         {
-                            this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTION_SUBTRIALACT"), AppServices.cvt);
+                            this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTION_SUBTRIALACT"), AppHost.InfectionCount);
                         }
                     }
                     else if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                     {
-                        this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTIONS_FREETRIALACT"), AppServices.cvt);
+                        this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTIONS_FREETRIALACT"), AppHost.InfectionCount);
                     }
                     else
                     {
-                        this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTIONS_SUBTRIALACT"), AppServices.cvt);
+                        this.ExpiredTitle = string.Format(StringResources.GetString("IDS_INFECTIONS_SUBTRIALACT"), AppHost.InfectionCount);
                     }
                     this.IsExpired = true;
                 }
@@ -148,13 +148,13 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// Each read returns a new RelayCommand instance.
+        /// Each read returns a new DelegateCommand instance.
         /// </summary>
         public ICommand BuyNowWithLicenseCommand
         {
             get
             {
-                return new RelayCommand(new Action<object>(this.BuyNowWithLicense));
+                return new DelegateCommand(new Action<object>(this.BuyNowWithLicense));
             }
         }
 
@@ -162,7 +162,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(new Action<object>(this.Openlicense));
+                return new DelegateCommand(new Action<object>(this.Openlicense));
             }
         }
 
@@ -172,19 +172,19 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// cvw is set to From_TRAYEXPIRED before ash(null) runs. The main window is shown and moved
-        /// to the activation screen only when jpi() is true.
+        /// UpgradeShowSource is set to From_TRAYEXPIRED before OpenBuyNow(null) runs. The main window is shown and moved
+        /// to the activation screen only when IsPlanScreenEnabled() is true.
         /// </summary>
         private void BuyNowWithLicense(object parameter)
         {
             try
             {
-                AppServices.cvw = UpgradeFirstShowSource.From_TRAYEXPIRED;
-                this.ash(null);
+                AppHost.UpgradeShowSource = PromptOrigin.From_TRAYEXPIRED;
+                AppHost.OpenBuyNow(null);
                 DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new Action(delegate
                 {
                 }));
-                if (AppServices.jpi())
+                if (AppHost.IsPlanScreenEnabled())
                 {
                     ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
                     ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(ScreenAction.ActivateNow, false, null, 0, 0, ScreenId.PlanScreen, DiscountLevel.Unknown);
@@ -198,14 +198,14 @@ namespace TotalSecurity.Views
 
         /// <summary>
         /// The main window is always shown first. It switches to the activation screen only when
-        /// jpc() is false.
+        /// IsUninstallInProgress() is false.
         /// </summary>
         private void Openlicense(object obj)
         {
             try
             {
                 ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
-                if (!AppServices.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
                     ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(ScreenAction.ActivateNow, false, null, 0, 0, ScreenId.PlanScreen, DiscountLevel.Unknown);
                 }

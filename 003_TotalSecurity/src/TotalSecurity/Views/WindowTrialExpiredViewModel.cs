@@ -31,11 +31,11 @@ namespace TotalSecurity.Views
             {
                 // The day count is kept as text and passed as argument {0} of IDS_PREM_TITLE_DESC.
                 // For example, a period of 30 days puts "30" at that placeholder.
-                DayCount = AppHost.LicenseManager.GetApplicationPremData().GetTotalDaysPeriod().ToString();
+                DayCount = RegionCatalog.Registration.GetDetails().GetLicenseDays().ToString();
                 Prem_Title_Desc = string.Format(StringResources.GetString("IDS_PREM_TITLE_DESC"), DayCount);
                 // The value 2 selects the upgrade wording and the upgrade-now button. Every other
                 // value selects the renewal wording and the renew-now button.
-                if (AppHost.LicenseManager.GetApplicationPremData().GetPremBasicOrTrial() == 2)
+                if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                 {
                     sTrialDesc = StringResources.GetString("IDS_FREE_TRIL_EXP_TILE_DESC");
                     sUpgrade = StringResources.GetString("IDS_TRIL_UPGRADAFE_TILE");
@@ -189,7 +189,7 @@ namespace TotalSecurity.Views
                 {
                     if (((Window)System.Windows.Application.Current.MainWindow.FindName("MainWindow__")).DataContext is MessageDialogViewModel mdl)
                     {
-                    mdl.DialogResult = DialogResult.CMDNO;
+                    mdl.DialogResult = DialogResult.No;
                     }
                     ((Window)obj).Close();
                 });
@@ -213,26 +213,26 @@ namespace TotalSecurity.Views
             try
             {
                 // Set first so that it is already in place when HandleBuyNow runs.
-                AppHost.UpgradeShowSource = cEnumsAll.UpgradeFirstShowSource.From_CENTERDAYSDISABLE;
+                AppHost.UpgradeShowSource = cEnumsAll.PromptOrigin.From_CENTERDAYSDISABLE;
                 DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, () =>
                 {
                     if (((Window)System.Windows.Application.Current.MainWindow.FindName("MainWindow__")).DataContext is MessageDialogViewModel mdl)
                     {
-                    mdl.DialogResult = DialogResult.CMDNO;
+                    mdl.DialogResult = DialogResult.No;
                     }
                     ((Window)obj).Close();
                 });
 
-                if (!AppHost.IsUnInstallProgress())
+                if (!AppHost.IsUninstallInProgress())
                 {
                     // The main window is not brought up while external setup runs, but the
                     // purchase flow still starts.
-                    if(!AppHost.IsExtSetupProgress())
+                    if(!AppHost.IsExternalSetupInProgress())
                             ((MainWindowViewModel)((FrameworkElement)App.mainWindow).DataContext).ShowMainWindow();
                     HandleBuyNow((object)null);
                     // In GUI mode the main window is shown and switched to the plan screen, with
                     // every page, option and discount argument set to Unknown.
-                    if (AppHost.IsGUI())
+                    if (AppHost.IsPlanScreenEnabled())
                     {
                         ((MainWindowViewModel)((FrameworkElement)App.mainWindow).DataContext).ShowMainWindow();
                         ((MainWindowViewModel)((FrameworkElement)App.mainWindow).DataContext).ChangeScreen(cEnumsAll.ScreenAction.ActivateNow, false, null, ProtectionEnums.PageFlags.Unknown, ProtectionEnums.PageOptions.Unknown, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);

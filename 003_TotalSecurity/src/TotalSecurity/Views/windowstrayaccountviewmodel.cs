@@ -57,14 +57,14 @@ namespace TotalSecurity.Views
             {
                 // Read once at construction, so later changes to ThreatCount do not update the
                 // text. Zero and negative counts both show the plain description.
-                if (AppHost.ThreatCount > 0)
+                if (AppHost.InfectionCount > 0)
                 {
                     // A count of exactly 1 uses IDS_ACCOUNTDESC_COUNTS and larger counts use
                     // IDS_ACCOUNTDESC_COUNT. The count is passed as the format argument.
-                    if (AppHost.ThreatCount == 1)
-                        sDescriptionStatus = string.Format(StringResources.GetString("IDS_ACCOUNTDESC_COUNTS"), AppHost.ThreatCount);
+                    if (AppHost.InfectionCount == 1)
+                        sDescriptionStatus = string.Format(StringResources.GetString("IDS_ACCOUNTDESC_COUNTS"), AppHost.InfectionCount);
                     else
-                        sDescriptionStatus = string.Format(StringResources.GetString("IDS_ACCOUNTDESC_COUNT"), AppHost.ThreatCount); ;
+                        sDescriptionStatus = string.Format(StringResources.GetString("IDS_ACCOUNTDESC_COUNT"), AppHost.InfectionCount); ;
                     IsInfected = true;
                 }
                 else

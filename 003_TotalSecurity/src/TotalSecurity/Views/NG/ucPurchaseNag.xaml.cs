@@ -30,6 +30,7 @@ namespace TotalSecurity.Views.NG
       try
       {
         this.InitializeComponent();
+        this.DataContext = new TotalSecurity.ViewModel.NG.WindowPurchaseNagViewModel();
         TimerCheckReadyState = new System.Windows.Forms.Timer();
         TimerCheckReadyState.Tick += TimerCheckReadyState_Tick;
         TimerCheckReadyState.Enabled = false;
