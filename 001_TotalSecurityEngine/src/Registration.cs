@@ -57,6 +57,15 @@ public sealed class Registration
         RegionCatalog.SetRegistryValue("freeplan", data, Microsoft.Win32.RegistryValueKind.Binary);
     }
 
+    /// <summary>
+    /// The account's device flag (registry value "accountflag"); the UI shows My Account when it is 1.
+    /// Nothing in the code writes it.
+    /// </summary>
+    public short GetAccountFlag()
+    {
+        return RegionCatalog.GetRegistryValue<short>("accountflag", 0);
+    }
+
     private static T Load<T>(string name) where T : class
     {
         byte[] data = RegionCatalog.GetRegistryValue<byte[]>(name, null);

@@ -212,6 +212,12 @@ public static class AppHost
         return RegionCatalog.GetServiceUrl() + "support";
     }
 
+    /// <summary>The ad blocker's page the web-protection screen opens.</summary>
+    public static string GetAdBlockerUrl()
+    {
+        return RegionCatalog.GetServiceUrl() + "adblocker";
+    }
+
     public static string GetAccountUrl(string token)
     {
         return RegionCatalog.GetServiceUrl() + "account?" + token;
@@ -296,6 +302,9 @@ public static class AppHost
 
     /// <summary>Arguments the background database updates pass to the updater (none).</summary>
     public static string ScheduledUpdateArguments = string.Empty;
+
+    /// <summary>Arguments a database update the user asked for passes to the updater (none).</summary>
+    public static string ManualUpdateArguments = string.Empty;
 
     /// <summary>The scan-result toast is re-armed while the install is at most this many days old.</summary>
     public static int ToastInstallDays = 7;
@@ -396,6 +405,8 @@ public static class AppHost
 
     /// <summary>Plan prices as LoadFreeTrialPrice found them.</summary>
     public static bool HasFreePlan;
+    /// <summary>The trial length the account sign-up sends; nothing in the code sets it.</summary>
+    public static int TrialDays;
     public static string PlanPrice;
     public static int PlanPriceState;
     public static bool IsHalfPlan;
@@ -428,6 +439,18 @@ public static class AppHost
     public static bool IsSupportPhoneAvailable()
     {
         return RegionCatalog.GetRegistryValue<int>("ISTELNO", 0) == 1;
+    }
+
+    /// <summary>Whether the "uninstalloff" run asks the user; no rule for it is known, so it always asks.</summary>
+    public static bool IsUninstallConfirmationRequired()
+    {
+        return true;
+    }
+
+    /// <summary>Whether the uninstall prompt without a phone number is left out; no rule for it is known, so it is shown.</summary>
+    public static bool IsPhoneSupportHidden()
+    {
+        return false;
     }
 
     /// <summary>The product the plan service prices.</summary>

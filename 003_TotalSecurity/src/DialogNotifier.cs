@@ -506,7 +506,7 @@ public sealed class DialogNotifier
                     try
                     {
                         winintialupdate = new InitialUpdateWindow();
-                        var viewModel10 = (UpdaterViewModel)winintialupdate.DataContext;
+                        var viewModel10 = (UpdaterViewModel2)winintialupdate.DataContext;
                         winintialupdate.Owner = System.Windows.Application.Current.MainWindow;
                         winintialupdate.Height = 719;
                         winintialupdate.Width = 1021;

@@ -58,7 +58,7 @@ public sealed partial class PaddleLauncher
         {
             // The dashboard control is removed and the other windows are closed before the paddle
             // window goes to the application dispatcher, so it is not shown inside this call.
-            ((MainWindowViewModel)App.mainWindow.DataContext).RemoveUserControl();
+            ((MainWindowViewModel)App.mainWindow.DataContext).CloseOpenSlider(false);
             WindowUtils.CloseOtherWindows("MainWindowWindow", true);
 
             Dispatcher dispatcher = Application.Current.Dispatcher;

@@ -13,7 +13,7 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 
 	private double minProgressValue;
 
-	private CustomDbStore upgradeManager;
+	private UpgradeManager upgradeManager;
 
 	public bool ForceUpgrade;
 
@@ -65,7 +65,7 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 		bgUpgrader = new BackgroundWorker();
 		bgUpgrader.DoWork += OnUpgraderDoWork;
 		bgUpgrader.RunWorkerCompleted += OnUpgraderCompleted;
-		upgradeManager = new CustomDbStore();
+		upgradeManager = new UpgradeManager();
 		InitializeUpgrader(upgradeManager);
 	}
 
@@ -211,19 +211,19 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
     /// signature. If one registration throws, the earlier ones stay in place and the error is only
     /// logged.
     /// </summary>
-    internal void InitializeUpgrader(CustomDbStore manager)
+    internal void InitializeUpgrader(UpgradeManager manager)
 	{
 		try
 		{
 			upgradeManager = manager;
-			upgradeManager.cep(new CustomDbStore.TotalProgressHandler(OnTotalDownloadProgress));
-			upgradeManager.cep(new CustomDbStore.DownloadInitiatedHandler(OnDownloadInitiated));
-			upgradeManager.cep(new CustomDbStore.DownloadProgressHandler(OnUpgradeEvent));
-			upgradeManager.cep(new Downloader.DownloadStartedHandler(OnUpgradeEvent));
-			upgradeManager.cep(new Downloader.DownloadProgressHandler(OnUpgradeEvent));
-			upgradeManager.cep(new Downloader.DownloadCompletedHandler(OnDownloadCompleted));
-			upgradeManager.cep(new CustomDbStore.UpgradeStatusHandler(OnUpgradeEvent));
-			upgradeManager.cep(new CustomDbStore.DisplayUIHandler(DisplayUI));
+			upgradeManager.AddHandler(new UpgradeManager.TotalProgressHandler(OnTotalDownloadProgress));
+			upgradeManager.AddHandler(new UpgradeManager.DownloadInitiatedHandler(OnDownloadInitiated));
+			upgradeManager.AddHandler(new UpgradeManager.DownloadProgressHandler(OnUpgradeEvent));
+			upgradeManager.AddHandler(new FileDownloader.UpgradeStartedHandler(OnUpgradeEvent));
+			upgradeManager.AddHandler(new FileDownloader.ProgressHandler(OnUpgradeEvent));
+			upgradeManager.AddHandler(new FileDownloader.DownloadStatusHandler(OnDownloadCompleted));
+			upgradeManager.AddHandler(new UpgradeManager.UpgradeStatusHandler(OnUpgradeEvent));
+			upgradeManager.AddHandler(new UpgradeManager.DisplayUIHandler(DisplayUI));
 		}
 		catch (Exception ex)
 		{
@@ -256,6 +256,10 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 	{
 	}
 
+    private void OnUpgradeEvent(cUpgrade upgrade)
+	{
+	}
+
     private void OnDownloadInitiated(cUpgrade upgrade)
 	{
 		Action action = null;
@@ -272,7 +276,7 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 			Dispatcher dispatcher = Application.Current.Dispatcher;
 			if (action == null)
 			{
-				action = context.dxk;
+				action = context.ShowDownload;
 			}
 			DispatcherHelper.Invoke(dispatcher, action);
 		}
@@ -302,7 +306,7 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 
     /// <summary>
     /// Success forces done to equal total, so the final refresh shows the full size before
-    /// upgradeManager.jnd runs. Failed and PartialDownload show a message and then close.
+    /// upgradeManager.InstallUpdate runs. Failed and PartialDownload show a message and then close.
     /// DownloadAborted closes without a message, and NotStarted leaves the window open.
     /// </summary>
     private void OnDownloadCompleted(cUpgrade upgrade, eDownloadStatus status)
@@ -317,17 +321,17 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 				downloadStats.SetDone(upgrade.FileLength);
 				DisplayUI();
 				// Blocks the calling thread for one second between the final refresh and
-				// upgradeManager.jnd.
+				// upgradeManager.InstallUpdate.
 				System.Threading.Thread.Sleep(1000);
-				upgradeManager.jnd(upgrade);
+				upgradeManager.InstallUpdate(upgrade);
 				break;
 			case eDownloadStatus.Failed:
-				// The key with the _M suffix is used when AppHost.jpk() returns false.
-				DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppHost.jpk() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
+				// The key with the _M suffix is used when AppHost.IsSupportPhoneAvailable() returns false.
+				DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppHost.IsSupportPhoneAvailable() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
 				CloseThis();
 				break;
 			case eDownloadStatus.PartialDownload:
-				DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppHost.jpk() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
+				DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppHost.IsSupportPhoneAvailable() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
 				CloseThis();
 				break;
 			case eDownloadStatus.DownloadAborted:
@@ -407,7 +411,7 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 		{
 			ScreenNO = 1;
 			// When this returns false, the error dialog is queued and no status query is made.
-			if (!SizeFormatter.cgi())
+			if (!SizeFormatter.IsInternetAvailable())
 			{
 				Dispatcher dispatcher = Application.Current.Dispatcher;
 				if (internetErrorAction == null)
@@ -417,10 +421,10 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 				DispatcherHelper.Invoke(dispatcher, internetErrorAction);
 				return;
 			}
-			UpdateStatus status = upgradeManager.cep(false, true);
-			// When AppHost.jpc() is true, the status result is ignored and the cancellation check
+			UpdateStatus status = upgradeManager.CheckForUpdates(false, true);
+			// When AppHost.IsUninstallInProgress() is true, the status result is ignored and the cancellation check
 			// below is skipped.
-			if (AppHost.jpc())
+			if (AppHost.IsUninstallInProgress())
 			{
 				return;
 			}
@@ -428,15 +432,15 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 			{
 			case UpdateStatus.AppAvailable:
 				ScreenNO = 2;
-				// First() throws on an empty cek. That exception lands in the catch below and is
+				// First() throws on an empty Updates. That exception lands in the catch below and is
 				// only logged, with ScreenNO already at 2.
-				if (upgradeManager.cek.First().UpdateType == eUpgradeType.AppOpenInUrl)
+				if (upgradeManager.Updates.First().UpdateType == eUpgradeType.AppOpenInUrl)
 				{
-					upgradeManager.cer();
+					upgradeManager.OpenUpdateUrl();
 				}
 				else
 				{
-					upgradeManager.jna(ForceUpgrade);
+					upgradeManager.DownloadUpdates(ForceUpgrade);
 				}
 				break;
 			case UpdateStatus.UptoDate:
@@ -511,20 +515,20 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 	}
 
     /// <summary>
-    /// The Yes/No prompt is shown only while the worker is busy. ceq(true) is set before the prompt
-    /// and ceq(false) after it, whatever the answer. If anything throws in between, ceq(false) is
+    /// The Yes/No prompt is shown only while the worker is busy. SetPaused(true) is set before the prompt
+    /// and SetPaused(false) after it, whatever the answer. If anything throws in between, SetPaused(false) is
     /// skipped.
     /// </summary>
     private void CancelClicked(object parameter)
 	{
 		try
 		{
-			upgradeManager.ceq(true);
+			upgradeManager.SetPaused(true);
 			if (bgUpgrader.IsBusy && DialogNotifier.ShowDialog(StringResources.GetString("IDS_ABORT_UPDATER"), StringResources.GetString("IDS_STOP_UPDATE"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
 			{
-				upgradeManager.cep(true);
+				upgradeManager.SetAborted(true);
 			}
-			upgradeManager.ceq(false);
+			upgradeManager.SetPaused(false);
 		}
 		catch (Exception ex)
 		{
@@ -558,7 +562,7 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 		}
 		ProgressValue = percentage;
 		DownloadName = downloadStats.GetLabel();
-		DownloadPercentage = string.Format(StringResources.GetString("IDS_DOWNLOADPRG"), SizeFormatter.cgi(downloadStats.GetDone()), SizeFormatter.cgi(downloadStats.GetTotal()));
+		DownloadPercentage = string.Format(StringResources.GetString("IDS_DOWNLOADPRG"), new ScanUtils().FormatBytes(downloadStats.GetDone()), new ScanUtils().FormatBytes(downloadStats.GetTotal()));
 	}
 
     private static void ShowInternetError()
@@ -584,5 +588,10 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
 		public UpgraderViewModel Owner;
 
 		public cUpgrade Upgrade;
+
+		public void ShowDownload()
+		{
+			Owner.RefreshProgress();
+		}
 	}
 }

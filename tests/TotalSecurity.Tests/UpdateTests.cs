@@ -129,5 +129,90 @@ namespace TotalSecurity.Tests
                 Assert.Equal(new[] { "Initialize 0", "UpdateAborted 100" }, reports.ToArray());
             }
         }
+        [Fact]
+        public void ActionCenterListsTheServedOffersAndDownloadsTheSetupOfOneNotInstalled()
+        {
+            using (TestData data = new TestData())
+            {
+                string exe = Path.Combine(data.Root, "cleaner.exe");
+                File.WriteAllText(exe, "installed");
+                byte[] setup = Encoding.ASCII.GetBytes("setup program");
+                string url = null;
+                using (LocalServer server = new LocalServer(context =>
+                {
+                    byte[] body = context.Request.Url.AbsolutePath == "/actcenter" ? Encoding.UTF8.GetBytes("<ACTDetails><LsItems>"
+                        + "<ACTitem><ProductID>1</ProductID><ProductName>Cleaner</ProductName><DownloadURL>" + url + "cleaner.exe</DownloadURL><exepaths>" + exe + "</exepaths></ACTitem>"
+                        + "<ACTitem><ProductID>2</ProductID><ProductName>Vpn</ProductName><DownloadURL>" + url + "vpnsetup.exe</DownloadURL></ACTitem>"
+                        + "<ACTitem><ProductID>3</ProductID><ProductName>Site</ProductName><DownloadURL>" + url + "page</DownloadURL><DownloadURLIsWeb>true</DownloadURLIsWeb></ACTitem>"
+                        + "</LsItems></ACTDetails>") : setup;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                }))
+                {
+                    url = server.Url;
+                    RegionCatalog.SetRegistryValue("serviceurl", server.Url, RegistryValueKind.String);
+                    try
+                    {
+                        TotalSecurity.Views.ActDisplayModel[] cards = new CustomDbStore().GetActionCenterDetails().LsItems.Select(i => new TotalSecurity.Views.ActDisplayModel(i)).ToArray();
+                        // An installed product is launched, a web offer opened, any other downloaded.
+                        Assert.Equal(new[] { "Cleaner True False", "Vpn False False", "Site False True" }, cards.Select(c => c.SAppName + " " + c.InstallStatus + " " + c.OpenInBrowser).ToArray());
+                        Assert.Equal(TotalSecurityEngine.Upgrader.eDownloadStatus.Success, cards[1].DownLoadData());
+                        Assert.Equal(Path.Combine(RegionCatalog.GetTempFolder(), "vpnsetup.exe"), cards[1].LocalSavePath);
+                        Assert.Equal("setup program", File.ReadAllText(cards[1].LocalSavePath));
+                    }
+                    finally
+                    {
+                        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegionCatalog.GetRegistryKeyPath().Substring("HKEY_LOCAL_MACHINE\\".Length)))
+                            key.DeleteValue("serviceurl", false);
+                    }
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ProgramUpgradeNewerThanThisVersionIsDownloadedAndMd5CheckedAndADamagedOneIsRefused(bool damaged)
+        {
+            using (new TestData())
+            {
+                byte[] setup = Encoding.ASCII.GetBytes("upgrade setup program");
+                string md5;
+                using (MD5 hash = MD5.Create())
+                    md5 = BitConverter.ToString(hash.ComputeHash(setup)).Replace("-", string.Empty);
+                string url = null;
+                using (LocalServer server = new LocalServer(context =>
+                {
+                    string name = context.Request.Url.AbsolutePath.TrimStart('/');
+                    byte[] body = name == "upgrade" ? Encoding.UTF8.GetBytes("<UDETAILS>"
+                        + "<NCONF><UpdateUrl>" + url + "setup.exe</UpdateUrl><Md5Hash>" + md5 + "</Md5Hash><UpdateName>New</UpdateName><UpdateType>ApplicationUpdate</UpdateType><UpdateVersion>99.0.0.0</UpdateVersion><FileLength>" + setup.Length + "</FileLength></NCONF>"
+                        + "<NCONF><UpdateUrl>" + url + "old.exe</UpdateUrl><Md5Hash>" + md5 + "</Md5Hash><UpdateName>Old</UpdateName><UpdateType>ApplicationUpdate</UpdateType><UpdateVersion>" + RegionCatalog.GetProductVersion() + "</UpdateVersion><FileLength>1</FileLength></NCONF>"
+                        + "</UDETAILS>")
+                        : setup.Select((b, i) => damaged && i == 3 ? (byte)~b : b).ToArray();
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                }))
+                {
+                    url = server.Url;
+                    RegionCatalog.SetRegistryValue("serviceurl", server.Url, RegistryValueKind.String);
+                    try
+                    {
+                        UpgradeManager manager = new UpgradeManager();
+                        System.Collections.Generic.List<TotalSecurityEngine.Upgrader.eDownloadStatus> completed = new System.Collections.Generic.List<TotalSecurityEngine.Upgrader.eDownloadStatus>();
+                        manager.AddHandler(new FileDownloader.DownloadStatusHandler((upgrade, status) => completed.Add(status)));
+                        Assert.Equal(UpdateStatus.AppAvailable, manager.CheckForUpdates(false, true));
+                        Assert.Equal("New", Assert.Single(manager.Updates).UpgradeName);
+                        TotalSecurityEngine.Upgrader.eDownloadStatus expected = damaged ? TotalSecurityEngine.Upgrader.eDownloadStatus.PartialDownload : TotalSecurityEngine.Upgrader.eDownloadStatus.Success;
+                        Assert.Equal(expected, manager.DownloadUpdates(false));
+                        // The screen installs on this event only when it reports Success.
+                        Assert.Equal(new[] { expected }, completed.ToArray());
+                        Assert.Equal(Path.Combine(RegionCatalog.GetTempFolder(), "setup.exe"), manager.Updates[0].LocalSavePath);
+                    }
+                    finally
+                    {
+                        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegionCatalog.GetRegistryKeyPath().Substring("HKEY_LOCAL_MACHINE\\".Length)))
+                            key.DeleteValue("serviceurl", false);
+                    }
+                }
+            }
+        }
     }
 }

@@ -128,6 +128,16 @@ namespace TotalSecurityEngine.Base
             Error
         }
 
+        /// <summary>The state of one row of the updater screen; rows start Pending.</summary>
+        public enum UiUpdateStatus
+        {
+            Pending,
+            Initialize,
+            Complete,
+            Abort,
+            UnknownError
+        }
+
         public enum CSIDL : int
         {
             CSIDL_ADMINTOOLS = 0x30,
@@ -265,7 +275,8 @@ namespace TotalSecurityEngine.Base
         {
             PlanScreen = 0,
             InAppScreen,
-            ThankYouScreen
+            ThankYouScreen,
+            FreeTrailInAPP
         }
 
         /// <summary>The account page's form (AccountPageViewModel.AccountTypeShow).</summary>
@@ -293,7 +304,8 @@ namespace TotalSecurityEngine.Base
             Corporate,
             InAppDefault,
             OemPartner,
-            YesWithLatest
+            YesWithLatest,
+            newSubscription
         }
 
         /// <summary>The product edition (plan info "model"); Test skips the sign-in.</summary>

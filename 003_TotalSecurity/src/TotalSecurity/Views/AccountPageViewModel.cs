@@ -302,7 +302,7 @@ namespace TotalSecurity.Views
             {
                 if (!IsFirstRun)
                 {
-                    // My Account is shown only when the device count is exactly 1. A count of 0 or
+                    // My Account is shown only when the account flag is exactly 1. A flag of 0 or
                     // 2 hides it.
                     short nDeviceInfo = RegionCatalog.Registration.GetAccountFlag();
                     ((MainWindowViewModel)App.mainWindow.DataContext).IsShowMyAccount = nDeviceInfo == 1;
@@ -328,7 +328,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (AppHost.GetCountryCode(true).ToLower() == "in" || AppServices.OSVersion.Major < 11)
+                if (AppHost.GetCountryCode(true).ToLower() == "in" || AppHost.IeVersion.Major < 11)
                 {
                     RegionCatalog.Logger.LogError("Skipped Card Detail work : CC {0}", AppHost.GetCountryCode(true).ToLower());
                     this.RunWorkerCompletedDevice();
@@ -337,10 +337,10 @@ namespace TotalSecurity.Views
 
                 // The free-trial screen opens only when all four conditions hold. If any one of
                 // them fails, the normal device flow runs.
-                if (AppServices.oMSDevice.GetCpuArchitecture().ToCode() != 1
-                 && AppServices.oMSDevice.ExpiryDate == null
+                if (RegionCatalog.Registration.GetDetails().GetKeyType() != 1
+                 && RegionCatalog.Registration.GetDetails().GetExpiryOverride() == null
                  && AppHost.PlanAction == cEnums.DeploymentMode.newSubscription
-                 && AppServices.IsTrialVisible)
+                 && AppHost.HasFreePlan)
                 {
                     ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnums.ScreenAction.FreeTrailInAppScreen, 
                         false, null, ProtectionEnums.PageFlags.None, 
@@ -399,7 +399,7 @@ namespace TotalSecurity.Views
                 _AccountService.RequestData.campaign = RegionCatalog.GetRegistryValue<string>("campaign", string.Empty);
                 _AccountService.RequestData.medium = RegionCatalog.GetRegistryValue<string>("medium", string.Empty);
                 _AccountService.RequestData.pixel = RegionCatalog.GetRegistryValue<string>("pixel", string.Empty);
-                _AccountService.RequestData.trial_days = AppServices.TrialDays;
+                _AccountService.RequestData.trial_days = AppHost.TrialDays;
 
                 oWLStatusResponse = _AccountService.Submit(AccountService.AccountRequest.SignUp);
                 if (oWLStatusResponse == AccountService.AccountResult.SUCCESS)
@@ -413,13 +413,13 @@ namespace TotalSecurity.Views
                 else if (oWLStatusResponse == AccountService.AccountResult.BAD_REQUEST)
                 {
                     // Sign-up looks up the BAD_REQUEST message by the enum name. Sign-in uses
-                    // EnumText.DescriptionOf for the same result, so the two resource keys differ.
-                    oAccountInfoError.ErrorMessage = StringResources.GetString(EnumText.NameOf(AccountService.AccountResult.BAD_REQUEST));
+                    // EnumHelper.GetDescription for the same result, so the two resource keys differ.
+                    oAccountInfoError.ErrorMessage = StringResources.GetString(AccountService.AccountResult.BAD_REQUEST.ToString());
                     oAccountInfoError.ShowErrorMessage = true;
                 }
                 else
                 {
-                    oAccountInfoError.ErrorMessage = StringResources.GetString(EnumText.NameOf(oWLStatusResponse));
+                    oAccountInfoError.ErrorMessage = StringResources.GetString(oWLStatusResponse.ToString());
                     oAccountInfoError.ShowErrorMessage = true;
                 }
             }
@@ -559,12 +559,12 @@ namespace TotalSecurity.Views
                 }
                 else if (oWLStatusResponse == AccountService.AccountResult.BAD_REQUEST)
                 {
-                    oAccountSignIN.ErrorMessage = StringResources.GetString(EnumText.DescriptionOf(oWLStatusResponse));
+                    oAccountSignIN.ErrorMessage = StringResources.GetString(EnumHelper.GetDescription(oWLStatusResponse));
                     oAccountSignIN.ShowErrorMessage = true;
                 }
                 else
                 {
-                    oAccountSignIN.ErrorMessage = StringResources.GetString(EnumText.NameOf(oWLStatusResponse));
+                    oAccountSignIN.ErrorMessage = StringResources.GetString(oWLStatusResponse.ToString());
                     oAccountSignIN.ShowErrorMessage = true;
                 }
             }

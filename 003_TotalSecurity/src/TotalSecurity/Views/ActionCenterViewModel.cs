@@ -650,10 +650,10 @@ namespace TotalSecurity.Views
                                         return (e as ActDisplayModel).DownLoadData();
                                     }).ContinueWith(delegate (System.Threading.Tasks.Task<eDownloadStatus> x)
                                     {
-                                        // The download popup appears only for Completed. Other
+                                        // The download popup appears only for Success. Other
                                         // results are only logged.
                                         AppLogs.ListingLogger.Info("<- {0} ->", new object[] { x.Result });
-                                        if (x.Result == eDownloadStatus.Completed)
+                                        if (x.Result == eDownloadStatus.Success)
                                         {
                                             CustomDbStore.SelectedOffer = e as ActDisplayModel;
                                             PopupDownload ld = new PopupDownload();

@@ -7,7 +7,7 @@ namespace TotalSecurity.Views
     /// Backs the after-clean screen: the result text, the trial title and the buy and money-back
     /// commands. IsClean starts true and only LoadCleanMessages turns it false.
     /// </summary>
-    public sealed class AfterCleanViewModel : TotalSecurityEngine.Data.PropertyChanges
+    public sealed class AfterCleanViewModel : PurchaseDialogModel
     {
         #region Fields
         private string recommended;
@@ -40,6 +40,12 @@ namespace TotalSecurity.Views
         #endregion
 
         #region Properties
+        /// <summary>The action that ended the prompt, as the prompt's commands record it.</summary>
+        public NotifyResult oflag
+        {
+            get { return CurrentStep; }
+        }
+
         public string sRecommended
         {
             get { return this.recommended; }
@@ -98,7 +104,7 @@ namespace TotalSecurity.Views
             get { return new DelegateCommand(this.BuyNowWithLicense); }
         }
 
-        public System.Windows.Input.ICommand OpenMoneyBackURLCommand
+        public new System.Windows.Input.ICommand OpenMoneyBackURLCommand
         {
             get { return new DelegateCommand(this.OpenMoneyBackURL, this.CanOpenMoneyBackURL); }
         }
@@ -177,17 +183,16 @@ namespace TotalSecurity.Views
                 cleanedVal = string.Empty;
                 excludeVal = string.Empty;
 
-                if (CleanResult == cEnumsAll.ShieldType.None)
+                if (CleanResult == cEnumsAll.ShieldType.NONE)
                 {
                     // The singular key covers every value up to 1, including 0 and negatives.
-                    // GetTrialInfo is called again for the number itself.
-                    if (AppHost.LicenseService.GetTrialInfo().GetDaysLeft() <= 1)
+                    if (RegionCatalog.Registration.FreePlan.GetDaysLeft() <= 1)
                     {  
-                        this.TrialTitle = string.Format(StringResources.GetString("IDS_AFTERCLEANTRAIL_S"), AppHost.LicenseService.GetTrialInfo().GetDaysLeft());
+                        this.TrialTitle = string.Format(StringResources.GetString("IDS_AFTERCLEANTRAIL_S"), RegionCatalog.Registration.FreePlan.GetDaysLeft());
                     }
                     else
                     {
-                        this.TrialTitle = string.Format(StringResources.GetString("IDS_AFTERCLEANTRAIL"), AppHost.LicenseService.GetTrialInfo().GetDaysLeft());
+                        this.TrialTitle = string.Format(StringResources.GetString("IDS_AFTERCLEANTRAIL"), RegionCatalog.Registration.FreePlan.GetDaysLeft());
                     }
 
                     // Empty here means no count produced text, so the attention message is shown
@@ -216,13 +221,11 @@ namespace TotalSecurity.Views
         {
             try
             {
-                TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource source = TotalSecurityEngine.Base.cEnumsAll.UpgradeFirstShowSource.From_AFTERCLEAN;
+                TotalSecurityEngine.Base.cEnumsAll.PromptOrigin source = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_AFTERCLEAN;
 
-                // The after-clean source is recorded before the click is tracked and the screen
-                // changes.
-                AppHost.UpgradeSource = source;
-
-                AppHost.OpenBuyNow(null);
+                // The after-clean source is recorded before the screen changes or the purchase page
+                // opens.
+                AppHost.UpgradeShowSource = source;
 
                 // This path needs the main window's DataContext to be a MainWindowViewModel. Any
                 // other type throws in the cast, and the exception is only logged below.

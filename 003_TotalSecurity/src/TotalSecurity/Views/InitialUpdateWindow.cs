@@ -14,26 +14,6 @@ namespace TotalSecurity.Views
 {
 	public sealed partial class InitialUpdateWindow : Window, IComponentConnector
 	{
-		internal InitialUpdateWindow rootWindow;
-
-		internal Grid rootGrid;
-
-		internal TextBlock statusText;
-
-		internal Button actionButton;
-
-		internal Grid contentGrid;
-
-		internal Grid detailsGrid;
-
-		internal Canvas animationCanvas;
-
-		internal Grid footerGrid;
-
-		internal Border statusBorder;
-
-		private bool contentLoaded;
-
         public InitialUpdateWindow() : base()
 		{
 			this.InitializeComponent();
@@ -95,61 +75,6 @@ namespace TotalSecurity.Views
 			finally
 			{
 				state.activeStoryboard = null;
-			}
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (!this.contentLoaded)
-			{
-				this.contentLoaded = true;
-				Application.LoadComponent(this, new Uri("/TotalSecurity;component/views/uc/wintialupdate.xaml", UriKind.Relative));
-			}
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		internal Delegate CreateEventDelegate(Type e, string f)
-		{
-			return Delegate.CreateDelegate(e, this, f);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		void System.Windows.Markup.IComponentConnector.Connect(int e, object f)
-		{
-			int x = e;
-			switch (x)
-			{
-			case 1:
-				this.rootWindow = (InitialUpdateWindow)f;
-				return;
-			case 2:
-				this.rootGrid = (Grid)f;
-				return;
-			case 3:
-				this.statusText = (TextBlock)f;
-				return;
-			case 4:
-				this.actionButton = (Button)f;
-				return;
-			case 5:
-				this.contentGrid = (Grid)f;
-				return;
-			case 6:
-				this.detailsGrid = (Grid)f;
-				return;
-			case 7:
-				this.animationCanvas = (Canvas)f;
-				return;
-			case 8:
-				this.footerGrid = (Grid)f;
-				return;
-			case 9:
-				this.statusBorder = (Border)f;
-				return;
-			default:
-				this.contentLoaded = true;
-				return;
 			}
 		}
 

@@ -546,12 +546,12 @@ namespace TotalSecurity.Views
         {
             try
             {
-                mi.ckb();
-                // ckc runs only when this second ckb() result is not po.eNotRunning. The result of
+                BrowserEmulation.GetBrowserVersion();
+                // The emulation is set only when this second result is not BrowserVersion.eNotRunning. The result of
                 // the call just above is discarded.
-                if (mi.ckb() != po.eNotRunning)
+                if (BrowserEmulation.GetBrowserVersion() != BrowserVersion.eNotRunning)
                 {
-                    mi.ckc();
+                    BrowserEmulation.SetBrowserEmulation();
                 }
             }
             catch (Exception ex)

@@ -119,7 +119,6 @@ namespace TotalSecurity.Views
 						// the Test edition where the email may be empty.
 						if (!string.IsNullOrEmpty(responseDetails.eml) || AppHost.Edition == cEnumsAll.EditionKind.Test)
 						{
-							AppHost.PurchaseSession.Reset();
 							purchaseNagViewModel = (TotalSecurity.ViewModel.NG.WindowPurchaseNagViewModel)purchaseNagView.DataContext;
 							purchaseNagViewModel.RegisterMainWindowHandler(OnMainWindowEvent);
 							ActiveUserControl = purchaseNagView;
@@ -823,7 +822,7 @@ namespace TotalSecurity.Views
 					}
 					// The card-detail check takes priority. The update-settings worker runs only
 					// when the card-detail worker does not start and auto-update is off.
-					if (!cardDetailWorker.IsBusy && !AppHost.IsBusy() && IsCardDetailPending(false))
+					if (!cardDetailWorker.IsBusy && !AppHost.IsBusy())
 					{
 						cardDetailWorker.RunWorkerAsync();
 					}

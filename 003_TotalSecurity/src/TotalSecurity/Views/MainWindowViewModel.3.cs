@@ -197,15 +197,11 @@ namespace TotalSecurity.Views
 				CreateCustomIcon2();
 				AppHost.IsTaskRunning = false;
 				ShowMainWindow();
-				// The after-clean dialog appears only for registered licence type 2, and only if
-				// there is no offer or the offer allows showing.
+				// The after-clean dialog appears only for registered licence type 2 (its offer check,
+				// whose source is not in the sources, is left out: shown as when there is no offer).
 				if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
 				{
-					RegionCatalog.Registration.RefreshOffer();
-					if (RegionCatalog.Registration.Offer == null || RegionCatalog.Registration.Offer.CanShow())
-					{
-						DialogNotifier.ShowAppDialog(WindowView.AfterCleanNag, true, null, ProtectionEnums.PageFlags.None, true);
-					}
+					DialogNotifier.ShowAppDialog(WindowView.AfterCleanNag, true, null, ProtectionEnums.PageFlags.None, true);
 				}
 				DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate
 				{

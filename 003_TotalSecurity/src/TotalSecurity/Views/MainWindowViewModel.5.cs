@@ -413,7 +413,7 @@ namespace TotalSecurity.Views
 					return result;
 				}
 				string s = string.Empty;
-				if (upgradeManager.cel.brs(AppHost.GetCdnOrderUrl(), out s))
+				if (upgradeManager.FileDownloader.TryDownloadPage(AppHost.GetCdnOrderUrl(), out s))
 				{
 					// A successful call that leaves s empty ends the check with false. A non-empty
 					// s is logged and the check goes on.
@@ -611,14 +611,18 @@ namespace TotalSecurity.Views
 					}
 				}
 				UpdateStatus upgradeResult = this.upgradeChecker.CheckForUpdates(false, true);
-				string inAppPhone = ne.cnk();
+				// Where the in-app number came from is not in the sources: the stored one is kept.
+				string inAppPhone = RegionCatalog.GetRegistryValue<string>("TELNO_INAPP", string.Empty);
 				// TELNO_INAPP is written even when empty, while TELNO keeps its old value when
-				// none is returned.
+				// none is returned. Each value was written twice, the second time to the other
+				// registry view; Mono has one view.
+				RegionCatalog.SetRegistryValue<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
 				RegionCatalog.SetRegistryValue<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
 				bool isTELNO_Server = false;
 				string phoneNumber = this.upgradeChecker.cep(out isTELNO_Server);
 				if (!string.IsNullOrEmpty(phoneNumber))
 				{
+                    RegionCatalog.SetRegistryValue<string>("TELNO", phoneNumber, RegistryValueKind.String);
                     RegionCatalog.SetRegistryValue<string>("TELNO", phoneNumber, RegistryValueKind.String);
 				}
 				RegionCatalog.SetRegistryValue<int>("ISTELNO", isTELNO_Server ? 1 : 0, RegistryValueKind.DWord);
@@ -637,7 +641,7 @@ namespace TotalSecurity.Views
 								// First throws on an empty list, and the outer catch logs it. A
 								// mandatory upgrade skips the prompt and goes straight to the URL
 								// or the Update screen.
-								bool isMandtory = this.upgradeChecker.cek.First<cUpgrade>().IsMandtory;
+								bool isMandtory = this.upgradeChecker.Updates.First<cUpgrade>().IsMandtory;
 								if (isMandtory)
 								{
 									upgradePrompt.accepted = true;
@@ -649,10 +653,10 @@ namespace TotalSecurity.Views
 								}
 								if (upgradePrompt.accepted)
 								{
-									eUpgradeType updateType = this.upgradeChecker.cek.First<cUpgrade>().UpdateType;
+									eUpgradeType updateType = this.upgradeChecker.Updates.First<cUpgrade>().UpdateType;
 									if (updateType == eUpgradeType.AppOpenInUrl)
 									{
-										this.upgradeChecker.cer();
+										this.upgradeChecker.OpenUpdateUrl();
 									}
 									else
 									{

@@ -505,6 +505,15 @@ namespace TotalSecurity.Views
 			this.CleanView.CleaningActionButton.IsEnabled = true;
 		}
 
+		/// <summary>The startup manager removed a startup item's threat: one infected startup item fewer.</summary>
+		public void CountInfected()
+		{
+			if (this.InfectedStartUpCount > 0)
+			{
+				this.InfectedStartUpCount--;
+			}
+		}
+
 		private void ShowCleanedCount()
 		{
 			this.CleanView.StartCleaningGreenAnimation(this.itemCount);

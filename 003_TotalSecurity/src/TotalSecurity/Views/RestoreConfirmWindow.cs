@@ -8,16 +8,8 @@ using System.Windows.Markup;
 
 namespace TotalSecurity.Views
 {
-	public sealed class RestoreConfirmWindow : Window, IComponentConnector
+	public sealed partial class RestoreConfirmWindow : Window, IComponentConnector
 	{
-        internal RestoreConfirmWindow rootWindow;
-
-        internal Button confirmButton;
-
-        internal Image confirmImage;
-
-		private bool contentLoaded;
-
 		static RestoreConfirmWindow()
 		{
 			RestoreConfirmWindow.isFirstLoad = false;
@@ -26,43 +18,6 @@ namespace TotalSecurity.Views
         public RestoreConfirmWindow() : base()
 		{
 			this.InitializeComponent();
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		public void InitializeComponent()
-		{
-			if (!this.contentLoaded)
-			{
-				this.contentLoaded = true;
-				Application.LoadComponent(this, new Uri("/TotalSecurity;component/views/uc/ucrestoreconfirm.xaml", UriKind.Relative));
-			}
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal Delegate CreateEventDelegate(Type e, string f)
-		{
-			return Delegate.CreateDelegate(e, this, f);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void System.Windows.Markup.IComponentConnector.Connect(int e, object f)
-		{
-			int x = e;
-			switch (x)
-			{
-			case 1:
-				this.rootWindow = (RestoreConfirmWindow)f;
-				return;
-			case 2:
-				this.confirmButton = (Button)f;
-				return;
-			case 3:
-				this.confirmImage = (Image)f;
-				return;
-			default:
-				this.contentLoaded = true;
-				return;
-			}
 		}
 
         internal static bool isFirstLoad;

@@ -13,12 +13,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media.Animation;
 namespace TotalSecurity.Views {
-    public sealed class ScanTypeControl : UserControl, IComponentConnector {
-        internal Grid ScanTypeGrid;
-        internal Canvas SliderCanvas;
-        internal Grid FooterGrid;
-        internal TextBlock FooterText;
-        private bool _contentLoaded;
+    public sealed partial class ScanTypeControl : UserControl, IComponentConnector {
         public ScanTypeControl () {
             InitializeComponent ();
             (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
@@ -259,70 +254,6 @@ namespace TotalSecurity.Views {
             }
             finally {
                 storyboard = null;
-            }
-        }
-        [GeneratedCode ("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        public
-        void InitializeComponent ()
-        {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocator = new System.Uri ("/TotalSecurity;component/views/uc/ucscantype.xaml", System.UriKind.Relative);
-            Application.LoadComponent (this, resourceLocator);
-        }
-        [DebuggerNonUserCode]
-        [GeneratedCode ("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate CreateEventDelegate (System.Type delegateType, string handler) {
-            return Delegate.CreateDelegate (delegateType, this, handler);
-        }
-        [GeneratedCode ("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        [EditorBrowsable (EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect (int connectionId, object target) {
-            switch (connectionId) {
-                case 1: {
-                        ((Button)target).MouseLeave += SliderButton_MouseLeave;
-                        ((Button)target).MouseEnter += SliderButton_MouseEnter;
-                        break;
-                    }
-                case 2: {
-                        ((Button)target).MouseLeave += SliderButton_MouseLeave;
-                        ((Button)target).MouseEnter += SliderButton_MouseEnter;
-                        break;
-                    }
-                case 3: {
-                        ((Button)target).MouseLeave += SliderButton_MouseLeave;
-                        ((Button)target).MouseEnter += SliderButton_MouseEnter;
-                        break;
-                    }
-                case 4: {
-                        ScanTypeGrid = (Grid)target;
-                        break;
-                    }
-                case 5: {
-                        ((Button)target).MouseLeave += SliderButton_MouseLeave;
-                        ((Button)target).MouseEnter += SliderButton_MouseEnter;
-                        break;
-                    }
-                case 6: {
-                        SliderCanvas = (Canvas)target;
-                        break;
-                    }
-                case 7: {
-                        FooterGrid = (Grid)target;
-                        break;
-                    }
-                case 8: {
-                        FooterText = (TextBlock)target;
-                        break;
-                    }
-                default: {
-                        _contentLoaded = true;
-                        break;
-                    }
             }
         }
     }

@@ -32,7 +32,7 @@ namespace TotalSecurity.Views
 			{
 				// Registration and USB protection are read once here, and later changes show only
 				// if these setters are called again.
-				this.IsRegisteredVersion = this.IsRegistered();
+				this.IsRegisteredVersion = RegionCatalog.Registration.GetDetails().GetIsRegistered();
 				this.IsAllowUSBProtection = RegionCatalog.Settings.UsbProtectionOn;
 				// This is the same icon the quick scan branch sets, so the footer starts out
 				// matching quick scan.
@@ -199,7 +199,7 @@ namespace TotalSecurity.Views
 				{
 					this.ChangeView((object)UiEnums.ScanView.CustomScan, null);
 				}
-				else if (!AppHost.IsDatabaseUpdated())
+				else if (!AppHost.IsDatabaseReady())
 				{
 					object k = true;
 					((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(

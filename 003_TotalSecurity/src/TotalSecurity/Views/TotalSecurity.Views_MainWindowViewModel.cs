@@ -261,8 +261,6 @@ namespace TotalSecurity.Views
 
         public StyledMenuItem statusLabel;
 
-        private StatusServer statusServer;
-
         private UpgradeManager upgradeChecker;
 
         private bool hasInfections;
@@ -912,7 +910,7 @@ namespace TotalSecurity.Views
 
                 if (screenHistory.Contains("settelno"))
                 {
-                    NUIDAppConfig.Initialize();
+                    RegionCatalog.GetMachineId();
                     RegionCatalog.Settings.GetGeneralSettings();
                     RunEmulator();
 
@@ -926,7 +924,7 @@ namespace TotalSecurity.Views
                         UpgradeAllUrl();
                     }
 
-                    AppHost.Cleanup();
+                    SingleInstanceGuard<App>.Cleanup();
                     ShutDownApplication(0);
                 }
                 else if (screenHistory.Contains("stplaunch") || screenHistory.Contains("rebootshow"))
@@ -973,8 +971,8 @@ namespace TotalSecurity.Views
                 }
                 else if (screenHistory.Contains("stby"))
                 {
-                    AppHost.StandbyMonitor.Refresh();
-                    if (AppHost.StandbyMonitor.Status != null && !AppHost.StandbyMonitor.Status.IsActive())
+                    RegionCatalog.Registration.LoadFreePlan();
+                    if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive())
                     {
                         ShutDownApplication(0);
                     }
@@ -990,7 +988,7 @@ namespace TotalSecurity.Views
                 }
                 else if (screenHistory.Contains("getdetails"))
                 {
-                    NUIDAppConfig.Initialize();
+                    RegionCatalog.GetMachineId();
                     RegionCatalog.Settings.GetGeneralSettings();
                     RunEmulator();
 
@@ -1004,7 +1002,7 @@ namespace TotalSecurity.Views
                         UpgradeAllUrl();
                     }
 
-                    AppHost.Cleanup();
+                    SingleInstanceGuard<App>.Cleanup();
                     ShutDownApplication(0);
                 }
                 else if (screenHistory.Contains("inselamppl"))
@@ -1151,9 +1149,8 @@ namespace TotalSecurity.Views
                 UpdateViewModel = (UpdaterViewModel2)ScanCommandHandler.DataContext;
                 UpdateViewModel.RegisterMainWindowHandler(OnMainWindowEvent);
 
-                statusServer = new StatusServer();
-                statusServer.Register(new StatusServer.DataReceivedHandler(ReceiveTcpStatusResponse));
-                statusServer.Register(new StatusServer.ClientClosedHandler(CloseTcpStatusResponse));
+                // The firewall's answers reach ReceiveTcpStatusResponse/CloseTcpStatusResponse through NotificationService.
+                AppGlobals.IsFirewallClientConnected(false);
 
                 upgradeChecker = new UpgradeManager();
 

@@ -11,20 +11,8 @@ using TotalSecurityEngine.Base;
 
 namespace TotalSecurity.Views
 {
-	public sealed class TrayFreeTrialActivateWindow : Window, IComponentConnector
+	public sealed partial class TrayFreeTrialActivateWindow : Window, IComponentConnector
 	{
-		internal TrayFreeTrialActivateWindow rootWindow;
-
-		internal DoubleAnimation slideAnimation;
-
-		internal Button firstButton;
-
-		internal Button secondButton;
-
-		internal Button thirdButton;
-
-		private bool contentLoaded;
-
         public TrayFreeTrialActivateWindow() : base()
 		{
 			// Any failure here is logged and swallowed, so the window is still created, possibly
@@ -59,43 +47,6 @@ namespace TotalSecurity.Views
 			{
 				Exception ex2 = ex;
 				RegionCatalog.Logger.LogError("WindowTrayFreeTrailActivate|MainWindow_Loaded|", ex2);
-			}
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (!this.contentLoaded)
-			{
-				this.contentLoaded = true;
-				Application.LoadComponent(this, new Uri("/TotalSecurity;component/views/trayng/windowtrayfreetrailactivate.xaml", UriKind.Relative));
-			}
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void System.Windows.Markup.IComponentConnector.Connect(int e, object f)
-		{
-			int x = e;
-			switch (x)
-			{
-			case 1:
-				this.rootWindow = (TrayFreeTrialActivateWindow)f;
-				return;
-			case 2:
-				this.slideAnimation = (DoubleAnimation)f;
-				return;
-			case 3:
-				this.firstButton = (Button)f;
-				return;
-			case 4:
-				this.secondButton = (Button)f;
-				return;
-			case 5:
-				this.thirdButton = (Button)f;
-				return;
-			default:
-				this.contentLoaded = true;
-				return;
 			}
 		}
 	}

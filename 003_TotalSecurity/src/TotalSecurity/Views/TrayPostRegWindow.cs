@@ -10,16 +10,8 @@ using System.Windows.Media.Animation;
 
 namespace TotalSecurity.Views
 {
-	public sealed class TrayPostRegWindow : Window, IComponentConnector
+	public sealed partial class TrayPostRegWindow : Window, IComponentConnector
 	{
-		internal TrayPostRegWindow rootWindow;
-
-		internal DoubleAnimation slideAnimation;
-
-		internal Button closeButton;
-
-		private bool contentLoaded;
-
         public TrayPostRegWindow() : base()
 		{
 			this.InitializeComponent();
@@ -32,43 +24,6 @@ namespace TotalSecurity.Views
 		{
 			base.Left = (double)SystemParameters.WorkArea.Width - base.Width;
 			base.Top = (double)SystemParameters.WorkArea.Height - base.Height;
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		public void InitializeComponent()
-		{
-			if (!this.contentLoaded)
-			{
-				this.contentLoaded = true;
-				Application.LoadComponent(this, new Uri("/TotalSecurity;component/views/trayng/windowtraypostreg.xaml", UriKind.Relative));
-			}
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		internal Delegate CreateEventDelegate(Type e, string f)
-		{
-			return Delegate.CreateDelegate(e, this, f);
-		}
-
-		[DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		void System.Windows.Markup.IComponentConnector.Connect(int e, object f)
-		{
-			int x = e;
-			switch (x)
-			{
-			case 1:
-				this.rootWindow = (TrayPostRegWindow)f;
-				return;
-			case 2:
-				this.slideAnimation = (DoubleAnimation)f;
-				return;
-			case 3:
-				this.closeButton = (Button)f;
-				return;
-			default:
-				this.contentLoaded = true;
-				return;
-			}
 		}
 	}
 }

@@ -469,7 +469,7 @@ namespace TotalSecurity.Views
                             // UpdateStart goes out once per run, on the first StartDownloading.
                             if (!this.updateStartRaised)
                             {
-                                base.SendUiCommand(UiEnums.UiCommand.UpdateStart, null);
+                                base.ChangeView(UiEnums.UiCommand.UpdateStart, null);
                                 this.updateStartRaised = true;
                             }
                             this.oDatabaseUpdateUIStatusDU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Initialize;
@@ -488,7 +488,7 @@ namespace TotalSecurity.Views
                         // completes.
                         if (!this.updateStopRaised)
                         {
-                            base.SendUiCommand(UiEnums.UiCommand.UpdateStop, null);
+                            base.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                             this.updateStopRaised = true;
                         }
                         this.oDatabaseUpdateUIStatusIU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Initialize;
@@ -505,15 +505,15 @@ namespace TotalSecurity.Views
                         RegionCatalog.Logger.LogInfo("Db Update Completed", new object[0]);
                         if (RegionCatalog.GetRegistryValue<short>("isfirstshow", 0) == 0)
                         {
-                            AppHost.ReloadEngine();
+                            AppHost.NotifyStatusToService();
                             RegionCatalog.Logger.LogInfo("Engine reload request", new object[0]);
                         }
                         RegionCatalog.SetRegistryValue<short>("isfirstshow", 0, RegistryValueKind.DWord);
                         // The agent is stopped, then started again after 2.5 s. This blocks the
                         // thread that delivered the report for at least that long.
-                        RegionCatalog.Helper.StopProcess(AppHost.AgentProcessName);
+                        AppHost.StopService(RegionCatalog.ServiceName);
                         Thread.Sleep(2500);
-                        AppHost.StartService(AppHost.AgentProcessName, 10000, true);
+                        AppHost.StartService(RegionCatalog.ServiceName, 10000, true);
                         RegionCatalog.SetRegistryValue<string>("protupdatedate", System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
                         this.oDatabaseUpdateUIStatusIU = TotalSecurityEngine.Base.cEnumsAll.UiUpdateStatus.Complete;
                         DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new System.Action(context.OnUpdateCompleted));
@@ -525,7 +525,7 @@ namespace TotalSecurity.Views
                         // On-access protection is switched on only for registered licences, and
                         // only when it is off. EnableOnAccess touches the main window, so it runs
                         // on the dispatcher.
-                        if ((RegionCatalog.Registration.GetDetails().GetRegStatus() == TotalSecurityEngine.Base.eRegStats.Registered) && !AppHost.IsOnAccessEnabled())
+                        if ((RegionCatalog.Registration.GetDetails().GetRegStatus() == TotalSecurityEngine.Base.eRegStats.Registered) && !RegionCatalog.Settings.OnAccessOn)
                         {
                             DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new System.Action(EnableOnAccess));
                         }
@@ -536,7 +536,7 @@ namespace TotalSecurity.Views
                         Thread.Sleep(1000);
                         this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                         this.ChangeStatusUpdator(TotalSecurityEngine.Base.cEnumsAll.InstallPhase.UpdateAborted);
-                        base.SendUiCommand(UiEnums.UiCommand.UpdateStop, null);
+                        base.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                         // Set only after the status rows and UpdateStop. From here on, later
                         // reports of this run are ignored.
                         this.isAborted = true;
@@ -550,7 +550,7 @@ namespace TotalSecurity.Views
                     {
                         this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                         this.ChangeStatusUpdator(TotalSecurityEngine.Base.cEnumsAll.InstallPhase.ConnectionError);
-                        base.SendUiCommand(UiEnums.UiCommand.UpdateStop, null);
+                        base.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                         this.isAborted = true;
                         this.ShowCanCelButton = false;
                         RegionCatalog.Logger.LogInfo("oDownloadPgrogress | Database Connection {0}", new object[] { "Error" });
@@ -817,8 +817,8 @@ namespace TotalSecurity.Views
                         // Skipped when the user cancelled. The application still exits.
                         DialogNotifier.ShowDialogPopUp(RegionCatalog.GetProductName(), StringResources.GetString("IDS_DECTECTION_UPDATE_ERROR"), MessageButtons.OK, false, false);
                     }
-                    ScanUtils.KillProcessesByName(AppHost.HelperProcessName);
-                    ScanUtils.KillProcessesByName(AppHost.AgentProcessName);
+                    ScanUtils.KillProcessesByName("avupdate");
+                    ScanUtils.KillProcessesByName(RegionCatalog.ServiceName);
                     // Environment.Exit ends the process even if Shutdown has not finished, so
                     // nothing after it runs.
                     System.Windows.Application.Current.Shutdown(0);

@@ -13,7 +13,7 @@ namespace TotalSecurity.Views
 {
     /// <summary>
     /// View model for the updater screen. It drives two stages: the application upgrade through
-    /// UpgradeManager, then the database refresh through DownloadManager running avupdate.exe. Each
+    /// UpgradeManager, then the database refresh through DatabaseUpdateDownloader running avupdate.exe. Each
     /// row has a UiUpdateStatus and a text. AU goes with ApplicationUpdateStatus; CFU, DU and IU go
     /// with their UpdateStatus strings.
     /// </summary>
@@ -23,7 +23,7 @@ namespace TotalSecurity.Views
 
         private BackgroundWorker updaterWorker;
 
-        private DownloadManager downloadManager;
+        private DatabaseUpdateDownloader downloadManager;
 
         public bool updateStartNotified;
 
@@ -77,7 +77,7 @@ namespace TotalSecurity.Views
 
         private bool showCheckForUpdateButton;
 
-        private System.Collections.ObjectModel.ObservableCollection<UpdateItem> items;
+        private System.Collections.ObjectModel.ObservableCollection<OperationStatus> items;
 
         private bool startScanAfterUpdate;
 
@@ -101,8 +101,8 @@ namespace TotalSecurity.Views
                 this.UpdateCountText = "";
                 this.ProgressText = StringResources.GetString("IDS_SEARCHINGFOR_UPDATE");
                 this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_WAIT");
-                this.downloadManager = new DownloadManager();
-                this.downloadManager.AddStatusListener(new DownloadManager.UpdateStatusHandler(this.OnDatabaseUpdateStatus));
+                this.downloadManager = new DatabaseUpdateDownloader();
+                this.downloadManager.AddStatusListener(new DatabaseUpdateDownloader.StatusChangedHandler(this.OnDatabaseUpdateStatus));
                 // All rows start Pending, the cancel button is shown and both after-update actions
                 // are off.
                 DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, this.ResetStatuses);
@@ -401,7 +401,7 @@ namespace TotalSecurity.Views
             }
         }
 
-        public System.Collections.ObjectModel.ObservableCollection<UpdateItem> lstItems
+        public System.Collections.ObjectModel.ObservableCollection<OperationStatus> lstItems
         {
             get
             {
@@ -456,14 +456,14 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// Each get returns a new RelayCommand. StopScanCommand and CancelCommand both lead to
+        /// Each get returns a new DelegateCommand. StopScanCommand and CancelCommand both lead to
         /// CancelClicked, but only CancelCommand has a can-execute check.
         /// </summary>
-        public ICommand StopScanCommand => new RelayCommand((object e) => this.CancelClicked(e));
+        public ICommand StopScanCommand => new DelegateCommand((object e) => this.CancelClicked(e));
 
-        public ICommand CheckforUpdateCommand => new RelayCommand((object e) => this.CheckForUpdate(e));
+        public ICommand CheckforUpdateCommand => new DelegateCommand((object e) => this.CheckForUpdate(e));
 
-        public ICommand GotobackCommand => new RelayCommand((object e) => this.GoBack(e));
+        public ICommand GotobackCommand => new DelegateCommand((object e) => this.GoBack(e));
 
         /// <summary>
         /// Registers the download and install callbacks on the given upgrader and keeps it as the
@@ -476,9 +476,9 @@ namespace TotalSecurity.Views
             try
             {
                 this.upgradeManager = upgrader;
-                this.upgradeManager.AddHandler(new Downloader.DownloadStartedHandler(this.OnDownloadStarted));
-                this.upgradeManager.AddHandler(new Downloader.DownloadProgressHandler(this.OnDownloadProgress));
-                this.upgradeManager.AddHandler(new Downloader.DownloadCompletedHandler(this.OnDownloadCompleted));
+                this.upgradeManager.AddHandler(new FileDownloader.UpgradeStartedHandler(this.OnDownloadStarted));
+                this.upgradeManager.AddHandler(new FileDownloader.ProgressHandler(this.OnDownloadProgress));
+                this.upgradeManager.AddHandler(new FileDownloader.DownloadStatusHandler(this.OnDownloadCompleted));
                 this.upgradeManager.AddHandler(new UpgradeManager.UpgradeStatusHandler(this.OnInstallStatus));
                 this.upgradeManager.AddHandler(new UpgradeManager.DisplayUIHandler(this.OnInstallStatus));
             }
@@ -536,18 +536,18 @@ namespace TotalSecurity.Views
                         this.upgradeManager.InstallUpdate(update);
                         break;
                     case eDownloadStatus.Failed:
-                        AccessControl2.ShowMainWindow();
+                        WindowUtils.ShowMainWindow();
                         // The message text depends on whether a support phone is available. The
                         // dialog is shown before the title changes.
-                        MessageDialog2.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppServices.IsSupportPhoneAvailable() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
+                        DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppHost.IsSupportPhoneAvailable() ? "IDS_APPERROR" : "IDS_APPERROR_M"), MessageButtons.OK, false, false);
                         DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
                             this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                         });
                         break;
                     case eDownloadStatus.PartialDownload:
-                        AccessControl2.ShowMainWindow();
-                        MessageDialog2.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppServices.IsSupportPhoneAvailable() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
+                        WindowUtils.ShowMainWindow();
+                        DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString(AppHost.IsSupportPhoneAvailable() ? "IDS_APPPARTIAL" : "IDS_APPPARTIAL_M"), MessageButtons.OK, false, false);
                         DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
                             this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
@@ -600,7 +600,7 @@ namespace TotalSecurity.Views
             }
         }
 
-        private void OnDatabaseUpdateStatus(UpdateItem item)
+        private void OnDatabaseUpdateStatus(OperationStatus item)
         {
             try
             {
@@ -648,7 +648,7 @@ namespace TotalSecurity.Views
                                 // without checking the flag.
                                 if (!this.updateStartNotified)
                                 {
-                                    this.SendMessage((object)UiEnums.UiCommand.UpdateStart, null);
+                                    this.ChangeView((object)UiEnums.UiCommand.UpdateStart, null);
                                     this.updateStartNotified = true;
                                 }
                                 this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Initialize;
@@ -669,7 +669,7 @@ namespace TotalSecurity.Views
                                 this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.StartInstalling);
                                 if (!this.updateStopNotified)
                                 {
-                                    this.SendMessage((object)UiEnums.UiCommand.UpdateStop, null);
+                                    this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
                                     this.updateStopNotified = true;
                                 }
                                 // IU is set to Initialize on the calling thread and then to
@@ -684,23 +684,23 @@ namespace TotalSecurity.Views
                         case cEnumsAll.InstallPhase.UpdateCompleted:
                             this.UpdateStatusIU = StringResources.GetString("IDS_COMPLETED");
                             this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_INSTALLED");
-                            AppServices.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AntiSpyware, 1);
-                            AppServices.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.Antivirus, 1);
+                            AppHost.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AntiSpyware, 1);
+                            AppHost.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AntiVirus, 1);
                             RegionCatalog.Logger.LogInfo("Db Update Completed");
                             // A missing value reads as 0, so the reload is requested unless a
                             // non-zero value was stored elsewhere. The write below sets it back to
                             // 0, so the next completion asks again.
                             if (RegionCatalog.GetRegistryValue<short>("isfirstshow", 0) == 0)
                             {
-                                AppServices.RequestEngineReload();
+                                AppHost.NotifyStatusToService();
                                 RegionCatalog.Logger.LogInfo("Engine reload request");
                             }
                             RegionCatalog.SetRegistryValue<short>("isfirstshow", (short)0, RegistryValueKind.DWord);
                             // Stops the engine service, waits 2.5 s and starts it again. The sleep
                             // and the start call block the thread that delivered this status.
-                            RegionCatalog.Helper.StopService(AppServices.EngineServiceName);
+                            AppHost.StopService(RegionCatalog.ServiceName);
                             global::System.Threading.Thread.Sleep(2500);
-                            AppHost.StartService(AppServices.EngineServiceName, 10000, true);
+                            AppHost.StartService(RegionCatalog.ServiceName, 10000, true);
                             RegionCatalog.SetRegistryValue<string>("protupdatedate", global::System.DateTime.UtcNow.ToString("MM-dd-yyyy"), RegistryValueKind.String);
                             this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Complete;
                             DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
@@ -710,11 +710,11 @@ namespace TotalSecurity.Views
                             this.ShowCanCelButton = false;
                             // Trial mode is set before ApplySettings so the applied settings use
                             // the current registration state.
-                            AppGlobals.Config.UpdateTrailStatus(AppServices.LicenseManager.GetLicense().GetRegistrationStatus() != eRegStats.Registered);
+                            AppGlobals.Config.UpdateTrailStatus(RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered);
                             AppGlobals.Config.UpdateDatabase();
                             // On-access protection is only switched on here, never off, and only
                             // for a registered licence with on-access not disabled.
-                            if (AppServices.LicenseManager.GetLicense().GetRegistrationStatus() == eRegStats.Registered && !AppServices.IsOnAccessDisabled())
+                            if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && !RegionCatalog.Settings.OnAccessOn)
                             {
                                 DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                                 {
@@ -731,7 +731,7 @@ namespace TotalSecurity.Views
                             global::System.Threading.Thread.Sleep(1000);
                             this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                             this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.UpdateAborted);
-                            this.SendMessage((object)UiEnums.UiCommand.UpdateStop, null);
+                            this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
                             this.updateAborted = true;
                             this.ShowCanCelButton = false;
                             DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
@@ -744,7 +744,7 @@ namespace TotalSecurity.Views
                         case cEnumsAll.InstallPhase.ConnectionError:
                             this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                             this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.ConnectionError);
-                            this.SendMessage((object)UiEnums.UiCommand.UpdateStop, null);
+                            this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
                             this.updateAborted = true;
                             this.ShowCanCelButton = false;
                             RegionCatalog.Logger.LogInfo("oDownloadPgrogress | Database Connection {0}", "Error");
@@ -795,22 +795,22 @@ namespace TotalSecurity.Views
                     if (this.oDatabaseUpdateUIStatusAU != cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Abort;
-                        this.ApplicationUpdateStatus = StringResources.GetString(EnumText.GetText(phase));
+                        this.ApplicationUpdateStatus = StringResources.GetString(EnumHelper.GetDescription(phase));
                     }
                     if (this.oDatabaseUpdateUIStatusCFU != cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Abort;
-                        this.UpdateStatusCFU = StringResources.GetString(EnumText.GetText(phase));
+                        this.UpdateStatusCFU = StringResources.GetString(EnumHelper.GetDescription(phase));
                     }
                     if (this.oDatabaseUpdateUIStatusDU != cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Abort;
-                        this.UpdateStatusDU = StringResources.GetString(EnumText.GetText(phase));
+                        this.UpdateStatusDU = StringResources.GetString(EnumHelper.GetDescription(phase));
                     }
                     if (this.oDatabaseUpdateUIStatusIU != cEnumsAll.UiUpdateStatus.Complete)
                     {
                         this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Abort;
-                        this.UpdateStatusIU = StringResources.GetString(EnumText.GetText(phase));
+                        this.UpdateStatusIU = StringResources.GetString(EnumHelper.GetDescription(phase));
                     }
                 }
             }
@@ -820,12 +820,12 @@ namespace TotalSecurity.Views
             }
         }
 
-        public ICommand MinimizeCommand => new RelayCommand(delegate (object e)
+        public ICommand MinimizeCommand => new DelegateCommand(delegate (object e)
         {
             this.MinimizeClicked(e);
         }, CanMinimize);
 
-        public ICommand CancelCommand => new RelayCommand(delegate (object e)
+        public ICommand CancelCommand => new DelegateCommand(delegate (object e)
         {
             this.CancelClicked(e);
         }, CanCancel);
@@ -849,12 +849,12 @@ namespace TotalSecurity.Views
         {
             try
             {
-                if (MessageDialog2.ShowDialog(StringResources.GetString("IDS_ABORT_UPDATER"), StringResources.GetString("IDS_ABORT_UPDATER_DES"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
+                if (DialogNotifier.ShowDialog(StringResources.GetString("IDS_ABORT_UPDATER"), StringResources.GetString("IDS_ABORT_UPDATER_DES"), MessageButtons.YesNo, false, false) == DialogResult.Yes)
                 {
                     // The application upgrader is always told to abort once the user confirms,
                     // whatever the phase.
                     this.upgradeManager.SetAborted(true);
-                    AccessControl2.SetButtonsEnabled(true);
+                    WindowUtils.SetButtonsEnabled(true);
                     // Once the phase is StartInstalling, the database download manager is not
                     // aborted and the row states stay as they are. Only the application upgrader
                     // is told to stop. IsUpdateInProgress is cleared either way.
@@ -877,7 +877,7 @@ namespace TotalSecurity.Views
                             }
                         });
                     }
-                    AppServices.IsUpdateInProgress = false;
+                    AppHost.IsDatabaseUpdating = false;
                 }
             }
             catch (global::System.Exception value)
@@ -979,14 +979,14 @@ namespace TotalSecurity.Views
             {
                 // OnUpdaterCompleted clears these flags again, and CancelClicked also clears
                 // IsUpdateInProgress.
-                AppServices.IsUpdateInProgress = true;
-                AppServices.IsUpdaterRunning = true;
-                AccessControl2.SetButtonsEnabled(false);
+                AppHost.IsDatabaseUpdating = true;
+                AppHost.IsUpdateRunning = true;
+                WindowUtils.SetButtonsEnabled(false);
                 // With no connection the run goes straight to the connection error status.
                 // OnUpdaterCompleted still runs afterwards.
-                if (!NetworkChecker.IsConnected())
+                if (!SizeFormatter.IsInternetAvailable())
                 {
-                    UpdateItem item = new UpdateItem();
+                    OperationStatus item = new OperationStatus();
                     item.SetKind(cEnumsAll.InstallPhase.ConnectionError);
                     this.OnDatabaseUpdateStatus(item);
                     return;
@@ -1006,10 +1006,10 @@ namespace TotalSecurity.Views
                 // Blocks the worker for one second between showing the checking state and the
                 // check itself.
                 global::System.Threading.Thread.Sleep(1000);
-                UpgradeCheckResult result = this.upgradeManager.CheckForUpdates(false, true);
+                UpdateStatus result = this.upgradeManager.CheckForUpdates(false, true);
                 switch (result)
                 {
-                    case UpgradeCheckResult.AppAvailable:
+                    case UpdateStatus.AppAvailable:
                         // An update of type AppOpenInUrl only opens its URL; nothing is downloaded
                         // or installed. If Updates is empty, First throws, and the catch below
                         // logs it and skips the database step.
@@ -1036,14 +1036,14 @@ namespace TotalSecurity.Views
                             }
                         }
                         break;
-                    case UpgradeCheckResult.UptoDate:
+                    case UpdateStatus.UptoDate:
                         DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                         {
                             this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Complete;
                             this.ApplicationUpdateStatus = string.Format("{0} {1} {2}", StringResources.GetString("IDS_UP_TO_DATE"), "Version :", RegionCatalog.GetProductVersion());
                         });
                         break;
-                    case UpgradeCheckResult.None:
+                    case UpdateStatus.None:
                         break;
                 }
                 // Another one-second pause on the worker before the database step.
@@ -1056,24 +1056,24 @@ namespace TotalSecurity.Views
                     // any other run uses the automatic ones.
                     if (this.isCheckRequested)
                     {
-                        this.downloadManager.UpdateArguments = AppServices.ManualUpdateArguments;
+                        this.downloadManager.UpdateArguments = AppHost.ManualUpdateArguments;
                     }
                     else
                     {
-                        this.downloadManager.UpdateArguments = AppServices.AutoUpdateArguments;
+                        this.downloadManager.UpdateArguments = AppHost.ScheduledUpdateArguments;
                     }
                     // Running copies of avupdate are killed first so that only the one started
                     // here is active. If the tool is missing, the user is told and every database
                     // row not yet Complete is aborted.
                     if (File.Exists(Path.Combine(RegionCatalog.GetInstallPath(), "avupdate.exe")))
                     {
-                        ProcessHelper.KillProcessesByName("avupdate");
+                        ScanUtils.KillProcessesByName("avupdate");
                         this.downloadManager.StartUpdateDownload(false);
                     }
                     else
                     {
-                        AccessControl2.ShowMainWindow();
-                        MessageDialog2.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_DATABASE_INSTALL_ERROR_MAIL"), MessageButtons.OK, false, false);
+                        WindowUtils.ShowMainWindow();
+                        DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), StringResources.GetString("IDS_DATABASE_INSTALL_ERROR_MAIL"), MessageButtons.OK, false, false);
                         RegionCatalog.Logger.LogInfo("Database error : {0}", "avupdate.exe not found");
                         this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.UpdateAborted);
                     }
@@ -1089,7 +1089,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                AppServices.IsUpdaterRunning = false;
+                AppHost.IsUpdateRunning = false;
                 // isdbdownloaded is set only when the install row reached Complete. dbavailable is
                 // reset to 0 after every run.
                 if (this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Complete)
@@ -1097,45 +1097,45 @@ namespace TotalSecurity.Views
                     RegionCatalog.SetRegistryValue<int>("isdbdownloaded", 1, RegistryValueKind.DWord);
                 }
                 RegionCatalog.SetRegistryValue<short>("dbavailable", (short)0, RegistryValueKind.DWord);
-                AppServices.IsUpdateInProgress = false;
+                AppHost.IsDatabaseUpdating = false;
                 // There are three endings: a requested scan, the protected screen when the install
                 // finished and the main window is shown, or the cleanup below.
-                if (this.StartScanAfterUpdate && AppServices.CanStartScan())
+                if (this.StartScanAfterUpdate && !AppHost.IsBusy())
                 {
                     // For an unregistered licence the overview message goes out before the quick
                     // scan message, and both are sent.
-                    if (AppServices.LicenseManager.GetLicense().GetRegistrationStatus() != eRegStats.Registered)
+                    if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
                     {
-                        AccessControl2.SetButtonsEnabled(true);
-                        this.SendMessage((object)UiEnums.ScanView.OverView, null);
+                        WindowUtils.SetButtonsEnabled(true);
+                        this.ChangeView((object)UiEnums.ScanView.OverView, null);
                     }
-                    this.SendMessage((object)UiEnums.ScanView.QuickScan, null);
+                    this.ChangeView((object)UiEnums.ScanView.QuickScan, null);
                 }
-                else if (this.ShowProtectedScreen && AppServices.IsMainWindowShown && this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Complete)
+                else if (this.ShowProtectedScreen && !AppHost.IsMinimizedToTray && this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Complete)
                 {
-                    AccessControl2.SetButtonsEnabled(true);
+                    WindowUtils.SetButtonsEnabled(true);
                     ((MainWindowViewModel)App.mainWindow.DataContext).ShowUpgradeScreen(false);
-                    if (AppServices.IsFirstUpgradeShow)
+                    if (AppHost.IsUpgradeFirstShow)
                     {
-                        AppServices.IsFirstUpgradeShow = false;
-                        AppServices.UpgradeShowSource = cEnumsAll.UpgradeFirstShowSource.From_UPGRADEFRISTSHOW;
+                        AppHost.IsUpgradeFirstShow = false;
+                        AppHost.UpgradeShowSource = cEnumsAll.PromptOrigin.From_UPGRADEFRISTSHOW;
                         ((MainWindowViewModel)App.mainWindow.DataContext).BuyNowCommon();
                         // The country code is lowercased before the comparison with "in".
-                        if (AppServices.GetCountryCode(true).ToLower() == "in")
+                        if (AppHost.GetCountryCode(true).ToLower() == "in")
                         {
                             ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
-                            if (AppServices.LicenseManager.GetLicense().GetRegistrationStatus() == eRegStats.Registered)
+                            if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
                             {
-                                this.SendMessage((object)UiEnums.ScanView.QuickScan, null);
+                                this.ChangeView((object)UiEnums.ScanView.QuickScan, null);
                             }
                         }
                     }
                     else
                     {
                         ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
-                        if (AppServices.LicenseManager.GetLicense().GetRegistrationStatus() == eRegStats.Registered)
+                        if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
                         {
-                            this.SendMessage((object)UiEnums.ScanView.QuickScan, null);
+                            this.ChangeView((object)UiEnums.ScanView.QuickScan, null);
                         }
                     }
                     // Cleared after use, so it must be set again for a later run to take this
@@ -1150,17 +1150,17 @@ namespace TotalSecurity.Views
                     if (this.oDatabaseUpdateUIStatusCFU == cEnumsAll.UiUpdateStatus.Initialize)
                     {
                         this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Pending;
-                        this.SendMessage((object)UiEnums.UiCommand.UpdateStop, null);
+                        this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
                     }
                     else if (this.oDatabaseUpdateUIStatusDU == cEnumsAll.UiUpdateStatus.Initialize)
                     {
                         this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Pending;
-                        this.SendMessage((object)UiEnums.UiCommand.UpdateStop, null);
+                        this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
                     }
                     else if (this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Initialize)
                     {
                         this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Pending;
-                        this.SendMessage((object)UiEnums.UiCommand.UpdateStop, null);
+                        this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
                     }
                     // A row still Pending here got no status during the run. It becomes Abort with
                     // the no-internet text when the network check fails now, otherwise the
@@ -1169,7 +1169,7 @@ namespace TotalSecurity.Views
                     if (this.oDatabaseUpdateUIStatusAU == cEnumsAll.UiUpdateStatus.Pending)
                     {
                         this.oDatabaseUpdateUIStatusAU = cEnumsAll.UiUpdateStatus.Abort;
-                        if (NetworkChecker.IsConnected())
+                        if (SizeFormatter.IsInternetAvailable())
                         {
                             this.ApplicationUpdateStatus = StringResources.GetString("IDS_UNKNOWN_ERROR");
                         }
@@ -1181,7 +1181,7 @@ namespace TotalSecurity.Views
                     if (this.oDatabaseUpdateUIStatusCFU == cEnumsAll.UiUpdateStatus.Pending)
                     {
                         this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Abort;
-                        if (NetworkChecker.IsConnected())
+                        if (SizeFormatter.IsInternetAvailable())
                         {
                             this.UpdateStatusCFU = StringResources.GetString("IDS_UNKNOWN_ERROR");
                         }
@@ -1193,7 +1193,7 @@ namespace TotalSecurity.Views
                     if (this.oDatabaseUpdateUIStatusDU == cEnumsAll.UiUpdateStatus.Pending)
                     {
                         this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Abort;
-                        if (NetworkChecker.IsConnected())
+                        if (SizeFormatter.IsInternetAvailable())
                         {
                             this.UpdateStatusDU = StringResources.GetString("IDS_UNKNOWN_ERROR");
                         }
@@ -1205,7 +1205,7 @@ namespace TotalSecurity.Views
                     if (this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Pending)
                     {
                         this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Abort;
-                        if (NetworkChecker.IsConnected())
+                        if (SizeFormatter.IsInternetAvailable())
                         {
                             this.UpdateStatusIU = StringResources.GetString("IDS_UNKNOWN_ERROR");
                         }
@@ -1214,11 +1214,11 @@ namespace TotalSecurity.Views
                             this.UpdateStatusIU = StringResources.GetString("IDS_NOINT");
                         }
                     }
-                    AccessControl2.SetButtonsEnabled(true);
+                    WindowUtils.SetButtonsEnabled(true);
                     // Ends any avupdate process still running from this run.
                     if (File.Exists(Path.Combine(RegionCatalog.GetInstallPath(), "avupdate.exe")))
                     {
-                        ProcessHelper.KillProcessesByName("avupdate");
+                        ScanUtils.KillProcessesByName("avupdate");
                     }
                     DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
                     {
@@ -1233,9 +1233,9 @@ namespace TotalSecurity.Views
                         ((MainWindowViewModel)App.mainWindow.DataContext).IsDatabaseUpdateForced = false;
                         if (((MainWindowViewModel)App.mainWindow.DataContext).currentScreen != cEnumsAll.ScreenAction.Update)
                         {
-                            if (!AppServices.IsMainWindowShown)
+                            if (AppHost.IsMinimizedToTray)
                             {
-                                AccessControl2.ShowMainWindow();
+                                WindowUtils.ShowMainWindow();
                             }
                             ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(((MainWindowViewModel)App.mainWindow.DataContext).currentScreen, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
                         }

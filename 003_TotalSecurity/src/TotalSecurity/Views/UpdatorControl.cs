@@ -17,24 +17,6 @@ namespace TotalSecurity.Views
 {
 	public sealed partial class UpdatorControl : UserControl, IComponentConnector
 	{
-		internal UpdatorControl rootControl;
-
-		internal Grid rootGrid;
-
-		internal Grid contentGrid;
-
-		internal Canvas animationCanvas;
-
-		internal Grid footerGrid;
-
-		internal Border statusBorder;
-
-		internal Button scanButton;
-
-		internal Button stopButton;
-
-		private bool contentLoaded;
-
         public UpdatorControl() : base()
 		{
 			this.InitializeComponent();
@@ -96,59 +78,6 @@ namespace TotalSecurity.Views
 			finally
 			{
 				state.activeStoryboard = null;
-			}
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[DebuggerNonUserCode]
-		public void InitializeComponent()
-		{
-			if (!this.contentLoaded)
-			{
-				this.contentLoaded = true;
-				Application.LoadComponent(this, new Uri("/TotalSecurity;component/views/uc/ucupdator.xaml", UriKind.Relative));
-			}
-		}
-
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		internal Delegate CreateEventDelegate(Type e, string f)
-		{
-			return Delegate.CreateDelegate(e, this, f);
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-		void System.Windows.Markup.IComponentConnector.Connect(int e, object f)
-		{
-			int x = e;
-			switch (x)
-			{
-			case 1:
-				this.rootControl = (UpdatorControl)f;
-				return;
-			case 2:
-				this.rootGrid = (Grid)f;
-				return;
-			case 3:
-				this.contentGrid = (Grid)f;
-				return;
-			case 4:
-				this.animationCanvas = (Canvas)f;
-				return;
-			case 5:
-				this.footerGrid = (Grid)f;
-				return;
-			case 6:
-				this.statusBorder = (Border)f;
-				return;
-			case 7:
-				this.scanButton = (Button)f;
-				return;
-			case 8:
-				this.stopButton = (Button)f;
-				return;
-			default:
-				this.contentLoaded = true;
-				return;
 			}
 		}
 

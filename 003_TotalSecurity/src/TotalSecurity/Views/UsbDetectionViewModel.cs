@@ -23,7 +23,7 @@ namespace TotalSecurity.Views
     {
         private bool usbScanStarted;
         public System.ComponentModel.BackgroundWorker ScanWorker;
-        private ScanTarget tag;
+        private UsbDeviceInfo tag;
         private string driverName;
         private string usbDetectHeading;
         private string driveName;
@@ -57,10 +57,10 @@ namespace TotalSecurity.Views
         {
             try
             {
-                // Both texts format the same Tag.arn() value into their resource string.
-                this.sUsbDetectHeading = string.Format(StringResources.GetString("IDS_USB_DETECT_HEADING"), this.Tag.arn());
-                this.sDriveName = string.Format(StringResources.GetString("IDS_SCAN_DRIVE"), this.Tag.arn());
-                this.DriverName = this.Tag.arm();
+                // Both texts format the same Tag.GetDriveName() value into their resource string.
+                this.sUsbDetectHeading = string.Format(StringResources.GetString("IDS_USB_DETECT_HEADING"), this.Tag.GetDriveName());
+                this.sDriveName = string.Format(StringResources.GetString("IDS_SCAN_DRIVE"), this.Tag.GetDriveName());
+                this.DriverName = this.Tag.GetDriveId();
                 this.IsUsbDetected = true;
             }
             catch (System.Exception ex)
@@ -111,9 +111,9 @@ namespace TotalSecurity.Views
             {
                 // With a null or empty drive text nothing happens, and the pop-up call below is
                 // skipped too.
-                if (!string.IsNullOrEmpty(this.Tag.arn()))
+                if (!string.IsNullOrEmpty(this.Tag.GetDriveName()))
                 {
-                    drives.Add(this.Tag.arn());
+                    drives.Add(this.Tag.GetDriveName());
                     // The scan setup and screen switch run only when SetCustomScanSettings accepts
                     // the list. The pop-up call below runs either way.
                     if (drives.Count<string>() > 0 && RegionCatalog.Settings.SetCustomScanSettings(drives) == true)
@@ -242,7 +242,7 @@ namespace TotalSecurity.Views
         /// A non-null value rebinds the texts at once. Null only clears the field, so the previous
         /// texts stay on screen. The notification is raised in both cases.
         /// </summary>
-        public ScanTarget Tag
+        public UsbDeviceInfo Tag
         {
             get
             {

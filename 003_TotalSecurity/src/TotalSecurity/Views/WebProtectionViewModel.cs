@@ -13,13 +13,13 @@ namespace TotalSecurity.Views
 	{
 		/// <summary>
 		/// Public field rather than a property, so replacing it raises no change notification; the
-		/// refresh reads Results from it after the scan.
+		/// refresh reads ScanResults from it after the scan.
 		/// </summary>
 		public WebScanner GeneralSettings;
 
 		/// <summary>
 		/// Cached per-browser results; WebProtectionButton and InstallExtension read the cWebItem
-		/// held in l1lilliIililI of each.
+		/// held in GetWebItem() of each.
 		/// </summary>
 		private TotalSecurityEngine.WebBase.WebScanResult webGCResultDetail;
 
@@ -30,6 +30,8 @@ namespace TotalSecurity.Views
 		private ProtectionEnums.WebProtectionState webProtectionStatus;
 
 		private System.String browsingStatus;
+
+		private bool isHitVisableButton = true;
 
 		public WebProtectionViewModel()
 		{
@@ -99,6 +101,19 @@ namespace TotalSecurity.Views
 				this.OnPropertyChanged("BrowsingStatus");
 			}
 		}
+		/// <summary>Cleared while the refresh scan runs, so the buttons take no clicks.</summary>
+		public bool IsHitVisableButton
+		{
+			get
+			{
+				return this.isHitVisableButton;
+			}
+			set
+			{
+				this.isHitVisableButton = value;
+				this.OnPropertyChanged("IsHitVisableButton");
+			}
+		}
 		/// <summary>
 		/// Each get builds a new DelegateCommand; whether it can run is read from CanExecute when
 		/// the predicate is queried.
@@ -159,9 +174,9 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				// The target comes from AppHost.cxn(); a failed launch is logged, not shown to the
+				// The target comes from AppHost.GetAdBlockerUrl(); a failed launch is logged, not shown to the
 				// user.
-				System.Diagnostics.Process.Start(AppHost.cxn());
+				System.Diagnostics.Process.Start(AppHost.GetAdBlockerUrl());
 			}
 			catch (System.Exception ex)
 			{
@@ -179,7 +194,7 @@ namespace TotalSecurity.Views
 			{
 				// Set before any work starts; the final continuation or one of the catch blocks
 				// sets it back to false.
-				AppHost.cuy = true;
+				AppHost.IsWebScanRunning = true;
 				// The loader is shown before the task starts so it covers the whole scan.
 				DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
 				{
@@ -210,9 +225,9 @@ namespace TotalSecurity.Views
 					{
 						// The stored results, screen, loader, buttons and flag are updated only
 						// when the scan produced Results.
-						if (GeneralSettings.Results != null)
+						if (GeneralSettings.ScanResults != null)
 						{
-							RegionCatalog.Settings.SetWebProtection(GeneralSettings.Results);
+							RegionCatalog.Settings.SetWebProtection(GeneralSettings.ScanResults);
 							// SetWebResultScreen sends its own UI work to the dispatcher, so it
 							// can be called from this pool thread.
 							this.SetWebResultScreen(null);
@@ -221,20 +236,20 @@ namespace TotalSecurity.Views
 								((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
 							}));
 							IsHitVisableButton = true;
-							AppHost.cuy = false;
+							AppHost.IsWebScanRunning = false;
 						}
 					}
 					catch (Exception ex)
 					{
 						RegionCatalog.Logger.LogError("WebProtectionViewModel|ContinueWith|RefreshWebResults|", ex);
-						AppHost.cuy = false;
+						AppHost.IsWebScanRunning = false;
 					}
 				});
 			}
 			catch (Exception ex)
 			{
 				RegionCatalog.Logger.LogError("WebProtectionViewModel|WebProtectionRefresh|", ex);
-				AppHost.cuy = false;
+				AppHost.IsWebScanRunning = false;
 			}
 		}
 
@@ -252,23 +267,23 @@ namespace TotalSecurity.Views
 				switch (browserTYpe)
 				{
 				case TotalSecurityEngine.WebBase.eBrowserType.Unknown:
-						webScanResult.jbe(TotalSecurityEngine.Base.cEnums.eSubTypes.None);
+						webScanResult.SetSubCategory(TotalSecurityEngine.Base.cEnums.eSubTypes.None);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer:
-						webScanResult.jbe(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonIE);
+						webScanResult.SetSubCategory(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonIE);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.Firefox:
-						webScanResult.jbe(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonFF);
+						webScanResult.SetSubCategory(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonFF);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome:
-						webScanResult.jbe(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonGC);
+						webScanResult.SetSubCategory(TotalSecurityEngine.Base.cEnums.eSubTypes.Web_AddonGC);
 						break;
 				}
-				webScanResult.l1lilliIililI = new TotalSecurityEngine.WebBase.cWebItem();
-				webScanResult.l1lilliIililI.ExtensionType = browserTYpe;
-				webScanResult.l1lilliIililI.BrowserStatus = IsInstalled;
-				webScanResult.l1lilliIililI.Status = (!IsInstalled) ? TotalSecurityEngine.WebBase.eExtensionStatus.None : TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable;
-				webScanResult.l1lilliIililI.BtnStatus = null;
+				webScanResult.SetWebItem(new TotalSecurityEngine.WebBase.cWebItem());
+				webScanResult.GetWebItem().ExtensionType = browserTYpe;
+				webScanResult.GetWebItem().BrowserStatus = IsInstalled;
+				webScanResult.GetWebItem().Status = (!IsInstalled) ? TotalSecurityEngine.WebBase.eExtensionStatus.None : TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable;
+				webScanResult.GetWebItem().BtnStatus = null;
 
 				return webScanResult;
 			}
@@ -293,13 +308,13 @@ namespace TotalSecurity.Views
 		/// </summary>
 		public void SetWebResultScreen(System.Collections.Generic.List<TotalSecurityEngine.WebBase.WebScanResult> webProtectionResults)
 		{
-			ResultRegistry resultRegistry = null;
-			System.Collections.Generic.List<ExtensionItem> scanItems = null;
+			TotalSecurityEngine.WebBase.cAddonInfo resultRegistry = null;
+			System.Collections.Generic.List<TotalSecurityEngine.WebBase.cWebItem> scanItems = null;
 			try
 			{
-				resultRegistry = new ResultRegistry();
+				resultRegistry = new TotalSecurityEngine.WebBase.cAddonInfo();
 
-				scanItems = resultRegistry.jfy();
+				scanItems = resultRegistry.DataList();
 
 				DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
 				{
@@ -315,6 +330,56 @@ namespace TotalSecurity.Views
 				resultRegistry = null;
 				scanItems = null;
 			}
+		}
+
+		/// <summary>
+		/// One result per browser, from the given results or else the saved ones (SetWebProtection):
+		/// a browser with no result shows as not installed; a result's item takes the extension
+		/// state the scan found, as cAddonInfo.GetCWebItem fills it.
+		/// </summary>
+		private void DisplayWebResults(System.Collections.Generic.List<TotalSecurityEngine.WebBase.WebScanResult> webProtectionResults, System.Collections.Generic.List<TotalSecurityEngine.WebBase.cWebItem> scanItems)
+		{
+			try
+			{
+				System.Collections.Generic.List<TotalSecurityEngine.WebBase.WebScanResult> results = webProtectionResults ?? RegionCatalog.Settings.GetWebProtection() ?? new System.Collections.Generic.List<TotalSecurityEngine.WebBase.WebScanResult>();
+				this.WebIEResultDetail = this.GetBrowserResult(results, scanItems, TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer);
+				this.WebFFResultDetail = this.GetBrowserResult(results, scanItems, TotalSecurityEngine.WebBase.eBrowserType.Firefox);
+				this.WebGCResultDetail = this.GetBrowserResult(results, scanItems, TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome);
+				// The two states WebProtectionButton offers to fix need the user.
+				bool actionRequired = results.Exists(r => r.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled || r.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable);
+				this.eWebProtectionStatus = actionRequired ? ProtectionEnums.WebProtectionState.InfectionYellow : ProtectionEnums.WebProtectionState.InfectionNotFoundGreen;
+			}
+			catch (Exception Ex)
+			{
+				RegionCatalog.Logger.LogError("WebProtectionViewModel|DisplayWebResults|", Ex);
+			}
+		}
+
+		private TotalSecurityEngine.WebBase.WebScanResult GetBrowserResult(System.Collections.Generic.List<TotalSecurityEngine.WebBase.WebScanResult> results, System.Collections.Generic.List<TotalSecurityEngine.WebBase.cWebItem> scanItems, TotalSecurityEngine.WebBase.eBrowserType browser)
+		{
+			TotalSecurityEngine.WebBase.WebScanResult result = results.Find(r => r.wbType == browser);
+			if (result == null)
+			{
+				return this.SetBrowserStatus(browser, false);
+			}
+			if (result.GetWebItem() == null)
+			{
+				TotalSecurityEngine.WebBase.cWebItem item = (scanItems == null ? null : scanItems.Find(i => i.ExtensionType == browser)) ?? new TotalSecurityEngine.WebBase.cWebItem { ExtensionType = browser };
+				item.Status = result.Status;
+				item.BrowserStatus = item.Status != TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotInstalled;
+				result.SetWebItem(item);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Asks the add-on tool to install the browser's extension (state InstalledEnable), then
+		/// keeps on the item the state the tool reports.
+		/// </summary>
+		private void InstallWebExtension(TotalSecurityEngine.WebBase.eBrowserType browser, TotalSecurityEngine.WebBase.eExtensionStatus status, TotalSecurityEngine.WebBase.cWebItem webItem)
+		{
+			this.GeneralSettings.InstallExtensionForBrowser(browser);
+			webItem.Status = this.GeneralSettings.QuerySingleExtensionStatus(browser, status, false);
 		}
 
 		private void InstallExtension(TotalSecurityEngine.WebBase.eBrowserType browserStatus)
@@ -340,21 +405,21 @@ namespace TotalSecurity.Views
 				switch (browserStatus)
 				{
 				case TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer:
-						if (this.WebIEResultDetail.l1lilliIililI != null)
+						if (this.WebIEResultDetail.GetWebItem() != null)
 						{
-							installExtension(this.WebIEResultDetail.l1lilliIililI);
+							installExtension(this.WebIEResultDetail.GetWebItem());
 						}
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.Firefox:
-						if (this.WebFFResultDetail.l1lilliIililI != null)
+						if (this.WebFFResultDetail.GetWebItem() != null)
 						{
-							installExtension(this.WebFFResultDetail.l1lilliIililI);
+							installExtension(this.WebFFResultDetail.GetWebItem());
 						}
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome:
-						if (this.WebGCResultDetail.l1lilliIililI != null)
+						if (this.WebGCResultDetail.GetWebItem() != null)
 						{
-							installExtension(this.WebGCResultDetail.l1lilliIililI);
+							installExtension(this.WebGCResultDetail.GetWebItem());
 						}
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.Unknown:
@@ -378,13 +443,13 @@ namespace TotalSecurity.Views
 				switch (extType)
 				{
 				case TotalSecurityEngine.WebBase.eBrowserType.InternetExplorer:
-						RegionCatalog.Helper.dzx("iexplore.exe", string.Empty, false, true, true);
+						RegionCatalog.Helper.RunProcess("iexplore.exe", string.Empty, false, true, true);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.Firefox:
-						RegionCatalog.Helper.dzx("firefox.exe", "about:addons", false, true, true);
+						RegionCatalog.Helper.RunProcess("firefox.exe", "about:addons", false, true, true);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.GoogleChrome:
-						RegionCatalog.Helper.dzx("chrome.exe", string.Empty, false, true, true);
+						RegionCatalog.Helper.RunProcess("chrome.exe", string.Empty, false, true, true);
 						break;
 				case TotalSecurityEngine.WebBase.eBrowserType.Unknown:
 					break;
@@ -412,9 +477,9 @@ namespace TotalSecurity.Views
 				case UiEnums.BrowserKind.InternetExplorer:
 						// BrowserStatus false means the browser itself is absent; the extension
 						// Status is not consulted then.
-						if (this.WebIEResultDetail.l1lilliIililI.BrowserStatus)
+						if (this.WebIEResultDetail.GetWebItem().BrowserStatus)
 						{
-							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
+							if (this.WebIEResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_INSTALL"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
 								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
@@ -425,7 +490,7 @@ namespace TotalSecurity.Views
 								// dialog.
 								break;
 							}
-							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
+							if (this.WebIEResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_ENABLE"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
 								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
@@ -434,19 +499,19 @@ namespace TotalSecurity.Views
 								}
 								break;
 							}
-							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
+							if (this.WebIEResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
-							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
+							if (this.WebIEResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
 							{
 								text = string.Format(StringResources.GetString("IDS_ALREADY_BROWSER_INSTALL"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
-							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
+							if (this.WebIEResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_FRAMEWORK_REQ"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
@@ -454,7 +519,7 @@ namespace TotalSecurity.Views
 							}
 							// None gets the same outdated message as BrowserNotCompatible; a
 							// status not tested here shows no dialog at all.
-							if (this.WebIEResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
+							if (this.WebIEResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_INTERNET_EXPLORER"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
@@ -470,9 +535,9 @@ namespace TotalSecurity.Views
 				// The Firefox and Chrome branches repeat the Internet Explorer rules with their
 				// own result and display name.
 				case UiEnums.BrowserKind.Firefox:
-						if (this.WebFFResultDetail.l1lilliIililI.BrowserStatus)
+						if (this.WebFFResultDetail.GetWebItem().BrowserStatus)
 						{
-							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
+							if (this.WebFFResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_INSTALL"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
 								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
@@ -481,7 +546,7 @@ namespace TotalSecurity.Views
 								}
 								break;
 							}
-							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
+							if (this.WebFFResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_ENABLE"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
 								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
@@ -490,25 +555,25 @@ namespace TotalSecurity.Views
 								}
 								break;
 							}
-							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
+							if (this.WebFFResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
-							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
+							if (this.WebFFResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
 							{
 								text = string.Format(StringResources.GetString("IDS_ALREADY_BROWSER_INSTALL"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
-							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
+							if (this.WebFFResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_FRAMEWORK_REQ"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
-							if (this.WebFFResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
+							if (this.WebFFResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_MOZILA_FIREFOX"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
@@ -522,9 +587,9 @@ namespace TotalSecurity.Views
 						}
 						break;
 				case UiEnums.BrowserKind.Chrome:
-						if (this.WebGCResultDetail.l1lilliIililI.BrowserStatus)
+						if (this.WebGCResultDetail.GetWebItem().BrowserStatus)
 						{
-							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
+							if (this.WebGCResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.NotInstalled)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_INSTALL"), StringResources.GetString("IDS_GOOGLE_CHROME"));
 								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
@@ -533,7 +598,7 @@ namespace TotalSecurity.Views
 								}
 								break;
 							}
-							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
+							if (this.WebGCResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledDisable)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_ENABLE"), StringResources.GetString("IDS_GOOGLE_CHROME"));
 								if (DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.YesNo, false, false) == DialogResult.Yes)
@@ -542,25 +607,25 @@ namespace TotalSecurity.Views
 								}
 								break;
 							}
-							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
+							if (this.WebGCResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.BrowserNotCompatible)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_GOOGLE_CHROME"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
-							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
+							if (this.WebGCResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.InstalledEnable)
 							{
 								text = string.Format(StringResources.GetString("IDS_ALREADY_BROWSER_INSTALL"), StringResources.GetString("IDS_GOOGLE_CHROME"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
-							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
+							if (this.WebGCResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.FrameworkNotFound)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_FRAMEWORK_REQ"), StringResources.GetString("IDS_GOOGLE_CHROME"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);
 								break;
 							}
-							if (this.WebGCResultDetail.l1lilliIililI.Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
+							if (this.WebGCResultDetail.GetWebItem().Status == TotalSecurityEngine.WebBase.eExtensionStatus.None)
 							{
 								text = string.Format(StringResources.GetString("IDS_BROWSER_OUTDATE"), StringResources.GetString("IDS_GOOGLE_CHROME"));
 								DialogNotifier.ShowDialog(RegionCatalog.GetProductName(), text, MessageButtons.OK, false, false);

@@ -31,7 +31,7 @@ namespace TotalSecurity.Views
         #endregion
 
         #region Public Variables
-        private StartupScanner startupScanner = new StartupScanner(true);
+        private StartupManager2 startupScanner = new StartupManager2(true);
         private ObservableCollection<cStartupItem> lsResults;
         public List<cStartupItem> DisplayedItems = new List<cStartupItem>();
         internal BackgroundWorker Worker = new BackgroundWorker();
@@ -256,9 +256,9 @@ namespace TotalSecurity.Views
                 FillStartupList(isRefresh);
                 // Built once before the loop and handed to every item's icon lookup.
                 ScanToken = IconExtractor.GetIconBase64(Resources2.GetStartupDefaultBitmap());
-                // Enumerates startupScanner.StartupItems after FillStartupList has replaced it
+                // Enumerates startupScanner.startupItems after FillStartupList has replaced it
                 // with the sorted list, so rows appear in that order.
-                foreach (cStartupItem Item in startupScanner.StartupItems)
+                foreach (cStartupItem Item in startupScanner.startupItems)
                 {
                     // Icons are set and rows added on the dispatcher thread, because WPF views
                     // bound to an ObservableCollection must not be changed from the worker thread.
@@ -290,11 +290,11 @@ namespace TotalSecurity.Views
                 {
                     RegionCatalog.Helper.Prepare();
                     if (startupScanner == null)
-                        startupScanner = new StartupScanner(true);
-                    startupScanner.GetStartupDetails(false);
+                        startupScanner = new StartupManager2(true);
+                    startupScanner.LoadStartupDetails(false);
                     // Both names now refer to the same List instance, so ScanStartupItems updates
                     // the scanner's items in place.
-                    DisplayedItems = startupScanner.StartupItems;
+                    DisplayedItems = startupScanner.startupItems;
                     DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(() =>
                     {
                         ServiceManager.ApplyFilters(WindowType.StartupManager, "", true);
@@ -309,7 +309,7 @@ namespace TotalSecurity.Views
                     {
                         // Sorts by the numeric ScanStatus value, highest first, and stores the
                         // result in both fields so they stay the same list.
-                        startupScanner.StartupItems = DisplayedItems = DisplayedItems.OrderByDescending(x => (int)x.ScanStatus).ToList();
+                        startupScanner.startupItems = DisplayedItems = DisplayedItems.OrderByDescending(x => (int)x.ScanStatus).ToList();
                     }));
                 }
             }
@@ -388,7 +388,7 @@ namespace TotalSecurity.Views
                                     {
                                         ServiceManager.ApplyFilters(WindowType.StartupManager, "");
                                         FillStartupList(true);
-                                        startupScanner.StartupItems = DisplayedItems = DisplayedItems.OrderByDescending(x => (int)x.ScanStatus).ToList();
+                                        startupScanner.startupItems = DisplayedItems = DisplayedItems.OrderByDescending(x => (int)x.ScanStatus).ToList();
                                     }
                                 }
                             }

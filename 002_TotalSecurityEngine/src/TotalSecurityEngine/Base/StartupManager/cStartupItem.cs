@@ -98,5 +98,10 @@ namespace TotalSecurityEngine.Base.StartupManager
         public string DisplayIconPath { get; set; }
 
         public string sSafeUnsafe { get; set; }
+
+        public cThreatInfo ThreatInfo
+        {
+            get { return new cThreatInfo { Uid = this.Name }; }
+        }
     }
 }

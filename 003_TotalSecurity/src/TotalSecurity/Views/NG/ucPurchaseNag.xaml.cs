@@ -62,13 +62,13 @@ namespace TotalSecurity.Views.NG
       try
       {
         #region Detect IE version.
-        mi.ckb(); 
+        BrowserEmulation.GetBrowserVersion(); 
         #endregion
 
 
 
-        if (mi.ckb() != (po)internetExplorerMajorVersion)
-          mi.ckc();
+        if (BrowserEmulation.GetBrowserVersion() != (BrowserVersion)internetExplorerMajorVersion)
+          BrowserEmulation.SetBrowserEmulation();
       }
       catch (Exception ex)
       {
@@ -82,7 +82,7 @@ namespace TotalSecurity.Views.NG
       {
         RunEmulator();
 
-        po browserVersion = mi.ckb();
+        BrowserVersion browserVersion = BrowserEmulation.GetBrowserVersion();
         UpdatePreview(browserVersion, url, true);
 
         TimerCheckReadyState.Enabled = true;
@@ -93,7 +93,25 @@ namespace TotalSecurity.Views.NG
       }
     }
 
-    private void UpdatePreview(po version, string sCheckoutUrl, bool isFree)
+    /// <summary>The checkout page is loaded: the check stops and InAppLoaded is told.</summary>
+    private void TimerCheckReadyState_Tick(object sender, EventArgs e)
+    {
+      try
+      {
+        if (winHostFree.ReadyState == WebBrowserReadyState.Complete)
+        {
+          TimerCheckReadyState.Enabled = false;
+          if (InAppLoaded != null)
+            InAppLoaded(true);
+        }
+      }
+      catch (Exception ex)
+      {
+        RegionCatalog.Logger.LogError("ucPurchaseNag|TimerCheckReadyState_Tick", ex);
+      }
+    }
+
+    private void UpdatePreview(BrowserVersion version, string sCheckoutUrl, bool isFree)
     {
       try
       {
