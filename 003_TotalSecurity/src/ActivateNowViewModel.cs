@@ -22,7 +22,6 @@ public sealed class ActivateNowViewModel : TotalSecurityEngine.Data.PropertyChan
     {
         try
         {
-            base.SetLastScanAcrossProducts((cLastScanSettings) null);
             this.LoadLanguageStrings();
         }
         catch (Exception exception)
@@ -131,7 +130,7 @@ public sealed class ActivateNowViewModel : TotalSecurityEngine.Data.PropertyChan
             this.Current_Version_Desc = string.Format("{0} {1}", StringResources.GetString("IDS_PRODUCT_VERSION"), RegionCatalog.GetProductVersion());
             // The default text is the resource named by the registration status description. The
             // two branches below replace it for the expired and registered states.
-            this.TrialL_Version = StringResources.GetString(EnumHelper.GetEnumDescRes((Enum) RegionCatalog.Registration.GetDetails().GetRegStatus()));
+            this.TrialL_Version = StringResources.GetString(EnumHelper.GetText<TitleKeyAttribute>(RegionCatalog.Registration.GetDetails().GetRegStatus()));
             if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.SubscriptionExpired)
             {
                 // Payment type 2 uses the trial strings, and every other type uses the
@@ -182,7 +181,7 @@ public sealed class ActivateNowViewModel : TotalSecurityEngine.Data.PropertyChan
             {
                 this.AccountStatus = StringResources.GetString("IDS_NOTSUBSCRIBED");
             }
-            else if ((!AppHost.IsAccRemoved && (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)) && (RegionCatalog.Registration.GetDetails().GetKeyType() == 1))
+            else if ((!AppHost.IsAccountRemoved && (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)) && (RegionCatalog.Registration.GetDetails().GetKeyType() == 1))
             {
                 this.AccountStatus = StringResources.GetString("IDS_SUBSCRIBED");
             }
@@ -191,7 +190,7 @@ public sealed class ActivateNowViewModel : TotalSecurityEngine.Data.PropertyChan
                 // Missing account details count as not subscribed.
                 this.AccountStatus = ((RegionCatalog.Registration.AccountDetails != null) && !RegionCatalog.Registration.AccountDetails.IsNotSubscribed()) ? StringResources.GetString("IDS_SUBSCRIBED") : StringResources.GetString("IDS_NOTSUBSCRIBED");
             }
-            this.More_About_System = string.Format("{0}, {1}, {2}, {3}", new object[] { OS1, ComputerName, ProcessorName, BoardMaker });
+            this.More_About_System = string.Format("{0}, {1}, {2}, {3}", new object[] { AppHost.HardwareDetails.OS, AppHost.HardwareDetails.ComputerName, AppHost.HardwareDetails.ProcessorName, AppHost.HardwareDetails.BoardMaker });
             this.GetDatabaseDetails();
         }
         catch (Exception exception)
@@ -210,7 +209,7 @@ public sealed class ActivateNowViewModel : TotalSecurityEngine.Data.PropertyChan
         try
         {
             src = new Dictionary<string, string>();
-            src = AppHost.ApComms.GetDbVersion();
+            src = RegionCatalog.Settings.GetDbVersion();
             if (src != null)
             {
                 if (src.Count > 0)

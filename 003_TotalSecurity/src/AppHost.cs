@@ -441,6 +441,15 @@ public static class AppHost
         return RegionCatalog.GetRegistryValue<int>("ISTELNO", 0) == 1;
     }
 
+    /// <summary>The account was removed from this device; nothing in the sources sets it.</summary>
+    public static bool IsAccountRemoved;
+
+    /// <summary>A registered licence of key type 1 (the subscription; type 2 is the trial key).</summary>
+    public static bool IsPaidUser
+    {
+        get { return RegionCatalog.Registration.GetDetails().GetRegStatus() == TotalSecurityEngine.Base.eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetKeyType() == 1; }
+    }
+
     /// <summary>Whether the "uninstalloff" run asks the user; no rule for it is known, so it always asks.</summary>
     public static bool IsUninstallConfirmationRequired()
     {

@@ -16,7 +16,7 @@ using TotalSecurityEngine.Upgrader;
 /// </summary>
 public sealed class CustomDbDownloader
 {
-    private CustomDbStore _CustomDbStore;
+    private UpgradeManager _UpgradeManager;
     internal DatabaseUpdateDownloader Upgrader;
     private cEnumsAll.InstallPhase _InstallPhase;
     private InstallUpdate _InstallUpdate = new InstallUpdate();
@@ -25,7 +25,7 @@ public sealed class CustomDbDownloader
     {
         try
         {
-            this._CustomDbStore = new CustomDbStore();
+            this._UpgradeManager = new UpgradeManager();
         }
         catch (Exception exception)
         {
@@ -75,7 +75,7 @@ public sealed class CustomDbDownloader
         List<string> ExtractedFiles = null;
         try
         {
-            this._CustomDbStore = new CustomDbStore();
+            this._UpgradeManager = new UpgradeManager();
             // Without a connection nothing is checked, and UnKnown is returned.
             if (!SizeFormatter.IsInternetAvailable())
             {

@@ -8,10 +8,14 @@ using TotalSecurityEngine.Upgrader;
 /// The program upgrade (updater screen, upgrade window). The upgrade list (cUpgradeDetails) is
 /// downloaded from the service under the registry value "serviceurl" (the list's own address is
 /// not in the sources); each listed package newer than this version is downloaded and MD5-checked
-/// by FileDownloader, whose completion event lets the screen call InstallUpdate.
+/// by FileDownloader, whose completion event lets the screen call InstallUpdate. It also reads
+/// the action center's offers (GetActionCenterDetails; CustomDbDownloader creates one too).
 /// </summary>
 public sealed class UpgradeManager
 {
+    /// <summary>The offer whose setup the action center downloaded last (read by PopupDownload).</summary>
+    public static TotalSecurity.Views.ActDisplayModel SelectedOffer;
+
     public delegate void UpgradeStatusHandler();
 
     public delegate void DisplayUIHandler(bool isComplete);
@@ -149,6 +153,31 @@ public sealed class UpgradeManager
         {
             this.installCompleted(exitCode == 0);
         }
+    }
+
+    /// <summary>
+    /// The action center's offered products (ACTDetails), downloaded from the service under the
+    /// registry value "serviceurl" (the list's own address is not in the sources) and kept in the
+    /// data folder; null when none can be had.
+    /// </summary>
+    public cActCenterDetails GetActionCenterDetails()
+    {
+        cActCenterDetails details = null;
+        string page;
+        string path = RegionCatalog.GetDataFolder() + "\\ActCenter.xml";
+        try
+        {
+            if (new FileDownloader().TryDownloadPage(RegionCatalog.GetServiceUrl() + "actcenter", out page) && !string.IsNullOrEmpty(page))
+            {
+                RegionCatalog.Logger.WriteToFile(page, path, false);
+                RegionCatalog.Serializer.TryLoadObjectFromXml<cActCenterDetails>(ref details, path);
+            }
+        }
+        catch (Exception ex)
+        {
+            RegionCatalog.Logger.LogError("UpgradeManager|GetActionCenterDetails|", ex);
+        }
+        return details;
     }
 
     public void OpenUpdateUrl()

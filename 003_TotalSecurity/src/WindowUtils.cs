@@ -787,7 +787,7 @@ static internal class WindowUtils
     /// <summary>
     /// Returns at once when store is null.
     /// </summary>
-    internal static void ShowUpdator(CustomDbStore store)
+    internal static void ShowUpdator(UpgradeManager store)
     {
         try
         {

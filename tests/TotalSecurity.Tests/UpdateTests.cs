@@ -152,7 +152,7 @@ namespace TotalSecurity.Tests
                     RegionCatalog.SetRegistryValue("serviceurl", server.Url, RegistryValueKind.String);
                     try
                     {
-                        TotalSecurity.Views.ActDisplayModel[] cards = new CustomDbStore().GetActionCenterDetails().LsItems.Select(i => new TotalSecurity.Views.ActDisplayModel(i)).ToArray();
+                        TotalSecurity.Views.ActDisplayModel[] cards = new UpgradeManager().GetActionCenterDetails().LsItems.Select(i => new TotalSecurity.Views.ActDisplayModel(i)).ToArray();
                         // An installed product is launched, a web offer opened, any other downloaded.
                         Assert.Equal(new[] { "Cleaner True False", "Vpn False False", "Site False True" }, cards.Select(c => c.SAppName + " " + c.InstallStatus + " " + c.OpenInBrowser).ToArray());
                         Assert.Equal(TotalSecurityEngine.Upgrader.eDownloadStatus.Success, cards[1].DownLoadData());

@@ -451,7 +451,7 @@ namespace TotalSecurity.Views
 		public void RefreshActionCenter(object e)
 		{
 			cActCenterDetails details = null;
-			CustomDbStore clientFunction = null;
+			UpgradeManager clientFunction = null;
 			try
 			{
 				// Registered only when the registration check reports Registered and the
@@ -465,7 +465,7 @@ namespace TotalSecurity.Views
 				// Hit testing stays off for the whole load and is restored in finally, also after
 				// an exception.
 				this.IsHitVisableButton = false;
-				clientFunction = new CustomDbStore();
+				clientFunction = new UpgradeManager();
 				details = clientFunction.GetActionCenterDetails();
 				bool flag = details != null;
 				if (flag)
@@ -655,7 +655,7 @@ namespace TotalSecurity.Views
                                         AppLogs.ListingLogger.Info("<- {0} ->", new object[] { x.Result });
                                         if (x.Result == eDownloadStatus.Success)
                                         {
-                                            CustomDbStore.SelectedOffer = e as ActDisplayModel;
+                                            UpgradeManager.SelectedOffer = e as ActDisplayModel;
                                             PopupDownload ld = new PopupDownload();
                                             ld.Owner = Application.Current.MainWindow;
                                             ld.ResizeMode = ResizeMode.NoResize;

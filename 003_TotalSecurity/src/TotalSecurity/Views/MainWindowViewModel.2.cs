@@ -820,8 +820,9 @@ namespace TotalSecurity.Views
 							}
 						}
 					}
-					// The card-detail check takes priority. The update-settings worker runs only
-					// when the card-detail worker does not start and auto-update is off.
+					// The update check (cardDetailWorker) takes priority; its further start condition
+					// is not in the sources. The update-settings worker runs only when it does not
+					// start and auto-update is off.
 					if (!cardDetailWorker.IsBusy && !AppHost.IsBusy())
 					{
 						cardDetailWorker.RunWorkerAsync();

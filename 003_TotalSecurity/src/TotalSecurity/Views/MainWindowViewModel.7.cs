@@ -1113,6 +1113,7 @@ namespace TotalSecurity.Views
 				if (Application.Current.Windows.OfType<AccessNotifierWindow>().Count<AccessNotifierWindow>() == 0)
 				{
 					this.owner.pendingFirewallNotification = new OnAccessNotifierViewModel();
+					this.owner.pendingFirewallNotification.RegisterMainWindowHandler(this.owner.OnMainWindowEvent);
 					this.owner.pendingItemNotification = new AccessNotifierWindow();
 					this.owner.pendingItemNotification.DataContext = this.owner.pendingFirewallNotification;
 					this.owner.pendingItemNotification.Show();

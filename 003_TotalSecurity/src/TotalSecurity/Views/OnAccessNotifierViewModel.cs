@@ -157,7 +157,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                base.__na676d695d68478e91561638a(UiEnums.UiCommand.RemoveOnAccess, null);
+                base.ChangeView(UiEnums.UiCommand.RemoveOnAccess, null);
                 ((Window)source).Close();
             }
             catch (Exception e)
@@ -184,7 +184,7 @@ namespace TotalSecurity.Views
             try
             {
                 // The source is set first so it is already in place when HandleBuyNow runs below.
-                AppHost.cvw = cEnumsAll.UpgradeFirstShowSource.From_ONACCESSTRIAL;
+                AppHost.UpgradeShowSource = cEnumsAll.PromptOrigin.From_ONACCESSTRIAL;
                 DispatcherHelper.Invoke(Application.Current.Dispatcher, () =>
                         {
                             // The window passed as the command parameter is hidden and then closed
@@ -195,14 +195,14 @@ namespace TotalSecurity.Views
                         }
                 );
 
-                if (!AppHost.jpc())
+                if (!AppHost.IsUninstallInProgress())
                 {
-                    if (!AppHost.jps())
+                    if (!AppHost.IsExternalSetupInProgress())
                     {
                         ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
                     }
                     HandleBuyNow(null);
-                    if (AppHost.jpi())
+                    if (AppHost.IsPlanScreenEnabled())
                     {
                         ((MainWindowViewModel)App.mainWindow.DataContext).ShowMainWindow();
                         ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnumsAll.ScreenAction.ActivateNow, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);

@@ -4,16 +4,16 @@ namespace TotalSecurity.Views
 {
     /// <summary>
     /// The pop-up the action center shows once an offer's setup is downloaded
-    /// (CustomDbStore.SelectedOffer); its own content is not in the sources.
+    /// (UpgradeManager.SelectedOffer); its own content is not in the sources.
     /// </summary>
     public sealed class PopupDownload : Window
     {
         public PopupDownload()
         {
-            this.DataContext = CustomDbStore.SelectedOffer;
-            if (CustomDbStore.SelectedOffer != null)
+            this.DataContext = UpgradeManager.SelectedOffer;
+            if (UpgradeManager.SelectedOffer != null)
             {
-                this.Title = CustomDbStore.SelectedOffer.SAppName;
+                this.Title = UpgradeManager.SelectedOffer.SAppName;
             }
         }
     }
