@@ -39,6 +39,9 @@ public sealed class Registration
     /// <summary>The UI's free-plan (PDL) details; null until loaded or when none is saved.</summary>
     public FreePlanDetails FreePlan;
 
+    /// <summary>The account's subscription details; nothing in the code sets them, so null.</summary>
+    public AccountDetails AccountDetails;
+
     /// <summary>Reads the saved details again (registry value "regdetails"); none saved: a trial.</summary>
     public void Reload()
     {

@@ -18,6 +18,13 @@ public sealed class SystemHelper
 
     private int ageState;
 
+    /// <summary>
+    /// Called before the startup items are read again; nothing in the code shows more to do.
+    /// </summary>
+    public void Prepare()
+    {
+    }
+
     public void KillProcessesByName(string name)
     {
         Process[] processes = Process.GetProcessesByName(name.ToLower());

@@ -26,16 +26,28 @@ public static class IconEncoder
                     return null;
                 }
                 using (Bitmap bitmap = icon.ToBitmap())
-                using (MemoryStream stream = new MemoryStream())
                 {
-                    bitmap.Save(stream, ImageFormat.Png);
-                    return Convert.ToBase64String(stream.ToArray());
+                    return EncodeBitmap(bitmap);
                 }
             }
         }
         catch (Exception)
         {
             return null;
+        }
+    }
+
+    /// <summary>Base64 of the PNG form of the bitmap (null for no bitmap).</summary>
+    public static string EncodeBitmap(Bitmap bitmap)
+    {
+        if (bitmap == null)
+        {
+            return null;
+        }
+        using (MemoryStream stream = new MemoryStream())
+        {
+            bitmap.Save(stream, ImageFormat.Png);
+            return Convert.ToBase64String(stream.ToArray());
         }
     }
 }

@@ -16,6 +16,14 @@ public sealed class ServiceManager
     internal static string ServiceUrl = "";
 
     /// <summary>
+    /// Filters a window's list by the text. Its only caller, the startup manager, passes an empty
+    /// text; nothing in the code shows a filter, so it changes nothing.
+    /// </summary>
+    public static void ApplyFilters(WindowView window, string text, bool refresh = false)
+    {
+    }
+
+    /// <summary>
     /// </summary>
     public ServiceManager()
     {

@@ -22,11 +22,22 @@ public sealed class UpgradeManager
 
     public delegate void DownloadInitiatedHandler(cUpgrade upgrade);
 
+    public delegate void TotalProgressHandler(ScanStatistics statistics);
+
+    public delegate void DownloadProgressHandler(int percent);
+
     private UpgradeStatusHandler installStarted;
 
     private DisplayUIHandler installCompleted;
 
     private DownloadInitiatedHandler downloadInitiated;
+
+    private TotalProgressHandler totalProgress;
+
+    private DownloadProgressHandler downloadProgress;
+
+    /// <summary>The phone numbers of the last upgrade list (PHCONFIG).</summary>
+    private cPhoneConfig phoneConfig;
 
     private bool aborted;
 
@@ -63,6 +74,27 @@ public sealed class UpgradeManager
     public void AddHandler(DownloadInitiatedHandler handler)
     {
         this.downloadInitiated += handler;
+    }
+
+    public void AddHandler(TotalProgressHandler handler)
+    {
+        this.totalProgress += handler;
+    }
+
+    public void AddHandler(DownloadProgressHandler handler)
+    {
+        this.downloadProgress += handler;
+    }
+
+    /// <summary>
+    /// The support phone number the last upgrade list gave (its default phone); fromServer tells
+    /// whether it gave one.
+    /// </summary>
+    public string GetSupportPhoneNumber(out bool fromServer)
+    {
+        string phone = this.phoneConfig == null ? null : this.phoneConfig.DefaultPhone;
+        fromServer = !string.IsNullOrEmpty(phone);
+        return phone;
     }
 
     public bool IsAborted()
@@ -103,6 +135,7 @@ public sealed class UpgradeManager
             {
                 return UpdateStatus.UnknownError;
             }
+            this.phoneConfig = details.PhoneConfig;
             Version current = new Version(RegionCatalog.GetProductVersion());
             this.Updates = details.LsUpdates.Where(u => (u.UpdateType == eUpgradeType.ApplicationUpdate || u.UpdateType == eUpgradeType.AppMandatoryUpdate || u.UpdateType == eUpgradeType.AppOpenInUrl) && new Version(u.UpdateVersion) > current).ToList();
             return this.Updates.Count > 0 ? UpdateStatus.AppAvailable : UpdateStatus.UptoDate;

@@ -30,5 +30,35 @@ namespace TotalSecurityEngine.Upgrader
                 items = value;
             }
         }
+
+        /// <summary>Offers for registered users (ActionCenterViewModel.InitData).</summary>
+        public global::System.Collections.Generic.List<TotalSecurityEngine.Upgrader.cActCenterItem> Registered { get; set; }
+
+        /// <summary>Offers for unregistered users.</summary>
+        public global::System.Collections.Generic.List<TotalSecurityEngine.Upgrader.cActCenterItem> UnRegistered { get; set; }
+
+        /// <summary>Footer texts by name (Icon, Title, TitleDescription, Detail1..3, LeftImage).</summary>
+        public global::System.Collections.Generic.List<TotalSecurityEngine.Upgrader.cActCenterText> TextList { get; set; }
+
+        /// <summary>Risk levels; the view model picks the footer colour from them.</summary>
+        public global::System.Collections.Generic.List<TotalSecurityEngine.Upgrader.cPriceDetail> ColorDetails { get; set; }
+    }
+
+    /// <summary>One named footer text of the action center.</summary>
+    [global::System.Serializable]
+    public class cActCenterText
+    {
+        public string Name { get; set; }
+
+        public string Text { get; set; }
+    }
+
+    /// <summary>Risk shown by the action center footer.</summary>
+    public enum Warning
+    {
+        Unknown,
+        Norisk,
+        Risk,
+        Infected
     }
 }

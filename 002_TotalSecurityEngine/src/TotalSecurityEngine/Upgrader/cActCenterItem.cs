@@ -343,5 +343,13 @@ namespace TotalSecurityEngine.Upgrader
                 appExePathList = value;
             }
         }
+
+        /// <summary>Risk of the offer; the action center lists the highest first.</summary>
+        public TotalSecurityEngine.Upgrader.Warning Warning { get; set; }
+
+        /// <summary>Whether the offer's card is shown.</summary>
+        public bool CardVisibility { get; set; }
+
+        public bool IsInstalled { get; set; }
     }
 }

@@ -80,5 +80,10 @@ namespace TotalSecurityEngine.Upgrader
                 countryCode = value;
             }
         }
+
+        /// <summary>Risk level of an action-center colour entry.</summary>
+        public TotalSecurityEngine.Upgrader.Warning Warning { get; set; }
+
+        public int Value { get; set; }
     }
 }

@@ -26,7 +26,7 @@ namespace TotalSecurity.Views
 			try
 			{
 				// IsOsVersion is true only when the name is exactly "Windows 10".
-				if (WindowsInfo.Name == "Windows 10")
+				if (RegionCatalog.GetOsName() == "Windows 10")
 				{
 					this.IsOsVersion = true;
 				}
@@ -212,6 +212,19 @@ namespace TotalSecurity.Views
 			{
 				this.SelectedFirst = value;
 				this.OnPropertyChanged("IsSelectedFirst");
+			}
+		}
+
+		public bool IsHitVisableButton
+		{
+			get
+			{
+				return this.isHitVisableButton;
+			}
+			set
+			{
+				this.isHitVisableButton = value;
+				this.OnPropertyChanged("IsHitVisableButton");
 			}
 		}
 
@@ -457,7 +470,7 @@ namespace TotalSecurity.Views
 				// Registered only when the registration check reports Registered and the
 				// redirection check returns 1. If either fails, clicks take the unregistered
 				// branch of OnClickedInstalled.
-				this.IsRegistered = (AppHost.RegistrationManager.GetInstance().RegisteredCheck() == eRegStats.Registered && AppHost.RegistrationManager.GetInstance().RedirectionCheck() == 1);
+				this.IsRegistered = (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered && RegionCatalog.Registration.GetDetails().GetShortcutOption() == 1);
                 DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate ()
                 {
                     ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
@@ -652,7 +665,7 @@ namespace TotalSecurity.Views
                                     {
                                         // The download popup appears only for Success. Other
                                         // results are only logged.
-                                        AppLogs.ListingLogger.Info("<- {0} ->", new object[] { x.Result });
+                                        RegionCatalog.Logger.LogInfo("<- {0} ->", new object[] { x.Result });
                                         if (x.Result == eDownloadStatus.Success)
                                         {
                                             UpgradeManager.SelectedOffer = e as ActDisplayModel;
@@ -742,7 +755,7 @@ namespace TotalSecurity.Views
                                                          SLinkUrl = list.First((ActDisplayModel app) => app.SExeName.Equals(Path.GetFileName(path), StringComparison.CurrentCultureIgnoreCase)).SLinkUrl,
                                                          SWebsite = list.First((ActDisplayModel app) => app.SExeName.Equals(Path.GetFileName(path), StringComparison.CurrentCultureIgnoreCase)).SWebsite,
                                                          SExeName = list.First((ActDisplayModel app) => app.SExeName.Equals(Path.GetFileName(path), StringComparison.CurrentCultureIgnoreCase)).SExeName,
-                                                         SImage = Convert.ToBase64String(Resource.ResourceManager.GetObject(list.First((ActDisplayModel app) => app.SExeName.Equals(Path.GetFileName(path), StringComparison.CurrentCultureIgnoreCase)).SImage) as byte[])
+                                                         SImage = Convert.ToBase64String(Resources2.GetResourceManager().GetObject(list.First((ActDisplayModel app) => app.SExeName.Equals(Path.GetFileName(path), StringComparison.CurrentCultureIgnoreCase)).SImage) as byte[])
                                                      };
 
                             if (source.Any<ActDisplayModel>())
@@ -790,7 +803,7 @@ namespace TotalSecurity.Views
 				bool flag = e.AppExePath != null;
 				if (flag)
 				{
-					string text = e.AppExePath.FirstOrDefault((string path) => PathHelper.FileExists(path));
+					string text = e.AppExePath.FirstOrDefault((string path) => FileExistenceChecker.FileExists(path));
 					bool flag2 = !string.IsNullOrEmpty(text);
 					if (flag2)
 					{
@@ -874,6 +887,8 @@ namespace TotalSecurity.Views
 		private bool isOsVersion;
 
 		private bool isNoItemFoundI;
+
+		private bool isHitVisableButton;
 
 		internal BackgroundWorker loaderWorker = new global::System.ComponentModel.BackgroundWorker();
 

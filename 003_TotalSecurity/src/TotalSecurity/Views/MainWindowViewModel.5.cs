@@ -619,7 +619,7 @@ namespace TotalSecurity.Views
 				RegionCatalog.SetRegistryValue<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
 				RegionCatalog.SetRegistryValue<string>("TELNO_INAPP", inAppPhone, RegistryValueKind.String);
 				bool isTELNO_Server = false;
-				string phoneNumber = this.upgradeChecker.cep(out isTELNO_Server);
+				string phoneNumber = this.upgradeChecker.GetSupportPhoneNumber(out isTELNO_Server);
 				if (!string.IsNullOrEmpty(phoneNumber))
 				{
                     RegionCatalog.SetRegistryValue<string>("TELNO", phoneNumber, RegistryValueKind.String);

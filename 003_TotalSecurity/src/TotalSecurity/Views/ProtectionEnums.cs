@@ -137,6 +137,18 @@ namespace TotalSecurity.Views
 			FIREWALL_OFF
 		}
 
+		/// <summary>
+		/// Visibility sets of the action-center risk footer, one visible slot per state in the order
+		/// NoRisk, Infected, Risk, Unknown (ActionCenterViewModel.IsVisible).
+		/// </summary>
+		public static class VisibilityStates
+		{
+			public static readonly System.Windows.Visibility[] NoRisk = { System.Windows.Visibility.Visible, System.Windows.Visibility.Collapsed, System.Windows.Visibility.Collapsed, System.Windows.Visibility.Collapsed };
+			public static readonly System.Windows.Visibility[] Infected = { System.Windows.Visibility.Collapsed, System.Windows.Visibility.Visible, System.Windows.Visibility.Collapsed, System.Windows.Visibility.Collapsed };
+			public static readonly System.Windows.Visibility[] Risk = { System.Windows.Visibility.Collapsed, System.Windows.Visibility.Collapsed, System.Windows.Visibility.Visible, System.Windows.Visibility.Collapsed };
+			public static readonly System.Windows.Visibility[] Unknown = { System.Windows.Visibility.Collapsed, System.Windows.Visibility.Collapsed, System.Windows.Visibility.Collapsed, System.Windows.Visibility.Visible };
+		}
+
 		public enum ScanAction
 		{
 			Unknown,

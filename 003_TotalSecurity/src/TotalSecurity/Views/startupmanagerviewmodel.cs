@@ -207,7 +207,7 @@ namespace TotalSecurity.Views
         {
             try
             {
-                NavigateTo(cEnumsAll.ScreenAction.StartupManager, null);
+                ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnumsAll.ScreenAction.StartupManager, false, null);
             }
             catch (Exception ex) { RegionCatalog.Logger.LogError("StartupManagerViewModel|StartupManagerForm|", ex); }
         }
@@ -255,7 +255,7 @@ namespace TotalSecurity.Views
                 }
                 FillStartupList(isRefresh);
                 // Built once before the loop and handed to every item's icon lookup.
-                ScanToken = IconExtractor.GetIconBase64(Resources2.GetStartupDefaultBitmap());
+                ScanToken = IconEncoder.EncodeBitmap(Resources2.GetStartupDefaultBitmap());
                 // Enumerates startupScanner.startupItems after FillStartupList has replaced it
                 // with the sorted list, so rows appear in that order.
                 foreach (cStartupItem Item in startupScanner.startupItems)
@@ -264,7 +264,7 @@ namespace TotalSecurity.Views
                     // bound to an ObservableCollection must not be changed from the worker thread.
                     System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)delegate ()
                     {
-                        Item.AppIconBase64 = new cImage().GetImageSourceBase64(Item.FilePath, ScanToken);
+                        Item.IconBase64 = IconEncoder.EncodeFileIcon(Item.Path) ?? ScanToken;
                         LsResults.Add(Item);
                     });
                 }
@@ -297,7 +297,7 @@ namespace TotalSecurity.Views
                     DisplayedItems = startupScanner.startupItems;
                     DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(() =>
                     {
-                        ServiceManager.ApplyFilters(WindowType.StartupManager, "", true);
+                        ServiceManager.ApplyFilters(WindowView.StartupManager, "", true);
                     }));
                     // Items are scanned only if the configuration initializes; otherwise they keep
                     // the ScanStatus they already had.
@@ -325,7 +325,7 @@ namespace TotalSecurity.Views
             {
                 // Reads the count written after the last load, or 0 if none was stored. Below 1,
                 // the status is always "protected" and InfectedStartUpCount is left unchanged.
-                int StartupCount = Convert.ToInt32(RegionCatalog.GetRegistryValue<string>("startupcnt", 0));
+                int StartupCount = Convert.ToInt32(RegionCatalog.GetRegistryValue<string>("startupcnt", "0"));
                 if (StartupCount >= 1)
                 {
                     StartUpCount = StartupCount;
@@ -386,7 +386,7 @@ namespace TotalSecurity.Views
                                 {
                                     if (listItem.ThreatInfo.Uid == ThreatInfo.Value.Uid)
                                     {
-                                        ServiceManager.ApplyFilters(WindowType.StartupManager, "");
+                                        ServiceManager.ApplyFilters(WindowView.StartupManager, "");
                                         FillStartupList(true);
                                         startupScanner.startupItems = DisplayedItems = DisplayedItems.OrderByDescending(x => (int)x.ScanStatus).ToList();
                                     }
