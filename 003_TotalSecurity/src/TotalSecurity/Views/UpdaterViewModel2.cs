@@ -684,8 +684,8 @@ namespace TotalSecurity.Views
                         case cEnumsAll.InstallPhase.UpdateCompleted:
                             this.UpdateStatusIU = StringResources.GetString("IDS_COMPLETED");
                             this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_INSTALLED");
-                            AppHost.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AntiSpyware, 1);
-                            AppHost.SecurityCenterClient.SetWSCStatus(SecurityCenter.SecurityCenterFlag.AntiVirus, 1);
+                            RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.protectionUpdSubStatus, 1);
+                            RegionCatalog.Settings.SetWSCStatus(ElamCommands.ElamCommand.protectionUpdSubStatus, 1);
                             RegionCatalog.Logger.LogInfo("Db Update Completed");
                             // A missing value reads as 0, so the reload is requested unless a
                             // non-zero value was stored elsewhere. The write below sets it back to
