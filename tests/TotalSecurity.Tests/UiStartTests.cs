@@ -59,5 +59,16 @@ namespace TotalSecurity.Tests
                 RegionCatalog.SetRegistryValue(name, stream.ToArray(), RegistryValueKind.Binary);
             }
         }
+
+        [Fact]
+        public void ScanRequestWhileTheScannerServiceIsNotSeenRunningIsTurnedAway()
+        {
+            using (new TestData())
+            {
+                // The UI asks for the service's state first; here none can be read, so no request
+                // reaches the service and the caller answers as the code does for a busy service.
+                Assert.Equal(cEnums.eErrorCodes.CLIENT_SERVICE_BUSY, new ScannerRequestCaller().RunQuickScan(cEnums.eScanCategory.QuickScan));
+            }
+        }
     }
 }
