@@ -1,8 +1,9 @@
-// A plain stand-in for the product's activation service (the HTTP JSON service ServiceManager
-// calls under the registry value "serviceurl"), which can't be had here. It listens on 127.0.0.1
-// and answers every request with a refusal in the form the client reads, and keeps the requests
-// it was sent: an invalid key, or, for a trial key's reactivation (read only as a call that
-// succeeded or failed), a refused call.
+// A plain stand-in for the product's activation and account services (the HTTP JSON services
+// ServiceManager and AccountService call under the registry value "serviceurl"), which can't be
+// had here. It listens on 127.0.0.1, answers every request with a refusal in the form the client
+// reads, and keeps the requests it was sent: an invalid key; for a trial key's reactivation (read
+// only as a call that succeeded or failed) a refused call; for sign-up, sign-in and the account's
+// details (account/...) 400 Bad Request, which AccountService reads as BAD_REQUEST.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +47,8 @@ public sealed class ActivationServer : IDisposable
                     this.Requests.Add(context.Request.HttpMethod + " " + context.Request.RawUrl + "\n" + reader.ReadToEnd());
             if (context.Request.RawUrl.StartsWith("/updateactivation/"))
                 context.Response.StatusCode = (int)HttpStatusCode.Forbidden;
+            else if (context.Request.RawUrl.StartsWith("/account/"))
+                context.Response.StatusCode = (int)HttpStatusCode.BadRequest;
             else
             {
                 context.Response.ContentType = "application/json";
