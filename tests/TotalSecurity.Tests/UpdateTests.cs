@@ -113,20 +113,20 @@ namespace TotalSecurity.Tests
         }
 
         [Fact]
-        public void UpdaterRunWithoutTheUpdaterProgramReportsItsStartAndEndsAsUnknownErrorAndAbortReportsCode100()
+        public void UpdaterRunReportsItsStartAndTheUpdatersLinesAndAbortReportsCode100()
         {
             using (new TestData())
             {
-                Assert.False(File.Exists(RegionCatalog.GetInstallPath() + "avupdate.exe"));
                 DatabaseUpdateDownloader downloader = new DatabaseUpdateDownloader();
                 // Without a listener the first report fails, and so does the run.
                 Assert.Equal(UpdateStatus.UnknownError, downloader.StartUpdateDownload(false));
 
                 System.Collections.Generic.List<string> reports = new System.Collections.Generic.List<string>();
                 downloader.AddStatusListener(report => reports.Add(report.GetKind() + " " + report.GetCode()));
-                Assert.Equal(UpdateStatus.UnknownError, downloader.StartUpdateDownload(false));
+                // The engine's updater (its stand-in, stubs/AvUpdate) finds nothing to update.
+                Assert.Equal(UpdateStatus.UptoDate, downloader.StartUpdateDownload(false));
                 downloader.SetAborted(true);
-                Assert.Equal(new[] { "Initialize 0", "UpdateAborted 100" }, reports.ToArray());
+                Assert.Equal(new[] { "Initialize 0", "NoUpdateAvailable 100", "UpdateAborted 100" }, reports.ToArray());
             }
         }
         [Fact]
