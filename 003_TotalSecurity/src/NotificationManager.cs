@@ -2,9 +2,10 @@ using TotalSecurityEngine.Base;
 using TotalSecurityEngine.Upgrader;
 
 /// <summary>
-/// The tray notifiers and online offers (LegalDocuments.Notifications). Which window each kind
-/// showed is not in the sources: a notice is logged and not shown, so ShowNotification answers
-/// NotifyResult.None (nothing chosen). Tracking pixels send nothing, as the telemetry stand-in.
+/// The tray notifiers and online offers (LegalDocuments.Notifications). The kinds with a tray
+/// window of their name open it; which window the others showed is not in the sources, so they
+/// are logged and not shown. ShowNotification answers NotifyResult.None (nothing chosen).
+/// Tracking pixels send nothing, as the telemetry stand-in.
 /// </summary>
 public sealed class NotificationManager
 {
@@ -34,7 +35,23 @@ public sealed class NotificationManager
 
     public NotifyResult ShowNotification(NotifierKind kind, cEnums.DiscountLevel discount = cEnums.DiscountLevel.Unknown, object data = null, object owner = null)
     {
-        RegionCatalog.Logger.LogInfo("NotificationManager|ShowNotification|{0} not shown", new object[] { kind });
+        // The tray windows named after their kind slide in at the screen's corner; the others are logged.
+        DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, delegate
+        {
+            System.Windows.Window window;
+            switch (kind)
+            {
+                case NotifierKind.TrayNotifierSTPostReg: window = new TotalSecurity.Views.TrayPostRegWindow(); break;
+                case NotifierKind.TrayNotifierSTPostCardDetails: window = new TotalSecurity.Views.TrayPostCardDetailsWindow(); break;
+                case NotifierKind.FreeTrailNotActivated: window = new TotalSecurity.Views.TrayFreeTrialActivateWindow(); break;
+                case NotifierKind.TrayNotifierDayRemaining: window = new TotalSecurity.Views.DaysNotifierWindow(); break;
+                case NotifierKind.DaysRemaning: window = new TotalSecurity.Views.DaysRemainingWindow(); break;
+                default:
+                    RegionCatalog.Logger.LogInfo("NotificationManager|ShowNotification|{0} not shown", new object[] { kind });
+                    return;
+            }
+            window.Show();
+        });
         return NotifyResult.None;
     }
 
