@@ -245,7 +245,7 @@ public sealed class WebScanner : ScanCooldown
                         this.SetIssueFlag(item, (eExtensionStatus) properties.State);
                         WebScanResult result = new WebScanResult {
                             wbType = keyByItem,
-                            Status = this.GetToggledExtensionStatus((eExtensionStatus) properties.State, keyByItem == eBrowserType.GoogleChrome)
+                            Status = (eExtensionStatus) properties.State
                         };
                         this.ScanResults.Add(result);
                         if ((this.ResultFound != null) && reportProgress)
@@ -419,10 +419,10 @@ public sealed class WebScanner : ScanCooldown
                 // iteration never stops early and the result is discarded.
                 lstResults.All<WebScanResult>(delegate(WebScanResult sd) {
                     RegionCatalog.Logger.LogInfo("addon {0} 3", new object[] { sd.wbType.ToString() });
-                    // Each entry's Status is sent as the numeric target state, so the list is
-                    // expected to hold statuses already toggled by StartWebScan. The log line
-                    // always records "3" regardless of the value actually sent.
-                    this.AddonScanner.RunProcess(RegionCatalog.GetToolPath(), string.Format("addon {0} {1}", sd.wbType.ToString(), (int) sd.Status), false, true, false);
+                    // Each entry holds the state StartWebScan found; its toggled state is sent as
+                    // the numeric target state. The log line always records "3" regardless of the
+                    // value actually sent.
+                    this.AddonScanner.RunProcess(RegionCatalog.GetToolPath(), string.Format("addon {0} {1}", sd.wbType.ToString(), (int) this.GetToggledExtensionStatus(sd.Status, sd.wbType == eBrowserType.GoogleChrome)), false, true, false);
                     fixedCount++;
                     if (this.IndexedResult != null)
                     {

@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using TotalSecurity.Views;
+using TotalSecurityEngine.Base;
+using TotalSecurityEngine.WebBase;
 using Xunit;
 
 namespace TotalSecurity.Tests
@@ -31,6 +36,55 @@ namespace TotalSecurity.Tests
                 screen.LoadProcess(program);
                 Assert.Contains(screen.lstCompanyRules.SelectMany(g => g.lstAppRule), a => a.Name == name && !a.IsAllowed);
                 Assert.Single(screen.lstCompanyRules.SelectMany(g => g.lstAppRule));
+            }
+        }
+
+        [Fact]
+        public void AllowOrBlockOnTheScreenIsSavedAsTheUsersRuleThatTheServiceLoads()
+        {
+            using (TestData data = new TestData())
+            {
+                string program = Path.Combine(data.Root, "chosen.exe");
+                File.Copy(typeof(FirewallScreenTests).Assembly.Location, program);
+                Assert.True(new DataManager().InsertProcessDetails(program, true));
+                FirewallControlViewModel screen = new FirewallControlViewModel();
+                screen.LoadApplications();
+
+                // The screen's check box. Its LoadProcessRequest reaches no service here (named
+                // pipes), so the test makes the service's own call.
+                screen.lstCompanyRules.SelectMany(g => g.lstAppRule).Single().IsAllowed = false;
+                Assert.Equal(cEnums.eErrorCodes.SUCCESS, new FirewallRequestService().LoadProcessRequest());
+                Assert.Contains(RegionCatalog.ProcessList, p => p.sFilePath == program && !p.IsAllowed);
+
+                screen.LoadApplications();
+                screen.lstCompanyRules.SelectMany(g => g.lstAppRule).Single().IsAllowed = true;
+                new FirewallRequestService().LoadProcessRequest();
+                Assert.Contains(RegionCatalog.ProcessList, p => p.sFilePath == program && p.IsAllowed && p.IsAllowedbyUser);
+            }
+        }
+
+        [Fact]
+        public void ExtensionScanKeepsTheStateTheToolFoundAndCountsTheIssues()
+        {
+            // The add-on tool's answer to "addonstate all": Firefox without the extension, Chrome with it.
+            string tool = RegionCatalog.GetToolPath();
+            File.WriteAllText(tool, "#!/bin/sh\nprintf '%s' '{\"data\":\"[{\\\"BrowserID\\\":2,\\\"State\\\":2},{\\\"BrowserID\\\":3,\\\"State\\\":3}]\"}'\n");
+            Process.Start("chmod", "+x \"" + tool + "\"").WaitForExit();
+            try
+            {
+                WebScanner scanner = new WebScanner();
+                List<int> issues = new List<int>();
+                scanner.AddResultFoundHandler(r => { });
+                scanner.AddCountChangedHandler(issues.Add);
+                BackgroundWorker worker = null;
+                scanner.StartWebScan(ref worker, true);
+                Assert.Equal(eExtensionStatus.NotInstalled, scanner.ScanResults.Single(r => r.wbType == eBrowserType.Firefox).Status);
+                Assert.Equal(eExtensionStatus.InstalledEnable, scanner.ScanResults.Single(r => r.wbType == eBrowserType.GoogleChrome).Status);
+                Assert.Equal(1, issues.Last());
+            }
+            finally
+            {
+                File.Delete(tool);
             }
         }
     }

@@ -19,7 +19,7 @@ namespace TotalSecurityEngine.WebBase
         public eBrowserType wbType { get; set; }
 
         /// <summary>
-        /// State to ask the core tool for (the found state, toggled)
+        /// State of the extension the scan found (the screen shows it, and the issue count reads it)
         /// </summary>
         public eExtensionStatus Status { get; set; }
 

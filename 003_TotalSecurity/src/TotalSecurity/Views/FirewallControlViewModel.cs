@@ -51,6 +51,7 @@ namespace TotalSecurity.Views
                     {
                         group.lstAppRule.Add(new cApplicationList { Name = process.sProcessName, Desc = process.sFilePath, IconBase64 = process.sIcon, IsAllowed = process.IsAllowed });
                     }
+                    group.lstAppRule.ListChanged += SaveApplicationRule;
                     groups.Add(group);
                 }
                 lstCompanyRules = groups;
@@ -58,6 +59,27 @@ namespace TotalSecurity.Views
             catch (Exception ex)
             {
                 RegionCatalog.Logger.LogError("FirewallControlViewModel|LoadApplications|", ex);
+            }
+        }
+
+        /// <summary>
+        /// The user allowed or blocked an application (its IsAllowed, bound in the screen): the
+        /// choice is saved in the firewall database as the user's, and the service reloads its list.
+        /// </summary>
+        private void SaveApplicationRule(object sender, ListChangedEventArgs e)
+        {
+            if (e.ListChangedType != ListChangedType.ItemChanged || e.PropertyDescriptor == null || e.PropertyDescriptor.Name != "IsAllowed")
+                return;
+            try
+            {
+                cApplicationList app = ((BindingList<cApplicationList>)sender)[e.NewIndex];
+                cProcessDetails process = RegionCatalog.ProcessList.FirstOrDefault(p => p.sFilePath == app.Desc);
+                if (process != null && new DataManager().UpdateProcessById(app.IsAllowed, process.nProcessID))
+                    AppGlobals.Session.LoadProcessRequest();
+            }
+            catch (Exception ex)
+            {
+                RegionCatalog.Logger.LogError("FirewallControlViewModel|SaveApplicationRule|", ex);
             }
         }
 

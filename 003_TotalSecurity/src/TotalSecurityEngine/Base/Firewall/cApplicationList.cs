@@ -7,6 +7,7 @@ namespace TotalSecurityEngine.Base.Firewall
     public sealed class cApplicationList : PropertyChanges
     {
         private string _IconBase64;
+        private bool _IsAllowed;
         public cApplicationList()
         {
 
@@ -23,6 +24,15 @@ namespace TotalSecurityEngine.Base.Firewall
             }
         }
         public string Desc { get; set; }
-        public bool IsAllowed { get; set; }
+        /// <summary>Raises a change, so the screen's rule list (CompanyRuleGroup.lstAppRule) reports the user's allow or block.</summary>
+        public bool IsAllowed
+        {
+            get { return this._IsAllowed; }
+            set
+            {
+                this._IsAllowed = value;
+                OnPropertyChanged("IsAllowed");
+            }
+        }
     }
 }
