@@ -2213,6 +2213,7 @@ public sealed class ScanningEngine
                 if (InitializeSavapi())
                 {
                     usbFilesTotal = 0;
+                    usbInfectedCount = 0;
                     usbTotalProgress = 0f;
                     usbAreaProgress = 0f;
                     CreateNewUsbScanner();

@@ -33,8 +33,19 @@ public sealed class NotificationManager
         OpenInBrowser,
     }
 
+    /// <summary>The USB pop-up's view model, made for the last drive detected.</summary>
+    public TotalSecurity.Views.UsbDetectionViewModel UsbDetection;
+
     public NotifyResult ShowNotification(NotifierKind kind, cEnums.DiscountLevel discount = cEnums.DiscountLevel.Unknown, object data = null, object owner = null)
     {
+        if (kind == NotifierKind.USBDetectedTask)
+        {
+            // Made on the UI thread: it reads the main window's view model.
+            DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, delegate
+            {
+                this.UsbDetection = new TotalSecurity.Views.UsbDetectionViewModel { Tag = (TotalSecurity.Views.UsbDeviceInfo)data };
+            });
+        }
         // The tray windows named after their kind slide in at the screen's corner; the others are logged.
         DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, delegate
         {

@@ -309,7 +309,7 @@ public sealed class ScannerRequestCaller
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.NONE;
         try
         {
-            eReturn = SendGatedRequest(ref onAccessGate, delegate () { return CallRemoveStartupItems(Items); }, true);
+            eReturn = SendGatedRequest(ref onAccessGate, delegate () { return CallScanStartupItems(Items); }, true);
         }
         catch (Exception ex)
         {
@@ -489,7 +489,7 @@ public sealed class ScannerRequestCaller
         }
     }
 
-    cEnums.eErrorCodes CallRemoveStartupItems(System.Collections.Generic.List<TotalSecurityEngine.Base.StartupManager.cStartupItem> Items)
+    cEnums.eErrorCodes CallScanStartupItems(System.Collections.Generic.List<TotalSecurityEngine.Base.StartupManager.cStartupItem> Items)
     {
         IScanRequestService oScanRequest = channelFactory.CreateChannel();
         using (oScanRequest as IDisposable)

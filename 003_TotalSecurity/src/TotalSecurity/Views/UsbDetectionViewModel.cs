@@ -38,15 +38,15 @@ namespace TotalSecurity.Views
 
         /// <summary>
         /// No try/catch here. App.mainWindow must already exist and carry a MainWindowViewModel
-        /// when this is created, or the constructor throws. BindData is handed over as a
-        /// ThirdStateHandler.
+        /// when this is created, or the constructor throws. UpdateValue is handed over as a
+        /// ThirdStateHandler, so the service's USB scan progress reaches these texts.
         /// </summary>
         public UsbDetectionViewModel()
         {
             this.isUsbDetected = true;
             this.usbScanStarted = false;
             this.IsShowRemoveButton = false;
-            ((MainWindowViewModel)App.mainWindow.DataContext).AddThirdStateHandler(new MainWindowViewModel.ThirdStateHandler(this.BindData));
+            ((MainWindowViewModel)App.mainWindow.DataContext).AddThirdStateHandler(new MainWindowViewModel.ThirdStateHandler(this.UpdateValue));
         }
 
         /// <summary>
@@ -70,26 +70,26 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// Both branches run AccessControl2.doe and StartMainScan, but in opposite order. When
-        /// jpc() is true, the scan is handed to DispatcherHelper.Invoke first and doe follows. Otherwise
-        /// doe runs first and the scan is started directly. Keep the per-branch order when editing
-        /// either one.
+        /// Both branches show the main window and run StartMainScan, but in opposite order. When
+        /// IsUninstallInProgress() is true, the scan is handed to DispatcherHelper.Invoke first and
+        /// the window follows. Otherwise the window is shown first and the scan is started directly.
+        /// Keep the per-branch order when editing either one.
         /// </summary>
         private void Scanbtn(object parameter)
         {
             try
             {
-                if (AppServices.jpc())
+                if (AppHost.IsUninstallInProgress())
                 {
                     DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
                     {
                         this.StartMainScan(parameter);
                     }));
-                    AccessControl2.doe();
+                    WindowUtils.ShowMainWindow();
                 }
                 else
                 {
-                    AccessControl2.doe();
+                    WindowUtils.ShowMainWindow();
                     this.StartMainScan(parameter);
                 }
             }
@@ -100,8 +100,7 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// parameter must be the WindowTrayUSBDetection pop-up. The cast happens inside the
-        /// delegate given to byz, not directly in this method's body.
+        /// parameter must be the USB pop-up window, which is closed once the scan is handed on.
         /// </summary>
         private void StartMainScan(object parameter)
         {
@@ -129,7 +128,7 @@ namespace TotalSecurity.Views
                     }
                     DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
                     {
-                        ((WindowTrayUSBDetection)parameter).l1ilill11Ii();
+                        ((Window)parameter).Close();
                     }));
                 }
             }
@@ -141,8 +140,8 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// First pushes a starting snapshot into the view. The run request is sent only if cxj
-        /// succeeds with 5000 and RestartServiceIfRequired returns true.
+        /// First pushes a starting snapshot into the view. The run request is sent only if the
+        /// service runs within 5000 ms and RestartServiceIfRequired returns true.
         /// </summary>
         private void StartUSBScan()
         {
@@ -160,7 +159,7 @@ namespace TotalSecurity.Views
                 progress.CurrentFileName = StringResources.GetString("IDS_INITIAL_SCANSEC");
                 this.UpdateValue(progress);
                 progress = null;
-                if (AppServices.cxj(RegionCatalog.ServiceName, 5000, ref flag))
+                if (AppHost.WaitForService(RegionCatalog.ServiceName, 5000, ref flag))
                 {
                     // A false result returns without logging, and usbScanStarted stays false.
                     if (!((MainWindowViewModel)App.mainWindow.DataContext).RestartServiceIfRequired())
@@ -403,13 +402,13 @@ namespace TotalSecurity.Views
         }
 
         /// <summary>
-        /// Each read returns a new RelayCommand instance.
+        /// Each read returns a new DelegateCommand instance.
         /// </summary>
         public ICommand ScanUsbCommand
         {
             get
             {
-                return new RelayCommand(new Action<object>(this.Scanbtn));
+                return new DelegateCommand(new Action<object>(this.Scanbtn));
             }
         }
 
@@ -417,7 +416,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new RelayCommand(new Action<object>(this.StopUSBScan));
+                return new DelegateCommand(new Action<object>(this.StopUSBScan));
             }
         }
     }

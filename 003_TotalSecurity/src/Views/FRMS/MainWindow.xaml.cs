@@ -17,5 +17,23 @@ namespace TotalSecurity.Views
             viewModel.SettingsGrid = this.grdSettings;
             this.DataContext = viewModel;
         }
+
+        /// <summary>
+        /// The window's handle takes the device messages; a device's arrival (WM_DEVICECHANGE,
+        /// DBT_DEVICEARRIVAL) runs the USB detection.
+        /// </summary>
+        protected override void OnSourceInitialized(System.EventArgs e)
+        {
+            base.OnSourceInitialized(e);
+            MainWindowViewModel viewModel = (MainWindowViewModel)this.DataContext;
+            System.Windows.Interop.HwndSource source = System.Windows.Interop.HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle);
+            viewModel.RegisterUsbDevices(source.Handle);
+            source.AddHook(delegate (System.IntPtr hwnd, int msg, System.IntPtr wParam, System.IntPtr lParam, ref bool handled)
+            {
+                if (msg == 0x219 && wParam.ToInt32() == 0x8000 && !viewModel.UsbDetectionWorker.IsBusy)
+                    viewModel.UsbDetectionWorker.RunWorkerAsync();
+                return System.IntPtr.Zero;
+            });
+        }
     }
 }
