@@ -1064,8 +1064,8 @@ namespace TotalSecurity.Views
                         {
                             if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                             {
-                                // jzq is called before fep is read, so the check below sees
-                                // whatever jzq leaves in fep. A null fep leads to the
+                                // LoadFreePlan runs before FreePlan is read, so the check below sees
+                                // the plan just loaded. A null FreePlan leads to the
                                 // AfterCleanNag dialog, not AboutUs.
                                 RegionCatalog.Registration.LoadFreePlan();
                                 if (RegionCatalog.Registration.FreePlan != null && !RegionCatalog.Registration.FreePlan.GetIsActive())

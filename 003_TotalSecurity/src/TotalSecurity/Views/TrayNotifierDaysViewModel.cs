@@ -31,9 +31,10 @@ namespace TotalSecurity.Views
             try
             {
                 this.sRecommended = string.Format("{0} {1}", StringResources.GetString("IDS_RECOMM"), StringResources.GetString("IDS_UPGREADENOW"));
-                // iwk() is read only after iwi() has run on the jzl() object. Keep this order.
+                // GetKeyType() is read only after GetDaysRemaining() has run on the details. Keep
+                // this order.
                 RegionCatalog.Registration.GetDetails().GetDaysRemaining();
-                // iwk() equal to 2 selects the trial texts. Any other value selects the
+                // GetKeyType() equal to 2 selects the trial texts. Any other value selects the
                 // subscription texts. The same test is repeated below.
                 if (RegionCatalog.Registration.GetDetails().GetKeyType() == 2)
                 {
@@ -43,10 +44,10 @@ namespace TotalSecurity.Views
                 {
                     this.LicenseExpireText = StringResources.GetString("IDS_SUBSCRIPTION_EXPIRED");
                 }
-                // cvt above 0 sets IsExpired and puts the count in the title. A value of 1 uses
-                // the INFECTION_ keys, and above 1 the INFECTIONS_ keys. For example, cvt 3 with
-                // iwk() 2 formats IDS_INFECTIONS_FREETRIALACT with 3. Zero or below shows the
-                // fixed days description instead.
+                // AppHost.InfectionCount above 0 sets IsExpired and puts the count in the title. A
+                // count of 1 uses the INFECTION_ keys, and above 1 the INFECTIONS_ keys. For example,
+                // 3 with key type 2 formats IDS_INFECTIONS_FREETRIALACT with 3. Zero or below shows
+                // the fixed days description instead.
                 if (AppHost.InfectionCount > 0)
                 {
                     if (AppHost.InfectionCount == 1)
