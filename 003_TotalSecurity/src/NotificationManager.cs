@@ -57,6 +57,7 @@ public sealed class NotificationManager
                 case NotifierKind.FreeTrailNotActivated: window = new TotalSecurity.Views.TrayFreeTrialActivateWindow(); break;
                 case NotifierKind.TrayNotifierDayRemaining: window = new TotalSecurity.Views.DaysNotifierWindow(); break;
                 case NotifierKind.DaysRemaning: window = new TotalSecurity.Views.DaysRemainingWindow(); break;
+                case NotifierKind.TrayNotiferDisInfection: window = new TotalSecurity.Views.DiscountNotifierWindow(discount); break;
                 default:
                     RegionCatalog.Logger.LogInfo("NotificationManager|ShowNotification|{0} not shown", new object[] { kind });
                     return;
