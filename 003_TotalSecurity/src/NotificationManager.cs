@@ -38,20 +38,17 @@ public sealed class NotificationManager
 
     public NotifyResult ShowNotification(NotifierKind kind, cEnums.DiscountLevel discount = cEnums.DiscountLevel.Unknown, object data = null, object owner = null)
     {
-        if (kind == NotifierKind.USBDetectedTask)
-        {
-            // Made on the UI thread: it reads the main window's view model.
-            DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, delegate
-            {
-                this.UsbDetection = new TotalSecurity.Views.UsbDetectionViewModel { Tag = (TotalSecurity.Views.UsbDeviceInfo)data };
-            });
-        }
         // The tray windows named after their kind slide in at the screen's corner; the others are logged.
         DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, delegate
         {
             System.Windows.Window window;
             switch (kind)
             {
+                case NotifierKind.USBDetectedTask:
+                    // The USB pop-up window is not in the sources: only its view model is made (on
+                    // the UI thread, as it reads the main window's view model).
+                    this.UsbDetection = new TotalSecurity.Views.UsbDetectionViewModel { Tag = (TotalSecurity.Views.UsbDeviceInfo)data };
+                    return;
                 case NotifierKind.TrayNotifierSTPostReg: window = new TotalSecurity.Views.TrayPostRegWindow(); break;
                 case NotifierKind.TrayNotifierSTPostCardDetails: window = new TotalSecurity.Views.TrayPostCardDetailsWindow(); break;
                 case NotifierKind.FreeTrailNotActivated: window = new TotalSecurity.Views.TrayFreeTrialActivateWindow(); break;
