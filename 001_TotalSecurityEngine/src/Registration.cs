@@ -30,10 +30,20 @@ public sealed class Registration
         RegionCatalog.SetRegistryValue("regdetails", BinarySerializer.Serialize(this.details), Microsoft.Win32.RegistryValueKind.Binary);
     }
 
-    /// <summary>Saves the product details the licence server gives (registry value "productdetails").</summary>
+    /// <summary>
+    /// Saves the product details the licence server gives (registry value "productdetails"): the
+    /// server's date (the local date when it can't be reached) becomes the saved details' reference
+    /// date, the day the days remaining count to.
+    /// </summary>
     public void SaveProductDetails(string json)
     {
         RegionCatalog.SetRegistryValue("productdetails", json, Microsoft.Win32.RegistryValueKind.String);
+        DateTime date;
+        if (DateTime.TryParse(json, out date))
+        {
+            this.details.SetReferenceDate(date);
+            this.SaveDetails(this.details);
+        }
     }
 
     /// <summary>The UI's free-plan (PDL) details; null until loaded or when none is saved.</summary>

@@ -172,7 +172,7 @@ public sealed class ServiceManager
         if (!SizeFormatter.IsInternetAvailable())
         {
             var dt = DateTime.Now;
-            retValue = dt.ToString("yyyy-MM-dd hh:mm:ss");
+            retValue = dt.ToString("yyyy-MM-dd HH:mm:ss");
             return retValue;
         }
         // The using block disposes the client on every path, including the catch branches.
@@ -216,12 +216,12 @@ public sealed class ServiceManager
                     RegionCatalog.Logger.LogInfo("Exception:{0}, WebExceptionStatus:{1}, HTTP Status Code:",
                         new object[] { wex.ToString(), wex.Status });
                 RegionCatalog.Logger.LogInfo(wex.ToString(), new object[0]);
-                retValue = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                retValue = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             }
             catch (Exception ex)
             {
                 RegionCatalog.Logger.LogInfo(ex.ToString(), new object[0]);
-                retValue = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                retValue = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             }
         }
 

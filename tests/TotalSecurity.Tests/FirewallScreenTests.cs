@@ -81,6 +81,9 @@ namespace TotalSecurity.Tests
                 Assert.Equal(eExtensionStatus.NotInstalled, scanner.ScanResults.Single(r => r.wbType == eBrowserType.Firefox).Status);
                 Assert.Equal(eExtensionStatus.InstalledEnable, scanner.ScanResults.Single(r => r.wbType == eBrowserType.GoogleChrome).Status);
                 Assert.Equal(1, issues.Last());
+                // The web-protection screen keeps what the scan found, and reads it back.
+                Assert.True(RegionCatalog.Settings.SetWebProtection(scanner.ScanResults));
+                Assert.Equal(new[] { eExtensionStatus.NotInstalled, eExtensionStatus.InstalledEnable }, RegionCatalog.Settings.GetWebProtection().Select(r => r.Status).ToArray());
             }
             finally
             {

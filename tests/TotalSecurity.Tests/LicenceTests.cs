@@ -138,25 +138,44 @@ namespace TotalSecurity.Tests
         }
 
         [Fact]
-        public void DaysRemainingCountFromTheRegisterDateOnlyForARunningLicence()
+        public void ActivationCheckDateCountsTheDaysRemainingDownForARunningLicenceOnly()
         {
-            // Details held by this test alone: nothing is saved or handed to the product.
-            RegDetails details = new RegDetails();
-            details.SetRegisterDate(new DateTime(2024, 3, 1));
-            details.SetReferenceDate(new DateTime(2024, 3, 11));
-            details.SetLicenseDays(30);
-            details.SetDaysRemaining(5);
-            Assert.Equal(new DateTime(2024, 3, 31), details.GetLicenseEndDate());
-            Assert.Equal(5, details.GetDaysRemaining());
+            Registration registration = RegionCatalog.Registration;
+            try
+            {
+                RegDetails details = new RegDetails();
+                details.SetRegStatus(eRegStats.Registered);
+                details.SetRegisterDate(DateTime.Now.AddDays(-40));
+                details.SetLicenseDays(30);
+                details.SetDaysRemaining(5);
+                registration.SaveDetails(details);
+                // The activation check hands on the server's date, or the local one offline, as
+                // ServiceManager.GetProductDetails writes it.
+                registration.SaveProductDetails(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                registration.Reload();
+                Assert.Equal(-10, registration.GetDetails().GetDaysRemaining());
+                Assert.Equal(DateTime.Now.AddDays(-10).Date, registration.GetDetails().GetLicenseEndDate().Date);
 
-            details.SetRegStatus(eRegStats.SubscriptionExpired);
-            Assert.Equal(5, details.GetDaysRemaining());
-            Assert.True(details.GetIsExpired());
+                // Text that is no date leaves the reference date as it was.
+                registration.SaveProductDetails("{}");
+                registration.Reload();
+                Assert.Equal(-10, registration.GetDetails().GetDaysRemaining());
 
-            details.SetRegStatus(eRegStats.Registered);
-            Assert.Equal(20, details.GetDaysRemaining());
-            details.SetReferenceDate(new DateTime(2024, 4, 5));
-            Assert.Equal(-5, details.GetDaysRemaining());
+                // Only a running licence counts: an expired one keeps the days it had.
+                registration.GetDetails().SetRegStatus(eRegStats.SubscriptionExpired);
+                registration.GetDetails().SetDaysRemaining(5);
+                Assert.Equal(5, registration.GetDetails().GetDaysRemaining());
+                Assert.True(registration.GetDetails().GetIsExpired());
+            }
+            finally
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegionCatalog.GetRegistryKeyPath().Substring("HKEY_LOCAL_MACHINE\\".Length), true))
+                {
+                    key.DeleteValue("regdetails", false);
+                    key.DeleteValue("productdetails", false);
+                }
+                registration.Reload();
+            }
         }
     }
 }

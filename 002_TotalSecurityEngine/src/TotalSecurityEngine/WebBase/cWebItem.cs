@@ -3,6 +3,7 @@ namespace TotalSecurityEngine.WebBase
     /// <summary>
     /// What the extension scan found for one browser.
     /// </summary>
+    [System.Serializable]
     public sealed class cWebItem
     {
         /// <summary>Whether the browser's extension needs the user's action.</summary>

@@ -820,10 +820,9 @@ namespace TotalSecurity.Views
 							}
 						}
 					}
-					// The update check (cardDetailWorker) takes priority; its further start condition
-					// is not in the sources. The update-settings worker runs only when it does not
-					// start and auto-update is off.
-					if (!cardDetailWorker.IsBusy && !AppHost.IsBusy())
+					// The update check (cardDetailWorker) runs when auto-update is allowed; otherwise
+					// the update-settings worker runs when auto-update is off.
+					if (!cardDetailWorker.IsBusy && !AppHost.IsBusy() && IsAllowAutoUpdate(false))
 					{
 						cardDetailWorker.RunWorkerAsync();
 					}

@@ -16,6 +16,8 @@ namespace TotalSecurity.Views
             // The settings panel the view model opens (width 210) and closes (width 0).
             viewModel.SettingsGrid = this.grdSettings;
             this.DataContext = viewModel;
+            // The window's load starts the view model's start work (tray icon, timers, first start).
+            this.Loaded += delegate { viewModel.WindowLoadCompleted(); };
         }
 
         /// <summary>
