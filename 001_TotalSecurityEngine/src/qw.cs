@@ -82,8 +82,8 @@ public sealed class SecurityMonitor
             RegionCatalog.Filter.AddDataReceived(new WebFilter.DataReceivedHandler(QueueConnection));
             RegionCatalog.Filter.AddConnectionClosed(new WebFilter.ConnectionClosedHandler(ReleaseConnection));
             RegionCatalog.Filter.AddUrlBlocked(new WebFilter.UrlBlockedHandler(SendRule));
-            // Connect events go straight to ProcessConnection on the filter's thread. Process,
-            // port and disconnect events are queued to tasks instead.
+            // A connection's start and end (DataReceived) are queued to tasks that run
+            // ProcessConnection; the other events are sent on the filter's thread.
             RegionCatalog.Filter.AddBytesSent(new WebFilter.BytesSentHandler(ReportValue));
             RegionCatalog.Filter.AddBytesReceived(new WebFilter.BytesReceivedHandler(ReportCount));
             RegionCatalog.Filter.AddResponseReady(new WebFilter.ResponseHandler(QueueEvent));
