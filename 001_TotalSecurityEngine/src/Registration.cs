@@ -31,13 +31,12 @@ public sealed class Registration
     }
 
     /// <summary>
-    /// Saves the product details the licence server gives (registry value "productdetails"): the
-    /// server's date (the local date when it can't be reached) becomes the saved details' reference
-    /// date, the day the days remaining count to.
+    /// Saves the product details the licence server gives: the server's date (the local date when
+    /// it can't be reached) becomes the saved details' reference date, the day the days remaining
+    /// count to.
     /// </summary>
     public void SaveProductDetails(string json)
     {
-        RegionCatalog.SetRegistryValue("productdetails", json, Microsoft.Win32.RegistryValueKind.String);
         DateTime date;
         if (DateTime.TryParse(json, out date))
         {

@@ -170,10 +170,7 @@ namespace TotalSecurity.Tests
             finally
             {
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegionCatalog.GetRegistryKeyPath().Substring("HKEY_LOCAL_MACHINE\\".Length), true))
-                {
                     key.DeleteValue("regdetails", false);
-                    key.DeleteValue("productdetails", false);
-                }
                 registration.Reload();
             }
         }
