@@ -45,6 +45,21 @@ public sealed class FileArchiver
     }
 
     /// <summary>
+    /// Đọc đủ số byte của bộ đệm, trả về false nếu luồng kết thúc sớm
+    /// </summary>
+    private static bool TryReadFully(GZipStream zipOutFile, byte[] byteData)
+    {
+        int read = 0;
+        while (read < byteData.Length)
+        {
+            int nBytes = zipOutFile.Read(byteData, read, byteData.Length - read);
+            if (nBytes <= 0) { return false; }
+            read += nBytes;
+        }
+        return true;
+    }
+
+    /// <summary>
     /// Đọc dữ dữ liệu từ File.gz và giải nén
     /// </summary>
     /// <param name="callback">Hiển thị file đang giải nén</param>
@@ -62,7 +77,7 @@ public sealed class FileArchiver
         StringBuilder fileName = new StringBuilder();
         for (int i = 0; i < nameLen; i++)
         {
-            zipOutFile.Read(byteData, 0, 2);
+            if (!TryReadFully(zipOutFile, byteData)) { return false; }
             char ch = BitConverter.ToChar(byteData, 0);
             fileName.Append(ch);
         }
@@ -75,7 +90,7 @@ public sealed class FileArchiver
 
         // Đọc chi tiết file
         byteData = new byte[4];
-        zipOutFile.Read(byteData, 0, 4);
+        if (!TryReadFully(zipOutFile, byteData)) { return false; }
         int fileLen = BitConverter.ToInt32(byteData, 0);
         byteData = new byte[fileLen];
         ReadFully(zipOutFile, byteData);
@@ -112,7 +127,7 @@ public sealed class FileArchiver
         StringBuilder fileName = new StringBuilder();
         for (int i = 0; i < nameLen; i++)
         {
-            zipOutFile.Read(byteData, 0, 2);
+            if (!TryReadFully(zipOutFile, byteData)) { return false; }
             char ch = BitConverter.ToChar(byteData, 0);
             fileName.Append(ch);
         }
@@ -125,7 +140,7 @@ public sealed class FileArchiver
 
         // Đọc chi tiết file
         byteData = new byte[4];
-        zipOutFile.Read(byteData, 0, 4);
+        if (!TryReadFully(zipOutFile, byteData)) { return false; }
         int fileLen = BitConverter.ToInt32(byteData, 0);
         byteData = new byte[fileLen];
         ReadFully(zipOutFile, byteData);
