@@ -161,7 +161,7 @@ public sealed partial class FirewallDatabase
                 (objSQLiteStorage.GetFirewallConnectionStr());
 
                 int IscheckPresent = RegionCatalog.ProcessList.Where(prous =>
-                    prous.sProcessName.Equals(sprocName)).Count();
+                    prous.sProcessName.Equals(sprocName.ToLower())).Count();
 
                 //the process is inserted to firewall UI and to database based sprocName
                 if (IscheckPresent == 0)
