@@ -33,7 +33,7 @@ public sealed partial class HardwareInfoProvider
             details = this.LoadStoredHardwareDetails();
             if ((details == null))
             {
-                string model = GetSystemModel();
+                string model = GetSystemModel() ?? string.Empty;
                 // Two specific model strings, compared case-insensitively, are replaced by a
                 // resolved string before being stored and used in the marker test on line 53.
                 if ((model.Equals(StringTable.GetString2(1544458991), System.StringComparison.InvariantCultureIgnoreCase) 
