@@ -173,6 +173,7 @@ public sealed class NtfsScanner
     public void EnumerateNtfsPaths(string drive, ref Dictionary<string, List<string>> directories)
     {
         string path;
+        bool ownsBuffer = false;
         Dictionary<long, FileEntry> entries = null;
         try
         {
@@ -197,6 +198,7 @@ public sealed class NtfsScanner
                 // passes of the do loop.
                 bufferSize = 65536;
                 buffer = Marshal.AllocHGlobal(bufferSize);
+                ownsBuffer = true;
                 // Removes trailing backslashes so the drive can be joined to a separator without
                 // doubling it.
                 drive = drive.TrimEnd(new char[] { '\\' });
@@ -258,6 +260,13 @@ public sealed class NtfsScanner
                         catch (Exception ex)
                         {
                             RegionCatalog.Logger.LogError(StringTable.GetString2(1544479852), ex);
+                            if (record.RecordLength <= 0)
+                            {
+                                break;
+                            }
+
+                            recordPointer = new IntPtr(recordPointer.ToInt64() + record.RecordLength);
+                            bytesReturned -= record.RecordLength;
                         }
                     }
 
@@ -344,9 +353,12 @@ public sealed class NtfsScanner
         finally
         {
             entries = null;
-            // Runs on every exit, including cancellation and errors, so the handle is closed and
-            // the buffer freed.
-            Release();
+            // Runs on every exit of a call that allocated the buffer, including cancellation and
+            // errors, so the handle is closed and the buffer freed.
+            if (ownsBuffer)
+            {
+                Release();
+            }
         }
     }
 }
