@@ -111,6 +111,7 @@ public sealed partial class RegistryHelper
 				if (constructorWithBoolean != null) {
 					// The last argument marks the key as the performance-data hive.
 					readKey = constructorWithBoolean.Invoke(new object[] { ptr, true, false, false, pHKey == m_Hives[RegistryHive.PerformanceData] });
+					((SafeHandle)safeHandle).SetHandleAsInvalid();
 				} else if (registryKeyConstructor != null) {
 					readKey = registryKeyConstructor.Invoke(new object[] { safeHandle, true });
 				} else {
