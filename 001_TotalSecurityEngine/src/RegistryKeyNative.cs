@@ -32,8 +32,8 @@ public static partial class RegistryKeyNative
         int retVal = RegOpenKeyEx(GetHandle(pRootHive), pSubKey, 0, rights, out KeyPtr);
         // Any nonzero Win32 code, not only a missing key, returns null.
         if (retVal != 0) return null;
-        // The returned key does not own the handle, so disposing it never closes it.
-        return CreateRegistryKey(KeyPtr, pIsWriteAccess, false);
+        // The returned key owns the handle, so disposing it closes it.
+        return CreateRegistryKey(KeyPtr, pIsWriteAccess, true);
     }
 
     /// <summary>
@@ -68,7 +68,7 @@ public static partial class RegistryKeyNative
             throw new Exception(StringTable.GetString2(1544456631), win32Exception);
         }
 
-        return CreateRegistryKey(KeyPtr, pIsWriteAccess, false);
+        return CreateRegistryKey(KeyPtr, pIsWriteAccess, true);
     }
 
     /// <summary>
