@@ -730,7 +730,7 @@ public sealed class ScanRepository
                         // ALL adds no filter. Any other value filters on its integer code.
                         if (ignoreType != cEnums.eIgnoreListType.ALL)
                         {
-                            strwhere = "where Ignore_ListValue=" + (int)ignoreType;
+                            strwhere = "where ListType=" + (int)ignoreType;
                         }
 
                         if (Db.DoesTableExist("TS_ScanCustomIgnoreList"))
@@ -787,9 +787,9 @@ public sealed class ScanRepository
             {
                 RegionCatalog.Logger.LogError(string.Format("Error while getting Custom Ignore list"), exc);
             }
-            // Trims the last character of the text built as " 'a' ,  'b' , ".
+            // Trims the trailing " , " of the text built as " 'a' ,  'b' , ".
             if (result.Length > 2)
-                result.Remove(result.Length - 1, 1);
+                result.Remove(result.Length - 3, 3);
             return result.ToString();
         }
 
@@ -917,9 +917,8 @@ public sealed class ScanRepository
                         cInfectedItemData infeceteddata = new cInfectedItemData();
                         infeceteddata.FilePath = ds.Tables[0].Rows[i][StringTable.GetString2(1544435117)].ToString().ToLower();
                         infeceteddata.Message = ds.Tables[0].Rows[i][StringTable.GetString2(1544436252)].ToString().ToLower();
-                        // Every item takes ScanDate from row 0, so all entries share the first
-                        // row's value.
-                        infeceteddata.Infectedby = Convert.ToString(ds.Tables[0].Rows[0]["ScanDate"]);
+                        // Each item takes ScanDate from its own row.
+                        infeceteddata.Infectedby = Convert.ToString(ds.Tables[0].Rows[i]["ScanDate"]);
                         listInfected.Add(infeceteddata);
                         infeceteddata = null;
                     }
