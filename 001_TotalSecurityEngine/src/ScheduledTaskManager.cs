@@ -129,8 +129,8 @@ public sealed class ScheduledTaskManager
     }
 
     /// <summary>
-    /// Deletes every task in tf, then recurses into subfolders; tf itself is removed from its
-    /// parent p only when it has no subfolders.
+    /// Deletes every task in tf, then recurses into subfolders; tf itself is then removed from its
+    /// parent p.
     /// </summary>
     private void DeleteFolderRecursive(TaskFolder p, TaskFolder tf)
     {
@@ -148,14 +148,15 @@ public sealed class ScheduledTaskManager
                 }
             }
 
-            // A folder that had subfolders is left in place here; its caller deletes it by name
-            // afterwards.
+            // A folder that had subfolders is removed once its subfolders are gone.
             if (tf.SubFolders.Count() > 0)
             {
                 foreach (var item in tf.SubFolders)
                 {
                     DeleteFolderRecursive(tf, item);
                 }
+
+                p.DeleteFolder(tf.Name);
             }
             else
             {
