@@ -240,6 +240,10 @@ public sealed class SignatureVerifier
             // do the verification...
             IntPtr hwnd = new IntPtr(-1);
             lngReturn = WinVerifyTrust(hwnd, pgActionID, pWinTrustData);
+            Marshal.DestroyStructure(trustData.pInfoStruct, typeof(WINTRUST_FILE_INFO));
+            Marshal.FreeHGlobal(trustData.pInfoStruct);
+            Marshal.FreeHGlobal(pgActionID);
+            Marshal.FreeHGlobal(pWinTrustData);
 
             // Both flags are reset here, after the call, so an exception thrown earlier leaves the
             // previous results in place.
