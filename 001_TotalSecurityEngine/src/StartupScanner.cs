@@ -254,7 +254,7 @@ public sealed class StartupScanner
                                        finalPath,
                                        argPath,
                                        Environment.UserName,
-                                       TotalSecurityEngine.Base.cEnumsAll.eStartupType.Registry32View,
+                                       pPlatform == RegistryKeyNative.RegistryOpenOptions.Wow64_32Key ? TotalSecurityEngine.Base.cEnumsAll.eStartupType.Registry32View : TotalSecurityEngine.Base.cEnumsAll.eStartupType.RegistryDefault_64_32_view,
                                        string.Format(StringTable.GetString2(1544442869), pHKEY.ToString(), pRegPath),
                                        regItemNames[j],
                                        true);
@@ -618,9 +618,8 @@ public sealed class StartupScanner
          // Disabled tasks are skipped, so the enabled flag passed below is always true.
          if (task.State != TaskState.Disabled)
          {
-            // Args carries the expanded path, a separator and the arguments, not the arguments
-            // alone.
-            var problem = Environment.ExpandEnvironmentVariables(taskAction.Path) + StringTable.GetString2(1544449940) + taskAction.Arguments;
+            // Args carries the task's arguments alone.
+            var problem = taskAction.Arguments;
 
             AddStartupItem(task.Name.ToString(),
                            taskAction.Path,

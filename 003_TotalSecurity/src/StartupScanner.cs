@@ -610,11 +610,10 @@ public sealed class StartupScanner
 
             if (taskObj.State != TaskState.Disabled)
             {
-                string ImagePath = System.Environment.ExpandEnvironmentVariables(firstaction.Path) + " " + firstaction.Arguments;
+                string ImagePath = firstaction.Arguments;
 
-                // The path slot gets the raw action path, and the args slot gets the expanded path
-                // plus arguments. With "%windir%\x.exe" and "/s", args becomes "C:\Windows\x.exe
-                // /s". Null arguments leave a trailing space.
+                // The path slot gets the raw action path, and the args slot gets the arguments
+                // alone, so a task made again from the item runs with the same arguments.
                 AddFoundItem(taskObj.Name.ToString(), firstaction.Path, ImagePath, "", cEnumsAll.eStartupType.TaskSchedule,
                     cEnumsAll.eStartupType.TaskSchedule.ToString(), "", !(taskObj.State == TaskState.Disabled));
             }
