@@ -140,6 +140,10 @@ public sealed class UpgradeDownloader
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(upgrade.UpgradeUrl);
                 request.AddRange((int)existingLength);
                 response = (HttpWebResponse)request.GetResponse();
+                if (existingLength > 0L && response.StatusCode != HttpStatusCode.PartialContent) {
+                    fileStream.Close();
+                    fileStream = new FileStream(upgrade.LocalSavePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
+                }
                 responseStream = response.GetResponseStream();
                 totalBytes = response.ContentLength;
                 byte[] buffer = new byte[bufferSize];
