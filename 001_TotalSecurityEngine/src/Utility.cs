@@ -24,11 +24,11 @@ using System.Diagnostics;
             {
                 countries = new List<RegionInfo>();
                 CultureInfo[] cultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures);
-                foreach (RegionInfo country in cultures.Select(ci => new RegionInfo(ci.LCID)))
+                foreach (CultureInfo ci in cultures)
                 {
                     try
                     {
-                        countries.Add(country);
+                        countries.Add(new RegionInfo(ci.LCID));
                     }
                     catch (Exception ex)
                     {
@@ -36,8 +36,8 @@ using System.Diagnostics;
                     }
 
                 }
-                // If creating a RegionInfo throws during the loop, the catch below returns the
-                // partly filled list unsorted.
+                // A culture whose RegionInfo cannot be created is logged and skipped; the catch
+                // below returns the partly filled list unsorted only on other failures.
                 return countries.OrderBy(i => i.EnglishName).ToList();
             }
             catch (Exception ex)
