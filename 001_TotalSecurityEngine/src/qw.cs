@@ -416,7 +416,7 @@ public sealed class Crc64Hash2 : HashAlgorithm
     /// </summary>
     protected override void HashCore(byte[] data, int start, int end)
     {
-        hash = Compute(hash, data, start, end);
+        hash = Compute(hash, data, start, start + end);
     }
     /// <summary>
     /// HashValue is set here so the Hash property matches what ComputeHash returns.
