@@ -52,7 +52,7 @@ public sealed class Archiver
         var nameBuilder = new StringBuilder();
         for (var i = 0; i < nameSize; i++)
         {
-            compressionStream.Read(nameBytes, 0, 2);
+            ReadFully(compressionStream, nameBytes);
 
             var nameChar = BitConverter.ToChar(nameBytes, 0);
             nameBuilder.Append(nameChar);
@@ -64,11 +64,11 @@ public sealed class Archiver
             progressCallback(fileName);
 
         sizeBytes = new byte[4];
-        compressionStream.Read(sizeBytes, 0, 4);
+        ReadFully(compressionStream, sizeBytes);
         var fileSize = BitConverter.ToInt32(sizeBytes, 0);
 
         var buffer = new byte[fileSize];
-        compressionStream.Read(buffer, 0, buffer.Length);
+        ReadFully(compressionStream, buffer);
 
         var filePath = Path.Combine(directoryPath, fileName);
         if (!IsInsideFolder(directoryPath, filePath))
@@ -96,6 +96,18 @@ public sealed class Archiver
         return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
     }
 
+    private static void ReadFully(Stream stream, byte[] buffer)
+    {
+        var offset = 0;
+        while (offset < buffer.Length)
+        {
+            var read = stream.Read(buffer, offset, buffer.Length - offset);
+            if (read == 0)
+                break;
+            offset += read;
+        }
+    }
+
     private static bool ReadEntryToFile(string fileName, GZipStream compressionStream, ProgressCallback progressCallback)
     {
         var sizeBytes = new byte[4];
@@ -109,7 +121,7 @@ public sealed class Archiver
         var nameBuilder = new StringBuilder();
         for (var i = 0; i < nameSize; i++)
         {
-            compressionStream.Read(nameBytes, 0, 2);
+            ReadFully(compressionStream, nameBytes);
 
             var nameChar = BitConverter.ToChar(nameBytes, 0);
             nameBuilder.Append(nameChar);
@@ -121,11 +133,11 @@ public sealed class Archiver
             progressCallback(name);
 
         sizeBytes = new byte[4];
-        compressionStream.Read(sizeBytes, 0, 4);
+        ReadFully(compressionStream, sizeBytes);
         var fileSize = BitConverter.ToInt32(sizeBytes, 0);
 
         var buffer = new byte[fileSize];
-        compressionStream.Read(buffer, 0, buffer.Length);
+        ReadFully(compressionStream, buffer);
         var dir = Path.GetDirectoryName(fileName);
         if (!Directory.Exists(dir))
             Directory.CreateDirectory(dir);
@@ -312,6 +324,8 @@ public sealed class Archiver
                             if (!IsInsideFolder(destinationFolder, fullZipToPath))
                                 continue;
 
+                            Directory.CreateDirectory(Path.GetDirectoryName(fullZipToPath));
+
                             using (FileStream streamWriter = File.Create(fullZipToPath))
                             {
                                 StreamUtils.Copy(zipStream, streamWriter, buffer);
@@ -365,6 +379,8 @@ public sealed class Archiver
                             String fullZipToPath = Path.Combine(destinationFolder, entryFileName);
                             if (!IsInsideFolder(destinationFolder, fullZipToPath))
                                 continue;
+
+                            Directory.CreateDirectory(Path.GetDirectoryName(fullZipToPath));
 
                             using (FileStream streamWriter = File.Create(fullZipToPath))
                             {
