@@ -309,8 +309,8 @@ public sealed class HardwareInfoReader
         }
         finally
         {
-            moC.Dispose();
-            mc.Dispose();
+            if (moC != null) moC.Dispose();
+            if (mc != null) mc.Dispose();
         }
         return info;
     }
@@ -638,14 +638,14 @@ public sealed class HardwareInfoReader
         {
             long totalSize = 0;
             long totalFreeSpace = 0;
-            totalSize = Convert.ToInt64((mo.Properties["Size"].Value).ToString());
+            totalSize = Convert.ToInt64(mo.Properties["Size"].Value);
             totalSize = totalSize / 1024 / 1024;
-            totalFreeSpace = Convert.ToInt64((mo.Properties["FreeSpace"].Value).ToString());
+            totalFreeSpace = Convert.ToInt64(mo.Properties["FreeSpace"].Value);
             // Bytes are converted to MB by integer division, truncating: 1073741824 gives 1024 MB
             // and 1073741823 gives 1023 MB.
             totalFreeSpace = totalFreeSpace / 1024 / 1024;
 
-            dt.Rows.Add(mo.Properties["caption"].Value.ToString(), mo.Properties["FileSystem"].Value.ToString(), totalSize + " MB", totalFreeSpace + " MB", mo.Properties["VolumeName"].Value.ToString());
+            dt.Rows.Add(mo.Properties["caption"].Value.ToString(), Convert.ToString(mo.Properties["FileSystem"].Value), totalSize + " MB", totalFreeSpace + " MB", Convert.ToString(mo.Properties["VolumeName"].Value));
         }
         return dt;
     }
@@ -686,9 +686,9 @@ public sealed class HardwareInfoReader
     public int GetWindowsBitness()
     {
         // Returns 64 only when both SysWOW64 and System32 are found, 32 when only System32 is
-        // found, and 0 otherwise; directory names are compared as exact strings.
-        var is64Bit = Directory.GetDirectories(Environment.GetEnvironmentVariable("SystemRoot")).Where(n => n.Equals(@"C:\Windows\SysWOW64")).Count() > 0;
-        var is32Bit = Directory.GetDirectories(Environment.GetEnvironmentVariable("SystemRoot")).Where(n => n.Equals(@"C:\Windows\System32")).Count() > 0;
+        // found, and 0 otherwise; directory names are compared without regard to case.
+        var is64Bit = Directory.GetDirectories(Environment.GetEnvironmentVariable("SystemRoot")).Where(n => n.Equals(Path.Combine(Environment.GetEnvironmentVariable("SystemRoot"), "SysWOW64"), StringComparison.OrdinalIgnoreCase)).Count() > 0;
+        var is32Bit = Directory.GetDirectories(Environment.GetEnvironmentVariable("SystemRoot")).Where(n => n.Equals(Path.Combine(Environment.GetEnvironmentVariable("SystemRoot"), "System32"), StringComparison.OrdinalIgnoreCase)).Count() > 0;
 
         var retNum = 0;
 
