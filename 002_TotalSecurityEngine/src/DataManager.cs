@@ -501,7 +501,7 @@ public sealed partial class DataManager
     }
 
     /// <summary>
-    /// Replaces any rule for this address by deleting rows with the exact address and then
+    /// Replaces any rule for this address by deleting rows with the lower-cased address and then
     /// inserting. Returns true even if the insert was skipped or failed, because neither inner
     /// result is checked.
     /// </summary>
@@ -512,9 +512,9 @@ public sealed partial class DataManager
         try
         {
             new SqliteDatabase(database.GetConnectionString());
-            // Delete matches the address as given, while inserts store it lower-cased, so an
-            // address in mixed case will not remove its stored row.
-            DeleteRuleByAddress(address);
+            // Delete matches the address lower-cased, the same way inserts store it, so an
+            // address in mixed case still removes its stored row.
+            DeleteRuleByAddress(address == null ? null : address.ToLower());
 
             rule = new AddressRule();
             rule.IsAllowed = isAllowed;
