@@ -102,7 +102,7 @@ public sealed class DataSerializer
 
             //Check File Validation
             if (!sTarget.Contains("\\")) // Just filename
-                sTarget = Path.Combine(m_AppInfo.GetLogDirectory(), sPath);
+                sTarget = Path.Combine(m_AppInfo.GetLogDirectory(), string.Format("logs\\{0}", sPath));
 
             if (string.IsNullOrEmpty(Path.GetExtension(sTarget))) // without extention
                 sTarget += ".xml";
