@@ -377,7 +377,7 @@ public static partial class EnumIterators
 
         thread.Start();
         // Join returns false when the timeout elapses before the function finishes. The worker is
-        // then aborted, and the default of R is returned unless an exception was captured.
+        // then aborted, and the default of R is returned.
         bool isCompleted = thread.Join(timeout);
          if (!isCompleted)
          {
@@ -385,6 +385,7 @@ public static partial class EnumIterators
              // After Abort, wait up to about 20 more 1 ms joins so the thread can unwind, but
              // never block indefinitely on a thread that does not stop.
              for (int i = 0; (!thread.Join(1) && i < 20); i++) ;
+             return default(R);
          }
         // An exception thrown inside the worker is captured and rethrown here on the calling
         // thread.
