@@ -310,13 +310,13 @@ public sealed class SqliteDatabase
 					{
 						if(parType[i] == 2)
 						{			
-							cmd.Parameters.Add(("@" + parName[i]), DbType.Double).Value = Convert.ToInt32(parVal[i]);
+							cmd.Parameters.Add(("@" + parName[i]), DbType.Double).Value = Convert.ToDouble(parVal[i]);
 						}
 						else
 						{
 							if (parType[i] == 3)
 							{ 
-								cmd.Parameters.Add(("@" + parName[i]) ,DbType.Currency).Value = Convert.ToDateTime(parVal[i]);
+								cmd.Parameters.Add(("@" + parName[i]) ,DbType.DateTime).Value = Convert.ToDateTime(parVal[i]);
 							}
 						}
 					}
@@ -615,7 +615,7 @@ public sealed class SqliteDatabase
 									}
 									else
 									{
-										cmd.Parameters.Add(("@" + Convert.ToString(fieldName[i])), DbType.Double).Value = Convert.ToInt32(fieldDatas[i]);
+										cmd.Parameters.Add(("@" + Convert.ToString(fieldName[i])), DbType.Double).Value = Convert.ToDouble(fieldDatas[i]);
 									}
 								}
 							}
@@ -628,7 +628,7 @@ public sealed class SqliteDatabase
 						{
 							if (Convert.ToString(fieldType[i]) == "3")
 							{
-								cmd.Parameters.Add(("@" + Convert.ToString(fieldName[i])), DbType.Currency).Value = Convert.ToDateTime(fieldDatas[i]);
+								cmd.Parameters.Add(("@" + Convert.ToString(fieldName[i])), DbType.DateTime).Value = Convert.ToDateTime(fieldDatas[i]);
 							}
 						}
 					}
@@ -769,7 +769,7 @@ public sealed class SqliteDatabase
 						}
 						else
 						{
-							cmd.Parameters.Add(("@" + Convert.ToString(fieldName[i])), DbType.Double).Value = Convert.ToInt32(fieldDatas[i]);
+							cmd.Parameters.Add(("@" + Convert.ToString(fieldName[i])), DbType.Double).Value = Convert.ToDouble(fieldDatas[i]);
 						}
 					}
 				}
@@ -777,7 +777,7 @@ public sealed class SqliteDatabase
 				{
 					if (fieldType[i] == 3)
 					{
-						cmd.Parameters.Add(("@" + fieldName[i]), DbType.Currency).Value = Convert.ToDateTime(fieldDatas[i]);
+						cmd.Parameters.Add(("@" + fieldName[i]), DbType.DateTime).Value = Convert.ToDateTime(fieldDatas[i]);
 					}
 				}
 			}
@@ -800,7 +800,7 @@ public sealed class SqliteDatabase
 				{
 					if (wFieldType[i] == 3)
 					{
-						cmd.Parameters.Add(("@" + wFieldNames[i]), DbType.Currency).Value = wFieldValue[i];
+						cmd.Parameters.Add(("@" + wFieldNames[i]), DbType.DateTime).Value = wFieldValue[i];
 					}
 				}
 			}
@@ -854,13 +854,13 @@ public sealed class SqliteDatabase
 			{
 				if (parType[i] == 2)
 				{
-					cmd.Parameters.Add(("@" + Convert.ToString(paraName[i])), DbType.Double).Value = Convert.ToInt32(parVals[i]);
+					cmd.Parameters.Add(("@" + Convert.ToString(paraName[i])), DbType.Double).Value = Convert.ToDouble(parVals[i]);
 				}
 				else
 				{
 					if (parType[i] == 3)
 					{
-						cmd.Parameters.Add(("@" + Convert.ToString(paraName[i])), DbType.Currency).Value = Convert.ToDateTime(parVals[i]);
+						cmd.Parameters.Add(("@" + Convert.ToString(paraName[i])), DbType.DateTime).Value = Convert.ToDateTime(parVals[i]);
 					}
 				}
 			}
