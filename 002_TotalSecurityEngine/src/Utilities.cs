@@ -27,7 +27,10 @@ public sealed partial class RegistryHelper
     public static extern int RegQueryValueEx(UIntPtr hKey, string lpValueName, int lpReserved, out uint lpType, System.Text.StringBuilder lpData, ref int lpcbData);
 
     [System.Runtime.InteropServices.DllImport("advapi32.dll", EntryPoint = "RegOpenKeyEx", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-    public static extern int RegOpenKeyEx(IntPtr hKey, string lpSubKey, int ulOptions, int samDesired, out int hkResult);
+    public static extern int RegOpenKeyEx(IntPtr hKey, string lpSubKey, int ulOptions, int samDesired, out IntPtr hkResult);
+
+    [System.Runtime.InteropServices.DllImport("advapi32.dll", EntryPoint = "RegCloseKey")]
+    private static extern int RegCloseKey(UIntPtr hKey);
     #endregion
 
     private bool bits64 = false;
@@ -125,6 +128,7 @@ public sealed partial class RegistryHelper
             int len = regName.Capacity;
             uint retValue;
             RegQueryValueEx(openedKey, subKey2, 0, out retValue, regName, ref len);
+            RegCloseKey(openedKey);
             return regName.ToString();
         }
 
@@ -210,6 +214,7 @@ public sealed partial class RegistryHelper
             }
             index++;
         }
+        RegCloseKey(phKey);
         return dictionaryReturnPaths;
     }
 
@@ -227,15 +232,14 @@ public sealed partial class RegistryHelper
                 flag = 0x20006;
             }
 
-            var _phkResult = new int();
-            // The handle comes back as an int, which can only hold a 32-bit handle value.
+            IntPtr _phkResult;
+            // The handle comes back as an IntPtr, which holds a pointer-sized handle value.
             int ret = RegistryHelper.RegOpenKeyEx(GetKeyHandle(key), subkey, 0, KeyQueryValue | flag | (int)flags, out _phkResult);
             if (ret == 0)
             {
-                var subkeyHandle = new IntPtr(_phkResult);
-                // ownsHandle is false, so the returned RegistryKey never closes the native subkey
-                // handle.
-                return WrapRegistryKeyHandle(subkeyHandle, writable, false);
+                var subkeyHandle = _phkResult;
+                // The returned RegistryKey owns the handle, so disposing it closes it.
+                return WrapRegistryKeyHandle(subkeyHandle, writable, true);
             }
             else
             {
