@@ -552,7 +552,7 @@ public sealed partial class WebFilter : FilterBase
                         break;
                     }
                 }
-                else
+                else if (_gUtility.GetDomainName(sTargetURL).ToLower().Trim().Contains(_gUtility.GetDomainName(_ruleInfo.sAddress.ToLower().Trim())))
                 {
                     bIsAllowed = true;
                     break;

@@ -130,6 +130,24 @@ namespace TotalSecurity.Tests
         }
 
         [Fact]
+        public void AnAllowedSiteLetsOnlyItselfThroughPastABlockedOne()
+        {
+            using (new TestData())
+            {
+                // The allowed site's address holds the blocked one's, and its rule, the newer, is
+                // read first.
+                new DataManager().SaveRule("example.com", false, "");
+                new DataManager().SaveRule("mail.example.com", true, "");
+                FilterBase filter = StartFilter(new List<bool>());
+
+                HttpMessage blocked = new HttpMessage("GET / HTTP/1.1\r\nHost: example.com\r\n\r\n");
+                Assert.Equal(FilterAction.Block, filter.OnDataPartAvailable(31, ref blocked));
+                HttpMessage allowed = new HttpMessage("GET / HTTP/1.1\r\nHost: mail.example.com\r\n\r\n");
+                Assert.Equal(FilterAction.Bypass, filter.OnDataPartAvailable(32, ref allowed));
+            }
+        }
+
+        [Fact]
         public void ListedApplicationHasItsTrafficBlocked()
         {
             using (new TestData())
