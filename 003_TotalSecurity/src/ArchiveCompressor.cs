@@ -82,7 +82,7 @@ public sealed class ArchiveCompressor
 
         for (index = 0; index < nameLength; index++)
         {
-            gzipStream.Read(buffer, 0, 2);
+            ReadFully(gzipStream, buffer);
             char nameChar = BitConverter.ToChar(buffer, 0);
             nameBuilder.Append(nameChar);
         }
@@ -95,7 +95,7 @@ public sealed class ArchiveCompressor
         }
 
         buffer = new byte[4];
-        gzipStream.Read(buffer, 0, 4);
+        ReadFully(gzipStream, buffer);
         int contentLength = BitConverter.ToInt32(buffer, 0);
         buffer = new byte[contentLength];
         ReadFully(gzipStream, buffer);
@@ -130,7 +130,7 @@ public sealed class ArchiveCompressor
 
         for (index = 0; index < nameLength; index++)
         {
-            gzipStream.Read(buffer, 0, 2);
+            ReadFully(gzipStream, buffer);
             char nameChar = BitConverter.ToChar(buffer, 0);
             nameBuilder.Append(nameChar);
         }
@@ -143,7 +143,7 @@ public sealed class ArchiveCompressor
         }
 
         buffer = new byte[4];
-        gzipStream.Read(buffer, 0, 4);
+        ReadFully(gzipStream, buffer);
         int contentLength = BitConverter.ToInt32(buffer, 0);
         buffer = new byte[contentLength];
         ReadFully(gzipStream, buffer);
@@ -291,6 +291,7 @@ public sealed class ArchiveCompressor
     internal static bool ExtractZipArchive(string zipPath, string targetDirectory, string password)
     {
         bool success;
+        bool entryFailed = false;
         ZipFile zipFile = null;
         try
         {
@@ -317,6 +318,7 @@ public sealed class ArchiveCompressor
                         byte[] buffer = new byte[4096];
                         Stream entryStream = zipFile.GetInputStream(entry);
                         string outputPath = ResolveEntryPath(targetDirectory, entryName);
+                        Directory.CreateDirectory(Path.GetDirectoryName(outputPath));
                         using (FileStream outputStream = File.Create(outputPath))
                         {
                             StreamUtils.Copy(entryStream, outputStream, buffer);
@@ -324,12 +326,13 @@ public sealed class ArchiveCompressor
                     }
                     catch (Exception ex)
                     {
+                        entryFailed = true;
                         AppHost.ErrorLogger.bbh("cGzipCompression|ExtractZipFile|in foreach loop|" + zipPath, ex);
                     }
                 }
             }
 
-            success = true;
+            success = !entryFailed;
         }
         catch (Exception ex)
         {
@@ -376,6 +379,7 @@ public sealed class ArchiveCompressor
                         byte[] buffer = new byte[4096];
                         Stream entryStream = zipFile.GetInputStream(entry);
                         string outputPath = ResolveEntryPath(targetDirectory, entryName);
+                        Directory.CreateDirectory(Path.GetDirectoryName(outputPath));
                         using (FileStream outputStream = File.Create(outputPath))
                         {
                             StreamUtils.Copy(entryStream, outputStream, buffer);
@@ -383,11 +387,12 @@ public sealed class ArchiveCompressor
                     }
                     catch (IOException io)
                     {
+                        AppHost.ErrorLogger.bbh("cGzipCompression|ExtractZipFile|in foreach loop|" + zipPath, io);
                         if (io.Message.ToLower().Contains("not enough space"))
                         {
                             notEnoughSpace = true;
+                            break;
                         }
-                        break;
                     }
                     catch (Exception ex)
                     {
