@@ -94,7 +94,7 @@ internal sealed class ArchiveExtractor
             // empty password instead of prompting for one.
             string arguments = string.Format("x \"{0}\" -o\"{1}\" -aoa -p", Archieve_Path, outputdir);
             int result = ExtractProcess(arguments);
-            status = result == 8;
+            status = result == 0;
         }
         catch (Exception)
         {
@@ -112,7 +112,7 @@ internal sealed class ArchiveExtractor
             // argument; null is treated as empty.
             string arguments = string.Format("x \"{0}\" -o\"{1}\" -aoa -p\"{2}\"", Archieve_Path, outputdir, (password ?? string.Empty).Replace("\"", "\\\""));
             int result = ExtractProcess(arguments);
-            status = result == 8;
+            status = result == 0;
         }
         catch (Exception)
         {
@@ -144,8 +144,9 @@ internal sealed class ArchiveExtractor
 
             System.Diagnostics.Process _process = System.Diagnostics.Process.Start(_sinfo);
 
+            var errorRead = _process.StandardError.ReadToEndAsync();
             string fullOutput = _process.StandardOutput.ReadToEnd();
-            fullOutput = _process.StandardError.ReadToEnd();
+            fullOutput = errorRead.Result;
             // The process must have exited before ExitCode can be read.
             _process.WaitForExit();
             if (fullOutput.ToLower().Contains("not enough space"))
@@ -257,8 +258,8 @@ internal sealed class ArchiveExtractor
             if (!Directory.Exists(outputPath))
             {
                 RunExtractor(path, outputPath);
-                path = outputPath;
             }
+            path = outputPath;
         }
 
         this.GetFile(path);
