@@ -254,7 +254,18 @@ public sealed class DigitalCertificate
 
             IntPtr hwnd = new IntPtr(-1);
 
-            WinVerifyTrustResult = WinVerifyTrust(hwnd, pgActionID, pWVTData);
+            // The blocks are freed also when the call throws (wintrust.dll missing).
+            try
+            {
+                WinVerifyTrustResult = WinVerifyTrust(hwnd, pgActionID, pWVTData);
+            }
+            finally
+            {
+                Marshal.DestroyStructure(wtd.pInfoStruct, typeof(WINTRUST_FILE_INFO));
+                Marshal.FreeHGlobal(wtd.pInfoStruct);
+                Marshal.FreeHGlobal(pgActionID);
+                Marshal.FreeHGlobal(pWVTData);
+            }
 
             IsExpired = false;
             _fileDigitalSigned = false;
