@@ -190,6 +190,8 @@ public sealed class Downloader
 		bufferSize *= 1000;
 		existingLength = 0L;
 		fileStream = null;
+		HttpWebResponse response = null;
+		Stream responseStream = null;
 		try
         {
 			byte[] buffer;
@@ -221,9 +223,9 @@ public sealed class Downloader
 			}
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(upgrade.UpgradeUrl);
 			request.AddRange((int)existingLength);
-			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+			response = (HttpWebResponse)request.GetResponse();
 			int bytesRead;
-			Stream responseStream = response.GetResponseStream();
+			responseStream = response.GetResponseStream();
 			totalBytes = response.ContentLength;
 			buffer = new byte[bufferSize];
 			long receivedBytes;
@@ -281,6 +283,14 @@ public sealed class Downloader
 			if (fileStream != null)
             {
 				fileStream.Close();
+			}
+			if (responseStream != null)
+            {
+				responseStream.Close();
+			}
+			if (response != null)
+            {
+				response.Close();
 			}
 			if (downloadCompleted != null)
             {
