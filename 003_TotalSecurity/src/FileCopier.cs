@@ -82,7 +82,6 @@ public sealed class FileCopier : Inflater
         bytesToExtract = bytesToExtract > extractFileBytesLeft ? (int)extractFileBytesLeft : bytesToExtract;
 
         extractFileBytesLeft -= (uint)bytesToExtract;
-        TotalLength += (UInt32)bytesToExtract;
         isWorkDone = extractFileBytesLeft == 0;
         return extractFileReader.Read(buffer, outBufferOffset, bytesToExtract);
     }
