@@ -30,8 +30,8 @@ public sealed class HardwareInfo
             if (hd == null)
             {
                 // Firmware placeholder model strings become the localized not-available text. A
-                // null model makes Equals throw, so the method logs and returns null.
-                string sbd = GetComputerModel();
+                // missing model counts as empty text.
+                string sbd = GetComputerModel() ?? string.Empty;
                 if (sbd.Equals("To Be Filled By O.E.M.", StringComparison.InvariantCultureIgnoreCase) || sbd.Equals("System Product Name", StringComparison.InvariantCultureIgnoreCase))
                     sbd = StringResources.GetString("IDS_NOTAVAILABLE");
                 // IsVirtualMachine is tested on the already replaced text, so a placeholder model
@@ -218,8 +218,8 @@ public sealed class HardwareInfo
         }
         finally
         {
-            mcol.Dispose();
-            mangnmt.Dispose();
+            if (mcol != null) mcol.Dispose();
+            if (mangnmt != null) mangnmt.Dispose();
         }
         return result;
     }
@@ -613,19 +613,19 @@ public sealed class HardwareInfo
         {
             myValue = 0;
             nFree = 0;
-            // Each disk must report Size, FreeSpace, caption, FileSystem and VolumeName. A null
-            // value throws out of this method.
-            myValue = Convert.ToInt64(strt.Properties["Size"].Value.ToString());
+            // A missing Size or FreeSpace counts as 0, and a missing caption, FileSystem or
+            // VolumeName gives empty text.
+            myValue = Convert.ToInt64(strt.Properties["Size"].Value);
             // Integer division truncates to whole MiB, so 500105216000 bytes gives 476937 MB.
             myValue = myValue / (1024 * 1024);
 
-            nFree = Convert.ToInt64(strt.Properties["FreeSpace"].Value.ToString());
+            nFree = Convert.ToInt64(strt.Properties["FreeSpace"].Value);
             nFree = nFree / (1024 * 1024);
 
-            dt.Rows.Add(strt.Properties["caption"].Value.ToString(),
-                strt.Properties["FileSystem"].Value.ToString()
+            dt.Rows.Add(Convert.ToString(strt.Properties["caption"].Value),
+                Convert.ToString(strt.Properties["FileSystem"].Value)
                 , myValue.ToString() + " MB"
-                , nFree.ToString() + " MB", strt.Properties["VolumeName"].Value.ToString());
+                , nFree.ToString() + " MB", Convert.ToString(strt.Properties["VolumeName"].Value));
         }
         return dt;
     }
@@ -679,11 +679,10 @@ public sealed class HardwareInfo
     public int GetOsBitness()
     {
         int retVal = 0;
-        // Full paths are compared exactly and case-sensitively, so the result is 64 when both
-        // folders match, 32 when only System32 does, and 0 when SystemRoot is not spelled
-        // C:\Windows.
-        var dirInfo = Directory.GetDirectories(Environment.GetEnvironmentVariable("SystemRoot")).Where(m => m.Equals("C:\\Windows\\SysWOW64"));
-        var dirInfoOne = Directory.GetDirectories(Environment.GetEnvironmentVariable("SystemRoot")).Where(m => m.Equals("C:\\Windows\\System32"));
+        // Full paths under SystemRoot are compared without regard to case, so the result is 64
+        // when both folders are found, 32 when only System32 is, and 0 otherwise.
+        var dirInfo = Directory.GetDirectories(Environment.GetEnvironmentVariable("SystemRoot")).Where(m => m.Equals(Path.Combine(Environment.GetEnvironmentVariable("SystemRoot"), "SysWOW64"), StringComparison.OrdinalIgnoreCase));
+        var dirInfoOne = Directory.GetDirectories(Environment.GetEnvironmentVariable("SystemRoot")).Where(m => m.Equals(Path.Combine(Environment.GetEnvironmentVariable("SystemRoot"), "System32"), StringComparison.OrdinalIgnoreCase));
         if (dirInfoOne.Count() > 0)
         {
             retVal = 32;
