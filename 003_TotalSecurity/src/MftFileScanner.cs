@@ -81,6 +81,7 @@ public sealed class MftFileScanner
     {
         string str;
         Dictionary<long, FileRecord> dictionary = null;
+        bool ownsBuffer = false;
         try
         {
             int read = 0;
@@ -88,7 +89,7 @@ public sealed class MftFileScanner
             dictionary = new Dictionary<long, FileRecord>();
             bool isFile = false;
             // A non-zero buffer means a scan on this instance already holds the buffer.
-            if (this.m_brBufferHandle.ToInt32() != 0)
+            if (this.m_brBufferHandle != IntPtr.Zero)
             {
                 AppHost.ErrorLogger.ErrorLog("cMFTFileScanner|FindAllFiles|" + "invalid buffer", new object[0]);
             }
@@ -96,6 +97,7 @@ public sealed class MftFileScanner
             {
                 this.m_iMFTBufferLength = 0x10000;
                 this.m_brBufferHandle = Marshal.AllocHGlobal(this.m_iMFTBufferLength);
+                ownsBuffer = true;
                 // "C:\" becomes "C:", which both names the volume to open and prefixes every
                 // rebuilt path.
                 sDrive = sDrive.TrimEnd(new char[] { '\\' });
@@ -122,14 +124,14 @@ public sealed class MftFileScanner
                         iReturn = read;
                         // Each batch starts with 8 bytes holding the reference to resume from, and
                         // the records follow.
-                        IntPtr ptr = new IntPtr(this.m_brBufferHandle.ToInt32() + 8);
+                        IntPtr ptr = new IntPtr(this.m_brBufferHandle.ToInt64() + 8);
                         // read is reduced by each RecordLength in turn. When only 8 bytes are
                         // left, just the resume reference remains.
                         while (read > 8)
                         {
+                            UsnRecord usn_record = default(UsnRecord);
                             try
                             {
-                                UsnRecord usn_record = default(UsnRecord);
                                 if (this.CancelRequested)
                                 {
                                     break;
@@ -138,18 +140,24 @@ public sealed class MftFileScanner
                                 // FileNameOffset is relative to the start of the record, and
                                 // FileNameLength counts UTF-16 bytes, so 24 bytes give 12
                                 // characters.
-                                string str2 = Marshal.PtrToStringUni(new IntPtr(ptr.ToInt32() + usn_record.FileNameOffset), usn_record.FileNameLength / 2);
+                                string str2 = Marshal.PtrToStringUni(new IntPtr(ptr.ToInt64() + usn_record.FileNameOffset), usn_record.FileNameLength / 2);
                                 // Anything without the directory attribute is listed as a file.
                                 isFile = (usn_record.FileAttributes & FileAttribute.Directory) != FileAttribute.Directory;
                                 dictionary.Add(usn_record.FileReferenceNumber, new FileRecord(usn_record.FileReferenceNumber, usn_record.ParentFileReferenceNumber, str2, isFile));
                                 // Records vary in length, so the next one starts RecordLength
                                 // bytes on, not sizeof(UsnRecord) bytes on.
-                                ptr = new IntPtr(ptr.ToInt32() + usn_record.RecordLength);
+                                ptr = new IntPtr(ptr.ToInt64() + usn_record.RecordLength);
                                 read -= usn_record.RecordLength;
                             }
                             catch (Exception exception)
                             {
                                 AppHost.ErrorLogger.ErrorLog("cMFTFileScanner|FindAllFiles|in while loop|", exception);
+                                if (usn_record.RecordLength <= 0)
+                                {
+                                    break;
+                                }
+                                ptr = new IntPtr(ptr.ToInt64() + usn_record.RecordLength);
+                                read -= usn_record.RecordLength;
                             }
                         }
                         // The next call resumes from the reference the driver wrote at the start
@@ -236,7 +244,12 @@ public sealed class MftFileScanner
         finally
         {
             dictionary = null;
-            this.CleanupObjects();
+            // Only the call that allocated the buffer releases it, so a second call does not free
+            // the running scan's buffer.
+            if (ownsBuffer)
+            {
+                this.CleanupObjects();
+            }
         }
     }
 
