@@ -822,7 +822,7 @@ public sealed class ScanUtils
 
             if (lstServices.Count() > 0)
             {
-                // Services come first, then one BuildNodeInfo result for each process entry. A
+                // Services come first, then one GetServiceName result for each process entry. A
                 // null list throws, and the entries added so far are returned.
                 lstServices.ForEach(x =>
                 {
@@ -833,7 +833,7 @@ public sealed class ScanUtils
             {
                 lstProcess.ForEach(x =>
                 {
-                    lstProcessList.Add(BuildNodeInfo(x.bbt));
+                    lstProcessList.Add(GetServiceName(x.bbt));
                 });
             }
 
@@ -869,7 +869,7 @@ public sealed class ScanUtils
 
             apiService = new UploadService();
             ConnectionResult geterr;
-            apiService.UploadFileText("http://log.vendor.example/api/Files", xmlPathDump, out geterr);
+            apiService.UploadFileText("https://log.vendor.example/api/Files", xmlPathDump, out geterr);
             ip.jlb(xmlPathDump);
             // The registry flag is set only when serialising and uploading did not throw.
             AppHost.cxm<int>("slts", 1, RegistryValueKind.DWord);
