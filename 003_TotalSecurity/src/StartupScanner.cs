@@ -228,7 +228,7 @@ public sealed class StartupScanner
             {
                 try
                 {
-                    // Items read here are always typed Registry32View, whichever view was
+                    // Items read here are typed Registry32View only when the 32-bit view was
                     // requested. Their Location is the enum name plus the subkey, in the same
                     // "hive\subkey" form that RemoveRegistryStartupItem splits.
                     regKey = RegistryViewFactory.GetBaseKeyFromView(RegistryHive.LocalMachine, regView == NativeMethods.RegistryAccessFlags.KEY_WOW64_32KEY ? RegistryViewFactory.RegistryViewMode.Wow6432 : RegistryViewFactory.RegistryViewMode.Registry64)
@@ -247,7 +247,8 @@ public sealed class StartupScanner
                                 var itemArgs = "";
                                 CleanPath(itemPath, out itemName, out itemArgs);
 
-                                AddFoundItem(valueName, itemName, itemArgs, Environment.UserName, cEnumsAll.eStartupType.Registry32View,
+                                AddFoundItem(valueName, itemName, itemArgs, Environment.UserName,
+                                    regView == NativeMethods.RegistryAccessFlags.KEY_WOW64_32KEY ? cEnumsAll.eStartupType.Registry32View : cEnumsAll.eStartupType.RegistryDefault_64_32_view,
                                     string.Format("{0}\\{1}", rh.ToString(), regPath), valueName, true);
                             }
                         }
