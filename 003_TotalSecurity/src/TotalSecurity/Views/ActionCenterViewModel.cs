@@ -568,7 +568,7 @@ namespace TotalSecurity.Views
 							bool flag7 = details.ColorDetails != null && details.ColorDetails.Count > 0;
 							if (flag7)
 							{
-								Warning warning = details.ColorDetails.FirstOrDefault((cPriceDetail d) => d.Value >= 2).Warning;
+								Warning warning = details.ColorDetails.Where((cPriceDetail d) => d.Value >= 2).Select((cPriceDetail d) => d.Warning).FirstOrDefault();
 								cPriceDetail cpriceDetail;
 								// A detail with Value 1 or less takes precedence. The first detail
 								// with Value 2 or more only supplies the fallback warning.
@@ -674,7 +674,7 @@ namespace TotalSecurity.Views
                                             ld.ResizeMode = ResizeMode.NoResize;
                                             ld.ShowDialog();
                                         }
-                                    });
+                                    }, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
                                 }
 							}
 						}
