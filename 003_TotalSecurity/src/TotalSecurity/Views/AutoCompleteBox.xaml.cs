@@ -352,7 +352,7 @@ namespace TotalSecurity.Views
             // A click inside the text box also marks the combo's next LostFocus to be skipped.
             ignoreLostFocus = true;
 
-            if (GetEditableTextBox().Text.Trim().Length <= 0 || GetEditableTextBox().Text.ToLower() != watermark)
+            if (!(string.IsNullOrEmpty(watermark)) && GetEditableTextBox().Text.ToLower() == watermark.ToLower())
                 GetEditableTextBox().Text = "";
         }
 
