@@ -226,14 +226,14 @@ namespace TotalSecurity.Views
 				{
 					// This runs only when StartMinimized is not set. A message over 65 characters becomes its
 					// first 62 plus "..", 64 in all, and shorter ones pass unchanged. The tray
-					// text below takes the same value, trimmed or not.
+					// text below is cut to at most 63 characters.
 					if (!string.IsNullOrEmpty(message) && message.Length > 65)
 					{
 						message = message.Substring(0, 62) + "..";
 					}
 					this.ShowShellTrayIcon(3, RegionCatalog.GetProductName(), message, ToolTipIcon.Info, "");
 				}
-                this.trayIcon.Text = message;
+                this.trayIcon.Text = (message != null && message.Length > 63) ? message.Substring(0, 61) + ".." : message;
                 this.trayIcon.Visible = true;
                 this.animationTimer.Enabled = true;
             }
