@@ -402,6 +402,7 @@ namespace TotalSecurityEngine.Settings
                     File.Delete(AppHost.GetLastScanSettingPath());
                 }
                 oXMLHelper.Serialize<cLastScanSettings>(oLastScanDetails, AppHost.GetLastScanSettingPath());
+                bReturn = true;
                 oXMLHelper = null;
             }
             catch (Exception ex)
@@ -1348,6 +1349,7 @@ namespace TotalSecurityEngine.Settings
                         if (objWscStatus.nOnAccessStatus == (int)AntiVirusProductStatus.Expired && nStatus == (int)AntiVirusProductStatus.Snoozed)
                         {
                             AppHost.ErrorLogger.DebugLog("Status expired, then no need to snooze");
+                            oXMLHelper.Serialize<cWscStatus>(objWscStatus, AppHost.GetWscRegistryPath());
                             return false;
                         }
                         // The setting sub-status follows nStatus. For example, nStatus UpToDate
