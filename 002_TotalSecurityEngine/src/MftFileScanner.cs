@@ -92,6 +92,7 @@ public sealed class MftFileScanner
     public void FindAllFiles(string volume, ref Dictionary<string, List<string>> folders)
     {
         Dictionary<long, FileEntry> entries = null;
+        bool ownsBuffer = false;
         try
         {
             try
@@ -112,6 +113,7 @@ public sealed class MftFileScanner
 
                 bufferSize = 65536;
                 buffer = Marshal.AllocHGlobal(bufferSize);
+                ownsBuffer = true;
                 // Trailing backslashes are removed so "C:\" opens "\\.\C:" and paths join as
                 // "C:\name".
                 volume = volume.TrimEnd(new char[] { '\\' });
@@ -159,8 +161,8 @@ public sealed class MftFileScanner
                             // offset is relative to the record start, not the buffer.
                             string name = Marshal.PtrToStringUni(IntPtr.Add(recordPointer, record.FileNameOffset), record.FileNameLength / 2);
                             bool isDirectory = (record.FileAttributes & FileAttribute.Directory) == FileAttribute.Directory;
-                            // Add throws on a repeated reference number; the catch logs it, but
-                            // the pointer is then not advanced, so the same record is read again.
+                            // Add throws on a repeated reference number; the catch logs it and
+                            // moves on to the next record.
                             entries.Add(record.FileReferenceNumber, new FileEntry(record.FileReferenceNumber, record.ParentFileReferenceNumber, name, isDirectory));
                             recordPointer = IntPtr.Add(recordPointer, record.RecordLength);
                             bytesReturned -= record.RecordLength;
@@ -168,6 +170,12 @@ public sealed class MftFileScanner
                         catch (Exception ex)
                         {
                             RegionCatalog.Logger.LogError("cMFTFileScanner|FindAllFiles|in while loop|", ex);
+                            if (record.RecordLength <= 0)
+                            {
+                                break;
+                            }
+                            recordPointer = IntPtr.Add(recordPointer, record.RecordLength);
+                            bytesReturned -= record.RecordLength;
                         }
                     }
                     // The reference for the next call is the first 8 bytes the driver returned.
@@ -243,7 +251,12 @@ public sealed class MftFileScanner
         finally
         {
             entries = null;
-            CleanupObjects();
+            // Only the call that allocated the buffer releases it, so a second call does not free
+            // the running scan's buffer.
+            if (ownsBuffer)
+            {
+                CleanupObjects();
+            }
         }
     }
 
