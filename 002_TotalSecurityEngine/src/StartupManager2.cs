@@ -599,10 +599,9 @@ public sealed class StartupManager2
             bool status = task.State == TaskState.Disabled;
             if(!status)
             {
-                // The args passed on hold the expanded program path followed by its arguments. For
-                // example, "%windir%\x.exe" with "/s" becomes "C:\Windows\x.exe /s" on a system
-                // whose Windows folder is C:\Windows.
-                string cmdValue = System.Environment.ExpandEnvironmentVariables(a.Path) + " " + a.Arguments;
+                // The args passed on hold the task's arguments alone, so a task made again from
+                // the item runs with the same arguments.
+                string cmdValue = a.Arguments;
                 AddFoundItem(task.Name.ToString(), a.Path, cmdValue, "", eStartupType.TaskSchedule,
                     eStartupType.TaskSchedule.ToString(), "", task.State == TaskState.Disabled ? false : true);
             }

@@ -83,6 +83,7 @@ namespace TotalSecurity.Tests
                     // A task's program that is missing is listed, not scanned and without an icon.
                     cStartupItem taskItem = manager.startupItems.Single(i => i.Name == "TsTaskApp");
                     Assert.Equal(cEnumsAll.eStartupType.TaskSchedule, taskItem.StartupType);
+                    Assert.Equal("/q", taskItem.Args);
                     Assert.Equal(cEnumsAll.eScanStatus.NotScanned, taskItem.ScanStatus);
                     Assert.Null(taskItem.IconBase64);
                     // A Run value naming a missing file goes through kernel32's SearchPath, which Mono
