@@ -528,6 +528,7 @@ namespace TotalSecurityEngine.Settings
                     System.IO.File.Delete(RegionCatalog.GetLastScanSettingsPath());
                 }
                 _FileManager.SaveObjectToXml<cLastScanSettings>(oLastScanDetails, RegionCatalog.GetLastScanSettingsPath());
+                _bReturn = true;
                 _FileManager = null;
                 
             }
