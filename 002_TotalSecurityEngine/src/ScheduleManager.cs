@@ -142,14 +142,15 @@ public sealed class ScheduleManager
                     RegionCatalog.Logger.LogError("cTaskScheduler|DeleteRegistrySchedule", ex);
                 }
             }
-            // A folder is deleted here only when it has no subfolders. When it has some, only its
-            // children are processed, and its own removal is left to the caller.
+            // A folder is deleted here once its subfolders are gone.
             if (folder.SubFolders.Count() > 0)
             {
                 foreach (TaskFolder subFolder in folder.SubFolders)
                 {
                     DeleteFolderContents(folder, subFolder);
                 }
+
+                parentFolder.DeleteFolder(folder.Name);
             }
             else
             {

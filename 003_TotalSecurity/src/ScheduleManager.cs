@@ -170,6 +170,8 @@ public sealed class ScheduleManager
                 {
                     this.DeleteExistingTasks(subTaskFolder, tasksTestFolder);
                 }
+
+                mainTaskFolder.DeleteFolder(subTaskFolder.Name);
             }
             else
             {
