@@ -132,6 +132,8 @@ public sealed class FileDownloader
         long TotalFileSize = 0L;
         long BUF = 0L;
         FileStream NDAT = null;
+        HttpWebResponse response = null;
+        Stream responseStream = null;
         try
         {
             if (File.Exists(Upgrade.LocalSavePath))
@@ -162,8 +164,14 @@ public sealed class FileDownloader
             var request = (HttpWebRequest)WebRequest.Create(Upgrade.UpgradeUrl);
             request.Proxy = RegionCatalog.Settings.LoadProxySettings();
             request.AddRange((int)BUF);
-            var response = (HttpWebResponse)request.GetResponse();
-            var responseStream = response.GetResponseStream();
+            response = (HttpWebResponse)request.GetResponse();
+            // A server that ignores the range sends the whole file, which then starts it anew.
+            if ((BUF > 0L) && (response.StatusCode != HttpStatusCode.PartialContent))
+            {
+                NDAT.Close();
+                NDAT = new FileStream(Upgrade.LocalSavePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
+            }
+            responseStream = response.GetResponseStream();
             TotalFileSize = response.ContentLength;
             byte[] buffer = new byte[1024 * 1000];
             long buffersize = 0L;
@@ -222,6 +230,14 @@ public sealed class FileDownloader
             if (NDAT != null)
             {
                 NDAT.Close();
+            }
+            if (responseStream != null)
+            {
+                responseStream.Close();
+            }
+            if (response != null)
+            {
+                response.Close();
             }
             if (this.UpgradeStatus != null)
             {
