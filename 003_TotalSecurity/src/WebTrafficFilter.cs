@@ -591,6 +591,10 @@ public sealed class WebTrafficFilter : FilterBase
                     AppHost.objData.InsertFirewallLog(item.sAddress, cEnums.FirewallEventKind.DISALLOW_CONNECTION);
                     break;
                 }
+                if (!mUtils.GetDomainNameFilter(url).ToLower().Trim().Contains(mUtils.GetDomainNameFilter(item.sAddress.ToLower().Trim())))
+                {
+                    continue;
+                }
                 allowed = true;
                 break;
             }
