@@ -465,7 +465,7 @@ public sealed class FirewallDataManager
         try
         {
             new SqliteHelper(oSqlite.Connection);
-            DeleteRuleByAddress(sPath);
+            DeleteRuleByAddress(sPath == null ? null : sPath.ToLower());
             oRuleDetails = new FirewallRule();
             oRuleDetails.IsAllowed = IsAllowed;
             oRuleDetails.sAddress = sPath;
