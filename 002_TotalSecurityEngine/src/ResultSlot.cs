@@ -6,7 +6,7 @@ using System.Threading;
 /// </summary>
 public sealed class ResultSlot<T>
 {
-    public ReaderWriterLockSlim adn = new ReaderWriterLockSlim();
+    public ReaderWriterLockSlim RequestLock = new ReaderWriterLockSlim();
 
     public readonly ManualResetEvent Signal;
 
@@ -18,14 +18,14 @@ public sealed class ResultSlot<T>
     }
 
     /// <summary>Clears the answer and the signal before a request is sent.</summary>
-    public void adq()
+    public void Reset()
     {
         this.Result = default(T);
         this.Signal.Reset();
     }
 
     /// <summary>Keeps the answer and wakes whoever waits for it.</summary>
-    public void adq(T result)
+    public void SetResult(T result)
     {
         this.Result = result;
         this.Signal.Set();

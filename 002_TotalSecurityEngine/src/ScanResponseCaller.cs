@@ -35,7 +35,7 @@ public sealed class ScanResponseCaller
 		{
 			outputState = new ResultSlot<Toutput>(false);
 		}
-		bool flag2 = !outputState.adn.TryEnterWriteLock(0);
+		bool flag2 = !outputState.RequestLock.TryEnterWriteLock(0);
 		cEnums.eErrorCodes result;
 		if (flag2)
 		{
@@ -45,12 +45,12 @@ public sealed class ScanResponseCaller
 		{
 			try
 			{
-				outputState.adq();
+				outputState.Reset();
 				eErrorCodes = Fx(Input);
 				flag2 = (eErrorCodes != cEnums.eErrorCodes.SUCCESS);
 				if (flag2)
 				{
-					outputState.adq(timeout_response);
+					outputState.SetResult(timeout_response);
 					result = eErrorCodes;
 					return result;
 				}
@@ -66,7 +66,7 @@ public sealed class ScanResponseCaller
 			}
 			finally
 			{
-				EnumIterators.ReleaseWriteLockIfHeld(outputState.adn);
+				EnumIterators.ReleaseWriteLockIfHeld(outputState.RequestLock);
 			}
 			result = eErrorCodes;
 		}

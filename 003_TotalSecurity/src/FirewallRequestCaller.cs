@@ -40,16 +40,16 @@ public sealed class FirewallRequestCaller
     }
 
     /// <summary>
-    /// rJ is the fallback result stored in the gate when the service is not reached or the request
+    /// outputParam is the fallback result stored in the gate when the service is not reached or the request
     /// fails.
     /// </summary>
-    public cEnums.eErrorCodes CallWithWaitHandle<Tinput, Toutput>(Tinput  rI, ref ResultSlot<Toutput> rX, Func<Tinput, cEnums.eErrorCodes> fA, Toutput rJ)
+    public cEnums.eErrorCodes CallWithWaitHandle<Tinput, Toutput>(Tinput  input, ref ResultSlot<Toutput> waitEvent, Func<Tinput, cEnums.eErrorCodes> clientRequestFn, Toutput outputParam)
     {
-        var rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
+        var eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
 
         // A zero timeout means the call never blocks here. The lock is taken before the try, so
         // the finally never exits a lock that was not entered.
-        if (!rX.adn.TryEnterWriteLock(0))
+        if (!waitEvent.RequestLock.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
@@ -57,7 +57,7 @@ public sealed class FirewallRequestCaller
         {
             // Reset runs before the request is sent, so the WaitOne below starts from the state
             // set here.
-            rX.adq();
+            waitEvent.Reset();
             RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- started");
 
             // Both the pipe client and the module service must be up. If either is not, nothing is
@@ -65,64 +65,64 @@ public sealed class FirewallRequestCaller
             if (!AppGlobals.IsFirewallClientConnected(false) || !AppHost.IsServiceRunning(AppHost.FirewallServiceName))
             {
                 RegionCatalog.Logger.LogInfo("Error -Firewall  Client service not able to start - returning!!");
-                rX.adq(rJ);
+                waitEvent.SetResult(outputParam);
 
-                rR = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
+                eReturn = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
                 return cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
 
 
 
             }
 
-            rR = fA(rI);
+            eReturn = clientRequestFn(input);
             RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- End");
 
-            // Only a SUCCESS reply goes on to wait. Any other code is returned at once, with rJ
+            // Only a SUCCESS reply goes on to wait. Any other code is returned at once, with outputParam
             // stored.
-            if ((rR != cEnums.eErrorCodes.SUCCESS))
+            if ((eReturn != cEnums.eErrorCodes.SUCCESS))
             {
                 RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- Failed");
-                rX.adq(rJ);
-                return rR;
+                waitEvent.SetResult(outputParam);
+                return eReturn;
             }
 
             RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- running");
 
             // This waits with no timeout while still holding the write lock. Until it is
             // signalled, other calls on this gate return REQUEST_ALREADY_IN_PROCESS.
-            rX.Signal.WaitOne();
+            waitEvent.Signal.WaitOne();
         }
-        catch (CommunicationObjectFaultedException fD)
+        catch (CommunicationObjectFaultedException cEx)
         {
 
-            rR = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-            RegionCatalog.Logger.LogError("CallGetResponseBaseFn:Window Service Communication not running:", fD);
+            eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
+            RegionCatalog.Logger.LogError("CallGetResponseBaseFn:Window Service Communication not running:", cEx);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("waitEvent.Reset - clientRequestFn- error:", rY);
-            rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
+            RegionCatalog.Logger.LogError("waitEvent.Reset - clientRequestFn- error:", ex);
+            eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
         }
         finally
         {
             // This also runs on the early returns inside the try, so the gate is released on every
             // path.
-            EnumIterators.ReleaseWriteLockIfHeld(rX.adn);
+            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.RequestLock);
             RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- Exiting:");
         }
 
-        return rR;
+        return eReturn;
     }
 
     /// <summary>
-    /// This is like CallWithWaitHandle, but it returns as soon as fA does. It checks only that the
+    /// This is like CallWithWaitHandle, but it returns as soon as clientRequestFn does. It checks only that the
     /// pipe client is up.
     /// </summary>
-    public cEnums.eErrorCodes CallWithoutWait<Tinput, Toutput>(Tinput  rI, ref ResultSlot<Toutput> rA, Func<Tinput, cEnums.eErrorCodes> fA, Toutput rL)
+    public cEnums.eErrorCodes CallWithoutWait<Tinput, Toutput>(Tinput  input, ref ResultSlot<Toutput> waitEvent, Func<Tinput, cEnums.eErrorCodes> clientRequestFn, Toutput outputParam)
     {
-        var rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!rA.adn.TryEnterWriteLock(0))
+        var eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
+        if (!waitEvent.RequestLock.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
@@ -133,72 +133,64 @@ public sealed class FirewallRequestCaller
             {
 
                 RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
-                rA.adq(rL);
+                waitEvent.SetResult(outputParam);
 
-                rR = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
+                eReturn = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
                 return cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
 
             }
-            rR = fA(rI);
+            eReturn = clientRequestFn(input);
         }
-        catch (CommunicationObjectFaultedException fD)
+        catch (CommunicationObjectFaultedException cEx)
         {
 
-            rR = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-            RegionCatalog.Logger.LogError("CallBaseFn:Window Service Communication not running:", fD);
+            eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
+            RegionCatalog.Logger.LogError("CallBaseFn:Window Service Communication not running:", cEx);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("waitEvent.Reset - clientRequestFn- error:", rY);
-            rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
+            RegionCatalog.Logger.LogError("waitEvent.Reset - clientRequestFn- error:", ex);
+            eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
         }
         finally
         {
-            EnumIterators.ReleaseWriteLockIfHeld(rA.adn);
+            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.RequestLock);
         }
 
-        return rR;
+        return eReturn;
     }
 
     /// <summary>
-    /// rF chooses whether the pipe client check runs. The module service check always runs.
+    /// checkClient chooses whether the pipe client check runs. The module service check always runs.
     /// </summary>
-    public cEnums.eErrorCodes CallWithRetry(ref ResultSlot<cEnums.eErrorCodes> rA, Func<cEnums.eErrorCodes> fA, bool rF)
+    public cEnums.eErrorCodes CallWithRetry(ref ResultSlot<cEnums.eErrorCodes> waitEvent, Func<cEnums.eErrorCodes> clientRequestFn, bool checkClient)
     {
-        var rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!rA.adn.TryEnterWriteLock(0))
+        var eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
+        if (!waitEvent.RequestLock.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
         try
         {
 
-            if (rF && !AppGlobals.IsFirewallClientConnected(false))
+            if (checkClient && !AppGlobals.IsFirewallClientConnected(false))
             {
 
                 RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
-                const cEnums.eErrorCodes rZ = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
-                {
-                    rR = rZ;
-                }
-                return rZ;
+                return cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
 
             }
 
             if (!AppHost.IsServiceRunning(AppHost.FirewallServiceName))
             {
                 RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
-                const cEnums.eErrorCodes tZ = cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
-                {
-                    rR = tZ;
-                }
-                return tZ;
+                return cEnums.eErrorCodes.FIREWALL_CLIENT_NOT_REACHABLE;
 
             }
-            rR = fA();
+            eReturn = clientRequestFn();
         }
-        catch (CommunicationObjectFaultedException fD)
+        catch (CommunicationObjectFaultedException cEx)
         {
             // A faulted channel gets one retry after a one-second pause. A second fault maps to
             // CLIENT_SERVICE_NOT_RUNNING. Any other exception from the retry is not caught by the
@@ -207,30 +199,30 @@ public sealed class FirewallRequestCaller
             {
                 Thread.Sleep(1000);
 
-                // fA builds a new channel on each call, so the retry does not reuse the faulted
+                // clientRequestFn builds a new channel on each call, so the retry does not reuse the faulted
                 // one.
-                rR = fA();
+                eReturn = clientRequestFn();
 
-                RegionCatalog.Logger.LogInfo("CallBaseFnNoInputParam: Window Service Communication not running:retry", fD.Message);
+                RegionCatalog.Logger.LogInfo("CallBaseFnNoInputParam: Window Service Communication not running:retry", cEx.Message);
             }
             catch (CommunicationObjectFaultedException )
             {
 
-                rR = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
-                RegionCatalog.Logger.LogInfo("CallBaseFnNoInputParam: Window Service Communication not running:", fD.Message);
+                eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_NOT_RUNNING;
+                RegionCatalog.Logger.LogInfo("CallBaseFnNoInputParam: Window Service Communication not running:", cEx.Message);
             }
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            rR = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- error:", rY.Message);
+            eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
+            RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- error:", ex.Message);
         }
         finally
         {
-            EnumIterators.ReleaseWriteLockIfHeld(rA.adn);
+            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.RequestLock);
         }
 
-        return rR;
+        return eReturn;
     }
 
    /// <summary>
@@ -240,10 +232,10 @@ public sealed class FirewallRequestCaller
    public  cEnums.eErrorCodes FirewallRunRequest()
     {
 
-        var rR = cEnums.eErrorCodes.NONE;
+        var eReturn = cEnums.eErrorCodes.NONE;
         try
         {
-            rR = CallWithRetry(ref RunRequestGate, () =>
+            eReturn = CallWithRetry(ref RunRequestGate, () =>
             {
                 // A new channel is made per call and disposed through IDisposable when it
                 // implements it.
@@ -253,24 +245,24 @@ public sealed class FirewallRequestCaller
             }, true);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("cFirewallRequestCaller - FirewallRunRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - FirewallRunRequest- error:", ex);
 
         }
-        return rR;
+        return eReturn;
     }
 
     public cEnums.eErrorCodes FirewallStopRequest()
     {
 
-        var rR = cEnums.eErrorCodes.NONE;
+        var eReturn = cEnums.eErrorCodes.NONE;
 
         try
         {
 
 
-            rR = CallWithRetry(ref RequestGate, () =>
+            eReturn = CallWithRetry(ref RequestGate, () =>
             {
                 var cWcfClient = channelFactory.CreateChannel();
                 using (cWcfClient as IDisposable)
@@ -279,24 +271,24 @@ public sealed class FirewallRequestCaller
             }, true);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("cFirewallRequestCaller - FirewallStopRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - FirewallStopRequest- error:", ex);
 
         }
-        return rR;
+        return eReturn;
     }
 
     public cEnums.eErrorCodes LoadProcessRequest()
     {
 
-        var rR = cEnums.eErrorCodes.NONE;
+        var eReturn = cEnums.eErrorCodes.NONE;
 
         try
         {
 
 
-            rR = CallWithRetry(ref RequestGate, () =>
+            eReturn = CallWithRetry(ref RequestGate, () =>
             {
                 var cWcfClient = channelFactory.CreateChannel();
                 using (cWcfClient as IDisposable)
@@ -305,22 +297,22 @@ public sealed class FirewallRequestCaller
             }, true);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadProcessRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadProcessRequest- error:", ex);
 
         }
-        return rR;
+        return eReturn;
     }
 
     public cEnums.eErrorCodes LoadFirewallSettingRequest()
     {
 
-        var rR = cEnums.eErrorCodes.NONE;
+        var eReturn = cEnums.eErrorCodes.NONE;
         try
         {
 
-            rR = CallWithRetry(ref RequestGate, () =>
+            eReturn = CallWithRetry(ref RequestGate, () =>
             {
 
                 var cWcfClient = channelFactory.CreateChannel();
@@ -330,22 +322,22 @@ public sealed class FirewallRequestCaller
             }, true);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadFireWallSettingRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadFireWallSettingRequest- error:", ex);
 
         }
-        return rR;
+        return eReturn;
     }
 
     public cEnums.eErrorCodes LoadProcessSettingsRequest()
     {
 
-        var rR = cEnums.eErrorCodes.NONE;
+        var eReturn = cEnums.eErrorCodes.NONE;
         try
         {
 
-            rR = CallWithRetry(ref RequestGate, () =>
+            eReturn = CallWithRetry(ref RequestGate, () =>
             {
                 var cWcfClient = channelFactory.CreateChannel();
                 using (cWcfClient as IDisposable)
@@ -354,22 +346,22 @@ public sealed class FirewallRequestCaller
             }, true);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadProcessRequest- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadProcessRequest- error:", ex);
 
         }
-        return rR;
+        return eReturn;
     }
 
     public cEnums.eErrorCodes LoadAllFirewallSettings()
     {
 
-        var rR = cEnums.eErrorCodes.NONE;
+        var eReturn = cEnums.eErrorCodes.NONE;
         try
         {
 
-            rR = CallWithRetry(ref RequestGate, () =>
+            eReturn = CallWithRetry(ref RequestGate, () =>
             {
                 var cWcfClient = channelFactory.CreateChannel();
                 using (cWcfClient as IDisposable)
@@ -378,22 +370,22 @@ public sealed class FirewallRequestCaller
             }, true);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadAllFirewallSettings- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadAllFirewallSettings- error:", ex);
 
         }
-        return rR;
+        return eReturn;
     }
      
     public cEnums.eErrorCodes LoadCustomDatabase()
     {
 
-        var rR = cEnums.eErrorCodes.NONE;
+        var eReturn = cEnums.eErrorCodes.NONE;
         try
         {
 
-            rR = CallWithRetry(ref RequestGate, () =>
+            eReturn = CallWithRetry(ref RequestGate, () =>
             {
                 var cWcfClient = channelFactory.CreateChannel();
                 using (cWcfClient as IDisposable)
@@ -402,22 +394,22 @@ public sealed class FirewallRequestCaller
             }, true);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadCustomDatabase- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - LoadCustomDatabase- error:", ex);
 
         }
-        return rR;
+        return eReturn;
     }
 
     public cEnums.eErrorCodes StopFilterSsl(bool ul)
     {
 
-        var rR = cEnums.eErrorCodes.NONE;
+        var eReturn = cEnums.eErrorCodes.NONE;
         try
         {
 
-            rR = CallWithRetry(ref RequestGate, () =>
+            eReturn = CallWithRetry(ref RequestGate, () =>
             {
                 var cWcfClient = channelFactory.CreateChannel();
                 using (cWcfClient as IDisposable)
@@ -426,22 +418,22 @@ public sealed class FirewallRequestCaller
             }, true);
 
         }
-        catch (Exception rY)
+        catch (Exception ex)
         {
-            RegionCatalog.Logger.LogError("cFirewallRequestCaller - StopFilterSSL- error:", rY);
+            RegionCatalog.Logger.LogError("cFirewallRequestCaller - StopFilterSSL- error:", ex);
 
         }
-        return rR;
+        return eReturn;
     }
 
     /// <summary>
-    /// rF is false, so only the module service check runs. There is no try here, so exceptions
+    /// checkClient is false, so only the module service check runs. There is no try here, so exceptions
     /// reach the caller.
     /// </summary>
     public cEnums.eErrorCodes ProcessRequest()
     {
 
-        var rR = CallWithRetry(ref ProcessRequestGate, () =>
+        var eReturn = CallWithRetry(ref ProcessRequestGate, () =>
         {
             var cWcfClient = channelFactory.CreateChannel();
             using (cWcfClient as IDisposable)
@@ -449,6 +441,6 @@ public sealed class FirewallRequestCaller
 
         }, false);
 
-        return rR;
+        return eReturn;
     }
 }

@@ -54,13 +54,13 @@ public sealed class ScannerRequestCaller
     public cEnums.eErrorCodes WaitAndSendRequest<Tinput, Toutput>(Tinput input, ref ResultSlot<Toutput> waitEvent, Func<Tinput, cEnums.eErrorCodes> clientRequestFn, Toutput outputParam)
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!waitEvent.adn.TryEnterWriteLock(0))
+        if (!waitEvent.RequestLock.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
         try
         {
-            waitEvent.adq();
+            waitEvent.Reset();
 
             RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- started");
 
@@ -71,14 +71,14 @@ public sealed class ScannerRequestCaller
                 else
                 {
                     RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
-                    waitEvent.adq(outputParam);
+                    waitEvent.SetResult(outputParam);
                     return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);
                 }
             }
             else
             {
                 RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
-                waitEvent.adq(outputParam);
+                waitEvent.SetResult(outputParam);
                 return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);
             }
 
@@ -88,7 +88,7 @@ public sealed class ScannerRequestCaller
             {
                 RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- Failed");
 
-                waitEvent.adq(outputParam);
+                waitEvent.SetResult(outputParam);
                 return eReturn;
             }
 
@@ -108,7 +108,7 @@ public sealed class ScannerRequestCaller
         }
         finally
         {
-            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.adn);
+            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.RequestLock);
 
             RegionCatalog.Logger.LogInfo("waitEvent.Reset - clientRequestFn- Exiting:");
         }
@@ -118,7 +118,7 @@ public sealed class ScannerRequestCaller
     public cEnums.eErrorCodes SendRequest<Tinput, Toutput>(Tinput input, ref ResultSlot<Toutput> waitEvent, Func<Tinput, cEnums.eErrorCodes> clientRequestFn, Toutput outputParam)
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!waitEvent.adn.TryEnterWriteLock(0))
+        if (!waitEvent.RequestLock.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
@@ -129,7 +129,7 @@ public sealed class ScannerRequestCaller
             else
             {
                 RegionCatalog.Logger.LogInfo("Error - Client service not able to start - returning!!");
-                waitEvent.adq(outputParam);
+                waitEvent.SetResult(outputParam);
                 return (eReturn = cEnums.eErrorCodes.CLIENT_SERVICE_BUSY);
             }
         }
@@ -145,7 +145,7 @@ public sealed class ScannerRequestCaller
         }
         finally
         {
-            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.adn);
+            EnumIterators.ReleaseWriteLockIfHeld(waitEvent.RequestLock);
         }
         return eReturn;
     }
@@ -153,7 +153,7 @@ public sealed class ScannerRequestCaller
     public cEnums.eErrorCodes SendGatedRequest(ref ResultSlot<TotalSecurityEngine.Base.cEnums.eErrorCodes> requestGate, Func<TotalSecurityEngine.Base.cEnums.eErrorCodes> clientRequestFn, bool isPing)
     {
         cEnums.eErrorCodes eReturn = cEnums.eErrorCodes.CLIENT_COMMUNICATION_FAILED;
-        if (!requestGate.adn.TryEnterWriteLock(0))
+        if (!requestGate.RequestLock.TryEnterWriteLock(0))
         {
             return cEnums.eErrorCodes.REQUEST_ALREADY_IN_PROCESS;
         }
@@ -196,7 +196,7 @@ public sealed class ScannerRequestCaller
         }
         finally
         {
-            EnumIterators.ReleaseWriteLockIfHeld(requestGate.adn);
+            EnumIterators.ReleaseWriteLockIfHeld(requestGate.RequestLock);
         }
         return eReturn;
     }
