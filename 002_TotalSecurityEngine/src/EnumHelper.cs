@@ -5,16 +5,16 @@ public static partial class EnumHelper
 {
 #pragma warning disable 1591
 	/// <summary>
-	/// This runs lazily: nothing, not even the ael call, happens until the result is first
-	/// enumerated. It yields each value of T for which aem(flags, x) is true, in GetValues order.
+	/// This runs lazily: nothing, not even the CheckIsEnum call, happens until the result is first
+	/// enumerated. It yields each value of T for which HasFlag(flags, x) is true, in GetValues order.
 	/// </summary>
 	public static IEnumerable<T> FilteredEnumValues<T>(T flags)
 		where T : struct
 	{
-		EnumHelper.ael<T>(true);
+		EnumHelper.CheckIsEnum<T>(true);
 		foreach(T x in System.Enum.GetValues(typeof(T)).Cast<T>())
 		{
-			if(!EnumHelper.aem<T>(flags, x))
+			if(!EnumHelper.HasFlag<T>(flags, x))
 				continue;
 			yield return x;
 		}
@@ -22,7 +22,7 @@ public static partial class EnumHelper
 #pragma warning restore 1591
 
 	/// <summary>Throws when T is not an enum (or, with flags, not a [Flags] enum).</summary>
-	private static void ael<T>(bool flags)
+	private static void CheckIsEnum<T>(bool flags)
 		where T : struct
 	{
 		if(!typeof(T).IsEnum || (flags && !typeof(T).IsDefined(typeof(FlagsAttribute), false)))
@@ -30,7 +30,7 @@ public static partial class EnumHelper
 	}
 
 	/// <summary>True when every bit of value is set in flags.</summary>
-	private static bool aem<T>(T flags, T value)
+	private static bool HasFlag<T>(T flags, T value)
 		where T : struct
 	{
 		return ((Enum)(object)flags).HasFlag((Enum)(object)value);

@@ -15,7 +15,7 @@ public sealed class IniFile
     }
 
     /// <summary>The section names, in file order.</summary>
-    public List<string> bbc()
+    public List<string> GetSectionNames()
     {
         List<string> sections = new List<string>();
         foreach (string line in File.ReadAllLines(this.path))
@@ -28,7 +28,7 @@ public sealed class IniFile
     }
 
     /// <summary>The key=value lines of one section, in file order.</summary>
-    public List<KeyValuePair<string, string>> dgt(string section)
+    public List<KeyValuePair<string, string>> GetSectionValues(string section)
     {
         List<KeyValuePair<string, string>> values = new List<KeyValuePair<string, string>>();
         bool inSection = false;

@@ -806,10 +806,10 @@ public sealed class ScanUtils
         return serviceName;
     }
     /// <summary>
-    /// Order-preserving, case-sensitive union: process names first, then each service's avk. Null
+    /// Order-preserving, case-sensitive union: process names first, then each service's ImagePath. Null
     /// inputs throw into the catch and return the names gathered so far.
     /// </summary>
-    public List<string> MergeProcessAndServiceNames(List<ja> services, List<string> processNames)
+    public List<string> MergeProcessAndServiceNames(List<InstalledService> services, List<string> processNames)
     {
         List<string> result;
         List<string> names = null;
@@ -831,12 +831,12 @@ public sealed class ScanUtils
             isEmpty = services.Count() <= 0;
             if (!isEmpty)
             {
-                services.ForEach((ja q) =>
+                services.ForEach((InstalledService q) =>
                 {
-                    bool contains = names.Contains(q.avk);
+                    bool contains = names.Contains(q.ImagePath);
                     if (!contains)
                     {
-                        names.Add(q.avk);
+                        names.Add(q.ImagePath);
                     }
                 });
             }

@@ -1254,10 +1254,10 @@ public sealed class ScanningEngine
         {
             List<string> sProcessList = null;
             List<string> lsModules = null;
-            List<ja> oProcess = null;
+            List<InstalledService> oProcess = null;
 
             lsModules = scanUtils.GetRunningProcessModules();
-            oProcess = ja.bbq().ToList();
+            oProcess = InstalledService.GetServices().ToList();
 
             sProcessList = scanUtils.MergeProcessAndServiceNames(oProcess, lsModules).Distinct().ToList();
             lsModules.Clear();

@@ -36,7 +36,7 @@ public sealed class ServiceClient
                     mwebcli.Headers["Content-type"] = "application/json";
                     // 180000 ms, three minutes, going by the other calls in this class with
                     // 600000.
-                    mwebcli.bat(180000);
+                    mwebcli.SetTimeout(180000);
                     MemoryStream requestStream = new MemoryStream();
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(inputType);
                     serializer.WriteObject(requestStream, input);
@@ -102,7 +102,7 @@ public sealed class ServiceClient
                 HttpRequestCachePolicy policy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
                 mwebcli.CachePolicy = policy;
                 // 600000 ms, ten minutes, longer than for JSON posts to allow for file size.
-                mwebcli.bat(600000);
+                mwebcli.SetTimeout(600000);
                 // A missing or unreadable file surfaces as an exception and leaves the status at
                 // Error.
                 byte[] responseArray = mwebcli.UploadFile(serviceURI, "POST", filePath);
@@ -151,7 +151,7 @@ public sealed class ServiceClient
             {
                 HttpRequestCachePolicy policy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
                 wc.CachePolicy = policy;
-                wc.bat(600000);
+                wc.SetTimeout(600000);
                 byte[] responseArray = wc.UploadFile(serviceUri, "POST", filePath);
                 MemoryStream ms = null;
                 if (responseArray.Length > 0)

@@ -80,7 +80,7 @@ public sealed class StringResources
         try
         {
             // A failure in one section is logged and skipped so the other sections still load.
-            List<string> sectionNames = ctrl.bbc();
+            List<string> sectionNames = ctrl.GetSectionNames();
             mydicTem = new Dictionary<string, string>();
             foreach (string s in sectionNames)
             {
@@ -88,7 +88,7 @@ public sealed class StringResources
                 {
                     // Union compares key and value together, so the same key with another value in
                     // a later section makes ToDictionary throw and that whole section is dropped.
-                    mydicTem = mydicTem.Union(ctrl.dgt(s)
+                    mydicTem = mydicTem.Union(ctrl.GetSectionValues(s)
                             .GroupBy(kvp => kvp.Key).Select(grp => grp.First())).ToDictionary(kvp => kvp.Key.ToUpper(), kvp => kvp.Value);
                 }
                 catch (Exception ex)
@@ -116,7 +116,7 @@ public sealed class StringResources
         {
             mydicTem = new Dictionary<string, string>();
             mydicTem =
-                mydicTem.Union(ctrl.dgt(sectionName)
+                mydicTem.Union(ctrl.GetSectionValues(sectionName)
                     .GroupBy(kvp => kvp.Key).Select(grp => grp.First())).ToDictionary(kvp => kvp.Key.ToUpper(), kvp => kvp.Value);
         }
         catch (Exception e)

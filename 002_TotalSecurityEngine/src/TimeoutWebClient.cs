@@ -2,14 +2,14 @@ using System;
 using System.Net;
 
 /// <summary>
-/// A WebClient whose requests give up after the timeout set through bat (milliseconds).
+/// A WebClient whose requests give up after the timeout set through SetTimeout (milliseconds).
 /// </summary>
 public sealed class TimeoutWebClient : WebClient
 {
     private int timeout = 100000;
 
     /// <summary>Sets the request timeout in milliseconds.</summary>
-    public void bat(int milliseconds)
+    public void SetTimeout(int milliseconds)
     {
         this.timeout = milliseconds;
     }

@@ -813,7 +813,7 @@ public sealed class ScanUtils
     /// <param name="lstProcess"></param>
     /// <param name="lstServices"></param>
     /// <returns></returns>
-    public List<string> MergeProcessAndServiceNames(List<jk> lstProcess, List<string> lstServices)
+    public List<string> MergeProcessAndServiceNames(List<InstalledService> lstProcess, List<string> lstServices)
     {
         List<string> lstProcessList = null;
         try
@@ -833,7 +833,7 @@ public sealed class ScanUtils
             {
                 lstProcess.ForEach(x =>
                 {
-                    lstProcessList.Add(GetServiceName(x.bbt));
+                    lstProcessList.Add(GetServiceName(x.ImagePath));
                 });
             }
 

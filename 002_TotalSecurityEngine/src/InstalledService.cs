@@ -4,13 +4,13 @@ using Microsoft.Win32;
 /// <summary>
 /// An installed service and the executable it runs, read from the services' registry keys.
 /// </summary>
-public sealed class ja
+public sealed class InstalledService
 {
     /// <summary>The service's executable path, as its ImagePath value holds it.</summary>
-    public string avk;
+    public string ImagePath;
 
     /// <summary>Lists the services that name an executable.</summary>
-    public static IEnumerable<ja> bbq()
+    public static IEnumerable<InstalledService> GetServices()
     {
         using (RegistryKey services = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services", false))
         {
@@ -22,7 +22,7 @@ public sealed class ja
                 {
                     string imagePath = service == null ? null : service.GetValue("ImagePath") as string;
                     if (!string.IsNullOrEmpty(imagePath))
-                        yield return new ja { avk = imagePath };
+                        yield return new InstalledService { ImagePath = imagePath };
                 }
             }
         }
