@@ -53,8 +53,7 @@ public sealed class FileDownloader
 
     public bool GetIsRunning()
     {
-        bool local1 = this._isRunning;
-        return local1;
+        return this._isRunning;
     }
 
     public void SetIsRunning(bool value)
@@ -64,8 +63,7 @@ public sealed class FileDownloader
 
     public bool GetIsPaused()
     {
-        bool local1 = this._isPaused;
-        return local1;
+        return this._isPaused;
     }
 
     public void SetIsPaused(bool value)

@@ -39,8 +39,7 @@ namespace TotalSecurityEngine.Data
 
         public short GetFinalStatus()
         {
-            short eFinalStatus = this.vFinalStatus;
-            return eFinalStatus;
+            return this.vFinalStatus;
         }
 
         public void SetFinalStatus(short eFinalStatus)
@@ -50,8 +49,7 @@ namespace TotalSecurityEngine.Data
 
         public string GetFilePath()
         {
-            string FilePath = this.vFilePath;
-            return FilePath;
+            return this.vFilePath;
         }
 
         public void SetFilePath(string FilePath)
@@ -61,8 +59,7 @@ namespace TotalSecurityEngine.Data
 
         public string GetActionLabel()
         {
-            string ActionToPerformLabel = this.vActionToPerformLabel;
-            return ActionToPerformLabel;
+            return this.vActionToPerformLabel;
         }
 
         public void SetActionLabel(string ActionToPerformLabel)
@@ -72,8 +69,7 @@ namespace TotalSecurityEngine.Data
 
         public short GetCleaningPercent()
         {
-            short CleaningPercent = this.vCleaningPercent;
-            return CleaningPercent;
+            return this.vCleaningPercent;
         }
 
         public void SetCleaningPercent(short CleaningPercent)
@@ -85,21 +81,20 @@ namespace TotalSecurityEngine.Data
     public class cIgnoredItemsEngine
     {
         public TotalSecurityEngine.Base.cEnums.eIgnoreListType oScanItemType;
-        private string cmw;
-        private bool cmx;
-        private bool cmy;
-        private string cmz;
+        private string vLocation;
+        private bool vIsEnable;
+        private bool vIsSelected;
+        private string vScanItemType;
 
         public string sLocation
         {
             get
             {
-                string cmw = this.cmw;
-                return cmw;
+                return this.vLocation;
             }
             set
             {
-                this.cmw = value;
+                this.vLocation = value;
             }
         }
 
@@ -107,12 +102,11 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                bool cmx = this.cmx;
-                return cmx;
+                return this.vIsEnable;
             }
             set
             {
-                this.cmx = value;
+                this.vIsEnable = value;
             }
         }
 
@@ -120,12 +114,11 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                bool cmy = this.cmy;
-                return cmy;
+                return this.vIsSelected;
             }
             set
             {
-                this.cmy = value;
+                this.vIsSelected = value;
             }
         }
 
@@ -133,12 +126,11 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string cmz = this.cmz;
-                return cmz;
+                return this.vScanItemType;
             }
             set
             {
-                this.cmz = value;
+                this.vScanItemType = value;
             }
         }
     }
@@ -216,8 +208,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vFilePath = this.vFilePath;
-                return vFilePath;
+                return this.vFilePath;
             }
             set
             {
@@ -230,8 +221,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eInfectedItemStatus eInfectedItemStatus = this.vInfectedItemStatus;
-                return eInfectedItemStatus;
+                return this.vInfectedItemStatus;
             }
             set
             {
@@ -244,8 +234,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string InfectedItemType = this.vInfectedItemType;
-                return InfectedItemType;
+                return this.vInfectedItemType;
             }
             set
             {
@@ -258,8 +247,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eActionToPerform vActionPerformed = this.vActionPerformed;
-                return vActionPerformed;
+                return this.vActionPerformed;
             }
             set
             {
@@ -272,8 +260,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vMessage = this.vMessage;
-                return vMessage;
+                return this.vMessage;
             }
             set
             {
@@ -286,8 +273,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vInfectedby = this.vInfectedby;
-                return vInfectedby;
+                return this.vInfectedby;
             }
             set
             {
@@ -301,8 +287,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eScanAreas vScanAreas = this.vScanAreas;
-                return vScanAreas;
+                return this.vScanAreas;
             }
             set
             {
@@ -315,8 +300,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vFilePathTrim = this.vFilePathTrim;
-                return vFilePathTrim;
+                return this.vFilePathTrim;
             }
             set
             {
@@ -329,8 +313,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vInfectedByTrim = this.vInfectedByTrim;
-                return vInfectedByTrim;
+                return this.vInfectedByTrim;
             }
             set
             {
@@ -343,8 +326,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                bool vIsSelected = this.vIsSelected;
-                return vIsSelected;
+                return this.vIsSelected;
             }
             set
             {
@@ -357,8 +339,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                int vCleaningPercent = this.vCleaningPercent;
-                return vCleaningPercent;
+                return this.vCleaningPercent;
             }
             set
             {
@@ -371,8 +352,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vFileName = this.vFileName;
-                return vFileName;
+                return this.vFileName;
             }
             set
             {
@@ -385,8 +365,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                eActionTakenType vActionToPerformStatic = this.vActionToPerformStatic;
-                return vActionToPerformStatic;
+                return this.vActionToPerformStatic;
             }
             set
             {
@@ -399,8 +378,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vActionToPerformLabel = this.vActionToPerformLabel;
-                return vActionToPerformLabel;
+                return this.vActionToPerformLabel;
             }
             set
             {
@@ -413,8 +391,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eExtensionType vExtensionType = this.vExtensionType;
-                return vExtensionType;
+                return this.vExtensionType;
             }
             set
             {
@@ -428,8 +405,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eActionToPerform vFinalStatus = this.vFinalStatus;
-                return vFinalStatus;
+                return this.vFinalStatus;
             }
             set
             {
@@ -442,8 +418,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                bool vIsEnable = this.vIsEnable;
-                return vIsEnable;
+                return this.vIsEnable;
             }
             set
             {
@@ -503,8 +478,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vFilePath = this.vFilePath;
-                return vFilePath;
+                return this.vFilePath;
             }
             set
             {
@@ -517,8 +491,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eInfectedItemStatus eInfectedItemStatus = this.vInfectedItemStatus;
-                return eInfectedItemStatus;
+                return this.vInfectedItemStatus;
             }
             set
             {
@@ -531,8 +504,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string InfectedItemType = this.vInfectedItemType;
-                return InfectedItemType;
+                return this.vInfectedItemType;
             }
             set
             {
@@ -545,8 +517,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eActionToPerform vActionPerformed = this.vActionPerformed;
-                return vActionPerformed;
+                return this.vActionPerformed;
             }
             set
             {
@@ -559,8 +530,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vInfectedby = this.vInfectedby;
-                return vInfectedby;
+                return this.vInfectedby;
             }
             set
             {
@@ -573,8 +543,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vMessage = this.vMessage;
-                return vMessage;
+                return this.vMessage;
             }
             set
             {
@@ -587,8 +556,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eScanAreas vScanAreas = this.vScanAreas;
-                return vScanAreas;
+                return this.vScanAreas;
             }
             set
             {
@@ -601,8 +569,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vFilePathTrim = this.vFilePathTrim;
-                return vFilePathTrim;
+                return this.vFilePathTrim;
             }
             set
             {
@@ -615,8 +582,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                bool vIsSelected = this.vIsSelected;
-                return vIsSelected;
+                return this.vIsSelected;
             }
             set
             {
@@ -629,8 +595,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                int vCleaningPercent = this.vCleaningPercent;
-                return vCleaningPercent;
+                return this.vCleaningPercent;
             }
             set
             {
@@ -643,8 +608,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vFileName = this.vFileName;
-                return vFileName;
+                return this.vFileName;
             }
             set
             {
@@ -657,8 +621,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                eActionTakenType vActionToPerformStatic = this.vActionToPerformStatic;
-                return vActionToPerformStatic;
+                return this.vActionToPerformStatic;
             }
             set
             {
@@ -671,8 +634,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                string vActionToPerformLabel = this.vActionToPerformLabel;
-                return vActionToPerformLabel;
+                return this.vActionToPerformLabel;
             }
             set
             {
@@ -685,8 +647,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eExtensionType vExtensionType = this.vExtensionType;
-                return vExtensionType;
+                return this.vExtensionType;
             }
             set
             {
@@ -699,8 +660,7 @@ namespace TotalSecurityEngine.Data
         {
             get
             {
-                cEnums.eActionToPerform vFinalStatus = this.vFinalStatus;
-                return vFinalStatus;
+                return this.vFinalStatus;
             }
             set
             {

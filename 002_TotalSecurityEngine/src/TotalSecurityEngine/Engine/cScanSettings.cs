@@ -22,8 +22,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                string Location = this.cna;
-                return Location;
+                return this.cna;
             }
             set
             {
@@ -35,8 +34,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                bool IsSelected = this.cnb;
-                return IsSelected;
+                return this.cnb;
             }
             set
             {
@@ -48,8 +46,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                bool IsEnable = this.cnc;
-                return IsEnable;
+                return this.cnc;
             }
             set
             {
@@ -61,8 +58,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                string FullLocation = this.cnd;
-                return FullLocation;
+                return this.cnd;
             }
             set
             {
@@ -85,8 +81,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                cEnums.eScanAreas eScanAreas = this.cne;
-                return eScanAreas;
+                return this.cne;
             }
             set
             {
@@ -98,8 +93,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                bool IsSelected = this.cnf;
-                return IsSelected;
+                return this.cnf;
             }
             set
             {
@@ -126,8 +120,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                cEnums.eScanCategory eScanType = this.cng;
-                return eScanType;
+                return this.cng;
             }
             set
             {
@@ -139,8 +132,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                List<cLocations> QuickScanLocations = this.cnh;
-                return QuickScanLocations;
+                return this.cnh;
             }
             set
             {
@@ -152,8 +144,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                List<cLocations> DeepScanLocations = this.cni;
-                return DeepScanLocations;
+                return this.cni;
             }
             set
             {
@@ -165,8 +156,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                List<cLocations> CustomScanLocations = this.cnj;
-                return CustomScanLocations;
+                return this.cnj;
             }
             set
             {
@@ -178,8 +168,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                List<cScanArea> AllScanArea = this.cnk;
-                return AllScanArea;
+                return this.cnk;
             }
             set
             {
@@ -191,8 +180,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                bool IsSettingChangeByUser = this.cnl;
-                return IsSettingChangeByUser;
+                return this.cnl;
             }
             set
             {

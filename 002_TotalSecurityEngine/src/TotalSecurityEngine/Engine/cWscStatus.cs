@@ -20,8 +20,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                int nOnAccessStatus = this.cnm;
-                return nOnAccessStatus;
+                return this.cnm;
             }
             set
             {
@@ -33,8 +32,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                int nDBStatus = this.cnn;
-                return nDBStatus;
+                return this.cnn;
             }
             set
             {
@@ -46,8 +44,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                int nScanSubStatus = this.cno;
-                return nScanSubStatus;
+                return this.cno;
             }
             set
             {
@@ -59,8 +56,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                int nProtectionUpdateSubStatus = this.cnp;
-                return nProtectionUpdateSubStatus;
+                return this.cnp;
             }
             set
             {
@@ -72,8 +68,7 @@ namespace TotalSecurityEngine.Engine
         {
             get
             {
-                int nSettingSubStatus = this.cnq;
-                return nSettingSubStatus;
+                return this.cnq;
             }
             set
             {

@@ -63,8 +63,7 @@ namespace TotalSecurityEngine.Base.StartupManager
         {
             get
             {
-                cEnumsAll.eStartupType local1 = this._StartupType;
-                return local1;
+                return this._StartupType;
             }
             set
             {
@@ -81,8 +80,7 @@ namespace TotalSecurityEngine.Base.StartupManager
         {
             get
             {
-                string local1 = this._IconBase64;
-                return local1;
+                return this._IconBase64;
             }
             set
             {
