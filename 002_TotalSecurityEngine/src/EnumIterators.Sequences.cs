@@ -26,8 +26,7 @@ public static partial class EnumIterators
 	{
 		foreach(T0 f in Enum.GetValues(typeof(T0)))
 		{
-			T0 eh = (T0)f;
-			yield return eh;
+			yield return f;
 		}
 	}
 
@@ -39,8 +38,7 @@ public static partial class EnumIterators
 	{
 		foreach(object f in Enum.GetValues(typeof(T0)))
 		{
-			T0 eh = (T0)f;
-			yield return eh;
+			yield return (T0)f;
 		}
 	}
 
