@@ -224,8 +224,7 @@ public sealed partial class RegistryHelper
         // here overrides the default view.
         if (key != null && GetKeyHandle(key) != IntPtr.Zero)
         {
-            // KEY_READ
-            int flag = 0x20019;
+            int flag = KeyRead;
             if (writable == true)
             {
                 // KEY_WRITE
@@ -237,9 +236,8 @@ public sealed partial class RegistryHelper
             int ret = RegistryHelper.RegOpenKeyEx(GetKeyHandle(key), subkey, 0, KeyQueryValue | flag | (int)flags, out _phkResult);
             if (ret == 0)
             {
-                var subkeyHandle = _phkResult;
                 // The returned RegistryKey owns the handle, so disposing it closes it.
-                return WrapRegistryKeyHandle(subkeyHandle, writable, true);
+                return WrapRegistryKeyHandle(_phkResult, writable, true);
             }
             else
             {
