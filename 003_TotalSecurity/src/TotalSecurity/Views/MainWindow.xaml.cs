@@ -181,7 +181,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(ShowScreen), new System.Predicate<object>(CanRunCommandKdb));
+                return new DelegateCommand(new System.Action<object>(ShowScreen), new System.Predicate<object>(CanRunMenuCommand));
             }
         }
 
@@ -189,7 +189,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(StartCompleteScan), new System.Predicate<object>(CanRunCommandKdf));
+                return new DelegateCommand(new System.Action<object>(StartCompleteScan), new System.Predicate<object>(CanRunStartQuickScans));
             }
         }
 
@@ -197,7 +197,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(ShowPlansClick), new System.Predicate<object>(CanRunCommandKdg));
+                return new DelegateCommand(new System.Action<object>(ShowPlansClick), new System.Predicate<object>(CanRunShowPlansCommand));
             }
         }
 
@@ -213,7 +213,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(ToggleSettingsOnUiThread), new System.Predicate<object>(CanRunCommandKdh));
+                return new DelegateCommand(new System.Action<object>(ToggleSettingsOnUiThread), new System.Predicate<object>(CanRunShowSettingsCommand));
             }
         }
 
@@ -229,7 +229,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(OpenOverviewTab), new System.Predicate<object>(CanRunCommandKdk));
+                return new DelegateCommand(new System.Action<object>(OpenOverviewTab), new System.Predicate<object>(CanRunOverviewTabCommand));
             }
         }
 
@@ -237,7 +237,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(OpenIdentityTab), new System.Predicate<object>(CanRunCommandKdl));
+                return new DelegateCommand(new System.Action<object>(OpenIdentityTab), new System.Predicate<object>(CanRunIdentityTabCommand));
             }
         }
 
@@ -245,7 +245,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(OpenWebProtectionTab), new System.Predicate<object>(CanRunCommandKdq));
+                return new DelegateCommand(new System.Action<object>(OpenWebProtectionTab), new System.Predicate<object>(CanRunWebProtectionTabCommand));
             }
         }
 
@@ -253,7 +253,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(OpenFirewallTab), new System.Predicate<object>(CanRunCommandKeb));
+                return new DelegateCommand(new System.Action<object>(OpenFirewallTab), new System.Predicate<object>(CanRunFirewallTabCommand));
             }
         }
 
@@ -261,7 +261,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(OpenActionCenterTab), new System.Predicate<object>(CanRunCommandKec));
+                return new DelegateCommand(new System.Action<object>(OpenActionCenterTab), new System.Predicate<object>(CanRunActionCenterTabCommand));
             }
         }
 
@@ -269,7 +269,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(OpenStartupManagerTab), new System.Predicate<object>(CanRunCommandKed));
+                return new DelegateCommand(new System.Action<object>(OpenStartupManagerTab), new System.Predicate<object>(CanRunStartUpTabCommand));
             }
         }
 
@@ -277,7 +277,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(RunOnUiThread), new System.Predicate<object>(CanRunCommandKee));
+                return new DelegateCommand(new System.Action<object>(RunOnUiThread), new System.Predicate<object>(CanRunHideSettingOnMouseClickCommand));
             }
         }
 
@@ -285,7 +285,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(OpenActivationNag), new System.Predicate<object>(CanRunCommandKel));
+                return new DelegateCommand(new System.Action<object>(OpenActivationNag), new System.Predicate<object>(CanRunOpenActivationNagCommand));
             }
         }
 
@@ -293,7 +293,7 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(this.BuyNowFromSlider), new System.Predicate<object>(CanRunCommandKem));
+                return new DelegateCommand(new System.Action<object>(this.BuyNowFromSlider), new System.Predicate<object>(CanRunBuyNowFSliderCommand));
             }
         }
 
@@ -301,13 +301,13 @@ namespace TotalSecurity.Views
         {
             get
             {
-                return new DelegateCommand(new System.Action<object>(this.OpenMyAccountPage), new System.Predicate<object>(CanRunCommandKen));
+                return new DelegateCommand(new System.Action<object>(this.OpenMyAccountPage), new System.Predicate<object>(CanRunOpenMyAccountCommand));
             }
         }
 
         public System.Windows.Input.ICommand AccountWindowsCommand
         {
-            get { return new DelegateCommand(new System.Action<object>(this.ShowAccountWindows), new System.Predicate<object>(CanRunCommandKeo)); }
+            get { return new DelegateCommand(new System.Action<object>(this.ShowAccountWindows), new System.Predicate<object>(CanRunAccountWindowsCommand)); }
         }
         #endregion
 

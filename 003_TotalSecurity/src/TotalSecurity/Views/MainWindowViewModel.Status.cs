@@ -67,77 +67,77 @@ namespace TotalSecurity.Views
 			return flag;
 		}
 
-		private bool CanRunCommandKdb(object e)
+		private bool CanRunMenuCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKdf(object e)
+		private bool CanRunStartQuickScans(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKdg(object e)
+		private bool CanRunShowPlansCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKdh(object e)
+		private bool CanRunShowSettingsCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKdk(object e)
+		private bool CanRunOverviewTabCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKdl(object e)
+		private bool CanRunIdentityTabCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKdq(object e)
+		private bool CanRunWebProtectionTabCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKeb(object e)
+		private bool CanRunFirewallTabCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKec(object e)
+		private bool CanRunActionCenterTabCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKed(object e)
+		private bool CanRunStartUpTabCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKee(object e)
+		private bool CanRunHideSettingOnMouseClickCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKel(object e)
+		private bool CanRunOpenActivationNagCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKem(object e)
+		private bool CanRunBuyNowFSliderCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKen(object e)
+		private bool CanRunOpenMyAccountCommand(object e)
 		{
 			return CanExecute;
 		}
 
-		private bool CanRunCommandKeo(object e)
+		private bool CanRunAccountWindowsCommand(object e)
 		{
 			return CanExecute;
 		}
