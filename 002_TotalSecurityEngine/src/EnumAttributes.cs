@@ -52,15 +52,15 @@ public sealed class DescriptionKeyAttribute : EnumTextAttribute
 
 namespace cemkvsys
 {
-    /// <summary>The tracking tag of a prompt's origin.</summary>
-    public sealed class gtAttribute : EnumTextAttribute
+    /// <summary>The member's tag: a prompt origin's tracking tag, a database kind's file name, a status's string key.</summary>
+    public sealed class TagAttribute : EnumTextAttribute
     {
-        public gtAttribute(string value) : base(value) { }
+        public TagAttribute(string value) : base(value) { }
     }
 
     /// <summary>The culture code of a language.</summary>
-    public sealed class cnAttribute : EnumTextAttribute
+    public sealed class CultureCodeAttribute : EnumTextAttribute
     {
-        public cnAttribute(string value) : base(value) { }
+        public CultureCodeAttribute(string value) : base(value) { }
     }
 }

@@ -122,14 +122,14 @@ public sealed class CustomDbDownloader
                                 // A file whose name, ignoring extension and case, contains the
                                 // complete database's name replaces the main database in the app
                                 // folder.
-                                if (Path.GetFileNameWithoutExtension(str).ToLower().Contains(Path.GetFileNameWithoutExtension(EnumHelper.GetText<cemkvsys.gtAttribute>(cEnumsAll.UpdateDatabaseKind.CompleteDatabase)).ToLower()))
+                                if (Path.GetFileNameWithoutExtension(str).ToLower().Contains(Path.GetFileNameWithoutExtension(EnumHelper.GetText<cemkvsys.TagAttribute>(cEnumsAll.UpdateDatabaseKind.CompleteDatabase)).ToLower()))
                                 {
                                     // Pooled SQLite connections can keep the database file open,
                                     // so the pools are cleared and garbage collected before the
                                     // file is replaced.
                                     SQLiteConnection.ClearAllPools();
                                     GC.Collect();
-                                    flag = DbInstaller.ExtractAndCleanVirusSigFile(str, AppHost.GetAppBasePath(), EnumHelper.GetText<cemkvsys.gtAttribute>(cEnumsAll.UpdateDatabaseKind.CompleteDatabase));
+                                    flag = DbInstaller.ExtractAndCleanVirusSigFile(str, AppHost.GetAppBasePath(), EnumHelper.GetText<cemkvsys.TagAttribute>(cEnumsAll.UpdateDatabaseKind.CompleteDatabase));
                                     if (!flag)
                                     {
                                         // The first failed install stops the remaining files. An

@@ -11,47 +11,47 @@ namespace TotalSecurityEngine.Base
 
         public enum PromptOrigin
         {
-            [gt("none")]
+            [Tag("none")]
             None = 0,
-            [gt("itlovrw")]
+            [Tag("itlovrw")]
             From_OverView,
-            [gt("")]
+            [Tag("")]
             From_OverViewFixNow,
-            [gt("")]
+            [Tag("")]
             From_ONACCESSTRIAL,
-            [gt("itltryexp")]
+            [Tag("itltryexp")]
             From_TRAYEXPIRED,
-            [gt("itlabtus")]
+            [Tag("itlabtus")]
             From_ABOUTUS,
-            [gt("")]
+            [Tag("")]
             From_AFTERCLEAN,
-            [gt("")]
+            [Tag("")]
             From_BEFORECLEAN,
-            [gt("")]
+            [Tag("")]
             From_NOTIFIYDAYS,
-            [gt("itlfreetrlact")]
+            [Tag("itlfreetrlact")]
             From_FREETRIALACTIVE,
-            [gt("itldisct")]
+            [Tag("itldisct")]
             From_DISCOUNT,
-            [gt("itlcenterdays")]
+            [Tag("itlcenterdays")]
             From_CENTERDAYS,
-            [gt("itldisctinf")]
+            [Tag("itldisctinf")]
             From_DISCOUNTINFECTION,
-            [gt("itlupgradefs")]
+            [Tag("itlupgradefs")]
             From_UPGRADEFRISTSHOW,
-            [gt("itlovrwrec")]
+            [Tag("itlovrwrec")]
             From_OverViewRecommended,
-            [gt("itlfirewallupgrade")]
+            [Tag("itlfirewallupgrade")]
             From_FIREWALL,
-            [gt("itlusbupgrade")]
+            [Tag("itlusbupgrade")]
             From_USBUPGRADE,
-            [gt("itlonaccessupgrade")]
+            [Tag("itlonaccessupgrade")]
             From_ONACCESSUPGRADE,
-            [gt("itlliveupdateupgrade")]
+            [Tag("itlliveupdateupgrade")]
             From_LIVEUPDATEUPGRADE,
-            [gt("")]
+            [Tag("")]
             From_OverViewStatus,
-            [gt("itlcenterdis")]
+            [Tag("itlcenterdis")]
             From_CENTERDAYSDISABLE
         }
 
@@ -62,56 +62,56 @@ namespace TotalSecurityEngine.Base
 
         public enum LanguageCode
         {
-            [cn("")]
+            [CultureCode("")]
             Chinese_PRC = 23,
-            [cn("")]
+            [CultureCode("")]
             Chinese_Hong_Kong_SAR = 24,
-            [cn("da")]
+            [CultureCode("da")]
             Danish = 29,
-            [cn("nl")]
+            [CultureCode("nl")]
             Dutch_Standard = 30,
-            [cn("en")]
+            [CultureCode("en")]
             English = 33,
-            [cn("fi")]
+            [CultureCode("fi")]
             Finnish = 47,
-            [cn("fr")]
+            [CultureCode("fr")]
             French_Standard = 48,
-            [cn("de")]
+            [CultureCode("de")]
             German_Standard = 54,
-            [cn("it")]
+            [CultureCode("it")]
             Italian_Standard = 66,
-            [cn("ja")]
+            [CultureCode("ja")]
             Japanese = 68,
-            [cn("ko")]
+            [CultureCode("ko")]
             Korean = 69,
             Norwegian_Nynorsk = 76,
-            [cn("no")]
+            [CultureCode("no")]
             Norwegian_Bokmal = 77,
-            [cn("pl")]
+            [CultureCode("pl")]
             Polish = 78,
-            [cn("pt")]
+            [CultureCode("pt")]
             Portuguese_Portugal = 79,
-            [cn("")]
+            [CultureCode("")]
             Portuguese_Brazil = 80,
-            [cn("ru")]
+            [CultureCode("ru")]
             Russian = 84,
-            [cn("es")]
+            [CultureCode("es")]
             Spanish_Spain = 92,
-            [cn("sv")]
+            [CultureCode("sv")]
             Swedish = 112,
-            [cn("sv-fi")]
+            [CultureCode("sv-fi")]
             Swedish_Finland = 113
         };
 
         public enum UpdateDatabaseKind
         {
-            [gt("")]
+            [Tag("")]
             Unknown = 0,
-            [gt("CompleteDatabase.db")]
+            [Tag("CompleteDatabase.db")]
             CompleteDatabase,
-            [gt("MergedUpdate.db")]
+            [Tag("MergedUpdate.db")]
             MergedUpdate,
-            [gt("DailyUpdate.db")]
+            [Tag("DailyUpdate.db")]
             DailyUpdate
         }
 
@@ -206,25 +206,25 @@ namespace TotalSecurityEngine.Base
 
         public enum eCleanStatus
         {
-            [gt("IDS_NOTSCANNED_TITLE")]
+            [Tag("IDS_NOTSCANNED_TITLE")]
             NotScanned = 0,
-            [gt("IDS_OVERVIEWHEAD1")]
+            [Tag("IDS_OVERVIEWHEAD1")]
             CompletePending = 1,
-            [gt("IDS_OVERVIEWHEAD2")]
+            [Tag("IDS_OVERVIEWHEAD2")]
             NoTracesFound = 2,
-            [gt("IDS_OVERVIEWHEAD3")]
+            [Tag("IDS_OVERVIEWHEAD3")]
             CleanComplete = 3
         }
 
         public enum eScanStatus
         {
-            [gt("IDS_NOT_SCANNED")]
+            [Tag("IDS_NOT_SCANNED")]
             None = -1,
-            [gt("IDS_NOT_SCANNED")]
+            [Tag("IDS_NOT_SCANNED")]
             NotScanned = 0,
-            [gt("IDS_SAFE")]
+            [Tag("IDS_SAFE")]
             Clean = 1,
-            [gt("IDS_UNSAFE")]
+            [Tag("IDS_UNSAFE")]
             Infected = 2,
             // Startup items known to be harmless, left running or turned off (StartupManager2).
             NormalEnabled = 3,
@@ -234,13 +234,13 @@ namespace TotalSecurityEngine.Base
         public enum eStartupType
         {
             None = 0,
-            [gt("IDS_STP_TASK")]
+            [Tag("IDS_STP_TASK")]
             TaskSchedule = 1,
-            [gt("IDS_STP_REG")]
+            [Tag("IDS_STP_REG")]
             RegistryDefault_64_32_view = 2,
-            [gt("IDS_STP_REG")]
+            [Tag("IDS_STP_REG")]
             Registry32View = 3,
-            [gt("IDS_STP_STARTUP")]
+            [Tag("IDS_STP_STARTUP")]
             StartupFolder = 4,
         }
 

@@ -26,8 +26,7 @@ namespace TotalSecurity.Views
 			state.activeStoryboard = null;
 			try
 			{
-				ProtectionEnums.ScanAction cn = e;
-				switch (cn)
+				switch (e)
 				{
 				case ProtectionEnums.ScanAction.Scan:
 				{
