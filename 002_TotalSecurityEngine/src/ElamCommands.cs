@@ -264,8 +264,8 @@ public sealed partial class ElamCommands
                 authToken.pBufAuthTokenFile = System.IO.Path.Combine(RegionCatalog.EngineFolder, "HBEDV.KEY");
                 authToken.pBufApplicationKey = RegionCatalog.ProductCode;
                 // Type and reserved fields are masked to a single byte, giving 1 and 0 here.
-                authToken.ucType = (uint)(1 & 0xff);
-                authToken.ucReserved2 = (uint)(0 & 0xff);
+                authToken.ucType = 1 & 0xff;
+                authToken.ucReserved2 = 0 & 0xff;
 
                 nRetVal = SavApiClient.Authenticate(authToken);
                 RegionCatalog.Logger.LogInfo("Execute Elam Command : Authenticate | Status : {0}", nRetVal);

@@ -9,13 +9,13 @@ public sealed class MonitorService : ServiceBase
 {
   private Worker worker = new Worker();
   private Monitor2 monitor = new Monitor2();
-  private IContainer components = (IContainer) null;
+  private IContainer components = null;
 
   public MonitorService()
   {
     RegionCatalog.Logger.LogInfo("cRealTimeMonitor::InitializeComponent : {0}", new object[1]
     {
-      (object) "Entered"
+      "Entered"
     });
     this.InitializeComponent();
     this.monitor.Initialize("");
@@ -50,7 +50,7 @@ public sealed class MonitorService : ServiceBase
   {
     RegionCatalog.Logger.LogInfo("Received {0}", new object[1]
     {
-      (object) 1
+      1
     });
     this.ScanFileSystem();
   }
@@ -62,7 +62,7 @@ public sealed class MonitorService : ServiceBase
 
   internal void StartService()
   {
-    this.OnStart((string[]) null);
+    this.OnStart(null);
   }
 
   protected override void Dispose(bool disposing)
@@ -74,7 +74,7 @@ public sealed class MonitorService : ServiceBase
 
   private void InitializeComponent()
   {
-    this.components = (IContainer) new Container();
+    this.components = new Container();
     this.ServiceName = "Service1";
     this.CanStop = false;
   }

@@ -74,7 +74,7 @@ public sealed class ScanUtils
             }
             System.Net.IPAddress[] addresses = hostEntry.AddressList;
             index = 0;
-            while (index < (int)addresses.Length)
+            while (index < addresses.Length)
             {
                 System.Net.IPAddress address = addresses[index];
                 parts[1] = string.Concat(parts[1], address.ToString(), ";");
@@ -86,7 +86,7 @@ public sealed class ScanUtils
                 parts[1] = parts[1].Substring(0, parts[1].Length - 1);
             }
             macAddress = new byte[6];
-            int macLength = (int)macAddress.Length;
+            int macLength = macAddress.Length;
             // Only the first address is used, and addresses[0].Address is an IPv4-only property,
             // so an IPv6 first entry throws and ends in the catch below. The buffer holds exactly
             // six bytes.
@@ -209,7 +209,7 @@ public sealed class ScanUtils
                 processes = Process.GetProcesses();
                 modules = new List<string>();
                 int index = 0;
-                while (index < (int)processes.Length)
+                while (index < processes.Length)
                 {
                     Process process = processes[index];
                     // Polls every 200 ms until bus clears, so the walk can be paused from
@@ -355,7 +355,7 @@ public sealed class ScanUtils
                         Path.GetPathRoot(devicePath);
                         string[] drives = System.Environment.GetLogicalDrives();
 
-                        for (int index = 0; index < (int)drives.Length; index++)
+                        for (int index = 0; index < drives.Length; index++)
                         {
                             string drive = drives[index];
                             // Each drive letter without its backslash ("C:") is mapped to its
@@ -564,7 +564,7 @@ public sealed class ScanUtils
             }
             Process[] processes = Process.GetProcessesByName(processName);
             index = 0;
-            while (index < (int)processes.Length)
+            while (index < processes.Length)
             {
                 process = processes[index];
                 try
@@ -629,7 +629,7 @@ public sealed class ScanUtils
     {
         StringBuilder builder = new StringBuilder(1024);
         char[] characters = text.ToCharArray();
-        for (int index = 0; index < (int)characters.Length; index++)
+        for (int index = 0; index < characters.Length; index++)
         {
             builder.Append((char)~-~-~characters[index]);
         }
@@ -1110,10 +1110,10 @@ public sealed class ScanUtils
         string result;
         char[] separators = new char[1] { '.' };
         labels = text.Split(separators);
-        bool isShort = (int)labels.Length <= 2;
+        bool isShort = labels.Length <= 2;
         if (!isShort)
         {
-            result = string.Concat(labels[(int)labels.Length - 2], ".", labels[(int)labels.Length - 1]);
+            result = string.Concat(labels[labels.Length - 2], ".", labels[labels.Length - 1]);
         }
         else
         {
@@ -1565,7 +1565,7 @@ public sealed class ScanUtils
                     {
                         operations = (string[])value;
                         index = 0;
-                        while (index < (int)operations.Length)
+                        while (index < operations.Length)
                         {
                             operation = operations[index];
                             skip = operation.IndexOf("norterix_aftupdt") == -1;
@@ -1587,7 +1587,7 @@ public sealed class ScanUtils
                 skip = object.ReferenceEquals(sessionManager, null);
                 if (!skip)
                 {
-                    ((IDisposable)sessionManager).Dispose();
+                    sessionManager.Dispose();
                 }
             }
         }

@@ -1779,7 +1779,7 @@ public sealed class ScanningEngine
             }
 
             var fileName = args.FileStatusData.FileDetails.Name;
-            var fileType = (int) args.FileStatusData.FileDetails.Type;
+            var fileType = args.FileStatusData.FileDetails.Type;
             var isEmbeddedObject = fileType == 3 || fileType == 1 || fileType == 2;
 
             if ((args.FileStatusData.ScanAnswer == ScanStatus.Infected) ||
@@ -2865,7 +2865,7 @@ public sealed class ScanningEngine
             }
             else
             {
-                RegionCatalog.Logger.LogInfo("cScanningEngine|SavapiException | StoponAccess", (Exception) inner_ex);
+                RegionCatalog.Logger.LogInfo("cScanningEngine|SavapiException | StoponAccess", inner_ex);
             }
         }
         catch (Exception ex)
@@ -3528,7 +3528,7 @@ public sealed class ScanningEngine
 
         try
         {
-            dPersenTotal = (float) nPersecnt / (float) nTotalCount;
+            dPersenTotal = nPersecnt / (float) nTotalCount;
         }
         catch (Exception ex)
         {

@@ -312,7 +312,7 @@ public sealed partial class WebFilter : FilterBase
             stream.Seek(0ul, 0);
         }
 
-        stream.Read((IntPtr)(&nRet), (uint)sizeof(int));
+        stream.Read((IntPtr)(&nRet), sizeof(int));
 
         return nRet;
     }

@@ -45,7 +45,7 @@ public sealed class CustomDbDownloader
         {
             ListOfDownloadDB = new List<cDBUpdate>();
             updator = new DatabaseUpdater();
-            switch (updator.ComputeUpdateStatus(ref ListOfDownloadDB, (DefinitionsVersion) null))
+            switch (updator.ComputeUpdateStatus(ref ListOfDownloadDB, null))
             {
                 case UpdateStatus3.UpdateAvailable:
                 case UpdateStatus3.OnlyEngineUpdate:

@@ -49,7 +49,7 @@ public sealed class DatabaseUpdater
 			UpdateStartingHandler value = (UpdateStartingHandler)System.Delegate.Combine(next, e);
 			obj = System.Threading.Interlocked.CompareExchange<UpdateStartingHandler>(ref this.DatabaseUpdateCheckStatus, value, next);
 		}
-		while ((object)obj != (object)next);
+		while (obj != (object)next);
 	}
 
 	public void RemoveUpdateStarting(UpdateStartingHandler e)
@@ -62,7 +62,7 @@ public sealed class DatabaseUpdater
 			UpdateStartingHandler value = (UpdateStartingHandler)System.Delegate.Remove(next, e);
 			obj = System.Threading.Interlocked.CompareExchange<UpdateStartingHandler>(ref this.DatabaseUpdateCheckStatus, value, next);
 		}
-		while ((object)obj != (object)next);
+		while (obj != (object)next);
 	}
 
 	public void AddUpdateCompleted(UpdateCompletedHandler e)
@@ -75,7 +75,7 @@ public sealed class DatabaseUpdater
 			UpdateCompletedHandler value = (UpdateCompletedHandler)System.Delegate.Combine(finish, e);
 			obj = System.Threading.Interlocked.CompareExchange<UpdateCompletedHandler>(ref this.DatabaseUpdateCheckStatusFinish, value, finish);
 		}
-		while ((object)obj != (object)finish);
+		while (obj != (object)finish);
 	}
 
 	public void RemoveUpdateCompleted(UpdateCompletedHandler e)
@@ -88,7 +88,7 @@ public sealed class DatabaseUpdater
 			UpdateCompletedHandler value = (UpdateCompletedHandler)System.Delegate.Remove(finish, e);
 			obj = System.Threading.Interlocked.CompareExchange<UpdateCompletedHandler>(ref this.DatabaseUpdateCheckStatusFinish, value, finish);
 		}
-		while ((object)obj != (object)finish);
+		while (obj != (object)finish);
 	}
 
 	/// <summary>

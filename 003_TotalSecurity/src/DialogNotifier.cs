@@ -191,7 +191,7 @@ public sealed class DialogNotifier
 
                         // oflag is read after the window has closed. In the modeless branch flag
                         // stays at its default.
-                        flag = (NotifyResult)tnc.oflag;
+                        flag = tnc.oflag;
                     }
                     else
                     {
@@ -326,7 +326,7 @@ public sealed class DialogNotifier
                     {
                         ancNn.ShowDialog();
 
-                        flag = (NotifyResult)ancNNc.oflag;
+                        flag = ancNNc.oflag;
                     }
                     else
                     {

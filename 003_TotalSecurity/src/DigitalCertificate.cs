@@ -277,36 +277,36 @@ public sealed class DigitalCertificate
                     SetVerified(true);
                     break;
 
-                case (uint)0x800B0100:
+                case 0x800B0100:
                     strMessage = "The file is not signed.";
                     // The file is not signed.
                     break;
 
-                case (uint)0x800B0111:
+                case 0x800B0111:
                     strMessage = "The signature is present, but specifically disallowed.";
                     break;
 
-                case (uint)0x800B0004:
+                case 0x800B0004:
                     // The signature is present, but not trusted.
                     strMessage = "The signature is present, but not trusted.";
                     break;
 
-                case (uint)0x80096010:
+                case 0x80096010:
                     strMessage = "The digital signature of the object did not verify";
                     //  Trust Failure: The digital signature of the object did not verify.
                     break;
 
-                case (uint)0x80096019:
+                case 0x80096019:
                     // Trust Failure: A certificate's basic constraint extension has not been observed.
                     strMessage = "A certificate's basic constraint extension has not been observed";
                     break;
 
-                case (uint)0x8009601E:
+                case 0x8009601E:
                     // Trust Failure: The certificate does not meet the Authenticode(tm) financial extensions criteria. 
                     strMessage = "The certificate does not meet or contain the Authenticode(tm) financial extensions.";
                     break;
 
-                case (uint)0x800B0101:
+                case 0x800B0101:
                     //A required certificate is not within its validity period when verifying against the current system clock or the timestamp in the signed file.
           
                     strMessage = "A required certificate is not within its validity period when verifying against the current system clock or the timestamp in the signed file.";
@@ -314,305 +314,305 @@ public sealed class DigitalCertificate
                     _fileDigitalSigned = true;
                     break;
 
-                case (uint)0x800B0102:
+                case 0x800B0102:
                     // The validity periods of the certification chain do not nest correctly.
                     strMessage = "The validity periods of the certification chain do not nest correctly.";
                     break;
 
-                case (uint)0x800B0103:
+                case 0x800B0103:
                     // A certificate that can only be used as an end-entity is being used as a CA or visa versa.
                     strMessage = "A certificate that can only be used as an end-entity is being used as a CA or visa versa.";
                     break;
 
-                case (uint)0x800B0104:
+                case 0x800B0104:
                     // A path length constraint in the certification chain has been violated.
                     strMessage = "A path length constraint in the certification chain has been violated.";
                     break;
 
-                case (uint)0x800B0105:
+                case 0x800B0105:
                     // A certificate contains an unknown extension that is marked 'critical'.
                     strMessage = "A certificate contains an unknown extension that is marked 'critical'.";
                     break;
 
-                case (uint)0x800B0106:
+                case 0x800B0106:
                     // A certificate being used for a purpose other than the ones specified by its CA.
                     strMessage = "A certificate being used for a purpose other than the ones specified by its CA.";
                     break;
 
-                case (uint)0x800B0107:
+                case 0x800B0107:
                     strMessage = "A parent of a given certificate in fact did not issue that child certificate.";
                     // A parent of a given certificate in fact did not issue that child certificate.
                     break;
 
-                case (uint)0x800B0108:
+                case 0x800B0108:
                     // A certificate is missing or has an empty value for an important field, such as a subject or issuer name.
                     strMessage = "A certificate is missing or has an empty value for an important field, such as a subject or issuer name.";
                     break;
 
-                case (uint)0x800B0109:
+                case 0x800B0109:
                     // A certificate chain processed, but terminated in a root certificate which is not trusted by the trust provider.
                     strMessage = "A certificate chain processed, but terminated in a root certificate which is not trusted by the trust provider.";
                     break;
 
-                case (uint)0x800B010A:
+                case 0x800B010A:
                     // A certificate chain could not be built to a trusted root authority.
                     strMessage = "A certificate chain could not be built to a trusted root authority.";
                     break;
 
-                case (uint)0x800B010C:
+                case 0x800B010C:
                     // A certificate was explicitly revoked by its issuer.
                     strMessage = "A certificate was explicitly revoked by its issuer.";
                     break;
 
-                case (uint)0x800B010D:
+                case 0x800B010D:
                     // The certification path terminates with the test root which is not trusted with the current policy settings.
                     strMessage = "The certification path terminates with the test root which is not trusted with the current policy settings.";
                     break;
 
-                case (uint)0x800B010E:
+                case 0x800B010E:
                     // The revocation process could not continue - the certificate(s) could not be checked.
                     strMessage = "The revocation process could not continue - the certificate(s) could not be checked.";
                     break;
 
-                case (uint)0x800B010F:
+                case 0x800B010F:
                     // The certificate's CN name does not match the passed value.
                     strMessage = "The certificate's CN name does not match the passed value.";
                     break;
 
-                case (uint)0x800B0110:
+                case 0x800B0110:
                     // The certificate is not valid for the requested usage.
                     strMessage = "The certificate is not valid for the requested usage.";
                     break;
 
-                case (uint)0x800B0112:
+                case 0x800B0112:
                     // A certification chain processed correctly, but one of the CA certificates is not trusted by the policy provider.
                     strMessage = "A certification chain processed correctly, but one of the CA certificates is not trusted by the policy provider.";
                     break;
 
                 // These are certificate chain policy errors
-                case (uint)0x800B0113:
+                case 0x800B0113:
                     // The certificate has invalid policy.
                     strMessage = "The certificate has invalid policy.";
                     break;
 
-                case (uint)0x800B0114:
+                case 0x800B0114:
                     strMessage = "The certificate has an invalid name. The name is not included in the permitted list or is explicitly excluded.";
                     // The certificate has an invalid name. The name is not included in the permitted list or is explicitly excluded.
                     break;
 
                 // Generic trust failure
-                case (uint)0x800B010B:
+                case 0x800B010B:
                     strMessage = "Generic trust failure.";
                     // Generic trust failure.
                     break;
 
                 // System-level errors
-                case (uint)0x80096001:
+                case 0x80096001:
                     strMessage = "A system-level error occurred while verifying trust.";
                     //A system-level error occurred while verifying trust.
                     break;
 
-                case (uint)0x80096002:
+                case 0x80096002:
                     // The certificate for the signer of the message is invalid or not found.
                     strMessage = "The certificate for the signer of the message is invalid or not found.";
                     break;
 
-                case (uint)0x80096003:
+                case 0x80096003:
                     // One of the counter signatures was invalid.
                     strMessage = "One of the counter signatures was invalid.";
                     break;
 
-                case (uint)0x80096004:
+                case 0x80096004:
                     // The signature of the certificate cannot be verified.
                     strMessage = "The signature of the certificate cannot be verified.";
                     break;
 
-                case (uint)0x80096005:
+                case 0x80096005:
                     // The timestamp countersignature could not be verified.
                     strMessage = "The timestamp signature and/or certificate could not be verified or is malformed.";
                     break;
 
-                case (uint)0x800B0003:
+                case 0x800B0003:
                     // The form specified for the subject is not one supported or known by the specified trust provider.
                     strMessage = "The form specified for the subject is not one supported or known by the specified trust provider";
                     break;
 
-                case (uint)0x800B0001:
+                case 0x800B0001:
                     strMessage = "Unknown trust provider.";
                     // Unknown trust provider.
                     break;
 
-                case (uint)0x800B0002:
+                case 0x800B0002:
                     strMessage = "The trust verification action specified is not supported by the specified trust provider.";
                     //  The trust verification action specified is not supported by the specified trust provider.
                     break;
 
-                case (uint)0x80092001:
+                case 0x80092001:
                     strMessage = "The length specified for the output data was insufficient.";
                     //The length specified for the output data was insufficient.
                     break;
 
-                case (uint)0x80092002:
+                case 0x80092002:
                     strMessage = "An error occurred during encode or decode operation.";
                     // An error occurred during encode or decode operation.
                     break;
 
-                case (uint)0x80092003:
+                case 0x80092003:
                     strMessage = "An error occurred while reading or writing to a file.";
                     // An error occurred while reading or writing to a file.
                     break;
 
-                case (uint)0x80092004:
+                case 0x80092004:
                     strMessage = "Cannot find object or property.";
                     // Cannot find object or property.
                     break;
 
-                case (uint)0x80092005:
+                case 0x80092005:
                     strMessage = "The object or property already exists.";
                     // The object or property already exists.
                     break;
 
-                case (uint)0x80092006:
+                case 0x80092006:
                     strMessage = "No provider was specified for the store or object.";
                     // No provider was specified for the store or object.
                     break;
 
-                case (uint)0x80092007:
+                case 0x80092007:
                     strMessage = "The specified certificate is self signed.";
                     // The specified certificate is self signed.
                     break;
 
-                case (uint)0x80092008:
+                case 0x80092008:
                     strMessage = "The previous certificate or CRL context was deleted.";
                     // The previous certificate or CRL context was deleted.
                     break;
 
-                case (uint)0x80092009:
+                case 0x80092009:
                     strMessage = "Cannot find the requested object.";
                     // Cannot find the requested object.
                     break;
 
-                case (uint)0x8009200A:
+                case 0x8009200A:
                     strMessage = "The certificate does not have a property that references a private key.";
                     // The certificate does not have a property that references a private key.
                     break;
 
-                case (uint)0x8009200B:
+                case 0x8009200B:
                     strMessage = "Cannot find the certificate and private key for decryption.";
                     // Cannot find the certificate and private key for decryption.
                     break;
 
-                case (uint)0x8009200C:
+                case 0x8009200C:
                     strMessage = "Cannot find the certificate and private key to use for decryption.";
                     // Cannot find the certificate and private key to use for decryption.
                     break;
 
-                case (uint)0x8009200D:
+                case 0x8009200D:
                     strMessage = "Not a cryptographic message or the cryptographic message is not formatted correctly.";
                     // Not a cryptographic message or the cryptographic message is not formatted correctly.
                     break;
 
-                case (uint)0x8009200E:
+                case 0x8009200E:
                     strMessage = "The signed cryptographic message does not have a signer for the specified signer index.";
                     // The signed cryptographic message does not have a signer for the specified signer index.
                     break;
 
-                case (uint)0x8009200F:
+                case 0x8009200F:
                     strMessage = "Final closure is pending until additional frees or closes.";
                     // Final closure is pending until additional frees or closes.
                     break;
 
-                case (uint)0x80092010:
+                case 0x80092010:
                     strMessage = "The certificate is revoked.";
                     // The certificate is revoked.
                     break;
 
-                case (uint)0x80092011:
+                case 0x80092011:
                     strMessage = "No Dll or exported function was found to verify revocation.";
                     // No Dll or exported function was found to verify revocation.
                     break;
 
-                case (uint)0x80092012:
+                case 0x80092012:
                     strMessage = "The revocation function was unable to check revocation for the certificate.";
                     // The revocation function was unable to check revocation for the certificate.
                     break;
 
-                case (uint)0x80092013:
+                case 0x80092013:
                     strMessage = "The revocation function was unable to check revocation because the revocation server was offline.";
                     // The revocation function was unable to check revocation because the revocation server was offline.
                     break;
 
-                case (uint)0x80092014:
+                case 0x80092014:
                     strMessage = "The certificate is not in the revocation server's database.";
                     // The certificate is not in the revocation server's database.
                     break;
 
-                case (uint)0x80092020:
+                case 0x80092020:
                     strMessage = "The string contains a non-numeric character.";
                     // The string contains a non-numeric character.
                     break;
 
-                case (uint)0x80092021:
+                case 0x80092021:
                     strMessage = "The string contains a non-printable character.";
                     // The string contains a non-printable character.
                     break;
 
-                case (uint)0x80092022:
+                case 0x80092022:
                     strMessage = "The string contains a character not in the 7 bit ASCII character set.";
                     // The string contains a character not in the 7 bit ASCII character set.
                     break;
 
-                case (uint)0x80092023:
+                case 0x80092023:
                     strMessage = "The string contains an invalid X500 name attribute key, oid, value or delimiter.";
                     // The string contains an invalid X500 name attribute key, oid, value or delimiter.
                     break;
 
-                case (uint)0x80092024:
+                case 0x80092024:
                     strMessage = "The dwValueType for the CERT_NAME_VALUE is not one of the character strings. Most likely it is either a CERT_RDN_ENCODED_BLOB or CERT_TDN_OCTED_STRING.";
                     // The dwValueType for the CERT_NAME_VALUE is not one of the character strings.  Most likely it is either a CERT_RDN_ENCODED_BLOB or CERT_TDN_OCTED_STRING.
                     break;
 
-                case (uint)0x80092025:
+                case 0x80092025:
                     strMessage = "The Put operation cannot continue. The file needs to be resized. However, there is already a signature present. A complete signing operation must be done.";
                     //The Put operation cannot continue.  The file needs to be resized.  However, there is already a signature present.  A complete signing operation must be done.
                     break;
 
-                case (uint)0x80092026:
+                case 0x80092026:
                     strMessage = "CRYPT_E_SECURITY_SETTINGS - The hash representing the subject or the publisher wasn't explicitly trusted by the admin and admin policy has disabled user trust. No signature, publisher or timestamp errors.";
                     // The hash representing the subject or the publisher wasn't explicitly trusted by the admin and admin policy has disabled user trust.
                     break;
 
-                case (uint)0x80092027:
+                case 0x80092027:
                     strMessage = "No DLL or exported function was found to verify subject usage.";
                     // No DLL or exported function was found to verify subject usage.
                     break;
 
-                case (uint)0x80092028:
+                case 0x80092028:
                     strMessage = "The called function was unable to do a usage check on the subject.";
                     // The called function was unable to do a usage check on the subject.
                     break;
 
-                case (uint)0x80092029:
+                case 0x80092029:
                     strMessage = "Since the server was offline, the called function was unable to complete the usage check.";
                     // Since the server was offline, the called function was unable to complete the usage check.
                     break;
 
-                case (uint)0x8009202A:
+                case 0x8009202A:
                     strMessage = "The subject was not found in a Certificate Trust List (CT)";
                     //The subject was not found in a Certificate Trust List (CT).
                     break;
 
-                case (uint)0x8009202B:
+                case 0x8009202B:
                     strMessage = "None of the signers of the cryptographic message or certificate trust list is trusted.";
                     //None of the signers of the cryptographic message or certificate trust list is trusted.
                     break;
 
-                case (uint)0x8009202C:
+                case 0x8009202C:
                     strMessage = "The public key's algorithm parameters are missing.";
                     // The public key's algorithm parameters are missing.
                     break;
 
-                case (uint)0x80093000:
+                case 0x80093000:
                     strMessage = "OSS Certificate encode/decode error code base See asn1code.h for a definition of the OSS runtime errors. The OSS error values are offset by CRYPT_E_OSS_ERROR.";
                     // OSS Certificate encode/decode error code base  See asn1code.h for a definition of the OSS runtime errors.  The OSS error values are offset by CRYPT_E_OSS_ERROR.
                     break;

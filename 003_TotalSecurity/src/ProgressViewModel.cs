@@ -92,7 +92,7 @@ public sealed class ProgressViewModel : INotifyPropertyChanged
     {
         get
         {
-            return (((int) this._progressValue) + " %");
+            return (_progressValue + " %");
         }
     }
 

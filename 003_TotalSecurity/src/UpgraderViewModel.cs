@@ -580,7 +580,7 @@ public sealed partial class UpgraderViewModel : TotalSecurityEngine.Data.Propert
     /// </summary>
     private static void MinimizeMainWindow()
 	{
-		((MainWindowViewModel)((FrameworkElement)App.mainWindow).DataContext).MinimizeToTray(true);
+		((MainWindowViewModel)App.mainWindow.DataContext).MinimizeToTray(true);
 	}
 
     private sealed partial class UpgradeContext

@@ -665,7 +665,7 @@ namespace TotalSecurityEngine.Settings
                 RegionCatalog.SetRegistryValue<int>("playsound", System.Convert.ToInt32(PlaySound), RegistryValueKind.DWord);
 
                 RegionCatalog.SetRegistryValue<string>("langcode", CurrentLanguage.GetTitle(), RegistryValueKind.String);
-                RegionCatalog.SetRegistryValue<int>("langid", Convert.ToInt32((object)CurrentLanguage.GetKind()), RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<int>("langid", Convert.ToInt32(CurrentLanguage.GetKind()), RegistryValueKind.DWord);
 
                 Registry.SetValue(RegionCatalog.GetRegistryKeyPath(), "langcode", CurrentLanguage.GetTitle(), RegistryValueKind.String);
 

@@ -231,7 +231,7 @@ namespace TotalSecurity.Views
                 // other type throws in the cast, and the exception is only logged below.
                 if (AppHost.IsPlanScreenEnabled())
                 {
-                    ((MainWindowViewModel)((System.Windows.FrameworkElement)App.mainWindow).DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.ActivateNow, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+                    ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.ActivateNow, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
 
                     DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, new System.Action(() =>
                     {

@@ -33,7 +33,7 @@ namespace TotalSecurity.Views
                 x = f;
                 MainWindowViewModel.FirstStateHandler y = (MainWindowViewModel.FirstStateHandler)Delegate.Combine(x, e);
                 f = Interlocked.CompareExchange(ref this.firstHandlers, y, x);
-            } while ((object)f != (object)x);
+            } while (f != (object)x);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace TotalSecurity.Views
                 x = f;
                 MainWindowViewModel.FirstStateHandler y = (MainWindowViewModel.FirstStateHandler)Delegate.Remove(x, e);
                 f = Interlocked.CompareExchange(ref this.firstHandlers, y, x);
-            } while ((object)f != (object)x);
+            } while (f != (object)x);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace TotalSecurity.Views
                 x = f;
                 MainWindowViewModel.SecondStateHandler y = (MainWindowViewModel.SecondStateHandler)Delegate.Combine(x, e);
                 f = Interlocked.CompareExchange(ref this.secondHandlers, y, x);
-            } while ((object)f != (object)x);
+            } while (f != (object)x);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace TotalSecurity.Views
                 x = f;
                 MainWindowViewModel.SecondStateHandler y = (MainWindowViewModel.SecondStateHandler)Delegate.Remove(x, e);
                 f = Interlocked.CompareExchange(ref this.secondHandlers, y, x);
-            } while ((object)f != (object)x);
+            } while (f != (object)x);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace TotalSecurity.Views
                 x = f;
                 MainWindowViewModel.ThirdStateHandler y = (MainWindowViewModel.ThirdStateHandler)Delegate.Combine(x, e);
                 f = Interlocked.CompareExchange(ref this.thirdHandlers, y, x);
-            } while ((object)f != (object)x);
+            } while (f != (object)x);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace TotalSecurity.Views
                 x = f;
                 MainWindowViewModel.ThirdStateHandler y = (MainWindowViewModel.ThirdStateHandler)Delegate.Remove(x, e);
                 f = Interlocked.CompareExchange(ref this.thirdHandlers, y, x);
-            } while ((object)f != (object)x);
+            } while (f != (object)x);
         }
         #endregion
 

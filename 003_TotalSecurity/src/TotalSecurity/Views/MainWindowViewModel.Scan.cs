@@ -73,7 +73,7 @@ namespace TotalSecurity.Views {
                         wcfCommunicationProgress = null;
                         RegionCatalog.Logger.LogInfo("Successfully Sent QuickScanRunRequest", new object[0]);
                     } else {
-                        RegionCatalog.Logger.LogInfo("QuickScanRunRequest : Error {0}", new object[] { ((object)eErrorCodes2).ToString() });
+                        RegionCatalog.Logger.LogInfo("QuickScanRunRequest : Error {0}", new object[] { eErrorCodes2.ToString() });
                         this.ShowScanFinishScreen();
                     }
                 } else {
@@ -244,7 +244,7 @@ namespace TotalSecurity.Views {
                                 }
                                 // For example, with DelayLoadIfFound = 24 and the install found 10
                                 // hours ago, 10 < 24, so no offer is shown this run.
-                                if (DateTime.Now.Subtract(notifiyShown.GetNextShowDate()).TotalHours < (double)notifier.DelayLoadIfFound) {
+                                if (DateTime.Now.Subtract(notifiyShown.GetNextShowDate()).TotalHours < notifier.DelayLoadIfFound) {
                                     source.Clear();
                                     break;
                                 }

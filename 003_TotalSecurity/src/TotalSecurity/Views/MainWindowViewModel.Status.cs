@@ -167,7 +167,7 @@ namespace TotalSecurity.Views
 						// gives 0, so the panel collapses over 0.2 s.
 						if (grid.ActualWidth == 210.0)
 						{
-							grid.BeginAnimation(FrameworkElement.WidthProperty, new DoubleAnimation((double)((grid.ActualWidth != 0.0) ? 0 : 210), TimeSpan.FromSeconds(0.2)));
+							grid.BeginAnimation(FrameworkElement.WidthProperty, new DoubleAnimation((grid.ActualWidth != 0.0) ? 0 : 210, TimeSpan.FromSeconds(0.2)));
 							SettingsBlurEffect = null;
 							WindowUtils.SetGridsHitTestVisible(true);
 						}

@@ -1013,7 +1013,7 @@ namespace TotalSecurity.Views
 							this.trayTimer.Enabled = false;
 						}
 					}
-					else if (AppHost.IsMinimizedToTray && this.ActiveUserControl != null && ((FrameworkElement)this.ActiveUserControl).Name == "PurchaseNag")
+					else if (AppHost.IsMinimizedToTray && this.ActiveUserControl != null && ActiveUserControl.Name == "PurchaseNag")
 					{
 						this.SetTimersRuntime(ref this.trayTimer, "tossttnext");
 						this.trayTimer.Tag = (int)this.trayTimer.Tag + 1;

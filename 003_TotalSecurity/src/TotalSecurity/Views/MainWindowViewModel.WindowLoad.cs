@@ -541,7 +541,7 @@ namespace TotalSecurity.Views
 						if (AppHost.PlanAction == TotalSecurityEngine.Base.cEnumsAll.DeploymentMode.YesWithLatest)
 						{
 							AppHost.AutoStartUpdate = true;
-							ChangeScreen(cEnumsAll.ScreenAction.Update, false, (object)false);
+							ChangeScreen(cEnumsAll.ScreenAction.Update, false, false);
 						}
 						StartWscTimer();
 					}
@@ -619,7 +619,7 @@ namespace TotalSecurity.Views
 				if (isDriverInstallPending)
 				{
 					AppHost.AutoStartUpdate = true;
-					ChangeScreen(cEnumsAll.ScreenAction.Update, false, (object)false);
+					ChangeScreen(cEnumsAll.ScreenAction.Update, false, false);
 					ShowMainWindow();
 					isDriverInstallPending = false;
 				}
@@ -799,7 +799,7 @@ namespace TotalSecurity.Views
 										return;
 									}
 									AppHost.AutoStartUpdate = true;
-									ChangeScreen(cEnumsAll.ScreenAction.Update, false, (object)false);
+									ChangeScreen(cEnumsAll.ScreenAction.Update, false, false);
 								}
 								else if (App.commandLineArgs.Contains("onlyins"))
 								{

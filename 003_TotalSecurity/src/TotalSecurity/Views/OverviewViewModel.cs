@@ -441,7 +441,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.StartScan));
+        return new DelegateCommand(new Action<object>(this.StartScan));
       }
     }
 
@@ -449,7 +449,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.ShowScreen), new Predicate<object>(this.CanExecuteMenu));
+        return new DelegateCommand(new Action<object>(this.ShowScreen), new Predicate<object>(this.CanExecuteMenu));
       }
     }
 
@@ -457,7 +457,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.StartQScanMain), new Predicate<object>(this.CanExecuteQuickScanMain));
+        return new DelegateCommand(new Action<object>(this.StartQScanMain), new Predicate<object>(this.CanExecuteQuickScanMain));
       }
     }
 
@@ -465,7 +465,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.LoadResult));
+        return new DelegateCommand(new Action<object>(this.LoadResult));
       }
     }
 
@@ -473,7 +473,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.StartFirstScan));
+        return new DelegateCommand(new Action<object>(this.StartFirstScan));
       }
     }
 
@@ -481,7 +481,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.StartUpdate));
+        return new DelegateCommand(new Action<object>(this.StartUpdate));
       }
     }
 
@@ -489,7 +489,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.ShowGeneralSettings));
+        return new DelegateCommand(new Action<object>(this.ShowGeneralSettings));
       }
     }
 
@@ -497,7 +497,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.FixNowMain), new Predicate<object>(this.CanExecuteFixNow));
+        return new DelegateCommand(new Action<object>(this.FixNowMain), new Predicate<object>(this.CanExecuteFixNow));
       }
     }
 
@@ -505,7 +505,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.UpdateShields), new Predicate<object>(this.CanExecuteUpdateShields));
+        return new DelegateCommand(new Action<object>(this.UpdateShields), new Predicate<object>(this.CanExecuteUpdateShields));
       }
     }
 
@@ -513,7 +513,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.ShowNag), new Predicate<object>(this.CanExecuteShowNag));
+        return new DelegateCommand(new Action<object>(this.ShowNag), new Predicate<object>(this.CanExecuteShowNag));
       }
     }
 
@@ -521,7 +521,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.ShowNagUsb), new Predicate<object>(this.CanExecuteShowNagUsb));
+        return new DelegateCommand(new Action<object>(this.ShowNagUsb), new Predicate<object>(this.CanExecuteShowNagUsb));
       }
     }
 
@@ -529,7 +529,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.OpenOnAccessScreen), new Predicate<object>(this.CanExecuteOpenOnAccess));
+        return new DelegateCommand(new Action<object>(this.OpenOnAccessScreen), new Predicate<object>(this.CanExecuteOpenOnAccess));
       }
     }
 
@@ -537,7 +537,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.RecommendedAction), new Predicate<object>(this.CanExecuteRecommendedAction));
+        return new DelegateCommand(new Action<object>(this.RecommendedAction), new Predicate<object>(this.CanExecuteRecommendedAction));
       }
     }
 
@@ -545,7 +545,7 @@ namespace TotalSecurity.Views
     {
       get
       {
-        return (System.Windows.Input.ICommand) new DelegateCommand(new Action<object>(this.ShowRegistrationStatus), new Predicate<object>(this.CanExecuteRegistrationStatus));
+        return new DelegateCommand(new Action<object>(this.ShowRegistrationStatus), new Predicate<object>(this.CanExecuteRegistrationStatus));
       }
     }
 
@@ -557,9 +557,9 @@ namespace TotalSecurity.Views
       try
       {
         if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
-          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Settings, false, (object) null, ProtectionEnums.PageFlags.ACT_APPLICATIONSCREEN, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+          ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Settings, false, null, ProtectionEnums.PageFlags.ACT_APPLICATIONSCREEN, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
         else
-          this.ShowNagForShield((object) null, TotalSecurityEngine.Base.cEnumsAll.ShieldType.ONACCESS);
+          this.ShowNagForShield(null, TotalSecurityEngine.Base.cEnumsAll.ShieldType.ONACCESS);
       }
       catch (System.Exception ex)
       {
@@ -571,7 +571,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        this.ChangeView((object) UiEnums.ScanView.QuickScan, (EventArgs) null);
+        this.ChangeView(UiEnums.ScanView.QuickScan, null);
       }
       catch (System.Exception ex)
       {
@@ -583,7 +583,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowScanResult((object) null);
+        ((MainWindowViewModel)App.mainWindow.DataContext).ShowScanResult(null);
       }
       catch (System.Exception ex)
       {
@@ -596,9 +596,9 @@ namespace TotalSecurity.Views
       try
       {
         if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
-          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StartFirstScan((object) null);
+          ((MainWindowViewModel)App.mainWindow.DataContext).StartFirstScan(null);
         else
-          this.ShowNag((object) null);
+          this.ShowNag(null);
       }
       catch (System.Exception ex)
       {
@@ -613,7 +613,7 @@ namespace TotalSecurity.Views
         // Convert.ToString turns a null parameter into an empty string before ddl parses it into a
         // screen action.
         WindowUtils.CloseTrayNotifierWindows();
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeScreen(EnumIterators.ParseEnum<TotalSecurityEngine.Base.cEnumsAll.ScreenAction>(System.Convert.ToString(e)), false, (object) null, ProtectionEnums.PageFlags.ACT_NONE, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+        ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(EnumIterators.ParseEnum<TotalSecurityEngine.Base.cEnumsAll.ScreenAction>(System.Convert.ToString(e)), false, null, ProtectionEnums.PageFlags.ACT_NONE, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
       }
       catch (System.Exception ex)
       {
@@ -625,7 +625,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StartScanByType((object) null);
+        ((MainWindowViewModel)App.mainWindow.DataContext).StartScanByType(null);
       }
       catch (System.Exception ex)
       {
@@ -637,7 +637,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        ((MainWindowViewModel)((FrameworkElement)App.mainWindow).DataContext).StartUpdateOnly((object)null);
+        ((MainWindowViewModel)App.mainWindow.DataContext).StartUpdateOnly(null);
       }
       catch (System.Exception ex)
       {
@@ -649,7 +649,7 @@ namespace TotalSecurity.Views
     {
       try
       {
-        ((MainWindowViewModel)((FrameworkElement)App.mainWindow).DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Settings, false, (object)null, ProtectionEnums.PageFlags.ACT_APPLICATIONSCREEN, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+        ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Settings, false, null, ProtectionEnums.PageFlags.ACT_APPLICATIONSCREEN, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
       }
       catch (System.Exception ex)
       {
@@ -682,9 +682,9 @@ namespace TotalSecurity.Views
               if (f > 0)
               {
                 if (f == 1)
-                  this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_SUBTRIAL"), (object) f);
+                  this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_SUBTRIAL"), f);
                 else
-                  this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_SUBTRIAL"), (object) f);
+                  this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_SUBTRIAL"), f);
               }
               else
                 this.OSName = StringResources.GetString("IDS_PRODUCT_SUBSEXPIRED_DES");
@@ -692,22 +692,22 @@ namespace TotalSecurity.Views
             else if (f > 0)
             {
               if (f == 1)
-                this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_FREETRIAL"), (object) f);
+                this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_FREETRIAL"), f);
               else
-                this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_FREETRIAL"), (object) f);
+                this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_FREETRIAL"), f);
             }
             else
-              this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+              this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
           }
           else if (f > 0)
           {
             if (f == 1)
-              this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_TRIAL"), (object) f);
+              this.OSName = string.Format(StringResources.GetString("IDS_INFECTION_TRIAL"), f);
             else
-              this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_TRIAL"), (object) f);
+              this.OSName = string.Format(StringResources.GetString("IDS_INFECTIONS_TRIAL"), f);
           }
           else
-            this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+            this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
           // For unregistered users this replaces the yellow set above, so any infection count
           // above zero shows red.
           if (f > 0)
@@ -719,63 +719,63 @@ namespace TotalSecurity.Views
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.NO_DB;
-          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) days);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), days);
         }
         else if (f > 0)
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionFoundRed;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.ITEM_FOUND;
-          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
         }
         else if (this.IsDatabaseUpdateAvailable())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.NO_DB;
-          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) days);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), days);
         }
         else if (this.IsProtectionOutDated(ref days))
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.DB_OUTDATED;
-          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) days);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), days);
           AppGlobals.Config.ExecuteWscCommand();
         }
         else if (!e)
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.ONACCESS_OFF;
-          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
         }
         else if (!RegionCatalog.Settings.FireWallOn && !this.IsFreeTrialUser())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.FIREWALL_OFF;
-          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
         }
         else if (!RegionCatalog.Settings.oUpdateSettings.AutoUpdate && !this.IsFreeTrialUser())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.DBPROTECTION;
-          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
         }
         else if (!this.IsScanCompleted())
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionYellow;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.QUICKSCAN;
-          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+          this.OSName = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
           this.MainButtonText = StringResources.GetString("IDS_SCANNOW");
         }
         else
         {
           this.eInfectionStatus = ProtectionEnums.WebProtectionState.InfectionNotFoundGreen;
           this.oProductStatus = ProtectionEnums.ProtectionAlert.SECURE;
-          string str = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+          string str = string.Format(StringResources.GetString(EnumHelper.GetText<AlternateValueAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
           cLastScanSettings lastScanDetails = RegionCatalog.Settings.GetLastScanDetails();
           // The LocalizedString text is used only when the last scan had at least one error and
           // every error equals the cleaned plus excluded items. A null result keeps the default
           // text.
           if (lastScanDetails != null && lastScanDetails.TotalErrorCount >= 1 && lastScanDetails.TotalErrorCount == lastScanDetails.CleanTotalCount + lastScanDetails.ExcludeCount)
-            str = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+            str = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
           this.OSName = str;
           this.MainButtonText = StringResources.GetString("IDS_SCANNOW");
         }
@@ -784,12 +784,12 @@ namespace TotalSecurity.Views
         if (this.oProductStatus == ProtectionEnums.ProtectionAlert.ITEM_FOUND)
         {
           if (f == 1)
-            this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), (object) f);
+            this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<LocalizedStringAttribute>(this.oProductStatus)), f);
           else
-            this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<StringValueAttribute>(this.oProductStatus)), (object) f);
+            this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<StringValueAttribute>(this.oProductStatus)), f);
         }
         else
-          this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<StringValueAttribute>(this.oProductStatus)), (object) AppHost.HardwareDetails.DisplayOS);
+          this.TitleStatus = string.Format(StringResources.GetString(EnumHelper.GetText<StringValueAttribute>(this.oProductStatus)), AppHost.HardwareDetails.DisplayOS);
         // Centres TitleStatus in a field about 28 characters wide. For a 20-character title the
         // shortfall is 8, so it is padded left to 24 and right to 28. For 21 characters the
         // shortfall is 7, and 7 / 2 rounds down to 3, so the result is 24 then 27 wide. Titles of
@@ -799,11 +799,11 @@ namespace TotalSecurity.Views
           int num1 = 28 - this.TitleStatus.Length;
           int num2 = num1 / 2 + this.TitleStatus.Length;
           int num3 = num1 / 2 + num2;
-          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).statusLabel.Text = this.TitleStatus.PadLeft(num2).PadRight(num3);
+          ((MainWindowViewModel)App.mainWindow.DataContext).statusLabel.Text = this.TitleStatus.PadLeft(num2).PadRight(num3);
         }
         else
-          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).statusLabel.Text = this.TitleStatus;
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeShellSize();
+          ((MainWindowViewModel)App.mainWindow.DataContext).statusLabel.Text = this.TitleStatus;
+        ((MainWindowViewModel)App.mainWindow.DataContext).ChangeShellSize();
         AppHost.InfectionStatus = (int) this.eInfectionStatus;
         this.LoadDbVersion();
       }
@@ -827,7 +827,7 @@ namespace TotalSecurity.Views
         string set = RegionCatalog.GetRegistryValue<string>("protupdatedate", string.Empty);
         if (!string.IsNullOrEmpty(set))
         {
-          DateTime dateTime = System.DateTime.ParseExact(set, "MM-dd-yyyy", (IFormatProvider) RegionCatalog.DateCulture);
+          DateTime dateTime = System.DateTime.ParseExact(set, "MM-dd-yyyy", RegionCatalog.DateCulture);
           // Both sides are dates at midnight, so TotalDays is a whole number. A future stored date
           // gives a negative count, which never exceeds the threshold.
           int int32 = System.Convert.ToInt32(System.DateTime.Now.Date.Subtract(dateTime.Date).TotalDays);
@@ -889,7 +889,7 @@ namespace TotalSecurity.Views
         {
           case ProtectionEnums.ProtectionAlert.DB_OUTDATED:
           case ProtectionEnums.ProtectionAlert.NO_DB:
-            ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Update, false, (object) null, ProtectionEnums.PageFlags.ACT_NONE, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+            ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Update, false, null, ProtectionEnums.PageFlags.ACT_NONE, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
             break;
           case ProtectionEnums.ProtectionAlert.DBPROTECTION:
             // The switch is set before the worker starts because the worker reads
@@ -897,31 +897,31 @@ namespace TotalSecurity.Views
             // first. RunWorkerAsync on a busy worker throws InvalidOperationException, and the
             // catch below logs it.
             this.IsAllowLiveUpdate = true;
-            this.ShieldsWorker.RunWorkerAsync((object) TotalSecurityEngine.Base.cEnumsAll.ShieldType.LIVEUPDATE);
+            this.ShieldsWorker.RunWorkerAsync(cEnumsAll.ShieldType.LIVEUPDATE);
             break;
           case ProtectionEnums.ProtectionAlert.ITEM_FOUND:
-            this.ChangeView((object) UiEnums.UiCommand.LoadResult, (EventArgs) null);
+            this.ChangeView(UiEnums.UiCommand.LoadResult, null);
             break;
           case ProtectionEnums.ProtectionAlert.ONACCESS_OFF:
             this.IsAllowOnAccess = true;
-            this.ShieldsWorker.RunWorkerAsync((object) TotalSecurityEngine.Base.cEnumsAll.ShieldType.ONACCESS);
+            this.ShieldsWorker.RunWorkerAsync(cEnumsAll.ShieldType.ONACCESS);
             break;
           case ProtectionEnums.ProtectionAlert.PRODUCT_EXPIRED:
             // All three upgrade entry points set UpgradeShowSource to their own source value before calling OpenBuyNow:
             // FixNow, Recommended and Status.
             AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewFixNow;
-            AppHost.OpenBuyNow((object) null);
+            AppHost.OpenBuyNow(null);
             break;
           case ProtectionEnums.ProtectionAlert.FIREWALL_OFF:
             // This toggles the switch rather than forcing it on. The worker then applies whichever
             // value results.
             this.IsAllowFireWall = !this.IsAllowFireWall;
-            this.ShieldsWorker.RunWorkerAsync((object) TotalSecurityEngine.Base.cEnumsAll.ShieldType.FIREWALL);
+            this.ShieldsWorker.RunWorkerAsync(cEnumsAll.ShieldType.FIREWALL);
             break;
           case ProtectionEnums.ProtectionAlert.SCAN_PENDING:
           case ProtectionEnums.ProtectionAlert.QUICKSCAN:
           case ProtectionEnums.ProtectionAlert.SECURE:
-            this.StartQScanMain((object) null);
+            this.StartQScanMain(null);
             break;
         }
       }
@@ -937,7 +937,7 @@ namespace TotalSecurity.Views
       try
       {
         // Only a stored value of exactly 1 counts as an update being available.
-        if ((int) RegionCatalog.GetRegistryValue<short>("dbavailable", (short) 0) == 1)
+        if (RegionCatalog.GetRegistryValue<short>("dbavailable", 0) == 1)
           flag = true;
       }
       catch (System.Exception ex)
@@ -998,7 +998,7 @@ namespace TotalSecurity.Views
         // true. The Revert methods always pass false.
         if (e is bool)
           flag = (bool) e;
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowActivationNag((object) flag, f);
+        ((MainWindowViewModel)App.mainWindow.DataContext).ShowActivationNag(flag, f);
       }
       catch (System.Exception ex)
       {
@@ -1135,14 +1135,14 @@ namespace TotalSecurity.Views
           AppHost.IsWebScanRunning = false;
         if (this.ShowNotices)
         {
-          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
+          ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
           this.IsHitVisableButton = true;
-          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = true;
+          ((MainWindowViewModel)App.mainWindow.DataContext).FirewallViewModel.IsHitVisableButton = true;
         }
         // This reset limits a caller's ShowNotices = false to a single run.
         this.ShowNotices = true;
         if (f.Result is bool && (bool) f.Result)
-          ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Update, false, (object) null, ProtectionEnums.PageFlags.ACT_NONE, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
+          ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(TotalSecurityEngine.Base.cEnumsAll.ScreenAction.Update, false, null, ProtectionEnums.PageFlags.ACT_NONE, ProtectionEnums.PageOptions.OVERVIEW, TotalSecurityEngine.Base.cEnumsAll.ScreenId.PlanScreen, TotalSecurityEngine.Base.cEnums.DiscountLevel.Unknown);
         MemoryTrimmer.TrimMemory();
       }
       catch (System.Exception ex)
@@ -1194,9 +1194,9 @@ namespace TotalSecurity.Views
       {
         if (!AppHost.IsShieldsBusy && !AppHost.IsFirewallBusy)
           AppHost.IsWebScanRunning = false;
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
+        ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
         this.IsHitVisableButton = true;
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = true;
+        ((MainWindowViewModel)App.mainWindow.DataContext).FirewallViewModel.IsHitVisableButton = true;
         MemoryTrimmer.TrimMemory();
       }
       catch (System.Exception ex)
@@ -1217,19 +1217,19 @@ namespace TotalSecurity.Views
           {
             // A missing "NS" or "VV" key gives the default pair, whose Value is null.
             // string.Format writes null as empty, so the label then shows no value.
-            this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_NO_SIGNATURE"), (object) dbVersion.Where<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (e => e.Key == "NS")).FirstOrDefault<KeyValuePair<string, string>>().Value);
-            this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_DATABASE_VERSION"), (object) dbVersion.Where<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (e => e.Key == "VV")).FirstOrDefault<KeyValuePair<string, string>>().Value);
+            this.sNoofSignature = string.Format("{0} <b>{1}<b>", StringResources.GetString("IDS_NO_SIGNATURE"), dbVersion.Where(e => e.Key == "NS").FirstOrDefault().Value);
+            this.sDbVersion = string.Format("{0} <b>{1}<b>", StringResources.GetString("IDS_DATABASE_VERSION"), dbVersion.Where(e => e.Key == "VV").FirstOrDefault().Value);
           }
           else
           {
-            this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_NO_SIGNATURE"), (object) StringResources.GetString("IDS_OUT_OF_DATE"));
-            this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_DATABASE_VERSION"), (object) StringResources.GetString("IDS_OUT_OF_DATE"));
+            this.sNoofSignature = string.Format("{0} <b>{1}<b>", StringResources.GetString("IDS_NO_SIGNATURE"), StringResources.GetString("IDS_OUT_OF_DATE"));
+            this.sDbVersion = string.Format("{0} <b>{1}<b>", StringResources.GetString("IDS_DATABASE_VERSION"), StringResources.GetString("IDS_OUT_OF_DATE"));
           }
         }
         else
         {
-          this.sNoofSignature = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_NO_SIGNATURE"), (object) StringResources.GetString("IDS_OUT_OF_DATE"));
-          this.sDbVersion = string.Format("{0} <b>{1}<b>", (object) StringResources.GetString("IDS_DATABASE_VERSION"), (object) StringResources.GetString("IDS_OUT_OF_DATE"));
+          this.sNoofSignature = string.Format("{0} <b>{1}<b>", StringResources.GetString("IDS_NO_SIGNATURE"), StringResources.GetString("IDS_OUT_OF_DATE"));
+          this.sDbVersion = string.Format("{0} <b>{1}<b>", StringResources.GetString("IDS_DATABASE_VERSION"), StringResources.GetString("IDS_OUT_OF_DATE"));
         }
       }
       catch (System.Exception ex)
@@ -1280,14 +1280,14 @@ namespace TotalSecurity.Views
           // Convert.ToInt32 turns a null count into 0. A non-numeric count throws, is logged, and
           // no action runs.
           if (System.Convert.ToInt32(this.InfectionFound) == 0)
-            this.StartQScanMain((object) null);
+            this.StartQScanMain(null);
           else
-            this.LoadResult((object) null);
+            this.LoadResult(null);
         }
         else
         {
           AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewRecommended;
-          AppHost.OpenBuyNow((object) null);
+          AppHost.OpenBuyNow(null);
         }
       }
       catch (System.Exception ex)
@@ -1301,7 +1301,7 @@ namespace TotalSecurity.Views
       try
       {
         AppHost.UpgradeShowSource = TotalSecurityEngine.Base.cEnumsAll.PromptOrigin.From_OverViewStatus;
-        AppHost.OpenBuyNow((object) null);
+        AppHost.OpenBuyNow(null);
       }
       catch (System.Exception ex)
       {
@@ -1403,8 +1403,8 @@ namespace TotalSecurity.Views
     /// </summary>
     private void ShowUpdateLoader()
     {
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = false;
+      ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
+      ((MainWindowViewModel)App.mainWindow.DataContext).FirewallViewModel.IsHitVisableButton = false;
       this.IsHitVisableButton = false;
     }
 
@@ -1414,12 +1414,12 @@ namespace TotalSecurity.Views
     private void RevertOnAccessAndShowNag()
     {
       this.IsAllowOnAccess = false;
-      this.ShowNagForShield((object) false, this.oShields);
+      this.ShowNagForShield(false, this.oShields);
     }
 
     private static void EnableOnAccess()
     {
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).OnAccessEnableDisable(true);
+      ((MainWindowViewModel)App.mainWindow.DataContext).OnAccessEnableDisable(true);
     }
 
     /// <summary>
@@ -1429,7 +1429,7 @@ namespace TotalSecurity.Views
     {
       this.IsAllowFireWall = false;
       RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
-      this.ShowNagForShield((object) false, this.oShields);
+      this.ShowNagForShield(false, this.oShields);
     }
 
     private void EnableFirewallSwitch()
@@ -1445,7 +1445,7 @@ namespace TotalSecurity.Views
 
     private static void StopFirewall()
     {
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StopFirewall();
+      ((MainWindowViewModel)App.mainWindow.DataContext).StopFirewall();
     }
 
     private void DisableFirewallSwitch()
@@ -1456,37 +1456,37 @@ namespace TotalSecurity.Views
     private void ApplyFirewallSetting()
     {
       RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.LoadApplications();
+      ((MainWindowViewModel)App.mainWindow.DataContext).FirewallViewModel.LoadApplications();
     }
 
     private void RevertLiveUpdateAndShowNag()
     {
       this.IsAllowLiveUpdate = false;
-      this.ShowNagForShield((object) false, this.oShields);
+      this.ShowNagForShield(false, this.oShields);
     }
 
     private void RevertUsbAndShowNag()
     {
       this.IsAllowUSBProtection = false;
-      this.ShowNagForShield((object) false, this.oShields);
+      this.ShowNagForShield(false, this.oShields);
     }
 
     private void ApplyUsbSetting()
     {
       RegionCatalog.Settings.UsbProtectionOn = this.IsAllowUSBProtection;
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ScanSettingsControl.IsAllowUSBProtection = this.IsAllowUSBProtection;
+      ((MainWindowViewModel)App.mainWindow.DataContext).ScanSettingsControl.IsAllowUSBProtection = this.IsAllowUSBProtection;
     }
 
     private static void ApplyAllShieldSettings()
     {
       RegionCatalog.Settings.SetAllShieldSettings();
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).SetWebProtectionVisibility(AppHost.WebProtectionVisibility);
+      ((MainWindowViewModel)App.mainWindow.DataContext).SetWebProtectionVisibility(AppHost.WebProtectionVisibility);
     }
 
     private void ShowStartLoader()
     {
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.IsHitVisableButton = false;
+      ((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(true, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
+      ((MainWindowViewModel)App.mainWindow.DataContext).FirewallViewModel.IsHitVisableButton = false;
       this.IsHitVisableButton = false;
     }
 
@@ -1498,7 +1498,7 @@ namespace TotalSecurity.Views
       RegionCatalog.Settings.OnAccessOn = this.IsAllowOnAccess;
       bool flag = RegionCatalog.Settings.SetActiveProtectionSettings();
       if (flag)
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).OnAccessEnableDisable(true);
+        ((MainWindowViewModel)App.mainWindow.DataContext).OnAccessEnableDisable(true);
       this.IsAllowFireWall = true;
     }
 
@@ -1515,23 +1515,23 @@ namespace TotalSecurity.Views
       this.IsAllowOnAccess = false;
       // OnAccessOn must be written before SetActiveProtectionSettings reads it.
       RegionCatalog.Settings.OnAccessOn = this.IsAllowOnAccess;
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ApplyOnAccessState(false);
+      ((MainWindowViewModel)App.mainWindow.DataContext).ApplyOnAccessState(false);
       if (RegionCatalog.Settings.SetActiveProtectionSettings())
-        ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).OnAccessEnableDisable(true);
+        ((MainWindowViewModel)App.mainWindow.DataContext).OnAccessEnableDisable(true);
     }
 
     private void ApplyDisabledShields()
     {
       RegionCatalog.Settings.FireWallOn = this.IsAllowFireWall;
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StopFirewall();
+      ((MainWindowViewModel)App.mainWindow.DataContext).StopFirewall();
       RegionCatalog.Settings.InsertFirewallLog(string.Empty, cEnums.FirewallOperation.FIREWALL_OFF_STATUS);
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).FirewallViewModel.LoadApplications();
+      ((MainWindowViewModel)App.mainWindow.DataContext).FirewallViewModel.LoadApplications();
       RegionCatalog.Settings.AutoUpdate = this.IsAllowLiveUpdate;
       RegionCatalog.Settings.UsbProtectionOn = this.IsAllowUSBProtection;
       RegionCatalog.Settings.SetAllShieldSettings();
       RegionCatalog.Settings.UsbProtectionOn = false;
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ScanSettingsControl.IsAllowUSBProtection = false;
-      ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ScanSettingsControl.IsRegisteredVersion = false;
+      ((MainWindowViewModel)App.mainWindow.DataContext).ScanSettingsControl.IsAllowUSBProtection = false;
+      ((MainWindowViewModel)App.mainWindow.DataContext).ScanSettingsControl.IsRegisteredVersion = false;
       // IsAllowOnAccess is false by now because DisableShieldSwitches ran first, so auto update in
       // the update settings is saved as off.
       RegionCatalog.Settings.oUpdateSettings.AutoUpdate = this.IsAllowOnAccess;
@@ -1557,12 +1557,12 @@ namespace TotalSecurity.Views
 
       public void ApplyOnAccess()
       {
-        this.ErrorCode = ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).ApplyOnAccessState(this.Context.Owner.IsAllowOnAccess);
+        this.ErrorCode = ((MainWindowViewModel)App.mainWindow.DataContext).ApplyOnAccessState(this.Context.Owner.IsAllowOnAccess);
       }
 
       public void StartFirewall()
       {
-        this.ErrorCode = ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StartFirewall();
+        this.ErrorCode = ((MainWindowViewModel)App.mainWindow.DataContext).StartFirewall();
       }
     }
 
@@ -1580,7 +1580,7 @@ namespace TotalSecurity.Views
 
       public void StartFirewall()
       {
-        this.ErrorCode = ((MainWindowViewModel) ((FrameworkElement) App.mainWindow).DataContext).StartFirewall();
+        this.ErrorCode = ((MainWindowViewModel)App.mainWindow.DataContext).StartFirewall();
       }
 
       public void SaveShieldSettings()

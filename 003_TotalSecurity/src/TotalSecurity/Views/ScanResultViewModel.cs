@@ -263,7 +263,7 @@ namespace TotalSecurity.Views
             {
                 DispatcherHelper.Invoke(System.Windows.Application.Current.Dispatcher, () =>
                 {
-                    ((MainWindowViewModel)((FrameworkElement)App.mainWindow).DataContext).LoadLastScanResult();
+                    ((MainWindowViewModel)App.mainWindow.DataContext).LoadLastScanResult();
                 });
             }
             catch (Exception ex)

@@ -26,7 +26,7 @@ namespace TotalSecurity.Views {
         {
             Storyboard storyboard = null;
             try {
-                Point position = e.GetPosition (SliderCanvas as IInputElement);
+                Point position = e.GetPosition (SliderCanvas);
                 if (position.X >= 32 && position.X <= 249) {
                     (base.DataContext as ScanTypeViewModel).FooterIcon = "G";
                     (base.DataContext as ScanTypeViewModel).FooterTitle = StringResources.GetString ("IDS_SCANTYPE_TITLE2");
@@ -116,7 +116,7 @@ namespace TotalSecurity.Views {
             Storyboard storyboard = null;
             try
             {
-                Point position = e.GetPosition(SliderCanvas as IInputElement);
+                Point position = e.GetPosition(SliderCanvas);
                 if (position.X >= 8 && position.X <= 271)
                 {
                     if ((base.DataContext as ScanTypeViewModel).oScanType == TotalSecurityEngine.Base.cEnums.eScanCategory.QuickScan)

@@ -193,11 +193,11 @@ namespace TotalSecurity.Views
 				// updated.
 				if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
 				{
-					this.ShowNag((object)null);
+					this.ShowNag(null);
 				}
 				else if (this.oScanType == cEnums.eScanCategory.CustomScan)
 				{
-					this.ChangeView((object)UiEnums.ScanView.CustomScan, null);
+					this.ChangeView(UiEnums.ScanView.CustomScan, null);
 				}
 				else if (!AppHost.IsDatabaseReady())
 				{
@@ -213,7 +213,7 @@ namespace TotalSecurity.Views
 				}
 				else
 				{
-					this.ChangeView((object)UiEnums.ScanView.QuickScan, null);
+					this.ChangeView(UiEnums.ScanView.QuickScan, null);
 				}
 			}
 			catch (Exception ex)
@@ -278,7 +278,7 @@ namespace TotalSecurity.Views
 					{
 						// Unregistered users get the USB protection nag here rather than the
 						// general activation nag.
-						this.ShowUsbNag((object)null);
+						this.ShowUsbNag(null);
 					}
 				}
 			}
@@ -293,7 +293,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				this.ChangeView((object)UiEnums.StartupWindow.MainWindow, null);
+				this.ChangeView(UiEnums.StartupWindow.MainWindow, null);
 			}
 			catch (Exception ex)
 			{
@@ -306,7 +306,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				((MainWindowViewModel)App.mainWindow.DataContext).OpenActivationNag((object)null);
+				((MainWindowViewModel)App.mainWindow.DataContext).OpenActivationNag(null);
 			}
 			catch (Exception ex)
 			{
@@ -319,7 +319,7 @@ namespace TotalSecurity.Views
 		{
 			try
 			{
-				((MainWindowViewModel)App.mainWindow.DataContext).ShowActivationNag((object)null, cEnumsAll.ShieldType.USBPROTECTION);
+				((MainWindowViewModel)App.mainWindow.DataContext).ShowActivationNag(null, cEnumsAll.ShieldType.USBPROTECTION);
 			}
 			catch (Exception ex)
 			{

@@ -15,8 +15,8 @@ namespace TotalSecurity.Views
         public TrayPostCardDetailsWindow() : base()
 		{
 			this.InitializeComponent();
-			this.slideAnimation.From = (double?)SystemParameters.WorkArea.Width;
-			this.slideAnimation.To = (double?)((double)SystemParameters.WorkArea.Width - base.Width);
+			this.slideAnimation.From = SystemParameters.WorkArea.Width;
+			this.slideAnimation.To = (double)SystemParameters.WorkArea.Width - base.Width;
 			base.Loaded += new RoutedEventHandler(this.OnWindowLoaded);
 		}
 

@@ -507,8 +507,8 @@ namespace TotalSecurity.Views
                         // Bytes are divided by 1048576 to give MB. Example: 3670016 of 10485760
                         // bytes shows "3.50 MB of 10.00 MB" and sets ProgressValue to 35 on the 0
                         // to 100 scale set in StartUpdateAsync.
-                        this.DownloadProgress = $"Downloading : {(double)bytesReceived / 1048576.0:###.00} MB of {(double)totalBytes / 1048576.0:#.00} MB";
-                        this.ProgressValue = (double)bytesReceived * 100.0 / (double)totalBytes;
+                        this.DownloadProgress = $"Downloading : {bytesReceived / 1048576.0:###.00} MB of {totalBytes / 1048576.0:#.00} MB";
+                        this.ProgressValue = bytesReceived * 100.0 / totalBytes;
                     });
                 }
             }
@@ -648,7 +648,7 @@ namespace TotalSecurity.Views
                                 // without checking the flag.
                                 if (!this.updateStartNotified)
                                 {
-                                    this.ChangeView((object)UiEnums.UiCommand.UpdateStart, null);
+                                    this.ChangeView(UiEnums.UiCommand.UpdateStart, null);
                                     this.updateStartNotified = true;
                                 }
                                 this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Initialize;
@@ -669,7 +669,7 @@ namespace TotalSecurity.Views
                                 this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.StartInstalling);
                                 if (!this.updateStopNotified)
                                 {
-                                    this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
+                                    this.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                                     this.updateStopNotified = true;
                                 }
                                 // IU is set to Initialize on the calling thread and then to
@@ -695,7 +695,7 @@ namespace TotalSecurity.Views
                                 AppHost.NotifyStatusToService();
                                 RegionCatalog.Logger.LogInfo("Engine reload request");
                             }
-                            RegionCatalog.SetRegistryValue<short>("isfirstshow", (short)0, RegistryValueKind.DWord);
+                            RegionCatalog.SetRegistryValue<short>("isfirstshow", 0, RegistryValueKind.DWord);
                             // Stops the engine service, waits 2.5 s and starts it again. The sleep
                             // and the start call block the thread that delivered this status.
                             AppHost.StopService(RegionCatalog.ServiceName);
@@ -731,7 +731,7 @@ namespace TotalSecurity.Views
                             global::System.Threading.Thread.Sleep(1000);
                             this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                             this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.UpdateAborted);
-                            this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
+                            this.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                             this.updateAborted = true;
                             this.ShowCanCelButton = false;
                             DispatcherHelper.Invoke(global::System.Windows.Application.Current.Dispatcher, delegate
@@ -744,7 +744,7 @@ namespace TotalSecurity.Views
                         case cEnumsAll.InstallPhase.ConnectionError:
                             this.sDatabaseTitle = StringResources.GetString("IDS_UPDATE_ABORTED");
                             this.ChangeUpdaterStatus(cEnumsAll.InstallPhase.ConnectionError);
-                            this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
+                            this.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                             this.updateAborted = true;
                             this.ShowCanCelButton = false;
                             RegionCatalog.Logger.LogInfo("oDownloadPgrogress | Database Connection {0}", "Error");
@@ -1096,7 +1096,7 @@ namespace TotalSecurity.Views
                 {
                     RegionCatalog.SetRegistryValue<int>("isdbdownloaded", 1, RegistryValueKind.DWord);
                 }
-                RegionCatalog.SetRegistryValue<short>("dbavailable", (short)0, RegistryValueKind.DWord);
+                RegionCatalog.SetRegistryValue<short>("dbavailable", 0, RegistryValueKind.DWord);
                 AppHost.IsDatabaseUpdating = false;
                 // There are three endings: a requested scan, the protected screen when the install
                 // finished and the main window is shown, or the cleanup below.
@@ -1107,9 +1107,9 @@ namespace TotalSecurity.Views
                     if (RegionCatalog.Registration.GetDetails().GetRegStatus() != eRegStats.Registered)
                     {
                         WindowUtils.SetButtonsEnabled(true);
-                        this.ChangeView((object)UiEnums.ScanView.OverView, null);
+                        this.ChangeView(UiEnums.ScanView.OverView, null);
                     }
-                    this.ChangeView((object)UiEnums.ScanView.QuickScan, null);
+                    this.ChangeView(UiEnums.ScanView.QuickScan, null);
                 }
                 else if (this.ShowProtectedScreen && !AppHost.IsMinimizedToTray && this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Complete)
                 {
@@ -1126,7 +1126,7 @@ namespace TotalSecurity.Views
                             ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
                             if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
                             {
-                                this.ChangeView((object)UiEnums.ScanView.QuickScan, null);
+                                this.ChangeView(UiEnums.ScanView.QuickScan, null);
                             }
                         }
                     }
@@ -1135,7 +1135,7 @@ namespace TotalSecurity.Views
                         ((MainWindowViewModel)App.mainWindow.DataContext).ChangeScreen(cEnumsAll.ScreenAction.Overview, false, null, ProtectionEnums.PageFlags.None, ProtectionEnums.PageOptions.None, cEnumsAll.ScreenId.PlanScreen, cEnums.DiscountLevel.Unknown);
                         if (RegionCatalog.Registration.GetDetails().GetRegStatus() == eRegStats.Registered)
                         {
-                            this.ChangeView((object)UiEnums.ScanView.QuickScan, null);
+                            this.ChangeView(UiEnums.ScanView.QuickScan, null);
                         }
                     }
                     // Cleared after use, so it must be set again for a later run to take this
@@ -1150,17 +1150,17 @@ namespace TotalSecurity.Views
                     if (this.oDatabaseUpdateUIStatusCFU == cEnumsAll.UiUpdateStatus.Initialize)
                     {
                         this.oDatabaseUpdateUIStatusCFU = cEnumsAll.UiUpdateStatus.Pending;
-                        this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
+                        this.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                     }
                     else if (this.oDatabaseUpdateUIStatusDU == cEnumsAll.UiUpdateStatus.Initialize)
                     {
                         this.oDatabaseUpdateUIStatusDU = cEnumsAll.UiUpdateStatus.Pending;
-                        this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
+                        this.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                     }
                     else if (this.oDatabaseUpdateUIStatusIU == cEnumsAll.UiUpdateStatus.Initialize)
                     {
                         this.oDatabaseUpdateUIStatusIU = cEnumsAll.UiUpdateStatus.Pending;
-                        this.ChangeView((object)UiEnums.UiCommand.UpdateStop, null);
+                        this.ChangeView(UiEnums.UiCommand.UpdateStop, null);
                     }
                     // A row still Pending here got no status during the run. It becomes Abort with
                     // the no-internet text when the network check fails now, otherwise the

@@ -210,7 +210,7 @@ namespace TotalSecurity.Views
                 {
                     this.ProgressValueText = progress.CurrentFileName;
                 }
-                this.ProgressValue = (double)progress.ScanAreaProgress;
+                this.ProgressValue = progress.ScanAreaProgress;
                 this.DurationValue = "00:00:00";
                 this.FinishedValue = "00:00:00";
                 this.ItemFoundText = string.Format(StringResources.GetString("IDS_USB_PROCESS"), progress.TotalFilesCount, progress.TotalInfectedFiles);

@@ -43,7 +43,7 @@ namespace TotalSecurity.Views
                 // Set before the window closes and the handlers are notified, so any handler
                 // already sees it as true.
                 AppHost.SplashFinished = true;
-                DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate()
+                DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate ()
                 {
                     this.Close();
                 });
@@ -75,7 +75,7 @@ namespace TotalSecurity.Views
         {
             // Routed through the application dispatcher because loadingText and the window belong
             // to the UI thread.
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate ()
             {
                 loadingText.Text = StringResources.GetString("IDS_LOADING");
                 this.Show();
@@ -83,7 +83,7 @@ namespace TotalSecurity.Views
         }
         public void CloseSplash()
         {
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate()
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate ()
             {
                 // Must be set before Close inside the same delegate, or MainWindow_Closing cancels
                 // the close.
@@ -93,11 +93,11 @@ namespace TotalSecurity.Views
         }
         public void ShowLoadingMessage(String Message)
         {
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate() { loadingText.Text = StringResources.GetString("IDS_LOADING"); });
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate () { loadingText.Text = StringResources.GetString("IDS_LOADING"); });
         }
         public void ShowLoadingMessageDetailed(String Message, LoadingInfo Info)
         {
-            DispatcherHelper.Invoke(Application.Current.Dispatcher, (Action)delegate() { loadingText.Text = StringResources.GetString("IDS_LOADING"); });
+            DispatcherHelper.Invoke(Application.Current.Dispatcher, delegate () { loadingText.Text = StringResources.GetString("IDS_LOADING"); });
         }
         #endregion
     }

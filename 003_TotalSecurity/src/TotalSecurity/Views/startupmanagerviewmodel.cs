@@ -262,7 +262,7 @@ namespace TotalSecurity.Views
                 {
                     // Icons are set and rows added on the dispatcher thread, because WPF views
                     // bound to an ObservableCollection must not be changed from the worker thread.
-                    System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (Action)delegate ()
+                    System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, delegate ()
                     {
                         Item.IconBase64 = IconEncoder.EncodeFileIcon(Item.Path) ?? ScanToken;
                         LsResults.Add(Item);

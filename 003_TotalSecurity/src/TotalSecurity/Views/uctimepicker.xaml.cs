@@ -284,7 +284,7 @@ namespace TotalSecurity.Views
                     }
                     // ContextIdle runs after pending input and render work, so focus returns to
                     // the field after the text refresh.
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonHH_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonHH_Focus);
                 }
                 else if (minuteToggle.IsChecked == true)
                 {
@@ -298,7 +298,7 @@ namespace TotalSecurity.Views
                         else
                             dtmDatetime = ConvertToDateTime(dtmDatetime.Year, dtmDatetime.Month, dtmDatetime.Day, dtmDatetime.Hour, intValue, dtmDatetime.Second);
                     }
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonMM_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonMM_Focus);
                 }
                 else if (secondToggle.IsChecked == true)
                 {
@@ -312,7 +312,7 @@ namespace TotalSecurity.Views
                         else
                             dtmDatetime = ConvertToDateTime(dtmDatetime.Year, dtmDatetime.Month, dtmDatetime.Day, dtmDatetime.Hour, dtmDatetime.Minute, intValue);
                     }
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonSS_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonSS_Focus);
                 }
                 // Runs even when no field is selected. Setting the property runs
                 // CustomDateTimePropertyChanged, which re-parses the string into dtmDatetime and
@@ -336,24 +336,24 @@ namespace TotalSecurity.Views
                     // AddHours carries into the date. For example, 23:00 plus 1 hour becomes 00:00
                     // of the next day, and minutes and seconds carry the same way.
                     dtmDatetime = dtmDatetime.AddHours(1);
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonHH_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonHH_Focus);
                 }
                 else if (minuteToggle.IsChecked == true)
                 {
                     dtmDatetime = dtmDatetime.AddMinutes(1);
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonMM_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonMM_Focus);
                 }
                 else if (secondToggle.IsChecked == true)
                 {
                     dtmDatetime = dtmDatetime.AddSeconds(1);
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonSS_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonSS_Focus);
                 }
                 else if (ampmToggle.IsChecked == true && blIsAmPm)
                 {
                     // Moves between halves of the day. 09:00 becomes 21:00, and 21:00 becomes
                     // 09:00 of the next day. Up and Down both just flip AM/PM.
                     dtmDatetime = dtmDatetime.AddHours(12);
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonAmPm_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonAmPm_Focus);
                 }
                 CustomDateTime = BinarySerializer.DateTimeToString(dtmDatetime);
             }
@@ -373,22 +373,22 @@ namespace TotalSecurity.Views
                     // Goes below midnight into the previous day. For example, 00:30 minus 1 hour
                     // gives 23:30.
                     dtmDatetime = dtmDatetime.AddHours(-1);
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonHH_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonHH_Focus);
                 }
                 else if (minuteToggle.IsChecked == true)
                 {
                     dtmDatetime = dtmDatetime.AddMinutes(-1);
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonMM_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonMM_Focus);
                 }
                 else if (secondToggle.IsChecked == true)
                 {
                     dtmDatetime = dtmDatetime.AddSeconds(-1);
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonSS_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonSS_Focus);
                 }
                 else if (ampmToggle.IsChecked == true && blIsAmPm)
                 {
                     dtmDatetime = dtmDatetime.AddHours(-12);
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonAmPm_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonAmPm_Focus);
                 }
                 CustomDateTime = BinarySerializer.DateTimeToString(dtmDatetime);
             }
@@ -412,7 +412,7 @@ namespace TotalSecurity.Views
                 secondToggle.IsChecked = false;
                 ampmToggle.IsChecked = false;
                 hourToggle.IsChecked = true;
-                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonHH_Focus);
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonHH_Focus);
             }
             catch (Exception ex)
             {
@@ -428,7 +428,7 @@ namespace TotalSecurity.Views
                 secondToggle.IsChecked = false;
                 ampmToggle.IsChecked = false;
                 minuteToggle.IsChecked = true;
-                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonMM_Focus);
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonMM_Focus);
             }
             catch (Exception ex)
             {
@@ -444,7 +444,7 @@ namespace TotalSecurity.Views
                 minuteToggle.IsChecked = false;
                 ampmToggle.IsChecked = false;
                 secondToggle.IsChecked = true;
-                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonSS_Focus);
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonSS_Focus);
             }
             catch (Exception ex)
             {
@@ -460,7 +460,7 @@ namespace TotalSecurity.Views
                 minuteToggle.IsChecked = false;
                 secondToggle.IsChecked = false;
                 ampmToggle.IsChecked = true;
-                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonAmPm_Focus);
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonAmPm_Focus);
             }
             catch (Exception ex)
             {
@@ -497,7 +497,7 @@ namespace TotalSecurity.Views
                     // This raises Checked, so toggleButtonHH_Checked clears any leftover AM/PM
                     // selection.
                     hourToggle.IsChecked = true;
-                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)toggleButtonHH_Focus);
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, toggleButtonHH_Focus);
                 }
             }
             catch (Exception ex)
