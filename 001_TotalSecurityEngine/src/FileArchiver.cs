@@ -31,23 +31,9 @@ public sealed class FileArchiver
     }
 
     /// <summary>
-    /// Đọc đủ số byte của bộ đệm từ luồng giải nén
+    /// Đọc đủ số byte của bộ đệm từ luồng giải nén, trả về false nếu luồng kết thúc sớm
     /// </summary>
-    private static void ReadFully(GZipStream zipOutFile, byte[] byteData)
-    {
-        int read = 0;
-        while (read < byteData.Length)
-        {
-            int nBytes = zipOutFile.Read(byteData, read, byteData.Length - read);
-            if (nBytes <= 0) { break; }
-            read += nBytes;
-        }
-    }
-
-    /// <summary>
-    /// Đọc đủ số byte của bộ đệm, trả về false nếu luồng kết thúc sớm
-    /// </summary>
-    private static bool TryReadFully(GZipStream zipOutFile, byte[] byteData)
+    private static bool ReadFully(GZipStream zipOutFile, byte[] byteData)
     {
         int read = 0;
         while (read < byteData.Length)
@@ -77,7 +63,7 @@ public sealed class FileArchiver
         StringBuilder fileName = new StringBuilder();
         for (int i = 0; i < nameLen; i++)
         {
-            if (!TryReadFully(zipOutFile, byteData)) { return false; }
+            if (!ReadFully(zipOutFile, byteData)) { return false; }
             char ch = BitConverter.ToChar(byteData, 0);
             fileName.Append(ch);
         }
@@ -90,7 +76,7 @@ public sealed class FileArchiver
 
         // Đọc chi tiết file
         byteData = new byte[4];
-        if (!TryReadFully(zipOutFile, byteData)) { return false; }
+        if (!ReadFully(zipOutFile, byteData)) { return false; }
         int fileLen = BitConverter.ToInt32(byteData, 0);
         byteData = new byte[fileLen];
         ReadFully(zipOutFile, byteData);
@@ -127,7 +113,7 @@ public sealed class FileArchiver
         StringBuilder fileName = new StringBuilder();
         for (int i = 0; i < nameLen; i++)
         {
-            if (!TryReadFully(zipOutFile, byteData)) { return false; }
+            if (!ReadFully(zipOutFile, byteData)) { return false; }
             char ch = BitConverter.ToChar(byteData, 0);
             fileName.Append(ch);
         }
@@ -140,7 +126,7 @@ public sealed class FileArchiver
 
         // Đọc chi tiết file
         byteData = new byte[4];
-        if (!TryReadFully(zipOutFile, byteData)) { return false; }
+        if (!ReadFully(zipOutFile, byteData)) { return false; }
         int fileLen = BitConverter.ToInt32(byteData, 0);
         byteData = new byte[fileLen];
         ReadFully(zipOutFile, byteData);
