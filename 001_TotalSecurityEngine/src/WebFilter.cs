@@ -980,7 +980,8 @@ public sealed partial class WebFilter : FilterBase
 		eWebAssistantCommand eWebAssistantCommand = eWebAssistantCommand.NONE;
 		try
 		{
-			if (string.IsNullOrEmpty(referer))
+			// A command counts only when the block page's site sent it.
+			if (string.IsNullOrEmpty(referer) || !referer.StartsWith(new Uri(string.Format(StringTable.GetString2(1544421680), string.Empty)).GetLeftPart(UriPartial.Authority)))
 			{
 				return eWebAssistantCommand;
 			}

@@ -1080,7 +1080,8 @@ public sealed partial class WebFilter : FilterBase
         eWebAssistantCommand eEvent = eWebAssistantCommand.NONE;
         try
         {
-            if (string.IsNullOrEmpty(strReferer))
+            // A command counts only when the block page's site sent it.
+            if (string.IsNullOrEmpty(strReferer) || !strReferer.StartsWith("https://www.vendor.example/"))
                 return (eEvent);
 
             string strProtocol = strReferer.IndexOf("https") < 0 ? "http" : "https";

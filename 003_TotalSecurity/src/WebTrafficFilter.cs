@@ -1108,7 +1108,8 @@ public sealed class WebTrafficFilter : FilterBase
     {
         cEnums.eWebAssistantCommand mWebAssistantCmd = cEnums.eWebAssistantCommand.NONE;
 
-        if (string.IsNullOrEmpty(strRef))
+        // A command counts only when the block page's site sent it.
+        if (string.IsNullOrEmpty(strRef) || !strRef.StartsWith("https://www.vendor.example/"))
         {
             return mWebAssistantCmd;
         }

@@ -116,7 +116,12 @@ namespace TotalSecurity.Tests
                 WriteCustomList("Url", "blocked.example");
                 FilterBase filter = StartFilter(new List<bool>());
 
-                HttpMessage unlock = new HttpMessage("GET /webassistant/user-action?BITG_ThisWebsite_unlock=http://blocked.example/ HTTP/1.1\r\nHost: 127.0.0.1\r\nReferer: http://blocked.example/\r\n\r\n");
+                // Sent by another site's page, the same command unlocks nothing.
+                HttpMessage forged = new HttpMessage("GET /webassistant/user-action?BITG_ThisWebsite_unlock=http://blocked.example/ HTTP/1.1\r\nHost: 127.0.0.1\r\nReferer: http://news.example/\r\n\r\n");
+                filter.OnDataPartAvailable(20, ref forged);
+                Assert.DoesNotContain(RegionCatalog.Settings.GetAllRules(), r => r.sAddress == "blocked.example");
+
+                HttpMessage unlock = new HttpMessage("GET /webassistant/user-action?BITG_ThisWebsite_unlock=http://blocked.example/ HTTP/1.1\r\nHost: 127.0.0.1\r\nReferer: https://www.vendor.example/\r\n\r\n");
                 filter.OnDataPartAvailable(21, ref unlock);
                 Assert.Equal("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nAccess-Control-Allow-Origin: *\r\nCache-Control: no-cache\r\nContent-Length: 12\r\nConnection: close\r\n\r\n{\"isOpen\":1}",
                     FilterUtils.GetPosted(21).Single().ToText());
