@@ -631,17 +631,17 @@ public sealed class StartupManager2
 
                 all_malware_startup_malware_items.All(st =>
                 {
-                    switch (item.StartupType)
+                    switch (st.StartupType)
                     {
                         case eStartupType.TaskSchedule:
-                            RegionCatalog.TaskManager.DeleteRegistrySchedule(item.Name, false);
+                            RegionCatalog.TaskManager.DeleteRegistrySchedule(st.Name, false);
                             break;
                         case eStartupType.RegistryDefault_64_32_view:
                         case eStartupType.Registry32View:
-                            RemoveRegistryStartupItem(item);
+                            RemoveRegistryStartupItem(st);
                             break;
                         case eStartupType.StartupFolder:
-                            RemoveStartupFolderItem(item);
+                            RemoveStartupFolderItem(st);
                             break;
                     }
                     return true;

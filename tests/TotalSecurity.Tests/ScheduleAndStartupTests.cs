@@ -102,6 +102,13 @@ namespace TotalSecurity.Tests
 
                     Assert.True(manager.CleanStartupItem(linkItem));
                     Assert.False(File.Exists(Path.Combine(startup, "linkapp.lnk")));
+
+                    // With allitems, each listed item not yet found clean goes, whichever is passed.
+                    manager.AddNewStartupItem(new cStartupItem { Name = "TsTaskApp", Path = Path.Combine(apps, "gone-task.exe") });
+                    manager.LoadStartupDetails(false);
+                    manager.RemoveStartupItem(runItem, true);
+                    manager.LoadStartupDetails(false);
+                    Assert.DoesNotContain(manager.startupItems, i => i.Name == "TsTaskApp");
                 }
                 finally
                 {
