@@ -258,6 +258,7 @@ public sealed class ScheduleManager
             // one try, so if the machine key write fails, the user key write is skipped.
             Registry.SetValue("hkey_local_machine\\Software\\Microsoft\\Windows\\CurrentVersion\\Run", name, string.Format("\"{0}\" {1}", info.dhr(), info.ber()));
             Registry.SetValue("hkey_current_user\\Software\\Microsoft\\Windows\\CurrentVersion\\Run", name, string.Format("\"{0}\" {1}", info.dhr(), info.ber()));
+            result = true;
         }
         catch (Exception ex)
         {
@@ -435,7 +436,8 @@ public sealed class ScheduleManager
             trigger.StartBoundary = startBoundary;
             info.beq(trigger);
             info.bet(info.dhq().ToString());
-            if (RegionCatalog.TaskManager.SetSchedule(info))
+            result = RegionCatalog.TaskManager.SetSchedule(info);
+            if (result)
             {
                 RegionCatalog.Logger.LogInfo("SetoneTimeScheduleFromService : {0}", "created successfully");
             }

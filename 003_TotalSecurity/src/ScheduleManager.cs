@@ -279,6 +279,7 @@ public sealed class ScheduleManager
                        @"""" + taskDetails.GetProgramPath() + @""" " + taskDetails.GetArguments());
             Registry.SetValue(@"hkey_current_user\Software\Microsoft\Windows\CurrentVersion\Run", taskName,
                        @"""" + taskDetails.GetProgramPath() + @""" " + taskDetails.GetArguments());
+            bIsSucceeded = true;
             return bIsSucceeded;
         }
         catch (Exception lException)
