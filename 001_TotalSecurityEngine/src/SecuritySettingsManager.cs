@@ -1486,11 +1486,13 @@ public sealed class SecuritySettingsManager
             {
                 case ProtectionController.ProtectionAction.OnAccessScan:
                 case ProtectionController.ProtectionAction.RealTimeProtection:
-                    // An on-access status of 3 cannot be moved to 2 through this path. Any other
-                    // pair is written as given, with no range check on status.
+                    // An on-access status of 3 cannot be moved to 2 through this path: the stored
+                    // statuses are written back unchanged. Any other pair is written as given, with
+                    // no range check on status.
                     if (cWscStatus.nOnAccessStatus == 3 && status == 2)
                     {
                         RegionCatalog.Logger.LogWarning("hv.SaveStatus :: You cannot enable Real-time Scan sub status from 3rd Party product", new object[0]);
+                        store.SaveObject(cWscStatus, RegionCatalog.GetWscStatusPath());
                         return false;
                     }
                     // Only status 0 sets the setting sub status to 1. Every other value, including
