@@ -590,7 +590,8 @@ public sealed class SystemHelper
                 else
                 {
                     found = !registry.KeyExists(RegistryAccessor.ParseHive(root), subKey);
-                    if (!found && NativeMethods.GetOsArchitecture() == OsBitness.x64)
+                    // Absent from the default view, the key must be absent from the 64-bit one too.
+                    if (found && NativeMethods.GetOsArchitecture() == OsBitness.x64)
                     {
                         found = RegistryHelper.OpenHiveKey(RegionCatalog.Helper.GetRegistryHiveByName(root), RegistryHelper.RegistryViewKind.Registry64).OpenSubKey(subKey, false) == null ? true : false;
                     }
@@ -603,7 +604,7 @@ public sealed class SystemHelper
                 if (path.LastIndexOf(@"\") > -1)
                 {
                     string prefix = path.Substring(0, path.LastIndexOf(@"\") + 1);
-                    string relativePath = path.Substring(path.LastIndexOf(@"\") + 2);
+                    string relativePath = path.Substring(path.LastIndexOf(@"\") + 1);
 
                     // A prefix naming the local machine hive means the remainder is resolved
                     // against both Program Files folders, the 32-bit one first.

@@ -63,6 +63,15 @@ namespace TotalSecurity.Tests
         }
 
         [Fact]
+        public void PathCheckFindsAFolderNamedWithItsTrailingBackslash()
+        {
+            using (TestData data = new TestData())
+            {
+                Assert.True(RegionCatalog.Helper.CheckRegistryOrFileExists(data.Root + "\\", 0, false));
+            }
+        }
+
+        [Fact]
         public void HardwareDetailsComeFromTheRegistryCacheAndAreNoneWithoutWmi()
         {
             using (new TestData())
