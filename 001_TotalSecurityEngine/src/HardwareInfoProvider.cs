@@ -500,7 +500,7 @@ public sealed partial class HardwareInfoProvider
         return this.QueryWmiValue<string>(StringTable.GetString2(1544459544), StringTable.GetString2(1544460000));
     }
     
-    internal int GetCoreCount()
+    internal int GetProcessorClockSpeed()
     {
         return this.QueryWmiValue<int>(StringTable.GetString2(1544459544), StringTable.GetString2(1544459570));
     }
