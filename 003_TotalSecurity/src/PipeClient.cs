@@ -98,7 +98,7 @@ internal sealed class PipeClient
     {
         try
         {
-            _readLock.EnterWriteLock();
+            _readWriteLock.EnterWriteLock();
             if (pipeStream.IsConnected)
             {
                 if (_formatter != null)
@@ -112,7 +112,7 @@ internal sealed class PipeClient
         }
         finally
         {
-            EnumIterators.ReleaseWriteLockIfHeld(_readLock);
+            EnumIterators.ReleaseWriteLockIfHeld(_readWriteLock);
         }
     }
 }
