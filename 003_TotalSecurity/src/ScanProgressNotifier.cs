@@ -23,7 +23,7 @@ public sealed class ScanProgressNotifier : TotalSecurityEngine.Data.PropertyChan
         set
         {
             _resume = value;
-            this.OnPropertyChanged("Objects_Scaned");
+            this.OnPropertyChanged("Resume");
         }
     }
 }
