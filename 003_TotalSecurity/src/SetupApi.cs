@@ -26,7 +26,7 @@ public sealed partial class SetupApi
     internal static extern IntPtr SetupDiGetClassDescription(ref Guid classGuid, StringBuilder classDescription, uint classDescriptionSize, ref int requiredSize);
 
     [DllImport("setupapi.dll", EntryPoint = "SetupDiGetClassImageList", CharSet = CharSet.Unicode, SetLastError = true)]
-    public static extern bool SetupDiGetClassImageList(out ClassImageList classImageListData);
+    public static extern bool SetupDiGetClassImageList([In, Out] ClassImageList classImageListData);
 
     [DllImport("setupapi.dll", EntryPoint = "SetupDiLoadClassIcon", CharSet = CharSet.Unicode, SetLastError = true)]
     public static extern int SetupDiLoadClassIcon(ref Guid classGuid, out IntPtr largeIcon, out int miniIconIndex);
@@ -96,12 +96,13 @@ public sealed partial class SetupApi
     {
     }
 
+    /// <summary>The class image list's data; the caller sets Size to Marshal.SizeOf of this class.</summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public sealed class ClassImageList
     {
         public int Size;
-        public string Name;
-        public ulong Reserved;
+        public IntPtr ImageList;
+        public UIntPtr Reserved;
     }
 
     public struct RegistryPropertyBuffer
