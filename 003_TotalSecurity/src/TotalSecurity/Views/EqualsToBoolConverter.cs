@@ -29,14 +29,15 @@ namespace TotalSecurity.Views
 
         public object ConvertBack(object val, Type targetType, object param, System.Globalization.CultureInfo cultureInfo)
         {
-            // Checked gives back the parameter; unchecked or null gives null.
+            // Checked gives back the parameter; unchecked or null leaves the source as it is, so an
+            // unchecked sibling doesn't overwrite the value just chosen.
             if (System.Convert.ToBoolean(val))
             {
                 return param;
             }
             else
             {
-                return null;
+                return Binding.DoNothing;
             }
         }
     }
