@@ -438,6 +438,7 @@ namespace TotalSecurity.Views
                 {
                     return;
                 }
+                this.oDatabaseUpdateStatus = context.Report.GetKind();
                 switch (context.Report.GetKind())
                 {
                     case TotalSecurityEngine.Base.cEnumsAll.InstallPhase.Error:

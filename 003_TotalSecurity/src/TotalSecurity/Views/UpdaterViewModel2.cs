@@ -609,6 +609,7 @@ namespace TotalSecurity.Views
                 // directly for the connection error.
                 if (!this.updateAborted)
                 {
+                    this.oDatabaseUpdateStatus = item.GetKind();
                     switch (item.GetKind())
                     {
                         case cEnumsAll.InstallPhase.Error:
