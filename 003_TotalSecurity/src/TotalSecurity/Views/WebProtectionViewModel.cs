@@ -223,21 +223,21 @@ namespace TotalSecurity.Views
 				{
 					try
 					{
-						// The stored results, screen, loader, buttons and flag are updated only
-						// when the scan produced Results.
+						// The stored results and screen are updated only when the scan produced
+						// Results; the loader, buttons and flag are reset either way.
 						if (GeneralSettings.ScanResults != null)
 						{
 							RegionCatalog.Settings.SetWebProtection(GeneralSettings.ScanResults);
 							// SetWebResultScreen sends its own UI work to the dispatcher, so it
 							// can be called from this pool thread.
 							this.SetWebResultScreen(null);
-							DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
-							{
-								((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
-							}));
-							IsHitVisableButton = true;
-							AppHost.IsWebScanRunning = false;
 						}
+						DispatcherHelper.Invoke(Application.Current.Dispatcher, new Action(delegate
+						{
+							((MainWindowViewModel)App.mainWindow.DataContext).ShowHideLoader(false, StringResources.GetString("IDS_WAIT_FOR_ISSUES"));
+						}));
+						IsHitVisableButton = true;
+						AppHost.IsWebScanRunning = false;
 					}
 					catch (Exception ex)
 					{
