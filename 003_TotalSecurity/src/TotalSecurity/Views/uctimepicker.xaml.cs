@@ -13,10 +13,10 @@ namespace TotalSecurity.Views
         #region Properties
 
         /// <summary>
-        /// Shared by every TimePickerControl instance, not per control. Each constructor resets it
-        /// to now, and each CustomDateTime change overwrites it.
+        /// This picker's own time. The constructor sets it to now, and each CustomDateTime change
+        /// overwrites it.
         /// </summary>
-        private static DateTime dtmDatetime = DateTime.Now;
+        private DateTime dtmDatetime = DateTime.Now;
         /// <summary>
         /// Also shared by all instances. The last IsAmPm value set on any picker decides the
         /// display mode and the Left/Right wrap for all of them.
@@ -85,17 +85,17 @@ namespace TotalSecurity.Views
                 source.CustomDateTime = (String)e.NewValue;
                 // If parsing throws, the catch below logs it and the fields keep their previous
                 // text.
-                dtmDatetime = BinarySerializer.StringToDateTime(source.CustomDateTime);
+                source.dtmDatetime = BinarySerializer.StringToDateTime(source.CustomDateTime);
                 if (blIsAmPm)
                 {
                     source.ampmGrid.Visibility = Visibility.Visible;
                     // "hh" gives the 12-hour clock. For example, Hour 0 shows "12" and Hour 13
                     // shows "01".
-                    source.hourText.Text = Convert.ToInt32(dtmDatetime.ToString("hh")).ToString("00");
-                    source.minuteText.Text = Convert.ToInt32(dtmDatetime.ToString("mm")).ToString("00");
-                    source.secondText.Text = Convert.ToInt32(dtmDatetime.ToString("ss")).ToString("00");
+                    source.hourText.Text = Convert.ToInt32(source.dtmDatetime.ToString("hh")).ToString("00");
+                    source.minuteText.Text = Convert.ToInt32(source.dtmDatetime.ToString("mm")).ToString("00");
+                    source.secondText.Text = Convert.ToInt32(source.dtmDatetime.ToString("ss")).ToString("00");
                     // Noon counts as PM, so 12:30 shows "12" with PM.
-                    if (dtmDatetime.Hour >= 12)
+                    if (source.dtmDatetime.Hour >= 12)
                         source.ampmText.Text = PmString;
                     else
                         source.ampmText.Text = AmString;
@@ -105,9 +105,9 @@ namespace TotalSecurity.Views
                     // Hidden still reserves the column's width, so the layout does not shift
                     // between the two modes.
                     source.ampmGrid.Visibility = Visibility.Hidden;
-                    source.hourText.Text = dtmDatetime.Hour.ToString("00");
-                    source.minuteText.Text = dtmDatetime.Minute.ToString("00");
-                    source.secondText.Text = dtmDatetime.Second.ToString("00");
+                    source.hourText.Text = source.dtmDatetime.Hour.ToString("00");
+                    source.minuteText.Text = source.dtmDatetime.Minute.ToString("00");
+                    source.secondText.Text = source.dtmDatetime.Second.ToString("00");
                 }
             }
             catch (Exception ex)
@@ -128,7 +128,6 @@ namespace TotalSecurity.Views
             try
             {
                 InitializeComponent();
-                // Resets the shared time that the other instances also read.
                 dtmDatetime = DateTime.Now;
                 KeyDown += new KeyEventHandler(this.UserControl1_KeyDown);
             }
