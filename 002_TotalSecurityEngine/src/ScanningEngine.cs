@@ -1101,7 +1101,7 @@ public sealed class ScanningEngine
                     {
                         foreach (var drive in BasicDiskDriveList)
                         {
-                            var ntfs = lsItems.Where(t => !t.IsFile).Select(t => t.Path).ToList();
+                            var ntfs = lsItems.Where(t => !t.IsFile && string.Equals(t.DrivePath, drive.Name, StringComparison.OrdinalIgnoreCase)).Select(t => t.Path).ToList();
 
                             if (ntfs.Count > 0)
                             {
