@@ -18,10 +18,9 @@ namespace TotalSecurity.Views
         /// </summary>
         private DateTime dtmDatetime = DateTime.Now;
         /// <summary>
-        /// Also shared by all instances. The last IsAmPm value set on any picker decides the
-        /// display mode and the Left/Right wrap for all of them.
+        /// This picker's own IsAmPm value. It decides the display mode and the Left/Right wrap.
         /// </summary>
-        private static bool blIsAmPm = true;
+        private bool blIsAmPm = true;
         private static string AmString = "AM";
         private static string PmString = "PM";
 
@@ -48,9 +47,9 @@ namespace TotalSecurity.Views
                 // By now the property already holds NewValue, so writing it again raises no
                 // further change and does not recurse.
                 source.IsAmPm = (bool)e.NewValue;
-                // Copying into the static takes effect on screen only at the next CustomDateTime
+                // Copying into the field takes effect on screen only at the next CustomDateTime
                 // change, which is where ampmGrid visibility is applied.
-                blIsAmPm = source.IsAmPm;
+                source.blIsAmPm = source.IsAmPm;
             }
             catch (Exception ex)
             {
@@ -86,7 +85,7 @@ namespace TotalSecurity.Views
                 // If parsing throws, the catch below logs it and the fields keep their previous
                 // text.
                 source.dtmDatetime = BinarySerializer.StringToDateTime(source.CustomDateTime);
-                if (blIsAmPm)
+                if (source.blIsAmPm)
                 {
                     source.ampmGrid.Visibility = Visibility.Visible;
                     // "hh" gives the 12-hour clock. For example, Hour 0 shows "12" and Hour 13
