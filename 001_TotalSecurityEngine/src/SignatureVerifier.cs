@@ -152,8 +152,7 @@ public sealed class SignatureVerifier
     /// <summary>
     /// Reads the certificate embedded in a signed file and stores its subject, issuer, validity
     /// period and key hash. It does not check the signature's validity. On any failure, such as an
-    /// unsigned file or a missing path, the error is logged and the fields keep their earlier
-    /// values.
+    /// unsigned file or a missing path, the error is logged and the fields are cleared.
     /// </summary>
     public void VerifyCertificateFile(string filePath)
     {
@@ -183,6 +182,7 @@ public sealed class SignatureVerifier
         }
         catch (Exception ex)
         {
+            keyHash = 0; subject = issuer = String.Empty; notBefore = notAfter = default(DateTime);
             RegionCatalog.Logger.LogError("DigitalSignature", ex);
         }
     }

@@ -166,8 +166,8 @@ public sealed class FileSignatureVerifier
     {
         try
         {
-            // Throws when the file has no embedded signature; the catch below logs it and leaves
-            // the previous field values in place.
+            // Throws when the file has no embedded signature; the catch below logs it and clears
+            // the fields.
             X509Certificate de_sign = X509Certificate.CreateFromSignedFile(FilePath);
             X509Certificate2 x509cert = new X509Certificate2(de_sign);
 
@@ -189,8 +189,9 @@ public sealed class FileSignatureVerifier
         }
         catch (Exception ex)
         {
-            // All failures, including unsigned files, end up in the log and leave subject, issuer,
-            // dates and hash unchanged from any earlier call.
+            // All failures, including unsigned files, end up in the log and clear subject, issuer,
+            // dates and hash, so no earlier file's signer is left in them.
+            _publicKeyHash = 0; _subject = _issuer = string.Empty; _NotBefore = _NotAfter = default(DateTime);
             RegionCatalog.Logger.LogError("cDigitalCertificate|GetDigitalSignature|error", ex);
         }
     }

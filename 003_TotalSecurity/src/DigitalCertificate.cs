@@ -198,7 +198,12 @@ public sealed class DigitalCertificate
             ReceivedDigitalCert = null;
             dd = null;
         }
-        catch (Exception ex) { RegionCatalog.Logger.LogError("cDigitalCertificate|GetDigitalSignature|error", ex); }
+        catch (Exception ex)
+        {
+            // A file with no certificate must not keep the previous file's signer.
+            _ReservedDigitalCertificateKey = 0; _Subject = _Issuer = string.Empty; _validFrom = _validTo = default(DateTime);
+            RegionCatalog.Logger.LogError("cDigitalCertificate|GetDigitalSignature|error", ex);
+        }
     }
 
     /// <summary>

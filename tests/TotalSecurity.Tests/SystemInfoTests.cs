@@ -59,6 +59,11 @@ namespace TotalSecurity.Tests
                 WhiteListDetails exclusions = new WhiteListDetails();
                 exclusions.SetDigitalWhiteListHashes(new List<ulong> { signer.GetPublicKeyHash() });
                 Assert.False(exclusions.IsDigitalWhiteListed(signedFile));
+
+                // An unsigned file read next on the same instance leaves no signer behind.
+                signer.LoadCertificateFromFile(unsigned);
+                Assert.Equal(string.Empty, signer.GetSubject());
+                Assert.Equal(0UL, signer.GetPublicKeyHash());
             }
         }
 
