@@ -108,9 +108,8 @@ public sealed class InstallUpdate
     /// <returns></returns>
     internal bool UpdateCompleteDatabase(List<string> sDbList)
     {
-        // This flag becomes false only when a listed file is missing or the outer block throws. An
-        // exception while merging one file is logged, and the loop goes on with the flag
-        // unchanged.
+        // This flag becomes false when a listed file is missing, merging one file throws or the
+        // outer block throws. Either way the packages after it are not merged.
         var bSuccess = true;
         try
         {
@@ -142,8 +141,7 @@ public sealed class InstallUpdate
                             m_Custom_Database = new SqliteDatabase();
                             m_Custom_Database.ConnectDatabaseFile(dbZipPath);
                             // Only the first DetailRow is read. If the table is empty, Rows[0]
-                            // throws, the file is logged by the inner catch, and the loop moves
-                            // on.
+                            // throws, and the inner catch logs the file and marks the run failed.
                             dataSet = m_Custom_Database.SelectData2("SELECT CAST(DatabaseDate AS VARCHAR) AS DatabaseDate, Version FROM DatabaseDetail");
                             // copy entry from custom db meta to DatabaseDetail table
                             m_Main_Db.ExecuteNonQuery($"INSERT INTO DatabaseDetail VALUES ('{Convert.ToString(dataSet.Tables[0].Rows[0]["DatabaseDate"]).Replace("'", "''")}','{Convert.ToInt32(dataSet.Tables[0].Rows[0]["Version"])}')");
@@ -180,6 +178,7 @@ public sealed class InstallUpdate
                 }
                 catch (Exception ex)
                 {
+                    bSuccess = false;
                     RegionCatalog.Logger.LogError($"cInstallUpdate|UpdateCompleteDatabase|{dbZipPath}|", ex);
                 }
                 finally
