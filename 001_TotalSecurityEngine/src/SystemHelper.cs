@@ -300,6 +300,9 @@ public sealed class SystemHelper
         process.StartInfo.RedirectStandardOutput = true;
         process.StartInfo.RedirectStandardError = true;
         process.Start();
+        // Standard error is drained in the background, so a child that writes a lot to it can't
+        // block on a full pipe while standard output is read below.
+        process.BeginErrorReadLine();
         StreamReader reader = process.StandardOutput;
         // ReadToEnd blocks until the child closes its output, so this returns only then, whatever
         // waitForExit says.

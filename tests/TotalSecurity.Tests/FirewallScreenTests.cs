@@ -66,9 +66,9 @@ namespace TotalSecurity.Tests
         [Fact]
         public void ExtensionScanKeepsTheStateTheToolFoundAndCountsTheIssues()
         {
-            // The add-on tool's answer to "addonstate all": Firefox without the extension, Chrome with it.
+            // The add-on tool's answer to "addonstate all", after much on standard error: Firefox without the extension, Chrome with it.
             string tool = RegionCatalog.GetToolPath();
-            File.WriteAllText(tool, "#!/bin/sh\nprintf '%s' '{\"data\":\"[{\\\"BrowserID\\\":2,\\\"State\\\":2},{\\\"BrowserID\\\":3,\\\"State\\\":3}]\"}'\n");
+            File.WriteAllText(tool, "#!/bin/sh\nhead -c 200000 /dev/zero >&2\nprintf '%s' '{\"data\":\"[{\\\"BrowserID\\\":2,\\\"State\\\":2},{\\\"BrowserID\\\":3,\\\"State\\\":3}]\"}'\n");
             Process.Start("chmod", "+x \"" + tool + "\"").WaitForExit();
             try
             {
