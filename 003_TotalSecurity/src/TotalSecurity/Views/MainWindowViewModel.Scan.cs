@@ -25,8 +25,8 @@ namespace TotalSecurity.Views {
         }
 
         /// <summary>
-        /// Runs on the scan BackgroundWorker thread. Exceptions are only logged, so the completed
-        /// handler gets no error and there is no scan result here.
+        /// Runs on the scan BackgroundWorker thread. Exceptions are logged and end at the finish
+        /// screen, so the completed handler gets no error and there is no scan result here.
         /// </summary>
         private void RunQuickScanWorker(object e, DoWorkEventArgs f) {
             wcfCommunicationProgress wcfCommunicationProgress;
@@ -85,6 +85,9 @@ namespace TotalSecurity.Views {
                 }
             } catch (Exception ex) {
                 RegionCatalog.Logger.LogError("MainWindowViewModel|bgMainScanner_DoWork|", ex);
+                // As on a refused request: the finish screen clears the running flag, so a later
+                // scan can start.
+                this.ShowScanFinishScreen();
             }
         }
 
