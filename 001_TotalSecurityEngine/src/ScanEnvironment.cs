@@ -139,7 +139,7 @@ public sealed class ScanEnvironment
             folders.Add(GetSpecialFolderPath(CSIDL.CSIDL_PROGRAM_FILES));
             folders.Add(Path.GetTempPath());
 
-            // An architecture value of 0 is the one the report labels "32-Bit".
+            // An architecture value of 0 is OsBitness.x64, the system that has this folder.
             if (NativeMethods.GetOsArchitecture() == 0)
             {
                 folders.Add(GetSpecialFolderPath(CSIDL.CSIDL_PROGRAM_FILESX86));
@@ -391,7 +391,7 @@ public sealed class ScanEnvironment
             strmWriter.WriteElementString(StringTable.GetString2(1544462612), "2.0");
             strmWriter.WriteElementString(StringTable.GetString2(1544462636), macAddress);
             strmWriter.WriteElementString(StringTable.GetString2(1544462655), "1.0");
-            strmWriter.WriteElementString(StringTable.GetString2(1544440854), string.Format(StringTable.GetString2(1544462676), SystemInfo.GetMachineName(), (NativeMethods.GetOsArchitecture() == 0 ? "32-Bit" : "64-Bit"), Environment.OSVersion.VersionString));
+            strmWriter.WriteElementString(StringTable.GetString2(1544440854), string.Format(StringTable.GetString2(1544462676), SystemInfo.GetMachineName(), (NativeMethods.GetOsArchitecture() == 0 ? "64-Bit" : "32-Bit"), Environment.OSVersion.VersionString));
             strmWriter.WriteElementString(StringTable.GetString2(1544462729), scanRecord.sTimeElapsed);
             strmWriter.WriteElementString(StringTable.GetString2(1544435290), scanRecord.nTotalFileScanned.ToString());
             strmWriter.WriteElementString(StringTable.GetString2(1544462742), scanRecord.nFoundItem.ToString());
@@ -1258,11 +1258,11 @@ public sealed class ScanEnvironment
                     success = false;
                     if (NativeMethods.GetOsArchitecture() == 0)
                     {
-                        sErrorMessage = string.Format(@"{0}{1}", ex, " The Highest OS build version on a 32-bit Windows 7 SP1 that has been verified");
+                        sErrorMessage = string.Format(@"{0}{1}", ex, " The Highest OS build version on a 64-bit Windows 7 SP1 that has been verified");
                     }
                     else
                     {
-                        sErrorMessage = string.Format(@"{0}{1}", ex, " The Highest OS build version on a 64-bit Windows 7 SP1 that has been verified");
+                        sErrorMessage = string.Format(@"{0}{1}", ex, " The Highest OS build version on a 32-bit Windows 7 SP1 that has been verified");
                     }
                 }
                 else if (NativeMethods.GetOsArchitecture() == 0 && !IsKB3033929Installed())
