@@ -662,7 +662,7 @@ public sealed class SystemHelper
                 {
                     DateTimeFormatInfo format = new DateTimeFormatInfo();
                     format.ShortDatePattern = "yyyyMMdd";
-                    if (DateTime.TryParse(date, format, DateTimeStyles.AdjustToUniversal, out parsed))
+                    if (DateTime.TryParseExact(date, format.ShortDatePattern, format, DateTimeStyles.AdjustToUniversal, out parsed))
                     {
                         parsed = parsed.Date;
                         if (DateTime.Now.Subtract(parsed).Days < 0)
