@@ -66,7 +66,8 @@ internal sealed class PipeClient
         {
             try
             {
-                if (pipeStream != null && pipeStream.IsConnected)
+                // A broken stream can't connect again, so any kept stream is closed and replaced.
+                if (pipeStream != null)
                 {
                     pipeStream.Close();
                     pipeStream = null;
