@@ -349,6 +349,8 @@ public sealed class FileArchiver
     internal static bool ExtractEncryptedZip(string cipheredFile, string toFile, string password)
     {
         bool isOK;
+        // An entry that fails is logged and the rest are still extracted, but the result is false.
+        bool entryFailed = false;
 
         ZipFile zFile = null;
         FileStream fs = null;
@@ -379,10 +381,11 @@ public sealed class FileArchiver
                 }
                 catch (Exception er)
                 {
+                    entryFailed = true;
                     RegionCatalog.Logger.LogError("Đã không thể giải nén file nhị phân : " + cipheredFile, er);
                 }
             }
-            isOK = true;
+            isOK = !entryFailed;
 
         }
         catch (Exception er)
@@ -405,6 +408,8 @@ public sealed class FileArchiver
     internal static bool ExtractZipAndFlagAccessFailure(string cipheredFile, string toFile, string password, ref bool isNewerApp)
     {
         bool isOK;
+        // An entry that fails is logged and the rest are still extracted, but the result is false.
+        bool entryFailed = false;
 
         ZipFile zFile = null;
         FileStream fs = null;
@@ -435,15 +440,18 @@ public sealed class FileArchiver
                 }
                 catch (IOException er)
                 {
+                    // Any other IO error fails the whole extraction in the outer catch.
                     if (er.Message.ToLower().Contains("being used")) { isNewerApp = true; }
+                    else { throw; }
                     break;
                 }
                 catch (Exception er)
                 {
+                    entryFailed = true;
                     RegionCatalog.Logger.LogError("Đã không thể giải nén file nhị phân : " + cipheredFile, er);
                 }
             }
-            isOK = true;
+            isOK = !entryFailed;
 
         }
         catch (Exception er)

@@ -293,6 +293,8 @@ public sealed class Archiver
 
     internal static bool ExtractZipFile(string zipPath, string destinationFolder, string password)
     {
+        // An entry that fails is logged and the rest are still extracted, but the result is false.
+        bool entryFailed = false;
         // Extracting Zip File with password and files
         try
         {
@@ -333,13 +335,14 @@ public sealed class Archiver
                         }
                         catch (Exception ex)
                         {
+                            entryFailed = true;
                             RegionCatalog.Logger.LogError("cGzipCompression|ExtractZipFile|in foreach loop|" + zipPath, ex);
                         }
                     }
                 }
             }
 
-            return true;
+            return !entryFailed;
         }
         catch (Exception ex)
         {
@@ -350,6 +353,8 @@ public sealed class Archiver
 
     internal static bool ExtractZipFileReportingFull(string zipPath, string destinationFolder, string password, ref bool isNotEnaughSpace)
     {
+        // An entry that fails is logged and the rest are still extracted, but the result is false.
+        bool entryFailed = false;
         // Extracting Zip File with password and files
         try
         {
@@ -389,20 +394,24 @@ public sealed class Archiver
                         }
                         catch (IOException ex)
                         {
+                            // Any other IO error fails the whole extraction in the outer catch.
                             if (ex.Message.ToLower().Contains("not enough space"))
                                 isNotEnaughSpace = true;
+                            else
+                                throw;
 
                             break;
                         }
                         catch (Exception ex)
                         {
+                            entryFailed = true;
                             RegionCatalog.Logger.LogError("cGzipCompression|ExtractZipFile|in foreach loop|" + zipPath, ex);
                         }
                     }
                 }
             }
 
-            return true;
+            return !entryFailed;
         }
         catch (Exception ex)
         {

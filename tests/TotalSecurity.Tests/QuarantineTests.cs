@@ -125,7 +125,15 @@ namespace TotalSecurity.Tests
                     Assert.Equal(original, content.ToArray());
                 }
 
+                // A damaged archive restores nothing, rather than an empty file in the original's place.
+                byte[] archive = File.ReadAllBytes(row.Location), damaged = (byte[])archive.Clone();
+                damaged[archive.Length / 3] ^= 0x5A;
+                File.WriteAllBytes(row.Location, damaged);
                 bool extractFailed = false, restorePathFound = false;
+                quarantine.RestoreQuarantineById(row.QueueId, null, true, ref extractFailed, ref restorePathFound);
+                Assert.False(File.Exists(infected));
+                File.WriteAllBytes(row.Location, archive);
+
                 quarantine.RestoreQuarantineById(row.QueueId, null, true, ref extractFailed, ref restorePathFound);
 
                 Assert.False(extractFailed);
