@@ -2800,6 +2800,11 @@ public sealed class ScanningEngine
                     }
 
                     RegionCatalog.Logger.LogInfo("cScanningEngine|Inner StartonAccess : Error ", Inner_ex.Message);
+                    // Any other engine error means on-access did not start, so it is not marked on.
+                    if (!returnValue)
+                    {
+                        return returnValue;
+                    }
                 }
 
                 returnValue = true;
