@@ -913,9 +913,9 @@ public sealed class ScanEnvironment
             if (!string.IsNullOrEmpty(appPath))
             {
 
-                // "http" also matches "https" input. Input with a dot but no scheme reaches new
-                // Uri, and if that throws, the catch returns appPath unchanged.
-                if (appPath.Contains(Uri.UriSchemeHttp) || appPath.Contains(Uri.UriSchemeHttps) || appPath.Contains("."))
+                // "http" also matches "https" input. Input with no scheme, such as a bare domain,
+                // gets "http://" in front in the else branch.
+                if (appPath.Contains(Uri.UriSchemeHttp) || appPath.Contains(Uri.UriSchemeHttps) || appPath.Contains(Uri.UriSchemeFtp))
                 {
 
                     Uri objUri = new Uri(appPath);
