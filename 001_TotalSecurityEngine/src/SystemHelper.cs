@@ -318,7 +318,8 @@ public sealed class SystemHelper
     {
         try
         {
-            ManagementClass restoreClass = new ManagementClass("SystemRestore");
+            // SystemRestore lives in the root\default namespace, not in the default root\cimv2.
+            ManagementClass restoreClass = new ManagementClass(@"\\.\root\default:SystemRestore");
             restoreClass.Get();
             restoreClass.Scope.Options.EnablePrivileges = true;
             ManagementBaseObject parameters = restoreClass.GetMethodParameters("CreateRestorePoint");
