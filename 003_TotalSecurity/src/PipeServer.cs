@@ -99,6 +99,8 @@ public sealed class PipeServer
 						catch (Exception ex)
 						{
 							RegionCatalog.Logger.LogError("Exception | cServerPipe | SendMessageToPipeAndGetResponse |: ", ex);
+							// Frees this instance, so a failed send doesn't use up one of the ten.
+							_DataPipeServer.Close();
 						}
 						continue;
 					}
