@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 
-public sealed class CacheLoader
+public sealed partial class CacheLoader
 {
 	public bool Refresh(bool IsEdition)
 	{

@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 
-    public sealed class CacheLoader
+    public sealed partial class CacheLoader
     {
         
         /// <summary>
