@@ -126,8 +126,10 @@ namespace TotalSecurity.Tests
                 }
 
                 // A damaged archive restores nothing, rather than an empty file in the original's place.
+                // The damaged byte is the entry's first compressed byte, after the local header and the
+                // 12-byte encryption header: its deflate block header breaks, so reading the entry fails.
                 byte[] archive = File.ReadAllBytes(row.Location), damaged = (byte[])archive.Clone();
-                damaged[archive.Length / 3] ^= 0x5A;
+                damaged[30 + BitConverter.ToUInt16(archive, 26) + BitConverter.ToUInt16(archive, 28) + 12] ^= 0x5A;
                 File.WriteAllBytes(row.Location, damaged);
                 bool extractFailed = false, restorePathFound = false;
                 quarantine.RestoreQuarantineById(row.QueueId, null, true, ref extractFailed, ref restorePathFound);
